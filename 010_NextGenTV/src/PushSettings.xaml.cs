@@ -1,0 +1,21 @@
+using System.Windows;
+using Microsoft.Phone.Controls;
+
+
+
+namespace NextGenTV
+{
+    public partial class PushSettings : PhoneApplicationPage
+    {
+        /// <summary>
+        /// Not read anywhere on this page.
+        /// </summary>
+        public bool IsIndeterminate { get; set; }
+        public string Progress_Indicator_Text { get; set; }
+
+        public PushSettings()
+        {
+            InitializeComponent();
+        }
+    }
+}

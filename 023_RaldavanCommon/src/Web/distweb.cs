@@ -1,0 +1,9 @@
+namespace Raldavan.Common.Web
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    public class distweb
+    {
+    }
+}

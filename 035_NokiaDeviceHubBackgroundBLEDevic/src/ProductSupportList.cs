@@ -1,0 +1,24 @@
+using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.WindowsRuntime;
+using Windows.Foundation;
+using Windows.Foundation.Collections;
+using Windows.Foundation.Metadata;
+
+namespace Nokia.DeviceHub.BackgroundBLEDevices {
+    /// <summary>
+    /// Windows Runtime class whose body is provided by the runtime projection; construction goes
+    /// through IProductSupportListFactory.
+    /// </summary>
+    [Activatable(typeof(IProductSupportListFactory), 0x1000000)]
+    [ThreadingAttribute(ThreadingModel.Both)]
+    [MarshalingBehaviorAttribute(Windows.Foundation.Metadata.MarshalingType.Agile)]
+    [VersionAttribute(0x1000000)]
+    sealed public class ProductSupportList : IProductSupportListClass {
+        public extern override string ToString();
+
+        /// <summary>
+        /// Each flag states whether one product family is supported.
+        /// </summary>
+        public extern ProductSupportList([In] bool myrsky, [In] bool precious, [In] bool preciousMini);
+    }
+}

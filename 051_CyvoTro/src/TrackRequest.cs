@@ -1,0 +1,20 @@
+using CyvoTro;
+using System;
+namespace CyvoTro
+{
+    /// <summary>
+    /// Counter paired with a type.
+    /// </summary>
+    public class TrackRequest
+    {
+       
+       
+        public int requestCounter;
+        public Type type;
+
+        public TrackRequest()
+        {
+
+        }
+    }
+}

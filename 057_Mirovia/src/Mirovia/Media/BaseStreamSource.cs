@@ -1,0 +1,242 @@
+#region
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Media;
+
+#endregion
+
+namespace Mirovia.Media
+{
+    public abstract class BaseStreamSource : MediaStreamSource
+    {
+        #region Constants and Fields
+
+        protected const long TO_HUNDREDS_NANO_SECONDS = 10000;
+
+        protected MediaStreamDescription audioStreamDescription;
+        protected Stream mAudioStream;
+
+        #endregion
+
+        #region Events
+
+        public event EventHandler OpenMedia;
+        public event EventHandler GetSample;
+        public event EventHandler<LogArgs> Log;
+        public event EventHandler ShoutcastTitleChanged;
+        public event EventHandler ShoutcastArtistChanged;
+        public event EventHandler ShowErrorHandler;
+
+        #endregion
+
+        #region Public Properties
+
+        public string CodecPrivateData;
+        private bool bSampleThrown;
+        protected long mSampleRate;
+        protected long mFramesDelivered;
+        public int mMetaint;
+        public int mLeftoverMetadata;
+        protected string mMetadataTitle;
+        protected string mMetadataArtist;
+
+        public string ShoutcastTitle
+        {
+            get
+            {
+                return mMetadataTitle;
+            }
+            set
+            {
+                mMetadataTitle = value;
+                if (ShoutcastTitleChanged != null)
+                {
+                    ShoutcastTitleChanged(value, new EventArgs());
+                }
+            }
+        }
+
+        public string ShoutcastArtist
+        {
+            get
+            {
+                return mMetadataArtist;
+            }
+            set
+            {
+                mMetadataArtist = value;
+                if (ShoutcastArtistChanged != null)
+                {
+                    ShoutcastArtistChanged(value, new EventArgs());
+                }
+            }
+        }
+
+        #endregion
+
+        #region Public Methods
+
+        public void ThrowLog(string Message)
+        {
+            if (Log != null)
+            {
+                Log(this, new LogArgs(Message));
+            }
+        }
+
+        public void ThrowOpenMedia()
+        {
+            if (OpenMedia != null)
+            {
+                OpenMedia(this, new EventArgs());
+            }
+        }
+
+        public void ThrowGetSample()
+        {
+            if (!bSampleThrown)
+            {
+                bSampleThrown = true;
+                if (GetSample != null)
+                {
+                    GetSample(this, new EventArgs());
+                }
+            }
+        }
+
+        #endregion
+
+        #region Methods
+
+        protected MediaStreamSample CreateEmptySampleDescription()
+        {
+            var eds = new MediaStreamSample(
+                audioStreamDescription, null, 0, 0, 0, new Dictionary<MediaSampleAttributeKeys, string>());
+
+            ThrowLog("Empty Sample!");
+
+            return eds;
+        }
+
+        protected MediaStreamSample CreateSampleDescription(long offset, long length, long timestamp = 0)
+        {
+            var eds = new MediaStreamSample(
+                    audioStreamDescription, mAudioStream, offset, length, timestamp, new Dictionary<MediaSampleAttributeKeys, string>());
+
+            return eds;
+        }
+
+        protected byte[] ParseShoutcastMetadata(byte[] audioData, int bytesRead)
+        {
+            if (mMetaint > bytesRead)
+            {
+                return audioData;
+            }
+
+            var newAudioData = new byte[bytesRead];
+
+            Stream str = new MemoryStream(audioData);
+
+            int oldDataPos = 0;
+            var metaSize = 0;
+            var metaData = new byte[] {};
+            while (str.Position < bytesRead)
+            {
+                if (mLeftoverMetadata != 0)
+                {
+                    str.Read(newAudioData, oldDataPos, mLeftoverMetadata);
+                    oldDataPos += mLeftoverMetadata;
+
+                    mLeftoverMetadata = 0;
+                    metaSize = str.ReadByte() * 16;
+                    if (metaSize > 0)
+                    {
+                        metaData = new byte[metaSize];
+                        if (str.Read(metaData, 0, metaSize) != metaSize)
+                        {
+                            metaData = new byte[] {};
+                        }
+                    }
+                }
+                else if (str.Position + mMetaint > bytesRead)
+                {
+                    int howMuchLeft = bytesRead - (int)str.Position;
+                    str.Read(newAudioData, oldDataPos, howMuchLeft);
+                    oldDataPos += howMuchLeft;
+
+                    mLeftoverMetadata = mMetaint - howMuchLeft;
+                }
+                else
+                {
+                    str.Read(newAudioData, oldDataPos, mMetaint);
+                    oldDataPos += mMetaint;
+
+                    metaSize = str.ReadByte() * 16;
+
+                    if (metaSize > 0)
+                    {
+                        metaData = new byte[metaSize];
+
+                        if (str.Read(metaData, 0, metaSize) != metaSize)
+                        {
+                            metaData = new byte[] {};
+                        }
+                    }
+                }
+            }
+
+            var retVal = new byte[oldDataPos];
+            Array.Copy(newAudioData, retVal, oldDataPos);
+
+            var metaString = new char[metaData.Length];
+            int i;
+            for (i = 0; i < metaData.Length; i++)
+            {
+                metaString[i] = (char)metaData[i];
+            }
+            string newMetaString = new string(metaString);
+            if (newMetaString != "")
+            {
+                int titleBegins = newMetaString.IndexOf("StreamTitle");
+                if (titleBegins != -1)
+                {
+                    int openingQuote = newMetaString.IndexOf('\'', titleBegins);
+                    if (openingQuote != -1)
+                    {
+                        int closingQuote = newMetaString.IndexOf(';', openingQuote + 1);
+                        if (closingQuote != -1 && closingQuote >= openingQuote + 2)
+                        {
+                            closingQuote--;
+                            string title = newMetaString.Substring(
+                                openingQuote + 1, closingQuote - 1 - openingQuote);
+                            string[] tokens = title.Split('-');
+                            if (tokens.Length > 1)
+                            {
+                                ShoutcastArtist = tokens[0].Trim();
+                                ShoutcastTitle = tokens[1].Trim();
+                            }
+                            else
+                            {
+                                ShoutcastTitle = tokens[0];
+                            }
+                        }
+                    }
+                }
+            }
+
+            return retVal;
+        }
+
+        protected void ShowError()
+        {
+            if (ShowErrorHandler != null)
+            {
+                ShowErrorHandler(this, new EventArgs());
+            }
+        }
+
+        #endregion
+    }
+}

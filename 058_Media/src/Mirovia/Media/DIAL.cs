@@ -1,0 +1,25 @@
+#region Imports
+
+using System.Windows ;
+using LinqToXsd;
+using Media.Playlist;
+using UriHelper;
+using Media;
+using Mirovia.Media;
+using Logger.Log;
+using Platform;
+
+#endregion // Imports
+
+
+namespace Mirovia.Media
+{
+/// <summary>
+/// Direction of a dial step, backward or forward.
+/// </summary>
+public enum DIAL
+{
+  BACK,
+  FORWARD
+}
+}

@@ -1,0 +1,9 @@
+namespace Nokia.CreativeStudio.Model
+{
+    public enum MaskEditMode
+    {
+        Drawing,
+        Erasing,
+        None
+    }
+}

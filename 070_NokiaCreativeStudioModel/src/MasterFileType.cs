@@ -1,0 +1,11 @@
+namespace Nokia.CreativeStudio.Model
+{
+     /// <summary>
+     /// Declaration order sets the values.
+     /// </summary>
+     public enum MasterFileType{
+        Highress,
+        DotOrig,
+        None
+    }
+}

@@ -1,0 +1,16 @@
+namespace velneNex.Umbrella.Phone.Utilities.Tasks.Tile.Service
+{
+	/// <summary>
+	/// The actions that could be taken to repin tiles
+	/// 
+	/// </summary>
+	public enum TileAction
+	{
+		/// <summary>
+		/// None means the tile needs no repin action.
+		/// </summary>
+		None,
+		Add,
+		Remove
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using velneNex.Umbrella.Utilities.Core.Ads.Entity;
+
+namespace velneNex.Umbrella.Utilities.Core.Ads
+{
+	public interface IAdsService
+	{
+		/// <summary>
+		/// Delivers ads as an ongoing stream.
+		/// </summary>
+		IObservable<AdDefinition> GetAds();
+	}
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Linq.Expressions;
+using System.Reactive.Concurrency;
+using System.Reactive.Subjects;
+
+namespace velneNex.Umbrella.Presentation.Light
+{
+    internal class DynamicProperty
+        : IDynamicProperty
+        , _IDynamicProperty
+    {
+        private ReplaySubject<PropertyChangedMessage> _values;
+        private Action _disposeAction;
+
+        public DynamicProperty(string name, Action disposeAction, IScheduler scheduler)
+        {
+            Name = name;
+            // Buffer size 1 means a late subscriber receives only the most recent change message,
+            // delivered through the given scheduler.
+            _values = new ReplaySubject<PropertyChangedMessage>(1, scheduler);
+            _disposeAction = disposeAction;
+            // This subscription runs for the object's lifetime, so LastValue tracks every message.
+            // It stays null until the first one arrives, and because delivery goes through the
+            // scheduler it can briefly lag behind OnNext.
+            _values.Subscribe(p => LastValue = p.Value);
+        }
+
+        public string Name { get; private set; }
+
+        internal object LastValue { get; set; }
+
+        public ISubject<PropertyChangedMessage> Value
+        {
+            get
+            {
+                return _values;
+            }
+        }
+
+        #region IDynamicProperty Members
+
+        /// <summary>
+        /// Only the supplied cleanup action runs here. The subject is not completed.
+        /// </summary>
+        public void Dispose()
+        {
+            _disposeAction();
+        }
+        #endregion
+
+        object _IDynamicProperty.GetLastValue()
+        {
+            return LastValue;
+        }
+    }
+
+    internal class DynamicProperty<T>
+        : IDynamicProperty<T>
+        , _IDynamicProperty
+    {
+        private readonly IDynamicProperty _inner;
+        private readonly ISubject<T, T> _value;
+
+        public void Dispose()
+        {
+            _inner.Dispose();
+        }
+
+        public string Name
+        {
+            get { return _inner.Name; }
+        }
+        ISubject<T, T> IDynamicProperty<T>.Value
+        {
+            get { return _value; }
+        }
+        ISubject<PropertyChangedMessage> IDynamicProperty.Value
+        {
+            get { return _inner.Value; }
+        }
+
+        /// <summary>
+        /// Reads from the inner property so the typed and untyped views report the same last value.
+        /// </summary>
+        object _IDynamicProperty.GetLastValue()
+        {
+            return ((_IDynamicProperty)_inner).GetLastValue();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace velneNex.Umbrella.Services.Messaging
+{
+	/// <summary>
+	/// A dialog view model. The messaging service gives it the controller that closes it.
+	/// </summary>
+	public interface IMessagingViewModel
+	{
+		IMessagingController Controller { get; set; }
+	}
+
+	public enum MessagingResult
+	{
+		Complete,
+		Cancel
+	}
+
+	/// <summary>
+	/// Closes the dialog with the Complete or Cancel result.
+	/// </summary>
+	public interface IMessagingController
+	{
+		void Complete();
+		void Cancel();
+	}
+}

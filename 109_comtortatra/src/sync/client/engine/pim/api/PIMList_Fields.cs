@@ -1,0 +1,26 @@
+using System;
+
+namespace com.tortatra.sync.client.engine.pim.api
+{
+    using System;
+    using BDataOutputStream = com.tortatra.io.BDataOutputStream;
+    using IEngineEncoder_Fields = com.tortatra.sync.client.engine.engineclient.IEngineEncoder_Fields;
+    using TSyncId = com.tortatra.sync.client.engine.engineclient.TSyncId;
+    using EStreamValueType = com.tortatra.sync.client.engine.pim.api.transformers.EStreamValueType;
+    using ETransformerType = com.tortatra.sync.client.engine.pim.api.transformers.ETransformerType;
+    using BStringBuffer = com.tortatra.sync.client.engine.util.api.BStringBuffer;
+    using BUtils = com.tortatra.utils.BUtils;
+
+    /// <summary>
+    /// List mode constants, and the value used for an item with no category.
+    /// </summary>
+    public struct PIMList_Fields
+    {
+        public const int MODE_ID = 0;
+        public const int MODE_CONTACT = 1;
+        /// <summary>
+        /// The uncategorized marker is the empty string, so compare it by value.
+        /// </summary>
+        public static readonly String UNCATEGORIZED = "";
+    }
+}

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using Valraria.Constants;
+using Valraria.InfraStructure.Utilities;
+using Valraria.InfraStructure.Utilities.Enum;
+
+namespace Valraria.InfraStructure.ValrariaApi.Activities
+{
+    public class ContactsMethods
+    {
+
+        #region Create Request Url Methods
+
+        private const string getContactsMethod = "valraria.contacts.getAll";
+        public static string GetContactsUrl(string userId = null)
+        {
+
+            Dictionary<string, string> parameterDictionary = new Dictionary<string, string>();
+            parameterDictionary.Add("api_method", getContactsMethod);
+            if (!string.IsNullOrEmpty(userId))
+            {
+                parameterDictionary.Add("user_id={0}", userId);
+            }
+            parameterDictionary.Add("format={0}", GlobalConstants.ResponseFormatContentType);
+            return BuildRequestUrl.GetRequestUrl(parameterDictionary, OAuthMessageType.Other, "GET");
+        }
+
+        #endregion
+    }
+}

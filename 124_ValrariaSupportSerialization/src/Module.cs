@@ -1,0 +1,25 @@
+using System;
+using velneNex.Umbrella.Patterns.Serialization;
+using velneNex.Umbrella.Patterns.IoC;
+
+namespace Valraria.Support.Serialization
+{
+    /// <summary>Module.</summary>
+    public class Module
+    {
+        /// <summary>Initializes the specified service provider.</summary>
+        /// <param name="container">The container.</param>
+        public static void Initialize(Container container, ISerializer innerSerializer = null)
+        {
+            // The factory always gets null, so the innerSerializer parameter is never passed on;
+            // each resolve builds a new StaticSerializer.
+            InitSerializer(factory => container.Register<ISerializer>(c => factory(null)));
+        }
+
+        private static void InitSerializer(Action<Func<ISerializer, ISerializer>> serializerRegister)
+        {
+            // The registration callback picks the inner serializer handed to StaticSerializer.
+            serializerRegister(innerSerializer => new StaticSerializer(innerSerializer));
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Windows.Navigation;
+using GoogleAnalytics;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+using Telnezo.Resources;
+using Telnezo.ViewModels;
+
+namespace Telnezo.Pages
+{
+    public partial class ContributorsPage : PageBasedView
+    {
+        private ApplicationBarIconButton cameraButton;
+
+        private ContributorsPageViewModel viewModel;
+
+        #region Constructor
+
+        public ContributorsPage()
+        {
+            this.InitializeComponent();
+            this.GenerateAppBar();
+            this.viewModel = DataContext as ContributorsPageViewModel;
+        }
+
+        #endregion
+
+        #region Private methods
+        
+        #region NavigationMethods
+
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            AnalyticsEngine.Current.GetTracker(App.AppTrackingId).SendView("Contributors page");
+            base.OnNavigatedTo(e);
+        }
+
+        #endregion
+
+
+        #region ApplicationBar
+
+        private void GenerateAppBar()
+        {
+            cameraButton = new ApplicationBarIconButton
+            {
+                IconUri = new Uri("/Assets/AppBar/barIcon-photoCamera.png", UriKind.Relative),
+                Text = AppResources.NewVideoText
+            };
+            this.cameraButton.Click += OnCameraClick;
+            this.ApplicationBar.Buttons.Add(cameraButton);
+        }
+
+        /// <summary>
+        /// Casts DataContext to AddFriendsPageViewModel even though this page keeps a
+        /// ContributorsPageViewModel; the cast only succeeds if the context really is an
+        /// AddFriendsPageViewModel.
+        /// </summary>
+        private void OnCameraClick(object sender, EventArgs e)
+        {
+            var viewmodel = (AddFriendsPageViewModel)this.DataContext;
+            this.ExecuteCommand(viewmodel.CameraCommand);
+        }
+
+        #endregion
+
+        #endregion
+    }
+}

@@ -1,0 +1,13 @@
+namespace Telnezo.ViewModels
+{
+    /// <summary>
+    /// Profile tabs; each matches one of the Profile button events.
+    /// </summary>
+    public enum ProfileSection
+    {
+        Movies,
+        MyLikes,
+        Following,
+        Followers
+    }
+}

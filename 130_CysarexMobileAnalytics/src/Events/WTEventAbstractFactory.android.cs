@@ -1,0 +1,18 @@
+using Cysarex.Mobile.Analytics.Storeage;
+using Cysarex.Mobile.Analytics.Events.paramFactory;
+using Cysarex.Mobile.Analytics.Events.pageFactory;
+using Cysarex.Mobile.Analytics.Events.paramFactory.wp7_params;
+
+namespace Cysarex.Mobile.Analytics.Events
+{
+    public class WTEventAbstractFactory
+    {
+        /// <summary>
+        /// On this platform the parameter factory is always the WP7 implementation.
+        /// </summary>
+        public static WTParameterFactoryBase CreateParamFactory(WTDCConfig dcsConfig, WTKeyValuePairStore KVPStore)
+        {
+            return new WTParameterFactoryWP7(dcsConfig, KVPStore);
+        }
+    }
+}

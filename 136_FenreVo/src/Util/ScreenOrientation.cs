@@ -1,0 +1,11 @@
+namespace FenreVo.Util
+{
+    /// <summary>
+    /// Portrait is zero, the starting value of the static orientation fields.
+    /// </summary>
+    internal enum ScreenOrientation : int
+    {
+        Portrait,
+        Landscape
+    }
+}

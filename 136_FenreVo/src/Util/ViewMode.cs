@@ -1,0 +1,15 @@
+namespace FenreVo.Util
+{
+    internal enum ViewMode : int
+    {
+        Library,
+        Issue,
+        Article,
+        Mosaic,
+        Video,
+        Explore,
+        Shop,
+        Excerpt
+    }
+
+}
