@@ -1,0 +1,77 @@
+// Replaces the phone toolkit's Microsoft.Phone.Controls.ContextMenu: a menu of MenuItems attached to an element (its
+// Owner) through ContextMenuService. A touch and hold on the owner (the host's hold) opens it; IsOpen opens and closes
+// it, and opening is recorded for the host with the items' headers.
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Microsoft.Phone.Controls
+{
+    public class ContextMenu : ItemsControl
+    {
+        public static readonly DependencyProperty IsOpenProperty =
+            DependencyProperty.Register("IsOpen", typeof(bool), typeof(ContextMenu), new PropertyMetadata(false, OnIsOpenChanged));
+
+        private DependencyObject owner;
+
+        public bool IsOpen { get { return (bool)GetValue(IsOpenProperty); } set { SetValue(IsOpenProperty, value); } }
+
+        /// <summary>The element the menu is attached to.</summary>
+        public DependencyObject Owner
+        {
+            get
+            {
+                return owner;
+            }
+            internal set
+            {
+                UIElement oldElement = owner as UIElement;
+                if (oldElement != null)
+                {
+                    oldElement.Hold -= OnOwnerHold;
+                }
+                owner = value;
+                UIElement newElement = owner as UIElement;
+                if (newElement != null)
+                {
+                    newElement.Hold += OnOwnerHold;
+                }
+            }
+        }
+
+        protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+        {
+            base.OnItemsChanged(e);
+            foreach (object item in Items)
+            {
+                MenuItem menuItem = item as MenuItem;
+                if (menuItem != null)
+                {
+                    menuItem.Menu = this;
+                }
+            }
+        }
+
+        private void OnOwnerHold(object sender, System.Windows.Input.GestureEventArgs e)
+        {
+            IsOpen = true;
+        }
+
+        private static void OnIsOpenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ContextMenu menu = (ContextMenu)d;
+            if (!(bool)e.NewValue)
+            {
+                return;
+            }
+            List<string> headers = new List<string>();
+            foreach (object item in menu.Items)
+            {
+                MenuItem menuItem = item as MenuItem;
+                headers.Add(menuItem != null ? string.Concat(menuItem.Header) : string.Concat(item));
+            }
+            PhoneHostRuntime.HostRecords.Add("contextmenu", string.Join(" | ", headers));
+        }
+    }
+}

@@ -1,0 +1,130 @@
+// Stands in for the phone's Microsoft.Phone.Controls.WebBrowser (Microsoft.Phone.dll): nothing is fetched or
+// drawn; a navigation is recorded for the host to print and raises Navigating (which may cancel it), then,
+// after the caller returns, Navigated and LoadCompleted. A page given as a string is kept as the page's text.
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Navigation;
+using PhoneHostRuntime;
+
+namespace Microsoft.Phone.Controls
+{
+    public sealed class WebBrowser : Control
+    {
+        public static readonly DependencyProperty SourceProperty =
+            DependencyProperty.Register("Source", typeof(Uri), typeof(WebBrowser), new PropertyMetadata(null, OnSourceChanged));
+
+        private readonly List<Uri> history = new List<Uri>();
+        private string page = string.Empty;
+        private bool navigating;
+
+        public event EventHandler<NavigatingEventArgs> Navigating;
+
+        public event EventHandler<NavigationEventArgs> Navigated;
+
+        public event LoadCompletedEventHandler LoadCompleted;
+
+        public event NavigationFailedEventHandler NavigationFailed;
+
+        public event EventHandler<NotifyEventArgs> ScriptNotify;
+
+        public Uri Source
+        {
+            get { return (Uri)GetValue(SourceProperty); }
+            set { SetValue(SourceProperty, value); }
+        }
+
+        public bool IsScriptEnabled { get; set; }
+
+        public bool IsGeolocationEnabled { get; set; }
+
+        public bool CanGoBack
+        {
+            get { return history.Count > 1; }
+        }
+
+        public void Navigate(Uri uri)
+        {
+            Source = uri;
+        }
+
+        public void NavigateToString(string html)
+        {
+            if (Go(null))
+            {
+                page = html ?? string.Empty;
+            }
+        }
+
+        public void GoBack()
+        {
+            if (!CanGoBack)
+            {
+                throw new InvalidOperationException("There is no page to go back to.");
+            }
+            history.RemoveAt(history.Count - 1);
+            Uri previous = history[history.Count - 1];
+            history.RemoveAt(history.Count - 1);
+            Source = previous;
+        }
+
+        public string SaveToString()
+        {
+            return page;
+        }
+
+        private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            WebBrowser browser = (WebBrowser)d;
+            if (!browser.navigating && e.NewValue != null && !browser.Go((Uri)e.NewValue))
+            {
+                browser.navigating = true;
+                try
+                {
+                    browser.Source = (Uri)e.OldValue;
+                }
+                finally
+                {
+                    browser.navigating = false;
+                }
+            }
+        }
+
+        // Raises Navigating; unless cancelled, records the page and completes the navigation later.
+        private bool Go(Uri uri)
+        {
+            NavigatingEventArgs args = new NavigatingEventArgs(uri);
+            EventHandler<NavigatingEventArgs> handler = Navigating;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
+            if (args.Cancel)
+            {
+                return false;
+            }
+            HostRecords.Add("browser", "Navigate " + (uri != null ? uri.OriginalString : "(string)"));
+            if (uri != null)
+            {
+                history.Add(uri);
+                page = string.Empty;
+            }
+            HostLoop.Post(() =>
+            {
+                NavigationEventArgs done = new NavigationEventArgs(null, uri);
+                EventHandler<NavigationEventArgs> navigated = Navigated;
+                if (navigated != null)
+                {
+                    navigated(this, done);
+                }
+                LoadCompletedEventHandler loaded = LoadCompleted;
+                if (loaded != null)
+                {
+                    loaded(this, done);
+                }
+            });
+            return true;
+        }
+    }
+}

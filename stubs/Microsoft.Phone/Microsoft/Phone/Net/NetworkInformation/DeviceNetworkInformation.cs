@@ -1,0 +1,35 @@
+// Stands in for the phone's Microsoft.Phone.Net.NetworkInformation.DeviceNetworkInformation (Microsoft.Phone.dll):
+// fixed plain facts, the host being on Wi-Fi with cellular data off.
+using System;
+using System.Net;
+using System.Threading;
+
+namespace Microsoft.Phone.Net.NetworkInformation
+{
+    public static class DeviceNetworkInformation
+    {
+        public static event EventHandler<NetworkNotificationEventArgs> NetworkAvailabilityChanged;
+
+        public static bool IsNetworkAvailable
+        {
+            get { return true; }
+        }
+
+        public static bool IsWiFiEnabled
+        {
+            get { return true; }
+        }
+
+        public static bool IsCellularDataEnabled
+        {
+            get { return false; }
+        }
+
+        // The host resolves no names; the callback reports the interface a lookup would go through.
+        public static void ResolveHostNameAsync(DnsEndPoint endPoint, NameResolutionCallback callback, object context)
+        {
+            NameResolutionResult result = new NameResolutionResult(endPoint, NetworkInterfaceInfo.HostWiFi, context);
+            ThreadPool.QueueUserWorkItem(_ => callback(result));
+        }
+    }
+}

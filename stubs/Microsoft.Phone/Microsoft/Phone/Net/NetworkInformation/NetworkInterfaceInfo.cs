@@ -1,0 +1,29 @@
+// Stands in for the phone's Microsoft.Phone.Net.NetworkInformation.NetworkInterfaceInfo (Microsoft.Phone.dll).
+namespace Microsoft.Phone.Net.NetworkInformation
+{
+    public sealed class NetworkInterfaceInfo
+    {
+        internal NetworkInterfaceInfo(string name, NetworkInterfaceType type, NetworkInterfaceSubType subtype)
+        {
+            InterfaceName = name;
+            InterfaceType = type;
+            InterfaceSubtype = subtype;
+            InterfaceState = ConnectState.Connected;
+            Characteristics = NetworkCharacteristics.None;
+        }
+
+        // The host's one network: a connected Wi-Fi interface that is not roaming.
+        internal static readonly NetworkInterfaceInfo HostWiFi =
+            new NetworkInterfaceInfo("wlan0", NetworkInterfaceType.Wireless80211, NetworkInterfaceSubType.WiFi);
+
+        public string InterfaceName { get; private set; }
+
+        public NetworkInterfaceType InterfaceType { get; private set; }
+
+        public NetworkInterfaceSubType InterfaceSubtype { get; private set; }
+
+        public ConnectState InterfaceState { get; private set; }
+
+        public NetworkCharacteristics Characteristics { get; private set; }
+    }
+}

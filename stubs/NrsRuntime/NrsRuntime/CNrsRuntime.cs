@@ -1,0 +1,83 @@
+// Stands in for the phone's native NrsRuntime.CNrsRuntime component: registry values are read from a
+// registry file in the .reg text form (the file named by PHONE_REGISTRY, else phone.reg in the current
+// folder; no file is an empty registry), for example:
+//   [Software\Qualcomm\RIL\Common]
+//   "SprintEnabled"=dword:00000001
+//   [SYSTEM\Platform\DeviceTargetingInfo]
+//   "PhoneMobileOperatorName"="SPT-US"
+// Key and value names are matched without regard to case, as the registry does.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using PhoneHostRuntime;
+
+namespace NrsRuntime
+{
+    public sealed class CNrsRuntime
+    {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+        public CNrsRuntime()
+        {
+            string path = Environment.GetEnvironmentVariable("PHONE_REGISTRY");
+            if (string.IsNullOrEmpty(path))
+                path = "phone.reg";
+            if (!File.Exists(path))
+                return;
+            string key = "";
+            foreach (string raw in File.ReadAllLines(path))
+            {
+                string line = raw.Trim();
+                if (line.StartsWith("[") && line.EndsWith("]"))
+                {
+                    key = line.Substring(1, line.Length - 2).Trim();
+                    continue;
+                }
+                int eq = line.IndexOf("\"=", StringComparison.Ordinal);
+                if (!line.StartsWith("\"") || eq < 0)
+                    continue;
+                string name = line.Substring(1, eq - 1);
+                string data = line.Substring(eq + 2).Trim();
+                if (data.StartsWith("dword:", StringComparison.OrdinalIgnoreCase))
+                    values[key + "\\" + name] = uint.Parse(data.Substring(6), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+                else if (data.Length >= 2 && data.StartsWith("\"") && data.EndsWith("\""))
+                    values[key + "\\" + name] = data.Substring(1, data.Length - 2).Replace("\\\"", "\"").Replace("\\\\", "\\");
+            }
+        }
+
+        public bool FindRegDwordValue(string key, string valueName)
+        {
+            object value;
+            return values.TryGetValue(key + "\\" + valueName, out value) && value is uint;
+        }
+
+        public uint GetRegDwordValue(string key, string valueName)
+        {
+            object value;
+            if (values.TryGetValue(key + "\\" + valueName, out value) && value is uint)
+                return (uint)value;
+            throw new KeyNotFoundException(key + "\\" + valueName);
+        }
+
+        public bool FindRegStringValue(string key, string valueName)
+        {
+            object value;
+            return values.TryGetValue(key + "\\" + valueName, out value) && value is string;
+        }
+
+        public string GetRegStringValue(string key, string valueName)
+        {
+            object value;
+            if (values.TryGetValue(key + "\\" + valueName, out value) && value is string)
+                return (string)value;
+            throw new KeyNotFoundException(key + "\\" + valueName);
+        }
+
+        /// <summary>The reset is the device's: it is recorded for the host to print.</summary>
+        public void SpecialPhoneReset()
+        {
+            HostRecords.Add("device", "SpecialPhoneReset");
+        }
+    }
+}

@@ -1,0 +1,318 @@
+// Stands in for the phone's shell and touch screen: loads a part, creates its App (raising Launching) or
+// a plain frame, navigates to the start page and runs the user's commands on it, printing what the phone
+// would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords gets it.
+// Commands: show, tap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, back, go URI, agent CLASS, quit.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Threading;
+using System.Xml.Linq;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+using PhoneHostRuntime;
+
+namespace PhoneHost
+{
+    public sealed class Host
+    {
+        private static Host current;
+        private readonly StringBuilder output = new StringBuilder();
+
+        static Host()
+        {
+            HostRecords.Recorded += (kind, text) =>
+            {
+                Host host = current;
+                if (host != null) lock (host.output) host.output.AppendLine("[" + kind + "] " + text);
+            };
+        }
+
+        public Assembly Part { get; private set; }
+        public Application App { get; private set; }
+        public PhoneApplicationFrame Frame { get; private set; }
+        public object Page { get { return Frame != null ? Frame.Content : null; } }
+        public bool Quit { get; private set; }
+
+        /// <summary>Loads the part, starts its app and navigates to the start page (default /MainPage.xaml).</summary>
+        public string Start(string part, string startUri = null)
+        {
+            current = this;
+            SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext());
+            Run(delegate
+            {
+                Part = LoadPart(part);
+                Application.StartAssembly = Part;
+                Type appType = Part.GetTypes().Where(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract)
+                    .OrderBy(t => t.Name == "App" ? 0 : 1).FirstOrDefault();
+                App = appType != null ? (Application)Activator.CreateInstance(appType) : new Application();
+                foreach (PhoneApplicationService service in App.ApplicationLifetimeObjects.OfType<PhoneApplicationService>()) service.Launch();
+                App.RaiseStartup();
+
+                Frame = App.RootVisual as PhoneApplicationFrame
+                    ?? appType?.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                        .Where(p => typeof(PhoneApplicationFrame).IsAssignableFrom(p.PropertyType))
+                        .Select(p => p.GetValue(App) as PhoneApplicationFrame).FirstOrDefault(f => f != null);
+                if (Frame == null)
+                {
+                    Frame = new PhoneApplicationFrame();
+                    App.RootVisual = Frame;
+                }
+                if (Frame.Content == null && Frame.Source == null)
+                    Frame.Navigate(new Uri(startUri ?? "/MainPage.xaml", UriKind.Relative));
+            });
+            return Take();
+        }
+
+        /// <summary>Runs one command line and returns what it printed.</summary>
+        public string Execute(string line)
+        {
+            string[] words = (line ?? "").Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return "";
+            string command = words[0].ToLowerInvariant();
+            string arg = words.Length > 1 ? (words.Length > 2 ? words[1] + " " + words[2] : words[1]) : null;
+            Run(delegate
+            {
+                switch (command)
+                {
+                    case "show": Show(); break;
+                    case "tap": Named(words, 2).RaiseTap(); break;
+                    case "text": SetProperty(Named(words, 3), words[2], "Text", "Password"); break;
+                    case "select": SetProperty(Named(words, 3), int.Parse(words[2]), "SelectedIndex"); break;
+                    case "appbar": AppBar(arg); break;
+                    case "back": Frame.PressBack(); break;
+                    case "go": Frame.Navigate(new Uri(arg, UriKind.RelativeOrAbsolute)); break;
+                    case "agent": Agent(arg); break;
+                    case "quit": Quit = true; break;
+                    default: Print("unknown command: " + command); break;
+                }
+            });
+            return Take();
+        }
+
+        public static Assembly LoadPart(string part)
+        {
+            if (File.Exists(part) && part.EndsWith(".dll", StringComparison.OrdinalIgnoreCase))
+                return Assembly.LoadFrom(Path.GetFullPath(part));
+            string name = part.TrimEnd('/', '\\');
+            string folder = Directory.Exists(name) ? name : FindUp(name);
+            if (folder != null)
+            {
+                string project = Directory.GetFiles(folder, "*.csproj").FirstOrDefault();
+                if (project == null) throw new FileNotFoundException("No project in " + folder + ".");
+                XElement assemblyName = XDocument.Load(project).Descendants("AssemblyName").FirstOrDefault();
+                name = assemblyName != null ? assemblyName.Value.Trim() : Path.GetFileNameWithoutExtension(project);
+            }
+            return Assembly.Load(new AssemblyName(name));
+        }
+
+        private static string FindUp(string folder)
+        {
+            for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string candidate = Path.Combine(dir.FullName, folder);
+                if (Directory.Exists(candidate)) return candidate;
+            }
+            return null;
+        }
+
+        // ---- commands ----
+
+        private void Show()
+        {
+            FrameworkElement page = Page as FrameworkElement;
+            if (page == null)
+            {
+                Print("page: (none)");
+            }
+            else
+            {
+                string flow = page.FlowDirection == FlowDirection.RightToLeft ? " RightToLeft" : "";
+                Print("page: " + page.GetType().FullName + " " + (Frame.CurrentSource != null ? Frame.CurrentSource.OriginalString : "") + flow);
+                foreach (FrameworkElement element in Elements(page).Where(e => e != page && !string.IsNullOrEmpty(e.Name)))
+                    Print("  " + element.Name + " (" + element.GetType().Name + ")" + Describe(element));
+                PhoneApplicationPage phonePage = page as PhoneApplicationPage;
+                if (phonePage != null && phonePage.ApplicationBar != null)
+                {
+                    foreach (object item in phonePage.ApplicationBar.Buttons) Print("  appbar button: " + ((IApplicationBarMenuItem)item).Text);
+                    foreach (object item in phonePage.ApplicationBar.MenuItems) Print("  appbar menu: " + ((IApplicationBarMenuItem)item).Text);
+                }
+            }
+            if (App.IsTerminated) Print("app: terminated");
+        }
+
+        private static string Describe(FrameworkElement element)
+        {
+            StringBuilder sb = new StringBuilder();
+            PropertyInfo text = element.GetType().GetProperty("Text", typeof(string));
+            if (text != null) sb.Append(" text=\"" + text.GetValue(element) + "\"");
+            ContentControl content = element as ContentControl;
+            if (content != null && content.Content != null)
+                sb.Append(" content=\"" + (content.Content is UIElement ? content.Content.GetType().Name : content.Content.ToString()) + "\"");
+            ToggleButton toggle = element as ToggleButton;
+            if (toggle != null) sb.Append(" checked=" + (toggle.IsChecked.HasValue ? toggle.IsChecked.Value.ToString() : "null"));
+            PropertyInfo isChecked = toggle == null ? element.GetType().GetProperty("IsChecked") : null;
+            if (isChecked != null) sb.Append(" checked=" + isChecked.GetValue(element));
+            ItemsControl items = element as ItemsControl;
+            if (items != null)
+            {
+                int count = items.ItemsSource != null ? items.ItemsSource.Cast<object>().Count() : items.Items.Count;
+                sb.Append(" items=" + count);
+            }
+            PropertyInfo selected = element.GetType().GetProperty("SelectedItem");
+            if (selected != null && selected.GetValue(element) != null) sb.Append(" selected=\"" + selected.GetValue(element) + "\"");
+            if (element.Visibility == Visibility.Collapsed) sb.Append(" collapsed");
+            return sb.ToString();
+        }
+
+        private static IEnumerable<FrameworkElement> Elements(UIElement root)
+        {
+            FrameworkElement fe = root as FrameworkElement;
+            if (fe != null) yield return fe;
+            foreach (UIElement child in root.TreeChildren)
+                foreach (FrameworkElement e in Elements(child))
+                    yield return e;
+        }
+
+        private UIElement Named(string[] words, int count)
+        {
+            if (words.Length < count) throw new CommandError("usage: " + words[0] + (count == 2 ? " NAME" : " NAME VALUE"));
+            UIElement page = Page as UIElement;
+            UIElement found = page == null ? null
+                : Elements(page).FirstOrDefault(e => e.Name == words[1]) ?? ((FrameworkElement)page).FindName(words[1]) as UIElement;
+            if (found == null) throw new CommandError("no element named " + words[1]);
+            return found;
+        }
+
+        private static void SetProperty(UIElement element, object value, params string[] names)
+        {
+            foreach (string name in names)
+            {
+                PropertyInfo pi = element.GetType().GetProperty(name);
+                if (pi != null && pi.CanWrite)
+                {
+                    pi.SetValue(element, value);
+                    return;
+                }
+            }
+            throw new CommandError(element.GetType().Name + " has no " + string.Join(" or ", names));
+        }
+
+        private void AppBar(string text)
+        {
+            PhoneApplicationPage page = Page as PhoneApplicationPage;
+            IApplicationBar bar = page != null ? page.ApplicationBar : null;
+            if (bar == null) throw new CommandError("the page has no application bar");
+            object item = bar.Buttons.Cast<object>().Concat(bar.MenuItems.Cast<object>())
+                .FirstOrDefault(i => string.Equals(((IApplicationBarMenuItem)i).Text, text, StringComparison.OrdinalIgnoreCase));
+            if (item == null) throw new CommandError("no application bar item " + text);
+            MethodInfo tap = item.GetType().GetMethod("Tap", Type.EmptyTypes);
+            tap.Invoke(item, null);
+        }
+
+        private void Agent(string className)
+        {
+            Type type = Part.GetTypes().FirstOrDefault(t => t.FullName == className || t.Name == className);
+            if (type == null) throw new CommandError("no class " + className + " in " + Part.GetName().Name);
+            object agent = Activator.CreateInstance(type, true);
+            MethodInfo run = type.GetMethod("OnInvoke", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                ?? type.GetMethod("Run", BindingFlags.Public | BindingFlags.Instance);
+            if (run == null) throw new CommandError(className + " has no OnInvoke or Run");
+            object[] args = run.GetParameters().Select(p => ArgumentFor(p.ParameterType, className)).ToArray();
+            Print("agent " + type.FullName + "." + run.Name);
+            run.Invoke(agent, args);
+        }
+
+        /// <summary>A task object for an agent's entry: the parameter's type or a concrete one deriving from it.</summary>
+        private static object ArgumentFor(Type type, string name)
+        {
+            IEnumerable<Type> candidates = new[] { type }.Concat(AppDomain.CurrentDomain.GetAssemblies()
+                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException) { return new Type[0]; } })
+                .Where(t => type.IsAssignableFrom(t)));
+            foreach (Type t in candidates.Where(t => !t.IsAbstract && !t.IsInterface))
+            {
+                ConstructorInfo byName = t.GetConstructor(new[] { typeof(string) });
+                if (byName != null) return byName.Invoke(new object[] { name });
+                ConstructorInfo plain = t.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null);
+                if (plain != null) return plain.Invoke(null);
+            }
+            return null;
+        }
+
+        // ---- running ----
+
+        /// <summary>Runs the action, then the host's loop until it is idle; what goes wrong is printed.</summary>
+        private void Run(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Report(e);
+            }
+            Pump();
+        }
+
+        private void Pump()
+        {
+            DispatcherLoop loop = DispatcherLoop.Current;
+            int idle = 0;
+            for (int round = 0; round < 100 && idle < 3; round++)
+            {
+                int ran;
+                try
+                {
+                    ran = loop.Pump();
+                }
+                catch (Exception e)
+                {
+                    Report(e);
+                    ran = 1;
+                }
+                if (ran > 0) idle = 0;
+                else
+                {
+                    idle++;
+                    Thread.Sleep(20);
+                }
+            }
+        }
+
+        private void Report(Exception e)
+        {
+            while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+            if (e is CommandError) Print("error: " + e.Message);
+            else if (App != null) App.RaiseUnhandledException(e);
+            else Print("unhandled: " + e.GetType().Name + ": " + e.Message);
+        }
+
+        private sealed class CommandError : Exception
+        {
+            public CommandError(string message) : base(message) { }
+        }
+
+        private void Print(string line)
+        {
+            lock (output) output.AppendLine(line);
+        }
+
+        private string Take()
+        {
+            lock (output)
+            {
+                string text = output.ToString();
+                output.Clear();
+                return text;
+            }
+        }
+    }
+}

@@ -1,0 +1,113 @@
+// Stands in for the phone's System.Windows.Application (Silverlight): the running application, its
+// resources and lifetime objects (filled from App.xaml by LoadComponent), its root visual, and
+// Terminate (recorded for the host). LoadComponent builds the XAML a component URI names.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Windows.Markup;
+using System.Windows.Resources;
+using System.Xml.Linq;
+using PhoneHostRuntime;
+
+[assembly: InternalsVisibleTo("PhoneHost")]
+[assembly: InternalsVisibleTo("Microsoft.Phone")]
+
+namespace System.Windows
+{
+    public class Application
+    {
+        private static Assembly startAssembly;
+        private readonly List<object> lifetimeObjects = new List<object>();
+
+        public Application()
+        {
+            Current = this;
+            Resources = new ResourceDictionary();
+        }
+
+        public static Application Current { get; private set; }
+
+        /// <summary>The assembly that app-relative URIs ("/MainPage.xaml") name: set by the host, else the application's.</summary>
+        internal static Assembly StartAssembly
+        {
+            get
+            {
+                if (startAssembly != null) return startAssembly;
+                return Current != null && Current.GetType() != typeof(Application) ? Current.GetType().Assembly : null;
+            }
+            set { startAssembly = value; }
+        }
+
+        public ResourceDictionary Resources { get; set; }
+
+        public IList ApplicationLifetimeObjects { get { return lifetimeObjects; } }
+
+        public UIElement RootVisual { get; set; }
+
+        /// <summary>Set once Terminate was called.</summary>
+        internal bool IsTerminated { get; private set; }
+
+        public event StartupEventHandler Startup;
+        public event EventHandler Exit;
+        public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
+
+        public void Terminate()
+        {
+            IsTerminated = true;
+            HostRecords.Add("app", "Terminate");
+        }
+
+        internal void RaiseStartup()
+        {
+            if (Startup != null) Startup(this, new StartupEventArgs());
+        }
+
+        internal void RaiseExit()
+        {
+            if (Exit != null) Exit(this, EventArgs.Empty);
+        }
+
+        /// <summary>Tells the application of an exception nobody caught; true when a handler marked it handled.</summary>
+        internal bool RaiseUnhandledException(Exception e)
+        {
+            HostRecords.Add("exception", e.GetType().Name + ": " + e.Message);
+            ApplicationUnhandledExceptionEventArgs args = new ApplicationUnhandledExceptionEventArgs(e, false);
+            if (UnhandledException != null) UnhandledException(this, args);
+            return args.Handled;
+        }
+
+        /// <summary>Builds the XAML that the URI ("/Asm;component/Path.xaml") names into the component.</summary>
+        public static void LoadComponent(object component, Uri resourceLocator)
+        {
+            if (component == null) throw new ArgumentNullException("component");
+            if (resourceLocator == null) throw new ArgumentNullException("resourceLocator");
+            Assembly assembly;
+            string path;
+            XamlResources.Split(resourceLocator.OriginalString, StartAssembly ?? component.GetType().Assembly, out assembly, out path);
+            XElement root = XamlResources.LoadXaml(assembly, path);
+            if (root == null) throw new IOException("No XAML at " + resourceLocator.OriginalString + ".");
+            XamlLoader.Load(root, component, assembly);
+        }
+
+        /// <summary>The embedded resource ("/Asm;component/Path") or, for an app-relative URI, the application's resource or content file.</summary>
+        public static StreamResourceInfo GetResourceStream(Uri uriResource)
+        {
+            if (uriResource == null) throw new ArgumentNullException("uriResource");
+            string path = uriResource.OriginalString;
+            Assembly assembly;
+            string resourcePath;
+            XamlResources.Split(path, StartAssembly, out assembly, out resourcePath);
+            Stream stream = XamlResources.Open(assembly, resourcePath);
+            if (stream == null)
+            {
+                string file = Path.Combine(Path.GetDirectoryName(assembly.Location) ?? ".", resourcePath);
+                if (!File.Exists(file)) return null;
+                stream = File.OpenRead(file);
+            }
+            return new StreamResourceInfo(stream, null);
+        }
+    }
+}

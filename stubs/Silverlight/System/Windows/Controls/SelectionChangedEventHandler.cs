@@ -1,0 +1,5 @@
+// Stands in for the phone's System.Windows.Controls.SelectionChangedEventHandler (Silverlight).
+namespace System.Windows.Controls
+{
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
+}

@@ -1,0 +1,10 @@
+// Stands in for the phone's System.Windows.Documents.Inline (Silverlight).
+namespace System.Windows.Documents
+{
+    public abstract class Inline : TextElement
+    {
+        protected Inline() { }
+
+        public TextDecorationCollection TextDecorations { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+// Stands in for the phone's System.Windows.Documents.InlineCollection (Silverlight).
+namespace System.Windows.Documents
+{
+    public sealed class InlineCollection : PresentationFrameworkCollection<Inline>
+    {
+        internal InlineCollection() { }
+
+        internal event System.Action Changed;
+
+        protected override void InsertItem(int index, Inline item) { base.InsertItem(index, item); OnChanged(); }
+        protected override void RemoveItem(int index) { base.RemoveItem(index); OnChanged(); }
+        protected override void SetItem(int index, Inline item) { base.SetItem(index, item); OnChanged(); }
+        protected override void ClearItems() { base.ClearItems(); OnChanged(); }
+
+        private void OnChanged() { if (Changed != null) Changed(); }
+    }
+}

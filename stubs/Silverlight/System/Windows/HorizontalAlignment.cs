@@ -1,0 +1,11 @@
+// Stands in for the phone's System.Windows.HorizontalAlignment (Silverlight).
+namespace System.Windows
+{
+    public enum HorizontalAlignment
+    {
+        Left,
+        Center,
+        Right,
+        Stretch
+    }
+}

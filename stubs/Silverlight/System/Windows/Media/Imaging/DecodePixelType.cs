@@ -1,0 +1,9 @@
+// Stands in for the phone's System.Windows.Media.Imaging.DecodePixelType (Silverlight).
+namespace System.Windows.Media.Imaging
+{
+    public enum DecodePixelType
+    {
+        Physical,
+        Logical
+    }
+}

@@ -1,0 +1,49 @@
+// Stands in for the phone's System.Windows.Media.Imaging.WriteableBitmap (Silverlight): a bitmap of premultiplied
+// ARGB ints in Pixels. Rendering an element draws nothing here: only the size is taken.
+using System;
+using System.Windows.Media;
+
+namespace System.Windows.Media.Imaging
+{
+    public sealed class WriteableBitmap : BitmapSource
+    {
+        private int[] pixels;
+
+        public WriteableBitmap(int pixelWidth, int pixelHeight)
+        {
+            if (pixelWidth < 0 || pixelHeight < 0) throw new ArgumentOutOfRangeException("pixelWidth");
+            PixelWidth = pixelWidth;
+            PixelHeight = pixelHeight;
+            pixels = new int[pixelWidth * pixelHeight];
+        }
+
+        public WriteableBitmap(BitmapSource source)
+        {
+            if (source == null) throw new ArgumentNullException("source");
+            PixelWidth = source.PixelWidth;
+            PixelHeight = source.PixelHeight;
+            WriteableBitmap other = source as WriteableBitmap;
+            pixels = other != null ? (int[])other.pixels.Clone() : new int[PixelWidth * PixelHeight];
+        }
+
+        public WriteableBitmap(UIElement element, Transform transform)
+        {
+            FrameworkElement fe = element as FrameworkElement;
+            PixelWidth = fe != null ? (int)Math.Max(0, fe.ActualWidth) : 0;
+            PixelHeight = fe != null ? (int)Math.Max(0, fe.ActualHeight) : 0;
+            pixels = new int[PixelWidth * PixelHeight];
+        }
+
+        public int[] Pixels { get { return pixels; } }
+
+        public override void SetSource(System.IO.Stream streamSource)
+        {
+            base.SetSource(streamSource);
+            pixels = new int[PixelWidth * PixelHeight];
+        }
+
+        public void Invalidate() { }
+
+        public void Render(UIElement element, Transform transform) { }
+    }
+}

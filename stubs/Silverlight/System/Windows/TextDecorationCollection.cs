@@ -1,0 +1,8 @@
+// Stands in for the phone's System.Windows.TextDecorationCollection (Silverlight).
+namespace System.Windows
+{
+    public sealed class TextDecorationCollection
+    {
+        internal TextDecorationCollection() { }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the phone's Windows.ApplicationModel.Background.IBackgroundTrigger (Windows Runtime).
+namespace Windows.ApplicationModel.Background
+{
+    public interface IBackgroundTrigger
+    {
+    }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the phone's Windows.Networking.Connectivity.NetworkStatusChangedEventHandler (Windows Runtime).
+namespace Windows.Networking.Connectivity
+{
+    public delegate void NetworkStatusChangedEventHandler(object sender);
+}
