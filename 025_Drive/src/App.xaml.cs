@@ -9,7 +9,6 @@ using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Maps;
 using Drive.FrameworkExtensions;
-using Nokia.Analytics.Private;
 using Drive.Services.Interfaces;
 using Drive.Presenters.Pages;
 using Drive.Services;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using com.google.zxing;
 using com.google.zxing.qrcode;
 using com.google.zxing.common;
-using com.google.zxing.client.result;
 
 namespace Nokia.Beamer.QRScanner
 {

@@ -68,7 +68,7 @@ namespace Nokia.Metadata
                                 IsRotated = lib.GetExifOrientation() > 4;
                                 ParseAdjustments(lib);
                                 stream.Seek(0, SeekOrigin.Begin);
-                                ContainsEditDetection = Lumia.JpegEditDetectionLibrary.JpegEditDetection.Detect(stream) != Lumia.JpegEditDetectionLibrary.JpegEditDetection.EditDetectionResult.NotEdited;
+                                ContainsEditDetection = Lumia.JpegEditDetectionLibrary.JpegEditDetection.Detect(stream) != Lumia.JpegEditDetectionLibrary.JpegEditDetection.EditDetectionResult.EditDetectionMarkerNotFound;
                                 break;
                             }
                         default:
@@ -82,7 +82,7 @@ namespace Nokia.Metadata
                     if (type == FileType.Normal)
                     {
                         PNGParser parser = new PNGParser();
-                        var pngData = parser.Parse(stream, ParsingMode.IHDR);
+                        var pngData = parser.Parse(stream, ParsingMode.BasicInfo);
                         ImageSize = new Size(pngData.ImageWidth, pngData.ImageHeight);
                         
                     }

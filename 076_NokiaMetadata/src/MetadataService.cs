@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Nokia.Internal;
 using Nokia.Metadata.Interface;
 using Windows.Foundation;
 using System.IO;
@@ -227,13 +226,13 @@ namespace Nokia.Metadata
                 case GenerateEditDetectionMode.Original:
                     // The edit-detection code is embedded into the pixel data before metadata is
                     // attached, so it ends up in the stored image; None leaves the data unchanged.
-                    imageData = Lumia.JpegEditDetectionLibrary.JpegEditDetection.AddEditDetectionCode(imageData, Lumia.JpegEditDetectionLibrary.ActionCodes.Original);
+                    imageData = Lumia.JpegEditDetectionLibrary.JpegEditDetection.AddEditDetectionCode(imageData, Lumia.JpegEditDetectionLibrary.ActionCodes.Created);
                     break;
                 case GenerateEditDetectionMode.Reframed:
-                    imageData = Lumia.JpegEditDetectionLibrary.JpegEditDetection.AddEditDetectionCode(imageData, Lumia.JpegEditDetectionLibrary.ActionCodes.ChangeAspectRatio);
+                    imageData = Lumia.JpegEditDetectionLibrary.JpegEditDetection.AddEditDetectionCode(imageData, Lumia.JpegEditDetectionLibrary.ActionCodes.Reframed);
                     break;
                 case GenerateEditDetectionMode.Edited:
-                    imageData = Lumia.JpegEditDetectionLibrary.JpegEditDetection.AddEditDetectionCode(imageData, Lumia.JpegEditDetectionLibrary.ActionCodes.EditingPerformed);
+                    imageData = Lumia.JpegEditDetectionLibrary.JpegEditDetection.AddEditDetectionCode(imageData, Lumia.JpegEditDetectionLibrary.ActionCodes.Edited);
                     break;
             }
 

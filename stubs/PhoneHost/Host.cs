@@ -145,7 +145,7 @@ namespace PhoneHost
                     foreach (object item in phonePage.ApplicationBar.MenuItems) Print("  appbar menu: " + ((IApplicationBarMenuItem)item).Text);
                 }
             }
-            if (App.IsTerminated) Print("app: terminated");
+            if (App != null && App.IsTerminated) Print("app: terminated");
         }
 
         private static string Describe(FrameworkElement element)

@@ -17,6 +17,7 @@ using Model.Net_Framework.Types;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using Formatting = Newtonsoft.Json.Formatting;
 
 namespace DraneNo.WindowsPhone8.Model.REST
 {

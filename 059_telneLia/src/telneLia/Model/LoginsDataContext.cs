@@ -2,7 +2,6 @@ using Microsoft.Phone.Data.Linq;
 using Microsoft.Phone.Data.Linq.Mapping;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
-using Microsoft.Phone.Data.Linq.Attributes;
 using System.Windows.Controls;
 using telneLia.Controller;
 

@@ -13,12 +13,12 @@ namespace Microsoft.Phone.Controls
         public static readonly DependencyProperty IsOpenProperty =
             DependencyProperty.Register("IsOpen", typeof(bool), typeof(ContextMenu), new PropertyMetadata(false, OnIsOpenChanged));
 
-        private DependencyObject owner;
+        private FrameworkElement owner;
 
         public bool IsOpen { get { return (bool)GetValue(IsOpenProperty); } set { SetValue(IsOpenProperty, value); } }
 
         /// <summary>The element the menu is attached to.</summary>
-        public DependencyObject Owner
+        public FrameworkElement Owner
         {
             get
             {
@@ -26,16 +26,14 @@ namespace Microsoft.Phone.Controls
             }
             internal set
             {
-                UIElement oldElement = owner as UIElement;
-                if (oldElement != null)
+                if (owner != null)
                 {
-                    oldElement.Hold -= OnOwnerHold;
+                    owner.Hold -= OnOwnerHold;
                 }
                 owner = value;
-                UIElement newElement = owner as UIElement;
-                if (newElement != null)
+                if (owner != null)
                 {
-                    newElement.Hold += OnOwnerHold;
+                    owner.Hold += OnOwnerHold;
                 }
             }
         }

@@ -29,7 +29,7 @@ namespace Microsoft.Phone.Controls
             ContextMenu newMenu = e.NewValue as ContextMenu;
             if (newMenu != null)
             {
-                newMenu.Owner = d;
+                newMenu.Owner = d as FrameworkElement;
             }
         }
     }

@@ -4,11 +4,14 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using Microsoft.Phone.Shell;
 using PhoneHostRuntime;
+
+[assembly: InternalsVisibleTo("PhoneHost")]
 
 namespace Microsoft.Phone.Controls
 {
