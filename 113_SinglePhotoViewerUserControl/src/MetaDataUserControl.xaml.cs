@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using Windows.Foundation;
+using Size = Windows.Foundation.Size;
 
 namespace SinglePhotoViewerUserControl
 {

@@ -21,7 +21,8 @@ public class PhoneMarkupCompile : Task
     {
         "System.Windows", "System.Windows.Controls", "System.Windows.Controls.Primitives",
         "System.Windows.Documents", "System.Windows.Ink", "System.Windows.Input", "System.Windows.Media",
-        "System.Windows.Media.Animation", "System.Windows.Media.Imaging", "System.Windows.Shapes",
+        "System.Windows.Media.Animation", "System.Windows.Media.Effects", "System.Windows.Media.Imaging",
+        "System.Windows.Media.Media3D", "System.Windows.Shapes",
     };
 
     [Required] public string ProjectDir { get; set; }

@@ -1,6 +1,7 @@
 // Stands in for the phone's shell and touch screen: loads a part, creates its App (raising Launching) or
 // a plain frame, navigates to the start page and runs the user's commands on it, printing what the phone
-// would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords gets it.
+// would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords and
+// WindowsRecords get it.
 // Commands: show, tap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, back, go URI, agent CLASS, quit.
 using System;
 using System.Collections;
@@ -28,11 +29,16 @@ namespace PhoneHost
 
         static Host()
         {
-            HostRecords.Recorded += (kind, text) =>
-            {
-                Host host = current;
-                if (host != null) lock (host.output) host.output.AppendLine("[" + kind + "] " + text);
-            };
+            HostRecords.Recorded += Record;
+            WindowsRecords.Recorded += Record;
+            MessageBox.Showing += (text, caption, button) =>
+                Record("messagebox", (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + button + "]");
+        }
+
+        private static void Record(string kind, string text)
+        {
+            Host host = current;
+            if (host != null) lock (host.output) host.output.AppendLine("[" + kind + "] " + text);
         }
 
         public Assembly Part { get; private set; }
@@ -102,7 +108,7 @@ namespace PhoneHost
             if (File.Exists(part) && part.EndsWith(".dll", StringComparison.OrdinalIgnoreCase))
                 return Assembly.LoadFrom(Path.GetFullPath(part));
             string name = part.TrimEnd('/', '\\');
-            string folder = Directory.Exists(name) ? name : FindUp(name);
+            string folder = FindUp(name);
             if (folder != null)
             {
                 string project = Directory.GetFiles(folder, "*.csproj").FirstOrDefault();
@@ -115,10 +121,13 @@ namespace PhoneHost
 
         private static string FindUp(string folder)
         {
-            for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
             {
-                string candidate = Path.Combine(dir.FullName, folder);
-                if (Directory.Exists(candidate)) return candidate;
+                for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                {
+                    string candidate = Path.Combine(dir.FullName, folder);
+                    if (Directory.Exists(candidate) && Directory.GetFiles(candidate, "*.csproj").Length > 0) return candidate;
+                }
             }
             return null;
         }
@@ -144,6 +153,13 @@ namespace PhoneHost
                     foreach (object item in phonePage.ApplicationBar.Buttons) Print("  appbar button: " + ((IApplicationBarMenuItem)item).Text);
                     foreach (object item in phonePage.ApplicationBar.MenuItems) Print("  appbar menu: " + ((IApplicationBarMenuItem)item).Text);
                 }
+            }
+            foreach (Popup popup in Popup.OpenPopups)
+            {
+                Print("popup: " + (popup.Child != null ? popup.Child.GetType().FullName : "(empty)"));
+                if (popup.Child == null) continue;
+                foreach (FrameworkElement element in Elements(popup.Child).Where(e => !string.IsNullOrEmpty(e.Name)))
+                    Print("  " + element.Name + " (" + element.GetType().Name + ")" + Describe(element));
             }
             if (App != null && App.IsTerminated) Print("app: terminated");
         }
@@ -248,9 +264,10 @@ namespace PhoneHost
 
         // ---- running ----
 
-        /// <summary>Runs the action, then the host's loop until it is idle; what goes wrong is printed.</summary>
+        /// <summary>Runs what is due on the host's loop, the action, then the loop until it is idle; what goes wrong is printed.</summary>
         private void Run(Action action)
         {
+            Pump();
             try
             {
                 action();

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using Windows.Foundation;
+using Size = Windows.Foundation.Size;
 using Windows.Phone.Media.Capture;
 
 namespace Nokia.Beamer.Components.Camera

@@ -4,6 +4,7 @@ using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Windows;
 using Windows.Foundation;
+using Size = Windows.Foundation.Size;
 using Windows.Phone.Media.Capture;
 using Windows.Storage;
 using Windows.Storage.Pickers.Provider;

@@ -5,6 +5,7 @@ using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Windows;
 using Windows.Foundation;
+using Size = Windows.Foundation.Size;
 using Windows.Phone.Media.Capture;
 using velneNex.Umbrella;
 

@@ -31,6 +31,7 @@ using Telnezo.Common.ServicesDefinition.Dispatcher;
 using System.IO.IsolatedStorage;
 using Windows.Storage;
 using Windows.Foundation;
+using Size = Windows.Foundation.Size;
 using System.Runtime.InteropServices.WindowsRuntime;
 using Windows.Storage.Streams;
 using Windows.Storage.Pickers;

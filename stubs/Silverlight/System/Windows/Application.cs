@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Windows.Interop;
 using System.Windows.Markup;
 using System.Windows.Resources;
 using System.Xml.Linq;
@@ -21,6 +22,7 @@ namespace System.Windows
     {
         private static Assembly startAssembly;
         private readonly List<object> lifetimeObjects = new List<object>();
+        private readonly SilverlightHost host = new SilverlightHost();
 
         public Application()
         {
@@ -46,6 +48,8 @@ namespace System.Windows
         public IList ApplicationLifetimeObjects { get { return lifetimeObjects; } }
 
         public UIElement RootVisual { get; set; }
+
+        public SilverlightHost Host { get { return host; } }
 
         /// <summary>Set once Terminate was called.</summary>
         internal bool IsTerminated { get; private set; }

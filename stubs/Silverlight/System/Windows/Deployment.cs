@@ -6,7 +6,12 @@ namespace System.Windows
     {
         private static readonly Deployment current = new Deployment();
 
+        private readonly AssemblyPartCollection parts = new AssemblyPartCollection();
+
         public Deployment() { }
+
+        /// <summary>The assemblies of the application's package; the host fills it when it loads the application.</summary>
+        public AssemblyPartCollection Parts { get { return parts; } }
 
         public static Deployment Current { get { return current; } }
 

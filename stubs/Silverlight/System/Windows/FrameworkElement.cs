@@ -28,6 +28,8 @@ namespace System.Windows
         public static readonly DependencyProperty ActualWidthProperty = DependencyProperty.Register("ActualWidth", typeof(double), typeof(FrameworkElement), new PropertyMetadata(0.0));
         public static readonly DependencyProperty ActualHeightProperty = DependencyProperty.Register("ActualHeight", typeof(double), typeof(FrameworkElement), new PropertyMetadata(0.0));
 
+        public static readonly RoutedEvent LoadedEvent = new RoutedEvent("Loaded");
+
         private FrameworkElement parent;
         private ResourceDictionary resources;
         private Dictionary<string, object> names;
@@ -86,8 +88,8 @@ namespace System.Windows
 
         public ResourceDictionary Resources
         {
-            get { if (resources == null) resources = new ResourceDictionary(); return resources; }
-            set { resources = value; }
+            get { if (resources == null) resources = new ResourceDictionary { OwnerElement = this }; return resources; }
+            set { resources = value; if (value != null) value.OwnerElement = this; }
         }
 
         public event RoutedEventHandler Loaded;

@@ -11,6 +11,7 @@ namespace System.Windows
     {
         private readonly Dictionary<object, object> entries = new Dictionary<object, object>();
         private readonly Collection<ResourceDictionary> mergedDictionaries = new Collection<ResourceDictionary>();
+        private FrameworkElement owner;
 
         public ResourceDictionary() { }
 
@@ -26,7 +27,20 @@ namespace System.Windows
                 object value;
                 return TryGetValue(key, out value) ? value : null;
             }
-            set { entries[key] = value; }
+            set { entries[key] = value; Adopt(value); }
+        }
+
+        /// <summary>The element whose Resources this is: storyboards put here look up their TargetName from it.</summary>
+        internal FrameworkElement OwnerElement
+        {
+            get { return owner; }
+            set { owner = value; foreach (object v in entries.Values) Adopt(v); }
+        }
+
+        private void Adopt(object value)
+        {
+            System.Windows.Media.Animation.Storyboard storyboard = value as System.Windows.Media.Animation.Storyboard;
+            if (storyboard != null && storyboard.Owner == null && owner != null) storyboard.Owner = owner;
         }
 
         public bool Contains(object key)
@@ -46,7 +60,7 @@ namespace System.Windows
             return false;
         }
 
-        public void Add(object key, object value) { entries.Add(key, value); }
+        public void Add(object key, object value) { entries.Add(key, value); Adopt(value); }
         public bool ContainsKey(object key) { return Contains(key); }
         public bool Remove(object key) { return entries.Remove(key); }
         public void Clear() { entries.Clear(); }
@@ -55,7 +69,7 @@ namespace System.Windows
         public ICollection<object> Values { get { return entries.Values; } }
         public bool IsReadOnly { get { return false; } }
 
-        void ICollection<KeyValuePair<object, object>>.Add(KeyValuePair<object, object> item) { entries.Add(item.Key, item.Value); }
+        void ICollection<KeyValuePair<object, object>>.Add(KeyValuePair<object, object> item) { Add(item.Key, item.Value); }
         bool ICollection<KeyValuePair<object, object>>.Contains(KeyValuePair<object, object> item) { return ((ICollection<KeyValuePair<object, object>>)entries).Contains(item); }
         void ICollection<KeyValuePair<object, object>>.CopyTo(KeyValuePair<object, object>[] array, int arrayIndex) { ((ICollection<KeyValuePair<object, object>>)entries).CopyTo(array, arrayIndex); }
         bool ICollection<KeyValuePair<object, object>>.Remove(KeyValuePair<object, object> item) { return ((ICollection<KeyValuePair<object, object>>)entries).Remove(item); }

@@ -20,7 +20,33 @@ namespace System.Windows
         public static readonly DependencyProperty CacheModeProperty = DependencyProperty.Register("CacheMode", typeof(CacheMode), typeof(UIElement), new PropertyMetadata(null));
         public static readonly DependencyProperty UseLayoutRoundingProperty = DependencyProperty.Register("UseLayoutRounding", typeof(bool), typeof(UIElement), new PropertyMetadata(true));
 
+        public static readonly RoutedEvent TapEvent = new RoutedEvent("Tap");
+        public static readonly RoutedEvent DoubleTapEvent = new RoutedEvent("DoubleTap");
+        public static readonly RoutedEvent HoldEvent = new RoutedEvent("Hold");
+        public static readonly RoutedEvent KeyDownEvent = new RoutedEvent("KeyDown");
+        public static readonly RoutedEvent KeyUpEvent = new RoutedEvent("KeyUp");
+        public static readonly RoutedEvent MouseLeftButtonDownEvent = new RoutedEvent("MouseLeftButtonDown");
+        public static readonly RoutedEvent MouseLeftButtonUpEvent = new RoutedEvent("MouseLeftButtonUp");
+        public static readonly RoutedEvent ManipulationStartedEvent = new RoutedEvent("ManipulationStarted");
+        public static readonly RoutedEvent ManipulationDeltaEvent = new RoutedEvent("ManipulationDelta");
+        public static readonly RoutedEvent ManipulationCompletedEvent = new RoutedEvent("ManipulationCompleted");
+
         protected UIElement() { }
+
+        /// <summary>Adds the handler to the element's event that the routed event names.</summary>
+        public void AddHandler(RoutedEvent routedEvent, Delegate handler, bool handledEventsToo)
+        {
+            System.Reflection.EventInfo info = GetType().GetEvent(routedEvent.Name);
+            if (info == null) throw new ArgumentException("The element has no event " + routedEvent.Name + ".");
+            info.AddEventHandler(this, Delegate.CreateDelegate(info.EventHandlerType, handler.Target, handler.Method));
+        }
+
+        public void RemoveHandler(RoutedEvent routedEvent, Delegate handler)
+        {
+            System.Reflection.EventInfo info = GetType().GetEvent(routedEvent.Name);
+            if (info == null) return;
+            info.RemoveEventHandler(this, Delegate.CreateDelegate(info.EventHandlerType, handler.Target, handler.Method));
+        }
 
         public Visibility Visibility { get { return (Visibility)GetValue(VisibilityProperty); } set { SetValue(VisibilityProperty, value); } }
         public double Opacity { get { return (double)GetValue(OpacityProperty); } set { SetValue(OpacityProperty, value); } }
@@ -71,11 +97,7 @@ namespace System.Windows
         {
             GestureEventArgs e = new GestureEventArgs();
             e.OriginalSource = this;
-            for (UIElement element = this; element != null && !e.Handled; element = element.TreeParent)
-            {
-                EventHandler<GestureEventArgs> handler = element.Tap;
-                if (handler != null) handler(element, e);
-            }
+            for (UIElement element = this; element != null && !e.Handled; element = element.TreeParent) element.OnTap(e);
             OnTapAction();
         }
 
@@ -84,11 +106,7 @@ namespace System.Windows
         {
             GestureEventArgs e = new GestureEventArgs();
             e.OriginalSource = this;
-            for (UIElement element = this; element != null && !e.Handled; element = element.TreeParent)
-            {
-                EventHandler<GestureEventArgs> handler = element.DoubleTap;
-                if (handler != null) handler(element, e);
-            }
+            for (UIElement element = this; element != null && !e.Handled; element = element.TreeParent) element.OnDoubleTap(e);
         }
 
         /// <summary>The host's touch and hold, raised on this element and up its parents until handled.</summary>
@@ -96,11 +114,7 @@ namespace System.Windows
         {
             GestureEventArgs e = new GestureEventArgs();
             e.OriginalSource = this;
-            for (UIElement element = this; element != null && !e.Handled; element = element.TreeParent)
-            {
-                EventHandler<GestureEventArgs> handler = element.Hold;
-                if (handler != null) handler(element, e);
-            }
+            for (UIElement element = this; element != null && !e.Handled; element = element.TreeParent) element.OnHold(e);
         }
 
         /// <summary>What the element itself does on a tap (ButtonBase: its click); nothing for other elements.</summary>
@@ -119,11 +133,14 @@ namespace System.Windows
 
         public void RaiseManipulation(ManipulationStartedEventArgs started, ManipulationDeltaEventArgs delta, ManipulationCompletedEventArgs completed)
         {
-            if (started != null && ManipulationStarted != null) ManipulationStarted(this, started);
-            if (delta != null && ManipulationDelta != null) ManipulationDelta(this, delta);
-            if (completed != null && ManipulationCompleted != null) ManipulationCompleted(this, completed);
+            if (started != null) OnManipulationStarted(started);
+            if (delta != null) OnManipulationDelta(delta);
+            if (completed != null) OnManipulationCompleted(completed);
         }
 
+        protected virtual void OnTap(GestureEventArgs e) { EventHandler<GestureEventArgs> h = Tap; if (h != null) h(this, e); }
+        protected virtual void OnDoubleTap(GestureEventArgs e) { EventHandler<GestureEventArgs> h = DoubleTap; if (h != null) h(this, e); }
+        protected virtual void OnHold(GestureEventArgs e) { EventHandler<GestureEventArgs> h = Hold; if (h != null) h(this, e); }
         protected virtual void OnKeyDown(KeyEventArgs e) { KeyEventHandler h = KeyDown; if (h != null) h(this, e); }
         protected virtual void OnKeyUp(KeyEventArgs e) { KeyEventHandler h = KeyUp; if (h != null) h(this, e); }
         protected virtual void OnGotFocus(RoutedEventArgs e) { RoutedEventHandler h = GotFocus; if (h != null) h(this, e); }

@@ -2,6 +2,7 @@
 // and nothing scrolls out of view, so every item of ItemsSource (and, when grouping, every group header) gets
 // a container at once and is reported through ItemRealized; a removed item is reported through
 // ItemUnrealized. SelectedItem raises SelectionChanged.
+// It also answers to the older list's names that a part uses (IsFlatList, GroupItemTemplate...).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -66,6 +67,21 @@ namespace Microsoft.Phone.Controls
             get { return GetValue(SelectedItemProperty); }
             set { SetValue(SelectedItemProperty, value); }
         }
+
+        // The older list's names (a part written against it uses them): a flat list is one without grouping.
+        public bool IsFlatList
+        {
+            get { return !IsGroupingEnabled; }
+            set { IsGroupingEnabled = !value; }
+        }
+
+        public DataTemplate GroupItemTemplate { get; set; }
+
+        public ItemsPanelTemplate GroupItemsPanel { get; set; }
+
+        public bool DisplayAllGroups { get; set; }
+
+        public bool ShowListFooter { get; set; }
 
         // Every item is already in view, so scrolling to one changes nothing.
         public void ScrollTo(object item)

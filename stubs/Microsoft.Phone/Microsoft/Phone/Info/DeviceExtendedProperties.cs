@@ -2,6 +2,7 @@
 // same fixed device facts as DeviceStatus, by name.
 using System;
 using System.Text;
+using System.Windows;
 
 namespace Microsoft.Phone.Info
 {
@@ -29,6 +30,7 @@ namespace Microsoft.Phone.Info
                 case "ApplicationCurrentMemoryUsage": propertyValue = DeviceStatus.ApplicationCurrentMemoryUsage; break;
                 case "ApplicationPeakMemoryUsage": propertyValue = DeviceStatus.ApplicationPeakMemoryUsage; break;
                 case "ApplicationWorkingSetLimit": propertyValue = DeviceStatus.ApplicationMemoryUsageLimit; break;
+                case "PhysicalScreenResolution": propertyValue = new Size(480, 800); break;
                 case "DeviceUniqueId": propertyValue = Encoding.UTF8.GetBytes("HostPhone-0000000001"); break;
                 default: propertyValue = null; return false;
             }

@@ -31,6 +31,15 @@ namespace System.Device.Location
             Altitude = altitude;
         }
 
+        public GeoCoordinate(double latitude, double longitude, double altitude, double horizontalAccuracy, double verticalAccuracy, double speed, double course)
+            : this(latitude, longitude, altitude)
+        {
+            HorizontalAccuracy = horizontalAccuracy;
+            VerticalAccuracy = verticalAccuracy;
+            Speed = speed;
+            Course = course;
+        }
+
         public double Latitude { get; set; }
         public double Longitude { get; set; }
         public double Altitude { get; set; }

@@ -2,6 +2,7 @@
 // the page its NavigationService navigates to.
 using System;
 using System.Collections.Generic;
+using System.Windows.Markup;
 using System.Windows.Navigation;
 
 namespace System.Windows.Controls
@@ -20,6 +21,9 @@ namespace System.Windows.Controls
         public event NavigationFailedEventHandler NavigationFailed;
 
         public UriMapperBase UriMapper { get; set; }
+
+        /// <summary>The frame's language (FrameworkElement has none in this stand-in yet).</summary>
+        public XmlLanguage Language { get; set; }
 
         public Uri Source
         {

@@ -13,6 +13,7 @@ namespace System.Windows.Controls
 
         public Exception Exception { get; private set; }
         public ValidationErrorEventAction Action { get; private set; }
+        public ValidationError Error { get { return new ValidationError(Exception != null ? Exception.Message : null, Exception); } }
         public bool Handled { get; set; }
     }
 }

@@ -11,6 +11,8 @@ namespace System.Windows.Documents
         public Uri NavigateUri { get; set; }
         public string TargetName { get; set; }
         public ICommand Command { get; set; }
+        public System.Windows.Media.Brush MouseOverForeground { get; set; }
+        public TextDecorationCollection MouseOverTextDecorations { get; set; }
         public object CommandParameter { get; set; }
 
         public event RoutedEventHandler Click;

@@ -7,6 +7,9 @@ namespace System.Windows.Documents
 
         internal event System.Action Changed;
 
+        /// <summary>Adds the text as a Run.</summary>
+        public void Add(string text) { Add(new Run { Text = text }); }
+
         protected override void InsertItem(int index, Inline item) { base.InsertItem(index, item); OnChanged(); }
         protected override void RemoveItem(int index) { base.RemoveItem(index); OnChanged(); }
         protected override void SetItem(int index, Inline item) { base.SetItem(index, item); OnChanged(); }

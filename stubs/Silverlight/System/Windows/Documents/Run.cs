@@ -7,6 +7,8 @@ namespace System.Windows.Documents
 
         public Run() { }
 
+        public FlowDirection FlowDirection { get; set; }
+
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
 
         internal override string PlainText { get { return Text ?? string.Empty; } }

@@ -21,6 +21,9 @@ namespace System.Windows.Input
         public ManipulationDelta CumulativeManipulation { get; private set; }
         public ManipulationVelocities Velocities { get; private set; }
         public bool IsInertial { get; private set; }
+
+        /// <summary>The two fingers' points when the manipulation is a pinch; null for one finger.</summary>
+        public PinchManipulation PinchManipulation { get; set; }
         public void Complete() { }
     }
 }

@@ -5,6 +5,11 @@ namespace System.Windows.Media
 {
     public static class VisualTreeHelper
     {
+        public static IEnumerable<System.Windows.Controls.Primitives.Popup> GetOpenPopups()
+        {
+            return System.Windows.Controls.Primitives.Popup.OpenPopups;
+        }
+
         public static int GetChildrenCount(DependencyObject reference)
         {
             UIElement element = reference as UIElement;

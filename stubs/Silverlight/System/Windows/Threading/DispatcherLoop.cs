@@ -20,8 +20,11 @@ namespace System.Windows.Threading
         /// <summary>The loop's clock: what timers are due against.</summary>
         public DateTime Now { get { lock (sync) return DateTime.UtcNow + offset; } }
 
-        /// <summary>The thread that pumps the loop (the "UI thread"); set by the first Pump.</summary>
+        /// <summary>The "UI thread": the one the host attached; until one is attached, every thread has access.</summary>
         public Thread Thread { get { return thread; } }
+
+        /// <summary>Makes the calling thread the UI thread (Dispatcher.CheckAccess is true only there).</summary>
+        public void AttachToCurrentThread() { thread = Thread.CurrentThread; }
 
         public void Enqueue(Action action)
         {
@@ -37,7 +40,6 @@ namespace System.Windows.Threading
         /// <summary>Runs the queued actions (also those they queue) and the timers that are due; returns how many ran.</summary>
         public int Pump()
         {
-            if (thread == null) thread = Thread.CurrentThread;
             int ran = 0;
             while (true)
             {

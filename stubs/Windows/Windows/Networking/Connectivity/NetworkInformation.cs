@@ -52,6 +52,23 @@ namespace Windows.Networking.Connectivity
             return names;
         }
 
+        // The interface that is up and has a gateway (the way out to the internet), else null.
+        public static ConnectionProfile GetInternetConnectionProfile()
+        {
+            foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces())
+            {
+                if (adapter.OperationalStatus != OperationalStatus.Up || adapter.NetworkInterfaceType == NetworkInterfaceType.Loopback)
+                {
+                    continue;
+                }
+                if (adapter.GetIPProperties().GatewayAddresses.Count > 0)
+                {
+                    return new ConnectionProfile(adapter.Name, NetworkConnectivityLevel.InternetAccess);
+                }
+            }
+            return null;
+        }
+
         private static uint IanaType(NetworkInterfaceType type)
         {
             switch (type)

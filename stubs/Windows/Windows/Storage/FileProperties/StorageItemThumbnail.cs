@@ -45,6 +45,14 @@ namespace Windows.Storage.FileProperties
             get { return false; }
         }
 
+        // An input stream over the same picture bytes, starting at the position.
+        public IInputStream GetInputStreamAt(ulong position)
+        {
+            StreamRandomAccess stream = new StreamRandomAccess(_inner.Stream, _inner.ContentType);
+            stream.Seek(position);
+            return stream;
+        }
+
         public void Seek(ulong position)
         {
             _inner.Seek(position);

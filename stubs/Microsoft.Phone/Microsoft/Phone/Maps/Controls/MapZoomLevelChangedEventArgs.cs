@@ -1,0 +1,9 @@
+// Stands in for the phone's Microsoft.Phone.Maps.Controls.MapZoomLevelChangedEventArgs (Microsoft.Phone.Maps.dll).
+using System;
+
+namespace Microsoft.Phone.Maps.Controls
+{
+    public sealed class MapZoomLevelChangedEventArgs : EventArgs
+    {
+    }
+}

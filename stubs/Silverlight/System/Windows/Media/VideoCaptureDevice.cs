@@ -1,0 +1,8 @@
+// Stands in for the phone's System.Windows.Media.VideoCaptureDevice (Silverlight).
+namespace System.Windows.Media
+{
+    public sealed class VideoCaptureDevice : CaptureDevice
+    {
+        internal VideoCaptureDevice() { }
+    }
+}

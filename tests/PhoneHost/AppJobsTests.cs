@@ -1,0 +1,124 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using PhoneHost;
+using Xunit;
+
+namespace Tests.PhoneHost
+{
+    [Collection("PhoneHost")]
+    public class AppJobsTests
+    {
+        [Fact]
+        public void DalreZa_ShowsTheUpgradeNotice_AndUpgradeOpensTheOffer()
+        {
+            Host host = new Host();
+            host.Start("DalreZa");
+            string page = host.Execute("show");
+            Assert.Contains("serviceHeader (TextBlock) text=\"Upgrade your service\"", page);
+            Assert.Contains("BtnUpgade (Button) content=\"Upgrade\"", page);
+            Assert.Contains("[launcher] WebBrowserTask http://offers.example/tethering/upsell.do", host.Execute("tap BtnUpgade"));
+        }
+
+        [Fact]
+        public void DalreZa_ChoosingALanguage_ReLaysTheMainPage()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture, uiCulture = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                Host host = new Host();
+                host.Start("DalreZa");
+                host.Execute("go /ChangeLanguage.xaml");
+                host.Execute("select lpkCountry 3");
+                Assert.Contains("Changed language to French 4", host.Execute("tap btnSubmit"));
+                Assert.Equal("DalreZa.MainPage", host.Page.GetType().FullName);
+                Assert.Equal("fr-FR", Thread.CurrentThread.CurrentCulture.Name);
+                Assert.DoesNotContain("RightToLeft", host.Execute("show"));
+
+                ((DalreZa.App)host.App).ChangeLanguage("ar-SA");
+                host.Execute("go /ChangeLanguage.xaml");
+                host.Execute("back");
+                Assert.Contains("DalreZa.MainPage /MainPage.xaml RightToLeft", host.Execute("show"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
+                DalreZa.L10n.Resx.AppResources.Culture = null;
+            }
+        }
+
+        [Fact]
+        public void ElroZa_TheButtonOpensTheStorePage()
+        {
+            Host host = new Host();
+            host.Start("ElroZa");
+            Assert.Contains("[launcher] MarketplaceDetailTask", host.Execute("tap GetAppBtn"));
+        }
+
+        [Fact]
+        public void Switch2Settings_WithoutTheSettingsPackage_OpensTheStore()
+        {
+            Host host = new Host();
+            Assert.Contains("zune:navigate?appid=appdc08943b-7b3d-4ee5-aa3c-30f1a826af02", host.Start("Switch2Settings"));
+        }
+
+        [Fact]
+        public void ZalneRex_OpensTheUserGuide_ThenTerminates()
+        {
+            Host host = new Host();
+            string started = host.Start("ZalneRex");
+            Assert.Contains("[launcher] WebBrowserTask http://helpguides.example/mobile/?pa=", started);
+            Assert.True(started.IndexOf("WebBrowserTask") < started.IndexOf("[app] Terminate"));
+        }
+
+        [Fact]
+        public void Ixvono_TheCounterShowsMemoryFigures_WhenEnabled()
+        {
+            Host host = new Host();
+            host.Start("ixvono");
+            ixvono.Counter.EnableMemoryCounter = true;
+            try
+            {
+                string shown = host.Execute("show");
+                Assert.Contains("popup: ixvono.CounterDisplay", shown);
+                Assert.Matches("txtTotalMemory \\(TextBlock\\) text=\"[1-9][0-9]*\"", shown);
+            }
+            finally
+            {
+                ixvono.Counter.EnableMemoryCounter = false;
+            }
+        }
+
+        [Fact]
+        public void Launcher_MapsADialCodeToAPage_OrTerminates()
+        {
+            Host known = new Host();
+            string started = known.Start("Launcher", "/MainPage.xaml?DialString=*%23634");
+            Assert.Contains("[navigation] failed /Regulatory;component/ColorVariantPage.xaml", started);
+
+            Host unknown = new Host();
+            Assert.Contains("[app] Terminate", unknown.Start("Launcher", "/MainPage.xaml?DialString=999"));
+        }
+
+        [Fact]
+        public void Launcher_TheCarrierPagesFollowTheRegistryFile()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                Environment.SetEnvironmentVariable("PHONE_REGISTRY", file);
+                Assert.Equal("/FTDComponent;component/Views/MainPage.xaml", Launcher.Mapper.MatchDialCode("3282"));
+                File.WriteAllText(file, "[Software\\Qualcomm\\RIL\\Common]\n\"SprintEnabled\"=dword:00000001\n");
+                Assert.Equal("/LorsaRexApp;component/MainPage.xaml?action=data", Launcher.Mapper.MatchDialCode("*#3282"));
+                Assert.Null(Launcher.Mapper.MatchDialCode("777"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_REGISTRY", null);
+                File.Delete(file);
+            }
+        }
+    }
+}
