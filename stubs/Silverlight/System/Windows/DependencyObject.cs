@@ -109,17 +109,16 @@ namespace System.Windows
             if (changed != null) changed(this, dp);
             if (dp.Inherits)
             {
-                foreach (DependencyObject child in InheritanceChildren) child.OnInheritedValueChanged(dp);
+                foreach (DependencyObject child in new List<DependencyObject>(InheritanceChildren)) child.OnInheritedValueChanged(dp, oldValue);
             }
         }
 
         /// <summary>Called when the parent's value of an inherited property may have changed.</summary>
-        internal void OnInheritedValueChanged(DependencyProperty dp)
+        internal void OnInheritedValueChanged(DependencyProperty dp, object oldValue)
         {
             if (localValues.ContainsKey(dp) || (styleValues != null && styleValues.ContainsKey(dp))) return;
-            DependencyObject parent = InheritanceParent;
-            object newValue = parent != null ? parent.GetValue(dp) : dp.GetDefaultValue();
-            OnValueChanged(dp, DependencyProperty.UnsetValue, newValue);
+            object newValue = GetValue(dp);
+            if (!Equals(oldValue, newValue)) OnValueChanged(dp, oldValue, newValue);
         }
 
         /// <summary>Called when this object moved in the tree: inherited values may differ now.</summary>

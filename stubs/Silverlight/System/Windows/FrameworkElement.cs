@@ -130,6 +130,7 @@ namespace System.Windows
         {
             if (isLoaded) return;
             isLoaded = true;
+            ApplyImplicitStyle();
             OnLoadedCore();
             RoutedEventHandler handler = Loaded;
             if (handler != null) handler(this, new RoutedEventArgs { OriginalSource = this });
@@ -157,6 +158,19 @@ namespace System.Windows
         }
 
         internal virtual void OnLoadedCore() { }
+
+        /// <summary>A style keyed by the element's type in the resources above it (or the application's) applies when none is set.</summary>
+        private void ApplyImplicitStyle()
+        {
+            if (Style != null) return;
+            object found;
+            for (FrameworkElement e = this; e != null; e = e.parent)
+            {
+                if (e.resources != null && e.resources.TryGetValue(GetType(), out found) && found is Style) { Style = (Style)found; return; }
+            }
+            Application app = Application.Current;
+            if (app != null && app.Resources != null && app.Resources.TryGetValue(GetType(), out found) && found is Style) Style = (Style)found;
+        }
 
         /// <summary>Registers a named object (x:Name of an object that is no element, e.g. a storyboard) in this element's scope.</summary>
         public void RegisterName(string name, object scopedElement)

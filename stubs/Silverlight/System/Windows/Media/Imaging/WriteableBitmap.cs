@@ -42,6 +42,15 @@ namespace System.Windows.Media.Imaging
             pixels = new int[PixelWidth * PixelHeight];
         }
 
+        /// <summary>For the image stand-ins (LoadJpeg): gives the bitmap a new size and its pixels.</summary>
+        public void ReplacePixels(int pixelWidth, int pixelHeight, int[] newPixels)
+        {
+            if (newPixels == null || newPixels.Length != pixelWidth * pixelHeight) throw new ArgumentException("The pixels do not match the size.");
+            PixelWidth = pixelWidth;
+            PixelHeight = pixelHeight;
+            pixels = newPixels;
+        }
+
         public void Invalidate() { }
 
         public void Render(UIElement element, Transform transform) { }
