@@ -65,6 +65,22 @@ namespace Tests.PhoneHost
         }
 
         [Fact]
+        public void Switch2Settings_LaunchesTheSettingsPackage_WhenInstalled()
+        {
+            Environment.SetEnvironmentVariable("PHONE_PACKAGES", "Settings|{dc08943b-7b3d-4ee5-aa3c-30f1a826af02}");
+            try
+            {
+                string started = new Host().Start("Switch2Settings");
+                Assert.Contains("package Settings", started);
+                Assert.DoesNotContain("zune:navigate", started);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_PACKAGES", null);
+            }
+        }
+
+        [Fact]
         public void ZalneRex_OpensTheUserGuide_ThenTerminates()
         {
             Host host = new Host();

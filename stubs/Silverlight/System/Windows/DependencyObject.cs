@@ -116,7 +116,11 @@ namespace System.Windows
         /// <summary>Called when the parent's value of an inherited property may have changed.</summary>
         internal void OnInheritedValueChanged(DependencyProperty dp, object oldValue)
         {
-            if (localValues.ContainsKey(dp) || (styleValues != null && styleValues.ContainsKey(dp))) return;
+            if (localValues.ContainsKey(dp) || (styleValues != null && styleValues.ContainsKey(dp)))
+            {
+                RefreshInheritedBinding(dp);
+                return;
+            }
             object newValue = GetValue(dp);
             if (!Equals(oldValue, newValue)) OnValueChanged(dp, oldValue, newValue);
         }
@@ -126,7 +130,11 @@ namespace System.Windows
         {
             foreach (DependencyProperty dp in InheritedPropertiesInUse())
             {
-                if (localValues.ContainsKey(dp) || (styleValues != null && styleValues.ContainsKey(dp))) continue;
+                if (localValues.ContainsKey(dp) || (styleValues != null && styleValues.ContainsKey(dp)))
+                {
+                    RefreshInheritedBinding(dp);
+                    continue;
+                }
                 object oldValue = oldParent != null ? oldParent.GetValue(dp) : dp.GetDefaultValue();
                 object newValue = GetValue(dp);
                 if (!Equals(oldValue, newValue)) OnValueChanged(dp, oldValue, newValue);
@@ -134,6 +142,13 @@ namespace System.Windows
         }
 
         private static IEnumerable<DependencyProperty> InheritedPropertiesInUse() { return DependencyProperty.InheritedProperties; }
+
+        /// <summary>A property bound to the parent's DataContext (DataContext="{Binding X}") reads it again when that changes.</summary>
+        private void RefreshInheritedBinding(DependencyProperty dp)
+        {
+            BindingExpression expression;
+            if (bindings != null && bindings.TryGetValue(dp, out expression) && expression.UsesDataContext) expression.Refresh();
+        }
 
         internal virtual void OnPropertyChangedInternal(DependencyPropertyChangedEventArgs e)
         {

@@ -1,4 +1,4 @@
-// Stands in for the phone's System.Windows.Controls.DrawingSurface: an element a native Direct3D component draws on.
+// Stands in for the phone's System.Windows.Controls.DrawingSurface: an element a native 3D component draws on.
 // Nothing is drawn; the provider and handler handed to it are kept.
 namespace System.Windows.Controls
 {

@@ -1,4 +1,4 @@
-// Stands in for the phone's System.Windows.Controls.DrawingSurfaceBackgroundGrid: a grid over a native Direct3D
+// Stands in for the phone's System.Windows.Controls.DrawingSurfaceBackgroundGrid: a grid over a native 3D
 // background. Nothing is drawn; the providers handed to it are kept.
 namespace System.Windows.Controls
 {

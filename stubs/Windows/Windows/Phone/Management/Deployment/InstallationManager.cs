@@ -1,6 +1,7 @@
 // Stand-in for the phone's Windows.Phone.Management.Deployment.InstallationManager (Windows Runtime).
-// The only package installed here is the running app itself; no package can be installed here, so an
-// install request is recorded for the host to print and ends in error.
+// The packages installed here are the running app itself and those that PHONE_PACKAGES lists
+// ("Name|{ProductId}" entries separated by ';'); no package can be installed here, so an install
+// request is recorded for the host to print and ends in error.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices.WindowsRuntime;
@@ -15,7 +16,14 @@ namespace Windows.Phone.Management.Deployment
     {
         public static IEnumerable<Package> FindPackages()
         {
-            return new[] { Package.Current };
+            List<Package> packages = new List<Package> { Package.Current };
+            string listed = Environment.GetEnvironmentVariable("PHONE_PACKAGES");
+            foreach (string entry in (listed ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] parts = entry.Split('|');
+                packages.Add(new Package(new PackageId(parts[0], parts.Length > 1 ? parts[1] : Guid.Empty.ToString("B"), new Version(1, 0, 0, 0)), AppContext.BaseDirectory));
+            }
+            return packages;
         }
 
         public static IEnumerable<Package> FindPackagesForCurrentPublisher()
