@@ -51,11 +51,11 @@ namespace PhoneHost
         public string Start(string part, string startUri = null)
         {
             current = this;
-            SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext());
             Run(delegate
             {
                 Part = LoadPart(part);
                 Application.StartAssembly = Part;
+                Deploy(Part);
                 Type appType = Part.GetTypes().Where(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract)
                     .OrderBy(t => t.Name == "App" ? 0 : 1).FirstOrDefault();
                 App = appType != null ? (Application)Activator.CreateInstance(appType) : new Application();
@@ -117,6 +117,32 @@ namespace PhoneHost
                 name = assemblyName != null ? assemblyName.Value.Trim() : Path.GetFileNameWithoutExtension(project);
             }
             return Assembly.Load(new AssemblyName(name));
+        }
+
+        /// <summary>The application's package: the part and the assemblies it brings (not the runtime's nor the host's).</summary>
+        private static void Deploy(Assembly part)
+        {
+            Deployment.Current.EntryPointAssembly = part.GetName().Name;
+            Deployment.Current.Parts.Clear();
+            string runtime = Path.GetDirectoryName(typeof(object).Assembly.Location);
+            HashSet<string> host = new HashSet<string>(typeof(Host).Assembly.GetReferencedAssemblies().Select(a => a.Name));
+            HashSet<string> seen = new HashSet<string>();
+            Queue<Assembly> queue = new Queue<Assembly>(new[] { part });
+            while (queue.Count > 0)
+            {
+                Assembly assembly = queue.Dequeue();
+                if (!seen.Add(assembly.GetName().Name)) continue;
+                Deployment.Current.Parts.Add(new AssemblyPart { Source = assembly.GetName().Name + ".dll" });
+                foreach (AssemblyName reference in assembly.GetReferencedAssemblies())
+                {
+                    if (host.Contains(reference.Name) || seen.Contains(reference.Name)) continue;
+                    Assembly loaded;
+                    try { loaded = Assembly.Load(reference); }
+                    catch (Exception) { continue; }
+                    if (string.IsNullOrEmpty(loaded.Location) || Path.GetDirectoryName(loaded.Location) == runtime) continue;
+                    queue.Enqueue(loaded);
+                }
+            }
         }
 
         private static string FindUp(string folder)
@@ -267,6 +293,10 @@ namespace PhoneHost
         /// <summary>Runs what is due on the host's loop, the action, then the loop until it is idle; what goes wrong is printed.</summary>
         private void Run(Action action)
         {
+            // The thread that runs the commands is the phone's UI thread: awaits there resume on the loop.
+            DispatcherLoop.Current.AttachToCurrentThread();
+            if (!(SynchronizationContext.Current is DispatcherSynchronizationContext))
+                SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext());
             Pump();
             try
             {

@@ -25,6 +25,7 @@ namespace System.Windows
         public static readonly DependencyProperty HorizontalAlignmentProperty = DependencyProperty.Register("HorizontalAlignment", typeof(HorizontalAlignment), typeof(FrameworkElement), new PropertyMetadata(HorizontalAlignment.Stretch));
         public static readonly DependencyProperty VerticalAlignmentProperty = DependencyProperty.Register("VerticalAlignment", typeof(VerticalAlignment), typeof(FrameworkElement), new PropertyMetadata(VerticalAlignment.Stretch));
         public static readonly DependencyProperty FlowDirectionProperty = DependencyProperty.RegisterInherited("FlowDirection", typeof(FlowDirection), typeof(FrameworkElement), new PropertyMetadata(FlowDirection.LeftToRight));
+        public static readonly DependencyProperty LanguageProperty = DependencyProperty.RegisterInherited("Language", typeof(System.Windows.Markup.XmlLanguage), typeof(FrameworkElement), new PropertyMetadata(null));
         public static readonly DependencyProperty ActualWidthProperty = DependencyProperty.Register("ActualWidth", typeof(double), typeof(FrameworkElement), new PropertyMetadata(0.0));
         public static readonly DependencyProperty ActualHeightProperty = DependencyProperty.Register("ActualHeight", typeof(double), typeof(FrameworkElement), new PropertyMetadata(0.0));
 
@@ -51,6 +52,7 @@ namespace System.Windows
         public HorizontalAlignment HorizontalAlignment { get { return (HorizontalAlignment)GetValue(HorizontalAlignmentProperty); } set { SetValue(HorizontalAlignmentProperty, value); } }
         public VerticalAlignment VerticalAlignment { get { return (VerticalAlignment)GetValue(VerticalAlignmentProperty); } set { SetValue(VerticalAlignmentProperty, value); } }
         public FlowDirection FlowDirection { get { return (FlowDirection)GetValue(FlowDirectionProperty); } set { SetValue(FlowDirectionProperty, value); } }
+        public System.Windows.Markup.XmlLanguage Language { get { return (System.Windows.Markup.XmlLanguage)GetValue(LanguageProperty); } set { SetValue(LanguageProperty, value); } }
 
         /// <summary>No layout is done: the set Width, else the size the host gave the element.</summary>
         public double ActualWidth

@@ -1,6 +1,9 @@
 // Stands in for the phone's Microsoft.Phone.Controls.Panorama (Microsoft.Phone.dll): its sections are its
-// items; DefaultItem chooses the section shown, which becomes the selection.
+// items; DefaultItem chooses the section shown, which becomes the selection. Unlike Pivot's, its
+// SelectionChanged is an EventHandler<SelectionChangedEventArgs>.
+using System;
 using System.Windows;
+using System.Windows.Controls;
 using Microsoft.Phone.Controls.Primitives;
 
 namespace Microsoft.Phone.Controls
@@ -13,6 +16,8 @@ namespace Microsoft.Phone.Controls
         public static readonly DependencyProperty DefaultItemProperty =
             DependencyProperty.Register("DefaultItem", typeof(object), typeof(Panorama), new PropertyMetadata(null, OnDefaultItemChanged));
 
+        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
+
         public object Title
         {
             get { return GetValue(TitleProperty); }
@@ -23,6 +28,12 @@ namespace Microsoft.Phone.Controls
         {
             get { return GetValue(DefaultItemProperty); }
             set { SetValue(DefaultItemProperty, value); }
+        }
+
+        internal override void RaiseSelectionChanged(SelectionChangedEventArgs e)
+        {
+            EventHandler<SelectionChangedEventArgs> handler = SelectionChanged;
+            if (handler != null) handler(this, e);
         }
 
         private static void OnDefaultItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -1,6 +1,6 @@
 // Stands in for the phone's Microsoft.Phone.Controls.PhoneApplicationFrame (Microsoft.Phone.dll): the
 // application's root frame, with the back stack, the hardware back key (which the host presses) and
-// orientation changes.
+// orientation changes, and the lock screen or a call covering the app (Obscured/Unobscured).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -21,6 +21,8 @@ namespace Microsoft.Phone.Controls
 
         public event EventHandler<CancelEventArgs> BackKeyPress;
         public event EventHandler<OrientationChangedEventArgs> OrientationChanged;
+        public event EventHandler<ObscuredEventArgs> Obscured;
+        public event EventHandler Unobscured;
 
         public PageOrientation Orientation { get { return orientation; } }
 
@@ -51,6 +53,20 @@ namespace Microsoft.Phone.Controls
             HostRecords.Add("app", "closed by the back key");
             if (PhoneApplicationService.Current != null) PhoneApplicationService.Current.Close();
             if (Application.Current != null) Application.Current.RaiseExit();
+        }
+
+        /// <summary>The lock screen (isLocked) or another screen, such as a call, now covers the app.</summary>
+        internal void Obscure(bool isLocked)
+        {
+            EventHandler<ObscuredEventArgs> handler = Obscured;
+            if (handler != null) handler(this, new ObscuredEventArgs(isLocked));
+        }
+
+        /// <summary>What covered the app is gone.</summary>
+        internal void Unobscure()
+        {
+            EventHandler handler = Unobscured;
+            if (handler != null) handler(this, EventArgs.Empty);
         }
 
         internal void ChangeOrientation(PageOrientation newOrientation)

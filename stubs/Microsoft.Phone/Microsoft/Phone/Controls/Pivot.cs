@@ -2,6 +2,7 @@
 // changing the selection unloads the old page and loads the new one, with the events the phone raises.
 using System;
 using System.Windows;
+using System.Windows.Controls;
 using Microsoft.Phone.Controls.Primitives;
 
 namespace Microsoft.Phone.Controls
@@ -10,6 +11,8 @@ namespace Microsoft.Phone.Controls
     {
         public static readonly DependencyProperty TitleProperty =
             DependencyProperty.Register("Title", typeof(object), typeof(Pivot), new PropertyMetadata(null));
+
+        public event SelectionChangedEventHandler SelectionChanged;
 
         public event EventHandler<PivotItemEventArgs> UnloadingPivotItem;
 
@@ -35,6 +38,12 @@ namespace Microsoft.Phone.Controls
         {
             Raise(UnloadedPivotItem, ContainerAt(oldIndex));
             Raise(LoadedPivotItem, ContainerAt(newIndex));
+        }
+
+        internal override void RaiseSelectionChanged(SelectionChangedEventArgs e)
+        {
+            SelectionChangedEventHandler handler = SelectionChanged;
+            if (handler != null) handler(this, e);
         }
 
         private void Raise(EventHandler<PivotItemEventArgs> handler, PivotItem item)

@@ -19,6 +19,8 @@ namespace System.Windows.Controls
         public event NavigatingCancelEventHandler Navigating;
         public event NavigationEventHandler Navigated;
         public event NavigationFailedEventHandler NavigationFailed;
+        public event NavigationStoppedEventHandler NavigationStopped;
+        public event FragmentNavigationEventHandler FragmentNavigation;
 
         public UriMapperBase UriMapper { get; set; }
 
@@ -60,6 +62,16 @@ namespace System.Windows.Controls
         internal void RaiseNavigationFailed(NavigationFailedEventArgs e)
         {
             if (NavigationFailed != null) NavigationFailed(this, e);
+        }
+
+        internal void RaiseNavigationStopped(NavigationEventArgs e)
+        {
+            if (NavigationStopped != null) NavigationStopped(this, e);
+        }
+
+        internal void RaiseFragmentNavigation(FragmentNavigationEventArgs e)
+        {
+            if (FragmentNavigation != null) FragmentNavigation(this, e);
         }
 
         /// <summary>Shows the page the navigation arrived at.</summary>

@@ -125,7 +125,8 @@ namespace System.Windows.Markup
                     if (ignorable.Contains(child.Name.NamespaceName)) continue;
                     if (child.Name.LocalName.Contains('.'))
                     {
-                        SetPropertyElement(obj, child, e);
+                        try { SetPropertyElement(obj, child, e); }
+                        catch (TargetInvocationException) { }
                         continue;
                     }
                     if (template != null)
@@ -427,9 +428,12 @@ namespace System.Windows.Markup
 
             if (owner != null && !owner.IsInstanceOfType(obj))
             {
-                MethodInfo get = owner.GetMethod("Get" + property, BindingFlags.Public | BindingFlags.Static);
-                IList attachedList = get != null && get.GetParameters().Length == 1 ? get.Invoke(null, new[] { obj }) as IList : null;
-                if (attachedList != null) foreach (object v in values) attachedList.Add(v);
+                // An attached collection (VisualStateManager.VisualStateGroups, Interaction.Behaviors...) has only a
+                // Get method, or a Get that hands out the list: the children are added to that list.
+                MethodInfo get = owner.GetMethods(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(m => m.Name == "Get" + property
+                    && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(obj));
+                IList attachedList = get != null && typeof(IList).IsAssignableFrom(get.ReturnType) ? get.Invoke(null, new[] { obj }) as IList : null;
+                if (attachedList != null && !(values.Count == 1 && get.ReturnType.IsInstanceOfType(values[0]))) foreach (object v in values) attachedList.Add(v);
                 else if (values.Count == 1) SetAttachedValue(owner, property, obj, values[0], e);
                 return;
             }
@@ -467,8 +471,9 @@ namespace System.Windows.Markup
 
         private static void SetAttachedValue(Type owner, string property, object target, object value, XElement e)
         {
-            MethodInfo set = owner.GetMethod("Set" + property, BindingFlags.Public | BindingFlags.Static);
-            if (set != null && set.GetParameters().Length == 2) set.Invoke(null, new[] { target, value });
+            MethodInfo set = owner.GetMethods(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(m => m.Name == "Set" + property
+                && m.GetParameters().Length == 2 && m.GetParameters()[0].ParameterType.IsInstanceOfType(target));
+            if (set != null) set.Invoke(null, new[] { target, value });
         }
 
         private void AddContent(object parent, object child, XElement childElement)

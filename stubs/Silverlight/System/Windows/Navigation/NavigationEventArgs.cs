@@ -7,7 +7,7 @@ namespace System.Windows.Navigation
     {
         public NavigationEventArgs(object content, Uri uri) : this(content, uri, NavigationMode.New, true) { }
 
-        internal NavigationEventArgs(object content, Uri uri, NavigationMode mode, bool isNavigationInitiator)
+        public NavigationEventArgs(object content, Uri uri, NavigationMode mode, bool isNavigationInitiator)
         {
             Content = content;
             Uri = uri;

@@ -1,7 +1,8 @@
 // Stands in for the phone's System.Windows.Navigation.NavigationService (Silverlight): navigates a frame
 // by URI to the page whose XAML has that path ("/Asm;component/Path.xaml?query" or app-relative), keeps
 // the back stack (with its pages, which going back shows again) and raises the navigation events.
-// Navigations run on the host's loop, as the phone runs them after the call returns.
+// Navigations run on the host's loop, as the phone runs them after the call returns; one still waiting
+// there is stopped by StopLoading or by a newer navigation (NavigationStopped).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -15,6 +16,7 @@ namespace System.Windows.Navigation
     {
         private readonly Frame frame;
         private readonly List<JournalEntry> backStack = new List<JournalEntry>();
+        private Uri pending;
 
         internal NavigationService(Frame frame)
         {
@@ -48,16 +50,18 @@ namespace System.Windows.Navigation
         {
             if (source == null) throw new ArgumentNullException("source");
             Source = source;
-            DispatcherLoop.Current.Enqueue(delegate { NavigateNow(source, NavigationMode.New, null); });
+            Uri request = Begin(source);
+            DispatcherLoop.Current.Enqueue(delegate { if (End(request)) NavigateNow(source, NavigationMode.New, null); });
             return true;
         }
 
         public void GoBack()
         {
             if (!CanGoBack) throw new InvalidOperationException("There is no entry in the back stack.");
+            Uri request = Begin(backStack[backStack.Count - 1].Source);
             DispatcherLoop.Current.Enqueue(delegate
             {
-                if (backStack.Count == 0) return;
+                if (!End(request) || backStack.Count == 0) return;
                 JournalEntry entry = backStack[backStack.Count - 1];
                 NavigateNow(entry.Source, NavigationMode.Back, entry);
             });
@@ -68,7 +72,28 @@ namespace System.Windows.Navigation
             throw new InvalidOperationException("There is no forward entry.");
         }
 
-        public void StopLoading() { }
+        public void StopLoading()
+        {
+            Uri stopped = pending;
+            pending = null;
+            if (stopped != null) frame.RaiseNavigationStopped(new NavigationEventArgs(null, stopped));
+        }
+
+        /// <summary>Queues a request on the loop; one still waiting there is stopped first.</summary>
+        private Uri Begin(Uri source)
+        {
+            StopLoading();
+            pending = new Uri(source.OriginalString, UriKind.RelativeOrAbsolute);
+            return pending;
+        }
+
+        /// <summary>Whether the request is still the one to run (not stopped since).</summary>
+        private bool End(Uri request)
+        {
+            if (!ReferenceEquals(pending, request)) return false;
+            pending = null;
+            return true;
+        }
 
         public JournalEntry RemoveBackEntry()
         {
@@ -142,6 +167,16 @@ namespace System.Windows.Navigation
             frame.RaiseNavigated(to);
             if (newPage != null) newPage.NavigatedTo(to);
             frame.PageShown(content);
+            string fragment = FragmentOf(mapped);
+            if (fragment != null) frame.RaiseFragmentNavigation(new FragmentNavigationEventArgs(fragment));
+        }
+
+        private static string FragmentOf(Uri uri)
+        {
+            string text = uri.OriginalString;
+            int q = text.IndexOf('?');
+            int hash = (q < 0 ? text : text.Substring(0, q)).IndexOf('#');
+            return hash < 0 ? null : (q < 0 ? text : text.Substring(0, q)).Substring(hash + 1);
         }
 
         private static string QueryOf(Uri uri)

@@ -19,8 +19,6 @@ namespace Microsoft.Phone.Controls.Primitives
 
         private bool updating;
 
-        public event SelectionChangedEventHandler SelectionChanged;
-
         public int SelectedIndex
         {
             get { return (int)GetValue(SelectedIndexProperty); }
@@ -77,6 +75,11 @@ namespace Microsoft.Phone.Controls.Primitives
         {
         }
 
+        // Raises the subclass's SelectionChanged: Pivot's and Panorama's events have different delegate types.
+        internal virtual void RaiseSelectionChanged(SelectionChangedEventArgs e)
+        {
+        }
+
         private void Select(int index)
         {
             int oldIndex = SelectedIndex;
@@ -88,13 +91,9 @@ namespace Microsoft.Phone.Controls.Primitives
             }
             OnSelecting(oldIndex, index);
             SetQuietly(index, newItem);
-            SelectionChangedEventHandler handler = SelectionChanged;
-            if (handler != null)
-            {
-                IList removed = oldItem != null ? new List<object> { oldItem } : new List<object>();
-                IList added = newItem != null ? new List<object> { newItem } : new List<object>();
-                handler(this, new SelectionChangedEventArgs(removed, added) { OriginalSource = this });
-            }
+            IList removed = oldItem != null ? new List<object> { oldItem } : new List<object>();
+            IList added = newItem != null ? new List<object> { newItem } : new List<object>();
+            RaiseSelectionChanged(new SelectionChangedEventArgs(removed, added) { OriginalSource = this });
             OnSelected(oldIndex, index);
         }
 

@@ -1,0 +1,5 @@
+// Stands in for the phone's System.Windows.Navigation.FragmentNavigationEventHandler (Silverlight).
+namespace System.Windows.Navigation
+{
+    public delegate void FragmentNavigationEventHandler(object sender, FragmentNavigationEventArgs e);
+}
