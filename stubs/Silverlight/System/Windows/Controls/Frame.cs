@@ -24,9 +24,6 @@ namespace System.Windows.Controls
 
         public UriMapperBase UriMapper { get; set; }
 
-        /// <summary>The frame's language (FrameworkElement has none in this stand-in yet).</summary>
-        public XmlLanguage Language { get; set; }
-
         public Uri Source
         {
             get { return navigationService.Source; }
