@@ -44,6 +44,21 @@ namespace Raldavan.Common.UI
             return transform;
         }
 
+        /// <summary>
+        /// The element's RenderTransform as a CompositeTransform; one is created and set when the
+        /// element has none or another kind.
+        /// </summary>
+        public static CompositeTransform GetOrCreateCompositeTransform(this FrameworkElement element)
+        {
+            var transform = element.RenderTransform as CompositeTransform;
+            if (transform == null)
+            {
+                transform = new CompositeTransform();
+                element.RenderTransform = transform;
+            }
+            return transform;
+        }
+
         public async static System.Threading.Tasks.Task WaitForLayoutUpdatedAsync(this FrameworkElement fe)
         {
         }

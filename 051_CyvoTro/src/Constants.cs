@@ -1,4 +1,3 @@
-using ObmeLio.Utils;
 
 
 namespace CyvoTro

@@ -177,7 +177,7 @@ namespace Logging
         {
             // The event's zone must be wholly inside the enabled set. ZONE_NONE is contained in
             // every set, so a message raised with ZONE_NONE always passes this check.
-            if (!LoggingHelper.IsSet(args.Zone) )
+            if (!LoggingHelper.IsSet((ZONE_TYPE)args.Zone) )
             {
                 return;
             }
@@ -221,7 +221,7 @@ namespace Logging
             {
                 // For a combined zone only the most severe label is printed, e.g. error plus trace
                 // prints "(ERROR) ".
-                l_CompleteText += "(" + GetZoneLabel (args.Zone) + ") ";
+                l_CompleteText += "(" + GetZoneLabel ((ZONE_TYPE)args.Zone) + ") ";
             }
 
             // Sender
@@ -254,7 +254,7 @@ namespace Logging
         /// <param name="sender">The .cs file that the message is coming from</param>
         /// <param name="message">The message to be sent</param>
         [Conditional("TRACE")]
-        public static void LogMessage(ZONE_TYPE zone, String sender, String message) => CNativeLoggingProxy.OutputLogMessage(zone, sender, message);
+        public static void LogMessage(ZONE_TYPE zone, String sender, String message) => CNativeLoggingProxy.OutputLogMessage((uint)zone, sender, message);
 
         /// <summary>
         /// Function to log a message in a zone

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using Microsoft.Phone.Scheduler;
-using SharedModel.Enums;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Microsoft.Phone.Shell;

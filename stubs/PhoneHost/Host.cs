@@ -143,6 +143,9 @@ namespace PhoneHost
                     queue.Enqueue(loaded);
                 }
             }
+            // The phone makes every app's isolated store with the Shared/ShellContent folder (for tile images).
+            using (System.IO.IsolatedStorage.IsolatedStorageFile store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+                store.CreateDirectory("Shared/ShellContent");
         }
 
         private static string FindUp(string folder)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
-using System.ServiceModel.Web;
 using Microsoft.Phone.Tasks;
 using Windows.Networking;
 using Windows.Networking.Sockets;

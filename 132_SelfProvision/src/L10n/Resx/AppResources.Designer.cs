@@ -1,0 +1,57 @@
+namespace SelfProvision.L10n.Resx {
+    /// <summary>
+    ///   A strongly-typed resource class, for looking up localized strings, etc.
+    /// </summary>
+    public class AppResources {
+
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal AppResources() {
+        }
+
+        /// <summary>
+        ///   Returns the cached ResourceManager instance used by this class.
+        /// </summary>
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("SelfProvision.L10n.Resx.AppResources", typeof(AppResources).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        /// <summary>
+        ///   Overrides the current thread's CurrentUICulture property for all
+        ///   resource lookups using this strongly typed resource class.
+        /// </summary>
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        public static string NwwpDalradexAppTitleText {
+            get {
+                return ResourceManager.GetString("NwwpDalradexAppTitleText", resourceCulture);
+            }
+        }
+
+        public static string NwwpDalradexCallToSubscribeButtonText {
+            get {
+                return ResourceManager.GetString("NwwpDalradexCallToSubscribeButtonText", resourceCulture);
+            }
+        }
+
+        public static string NwwpDalradexDialogText {
+            get {
+                return ResourceManager.GetString("NwwpDalradexDialogText", resourceCulture);
+            }
+        }
+    }
+}
