@@ -7,7 +7,6 @@ using System.Threading;
 using System.Net;
 using Nokia.Maps.OneWorld.Venue.Dto;
 using Nokia.Maps.OneWorld.Venue.Helpers;
-using Nokia.Maps.OneWorld.Venue.Controls;
 
 namespace Nokia.Maps.OneWorld.Venue.Service
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CyvoTro.Constants;
+using static CyvoTro.Constants;
 using CyvoTro;
 
 namespace DALVERO
@@ -73,7 +73,7 @@ namespace DALVERO
         /// </summary>
         public static TScheduleCategory GetScheduleCategory(List<String> daysToFire)
         {
-            TScheduleCategory category = TScheduleCategory.SCHDOWNCT_CUSTOM;
+            TScheduleCategory category = TScheduleCategory.OTHERS;
             int weekdayCheck = 0; ;
             int weekendCheck =0;
             int total = 0;
@@ -99,16 +99,16 @@ namespace DALVERO
             
                 if (total == 7)
                 {
-                category = TScheduleCategory.SCHDOWNCT_EVERYDAY;
+                category = TScheduleCategory.EVERYDAY;
                 }
                 else if (weekdayCheck == 5 && weekendCheck == 0)
                 {
 
-                    category = TScheduleCategory.SCHDOWNCT_WEEKDAY;
+                    category = TScheduleCategory.WEEKDAYS;
                 }
                 else if (weekendCheck == 2 && weekdayCheck == 0)
                 {
-                category = TScheduleCategory.SCHDOWNCT_WEEKEND;
+                category = TScheduleCategory.WEEKENDS;
                 }
             
 

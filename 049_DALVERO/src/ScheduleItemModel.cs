@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using CyvoTro.Constants;
+using static CyvoTro.Constants;
 
 namespace DALVERO
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using CyvoTro.Constants;
+using static CyvoTro.Constants;
 
 namespace DALVERO
 {

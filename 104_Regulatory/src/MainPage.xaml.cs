@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
+using System.Net;
 using System.Windows.Input;
 using Microsoft.Phone.Controls;
 using System.Windows.Resources;

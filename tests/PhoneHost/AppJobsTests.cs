@@ -112,7 +112,7 @@ namespace Tests.PhoneHost
         {
             Host known = new Host();
             string started = known.Start("Launcher", "/MainPage.xaml?DialString=*%23634");
-            Assert.Contains("[navigation] failed /Regulatory;component/ColorVariantPage.xaml", started);
+            Assert.Contains("page: Regulatory.ColorVariantPage /Regulatory;component/ColorVariantPage.xaml", started + known.Execute("show"));
 
             Host unknown = new Host();
             Assert.Contains("[app] Terminate", unknown.Start("Launcher", "/MainPage.xaml?DialString=999"));

@@ -17,7 +17,7 @@ namespace Tests.Resources
         public void FirmwareUpdateNotifierResources_ReadFromBothEmbeddedResx()
         {
             Assert.Equal("SIM card replaced", FirmwareUpdateNotifier.Resources.AppResources.NwwpNetworkNewSIMCardToastReplaceTextText);
-            Assert.Contains("{0}", Regulatory.Resources.AppResources.NwwpAdditionalInfoWeCareDialogText);
+            Assert.Contains("{0}", global::Regulatory.Resources.AppResources.NwwpAdditionalInfoWeCareDialogText);
         }
     }
 }

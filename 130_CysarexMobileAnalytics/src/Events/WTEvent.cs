@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Text;

@@ -1,7 +1,4 @@
 using Cysarex.Mobile.Analytics.Storeage;
-using Cysarex.Mobile.Analytics.Events.paramFactory;
-using Cysarex.Mobile.Analytics.Events.pageFactory;
-using Cysarex.Mobile.Analytics.Events.paramFactory.wp7_params;
 
 namespace Cysarex.Mobile.Analytics.Events
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO.IsolatedStorage;
 using System.Threading;
 using Cysarex.Mobile.Analytics.Events;
-using Cysarex.Mobile.Analytics.Events.paramFactory;
 using Cysarex.Mobile.Analytics.Utils;
 
 namespace  Cysarex.Mobile.Analytics.Storeage

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using PhoneHostRuntime;
 
 namespace NrsRuntime
@@ -72,6 +73,22 @@ namespace NrsRuntime
             if (values.TryGetValue(key + "\\" + valueName, out value) && value is string)
                 return (string)value;
             throw new KeyNotFoundException(key + "\\" + valueName);
+        }
+
+        /// <summary>The names of the keys directly below the given key that hold values.</summary>
+        public IList<string> GetSubKeyNames(string key)
+        {
+            List<string> names = new List<string>();
+            foreach (string path in values.Keys)
+            {
+                if (!path.StartsWith(key + "\\", StringComparison.OrdinalIgnoreCase))
+                    continue;
+                string rest = path.Substring(key.Length + 1);
+                int slash = rest.IndexOf('\\');
+                if (slash > 0 && !names.Contains(rest.Substring(0, slash), StringComparer.OrdinalIgnoreCase))
+                    names.Add(rest.Substring(0, slash));
+            }
+            return names;
         }
 
         /// <summary>The reset is the device's: it is recorded for the host to print.</summary>
