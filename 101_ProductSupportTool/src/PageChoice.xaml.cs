@@ -438,8 +438,7 @@ namespace Product_Support_Tool
             {
                 ptr = Marshal.AllocHGlobal(Marshal.SizeOf(pageQuery));
                 Marshal.StructureToPtr(pageQuery, ptr, false);
-                // The pointer is passed as int, which only holds a 32-bit address.
-                rilInterface.GetPageDetail((int)ptr, out result);
+                rilInterface.GetPageDetail(ptr, out result);
                 pageQuery = (Struct_SERVICE_PAGE_QUERY)Marshal.PtrToStructure(ptr, typeof(Struct_SERVICE_PAGE_QUERY));
             }
             catch (Exception)
@@ -466,7 +465,7 @@ namespace Product_Support_Tool
             {
                 ptr = Marshal.AllocHGlobal(Marshal.SizeOf(outGroupName));
                 Marshal.StructureToPtr(outGroupName, ptr, false);
-                rilInterface.GetGroupName((int)ptr, out result);
+                rilInterface.GetGroupName(ptr, out result);
                 outGroupName = (Struct_SERVICE_GROUP_NAME)Marshal.PtrToStructure(ptr, typeof(Struct_SERVICE_GROUP_NAME));
             }
             catch (Exception)
@@ -492,7 +491,7 @@ namespace Product_Support_Tool
             {
                 ptr = Marshal.AllocHGlobal(Marshal.SizeOf(groupItemQ));
                 Marshal.StructureToPtr(groupItemQ, ptr, false);
-                rilInterface.GetItemDetail((int)ptr, out result);
+                rilInterface.GetItemDetail(ptr, out result);
                 groupItemQ = (Struct_SERVICE_ITEM_QUERY)Marshal.PtrToStructure(ptr, typeof(Struct_SERVICE_ITEM_QUERY));
             }
             catch (Exception)
@@ -517,7 +516,7 @@ namespace Product_Support_Tool
             {
                 ptr = Marshal.AllocHGlobal(Marshal.SizeOf(groupItemU));
                 Marshal.StructureToPtr(groupItemU, ptr, false);
-                rilInterface.SetItemDetail((int)ptr, out result);
+                rilInterface.SetItemDetail(ptr, out result);
                 groupItemU = (Struct_SERVICE_ITEM_UPDATE)Marshal.PtrToStructure(ptr, typeof(Struct_SERVICE_ITEM_UPDATE));
             }
             catch (Exception)
@@ -538,7 +537,7 @@ namespace Product_Support_Tool
             {
                 ptr = Marshal.AllocHGlobal(Marshal.SizeOf(itemOptionQ));
                 Marshal.StructureToPtr(itemOptionQ, ptr, false);
-                rilInterface.GetItemOptions((int)ptr, out result);
+                rilInterface.GetItemOptions(ptr, out result);
                 itemOptionQ = (Struct_SERVICE_ITEM_OPTION_QUERY)Marshal.PtrToStructure(ptr, typeof(Struct_SERVICE_ITEM_OPTION_QUERY));
             }
             catch (Exception)

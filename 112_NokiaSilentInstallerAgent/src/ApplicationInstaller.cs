@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Nokia.InfraExt;
 using Nokia.SilentInstaller.Runtime;
 
-using Nokia.SilentInstaller.Runtime.Extensions;
 using Windows.Storage;
 using System.IO;
 using Windows.ApplicationModel;

@@ -185,24 +185,15 @@ namespace Nokia.SilentInstaller.Agent
     /// <summary>
     /// Carries the application an install event refers to; the reference is fixed at construction.
     /// </summary>
-    public class InstallEventArgs : System.EventArgs
+    public partial class InstallEventArgs : System.EventArgs
     {
-        #region Declarations
-        private readonly PreloadApplicationInfo _applicationInfo;
-        #endregion
-
-        #region Constructor
-        public InstallEventArgs(PreloadApplicationInfo info)
-        {
-            _applicationInfo = info;
-        }
-        #endregion
+        // The field and constructor are those of install_event_args.cs, the other half of this class.
 
         #region Properties
 
         public PreloadApplicationInfo ApplicationInfo
         {
-            get { return _applicationInfo; }
+            get { return PreloadApplicationInfo; }
         }
 
         #endregion

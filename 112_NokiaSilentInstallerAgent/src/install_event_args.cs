@@ -20,7 +20,7 @@ namespace Nokia.SilentInstaller.Agent
     /// <summary>
     /// Contains the arguments for the install event
     /// </summary>
-    public class InstallEventArgs : EventArgs
+    public partial class InstallEventArgs : EventArgs
     {
         /// <summary>
         /// Initializes a new instance of the InstallEventArgs class.

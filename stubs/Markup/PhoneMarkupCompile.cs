@@ -100,7 +100,8 @@ public class PhoneMarkupCompile : Task
         string stem = Path.GetFileNameWithoutExtension(xamlFile);
         return Directory.GetFiles(dir).Select(Path.GetFileName).Any(f =>
             string.Equals(f, stem + ".g.cs", StringComparison.OrdinalIgnoreCase) ||
-            string.Equals(f, stem + ".g.i.cs", StringComparison.OrdinalIgnoreCase));
+            string.Equals(f, stem + ".g.i.cs", StringComparison.OrdinalIgnoreCase) ||
+            string.Equals(f, stem + ".xaml.Generated.cs", StringComparison.OrdinalIgnoreCase));
     }
 
     string Generate(XElement root, string rel)

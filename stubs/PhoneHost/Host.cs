@@ -174,7 +174,7 @@ namespace PhoneHost
             {
                 string flow = page.FlowDirection == FlowDirection.RightToLeft ? " RightToLeft" : "";
                 Print("page: " + page.GetType().FullName + " " + (Frame.CurrentSource != null ? Frame.CurrentSource.OriginalString : "") + flow);
-                foreach (FrameworkElement element in Elements(page).Where(e => e != page && !string.IsNullOrEmpty(e.Name)))
+                foreach (FrameworkElement element in Elements(page).Where(e => e != page && (!string.IsNullOrEmpty(e.Name) || e is ButtonBase)))
                     Print("  " + element.Name + " (" + element.GetType().Name + ")" + Describe(element));
                 PhoneApplicationPage phonePage = page as PhoneApplicationPage;
                 if (phonePage != null && phonePage.ApplicationBar != null)
@@ -231,7 +231,9 @@ namespace PhoneHost
             if (words.Length < count) throw new CommandError("usage: " + words[0] + (count == 2 ? " NAME" : " NAME VALUE"));
             UIElement page = Page as UIElement;
             UIElement found = page == null ? null
-                : Elements(page).FirstOrDefault(e => e.Name == words[1]) ?? ((FrameworkElement)page).FindName(words[1]) as UIElement;
+                : Elements(page).FirstOrDefault(e => e.Name == words[1]) ?? ((FrameworkElement)page).FindName(words[1]) as UIElement
+                    // a button the code made without a name is tapped by what it shows
+                    ?? Elements(page).OfType<ButtonBase>().FirstOrDefault(b => string.IsNullOrEmpty(b.Name) && b.Content != null && b.Content.ToString() == words[1]);
             if (found == null) throw new CommandError("no element named " + words[1]);
             return found;
         }
@@ -268,8 +270,9 @@ namespace PhoneHost
             if (type == null) throw new CommandError("no class " + className + " in " + Part.GetName().Name);
             object agent = Activator.CreateInstance(type, true);
             MethodInfo run = type.GetMethod("OnInvoke", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-                ?? type.GetMethod("Run", BindingFlags.Public | BindingFlags.Instance);
-            if (run == null) throw new CommandError(className + " has no OnInvoke or Run");
+                ?? type.GetMethod("Run", BindingFlags.Public | BindingFlags.Instance)
+                ?? type.GetMethod("Boot", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
+            if (run == null) throw new CommandError(className + " has no OnInvoke, Run or Boot");
             object[] args = run.GetParameters().Select(p => ArgumentFor(p.ParameterType, className)).ToArray();
             Print("agent " + type.FullName + "." + run.Name);
             run.Invoke(agent, args);

@@ -75,6 +75,17 @@ namespace NrsRuntime
             throw new KeyNotFoundException(key + "\\" + valueName);
         }
 
+        /// <summary>Writes are kept for this run only; the registry file is not changed.</summary>
+        public void SetRegDwordValue(string key, string valueName, uint value)
+        {
+            values[key + "\\" + valueName] = value;
+        }
+
+        public void SetRegStringValue(string key, string valueName, string value)
+        {
+            values[key + "\\" + valueName] = value;
+        }
+
         /// <summary>The names of the keys directly below the given key that hold values.</summary>
         public IList<string> GetSubKeyNames(string key)
         {

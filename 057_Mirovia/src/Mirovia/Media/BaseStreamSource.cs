@@ -229,6 +229,16 @@ namespace Mirovia.Media
             return retVal;
         }
 
+        protected override void GetDiagnosticAsync(MediaStreamSourceDiagnosticKind diagnosticKind)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override void SwitchMediaStreamAsync(MediaStreamDescription mediaStreamDescription)
+        {
+            throw new NotSupportedException();
+        }
+
         protected void ShowError()
         {
             if (ShowErrorHandler != null)

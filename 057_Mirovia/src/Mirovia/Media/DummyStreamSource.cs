@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Windows.Media;
 using MediaParsers;
 
 namespace Mirovia.Media

@@ -6,12 +6,58 @@
 //   "Installed"=dword:00000002
 using System.Collections.Generic;
 using NrsRuntime;
+using PhoneHostRuntime;
 
 namespace Nokia.SilentInstaller.Runtime
 {
     public sealed class CSilentInstallerRuntime
     {
+        private static CSilentInstallerRuntime instance;
         private readonly CNrsRuntime registry = new CNrsRuntime();
+
+        /// <summary>The one runtime of the process, so values written by one caller are read by the others.</summary>
+        public static CSilentInstallerRuntime GetInstance()
+        {
+            return instance ?? (instance = new CSilentInstallerRuntime());
+        }
+
+        /// <summary>The string value; empty when the key or value is not there.</summary>
+        public string GetRegSZValue(string key, string valueName)
+        {
+            return GetString(key, valueName) ?? "";
+        }
+
+        /// <summary>The string value; null when the key or value is not there.</summary>
+        public string GetRegSZValueL(string key, string valueName)
+        {
+            return GetString(key, valueName);
+        }
+
+        public bool SetRegDWORDValue(string key, string valueName, uint value)
+        {
+            registry.SetRegDwordValue(key, valueName, value);
+            return true;
+        }
+
+        public void SetRegSZValue(string key, string valueName, string value)
+        {
+            registry.SetRegStringValue(key, valueName, value ?? "");
+        }
+
+        /// <summary>Keys exist here once a value is written below them, so there is nothing to make.</summary>
+        public void CreateKey(string key)
+        {
+        }
+
+        public void InstallBeginToast()
+        {
+            HostRecords.Add("toast", "Installing apps");
+        }
+
+        public void InstallEndToast()
+        {
+            HostRecords.Add("toast", "Apps installed");
+        }
 
         /// <summary>The DWORD value; 0 when the key or value is not there.</summary>
         public uint GetRegDWORDValue(string key, string valueName)

@@ -1,0 +1,158 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using System.Windows;
+using Nokia.FUE.Controls;
+using PhoneHost;
+using Xunit;
+
+namespace Tests.NokiaFUE
+{
+    [Collection("PhoneHost")]
+    public class FUETests
+    {
+        private const string Variant = "[Software\\OEM\\Nokia\\MultiVariant]\n";
+
+        private static void WithRegistry(string content, Action run)
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, content);
+                Environment.SetEnvironmentVariable("PHONE_REGISTRY", file);
+                run();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_REGISTRY", null);
+                File.Delete(file);
+            }
+        }
+
+        private static string TapBox(Host host, string box, int button)
+        {
+            MessageBoxControl control = (MessageBoxControl)((FrameworkElement)host.Page).FindName(box);
+            (button == 1 ? control.Button1 : control.Button2).RaiseTap();
+            return host.Execute("show");
+        }
+
+        [Fact]
+        public void Setup_WithNothingPending_AppliesTheVariantAndCloses()
+        {
+            WithRegistry("", () =>
+            {
+                Host host = new Host();
+                host.Start("FUELib", "/Pages/SetupPage.xaml");
+                string page = host.Execute("show");
+                Assert.Contains("PageTitle (TextBlock) text=\"Update settings dialog title\"", page);
+                Assert.Contains("NextButton (Button) content=\"Ok button\"", page);
+                Assert.Contains("ResetLink (TextBlock) text=\"\" collapsed", page);
+                Assert.Contains("[device] InitiateVariant", host.Execute("tap NextButton"));
+                Assert.Contains("app: terminated", host.Execute("show"));
+            });
+        }
+
+        [Fact]
+        public void Setup_WithAppsPending_AsksTheInstallerAndSkipAppliesTheVariant()
+        {
+            WithRegistry(Variant + "\"PendingApps\"=dword:00000002\n", () =>
+            {
+                Host host = new Host();
+                Assert.Contains("[rpc] SilentInstaller.RequestBeginInstall", host.Start("FUELib", "/Pages/SetupPage.xaml"));
+                string page = host.Execute("show");
+                Assert.Contains("ContentTextOne (TextBlock) text=\"Operator wants to install dialog\"", page);
+                Assert.Contains("NextButton (Button) content=\"Continue button\"", page);
+                Assert.Contains("[device] InitiateVariant", host.Execute("tap ResetLink"));
+            });
+        }
+
+        [Fact]
+        public void Setup_WithTilesPending_ResetsOnlyAfterBothConfirmations()
+        {
+            WithRegistry(Variant + "\"PendingTiles\"=dword:00000001\n", () =>
+            {
+                Host host = new Host();
+                host.Start("FUELib", "/Pages/SetupPage.xaml");
+                string page = host.Execute("show");
+                Assert.Contains("PageTitle (TextBlock) text=\"Apps to install dialog title\"", page);
+                Assert.DoesNotContain("ResetLink (TextBlock) text=\"\" collapsed", page);
+
+                string shown = host.Execute("tap NextButton");
+                Assert.DoesNotContain("InitiateVariant", shown);
+                Assert.Contains("RestartMessageBox (MessageBoxControl)\n", host.Execute("show").Replace("\r", ""));
+
+                // Cancelling at the second box brings the page back, nothing is reset.
+                TapBox(host, "RestartMessageBox", 1);
+                string cancelled = TapBox(host, "RestartMessageBox2", 2);
+                Assert.DoesNotContain("InitiateReset", cancelled);
+                Assert.Contains("RestartMessageBox2 (MessageBoxControl) collapsed", cancelled);
+                Assert.Equal(1.0, ((FrameworkElement)((FrameworkElement)host.Page).FindName("TitlePanel")).Opacity);
+
+                host.Execute("tap NextButton");
+                TapBox(host, "RestartMessageBox", 1);
+                Assert.Contains("[device] InitiateReset", TapBox(host, "RestartMessageBox2", 1));
+                string after = host.Execute("show");
+                Assert.Contains("TitlePanel (StackPanel) collapsed", after);
+                Assert.DoesNotContain("app: terminated", after);
+            });
+        }
+
+        [Fact]
+        public void Note_NoSimAndReboot_EachCloseTheApp()
+        {
+            WithRegistry("", () =>
+            {
+                Host host = new Host();
+                Assert.Contains("[registry] Software\\OEM\\Nokia\\MultiVariant\\SimNoteShown=1", host.Start("FUELib", "/Pages/NotePage.xaml?NoSim"));
+                Assert.Contains("PageTitle (TextBlock) text=\"No sim card dialog title\"", host.Execute("show"));
+                string ok = host.Execute("tap OkButton");
+                Assert.DoesNotContain("InitiateReboot", ok);
+                Assert.Contains("[app] Terminate", ok);
+
+                host = new Host();
+                host.Start("FUELib", "/Pages/NotePage.xaml?Reboot");
+                Assert.Contains("OkButton (Button) content=\"Restart now button\"", host.Execute("show"));
+                Assert.Contains("[device] InitiateReboot", host.Execute("tap OkButton"));
+            });
+        }
+
+        [Fact]
+        public void Regulatory_RebootLink_OpensTheRebootNote()
+        {
+            Host host = new Host();
+            host.Start("Regulatory", "/MainPage.xaml?encodedLaunchUri=nokiacommonui://reboot/?v=1.0");
+            Assert.Contains("page: Nokia.FUE.Pages.NotePage /FUELib;component/Pages/NotePage.xaml?Reboot", host.Execute("show"));
+            Assert.Contains("[device] InitiateReboot", host.Execute("tap OkButton"));
+        }
+
+        [Fact]
+        public void Terms_DetailOpensTheTermsAndCloseGoesBack()
+        {
+            Host host = new Host();
+            host.Start("FUELib", "/Pages/NotePage.xaml");
+            host.Execute("go /Pages/ToUPPPage.xaml");
+            host.Execute("tap CloseButton");
+            Assert.Equal("Nokia.FUE.Pages.NotePage", host.Page.GetType().FullName);
+            Assert.Contains("[browser] Navigate http://www.vendor.example/mmo-serviceterms",
+                host.Execute("go /FUELib;component/Pages/TouPPDetailPage.xaml?ToU"));
+        }
+
+        [Fact]
+        public void Pages_FlowRightToLeft_OnlyForTheNamedCultures()
+        {
+            CultureInfo uiCulture = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("he-IL");
+                Assert.Equal(FlowDirection.RightToLeft, new Nokia.FUE.Pages.BasePage().FlowDirection);
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("ar");
+                Assert.Equal(FlowDirection.LeftToRight, new Nokia.FUE.Pages.BasePage().FlowDirection);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
+            }
+        }
+    }
+}
