@@ -107,7 +107,9 @@ namespace System.Windows
             Stream stream = XamlResources.Open(assembly, resourcePath);
             if (stream == null)
             {
-                string file = Path.Combine(Path.GetDirectoryName(assembly.Location) ?? ".", resourcePath);
+                // The app package's content files: beside the assembly, else in the program's folder.
+                string file = Path.Combine(string.IsNullOrEmpty(assembly.Location) ? AppContext.BaseDirectory : Path.GetDirectoryName(assembly.Location), resourcePath);
+                if (!File.Exists(file)) file = Path.Combine(AppContext.BaseDirectory, resourcePath);
                 if (!File.Exists(file)) return null;
                 stream = File.OpenRead(file);
             }
