@@ -5,6 +5,7 @@
 //   "SprintEnabled"=dword:00000001
 //   [SYSTEM\Platform\DeviceTargetingInfo]
 //   "PhoneMobileOperatorName"="SPT-US"
+// A key may also be written with its root, [HKEY_LOCAL_MACHINE\Software\...], as regedit exports it.
 // Key and value names are matched without regard to case, as the registry does.
 using System;
 using System.Collections.Generic;
@@ -33,6 +34,7 @@ namespace NrsRuntime
                 if (line.StartsWith("[") && line.EndsWith("]"))
                 {
                     key = line.Substring(1, line.Length - 2).Trim();
+                    if (key.StartsWith("HKEY_LOCAL_MACHINE\\", StringComparison.OrdinalIgnoreCase)) key = key.Substring(19);
                     continue;
                 }
                 int eq = line.IndexOf("\"=", StringComparison.Ordinal);

@@ -1,5 +1,5 @@
 // Stands in for the phone's System.Windows.ResourceDictionary (Silverlight): keyed resources; a key not found here
-// is looked up in the merged dictionaries, the last merged first.
+// is looked up in the merged dictionaries, the last merged first, then in the phone's theme resources.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,10 +51,16 @@ namespace System.Windows
 
         public bool TryGetValue(object key, out object value)
         {
+            return TryGetOwnValue(key, out value) || (this != ThemeResources.Dark && ThemeResources.Dark.TryGetOwnValue(key, out value));
+        }
+
+        /// <summary>The dictionary's own and merged entries, without the theme.</summary>
+        internal bool TryGetOwnValue(object key, out object value)
+        {
             if (key != null && entries.TryGetValue(key, out value)) return true;
             for (int i = mergedDictionaries.Count - 1; i >= 0; i--)
             {
-                if (mergedDictionaries[i].TryGetValue(key, out value)) return true;
+                if (mergedDictionaries[i].TryGetOwnValue(key, out value)) return true;
             }
             value = null;
             return false;

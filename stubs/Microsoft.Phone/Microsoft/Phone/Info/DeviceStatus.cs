@@ -1,5 +1,6 @@
 // Stands in for the phone's Microsoft.Phone.Info.DeviceStatus (Microsoft.Phone.dll): fixed plain device
-// facts; memory figures are this process's own.
+// facts, but the device name (on the phone, its model code such as RM-940_eu_euro1_200) and the firmware
+// version come from PHONE_DEVICE_NAME and PHONE_FIRMWARE when set; memory figures are this process's own.
 using System;
 using System.Diagnostics;
 
@@ -13,7 +14,7 @@ namespace Microsoft.Phone.Info
 
         public static string DeviceName
         {
-            get { return "HostPhone"; }
+            get { return Environment.GetEnvironmentVariable("PHONE_DEVICE_NAME") ?? "HostPhone"; }
         }
 
         public static string DeviceManufacturer
@@ -23,7 +24,7 @@ namespace Microsoft.Phone.Info
 
         public static string DeviceFirmwareVersion
         {
-            get { return "1.0.0.0"; }
+            get { return Environment.GetEnvironmentVariable("PHONE_FIRMWARE") ?? "1.0.0.0"; }
         }
 
         public static string DeviceHardwareVersion

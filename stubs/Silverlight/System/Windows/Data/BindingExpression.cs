@@ -232,7 +232,7 @@ namespace System.Windows.Data
         {
             for (Type t = type; t != null; t = t.BaseType)
             {
-                PropertyInfo p = t.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                PropertyInfo p = t.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly);
                 if (p != null && p.GetIndexParameters().Length == 0) return p;
             }
             return null;

@@ -359,7 +359,7 @@ namespace System.Windows.Markup
                 object value;
                 FrameworkElement fe = stack[i] as FrameworkElement;
                 ResourceDictionary dictionary = fe != null ? fe.Resources : stack[i] as ResourceDictionary;
-                if (dictionary != null && dictionary.TryGetValue(key, out value)) return value;
+                if (dictionary != null && dictionary.TryGetOwnValue(key, out value)) return value;
             }
             Application app = Application.Current;
             if (app != null && app.Resources != null)

@@ -1,7 +1,9 @@
 // Stands in for the phone's System.Windows.Media.Imaging.Extensions (Microsoft.Phone.dll): SaveJpeg writes a
-// WriteableBitmap's pixels as a real JPEG file, resampled to the size asked for.
+// WriteableBitmap's pixels as a real JPEG file, resampled to the size asked for; the text rendered into the bitmap
+// is recorded with the file's name for the host to print (isostore:/... for a file of the isolated store).
 using System;
 using System.IO;
+using System.IO.IsolatedStorage;
 using StbImageWriteSharp;
 
 namespace System.Windows.Media.Imaging
@@ -36,6 +38,13 @@ namespace System.Windows.Media.Imaging
                 }
             }
             new ImageWriter().WriteJpg(rgb, targetWidth, targetHeight, ColorComponents.RedGreenBlue, targetStream, Math.Max(1, quality));
+            FileStream file = targetStream as FileStream;
+            if (bitmap.RenderedText != null && file != null)
+            {
+                string store = IsolatedStorageFile.Root + Path.DirectorySeparatorChar;
+                string name = file.Name.StartsWith(store) ? "isostore:/" + file.Name.Substring(store.Length).Replace('\\', '/') : file.Name;
+                PhoneHostRuntime.HostRecords.Add("image", name + " shows \"" + bitmap.RenderedText + "\"");
+            }
         }
 
         private static byte Unpremultiply(int channel, int alpha)

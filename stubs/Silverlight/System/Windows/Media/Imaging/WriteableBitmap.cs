@@ -1,5 +1,6 @@
 // Stands in for the phone's System.Windows.Media.Imaging.WriteableBitmap (Silverlight): a bitmap of premultiplied
-// ARGB ints in Pixels. Rendering an element draws nothing here: only the size is taken.
+// ARGB ints in Pixels. Rendering an element draws nothing here: only the size is taken, and the text that the
+// element's tree shows, which goes with the bitmap when it is saved (RenderedText).
 using System;
 using System.Windows.Media;
 
@@ -32,7 +33,11 @@ namespace System.Windows.Media.Imaging
             PixelWidth = fe != null ? (int)Math.Max(0, fe.ActualWidth) : 0;
             PixelHeight = fe != null ? (int)Math.Max(0, fe.ActualHeight) : 0;
             pixels = new int[PixelWidth * PixelHeight];
+            Render(element, transform);
         }
+
+        /// <summary>The texts of the elements rendered into the bitmap, joined by " | "; null when none.</summary>
+        internal string RenderedText { get; private set; }
 
         public int[] Pixels { get { return pixels; } }
 
@@ -53,6 +58,19 @@ namespace System.Windows.Media.Imaging
 
         public void Invalidate() { }
 
-        public void Render(UIElement element, Transform transform) { }
+        public void Render(UIElement element, Transform transform)
+        {
+            string text = string.Join(" | ", Texts(element));
+            if (text.Length > 0) RenderedText = RenderedText == null ? text : RenderedText + " | " + text;
+        }
+
+        private static System.Collections.Generic.IEnumerable<string> Texts(UIElement element)
+        {
+            if (element == null || element.Visibility == Visibility.Collapsed) yield break;
+            System.Windows.Controls.TextBlock block = element as System.Windows.Controls.TextBlock;
+            if (block != null && !string.IsNullOrEmpty(block.Text)) yield return block.Text;
+            foreach (UIElement child in element.TreeChildren)
+                foreach (string text in Texts(child)) yield return text;
+        }
     }
 }
