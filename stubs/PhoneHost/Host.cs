@@ -1,8 +1,9 @@
 // Stands in for the phone's shell and touch screen: loads a part, creates its App (raising Launching) or
 // a plain frame, navigates to the start page and runs the user's commands on it, printing what the phone
 // would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords and
-// WindowsRecords get it.
-// Commands: show, tap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, back, go URI, agent CLASS, quit.
+// WindowsRecords get it. Closing the app (back from the first page, or Terminate) ends the run.
+// Commands: show, tap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the open message
+// box), back, go URI, pin URI (a secondary tile, as the user pins it), agent CLASS, quit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,6 +16,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
+using System.Windows.Documents;
+using System.Windows.Markup;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
@@ -33,6 +36,7 @@ namespace PhoneHost
             WindowsRecords.Recorded += Record;
             MessageBox.Showing += (text, caption, button) =>
                 Record("messagebox", (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + button + "]");
+            MessageBox.Answer = (text, caption, button) => current != null ? current.AnswerBox(text, caption, button) : MessageBoxResult.OK;
         }
 
         private static void Record(string kind, string text)
@@ -45,7 +49,15 @@ namespace PhoneHost
         public Application App { get; private set; }
         public PhoneApplicationFrame Frame { get; private set; }
         public object Page { get { return Frame != null ? Frame.Content : null; } }
-        public bool Quit { get; private set; }
+        public bool Quit { get { return quit || (App != null && (App.IsTerminated || closed)); } }
+
+        /// <summary>Where the user's answer to a plain message box is read from, and where what was printed
+        /// goes meanwhile; without Input a plain message box answers OK.</summary>
+        public TextReader Input { get; set; }
+        public TextWriter Output { get; set; }
+
+        private bool quit, closed;
+        private string openBox;
 
         /// <summary>Loads the part, starts its app and navigates to the start page (default /MainPage.xaml).</summary>
         public string Start(string part, string startUri = null)
@@ -59,6 +71,7 @@ namespace PhoneHost
                 Type appType = Part.GetTypes().Where(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract)
                     .OrderBy(t => t.Name == "App" ? 0 : 1).FirstOrDefault();
                 App = appType != null ? (Application)Activator.CreateInstance(appType) : new Application();
+                App.Exit += delegate { closed = true; };
                 foreach (PhoneApplicationService service in App.ApplicationLifetimeObjects.OfType<PhoneApplicationService>()) service.Launch();
                 App.RaiseStartup();
 
@@ -71,7 +84,7 @@ namespace PhoneHost
                     Frame = new PhoneApplicationFrame();
                     App.RootVisual = Frame;
                 }
-                if (Frame.Content == null && Frame.Source == null)
+                if (Frame.Content == null && Frame.Source == null && (startUri != null || XamlResources.ClassOf(Part, "MainPage.xaml") != null))
                     Frame.Navigate(new Uri(startUri ?? "/MainPage.xaml", UriKind.Relative));
             });
             return Take();
@@ -89,14 +102,16 @@ namespace PhoneHost
                 switch (command)
                 {
                     case "show": Show(); break;
-                    case "tap": Named(words, 2).RaiseTap(); break;
+                    case "tap": Tap(arg); break;
                     case "text": SetProperty(Named(words, 3), words[2], "Text", "Password"); break;
                     case "select": SetProperty(Named(words, 3), int.Parse(words[2]), "SelectedIndex"); break;
                     case "appbar": AppBar(arg); break;
+                    case "answer": Answer(arg); break;
                     case "back": Frame.PressBack(); break;
                     case "go": Frame.Navigate(new Uri(arg, UriKind.RelativeOrAbsolute)); break;
+                    case "pin": ShellTile.Create(new Uri(arg, UriKind.Relative), new StandardTileData()); break;
                     case "agent": Agent(arg); break;
-                    case "quit": Quit = true; break;
+                    case "quit": quit = true; break;
                     default: Print("unknown command: " + command); break;
                 }
             });
@@ -174,8 +189,7 @@ namespace PhoneHost
             {
                 string flow = page.FlowDirection == FlowDirection.RightToLeft ? " RightToLeft" : "";
                 Print("page: " + page.GetType().FullName + " " + (Frame.CurrentSource != null ? Frame.CurrentSource.OriginalString : "") + flow);
-                foreach (FrameworkElement element in Elements(page).Where(e => e != page && (!string.IsNullOrEmpty(e.Name) || e is ButtonBase)))
-                    Print("  " + element.Name + " (" + element.GetType().Name + ")" + Describe(element));
+                ShowTree(page, "  ", page.Visibility != Visibility.Collapsed);
                 PhoneApplicationPage phonePage = page as PhoneApplicationPage;
                 if (phonePage != null && phonePage.ApplicationBar != null)
                 {
@@ -186,9 +200,13 @@ namespace PhoneHost
             foreach (Popup popup in Popup.OpenPopups)
             {
                 Print("popup: " + (popup.Child != null ? popup.Child.GetType().FullName : "(empty)"));
-                if (popup.Child == null) continue;
-                foreach (FrameworkElement element in Elements(popup.Child).Where(e => !string.IsNullOrEmpty(e.Name)))
-                    Print("  " + element.Name + " (" + element.GetType().Name + ")" + Describe(element));
+                if (popup.Child != null) ShowTree(popup.Child, "  ", true);
+            }
+            if (openBox != null) Print("messagebox: " + openBox);
+            foreach (CustomMessageBox box in CustomMessageBox.OpenBoxes)
+            {
+                Print("messagebox: " + (box.Caption ?? box.Title) + ": " + box.Message + " [" + string.Join(", ", new[] { box.LeftButtonContent, box.RightButtonContent }.Where(b => b != null)) + "]");
+                if (box.Content is UIElement) ShowTree(box, "  ", true);
             }
             if (App != null && App.IsTerminated) Print("app: terminated");
         }
@@ -217,8 +235,56 @@ namespace PhoneHost
             return sb.ToString();
         }
 
+        /// <summary>Prints the root's descendants: named elements and buttons, and the text that the page shows
+        /// (unnamed text, rich text, list rows on a line each), each indented under the element it is in.</summary>
+        private void ShowTree(UIElement root, string indent, bool shown, bool inRow = false)
+        {
+            ItemsControl list = root as ItemsControl;
+            foreach (UIElement child in root.TreeChildren)
+            {
+                FrameworkElement element = child as FrameworkElement;
+                bool visible = shown && child.Visibility != Visibility.Collapsed;
+                bool row = list != null && list.Containers.Contains(child);
+                string line = element == null ? null
+                    : !string.IsNullOrEmpty(element.Name) || element is ButtonBase ? element.Name + " (" + element.GetType().Name + ")" + Describe(element)
+                    : !visible || (inRow && !row) ? null
+                    : Quote(row ? string.Join(" | ", Texts(element)) : ShownText(element) ?? "");
+                if (line != null) Print(indent + line);
+                string inner = line != null ? indent + "  " : indent;
+                RichTextBox rich = child as RichTextBox;
+                if (rich != null && visible)
+                    foreach (Block block in rich.Blocks) Print(inner + Quote(block.PlainText));
+                ShowTree(child, inner, visible, inRow || row);
+            }
+        }
+
+        /// <summary>The text an element shows itself: a text block's text, or an item shown as text.</summary>
+        private static string ShownText(FrameworkElement element)
+        {
+            PropertyInfo text = element.GetType().GetProperty("Text", typeof(string));
+            string value = text != null ? (string)text.GetValue(element) : null;
+            ContentPresenter presenter = element as ContentPresenter;
+            ContentControl control = element as ContentControl;
+            if (presenter != null && presenter.ContentTemplate == null && !(presenter.Content is UIElement)) value = Convert.ToString(presenter.Content);
+            if (control != null && control.ContentTemplate == null && !(control.Content is UIElement)) value = Convert.ToString(control.Content);
+            return string.IsNullOrEmpty(value) ? null : value;
+        }
+
+        /// <summary>The texts that the element and the visible elements below it show.</summary>
+        private static IEnumerable<string> Texts(FrameworkElement element)
+        {
+            return Elements(element).Select(ShownText).Where(t => t != null);
+        }
+
+        private static string Quote(string text)
+        {
+            return text.Length == 0 ? null : "\"" + text.Trim().Replace("\r", "").Replace("\n", "\\n") + "\"";
+        }
+
+        /// <summary>The elements below the root that are not collapsed (nor inside a collapsed one).</summary>
         private static IEnumerable<FrameworkElement> Elements(UIElement root)
         {
+            if (root.Visibility == Visibility.Collapsed) yield break;
             FrameworkElement fe = root as FrameworkElement;
             if (fe != null) yield return fe;
             foreach (UIElement child in root.TreeChildren)
@@ -226,16 +292,97 @@ namespace PhoneHost
                     yield return e;
         }
 
+        /// <summary>What the user sees on top first: the open message boxes, then the open popups, then the page.</summary>
+        private IEnumerable<UIElement> Screens()
+        {
+            return CustomMessageBox.OpenBoxes.Reverse().Cast<UIElement>().Concat(Popup.OpenPopups.Reverse().Select(p => p.Child))
+                .Concat(new[] { Page as UIElement }).Where(e => e != null);
+        }
+
         private UIElement Named(string[] words, int count)
         {
             if (words.Length < count) throw new CommandError("usage: " + words[0] + (count == 2 ? " NAME" : " NAME VALUE"));
-            UIElement page = Page as UIElement;
-            UIElement found = page == null ? null
-                : Elements(page).FirstOrDefault(e => e.Name == words[1]) ?? ((FrameworkElement)page).FindName(words[1]) as UIElement
+            return Named(words[1]);
+        }
+
+        private UIElement Named(string name)
+        {
+            foreach (UIElement screen in Screens())
+            {
+                UIElement found = Elements(screen).FirstOrDefault(e => e.Name == name)
                     // a button the code made without a name is tapped by what it shows
-                    ?? Elements(page).OfType<ButtonBase>().FirstOrDefault(b => string.IsNullOrEmpty(b.Name) && b.Content != null && b.Content.ToString() == words[1]);
-            if (found == null) throw new CommandError("no element named " + words[1]);
-            return found;
+                    ?? Elements(screen).OfType<ButtonBase>().FirstOrDefault(b => string.IsNullOrEmpty(b.Name) && b.Content != null && b.Content.ToString() == name);
+                if (found != null) return found;
+            }
+            FrameworkElement page = Page as FrameworkElement;
+            UIElement named = page != null ? page.FindName(name) as UIElement : null;
+            for (UIElement e = named; e != null; e = e.TreeParent)
+                if (e.Visibility == Visibility.Collapsed) named = null;
+            if (named == null) throw new CommandError("no element named " + name);
+            return named;
+        }
+
+        /// <summary>Taps the element of that name (or a button or link by its text).</summary>
+        private void Tap(string name)
+        {
+            if (string.IsNullOrEmpty(name)) throw new CommandError("usage: tap NAME");
+            Hyperlink link = Screens().SelectMany(s => Elements(s)).OfType<RichTextBox>().SelectMany(r => r.Blocks.OfType<Paragraph>())
+                .SelectMany(p => Links(p.Inlines)).FirstOrDefault(l => l.PlainText == name);
+            if (link != null) link.RaiseClick();
+            else Named(name).RaiseTap();
+        }
+
+        private static IEnumerable<Hyperlink> Links(IEnumerable<Inline> inlines)
+        {
+            foreach (Span span in inlines.OfType<Span>())
+            {
+                if (span is Hyperlink) yield return (Hyperlink)span;
+                foreach (Hyperlink inner in Links(span.Inlines)) yield return inner;
+            }
+        }
+
+        /// <summary>Answers the open message box by one of its buttons: the toolkit's box by its button's text.</summary>
+        private void Answer(string button)
+        {
+            CustomMessageBox box = CustomMessageBox.OpenBoxes.LastOrDefault();
+            if (box == null) throw new CommandError("no message box is open");
+            CustomMessageBoxResult result = string.Equals(button, Convert.ToString(box.LeftButtonContent), StringComparison.OrdinalIgnoreCase) ? CustomMessageBoxResult.LeftButton
+                : string.Equals(button, Convert.ToString(box.RightButtonContent), StringComparison.OrdinalIgnoreCase) ? CustomMessageBoxResult.RightButton
+                : throw new CommandError("the message box has no button " + button);
+            box.Dismiss(result);
+        }
+
+        /// <summary>A plain message box holds the app until the user answers it: meanwhile the host reads the user's
+        /// commands (show, answer BUTTON, quit).</summary>
+        private MessageBoxResult AnswerBox(string text, string caption, MessageBoxButton button)
+        {
+            if (Input == null) return MessageBoxResult.OK;
+            string[] buttons = button == MessageBoxButton.OKCancel ? new[] { "OK", "Cancel" } : new[] { "OK" };
+            openBox = (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + string.Join(", ", buttons) + "]";
+            try
+            {
+                while (true)
+                {
+                    if (Output != null) Output.Write(Take());
+                    string line = Input.ReadLine();
+                    if (line == null) return MessageBoxResult.None;
+                    string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                    string command = words.Length > 0 ? words[0].ToLowerInvariant() : "";
+                    string answer = words.Length > 1 ? buttons.FirstOrDefault(b => string.Equals(b, words[1].Trim(), StringComparison.OrdinalIgnoreCase)) : null;
+                    if (command == "show") Show();
+                    else if (command == "answer" && answer != null) return (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), answer);
+                    else if (command == "quit")
+                    {
+                        quit = true;
+                        return MessageBoxResult.None;
+                    }
+                    else if (command != "") Print("error: a message box is open: answer " + string.Join(" or ", buttons));
+                }
+            }
+            finally
+            {
+                openBox = null;
+            }
         }
 
         private static void SetProperty(UIElement element, object value, params string[] names)

@@ -1,6 +1,8 @@
 // Stands in for the phone's shell: `PhoneHost <part folder | assembly path | assembly name> [start-uri]`
 // starts the part's app, then reads one command a line from standard input (see Host).
 using System;
+using System.Collections;
+using System.IO;
 
 namespace PhoneHost
 {
@@ -13,8 +15,23 @@ namespace PhoneHost
                 Console.Error.WriteLine("usage: PhoneHost <part folder | assembly path> [start-uri]");
                 return 2;
             }
-            Host host = new Host();
-            Console.Write(host.Start(args[0], args.Length > 1 ? args[1] : null));
+            // The app is the part: its data folder (and isolated store) is its own, unless PHONE_APP_NAME names another.
+            string part = Host.LoadPart(args[0]).GetName().Name;
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PHONE_APP_NAME")))
+                Environment.SetEnvironmentVariable("PHONE_APP_NAME", part);
+            // The phone's absolute paths (C:\Data\...) land in the app's data folder: the host runs there. The files
+            // that the settings name (and ./phone.reg) are the same files from there.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PHONE_REGISTRY")) && File.Exists("phone.reg"))
+                Environment.SetEnvironmentVariable("PHONE_REGISTRY", "phone.reg");
+            foreach (DictionaryEntry setting in Environment.GetEnvironmentVariables())
+            {
+                string name = (string)setting.Key, value = (string)setting.Value;
+                if (name.StartsWith("PHONE_") && value.Length > 0 && (File.Exists(value) || Directory.Exists(value) || name == "PHONE_APPDATA"))
+                    Environment.SetEnvironmentVariable(name, Path.GetFullPath(value));
+            }
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(Windows.Storage.ApplicationData.Current.LocalFolder.Path));
+            Host host = new Host { Input = Console.In, Output = Console.Out };
+            Console.Write(host.Start(part, args.Length > 1 ? args[1] : null));
             string line;
             while (!host.Quit && (line = Console.ReadLine()) != null)
             {

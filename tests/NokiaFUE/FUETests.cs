@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.Threading;
 using System.Windows;
-using Nokia.FUE.Controls;
 using PhoneHost;
 using Xunit;
 
@@ -30,13 +29,6 @@ namespace Tests.NokiaFUE
             }
         }
 
-        private static string TapBox(Host host, string box, int button)
-        {
-            MessageBoxControl control = (MessageBoxControl)((FrameworkElement)host.Page).FindName(box);
-            (button == 1 ? control.Button1 : control.Button2).RaiseTap();
-            return host.Execute("show");
-        }
-
         [Fact]
         public void Setup_WithNothingPending_AppliesTheVariantAndCloses()
         {
@@ -47,14 +39,14 @@ namespace Tests.NokiaFUE
                 string page = host.Execute("show");
                 Assert.Contains("PageTitle (TextBlock) text=\"Update settings dialog title\"", page);
                 Assert.Contains("NextButton (Button) content=\"Ok button\"", page);
-                Assert.Contains("ResetLink (TextBlock) text=\"\" collapsed", page);
+                Assert.Contains("ResetLink (TextBlock) text=\"Skip reset link\" collapsed", page);
                 Assert.Contains("[device] InitiateVariant", host.Execute("tap NextButton"));
                 Assert.Contains("app: terminated", host.Execute("show"));
             });
         }
 
         [Fact]
-        public void Setup_WithAppsPending_AsksTheInstallerAndSkipAppliesTheVariant()
+        public void Setup_WithAppsPending_AsksTheInstallerAndContinueAppliesTheVariant()
         {
             WithRegistry(Variant + "\"PendingApps\"=dword:00000002\n", () =>
             {
@@ -63,7 +55,7 @@ namespace Tests.NokiaFUE
                 string page = host.Execute("show");
                 Assert.Contains("ContentTextOne (TextBlock) text=\"Operator wants to install dialog\"", page);
                 Assert.Contains("NextButton (Button) content=\"Continue button\"", page);
-                Assert.Contains("[device] InitiateVariant", host.Execute("tap ResetLink"));
+                Assert.Contains("[device] InitiateVariant", host.Execute("tap NextButton"));
             });
         }
 
@@ -76,22 +68,27 @@ namespace Tests.NokiaFUE
                 host.Start("FUELib", "/Pages/SetupPage.xaml");
                 string page = host.Execute("show");
                 Assert.Contains("PageTitle (TextBlock) text=\"Apps to install dialog title\"", page);
-                Assert.DoesNotContain("ResetLink (TextBlock) text=\"\" collapsed", page);
+                Assert.Contains("ResetLink (TextBlock) text=\"Skip reset link\"\n", page.Replace("\r", ""));
+                Assert.Contains("NextButton (Button) content=\"Next button\"", page);
 
                 string shown = host.Execute("tap NextButton");
                 Assert.DoesNotContain("InitiateVariant", shown);
-                Assert.Contains("RestartMessageBox (MessageBoxControl)\n", host.Execute("show").Replace("\r", ""));
+                string box = host.Execute("show").Replace("\r", "");
+                Assert.Contains("RestartMessageBox (MessageBoxControl)\n", box);
+                Assert.Contains("MessageBoxBodyText (TextBlock) text=\"Want to erase dialog\"", box);
+                Assert.Contains("MessageBoxButton1 (Button) content=\"Yes button\"", box);
 
                 // Cancelling at the second box brings the page back, nothing is reset.
-                TapBox(host, "RestartMessageBox", 1);
-                string cancelled = TapBox(host, "RestartMessageBox2", 2);
+                host.Execute("tap MessageBoxButton1");
+                Assert.Contains("MessageBoxBodyText (TextBlock) text=\"Resetting your phone dialog\"", host.Execute("show"));
+                string cancelled = host.Execute("tap MessageBoxButton2") + host.Execute("show");
                 Assert.DoesNotContain("InitiateReset", cancelled);
                 Assert.Contains("RestartMessageBox2 (MessageBoxControl) collapsed", cancelled);
                 Assert.Equal(1.0, ((FrameworkElement)((FrameworkElement)host.Page).FindName("TitlePanel")).Opacity);
 
                 host.Execute("tap NextButton");
-                TapBox(host, "RestartMessageBox", 1);
-                Assert.Contains("[device] InitiateReset", TapBox(host, "RestartMessageBox2", 1));
+                host.Execute("tap MessageBoxButton1");
+                Assert.Contains("[device] InitiateReset", host.Execute("tap MessageBoxButton1"));
                 string after = host.Execute("show");
                 Assert.Contains("TitlePanel (StackPanel) collapsed", after);
                 Assert.DoesNotContain("app: terminated", after);

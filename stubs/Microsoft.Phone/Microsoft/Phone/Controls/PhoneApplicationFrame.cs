@@ -51,6 +51,8 @@ namespace Microsoft.Phone.Controls
                 return;
             }
             HostRecords.Add("app", "closed by the back key");
+            // The app leaves its page for the Start screen, then closes.
+            if (page != null) page.NavigatedFrom(new NavigationEventArgs(null, new Uri("app://external/"), NavigationMode.Back, false));
             if (PhoneApplicationService.Current != null) PhoneApplicationService.Current.Close();
             if (Application.Current != null) Application.Current.RaiseExit();
         }
