@@ -2,11 +2,12 @@ using System;
 using System.Windows.Media;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Info;
 
 namespace Regulatory
 {
     /// <summary>
-    /// Shows the colour variant that the phone's OS build brought (AkMappingTable), or none.
+    /// Shows the colour variant that the phone's firmware build brought (AkMappingTable), or none.
     /// </summary>
     public partial class ColorVariantPage : PhoneApplicationPage
     {
@@ -20,7 +21,7 @@ namespace Regulatory
             base.OnNavigatedTo(e);
             App.CurrentScreen = "ColorVariantPage";
 
-            AkMapping mapping = AkMappingTable.GetColorForAkVersion(Environment.OSVersion.Version);
+            AkMapping mapping = AkMappingTable.GetColorForAkVersion(new Version(DeviceStatus.DeviceFirmwareVersion));
             VariantName.Text = mapping != null ? mapping.Name : string.Empty;
             VariantColor.Fill = mapping != null ? new SolidColorBrush(mapping.Color) : null;
         }

@@ -177,10 +177,9 @@ namespace ScheduledTaskAgentPriroVel
                         string author = xr.GetAttribute("Author");
                         publisher = xr.GetAttribute("Publisher");
                     }
-                    // Substring throws if publisher is null or shorter than three characters. The
-                    // check matches case-sensitively on the first three characters and switches
-                    // all three endpoints together.
-                    if (publisher.Substring(0, 3) == "Ixnotia")
+                    // Throws if publisher is null. The check matches the publisher's name
+                    // case-sensitively and switches all three endpoints together.
+                    if (publisher.StartsWith("Ixnotia", StringComparison.Ordinal))
                     {
                         host = host_ixnotia;
                         urlForGuideLineup = urlForGuideLineup_ixnotia;

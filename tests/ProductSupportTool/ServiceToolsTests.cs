@@ -88,5 +88,20 @@ namespace Tests.ProductSupportTool
             Assert.Equal("Product_Support_Tool.GroupList", host.Page.GetType().FullName);
             Assert.Contains("PageTitle (TextBlock) text=\"Info\"", host.Execute("show"));
         }
+
+        [Fact]
+        public void EachGroupList_ShowsItsOwnPagesGroups()
+        {
+            Host host = new Host();
+            host.Start("ProductSupportTool");
+            host.Execute("tap Info");
+            host.Execute("back");
+            host.Execute("tap General");
+            host.Execute("tap btnView");
+            string shown = host.Execute("show");
+            Assert.Contains("PageTitle (TextBlock) text=\"General\"", shown);
+            Assert.Contains("GroupListBox (ListBox) items=1", shown);
+            Assert.DoesNotContain("Versions", shown);
+        }
     }
 }

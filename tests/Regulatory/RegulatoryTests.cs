@@ -32,12 +32,20 @@ namespace Tests.Regulatory
         }
 
         [Fact]
-        public void DialingTheColourCode_OpensTheColourVariantPage()
+        public void DialingTheColourCode_ShowsTheColourOfThePhonesFirmware()
         {
-            Host host = new Host();
-            host.Start("Launcher", "/MainPage.xaml?DialString=*%23634");
-            Assert.IsType<Reg.ColorVariantPage>(host.Page);
-            Assert.Contains("VariantName (TextBlock)", host.Execute("show"));
+            Environment.SetEnvironmentVariable("PHONE_FIRMWARE", "8.10.14219.341");
+            try
+            {
+                Host host = new Host();
+                host.Start("Launcher", "/MainPage.xaml?DialString=*%23634");
+                Assert.IsType<Reg.ColorVariantPage>(host.Page);
+                Assert.Contains("VariantName (TextBlock) text=\"Denim\"", host.Execute("show"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_FIRMWARE", null);
+            }
         }
 
         [Fact]
@@ -100,6 +108,9 @@ namespace Tests.Regulatory
             Hyperlink link = ((System.Windows.Controls.RichTextBox)page.FindName("PrivacyInfo")).Blocks.OfType<Paragraph>().SelectMany(p => p.Inlines).OfType<Hyperlink>().First();
             link.RaiseClick();
             Assert.Contains("[launcher] WebBrowserTask http://www.vendor.example/mmo-serviceterms", host.Execute("show"));
+
+            host.Execute("tap Improvement program");
+            Assert.IsType<Reg.NokiaImprovementProgramPage>(host.Page);
         }
 
         [Fact]

@@ -65,8 +65,10 @@ namespace Tests.ScheduledTaskAgentPriroVel
             }
         }
 
-        [Fact]
-        public void Agent_SkipsTilesThatAreNotLive_AndAFailedLineupLeavesTheMainTile()
+        [Theory]
+        [InlineData("Carrier A", "/guide/v3/lineup/carrier-a/prirovel_3pg/4.0/tv-live.json")]
+        [InlineData("Ixnotia TV", "/guide/v3/lineup/carrier-b/prirovel/4.0/tv-live.json")]
+        public void Agent_AsksThePublishersLineup_SkipsTilesThatAreNotLive_AndAFailedLineupLeavesTheMainTile(string publisher, string lineup)
         {
             const string film = "/PlayVideo.xaml?Title=Film&Id=300&Live=false";
             string manifest = Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml");
@@ -75,7 +77,7 @@ namespace Tests.ScheduledTaskAgentPriroVel
             {
                 try
                 {
-                    File.WriteAllText(manifest, "<Deployment><App Publisher=\"Carrier A\"/></Deployment>");
+                    File.WriteAllText(manifest, "<Deployment><App Publisher=\"" + publisher + "\"/></Deployment>");
                     WebRequest.DefaultWebProxy = new WebProxy(server.Address);
                     ShellTile.Create(new Uri(film, UriKind.Relative), new StandardTileData { Title = "Film" });
 
@@ -84,7 +86,7 @@ namespace Tests.ScheduledTaskAgentPriroVel
                     string output = host.Execute("agent ScheduledAgent");
                     for (int i = 0; i < 10; i++) output += host.Execute("show");
 
-                    Assert.Equal(new[] { "/guide/v3/lineup/carrier-a/prirovel_3pg/4.0/tv-live.json" }, server.Requests);
+                    Assert.Equal(new[] { lineup }, server.Requests);
                     Assert.DoesNotContain("[tile] Update", output);
                 }
                 finally
