@@ -15,9 +15,9 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Threading;
 using System.Windows.Documents;
 using System.Windows.Markup;
+using System.Windows.Threading;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
@@ -253,7 +253,7 @@ namespace PhoneHost
                 string inner = line != null ? indent + "  " : indent;
                 RichTextBox rich = child as RichTextBox;
                 if (rich != null && visible)
-                    foreach (Block block in rich.Blocks) Print(inner + Quote(block.PlainText));
+                    foreach (string text in rich.Blocks.Select(b => Quote(b.PlainText)).Where(t => t != null)) Print(inner + text);
                 ShowTree(child, inner, visible, inRow || row);
             }
         }
@@ -278,7 +278,8 @@ namespace PhoneHost
 
         private static string Quote(string text)
         {
-            return text.Length == 0 ? null : "\"" + text.Trim().Replace("\r", "").Replace("\n", "\\n") + "\"";
+            text = text.Trim();
+            return text.Length == 0 ? null : "\"" + text.Replace("\r", "").Replace("\n", "\\n") + "\"";
         }
 
         /// <summary>The elements below the root that are not collapsed (nor inside a collapsed one).</summary>
@@ -322,12 +323,12 @@ namespace PhoneHost
             return named;
         }
 
-        /// <summary>Taps the element of that name (or a button or link by its text).</summary>
+        /// <summary>Taps the element or rich-text link of that name (or a button or link by its text).</summary>
         private void Tap(string name)
         {
             if (string.IsNullOrEmpty(name)) throw new CommandError("usage: tap NAME");
             Hyperlink link = Screens().SelectMany(s => Elements(s)).OfType<RichTextBox>().SelectMany(r => r.Blocks.OfType<Paragraph>())
-                .SelectMany(p => Links(p.Inlines)).FirstOrDefault(l => l.PlainText == name);
+                .SelectMany(p => Links(p.Inlines)).FirstOrDefault(l => l.Name == name || l.PlainText == name);
             if (link != null) link.RaiseClick();
             else Named(name).RaiseTap();
         }
