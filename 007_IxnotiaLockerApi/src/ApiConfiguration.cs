@@ -49,6 +49,10 @@ namespace Ixnotia.Locker.Api
         public Uri ContentEngineUriBase { get; protected set; }
         protected static Uri GetHttpsUri(string domain)
         {
+            // The setting LOCKER_SERVER (e.g. http://127.0.0.1:5400/) stands for every locker host.
+            var server = Environment.GetEnvironmentVariable("LOCKER_SERVER");
+            if (!string.IsNullOrEmpty(server))
+                return new Uri(server, UriKind.Absolute);
             return new Uri(string.Format("https://{0}", domain), UriKind.Absolute);
         }
 
@@ -61,12 +65,26 @@ namespace Ixnotia.Locker.Api
             switch (endpoint)
             {
                 case Endpoints.Fulcrum:
+                case Endpoints.idManager:
+                case Endpoints.accountmanager:
+                case Endpoints.LoginBridge:
                     return MobileFulcrumUriBase;
+                case Endpoints.Content:
+                case Endpoints.Registration:
+                case Endpoints.subscriptionmanager:
+                case Endpoints.cdash:
+                case Endpoints.MediaSearch:
+                case Endpoints.Default:
+                case Endpoints.Other:
+                case Endpoints.None:
                 case Endpoints.ProperoApi:
                     return MobileLockerUriBase;
                 case Endpoints.TGuard:
                     return MobileTGuardUriBase;
                 case Endpoints.ContentEngine:
+                case Endpoints.Data:
+                case Endpoints.FormApi:
+                case Endpoints.Download:
                     return ContentEngineUriBase;
                 case Endpoints.PropertiesApi:
                     return PropertiesApiUriBase;

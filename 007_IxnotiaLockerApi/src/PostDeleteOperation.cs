@@ -1,6 +1,4 @@
-using Ixnotia.Locker.Extensions;
 using Ixnotia.Locker.Interfaces;
-using Ixnotia.Locker.Services;
 
 namespace Ixnotia.Locker.Api
 {

@@ -61,7 +61,7 @@ namespace Ixnotia.Locker.WP8.Common
             
             Executing = true;
 
-            await _op.Execute(slim: false);
+            await _op.Execute(retainStreams: false);
             if (_op.Succeeded == true)
             {
                 if (_op.IsAtEnd) LoadedLastPage = true;

@@ -18,7 +18,7 @@ namespace Ixnotia.Locker.WP8.Common
         [XmlElement]
         public Guid Id { get; set; }
         [XmlElement]
-        public int RecipientType { get; set; }
+        public Ixnotia.Locker.Models.Sharing.RecipientType RecipientType { get; set; }
         [XmlElement]
         public string Message { get; set; }
         [XmlElement]

@@ -1,7 +1,5 @@
-using Ixnotia.Locker.Extensions;
 using Ixnotia.Locker.Interfaces;
 using Ixnotia.Locker.Models;
-using Ixnotia.Locker.PhoneRT.Common;
 using Microsoft.Phone.BackgroundTransfer;
 using System;
 using System.IO.IsolatedStorage;
@@ -21,7 +19,7 @@ namespace Ixnotia.Locker.WP8.Common
     /// ExecuteCore was cancelled or threw. Each run gets a fresh cancellation source and reset
     /// flags.
     /// </summary>
-    protected async Task Execute(string reason)
+    public virtual async Task Execute(string reason)
     {
       Log(string.Format("Execute {0}", reason));
 
@@ -60,19 +58,7 @@ namespace Ixnotia.Locker.WP8.Common
 
           TransfersDataContext.Using(timeout, (context) =>
             {
-              // Failures are made permanent and delayed retries are brought forward before the
-              // agent gives up its active flag, so the next run sees a settled queue.
-              context.SetFailuresInPermanentState();
-
-              context.NormalizeDelayedRetryItemDatesSoRetryAfterImmediatelySubmitted();
-
-              TransferAgentEntity entity = context.TransferAgents.FirstOrDefault(
-                  x => x.AtsToken == AtsToken && x.AgentType == AgentType);
-
-              if (entity != null)
-              {
-                entity.RegisterActive = false;
-              }
+              RegisterActive(context, false);
             },
             string.Format("{0}TransferAgent.Execute RegisterActive False", this.AgentType));
         }
@@ -169,8 +155,6 @@ namespace Ixnotia.Locker.WP8.Common
       {
         return;
       }
-
-      ResetKnownFailures();
 
       if (CanContinueExecution() == false)
       {
@@ -269,7 +253,7 @@ namespace Ixnotia.Locker.WP8.Common
       {
         Log("ExecuteCore: ABORT: CurrentItem NULL");
 
-        UploadProgress = default(UploadProgress);
+        UploadProgress = default(UploadProgressInfo);
       }
       else
       {
@@ -336,8 +320,8 @@ namespace Ixnotia.Locker.WP8.Common
     }
 
     /// <summary>
-    /// Returns false for an item that is neither an upload nor a download, and that ends the
-    /// transfer loop.
+    /// Returns false for an item that is not an upload, and that ends the transfer loop (the
+    /// downloads of TransferAgent.2.cs and TransferAgent.4.cs are of another version).
     /// </summary>
     protected async Task<bool> TransferItem(TransferItem item)
     {
@@ -346,13 +330,6 @@ namespace Ixnotia.Locker.WP8.Common
       if (uploadItem != default(UploadItem))
       {
         return await UploadItem(uploadItem).ConfigureAwait(false);
-      }
-
-      DownloadItem downloadItem = item as DownloadItem;
-
-      if (downloadItem != default(DownloadItem))
-      {
-        return await DownloadItem(downloadItem).ConfigureAwait(false);
       }
 
       return false;

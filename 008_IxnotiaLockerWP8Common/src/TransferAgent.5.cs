@@ -9,6 +9,7 @@ using Windows.Storage;
 using Ixnotia.Locker.Api;
 using Ixnotia.Locker.Api.Data;
 using Ixnotia.Locker.Api.Sharing;
+using Ixnotia.Locker.Models.Sharing;
 
 namespace Ixnotia.Locker.WP8.Common
 {
@@ -37,7 +38,7 @@ namespace Ixnotia.Locker.WP8.Common
             if (file == null)
             {
                 var timeout = AcquisitionTimeoutMilliseconds;
-                if (onAcquisitionTimeout == null) onAcquisitionTimeout = (context) => { item.ErrorRetrieving = TransferAgentErrorStates.FileNotFound.ToString(); };
+                if (onAcquisitionTimeout == null) onAcquisitionTimeout = (context) => { item.Error = TransferAgentErrorStates.FileNotFound.ToString(); };
                 TransfersDataContext.Using(timeout, onAcquisitionTimeout, String.Format("{0}TransferAgent.UploadItem-FileNotFound", AgentType));
 
                 this.Log(String.Format("UploadItem: FileNotFound {0}", item.GetName()));
@@ -98,20 +99,20 @@ namespace Ixnotia.Locker.WP8.Common
                 this.Log(String.Format("ChunkedUpload Progress File {0} CompletedBytes {1} TotalBytes {2}", item.GetName(), done, total));
                 // The item is dequeued as soon as the reported bytes reach the total; completed
                 // stays false if that dequeue fails, so completion handling is skipped.
-                if (done == total) completed = this.DequeueAfterSuccess(item, false);
+                if (total == size) completed = this.DequeueAfterSuccess(item, false);
             };
 
             // Returning an empty chunk when processing must stop lets ChunkedUpload end without
             // reading more of the file. The last argument caps each read at the bytes left, e.g.
             // size 10,000 at offset 8,000 leaves 2,000.
-            ChunkReader reader = (offset, length) =>
+            ChunkReader reader = (offset, length, stream, token) =>
             {
-                if (!this.CanContinueProcessing(item, TransferAgentProcessingActions.ReadFile))
+                if (!this.CanContinueProcessing(item, TransferAgentProcessingActions.TransferFile))
                 {
-                    return Task.Factory.StartNew(() => { return Enumerable.Empty<byte>(); });
+                    return Task.FromResult(0u);
                 }
 
-                return file.ReadUploadChunk(offset, length, size - offset);
+                return file.ReadUploadChunk(offset, length, size - offset, stream, token);
             };
 
             // Resumes from item.Transferred with the stored token and id, so an interrupted upload
@@ -253,7 +254,7 @@ namespace Ixnotia.Locker.WP8.Common
         /// Moves the easy-upload watermark forward and, once the whole batch has finished, shares
         /// it and reports the result.
         /// </summary>
-        private async Task HandleCompletion(UploadItem uploadItem, List<UploadItem> batchItems, ShareBatch shareBatch, bool batchIsComplete)
+        internal async Task HandleCompletion(UploadItem uploadItem, List<UploadItem> batchItems, ShareBatch shareBatch, bool batchIsComplete)
         {
             bool? sharingSuccess = null;
 
@@ -276,9 +277,9 @@ namespace Ixnotia.Locker.WP8.Common
 
             // Sharing happens only once for the full batch; sharingSuccess stays null when nothing
             // is shared, which tells a skipped share apart from a failed one.
-            if (batchIsComplete && shareBatch != null && shareBatch.RecipientType != ShareBatch.RecipientTypes.None)
+            if (batchIsComplete && shareBatch != null && shareBatch.RecipientType != RecipientType.None)
             {
-                if (shareBatch.RecipientType == ShareBatch.RecipientTypes.Email)
+                if (shareBatch.RecipientType == RecipientType.Email)
                 {
                     // EmailTos holds comma-separated addresses; each piece is passed as a separate
                     // recipient exactly as split.

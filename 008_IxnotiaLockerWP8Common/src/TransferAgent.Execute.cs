@@ -8,8 +8,6 @@ using Ixnotia.Locker.Api.Errors;
 using Ixnotia.Locker.Interfaces;
 using Ixnotia.Locker.WP8.Common.Utility;
 using Ixnotia.Locker.WP8.Common.EasyUpload;
-using Ixnotia.Locker.WP8.Common.Device;
-using Ixnotia.Locker.WP8.Common.BusinessLogic;
 using System.Collections.Generic;
 using Windows.Storage;
 using System.Linq;
@@ -45,7 +43,7 @@ namespace Ixnotia.Locker.WP8.Common
                                                    item.ContentId = null;
                                                    item.ContentUrl = null;
 
-                                                   item.Received = 0;
+                                                   item.Transferred = 0;
 
                                                    item.UcmId = null;
                                                },
@@ -83,7 +81,7 @@ namespace Ixnotia.Locker.WP8.Common
 
             if (string.IsNullOrEmpty(item.UcmId))
             {
-                using (var apiOp = new GetUploadId(item.UcmToken, item.GetName(), item.Total, Session))
+                using (var apiOp = new GetUploadId(item.UcmToken, item.GetName(), (long)item.Total, Session))
                 {
                     await apiOp.Execute(cancellationToken).ConfigureAwait(false);
 
@@ -109,11 +107,9 @@ namespace Ixnotia.Locker.WP8.Common
                                 // These cases only replace the error text and then break, so they
                                 // end up in the shared save after the switch, which also resets
                                 // the retry state.
-                                case PartialUploadErrorCodes.None:
-                                case PartialUploadErrorCodes.UploadTokenNotFound:
-                                case PartialUploadErrorCodes.UploadIdNotFound:
-                                case PartialUploadErrorCodes.SessionNotFound:
-                                case PartialUploadErrorCodes.FolderNotFound:
+                                case PartialUploadErrorCodes.Unkown:
+                                case PartialUploadErrorCodes.UploadTokenMissing:
+                                case PartialUploadErrorCodes.ObjectCouldNotBeFound:
 
                                     errorDetail = GetTransferItemErrorString(apiError);
 
@@ -124,8 +120,6 @@ namespace Ixnotia.Locker.WP8.Common
                                 // NextRetryDateTime are left unchanged, and Error keeps the
                                 // "Retrying" text.
                                 case PartialUploadErrorCodes.UploadTokenExpired:
-                                case PartialUploadErrorCodes.SessionExpired:
-                                case PartialUploadErrorCodes.UploadIdExpired:
 
                                     TransfersDataContext.Using(
                                                     AcquisitionTimeoutMilliseconds,
@@ -145,7 +139,7 @@ namespace Ixnotia.Locker.WP8.Common
 
                                 // The server already has this object. Content, token, id and retry
                                 // fields are all cleared and only the error text is kept.
-                                case PartialUploadErrorCodes.UploadObjectAlreadyExists:
+                                case PartialUploadErrorCodes.UploadObjectTooLarge:
 
                                     errorDetail = GetTransferItemErrorString(apiError);
 
@@ -175,7 +169,7 @@ namespace Ixnotia.Locker.WP8.Common
                                 // The upload token is kept. UploadQuotaExceeded is raised so other
                                 // code can react to the full quota; a later successful GetUploadId
                                 // clears it again.
-                                case PartialUploadErrorCodes.QuotaExceeded:
+                                case PartialUploadErrorCodes.UploadQuotaExceeded:
 
                                     errorDetail = GetTransferItemErrorString(apiError);
 
@@ -387,7 +381,7 @@ namespace Ixnotia.Locker.WP8.Common
 
                 try
                 {
-                    await ProcessDeviceMediaItem(item, transfersDataContext, queuedAndIncompleteUploadFiles).ConfigureAwait(false);
+                    await HandleDeviceMediaItem(item, transfersDataContext, queuedAndIncompleteUploadFiles).ConfigureAwait(false);
                 }
                 catch (NullReferenceException)
                 {

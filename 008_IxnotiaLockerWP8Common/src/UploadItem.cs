@@ -1,5 +1,4 @@
 using Ixnotia.Locker.Models;
-using Ixnotia.Locker.Api.Serialization;
 using Ixnotia.Locker.Api.Sharing;
 using System;
 using System.Collections.Generic;
@@ -150,7 +149,7 @@ namespace Ixnotia.Locker.WP8.Common
         [XmlIgnore]
         public override ContentItemType ShareableItemType
         {
-            get { return ContentItemType.Document; }
+            get { return ContentItemType.Files; }
         }
 
         /// <summary>

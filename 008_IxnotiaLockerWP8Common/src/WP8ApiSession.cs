@@ -15,7 +15,7 @@ namespace Ixnotia.Locker.WP8.Common
         /// </summary>
         private static bool _inittedDefault;
 
-        public WP8ApiSession() : base(new Wp8ApiConfiguration(), HttpRequestDecorator.Instance, StorageProviders.Instance, WP8_NETWORKCACHE_TTL_MINS, WP8_DATACONSTNCY_TTL_MINS) { }
+        public WP8ApiSession() : base(new Wp8ApiConfiguration(), Ixnotia.Locker.WP8.Common.HttpRequestDecorator.Instance, Ixnotia.Locker.WP8.Common.StorageProviders.Instance, WP8_NETWORKCACHE_TTL_MINS, WP8_DATACONSTNCY_TTL_MINS) { }
         /// <summary>
         /// Each new session gets its own fresh configuration, which rereads the stored host.
         /// </summary>

@@ -21,7 +21,7 @@ namespace Ixnotia.Locker.WP8.UploadAgent
             WP8ApiSession.InitDefault();
         }
 
-        public override AgentTypes AgentType { get { return AgentTypes.PeriodicAgent; } }
+        public override AgentTypes AgentType { get { return AgentTypes.Periodic; } }
         public override int AcquisitionTimeoutMilliseconds { get { return 2000; } }
         protected override TimeSpan ExecutionDurationLimit { get { return _executionDurationLimit; } }
 

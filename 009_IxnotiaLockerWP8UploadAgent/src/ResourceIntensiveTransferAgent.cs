@@ -19,7 +19,7 @@ namespace Ixnotia.Locker.WP8.UploadAgent
             WP8ApiSession.InitDefault();
         }
 
-        public override AgentTypes AgentType { get { return AgentTypes.ResourceIntensiveAgent; } }
+        public override AgentTypes AgentType { get { return AgentTypes.ResourceIntensive; } }
         /// <summary>
         /// 5000 ms, compared with 2000 ms for the periodic agent.
         /// </summary>

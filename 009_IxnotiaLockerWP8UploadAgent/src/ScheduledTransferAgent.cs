@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Ixnotia.Locker.Interfaces;
 using Ixnotia.Locker.Portable;
-using Ixnotia.Locker.Portable.XamarinIntegration;
 using Ixnotia.Locker.WP8.Common;
 using Microsoft.Phone.Info;
 

@@ -22,7 +22,7 @@ namespace Ixnotia.Locker.Api.Caching
             });
         }
 
-        public static async Task ClearList(IStorageProviders storageProviders, InvalidatableItems.ItemType type)
+        public static async Task ClearList(IStorageProviders storageProviders, Ixnotia.Locker.InvalidatableItems.ItemType type)
         {
             await Task.Run(() =>
             {

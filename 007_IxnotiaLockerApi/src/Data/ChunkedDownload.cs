@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Ixnotia.Locker.Api.Errors;
 using Ixnotia.Locker.Api.Media;
 using Ixnotia.Locker.Models;
-using Ixnotia.Locker.ContentTypes;
 using Ixnotia.Locker.Interfaces;
 using System.Globalization;
 

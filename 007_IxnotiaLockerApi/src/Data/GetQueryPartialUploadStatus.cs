@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Threading.Tasks;
-using Ixnotia.Locker.ContentTypes;
 using Ixnotia.Locker.Interfaces;
 using Ixnotia.Locker.InvalidatableItems;
 

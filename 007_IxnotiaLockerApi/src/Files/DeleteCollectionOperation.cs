@@ -1,7 +1,6 @@
 using System.Net;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using Ixnotia.Locker.Extensions;
 using Ixnotia.Locker.Interfaces;
 
 namespace Ixnotia.Locker.Api.Files

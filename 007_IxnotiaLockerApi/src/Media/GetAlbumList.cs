@@ -1,4 +1,3 @@
-using Ixnotia.Locker.Extensions;
 using Ixnotia.Locker.Models;
 using Ixnotia.Locker.Models.Content;
 using System;

@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using Ixnotia.Locker.Api.Errors;
-using Ixnotia.Locker.Authentication;
 using Ixnotia.Locker.Models;
-using Ixnotia.Locker.Models.Errors;
 
 namespace Ixnotia.Locker.Api.Media
 {

@@ -25,5 +25,13 @@ namespace Ixnotia.Locker.Api.Media
         /// </summary>
         public string Name { get; set; }
         public string Description { get; set; }
+
+        /// <summary>
+        /// The body is the new container itself, holding only its name and description.
+        /// </summary>
+        protected override System.IO.Stream GetDataStreamToSend()
+        {
+            return new TContainer { Name = Name, Description = Description }.GetSerializedStream();
+        }
     }
 }

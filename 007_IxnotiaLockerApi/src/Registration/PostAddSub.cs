@@ -1,7 +1,6 @@
 using Ixnotia.Locker.InvalidatableItems;
 using System.IO;
 using System.Xml.Serialization;
-using Ixnotia.Locker.Extensions;
 using Ixnotia.Locker.Interfaces;
 using Ixnotia.Locker.Models.Registration;
 

@@ -8,10 +8,8 @@ using System.Threading.Tasks;
 using Ixnotia.Locker.Api;
 using Ixnotia.Locker.InvalidatableItems;
 using Ixnotia.Locker.Interfaces;
-using Ixnotia.Locker.Json;
 using Ixnotia.Locker.Models;
 using Ixnotia.Locker.Models.Content;
-using Ixnotia.Locker.Models.Sync;
 
 namespace Ixnotia.Locker.Api.Security
 {

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using Ixnotia.Locker.Api.Errors;
-using Ixnotia.Locker.Authentication;
 using Ixnotia.Locker.Models;
-using Ixnotia.Locker.Models.Errors;
-using Ixnotia.Locker.Models.Library;
 using Ixnotia.Locker.Models.Sharing;
-using Ixnotia.Locker.Utilities;
 
 namespace Ixnotia.Locker.Api.Sharing
 {

@@ -3,12 +3,8 @@ using System.Net;
 using System.Xml.Linq;
 using Ixnotia.Locker.Api.Errors;
 using Ixnotia.Locker.Api.Sharing;
-using Ixnotia.Locker.Accessors;
-using Ixnotia.Locker.Authentication;
 using Ixnotia.Locker.InvalidatableItems;
 using Ixnotia.Locker.Models;
-using Ixnotia.Locker.Models.Errors;
-using Ixnotia.Locker.Utilities;
 
 namespace Ixnotia.Locker.Api.StorageAlert
 {

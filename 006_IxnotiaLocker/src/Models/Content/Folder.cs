@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace Ixnotia.Locker.Models.Content
+{
+    [XmlRoot("folder", Namespace = "")]
+    public class Folder : Container
+    {
+    }
+}
