@@ -179,10 +179,10 @@ namespace Ixnotia.Locker.WP8.Common
             // Cached files are named by GetUniqueTempPathFromUri, which starts each name with the
             // key's 40-character hash. This pattern therefore matches every file cached under this
             // key, whatever its URI.
-            string[] fileNames = _isoFile.GetFileNames(dir + '\\' + GetHashedString(cacheKey) + "*.*");
+            string[] fileNames = _isoFile.GetFileNames(Path.Combine(dir, GetHashedString(cacheKey) + "*.*"));
 
             foreach (string fileName in fileNames) {
-                DeleteFile(dir + '\\' + fileName);
+                DeleteFile(Path.Combine(dir, fileName));
             }
         }
 

@@ -34,7 +34,7 @@ namespace Ixnotia.Locker.WP8.Common
                     if (apiOp.Succeeded != true)
                     {
                         // If no token can be had, the partial upload is dropped. Clearing the
-                        // content fields, the upload id and Received makes the next attempt start
+                        // content fields, the upload id and Transferred makes the next attempt start
                         // again from byte zero.
                         TransfersDataContext.Using(
                                                AcquisitionTimeoutMilliseconds,
@@ -46,6 +46,7 @@ namespace Ixnotia.Locker.WP8.Common
                                                    item.Transferred = 0;
 
                                                    item.UcmId = null;
+                                                   Persist(item, context);
                                                },
 
                                                string.Format("{0}TransferAgent.InitUpload-GetUploadToken-Retrying", AgentType));
@@ -71,7 +72,7 @@ namespace Ixnotia.Locker.WP8.Common
                     // method then leaves the token in place for the next call to reuse.
                     TransfersDataContext.Using(
                                                AcquisitionTimeoutMilliseconds,
-                                               context => item.UcmToken = ucmToken,
+                                               context => { item.UcmToken = ucmToken; Persist(item, context); },
 
                                                string.Format("{0}TransferAgent.InitUpload-UcmToken", AgentType));
 
@@ -131,6 +132,7 @@ namespace Ixnotia.Locker.WP8.Common
                                                         item.UcmId = null;
 
                                                         item.Error = errorDetail;
+                                                        Persist(item, context);
                                                     },
 
                                                     string.Format("{0}TransferAgent.InitUpload-UploadTokenExpired", AgentType));
@@ -160,6 +162,7 @@ namespace Ixnotia.Locker.WP8.Common
                                                                    item.NextRetryDateTime = null;
 
                                                                    item.Error = errorDetail;
+                                                                   Persist(item, context);
                                                                },
 
                                                                string.Format("{0}TransferAgent.InitUpload-UploadObjectTooLarge", AgentType));
@@ -182,6 +185,7 @@ namespace Ixnotia.Locker.WP8.Common
                                                                    item.NextRetryDateTime = null;
 
                                                                    item.Error = errorDetail;
+                                                                   Persist(item, context);
                                                                },
 
                                                                string.Format("{0}TransferAgent.InitUpload-UploadObjectTooLarge", AgentType));
@@ -201,6 +205,7 @@ namespace Ixnotia.Locker.WP8.Common
                                                        item.NextRetryDateTime = null;
 
                                                        item.Error = errorDetail;
+                                                       Persist(item, context);
                                                    },
 
                                                    string.Format("{0}TransferAgent.InitUpload-GetUploadId-Retrying", AgentType));
@@ -217,7 +222,7 @@ namespace Ixnotia.Locker.WP8.Common
 
                     TransfersDataContext.Using(
                                                AcquisitionTimeoutMilliseconds,
-                                               context => item.UcmId = uploadId,
+                                               context => { item.UcmId = uploadId; Persist(item, context); },
 
                                                string.Format("{0}TransferAgent.InitUpload-GetUploadId", AgentType));
 

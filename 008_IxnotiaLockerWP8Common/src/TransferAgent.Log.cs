@@ -35,7 +35,7 @@ namespace Ixnotia.Locker.WP8.Common
                         LogFileExists = store.FileExists(LogFileName);
                     if (LogFileExists != true)
                         return;
-                    using (var writer = new StreamWriter(store.OpenFile(LogFileName, FileMode.Append, FileAccess.Write)))
+                    using (var writer = new StreamWriter(store.OpenFile(LogFileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite)))
                         writer.WriteLine(message);
                 }
             }

@@ -86,6 +86,17 @@ namespace Ixnotia.Locker.WP8.Common
             return uploadItem.DateCreated == file.DateCreated;
         }
 
+        /// <summary>
+        /// Writes what was set on the item the agent holds to its stored row.
+        /// </summary>
+        private static void Persist(TransferItem item, TransfersDataContext context)
+        {
+            var attached = context == null ? null : item.GetAttached(context);
+            if (attached == null) return;
+            item.CloneTo(attached);
+            context.SubmitChanges();
+        }
+
         private void RemoveQueuedUploadItem(UploadItem uploadItem, TransfersDataContext context)
         {
             context.UploadItems.RemoveAll(x => x.Id == uploadItem.Id);

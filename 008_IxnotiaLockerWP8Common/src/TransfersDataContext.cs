@@ -91,6 +91,8 @@ namespace Ixnotia.Locker.WP8.Common
             catch (Exception e)
             {
                 TransferAgent.LogForTest(string.Format("TransfersDataContext Semaphore Exception {0}", e));
+                // Where the system has no named semaphores, the lock holds within the process.
+                _semaphore = new Semaphore(1, 1);
             }
         }
 

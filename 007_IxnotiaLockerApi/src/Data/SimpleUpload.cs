@@ -93,6 +93,16 @@ namespace Ixnotia.Locker.Api.Data
             }
         }
 
+        /// <summary>
+        /// The body is the whole file, Length bytes that the ChunkReader writes from the start.
+        /// </summary>
+        protected override async Task SendData()
+        {
+            Session.HttpRequestDecorator.SetContentLength(Request, _length);
+            using (var requestStream = await Request.GetRequestStreamAsync())
+                await SendRequestWithTimeout(() => ChunkReader(0, _length, requestStream, ExecutionCancellationToken));
+        }
+
         protected override async Task ParseResult(string text, HttpStatusCode statusCode)
         {
             // An empty body means success. ContentId is read only then, from the content-id
