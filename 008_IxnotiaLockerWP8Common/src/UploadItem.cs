@@ -106,9 +106,10 @@ namespace Ixnotia.Locker.WP8.Common
 
         public override void Complete(TransferAgent transferAgent, List<TransferItem> batchItems, ShareBatch shareBatch, bool batchIsComplete)
         {
-            // Fire-and-forget: completion runs on the thread pool and exceptions from it are not
-            // observed here. Every batch item must be an UploadItem or the cast throws.
-            Task.Run(() => transferAgent.HandleCompletion(this, batchItems.Cast<UploadItem>().ToList(), shareBatch, batchIsComplete));
+            // Fire-and-forget: the completion moves the easy-upload watermark before this returns (so
+            // the next camera roll inventory does not queue the file again); its sharing goes on
+            // unobserved. Every batch item must be an UploadItem or the cast throws.
+            transferAgent.HandleCompletion(this, batchItems.Cast<UploadItem>().ToList(), shareBatch, batchIsComplete);
         }
 
         public override IEnumerable<TransferItem> GetBatchItems(TransfersDataContext context)

@@ -114,7 +114,7 @@ namespace IxnotiaLocker
 
         /// <summary>
         /// The phone starts the agent; its log (TransferAgent.log, on while the file exists) tells
-        /// what it did, until its run ends.
+        /// what it did.
         /// </summary>
         private static void RunAgent()
         {
@@ -125,9 +125,11 @@ namespace IxnotiaLocker
             var host = new PhoneHost.Host();
             host.Start("Ixnotia.Locker.WP8.UploadAgent");
             Console.Write(host.Execute("agent ScheduledAgent"));
-            string log = "";
-            for (var end = DateTime.Now.AddMinutes(2); DateTime.Now < end && !Regex.IsMatch(log, "ExecuteCore - DONE|ExecuteCore: ABORT|Execute Exception"); Thread.Sleep(200))
+            // The run is over when its loop has ended and the log stays as it is.
+            string log = "", seen = null;
+            for (var end = DateTime.Now.AddMinutes(2); DateTime.Now < end && !(log == seen && Regex.IsMatch(log, "ExecuteCore - DONE|ExecuteCore: ABORT")); Thread.Sleep(500))
             {
+                seen = log;
                 Console.Write(host.Execute("show").Replace("page: (none)" + Environment.NewLine, ""));
                 using (var store = IsolatedStorageFile.GetUserStoreForApplication())
                 using (var reader = new StreamReader(store.OpenFile(TransferAgent.LogFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
