@@ -244,7 +244,6 @@ namespace Ixnotia.Locker.Api
         protected virtual void DecorateRequest()
         {
             Request.Method = "GET";
-            Request.Accept = ContentTypes.ApplicationXml;
         }
 
         protected virtual async Task SendData()
