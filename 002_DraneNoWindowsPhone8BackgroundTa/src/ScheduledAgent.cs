@@ -38,7 +38,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask
             // Setup dispatcher in Background task
             DispatcherHelper.Dispatcher = Deployment.Current.Dispatcher;
 
-            BackgroundTaskManager.Init();
+            BackgroundTaskManager.Init(false);
             // Every exception is swallowed so that NotifyComplete is always reached after the
             // update.
             try

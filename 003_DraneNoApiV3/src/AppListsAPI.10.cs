@@ -10,10 +10,12 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
-    public class AppListsAPI : DraneNoAPIV3Base
+    public partial class AppListsAPI : DraneNoAPIV3Base
     { 
         public async Task<ListResultV3<AppListV3>> Details(AppListDetailsRequest req)
         {
@@ -58,7 +60,7 @@ namespace DraneNo.ApiV3
                 param["clientappid"] = format(req.ClientAppId);
             }
 
-            var dataFormat = DataFormat.Default;
+            var dataFormat = DataFormat.Xml;
             bool compressed = false;
             // Format and compression are read from the merged parameters, so defaults added by
             // AppendDefaultParameters apply when the request leaves them unset.
@@ -66,7 +68,7 @@ namespace DraneNo.ApiV3
             string strVal;
             if (defaultParameters.TryGetValue("format", out strVal))
             {
-                // An unknown format name keeps DataFormat.Default instead of failing the call.
+                // An unknown format name keeps DataFormat.Xml instead of failing the call.
                 try
                 {
                     dataFormat = (DataFormat) Enum.Parse(typeof (DataFormat), strVal, true);
@@ -87,11 +89,11 @@ namespace DraneNo.ApiV3
 
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", dataFormat.ConvertToContentType());
-            headers.Add("Content-Encoding", compressed ? "gzip" : dataFormat == DataFormat.Html ? "binary" : "UTF-8");
+            headers.Add("Content-Encoding", compressed ? "gzip" : dataFormat == DataFormat.Binary ? "binary" : "UTF-8");
 
             // Plain-text replies take the string path. Html or compressed replies are fetched as
             // bytes and parsed from a stream.
-            if (dataFormat != DataFormat.Html && !compressed)
+            if (dataFormat != DataFormat.Binary && !compressed)
             {
                 var result = string.Empty;
                 try
@@ -103,7 +105,7 @@ namespace DraneNo.ApiV3
                     // an APIException carrying the parsed result. That throw is caught by the
                     // general handler below, which parses the same text again and throws it once
                     // more.
-                    if (moviesResult.ResultCode != EnumResultCode.NoResults)
+                    if (moviesResult.ResultCode != EnumResultCode.Success)
                     {
                         var r = result.Deserialize<ListResultV3<AppListV3>>(dataFormat);
                         throw new APIException<ListResultV3<AppListV3>>(r);
@@ -144,14 +146,14 @@ namespace DraneNo.ApiV3
                                 {
                                     rr = new ListResultV3<AppListV3>
                                     {
-                                        ResultCode = EnumResultCode.NoNetwork
+                                        ResultCode = EnumResultCode.NetworkError
                                     };
                                 }
                                 else
                                 {
                                     rr = new ListResultV3<AppListV3>
                                     {
-                                        ResultCode = EnumResultCode.DeserializationFail,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = responseString
                                     };
                                 }
@@ -161,7 +163,7 @@ namespace DraneNo.ApiV3
                         {
                             rr = new ListResultV3<AppListV3>
                             {
-                                ResultCode = EnumResultCode.NoNetwork
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
 
@@ -175,7 +177,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<ListResultV3<AppListV3>>(new ListResultV3<AppListV3>
                         {
-                            ResultCode = EnumResultCode.DeserializationFail,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = responseString
                         }, wex.Status);
                     }
@@ -195,7 +197,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.DeserializationFail,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = result
                         });
                     }
@@ -244,7 +246,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<ListResultV3<AppListV3>>(new ListResultV3<AppListV3>
                         {
-                            ResultCode = EnumResultCode.DeserializationFail
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -265,7 +267,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<ListResultV3<AppListV3>>(new ListResultV3<AppListV3>
                         {
-                            ResultCode = EnumResultCode.DeserializationFail
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }

@@ -7,6 +7,8 @@ using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using System.Threading.Tasks;
 using System.IO;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -15,7 +17,7 @@ namespace DraneNo.ApiV3
 	/// shared api add default parameters, then reads the reply as text or as binary/compressed
 	/// bytes. Every failure surfaces as an APIException that carries a result object.
 	/// </summary>
-	public class AppListsAPI : DraneNoAPIV3Base
+	public partial class AppListsAPI : DraneNoAPIV3Base
 	{
 		/// <summary>
 		/// Api/AppLists/Edit
@@ -63,7 +65,7 @@ namespace DraneNo.ApiV3
 			#region Decide Request Format
 			
 			// Set the default request result format
-			DataFormat resultFormat = DataFormat.Default;
+			DataFormat resultFormat = DataFormat.Xml;
 			
 			// Decide on response type based off of the data format set by the options replacement
 			// in the "AppendDefaultParameters" line right below this section
@@ -80,7 +82,7 @@ namespace DraneNo.ApiV3
 				try
 				{
 					// The parse ignores case, so "binary" and "Binary" both match. An unknown name
-					// throws ArgumentException, which is swallowed and leaves DataFormat.Default.
+					// throws ArgumentException, which is swallowed and leaves DataFormat.Xml.
 					resultFormat = (DataFormat)Enum.Parse(typeof(DataFormat), forcedFormat, true);
 				}
 				catch (ArgumentException)
@@ -169,14 +171,14 @@ namespace DraneNo.ApiV3
 								{
 									errorResult = new EntityResultV3<AppListV3>()
 									{
-										ResultCode = EnumResultCode.Error_API_EntityResultNotPresent
+										ResultCode = EnumResultCode.NetworkError
 									};
 								}
 								else
 								{
 									errorResult = new EntityResultV3<AppListV3>()
 									{
-										ResultCode = EnumResultCode.Error_API_OtherException,
+										ResultCode = EnumResultCode.UnknownError,
 										DebugInfo = debugInfo
 									};
 								}
@@ -188,7 +190,7 @@ namespace DraneNo.ApiV3
 							// reported as EntityResultNotPresent.
 							errorResult = new EntityResultV3<AppListV3>()
 							{
-								ResultCode = EnumResultCode.Error_API_EntityResultNotPresent
+								ResultCode = EnumResultCode.NetworkError
 							};
 						}
 						#endregion
@@ -206,7 +208,7 @@ namespace DraneNo.ApiV3
 						// Throw a pre-defined APIException
 						throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>()
 						{
-							ResultCode = EnumResultCode.Error_API_OtherException,
+							ResultCode = EnumResultCode.UnknownError,
 							DebugInfo = debugInfo
 						}, webException.Status);
 					}
@@ -233,7 +235,7 @@ namespace DraneNo.ApiV3
 						// Throw a pre-defined APIException
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.Error_API_OtherException,
+							ResultCode = EnumResultCode.UnknownError,
 							DebugInfo = rawResult
 						});
 					}
@@ -282,7 +284,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>()
 						{
 
-							ResultCode = EnumResultCode.Error_API_OtherException
+							ResultCode = EnumResultCode.UnknownError
 						});
 					}
 				}
@@ -305,7 +307,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>()
 						{
-							ResultCode = EnumResultCode.Error_API_OtherException
+							ResultCode = EnumResultCode.UnknownError
 						});
 					}
 				}
@@ -324,7 +326,6 @@ namespace DraneNo.ApiV3
 			if (req != null)
 			{
 				q["applistid"] = format(req.AppListId);
-				q["appid"] = format(req.AppId);
 				q["token"] = format(req.Token);
 				q["uniqueid"] = format(req.UniqueId);
 				q["platform"] = format(req.Platform);
@@ -353,7 +354,7 @@ namespace DraneNo.ApiV3
 			#region Decide Request Format
 			
 			// Set the default request result format
-			DataFormat resultFormat = DataFormat.Default;
+			DataFormat resultFormat = DataFormat.Xml;
 			
 			// Decide on response type based off of the data format set by the options replacement
 			// in the "AppendDefaultParameters" line right below this section
@@ -370,7 +371,7 @@ namespace DraneNo.ApiV3
 				try
 				{
 					// The parse ignores case. An unknown name is swallowed and leaves
-					// DataFormat.Default.
+					// DataFormat.Xml.
 					resultFormat = (DataFormat)Enum.Parse(typeof(DataFormat), forcedFormat, true);
 				}
 				catch (ArgumentException)
@@ -447,14 +448,14 @@ namespace DraneNo.ApiV3
 								{
 									errorResult = new BaseResultV3()
 									{
-										ResultCode = EnumResultCode.Error_API_EntityResultNotPresent
+										ResultCode = EnumResultCode.NetworkError
 									};
 								}
 								else
 								{
 									errorResult = new BaseResultV3()
 									{
-										ResultCode = EnumResultCode.Error_API_OtherException,
+										ResultCode = EnumResultCode.UnknownError,
 										DebugInfo = debugInfo
 									};
 								}
@@ -464,7 +465,7 @@ namespace DraneNo.ApiV3
 						{
 							errorResult = new BaseResultV3()
 							{
-								ResultCode = EnumResultCode.Error_API_EntityResultNotPresent
+								ResultCode = EnumResultCode.NetworkError
 							};
 						}
 						#endregion
@@ -482,7 +483,7 @@ namespace DraneNo.ApiV3
 						// Throw a pre-defined APIException
 						throw new APIException<BaseResultV3>(new BaseResultV3()
 						{
-							ResultCode = EnumResultCode.Error_API_OtherException,
+							ResultCode = EnumResultCode.UnknownError,
 							DebugInfo = debugInfo
 						}, webException.Status);
 					}
@@ -507,7 +508,7 @@ namespace DraneNo.ApiV3
 						// Throw a pre-defined APIException
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.Error_API_OtherException,
+							ResultCode = EnumResultCode.UnknownError,
 							DebugInfo = rawResult
 						});
 					}
@@ -552,7 +553,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<BaseResultV3>(new BaseResultV3()
 						{
 
-							ResultCode = EnumResultCode.Error_API_OtherException
+							ResultCode = EnumResultCode.UnknownError
 						});
 					}
 				}
@@ -575,7 +576,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<BaseResultV3>(new BaseResultV3()
 						{
-							ResultCode = EnumResultCode.Error_API_OtherException
+							ResultCode = EnumResultCode.UnknownError
 						});
 					}
 				}

@@ -5,10 +5,11 @@ using System.Threading.Tasks;
 using Raldavan.Common.REST;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
-using DraneNo.WindowsPhone8.Model.Models.Search;
 using DraneNo.WindowsPhone8.Model.REST;
 using System.IO;
 using System.Text;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -134,7 +135,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3() { ResultCode = EnumResultCode.FAILURE }, WebExceptionStatus.Success);
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -150,7 +151,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3() { ResultCode = EnumResultCode.FAILURE }, WebExceptionStatus.Success);
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -164,7 +165,7 @@ namespace DraneNo.ApiV3
                 ActivityResultV3 result = result = SerializationHelper.Deserialize<ActivityResultV3>(responseContent, dataFormat);
                 // A reply that parses but carries any code other than SUCCESS becomes an
                 // APIException. A caller therefore only receives a returned result on success.
-                if (result.ResultCode != EnumResultCode.SUCCESS)
+                if (result.ResultCode != EnumResultCode.Success)
                 {
                     var errorResult = SerializationHelper.Deserialize<ActivityResultV3>(responseContent, dataFormat);
 
@@ -202,13 +203,13 @@ namespace DraneNo.ApiV3
                         {
                             var res = wex.Response as HttpWebResponse;
                             if (res != null && res.StatusCode == HttpStatusCode.NotFound)
-                                response = new ActivityResultV3() { ResultCode = EnumResultCode.NONE };
+                                response = new ActivityResultV3() { ResultCode = EnumResultCode.NetworkError };
                             else
-                                response = new ActivityResultV3() { ResultCode = EnumResultCode.FAILURE, DebugInfo = whatHappened };
+                                response = new ActivityResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = whatHappened };
                         }
                     }
                     else
-                        response = new ActivityResultV3() { ResultCode = EnumResultCode.NONE };
+                        response = new ActivityResultV3() { ResultCode = EnumResultCode.NetworkError };
 
                     throw new APIException<ActivityResultV3>(response, wex.Status);
                 }
@@ -220,7 +221,7 @@ namespace DraneNo.ApiV3
                 {
                     // whatHappened stays null if the failure came before the body was read, so
                     // DebugInfo may be empty.
-                    throw new APIException<ActivityResultV3>(new ActivityResultV3() { ResultCode = EnumResultCode.FAILURE, DebugInfo = whatHappened }, wex.Status);
+                    throw new APIException<ActivityResultV3>(new ActivityResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = whatHappened }, wex.Status);
                 }
             }
             catch (Exception)
@@ -240,12 +241,23 @@ namespace DraneNo.ApiV3
                     // This last fallback throws APIException<ErrorResultV3>, not
                     // APIException<ActivityResultV3>. A caller catching only the ActivityResultV3
                     // form will not see it.
-                    throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.FAILURE, DebugInfo = responseContent }, WebExceptionStatus.Success);
+                    throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseContent }, WebExceptionStatus.Success);
                 }
             }
         }
 
         #region GetLikesOnListItem
+
+        /// <summary>
+        /// Observers of the request and the response of GetLikesOnListItem; none is attached here.
+        /// </summary>
+        partial void OnRequest(string url, Dictionary<string, string> headers);
+        partial void OnResponse(object response);
+
+        private string BuildRequestUrl(string relativePath, Dictionary<string, string> parameters)
+        {
+            return api.GetUrl(relativePath, parameters);
+        }
 
         /// <summary>
         /// Get the list of Users who liked the list item.
@@ -255,8 +267,8 @@ namespace DraneNo.ApiV3
         public async Task<ListResultV3<UserV3>> GetLikesOnListItem(GetLikesForAppListItemRequest req)
         {
             var q = new Query();
-            // An empty Guid is left out of the query entirely rather than sent as a value.
-            if (req.AppListId != Guid.Empty)
+            // An empty id is left out of the query entirely rather than sent as a value.
+            if (!string.IsNullOrEmpty(req.AppListId))
                 q["applistid"] = format(req.AppListId);
 
             if (req != null)
@@ -359,7 +371,7 @@ namespace DraneNo.ApiV3
                     {
                         // When the error body cannot be read or parsed, this method reports
                         // ConnectFailure. Follow reports Success in the same place.
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.FAILURE }, WebExceptionStatus.ConnectFailure);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.ConnectFailure);
                     }
                 }
                 catch (Exception)
@@ -377,7 +389,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.FAILURE }, WebExceptionStatus.RequestCanceled);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.RequestCanceled);
                     }
                 }
             }
@@ -391,7 +403,7 @@ namespace DraneNo.ApiV3
                 ListResultV3<UserV3> result = result = SerializationHelper.Deserialize<ListResultV3<UserV3>>(responseContent, dataFormat);
                 // Any code other than SUCCESS is raised as an APIException. OnResponse still sees
                 // the error result first.
-                if (result.ResultCode != EnumResultCode.SUCCESS)
+                if (result.ResultCode != EnumResultCode.Success)
                 {
                     var errorResult = SerializationHelper.Deserialize<ListResultV3<UserV3>>(responseContent, dataFormat);
 
@@ -431,13 +443,13 @@ namespace DraneNo.ApiV3
                         {
                             var res = wex.Response as HttpWebResponse;
                             if (res != null && res.StatusCode == HttpStatusCode.NotFound)
-                                response = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.NONE };
+                                response = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.NetworkError };
                             else
-                                response = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.FAILURE, DebugInfo = whatHappened };
+                                response = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = whatHappened };
                         }
                     }
                     else
-                        response = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.NONE };
+                        response = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.NetworkError };
 
                     // OnResponse is called with the error result before it is thrown, so observers
                     // see failures as well as successes.
@@ -453,7 +465,7 @@ namespace DraneNo.ApiV3
                 {
                     // whatHappened is null if reading the body failed, so DebugInfo may be empty
                     // here.
-                    throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.FAILURE, DebugInfo = whatHappened }, wex.Status);
+                    throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = whatHappened }, wex.Status);
                 }
             }
             catch (Exception)
@@ -476,7 +488,7 @@ namespace DraneNo.ApiV3
                     // As in Follow, this fallback throws APIException<ErrorResultV3>, not
                     // APIException<ListResultV3<UserV3>>. A handler catching only the list form
                     // will miss it.
-                    throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.FAILURE, DebugInfo = responseContent }, WebExceptionStatus.RequestCanceled);
+                    throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseContent }, WebExceptionStatus.RequestCanceled);
                 }
             }
         }

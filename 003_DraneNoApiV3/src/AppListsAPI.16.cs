@@ -11,9 +11,10 @@ using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
 using Raldavan.Common.Threading;
 using DraneNo.WindowsPhone8.Model.Models;
-using DraneNo.WindowsPhone8.Model.Models.Interfaces;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 #endregion
 
@@ -62,7 +63,7 @@ namespace DraneNo.ApiV3
                 query["clientappid"] = this.format(req.ClientAppId);
             }
 
-            var format = DataFormat.JSON;
+            var format = DataFormat.Json;
             var compressed = false;
 
             // Append Default parameters, adds a few extra parameters that are common across the API
@@ -166,14 +167,14 @@ namespace DraneNo.ApiV3
                                 {
                                     error = new ListResultV3<UserV3>
                                         {
-                                            ResultCode = EnumResultCode.Unknown
+                                            ResultCode = EnumResultCode.NetworkError
                                         };
                                 }
                                 else
                                 {
                                     error = new ListResultV3<UserV3>
                                         {
-                                            ResultCode = EnumResultCode.SerializationError,
+                                            ResultCode = EnumResultCode.UnknownError,
                                             DebugInfo = response
                                         };
                                 }
@@ -187,7 +188,7 @@ namespace DraneNo.ApiV3
                             // Unknown. ex.Status still carries the connection cause.
                             error = new ListResultV3<UserV3>
                                 {
-                                    ResultCode = EnumResultCode.Unknown
+                                    ResultCode = EnumResultCode.NetworkError
                                 };
                         }
 
@@ -208,7 +209,7 @@ namespace DraneNo.ApiV3
                         throw new APIException<ListResultV3<UserV3>>(
                             new ListResultV3<UserV3>
                                 {
-                                    ResultCode = EnumResultCode.SerializationError,
+                                    ResultCode = EnumResultCode.UnknownError,
                                     DebugInfo = response
                                 },
                             ex.Status);
@@ -236,7 +237,7 @@ namespace DraneNo.ApiV3
                         throw new APIException<ErrorResultV3>(
                             new ErrorResultV3
                                 {
-                                    ResultCode = EnumResultCode.SerializationError,
+                                    ResultCode = EnumResultCode.UnknownError,
                                     DebugInfo = responseResult
                                 },
                             WebExceptionStatus.Success
@@ -292,7 +293,7 @@ namespace DraneNo.ApiV3
                     throw new APIException<ListResultV3<UserV3>>(
                         new ListResultV3<UserV3>
                             {
-                                ResultCode = EnumResultCode.SerializationError
+                                ResultCode = EnumResultCode.UnknownError
                             },
                         WebExceptionStatus.Success
                         );
@@ -318,7 +319,7 @@ namespace DraneNo.ApiV3
                     throw new APIException<ListResultV3<UserV3>>(
                         new ListResultV3<UserV3>
                             {
-                                ResultCode = EnumResultCode.SerializationError
+                                ResultCode = EnumResultCode.UnknownError
                             },
                         WebExceptionStatus.Success
                         );

@@ -10,6 +10,8 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using DraneNo.WindowsPhone8.Model.REST;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -60,7 +62,7 @@ namespace DraneNo.ApiV3
 
             #region Request settings
 
-            DataFormat dataFormat = DataFormat.XML;
+            DataFormat dataFormat = DataFormat.Xml;
             bool compressed = false;
 
             // The format and compressed settings are read from the merged parameters, not from
@@ -94,7 +96,7 @@ namespace DraneNo.ApiV3
 
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-            headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.PRT ? "binary" : "UTF-8"));
+            headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
             #endregion
 
@@ -105,7 +107,7 @@ namespace DraneNo.ApiV3
             // PRT or compressed replies are read as raw bytes, and anything else is read as text.
             // Both conditions must hold for the text path, so XML with compressed=true still goes
             // through the byte path.
-            if (dataFormat != DataFormat.PRT && !compressed)
+            if (dataFormat != DataFormat.Binary && !compressed)
             {
                 #region Sending request
 
@@ -163,7 +165,7 @@ namespace DraneNo.ApiV3
                                 }
                                 else
                                 {
-                                    result = new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError, DebugInfo = errResponse };
+                                    result = new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError, DebugInfo = errResponse };
                                 }
                             }
                         }
@@ -188,7 +190,7 @@ namespace DraneNo.ApiV3
                     {
                         // The error body could not be read or parsed. errResponse is null if the
                         // failure happened before ReadToEnd finished.
-                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError, DebugInfo = errResponse }, exception.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError, DebugInfo = errResponse }, exception.Status);
                     }
                 }
                 catch (Exception)
@@ -212,7 +214,7 @@ namespace DraneNo.ApiV3
                         // than <BaseResultV3>, so callers catching only the BaseResultV3 form will
                         // miss it. DebugInfo keeps the raw text, which is empty when the request
                         // itself failed.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.ParsingError, DebugInfo = response });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = response });
                     }
                 }
 
@@ -261,7 +263,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError });
+                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError });
                     }
                 }
                 catch (Exception)
@@ -279,7 +281,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError });
+                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError });
                     }
                 }
 
@@ -302,15 +304,10 @@ namespace DraneNo.ApiV3
 
             if (req != null)
             {
-                // The parameter names must match the server's query keys. They differ from
-                // LikeAppListItem in appguid, operation, appid, mobileap and storeid.
+                // The parameter names must match the server's query keys: the item to remove and
+                // the list that holds it.
+                args["applistitemid"] = this.format(req.AppListItemId);
                 args["applistid"] = this.format(req.AppListId);
-                args["publisherid"] = this.format(req.PublisherId);
-                args["appguid"] = this.format(req.AppGuid);
-                args["operation"] = this.format(req.Operation);
-                args["appid"] = this.format(req.AppId);
-                args["mobileap"] = this.format(req.MobileAp);
-                args["storeid"] = this.format(req.StoreId);
                 args["token"] = this.format(req.Token);
                 args["uniqueid"] = this.format(req.UniqueId);
                 args["countrycode"] = this.format(req.CountryCode);
@@ -338,7 +335,7 @@ namespace DraneNo.ApiV3
 
             #region Request settings
 
-            DataFormat dataFormat = DataFormat.XML;
+            DataFormat dataFormat = DataFormat.Xml;
             bool compressed = false;
 
             // The format and compression are taken from the merged parameters, so defaults added
@@ -366,7 +363,7 @@ namespace DraneNo.ApiV3
 
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-            headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.PRT ? "binary" : "UTF-8"));
+            headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
             #endregion
 
@@ -376,7 +373,7 @@ namespace DraneNo.ApiV3
 
             // The same choice of text or byte path applies as in LikeAppListItem: PRT or
             // compressed replies take the byte path.
-            if (dataFormat != DataFormat.PRT && !compressed)
+            if (dataFormat != DataFormat.Binary && !compressed)
             {
                 #region Sending request
 
@@ -432,7 +429,7 @@ namespace DraneNo.ApiV3
                                 }
                                 else
                                 {
-                                    result = new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError, DebugInfo = errResponse };
+                                    result = new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError, DebugInfo = errResponse };
                                 }
                             }
                         }
@@ -452,7 +449,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (System.Exception )
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError, DebugInfo = errResponse }, exception.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError, DebugInfo = errResponse }, exception.Status);
                     }
                 }
                 catch (Exception)
@@ -472,7 +469,7 @@ namespace DraneNo.ApiV3
                     {
                         // This raises the ErrorResultV3 form, unlike the other failure paths in
                         // this method.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.ParsingError, DebugInfo = response });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = response });
                     }
                 }
 
@@ -518,7 +515,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError });
+                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError });
                     }
                 }
                 catch (Exception)
@@ -536,7 +533,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError });
+                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError });
                     }
                 }
 

@@ -2,7 +2,6 @@ using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
 using Raldavan.Common;
-using Raldavan.Common.Extensions;
 using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
 using System;
@@ -11,6 +10,8 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -20,7 +21,7 @@ namespace DraneNo.ApiV3
     /// are added, then take either a GET path (binary XML or compressed) or a POST path (everything
     /// else), turning every failure into an APIException that carries a result object.
     /// </summary>
-    public class AppListsAPI : DraneNoAPIV3Base
+    public partial class AppListsAPI : DraneNoAPIV3Base
     {
         /// <summary>
         /// Reorders the items within the specified app lists
@@ -97,11 +98,11 @@ namespace DraneNo.ApiV3
             var requestHeaders = new Dictionary<string, string>()
             {
                 { "Content-Type", DataFormatHelper.ConvertToContentType(dataFormat) },
-                { "Content-Encoding", isCompressed ? "gzip" : dataFormat == DataFormat.XmlBinarySerialized ? "binary" : "UTF-8"},
+                { "Content-Encoding", isCompressed ? "gzip" : dataFormat == DataFormat.Binary ? "binary" : "UTF-8"},
             };
             // Binary XML and compressed responses arrive as raw bytes and have to be deserialized
             // from a stream, so they use GetDataAsync instead of the text-returning PostAsync.
-            if (dataFormat == DataFormat.XmlBinarySerialized || isCompressed)
+            if (dataFormat == DataFormat.Binary || isCompressed)
             {
                 byte[] rawResult = null;
                 try
@@ -138,7 +139,7 @@ namespace DraneNo.ApiV3
                         // Any failure while reading or parsing the error body becomes a generic
                         // Error result. The status is reported as Success, so e.Status is lost on
                         // this path.
-                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
+                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -157,7 +158,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
+                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -207,11 +208,11 @@ namespace DraneNo.ApiV3
                                 var httpResponse = e.Response as HttpWebResponse;
                                 if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    errorResultV3 = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.NotReachable };
+                                    errorResultV3 = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    errorResultV3 = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.Error, DebugInfo = errorText };
+                                    errorResultV3 = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText };
                                 }
                             }
                         }
@@ -219,7 +220,7 @@ namespace DraneNo.ApiV3
                         {
                             // A WebException with no response, such as a failed connection, is
                             // reported as NotReachable.
-                            errorResultV3 = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.NotReachable };
+                            errorResultV3 = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<EntityResultV3<AppListV3>>(errorResultV3, e.Status);
                     }
@@ -231,7 +232,7 @@ namespace DraneNo.ApiV3
                     {
                         // Unlike the GET path, this fallback keeps e.Status and whatever error
                         // text was read before parsing failed.
-                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.Error, DebugInfo = errorText }, e.Status);
+                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText }, e.Status);
                     }
                 }
                 catch (Exception)
@@ -253,7 +254,7 @@ namespace DraneNo.ApiV3
                         // This last fallback throws an APIException of a different result type,
                         // ErrorResultV3, so callers catching only the EntityResultV3 form will not
                         // catch it.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.Error, DebugInfo = rawResult }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = rawResult }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -323,11 +324,11 @@ namespace DraneNo.ApiV3
             var requestHeaders = new Dictionary<string, string>()
             {
                 { "Content-Type", DataFormatHelper.ConvertToContentType(dataFormat) },
-                { "Content-Encoding", isCompressed ? "gzip" : dataFormat == DataFormat.XmlBinarySerialized ? "binary" : "UTF-8"},
+                { "Content-Encoding", isCompressed ? "gzip" : dataFormat == DataFormat.Binary ? "binary" : "UTF-8"},
             };
             // GET for binary XML or compressed replies; the request body and the headers above are
             // not used on this path.
-            if (dataFormat == DataFormat.XmlBinarySerialized || isCompressed)
+            if (dataFormat == DataFormat.Binary || isCompressed)
             {
                 byte[] rawResult = null;
                 try
@@ -354,7 +355,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<BaseResultV3>>(new EntityResultV3<BaseResultV3>() { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
+                        throw new APIException<EntityResultV3<BaseResultV3>>(new EntityResultV3<BaseResultV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -370,7 +371,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<BaseResultV3>>(new EntityResultV3<BaseResultV3>() { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
+                        throw new APIException<EntityResultV3<BaseResultV3>>(new EntityResultV3<BaseResultV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -412,17 +413,17 @@ namespace DraneNo.ApiV3
                                 var httpResponse = e.Response as HttpWebResponse;
                                 if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    errorResultV3 = new EntityResultV3<BaseResultV3>() { ResultCode = EnumResultCode.NotReachable };
+                                    errorResultV3 = new EntityResultV3<BaseResultV3>() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    errorResultV3 = new EntityResultV3<BaseResultV3>() { ResultCode = EnumResultCode.Error, DebugInfo = errorText };
+                                    errorResultV3 = new EntityResultV3<BaseResultV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText };
                                 }
                             }
                         }
                         else
                         {
-                            errorResultV3 = new EntityResultV3<BaseResultV3>() { ResultCode = EnumResultCode.NotReachable };
+                            errorResultV3 = new EntityResultV3<BaseResultV3>() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<EntityResultV3<BaseResultV3>>(errorResultV3, e.Status);
                     }
@@ -432,7 +433,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<BaseResultV3>>(new EntityResultV3<BaseResultV3>() { ResultCode = EnumResultCode.Error, DebugInfo = errorText }, e.Status);
+                        throw new APIException<EntityResultV3<BaseResultV3>>(new EntityResultV3<BaseResultV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText }, e.Status);
                     }
                 }
                 catch (Exception)
@@ -450,7 +451,7 @@ namespace DraneNo.ApiV3
                     {
                         // As in ReorderItemsAsync, this last fallback throws
                         // APIException<ErrorResultV3> rather than the method's result type.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.Error, DebugInfo = rawResult }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = rawResult }, WebExceptionStatus.Success);
                     }
                 }
             }

@@ -8,12 +8,13 @@ using System;
     using System.Linq;
     using System.Text;
     using DraneNo.WindowsPhone8.Model.Models;
-using DraneNo.WindowsPhone8.Model.Models.Store;
 using Raldavan.Common.REST;
 using DraneNo.WindowsPhone8.Model.REST;
     using System.Threading.Tasks;
     using System.IO;
     using System.Net;
+    using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+    using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
     
     public partial class AppListsAPI : DraneNoAPIV3Base
     {
@@ -96,7 +97,7 @@ using DraneNo.WindowsPhone8.Model.REST;
                                                                  "Content-Encoding",
                                                                  useGZip
                                                                      ? "gzip"
-                                                                     : (responseDataFormat == DataFormat.Protobuf
+                                                                     : (responseDataFormat == DataFormat.Binary
                                                                             ? "binary"
                                                                             : "UTF-8")
                                                              }
@@ -104,7 +105,7 @@ using DraneNo.WindowsPhone8.Model.REST;
             // Only uncompressed non-Protobuf formats go through the text post with a body and
             // headers. Protobuf or gzip goes through GetDataAsync with the query and no body or
             // headers.
-            if (responseDataFormat != DataFormat.Protobuf && !useGZip)
+            if (responseDataFormat != DataFormat.Binary && !useGZip)
             {
                 EntityResultV3<BaseResultV3> result;
                 // This starts as an empty string rather than null. If the post fails before a
@@ -175,14 +176,14 @@ using DraneNo.WindowsPhone8.Model.REST;
                                 {
                                     webErrorResponse = new EntityResultV3<BaseResultV3>
                                     {
-                                        ResultCode = EnumResultCode.NotFoundException
+                                        ResultCode = EnumResultCode.NetworkError
                                     };
                                 }
                                 else
                                 {
                                     webErrorResponse = new EntityResultV3<BaseResultV3>
                                     {
-                                        ResultCode = EnumResultCode.InvalidServerResponseException,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = webExceptionContent
                                     };
                                 }
@@ -194,7 +195,7 @@ using DraneNo.WindowsPhone8.Model.REST;
                             // is also reported as NotFoundException.
                             webErrorResponse = new EntityResultV3<BaseResultV3>
                             {
-                                ResultCode = EnumResultCode.NotFoundException
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
                         APIException<EntityResultV3<BaseResultV3>> exception =
@@ -212,7 +213,7 @@ using DraneNo.WindowsPhone8.Model.REST;
                             new APIException<EntityResultV3<BaseResultV3>>(
                                 new EntityResultV3<BaseResultV3>
                                 {
-                                    ResultCode = EnumResultCode.InvalidServerResponseException,
+                                    ResultCode = EnumResultCode.UnknownError,
                                     DebugInfo = webExceptionContent
                                 }, webException.Status);
                         throw exception;
@@ -244,7 +245,7 @@ using DraneNo.WindowsPhone8.Model.REST;
                         APIException<ErrorResultV3> exception = new APIException<ErrorResultV3>(
                         new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.InvalidServerResponseException,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = textResponse
                         },
                         WebExceptionStatus.Success);
@@ -294,7 +295,7 @@ using DraneNo.WindowsPhone8.Model.REST;
                             new APIException<EntityResultV3<BaseResultV3>>(
                                 new EntityResultV3<BaseResultV3>
                                 {
-                                    ResultCode = EnumResultCode.InvalidServerResponseException
+                                    ResultCode = EnumResultCode.UnknownError
                                 }, WebExceptionStatus.Success);
                         throw exception;
                     }
@@ -321,7 +322,7 @@ using DraneNo.WindowsPhone8.Model.REST;
                             new APIException<EntityResultV3<BaseResultV3>>(
                                 new EntityResultV3<BaseResultV3>
                                 {
-                                    ResultCode = EnumResultCode.InvalidServerResponseException
+                                    ResultCode = EnumResultCode.UnknownError
                                 }, WebExceptionStatus.Success);
                         throw exception;
                     }
@@ -394,14 +395,14 @@ using DraneNo.WindowsPhone8.Model.REST;
                                                                  "Content-Encoding",
                                                                  useGZip
                                                                      ? "gzip"
-                                                                     : (responseDataFormat == DataFormat.Protobuf
+                                                                     : (responseDataFormat == DataFormat.Binary
                                                                             ? "binary"
                                                                             : "UTF-8")
                                                              }
                                                          };
             // Here the fields travel as query parameters on both paths. There is no body, unlike
             // ReorderListsAsync.
-            if (responseDataFormat != DataFormat.Protobuf && !useGZip)
+            if (responseDataFormat != DataFormat.Binary && !useGZip)
             {
                 // No errors are translated in this method. A WebException or a deserialization
                 // failure reaches the caller as-is, not as an APIException.

@@ -11,6 +11,8 @@ using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
 using SerializationHelper = DraneNo.WindowsPhone8.Model.REST.SerializationHelper;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -18,7 +20,7 @@ namespace DraneNo.ApiV3
 	/// Calls to the AppLists endpoints. Every failure reaches the caller as an APIException
 	/// carrying a result code, never as a raw WebException or parse error.
 	/// </summary>
-	public class AppListsAPI : DraneNoAPIV3Base {
+	public partial class AppListsAPI : DraneNoAPIV3Base {
 		/// <summary>
 		/// Asks the server to undo a dislike on an app list item. If req is null, the query holds
 		/// only what AppendDefaultParameters adds.
@@ -97,7 +99,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch (Exception) {
 						throw new APIException<BaseResultV3>(new BaseResultV3 {
-							ResultCode = EnumResultCode.ParseError,
+							ResultCode = EnumResultCode.UnknownError,
 						}, WebExceptionStatus.Success);
 					}
 				} catch (Exception) {
@@ -108,7 +110,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch (Exception) {
 						throw new APIException<BaseResultV3>(new BaseResultV3 {
-							ResultCode = EnumResultCode.ParseError,
+							ResultCode = EnumResultCode.UnknownError,
 						}, WebExceptionStatus.Success);
 					}
 				}
@@ -148,18 +150,18 @@ namespace DraneNo.ApiV3
 							var httpResponse = we.Response as HttpWebResponse;
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
 								res = new BaseResultV3 {
-									ResultCode = EnumResultCode.NotFound
+									ResultCode = EnumResultCode.NetworkError
 								};
 							} else {
 								res = new BaseResultV3 {
-									ResultCode = EnumResultCode.ParseError,
+									ResultCode = EnumResultCode.UnknownError,
 									DebugInfo = s,
 								};
 							}
 						}
 					} else {
 						res = new BaseResultV3 {
-							ResultCode = EnumResultCode.NotFound,
+							ResultCode = EnumResultCode.NetworkError,
 						};
 					}
 					throw new APIException<BaseResultV3>(res, we.Status);
@@ -168,7 +170,7 @@ namespace DraneNo.ApiV3
 				} catch (Exception) {
 					// s stays null if reading the stream failed, so DebugInfo may be empty here.
 					throw new APIException<BaseResultV3>(new BaseResultV3 {
-						ResultCode = EnumResultCode.ParseError,
+						ResultCode = EnumResultCode.UnknownError,
 						DebugInfo = s,
 					}, we.Status);
 				}
@@ -185,7 +187,7 @@ namespace DraneNo.ApiV3
 					// This throws APIException<ErrorResultV3>, not APIException<BaseResultV3>. A
 					// caller that catches only the BaseResultV3 form will not see it.
 					throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-						ResultCode = EnumResultCode.ParseError,
+						ResultCode = EnumResultCode.UnknownError,
 						DebugInfo = r2,
 					}, WebExceptionStatus.Success);
 				}
@@ -267,7 +269,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch (Exception) {
 						throw new APIException<ActivityResultV3>(new ActivityResultV3 {
-							ResultCode = EnumResultCode.ParseError,
+							ResultCode = EnumResultCode.UnknownError,
 						}, WebExceptionStatus.Success);
 					}
 				} catch (Exception) {
@@ -278,7 +280,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch (Exception) {
 						throw new APIException<ActivityResultV3>(new ActivityResultV3 {
-							ResultCode = EnumResultCode.ParseError,
+							ResultCode = EnumResultCode.UnknownError,
 						}, WebExceptionStatus.Success);
 					}
 				}
@@ -315,18 +317,18 @@ namespace DraneNo.ApiV3
 							var httpResponse = we.Response as HttpWebResponse;
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
 								res = new ActivityResultV3 {
-									ResultCode = EnumResultCode.NotFound
+									ResultCode = EnumResultCode.NetworkError
 								};
 							} else {
 								res = new ActivityResultV3 {
-									ResultCode = EnumResultCode.ParseError,
+									ResultCode = EnumResultCode.UnknownError,
 									DebugInfo = s,
 								};
 							}
 						}
 					} else {
 						res = new ActivityResultV3 {
-							ResultCode = EnumResultCode.NotFound,
+							ResultCode = EnumResultCode.NetworkError,
 						};
 					}
 					throw new APIException<ActivityResultV3>(res, we.Status);
@@ -334,7 +336,7 @@ namespace DraneNo.ApiV3
 					throw;
 				} catch (Exception) {
 					throw new APIException<ActivityResultV3>(new ActivityResultV3 {
-						ResultCode = EnumResultCode.ParseError,
+						ResultCode = EnumResultCode.UnknownError,
 						DebugInfo = s,
 					}, we.Status);
 				}
@@ -348,7 +350,7 @@ namespace DraneNo.ApiV3
 					// As in undoDislikeAppListItem, an unparseable reply surfaces as
 					// APIException<ErrorResultV3>, with the raw reply text in DebugInfo.
 					throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-						ResultCode = EnumResultCode.ParseError,
+						ResultCode = EnumResultCode.UnknownError,
 						DebugInfo = r2,
 					}, WebExceptionStatus.Success);
 				}

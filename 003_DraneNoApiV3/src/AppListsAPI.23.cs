@@ -10,6 +10,8 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -57,7 +59,7 @@ namespace DraneNo.ApiV3
                 q["clientappid"] = format(req.ClientAppId);
             }
 
-            DataFormat dataFormat = DataFormat.XML;
+            DataFormat dataFormat = DataFormat.Xml;
             bool compressed = false;
 
             // The format and compressed switches are read from the parameters after defaults are
@@ -91,11 +93,11 @@ namespace DraneNo.ApiV3
             headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
             // gzip wins over the format. Binary protobuf that is not compressed is marked
             // "binary", and text is marked "UTF-8".
-            headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.BinaryProtobuf ? "binary" : "UTF-8"));
+            headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
             // Compressed or protobuf replies are fetched as raw bytes. Only plain text goes
             // through GetAsync.
-            if (dataFormat == DataFormat.BinaryProtobuf || compressed)
+            if (dataFormat == DataFormat.Binary || compressed)
             {
                 byte[] data = null;
 
@@ -128,7 +130,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.Error });
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
                 catch (Exception)
@@ -149,7 +151,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.Error });
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
             }
@@ -217,16 +219,16 @@ namespace DraneNo.ApiV3
                                 if (webExceptionResponse != null && (int)webExceptionResponse.StatusCode == 404)
                                     er = new ActivityResultV3
                                     {
-                                        ResultCode = EnumResultCode.NotFound
+                                        ResultCode = EnumResultCode.NetworkError
                                     };
                                 else
-                                    er = new ActivityResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = content };
+                                    er = new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
                             }
                         }
                         else
                             er = new ActivityResultV3
                             {
-                                ResultCode = EnumResultCode.NotFound
+                                ResultCode = EnumResultCode.NetworkError
                             };
 
                         throw new APIException<ActivityResultV3>(er, wex.Status);
@@ -239,7 +241,7 @@ namespace DraneNo.ApiV3
                     {
                         // A failure while reading or parsing the error body still keeps any text
                         // read so far and the network status.
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = content }, wex.Status);
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, wex.Status);
                     }
                 }
                 catch (Exception ex)
@@ -262,7 +264,7 @@ namespace DraneNo.ApiV3
                         // Only this last fallback throws APIException<ErrorResultV3> instead of
                         // APIException<ActivityResultV3>. It carries the raw reply text as
                         // DebugInfo.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = json });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = json });
                     }
                 }
             }

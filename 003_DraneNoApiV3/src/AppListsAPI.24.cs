@@ -10,10 +10,12 @@ using Raldavan.Common.Serialization;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
-    public class AppListsAPI : DraneNoAPIV3Base
+    public partial class AppListsAPI : DraneNoAPIV3Base
     {
         /// <summary>
         /// Removes a like from one list item. Returns the result only when its ResultCode is
@@ -52,7 +54,7 @@ namespace DraneNo.ApiV3
                 q["clientplatform"] = format(req.ClientPlatform);
                 q["clientappid"] = format(req.ClientAppId);
             }
-            DataFormat dataFormat = DataFormat.XML;
+            DataFormat dataFormat = DataFormat.Xml;
             bool compress = false;
             var unmapped = api.AppendDefaultParameters(q);
             string v;
@@ -108,11 +110,11 @@ namespace DraneNo.ApiV3
                                 var httpResponse = ex.Response as HttpWebResponse;
                                 if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    resError = new BaseResultV3 { ResultCode = EnumResultCode.Cancelled };
+                                    resError = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    resError = new BaseResultV3 { ResultCode = EnumResultCode.UnHandledError, DebugInfo = strResult };
+                                    resError = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = strResult };
                                 }
                             }
                         }
@@ -120,7 +122,7 @@ namespace DraneNo.ApiV3
                         {
                             // A WebException with no response at all is reported as Cancelled. The
                             // WebException status is still passed along.
-                            resError = new BaseResultV3 { ResultCode = EnumResultCode.Cancelled };
+                            resError = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<BaseResultV3>(resError, ex.Status);
                     }
@@ -134,7 +136,7 @@ namespace DraneNo.ApiV3
                     {
                         // Reading or parsing the error body failed. strResult holds whatever text
                         // was read before that, and may be null.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnHandledError, DebugInfo = strResult }, ex.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = strResult }, ex.Status);
                     }
                 }
                 catch (Exception)
@@ -157,7 +159,7 @@ namespace DraneNo.ApiV3
                         // This fallback wraps an ErrorResultV3, not a BaseResultV3. A handler that
                         // only matches APIException<BaseResultV3> will not catch it. The unparsed
                         // reply text travels as DebugInfo.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnHandledError, DebugInfo = rawResult }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = rawResult }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -195,7 +197,7 @@ namespace DraneNo.ApiV3
                     catch (Exception)
                     {
                         // This fallback reports WebExceptionStatus.Success, not ex.Status.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnHandledError }, WebExceptionStatus.Success);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -214,7 +216,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnHandledError }, WebExceptionStatus.Success);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -229,7 +231,6 @@ namespace DraneNo.ApiV3
             if (req != null)
             {
                 q["applistid"] = format(req.AppListId);
-                q["publisherid"] = format(req.PublisherId);
                 q["token"] = format(req.Token);
                 q["uniqueid"] = format(req.UniqueId);
                 q["countrycode"] = format(req.CountryCode);
@@ -253,7 +254,7 @@ namespace DraneNo.ApiV3
                 q["clientplatform"] = format(req.ClientPlatform);
                 q["clientappid"] = format(req.ClientAppId);
             }
-            DataFormat dataFormat = DataFormat.XML;
+            DataFormat dataFormat = DataFormat.Xml;
             bool compress = false;
             var unmapped = api.AppendDefaultParameters(q);
             string v;
@@ -304,18 +305,18 @@ namespace DraneNo.ApiV3
                                 var httpResponse = ex.Response as HttpWebResponse;
                                 if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    resError = new ActivityResultV3 { ResultCode = EnumResultCode.Cancelled };
+                                    resError = new ActivityResultV3 { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    resError = new ActivityResultV3 { ResultCode = EnumResultCode.UnHandledError, DebugInfo = strResult };
+                                    resError = new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = strResult };
                                 }
                             }
                         }
                         else
                         {
                             // No response at all is reported as Cancelled, keeping ex.Status.
-                            resError = new ActivityResultV3 { ResultCode = EnumResultCode.Cancelled };
+                            resError = new ActivityResultV3 { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<ActivityResultV3>(resError, ex.Status);
                     }
@@ -325,7 +326,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnHandledError, DebugInfo = strResult }, ex.Status);
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = strResult }, ex.Status);
                     }
                 }
                 catch (Exception)
@@ -345,7 +346,7 @@ namespace DraneNo.ApiV3
                     {
                         // This fallback wraps an ErrorResultV3, not an ActivityResultV3, with the
                         // raw text as DebugInfo.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnHandledError, DebugInfo = rawResult }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = rawResult }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -378,7 +379,7 @@ namespace DraneNo.ApiV3
                     catch (Exception)
                     {
                         // This fallback reports WebExceptionStatus.Success, not ex.Status.
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnHandledError }, WebExceptionStatus.Success);
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -396,7 +397,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnHandledError }, WebExceptionStatus.Success);
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }

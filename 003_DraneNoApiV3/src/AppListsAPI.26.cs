@@ -12,6 +12,8 @@ using Raldavan.Common.Serialization;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 
 
@@ -146,11 +148,11 @@ namespace DraneNo.ApiV3
 								HttpWebResponse firefallResponse = webEx.Response as HttpWebResponse;
 								if (firefallResponse != null && firefallResponse.StatusCode == HttpStatusCode.NotFound)
 								{
-									responseData = new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.NotFound };
+									responseData = new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
 								}
 								else
 								{
-									responseData = new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnspecifiedError, DebugInfo = responseDataString };
+									responseData = new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataString };
 								}
 							}
 						}
@@ -158,7 +160,7 @@ namespace DraneNo.ApiV3
 						{
 							// No response at all (for example a connection failure) is reported as
 							// NotFound.
-							responseData = new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.NotFound };
+							responseData = new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
 						}
 
 						throw new APIException<EntityChangedResultV3<AppListV3>>(responseData, webEx.Status);
@@ -169,7 +171,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception)
 					{
-						throw new APIException<EntityChangedResultV3<AppListV3>>(new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnspecifiedError, DebugInfo = responseDataString }, webEx.Status);
+						throw new APIException<EntityChangedResultV3<AppListV3>>(new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataString }, webEx.Status);
 					}
 				}
 				catch (Exception)
@@ -190,7 +192,7 @@ namespace DraneNo.ApiV3
 					{
 						// This path throws an ErrorResultV3 exception, unlike the others, so
 						// callers catching only the EntityChangedResultV3 form will miss it.
-						throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnspecifiedError, DebugInfo = responseString }, WebExceptionStatus.Success);
+						throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseString }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -233,7 +235,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception)
 					{
-						throw new APIException<EntityChangedResultV3<AppListV3>>(new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnspecifiedError }, WebExceptionStatus.Success);
+						throw new APIException<EntityChangedResultV3<AppListV3>>(new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception)
@@ -256,7 +258,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception)
 					{
-						throw new APIException<EntityChangedResultV3<AppListV3>>(new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnspecifiedError }, WebExceptionStatus.Success);
+						throw new APIException<EntityChangedResultV3<AppListV3>>(new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}

@@ -1,4 +1,3 @@
-using Raldavan.Common.Caching;
 using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
 using DraneNo.WindowsPhone8.Model.Models;
@@ -6,6 +5,8 @@ using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
 using System;
 using Raldavan.Common;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {

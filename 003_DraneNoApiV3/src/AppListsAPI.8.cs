@@ -1,5 +1,4 @@
  using System.Threading.Tasks;
-using DraneNo.Core.V3;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
@@ -11,21 +10,18 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Collections.Generic;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
     /// <summary>
     /// Easy to use packed API for app lists.
     /// </summary>
-    public class AppListsAPI : DraneNoAPIV3Base
+    public partial class AppListsAPI : DraneNoAPIV3Base
     {
         #region AppListsAPI(string baseUri = DraneNoAPIV3Base.BaseURIProd)
 
-        /// <summary>
-        /// Initializes a new instance of the <see cref="AppListsAPI"/> class.
-        /// </summary>
-        /// <param name="baseUri">The base URI.</param>
-        public AppListsAPI(string baseUri = BaseURIProd) : base(baseUri) { }
 
         #endregion
 
@@ -115,7 +111,7 @@ namespace DraneNo.ApiV3
                     // AnonymousSpecifiedListReturned. Any other code is raised as an APIException
                     // that carries the parsed result, so callers see it in the catch below rather
                     // than as a return value.
-                    if (result.ResultCode != EnumResultCode.AnonymousSpecifiedListReturned)
+                    if (result.ResultCode != EnumResultCode.Success)
                     {
                         var finalResult = SerializationHelper.Deserialize<CreationResultV3<AppListV3>>(resultString, format);
                         throw new APIException<CreationResultV3<AppListV3>>(finalResult);
@@ -152,11 +148,11 @@ namespace DraneNo.ApiV3
                             {
                                 if (webex.Response is HttpWebResponse response && response.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    result = new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.NoResults };
+                                    result = new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    result = new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.GenericError, DebugInfo = resultStr };
+                                    result = new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultStr };
                                 }
                             }
                         }
@@ -164,7 +160,7 @@ namespace DraneNo.ApiV3
                         {
                             // A WebException with no response at all, such as a connection
                             // failure, is reported as NoResults rather than GenericError.
-                            result = new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.NoResults };
+                            result = new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
                         }
                         // The WebExceptionStatus is passed along so callers can tell transport
                         // failures apart from service-side errors.
@@ -179,7 +175,7 @@ namespace DraneNo.ApiV3
                     {
                         // Any failure while reading or parsing the error body still becomes an
                         // APIException, keeping whatever raw text had been read so far.
-                        throw new APIException<CreationResultV3<AppListV3>>(new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.GenericError, DebugInfo = resultStr }, webex.Status);
+                        throw new APIException<CreationResultV3<AppListV3>>(new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultStr }, webex.Status);
                     }
                 }
                 catch (Exception)
@@ -198,7 +194,7 @@ namespace DraneNo.ApiV3
                         // When even that parse fails, the error is raised as an ErrorResultV3
                         // rather than the creation result type, so callers must handle both
                         // APIException shapes.
-                        var error = new ErrorResultV3() { ResultCode = EnumResultCode.GenericError, DebugInfo = resultString };
+                        var error = new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultString };
                         throw new APIException<ErrorResultV3>(error);
                     }
                 }
@@ -241,7 +237,7 @@ namespace DraneNo.ApiV3
                     {
                         // On the binary path the raw bytes are not attached, so a GenericError
                         // here has no DebugInfo.
-                        throw new APIException<CreationResultV3<AppListV3>>(new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.GenericError });
+                        throw new APIException<CreationResultV3<AppListV3>>(new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
                 catch (Exception)
@@ -259,7 +255,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<CreationResultV3<AppListV3>>(new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.GenericError });
+                        throw new APIException<CreationResultV3<AppListV3>>(new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
             }
@@ -280,7 +276,6 @@ namespace DraneNo.ApiV3
             Query query = new Query();
             if (req != null)
             {
-                query["screenname"] = this.format(req.ScreenName);
                 query["token"] = this.format(req.Token);
                 query["uniqueid"] = this.format(req.UniqueId);
                 query["countrycode"] = this.format(req.CountryCode);
@@ -363,11 +358,11 @@ namespace DraneNo.ApiV3
                             {
                                 if (webex.Response is HttpWebResponse response && response.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    result = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.NoResults };
+                                    result = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    result = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.GenericError, DebugInfo = resultStr };
+                                    result = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultStr };
                                 }
                             }
                             throw new APIException<EntityResultV3<AppListV3>>(result, webex.Status);
@@ -378,7 +373,7 @@ namespace DraneNo.ApiV3
                             var result = SerializationHelper.Deserialize<EntityResultV3<AppListV3>>(resultStr, format);
                             // With no response available, the error is always reported as
                             // NoResults.
-                            result = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.NoResults };
+                            result = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
                             throw new APIException<EntityResultV3<AppListV3>>(result, webex.Status);
                         }
 
@@ -392,7 +387,7 @@ namespace DraneNo.ApiV3
                     {
                         // Failures while reading the error body keep the partial text and the
                         // WebExceptionStatus.
-                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.GenericError, DebugInfo = resultStr }, webex.Status);
+                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultStr }, webex.Status);
                     }
                 }
                 catch (Exception)
@@ -411,7 +406,7 @@ namespace DraneNo.ApiV3
                     {
                         // The final fallback raises ErrorResultV3, a different type from the
                         // method's result, so callers should catch both.
-                        var error = new ErrorResultV3() { ResultCode = EnumResultCode.GenericError, DebugInfo = resultString };
+                        var error = new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultString };
                         throw new APIException<ErrorResultV3>(error);
                     }
                 }
@@ -449,7 +444,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.GenericError });
+                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
                 catch (Exception)
@@ -468,7 +463,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.GenericError });
+                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
             }

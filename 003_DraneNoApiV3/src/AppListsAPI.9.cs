@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
-using DraneNo.WindowsPhone8.Model.Renderable.AppList;
 using DraneNo.WindowsPhone8.Model.REST;
 using Raldavan.Common;
 using Raldavan.Common.REST;
@@ -14,6 +13,8 @@ using Windows.System.Profile;
 using Windows.Networking.Connectivity;
 using System.Windows;
 using DraneNo.WindowsPhone8.Model;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -145,7 +146,7 @@ namespace DraneNo.ApiV3
                         (
                             new ListResultV3<AppListV3>()
                             {
-                                ResultCode = EnumResultCode.UnexpectedError
+                                ResultCode = EnumResultCode.UnknownError
                             },
                             WebExceptionStatus.UnknownError
                         );
@@ -169,7 +170,7 @@ namespace DraneNo.ApiV3
                         (
                             new ListResultV3<AppListV3>()
                             {
-                                ResultCode = EnumResultCode.UnexpectedError
+                                ResultCode = EnumResultCode.UnknownError
                             },
                             WebExceptionStatus.Success
                         );
@@ -223,14 +224,14 @@ namespace DraneNo.ApiV3
                                 {
                                     debug = new ListResultV3<AppListV3>
                                     {
-                                        ResultCode = EnumResultCode.NotFound
+                                        ResultCode = EnumResultCode.NetworkError
                                     };
                                 }
                                 else
                                 {
                                     debug = new ListResultV3<AppListV3>
                                     {
-                                        ResultCode = EnumResultCode.APISerializationError,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = streamResult
                                     };
                                 }
@@ -240,7 +241,7 @@ namespace DraneNo.ApiV3
                         {
                             debug = new ListResultV3<AppListV3>
                           {
-                              ResultCode = EnumResultCode.NotFound
+                              ResultCode = EnumResultCode.NetworkError
                           };
                         }
                         throw new APIException<ListResultV3<AppListV3>>(debug, e.Status);
@@ -256,7 +257,7 @@ namespace DraneNo.ApiV3
                         (
                             new ListResultV3<AppListV3>()
                             {
-                                ResultCode = EnumResultCode.APISerializationError,
+                                ResultCode = EnumResultCode.UnknownError,
                                 DebugInfo = streamResult
                             },
                             e.Status
@@ -286,7 +287,7 @@ namespace DraneNo.ApiV3
                         throw new APIException<ErrorResultV3>(
                             new ErrorResultV3
                             {
-                                ResultCode = EnumResultCode.APISerializationError,
+                                ResultCode = EnumResultCode.UnknownError,
                                 DebugInfo = streamResult
                             },
                             WebExceptionStatus.Success);
@@ -408,7 +409,7 @@ namespace DraneNo.ApiV3
                         (
                             new EntityResultV3<AppListV3>()
                             {
-                                ResultCode = EnumResultCode.APISerializationError
+                                ResultCode = EnumResultCode.UnknownError
                             },
                             WebExceptionStatus.Success
                         );
@@ -437,7 +438,7 @@ namespace DraneNo.ApiV3
                         (
                             new EntityResultV3<AppListV3>()
                             {
-                                ResultCode = EnumResultCode.APISerializationError
+                                ResultCode = EnumResultCode.UnknownError
                             },
                             WebExceptionStatus.Success
                         );
@@ -492,14 +493,14 @@ namespace DraneNo.ApiV3
                                 {
                                     debug = new EntityResultV3<AppListV3>
                                     {
-                                        ResultCode = EnumResultCode.NotFound
+                                        ResultCode = EnumResultCode.NetworkError
                                     };
                                 }
                                 else
                                 {
                                     debug = new EntityResultV3<AppListV3>
                                     {
-                                        ResultCode = EnumResultCode.APISerializationError,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = errorResult
                                     };
                                 }
@@ -509,7 +510,7 @@ namespace DraneNo.ApiV3
                         {
                             debug = new EntityResultV3<AppListV3>
                           {
-                              ResultCode = EnumResultCode.NotFound
+                              ResultCode = EnumResultCode.NetworkError
                           };
                         }
                         throw new APIException<EntityResultV3<AppListV3>>(debug, e.Status);
@@ -525,7 +526,7 @@ namespace DraneNo.ApiV3
                         (
                             new EntityResultV3<AppListV3>()
                             {
-                                ResultCode = EnumResultCode.APISerializationError,
+                                ResultCode = EnumResultCode.UnknownError,
                                 DebugInfo = errorResult
                             },
                             e.Status
@@ -553,7 +554,7 @@ namespace DraneNo.ApiV3
                         throw new APIException<ErrorResultV3>(
                             new ErrorResultV3
                             {
-                                ResultCode = EnumResultCode.APISerializationError,
+                                ResultCode = EnumResultCode.UnknownError,
                                 DebugInfo = streamResult
                             },
                             WebExceptionStatus.Success);

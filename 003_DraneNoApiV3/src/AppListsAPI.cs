@@ -4,10 +4,11 @@ using Raldavan.Common;
 using Raldavan.Common.REST;
 using Raldavan.Common.Service;
 using DraneNo.WindowsPhone8.Model;
-using DraneNo.WindowsPhone8.Model.Interfaces;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -327,16 +328,6 @@ namespace DraneNo.ApiV3
             // another operation.
             var url = api.GetUrl("AppLists/Delete", query);
             return url;
-        }
-        /// <summary>Invokes an API service to execute the Details method, using the specified
-        /// parameters.</summary>
-        /// <param name="req">AppListDetails API request.</param>
-        public async Task<ListResultV3<AppListV3>> Details(AppListDetailsRequest req = null)
-        {
-            // Details follows the same POST pattern, and its reply is read as a list result of app
-            // lists.
-            string resultStr = await api.RequestAsString(GetUrlForDetails(req), ServiceRequestMethod.POST);
-            return DeserializeResult<ListResultV3<AppListV3>>(resultStr, REST.ResponseContainer, REST.ResponseItem);
         }
 
         #endregion

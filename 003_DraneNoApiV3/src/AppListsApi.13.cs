@@ -9,13 +9,15 @@ using System.IO;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
     /// <summary>
     /// Application List API
     /// </summary>
-    public class AppListsAPI : DraneNoAPIV3Base
+    public partial class AppListsAPI : DraneNoAPIV3Base
     {
         /// <summary>
         /// Edits an Application List item's comment
@@ -55,7 +57,7 @@ namespace DraneNo.ApiV3
                 query["clientappid"] = format(req.ClientAppId);
             }
 
-            var dataFormat = DataFormat.JSON;
+            var dataFormat = DataFormat.Json;
             var compressed = false;
 
             // Defaults are merged in here only to learn the effective format and compression. The
@@ -93,14 +95,14 @@ namespace DraneNo.ApiV3
                 { "Content-Type", DataFormatHelper.ConvertToContentType(dataFormat) },
                 { "Content-Encoding", compressed
                         ? "gzip"
-                        : dataFormat == DataFormat.BINARY
+                        : dataFormat == DataFormat.Binary
                             ? "binary"
                             : "UTF-8" }
             };
 
             // Plain JSON or XML replies are read as text. Binary or gzip replies go through the
             // byte path, which lets the deserializer decode them.
-            if (dataFormat != DataFormat.BINARY && !compressed)
+            if (dataFormat != DataFormat.Binary && !compressed)
             {
                 string responseAsString = string.Empty;
 
@@ -113,7 +115,7 @@ namespace DraneNo.ApiV3
                     // Any result code other than None counts as a failure even though HTTP
                     // succeeded. The exception thrown here is caught by the general catch below,
                     // which parses the same text again and throws a fresh APIException.
-                    if (result.ResultCode != EnumResultCode.None)
+                    if (result.ResultCode != EnumResultCode.Success)
                     {
                         var err = SerializationHelper.Deserialize<BaseResultV3>(responseAsString, dataFormat);
                         throw new APIException<BaseResultV3>(err, WebExceptionStatus.Success);
@@ -154,13 +156,13 @@ namespace DraneNo.ApiV3
                             {
                                 var httpResponse = webEx.Response as HttpWebResponse;
                                 if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
-                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Error };
+                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                                 else
-                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = content };
+                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
                             }
                         }
                         else
-                            errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Error };
+                            errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 
                         // The original WebException status is carried so callers can tell timeouts
                         // and connection failures from server replies.
@@ -176,7 +178,7 @@ namespace DraneNo.ApiV3
                     {
                         // The error body could not be read or parsed. The result becomes Failed,
                         // keeping whatever raw text was read.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = content }, webEx.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, webEx.Status);
                     }
                 }
                 catch (Exception ex)
@@ -198,7 +200,7 @@ namespace DraneNo.ApiV3
                     {
                         // This is the last resort when the reply cannot be parsed at all. Status
                         // is Success because no WebException status applies here.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = responseAsString }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseAsString }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -242,7 +244,7 @@ namespace DraneNo.ApiV3
                     {
                         // The error body could not be read or parsed, so a Failed result is
                         // returned without debug data.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Failed }, WebExceptionStatus.Success);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception ex)
@@ -261,7 +263,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception deserializeException)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Failed }, WebExceptionStatus.Success);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -309,7 +311,7 @@ namespace DraneNo.ApiV3
                 query["clientappid"] = format(req.ClientAppId);
             }
 
-            var dataFormat = DataFormat.JSON;
+            var dataFormat = DataFormat.Json;
             var compressed = false;
 
             var combinedQuery = api.AppendDefaultParameters(query);
@@ -341,14 +343,14 @@ namespace DraneNo.ApiV3
                 { "Content-Type", DataFormatHelper.ConvertToContentType(dataFormat) },
                 { "Content-Encoding", compressed
                         ? "gzip"
-                        : dataFormat == DataFormat.BINARY
+                        : dataFormat == DataFormat.Binary
                             ? "binary"
                             : "UTF-8" }
             };
 
             // This follows the same split as EditComment: text for uncompressed non-binary
             // formats, bytes otherwise.
-            if (dataFormat != DataFormat.BINARY && !compressed)
+            if (dataFormat != DataFormat.Binary && !compressed)
             {
                 string responseAsString = null;
 
@@ -361,7 +363,7 @@ namespace DraneNo.ApiV3
                     // A nonzero result code is parsed again as BaseResultV3, not ActivityResultV3.
                     // Callers therefore receive APIException<BaseResultV3> for server-reported
                     // errors on this call.
-                    if (result.ResultCode != EnumResultCode.None)
+                    if (result.ResultCode != EnumResultCode.Success)
                     {
                         var err = SerializationHelper.Deserialize<BaseResultV3>(responseAsString, dataFormat);
                         throw new APIException<BaseResultV3>(err, WebExceptionStatus.Success);
@@ -397,13 +399,13 @@ namespace DraneNo.ApiV3
                             {
                                 var httpResponse = webEx.Response as HttpWebResponse;
                                 if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
-                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Error };
+                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                                 else
-                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = content };
+                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
                             }
                         }
                         else
-                            errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Error };
+                            errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 
                         throw new APIException<BaseResultV3>(errorResult, webEx.Status);
                     }
@@ -417,7 +419,7 @@ namespace DraneNo.ApiV3
                     {
                         // Reading or decoding the error body failed. Whatever text was read is
                         // kept as DebugInfo.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = content }, webEx.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, webEx.Status);
                     }
                 }
                 catch (Exception ex)
@@ -437,7 +439,7 @@ namespace DraneNo.ApiV3
                     {
                         // This is the last-resort failure, typed as ErrorResultV3, with the raw
                         // reply for debugging.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = responseAsString }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseAsString }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -478,7 +480,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception deserializeException)
                     {
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.Failed }, WebExceptionStatus.Success);
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception ex)
@@ -496,7 +498,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception deserializeException)
                     {
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.Failed }, WebExceptionStatus.Success);
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }

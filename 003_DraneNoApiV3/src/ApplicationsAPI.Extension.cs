@@ -8,6 +8,8 @@ using DraneNo.WindowsPhone8.Model.Models.Requests;
 using Raldavan.Common;
 using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -100,14 +102,14 @@ namespace DraneNo.ApiV3
 				},
 				{
 					"Content-Encoding",
-					compressed ? "gzip" : ((dataFormat == DataFormat.BJSON) ? "binary" : "UTF-8")
+					compressed ? "gzip" : ((dataFormat == DataFormat.Binary) ? "binary" : "UTF-8")
 				}
 			};
             string text;
             // Only plain text replies (not BJSON, not compressed) go through the string path. Any
             // other format or compression uses the byte path further down, so that the payload can
             // be decoded from raw bytes.
-            if (dataFormat != DataFormat.BJSON && !compressed)
+            if (dataFormat != DataFormat.Binary && !compressed)
             {
                 EntityResultV3<ApplicationV3> response = null;
                 text = string.Empty;
@@ -162,7 +164,7 @@ namespace DraneNo.ApiV3
                                 {
                                     result = new EntityResultV3<ApplicationV3>
                                     {
-                                        ResultCode = EnumResultCode.DataNotFound
+                                        ResultCode = EnumResultCode.NetworkError
                                     };
                                 }
                                 else
@@ -182,7 +184,7 @@ namespace DraneNo.ApiV3
                             // transport status.
                             result = new EntityResultV3<ApplicationV3>
                             {
-                                ResultCode = EnumResultCode.DataNotFound
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
                         // The server's own result, or one made up above, is passed along with the
@@ -413,11 +415,11 @@ namespace DraneNo.ApiV3
 				},
 				{
 					"Content-Encoding",
-					compressed ? "gzip" : ((dataFormat == DataFormat.BJSON) ? "binary" : "UTF-8")
+					compressed ? "gzip" : ((dataFormat == DataFormat.Binary) ? "binary" : "UTF-8")
 				}
 			};
             string text;
-            if (dataFormat != DataFormat.BJSON && !compressed)
+            if (dataFormat != DataFormat.Binary && !compressed)
             {
                 BaseResultV3 response = null;
                 text = string.Empty;
@@ -470,7 +472,7 @@ namespace DraneNo.ApiV3
                                 {
                                     result = new BaseResultV3
                                     {
-                                        ResultCode = EnumResultCode.DataNotFound
+                                        ResultCode = EnumResultCode.NetworkError
                                     };
                                 }
                                 else
@@ -489,7 +491,7 @@ namespace DraneNo.ApiV3
                             // DataNotFound together with ex.Status.
                             result = new BaseResultV3
                             {
-                                ResultCode = EnumResultCode.DataNotFound
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
                         throw new APIException<BaseResultV3>(result, ex.Status);

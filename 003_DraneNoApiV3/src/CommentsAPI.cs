@@ -9,6 +9,8 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -68,7 +70,7 @@ namespace DraneNo.ApiV3
             // client-wide default decides the wire mode when the request sets none.
             var defaultQuery = this.api.AppendDefaultParameters(query);
             String strFormat;
-            DataFormat format = DataFormat.Unknown;
+            DataFormat format = DataFormat.Xml;
             if (defaultQuery.TryGetValue("format", out strFormat))
             {
                 // An unknown or empty format name makes Enum.Parse throw ArgumentException. Format
@@ -128,7 +130,7 @@ namespace DraneNo.ApiV3
                         // status.
                         throw new APIException<EntityResultV3<CommentV3>>(new EntityResultV3<CommentV3>
                                                                           {
-                                                                              ResultCode = EnumResultCode.Error
+                                                                              ResultCode = EnumResultCode.UnknownError
                                                                           }, WebExceptionStatus.Success);
                     }
                 }
@@ -148,7 +150,7 @@ namespace DraneNo.ApiV3
                    {
                        throw new APIException<EntityResultV3<CommentV3>>(new EntityResultV3<CommentV3>
                        {
-                           ResultCode = EnumResultCode.Error
+                           ResultCode = EnumResultCode.UnknownError
                        }, WebExceptionStatus.Success);
                    }
                     
@@ -219,13 +221,13 @@ namespace DraneNo.ApiV3
                                 if (httpReponse != null && httpReponse.StatusCode == HttpStatusCode.NotFound)
                                 {
                                     // page not found
-                                    errorResult = new EntityResultV3<CommentV3>() { ResultCode = EnumResultCode.BadCall };
+                                    errorResult = new EntityResultV3<CommentV3>() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
                                     // Keeps the unparsed body in DebugInfo so the raw server reply
                                     // can be inspected.
-                                    errorResult = new EntityResultV3<CommentV3>() { ResultCode = EnumResultCode.Error, DebugInfo = body };
+                                    errorResult = new EntityResultV3<CommentV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = body };
                                 }
                             }
                         }
@@ -233,7 +235,7 @@ namespace DraneNo.ApiV3
                         {
                             // No response at all, as with a connection failure, is also reported
                             // as BadCall.
-                            errorResult = new EntityResultV3<CommentV3>() { ResultCode = EnumResultCode.BadCall };
+                            errorResult = new EntityResultV3<CommentV3>() { ResultCode = EnumResultCode.NetworkError };
                         }
                         // Unlike the parse fallbacks, this carries the real transport status from
                         // the WebException.
@@ -246,7 +248,7 @@ namespace DraneNo.ApiV3
                         // can be empty.
                         throw new APIException<EntityResultV3<CommentV3>>(new EntityResultV3<CommentV3>
                         {
-                            ResultCode = EnumResultCode.Error,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = body
                         }, wex.Status);
                     }
@@ -270,7 +272,7 @@ namespace DraneNo.ApiV3
                         // request never returned.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                                                                       {
-                                                                          ResultCode = EnumResultCode.Error,
+                                                                          ResultCode = EnumResultCode.UnknownError,
                                                                           DebugInfo = result
                                                                       }, WebExceptionStatus.Success);
                     }
@@ -317,7 +319,7 @@ namespace DraneNo.ApiV3
             
             var defaultQuery = this.api.AppendDefaultParameters(query);
             String strFormat;
-            DataFormat format = DataFormat.Unknown;
+            DataFormat format = DataFormat.Xml;
             if (defaultQuery.TryGetValue("format", out strFormat))
             {
                 try { format = (DataFormat)Enum.Parse(typeof(DataFormat), strFormat, true); } catch (ArgumentException) { }
@@ -375,7 +377,7 @@ namespace DraneNo.ApiV3
             // As in Create, the defaults decide the format and compression flags here.
             var defaultQuery = this.api.AppendDefaultParameters(query);
             String strFormat;
-            DataFormat format = DataFormat.Unknown;
+            DataFormat format = DataFormat.Xml;
             if (defaultQuery.TryGetValue("format", out strFormat))
             {
                 try { format = (DataFormat)Enum.Parse(typeof(DataFormat), strFormat, true); } catch (ArgumentException) { }
@@ -421,7 +423,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<BaseResultV3>(new BaseResultV3
                                                                           {
-                                                                              ResultCode = EnumResultCode.Error
+                                                                              ResultCode = EnumResultCode.UnknownError
                                                                           }, WebExceptionStatus.Success);
                     }
                 }
@@ -440,7 +442,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<BaseResultV3>(new BaseResultV3
                                                                           {
-                                                                              ResultCode = EnumResultCode.Error
+                                                                              ResultCode = EnumResultCode.UnknownError
                                                                           }, WebExceptionStatus.Success);
                     }
                 }
@@ -499,17 +501,17 @@ namespace DraneNo.ApiV3
                                 if (httpReponse != null && httpReponse.StatusCode == HttpStatusCode.NotFound)
                                 {
                                     // page not found
-                                    errorResult = new BaseResultV3() { ResultCode = EnumResultCode.BadCall };
+                                    errorResult = new BaseResultV3() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    errorResult = new BaseResultV3() { ResultCode = EnumResultCode.Error, DebugInfo = body };
+                                    errorResult = new BaseResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = body };
                                 }
                             }
                         }
                         else
                         {
-                            errorResult = new BaseResultV3() { ResultCode = EnumResultCode.BadCall };
+                            errorResult = new BaseResultV3() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<BaseResultV3>(errorResult, wex.Status);
                     }
@@ -518,7 +520,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<BaseResultV3>(new BaseResultV3
                                                                           {
-                                                                              ResultCode = EnumResultCode.Error,
+                                                                              ResultCode = EnumResultCode.UnknownError,
                                                                               DebugInfo = body
                                                                           }, wex.Status);
                     }
@@ -538,7 +540,7 @@ namespace DraneNo.ApiV3
                         // in its generic argument.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                                                                       {
-                                                                          ResultCode = EnumResultCode.Error,
+                                                                          ResultCode = EnumResultCode.UnknownError,
                                                                           DebugInfo = result
                                                                       }, WebExceptionStatus.Success);
                     }
@@ -584,7 +586,7 @@ namespace DraneNo.ApiV3
             
             var defaultQuery = this.api.AppendDefaultParameters(query);
             String strFormat;
-            DataFormat format = DataFormat.Unknown;
+            DataFormat format = DataFormat.Xml;
             if (defaultQuery.TryGetValue("format", out strFormat))
             {
                 try { format = (DataFormat)Enum.Parse(typeof(DataFormat), strFormat, true); } catch (ArgumentException) { }
@@ -641,7 +643,7 @@ namespace DraneNo.ApiV3
             
             var defaultQuery = this.api.AppendDefaultParameters(query);
             String strFormat;
-            DataFormat format = DataFormat.Unknown;
+            DataFormat format = DataFormat.Xml;
             if (defaultQuery.TryGetValue("format", out strFormat))
             {
                 try { format = (DataFormat)Enum.Parse(typeof(DataFormat), strFormat, true); } catch (ArgumentException) { }
@@ -688,7 +690,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<ListResultV3<CommentV3>>(new ListResultV3<CommentV3>
                                                                           {
-                                                                              ResultCode = EnumResultCode.Error
+                                                                              ResultCode = EnumResultCode.UnknownError
                                                                           }, WebExceptionStatus.Success);
                     }
                 }
@@ -705,7 +707,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<ListResultV3<CommentV3>>(new ListResultV3<CommentV3>
                                                                           {
-                                                                              ResultCode = EnumResultCode.Error
+                                                                              ResultCode = EnumResultCode.UnknownError
                                                                           }, WebExceptionStatus.Success);
                     }
                 }
@@ -763,17 +765,17 @@ namespace DraneNo.ApiV3
                                 if (httpReponse != null && httpReponse.StatusCode == HttpStatusCode.NotFound)
                                 {
                                     // page not found
-                                    errorResult = new ListResultV3<CommentV3>() { ResultCode = EnumResultCode.BadCall };
+                                    errorResult = new ListResultV3<CommentV3>() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    errorResult = new ListResultV3<CommentV3>() { ResultCode = EnumResultCode.Error, DebugInfo = body };
+                                    errorResult = new ListResultV3<CommentV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = body };
                                 }
                             }
                         }
                         else
                         {
-                            errorResult = new ListResultV3<CommentV3>() { ResultCode = EnumResultCode.BadCall };
+                            errorResult = new ListResultV3<CommentV3>() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<ListResultV3<CommentV3>>(errorResult, wex.Status);
                     }
@@ -782,7 +784,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<ListResultV3<CommentV3>>(new ListResultV3<CommentV3>
                                                                           {
-                                                                              ResultCode = EnumResultCode.Error,
+                                                                              ResultCode = EnumResultCode.UnknownError,
                                                                               DebugInfo = body
                                                                           }, wex.Status);
                     }
@@ -802,7 +804,7 @@ namespace DraneNo.ApiV3
                         // carries the raw reply text.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                                                                       {
-                                                                          ResultCode = EnumResultCode.Error,
+                                                                          ResultCode = EnumResultCode.UnknownError,
                                                                           DebugInfo = result
                                                                       }, WebExceptionStatus.Success);
                     }
@@ -849,7 +851,7 @@ namespace DraneNo.ApiV3
             
             var defaultQuery = this.api.AppendDefaultParameters(query);
             String strFormat;
-            DataFormat format = DataFormat.Unknown;
+            DataFormat format = DataFormat.Xml;
             if (defaultQuery.TryGetValue("format", out strFormat))
             {
                 try { format = (DataFormat)Enum.Parse(typeof(DataFormat), strFormat, true); } catch (ArgumentException) { }

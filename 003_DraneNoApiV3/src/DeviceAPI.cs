@@ -11,6 +11,8 @@ using Raldavan.Common;
 using DraneNo.WindowsPhone8.Model.Models;
 using System.Net;
 using Raldavan.Common.Serialization;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -94,7 +96,7 @@ namespace DraneNo.ApiV3
 					// A reply that arrives but carries a non-Ok ResultCode is turned into an
 					// exception rather than returned. The status is WebExceptionStatus.Success
 					// because the HTTP exchange itself worked.
-					if(_temp2.ResultCode != EnumResultCode.Ok) 
+					if(_temp2.ResultCode != EnumResultCode.Success) 
 					{
 						BaseResultV3 _temp3 = SerializationHelper.Deserialize<BaseResultV3>(str, dataFormat);
 						// This APIException is not a WebException, so the general catch below
@@ -132,11 +134,11 @@ namespace DraneNo.ApiV3
 								HttpWebResponse resp = wex.Response as HttpWebResponse;
 								if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
 								{
-									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.Unknown };
+									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 								}
 								else
 								{
-									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = responseText };
+									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
 								}
 							}
 						}
@@ -144,7 +146,7 @@ namespace DraneNo.ApiV3
 						{
 							// With no response at all, as on a connection failure, there is no
 							// body to inspect, so the result is Unknown.
-							resultObj = new BaseResultV3 { ResultCode = EnumResultCode.Unknown };
+							resultObj = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 						}
 						throw new APIException<BaseResultV3>(resultObj, wex.Status);
 							
@@ -160,7 +162,7 @@ namespace DraneNo.ApiV3
 						// Reading or parsing the error body failed. Whatever text was read before
 						// the failure is kept in DebugInfo, and it is null if reading never
 						// finished.
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Failed , DebugInfo = responseText}, wex.Status);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError , DebugInfo = responseText}, wex.Status);
 					}
 				} 
 				catch (Exception e)
@@ -186,7 +188,7 @@ namespace DraneNo.ApiV3
 					{}
 					// This is the last resort. It uses ErrorResultV3 instead of BaseResultV3 and
 					// puts the raw reply text in DebugInfo.
-					throw new APIException<ErrorResultV3>(new ErrorResultV3() { DebugInfo = str, ResultCode = EnumResultCode.Failed}, WebExceptionStatus.Success);
+					throw new APIException<ErrorResultV3>(new ErrorResultV3() { DebugInfo = str, ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 				}
 			}
 			else // Binary!
@@ -223,7 +225,7 @@ namespace DraneNo.ApiV3
 					{
 						// Any failure while reading the error body is reported as Failed with
 						// WebExceptionStatus.Success. The original web status is lost here.
-						throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.Failed}, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 					}
 				} 
 				catch (Exception)
@@ -245,7 +247,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception e)
 					{}
-					throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.Failed}, WebExceptionStatus.Success);
+					throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 				}
 			} // else Binary
 		}
@@ -420,17 +422,17 @@ namespace DraneNo.ApiV3
 										HttpWebResponse resp = wex.Response as HttpWebResponse;
 										if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
 										{
-											resultObj = new BaseResultV3 { ResultCode = EnumResultCode.Unknown };
+											resultObj = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 										}
 										else
 										{
-											resultObj = new BaseResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = responseText };
+											resultObj = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
 										}
 									}
 								}
 								else
 								{
-									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.Unknown };
+									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 								}
 								throw new APIException<BaseResultV3>(resultObj, wex.Status);
 									
@@ -441,7 +443,7 @@ namespace DraneNo.ApiV3
 							} 
 							catch (Exception ex)
 							{
-								throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Failed , DebugInfo = responseText}, wex.Status);
+								throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError , DebugInfo = responseText}, wex.Status);
 							}
 						} 
 						catch (Exception e)
@@ -462,7 +464,7 @@ namespace DraneNo.ApiV3
 							}
 							catch (Exception innerE)
 							{}
-							throw new APIException<ErrorResultV3>(new ErrorResultV3() { DebugInfo = str, ResultCode = EnumResultCode.Failed}, WebExceptionStatus.Success);
+							throw new APIException<ErrorResultV3>(new ErrorResultV3() { DebugInfo = str, ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 						}
 					}
 				}
@@ -496,7 +498,7 @@ namespace DraneNo.ApiV3
 					} 
 					catch (Exception ex)
 					{
-						throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.Failed}, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 					}
 				} 
 				catch (Exception)
@@ -517,7 +519,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception e)
 					{}
-					throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.Failed}, WebExceptionStatus.Success);
+					throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 				}
 			} // else Binary
 		}
@@ -645,7 +647,7 @@ namespace DraneNo.ApiV3
 					BaseResultV3 _temp2 = SerializationHelper.Deserialize<BaseResultV3>( str, dataFormat);
 					// A non-Ok ResultCode is rethrown as an APIException with
 					// WebExceptionStatus.Success.
-					if(_temp2.ResultCode != EnumResultCode.Ok) 
+					if(_temp2.ResultCode != EnumResultCode.Success) 
 					{
 						BaseResultV3 _temp3 = SerializationHelper.Deserialize<BaseResultV3>(str, dataFormat);
 						throw new APIException<BaseResultV3>(_temp3, WebExceptionStatus.Success);
@@ -677,17 +679,17 @@ namespace DraneNo.ApiV3
 								HttpWebResponse resp = wex.Response as HttpWebResponse;
 								if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
 								{
-									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.Unknown };
+									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 								}
 								else
 								{
-									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = responseText };
+									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
 								}
 							}
 						}
 						else
 						{
-							resultObj = new BaseResultV3 { ResultCode = EnumResultCode.Unknown };
+							resultObj = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 						}
 						throw new APIException<BaseResultV3>(resultObj, wex.Status);
 							
@@ -698,7 +700,7 @@ namespace DraneNo.ApiV3
 					} 
 					catch (Exception ex)
 					{
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Failed , DebugInfo = responseText}, wex.Status);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError , DebugInfo = responseText}, wex.Status);
 					}
 				} 
 				catch (Exception e)
@@ -719,7 +721,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception innerE)
 					{}
-					throw new APIException<ErrorResultV3>(new ErrorResultV3() { DebugInfo = str, ResultCode = EnumResultCode.Failed}, WebExceptionStatus.Success);
+					throw new APIException<ErrorResultV3>(new ErrorResultV3() { DebugInfo = str, ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 				}
 			}
 			else // Binary!
@@ -749,7 +751,7 @@ namespace DraneNo.ApiV3
 					} 
 					catch (Exception ex)
 					{
-						throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.Failed}, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 					}
 				} 
 				catch (Exception)
@@ -770,7 +772,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception e)
 					{}
-					throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.Failed}, WebExceptionStatus.Success);
+					throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 				}
 			} // else Binary
 		}
@@ -894,7 +896,7 @@ namespace DraneNo.ApiV3
 					str =  _temp1 ;
 					BaseResultV3 _temp2 = SerializationHelper.Deserialize<BaseResultV3>( str, dataFormat);
 					// A non-Ok ResultCode becomes an APIException even though HTTP succeeded.
-					if(_temp2.ResultCode != EnumResultCode.Ok) 
+					if(_temp2.ResultCode != EnumResultCode.Success) 
 					{
 						BaseResultV3 _temp3 = SerializationHelper.Deserialize<BaseResultV3>(str, dataFormat);
 						throw new APIException<BaseResultV3>(_temp3, WebExceptionStatus.Success);
@@ -926,17 +928,17 @@ namespace DraneNo.ApiV3
 								HttpWebResponse resp = wex.Response as HttpWebResponse;
 								if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
 								{
-									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.Unknown };
+									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 								}
 								else
 								{
-									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = responseText };
+									resultObj = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
 								}
 							}
 						}
 						else
 						{
-							resultObj = new BaseResultV3 { ResultCode = EnumResultCode.Unknown };
+							resultObj = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 						}
 						throw new APIException<BaseResultV3>(resultObj, wex.Status);
 							
@@ -947,7 +949,7 @@ namespace DraneNo.ApiV3
 					} 
 					catch (Exception ex)
 					{
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Failed , DebugInfo = responseText}, wex.Status);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError , DebugInfo = responseText}, wex.Status);
 					}
 				} 
 				catch (Exception e)
@@ -968,7 +970,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception innerE)
 					{}
-					throw new APIException<ErrorResultV3>(new ErrorResultV3() { DebugInfo = str, ResultCode = EnumResultCode.Failed}, WebExceptionStatus.Success);
+					throw new APIException<ErrorResultV3>(new ErrorResultV3() { DebugInfo = str, ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 				}
 			}
 			else // Binary!
@@ -998,7 +1000,7 @@ namespace DraneNo.ApiV3
 					} 
 					catch (Exception ex)
 					{
-						throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.Failed}, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 					}
 				} 
 				catch (Exception)
@@ -1019,7 +1021,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception e)
 					{}
-					throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.Failed}, WebExceptionStatus.Success);
+					throw new APIException<BaseResultV3>(new BaseResultV3 {ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 				}
 			} // else Binary
 		}

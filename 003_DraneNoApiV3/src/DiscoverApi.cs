@@ -5,6 +5,8 @@ using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
 using Raldavan.Common;
 using Raldavan.Common.REST;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -132,7 +134,7 @@ namespace DraneNo.ApiV3
                     {
                         // Any failure while reading or parsing the error body is reported as
                         // DeserializationError rather than as the original WebException.
-                        throw new APIException<DiscoverResultV3>(new DiscoverResultV3 { ResultCode = EnumResultCode.DeserializationError }, System.Net.WebExceptionStatus.Success);
+                        throw new APIException<DiscoverResultV3>(new DiscoverResultV3 { ResultCode = EnumResultCode.UnknownError }, System.Net.WebExceptionStatus.Success);
                     }
                 }
                 catch (System.Exception)
@@ -148,7 +150,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (System.Exception)
                     {
-                        throw new APIException<DiscoverResultV3>(new DiscoverResultV3 { ResultCode = EnumResultCode.DeserializationError }, System.Net.WebExceptionStatus.Success);
+                        throw new APIException<DiscoverResultV3>(new DiscoverResultV3 { ResultCode = EnumResultCode.UnknownError }, System.Net.WebExceptionStatus.Success);
                     }
                 }
             }
@@ -209,11 +211,11 @@ namespace DraneNo.ApiV3
                                 var webResp = wex.Response as System.Net.HttpWebResponse;
                                 if (webResp != null && webResp.StatusCode == System.Net.HttpStatusCode.NotFound)
                                 {
-                                    result = new DiscoverResultV3 { ResultCode = EnumResultCode.ServiceNotReachable };
+                                    result = new DiscoverResultV3 { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    result = new DiscoverResultV3 { ResultCode = EnumResultCode.DeserializationError, DebugInfo = result_debugInfo };
+                                    result = new DiscoverResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = result_debugInfo };
                                 }
                             }
                         }
@@ -221,7 +223,7 @@ namespace DraneNo.ApiV3
                         {
                             // A WebException without a response means no HTTP reply was received,
                             // as on a connection failure, so nothing can be parsed.
-                            result = new DiscoverResultV3 { ResultCode = EnumResultCode.ServiceNotReachable };
+                            result = new DiscoverResultV3 { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<DiscoverResultV3>(result, wex.Status);
                     }
@@ -234,7 +236,7 @@ namespace DraneNo.ApiV3
                         throw new APIException<DiscoverResultV3>(
                             new DiscoverResultV3()
                             {
-                                ResultCode = EnumResultCode.DeserializationError,
+                                ResultCode = EnumResultCode.UnknownError,
                                 DebugInfo = result_debugInfo
                             },
                             wex.Status);
@@ -259,7 +261,7 @@ namespace DraneNo.ApiV3
                         // empty if the fetch never returned.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.DeserializationError,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = data
                         }, System.Net.WebExceptionStatus.Success);
                     }

@@ -1,8 +1,9 @@
 using System.Collections.Generic;
-using DraneNo.ApiV3.Models;
-using DraneNo.Exceptions;
+using DraneNo.WindowsPhone8.Model.REST;
+using Newtonsoft.Json.Linq;
 using Raldavan.Common.REST;
 using Microsoft.Phone.Info;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
 namespace DraneNo.ApiV3
 {
 	/// <summary>
@@ -64,6 +65,17 @@ namespace DraneNo.ApiV3
 			// instead of an exception; callers building paths get "a//b" style gaps rather than a
 			// crash.
 			return (obj != null ? obj.ToString() : string.Empty);
+		}
+
+		/// <summary>
+		/// Reads a service answer as T: the answer itself, or, when the answer wraps it, the item
+		/// inside the container.
+		/// </summary>
+		protected T DeserializeResult<T>(string result, string container, string item)
+		{
+			JToken answer = JToken.Parse(result);
+			JToken wrapped = answer.SelectToken(container + "." + item);
+			return SerializationHelper.Deserialize<T>((wrapped ?? answer).ToString(), DataFormat.Json);
 		}
 	}
 

@@ -12,6 +12,8 @@ using Raldavan.Common.Serialization;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -159,13 +161,13 @@ public partial class HomeAPI
            if (httpResp != null && httpResp.StatusCode == HttpStatusCode.NotFound)
             {
              errResult = new ErrorResultV3 {
-                                          ResultCode = EnumResultCode.UnknownEndOfFile 
+                                          ResultCode = EnumResultCode.NetworkError 
                                         };
             }
            else
             {
              errResult = new ErrorResultV3 {
-                                          ResultCode = EnumResultCode.Error, 
+                                          ResultCode = EnumResultCode.UnknownError, 
                                           DebugInfo = error 
                                         };
             }
@@ -185,7 +187,7 @@ public partial class HomeAPI
          // Any failure while reading or parsing the error body becomes Error. DebugInfo holds
          // whatever text was read before the failure, and the original transport status is kept.
          throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-                                                               ResultCode = EnumResultCode.Error, 
+                                                               ResultCode = EnumResultCode.UnknownError, 
                                                                DebugInfo = error 
                                                              }, ex.Status);
         }
@@ -212,7 +214,7 @@ public partial class HomeAPI
        catch (Exception)
         {
          throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-                                                                 ResultCode = EnumResultCode.Error, 
+                                                                 ResultCode = EnumResultCode.UnknownError, 
                                                                  DebugInfo = sResult 
                                                                }, WebExceptionStatus.Success);
         }
@@ -259,7 +261,7 @@ public partial class HomeAPI
      catch (Exception)
       {
        throw new APIException<InitResultV3>(new InitResultV3 {
-                                                            ResultCode = EnumResultCode.Error 
+                                                            ResultCode = EnumResultCode.UnknownError 
                                                           }, WebExceptionStatus.Success);
       }
     }
@@ -283,7 +285,7 @@ public partial class HomeAPI
      catch (Exception)
       {
        throw new APIException<InitResultV3>(new InitResultV3 {
-                                                            ResultCode = EnumResultCode.Error 
+                                                            ResultCode = EnumResultCode.UnknownError 
                                                           }, WebExceptionStatus.Success);
       }
       // ReSharper restore RedundantCatchClause
@@ -418,13 +420,13 @@ public partial class HomeAPI
              if (httpResp != null && httpResp.StatusCode == HttpStatusCode.NotFound)
               {
                errResult = new BaseResultV3 {
-                                            ResultCode = EnumResultCode.UnknownEndOfFile 
+                                            ResultCode = EnumResultCode.NetworkError 
                                           };
               }
              else
               {
                errResult = new BaseResultV3 {
-                                            ResultCode = EnumResultCode.Error, 
+                                            ResultCode = EnumResultCode.UnknownError, 
                                             DebugInfo = error 
                                           };
               }
@@ -435,7 +437,7 @@ public partial class HomeAPI
            // With no response at all, this method reports UnknownEndOfFile. Init in the same case
            // reports Error with a null DebugInfo.
            errResult = new BaseResultV3 {
-                                        ResultCode = EnumResultCode.UnknownEndOfFile 
+                                        ResultCode = EnumResultCode.NetworkError 
                                       };
           }
          // This is thrown inside the try so the APIException catch rethrows it unchanged instead
@@ -451,7 +453,7 @@ public partial class HomeAPI
        catch (Exception)
         {
          throw new APIException<BaseResultV3>(new BaseResultV3 {
-                                                              ResultCode = EnumResultCode.Error, 
+                                                              ResultCode = EnumResultCode.UnknownError, 
                                                               DebugInfo = error 
                                                             }, ex.Status);
         }
@@ -477,7 +479,7 @@ public partial class HomeAPI
        catch (Exception)
         {
          throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-                                                                 ResultCode = EnumResultCode.Error, 
+                                                                 ResultCode = EnumResultCode.UnknownError, 
                                                                  DebugInfo = sResult 
                                                                }, WebExceptionStatus.Success);
         }
@@ -518,7 +520,7 @@ public partial class HomeAPI
      catch (Exception)
       {
        throw new APIException<BaseResultV3>(new BaseResultV3 {
-                                                            ResultCode = EnumResultCode.Error 
+                                                            ResultCode = EnumResultCode.UnknownError 
                                                           }, WebExceptionStatus.Success);
       }
     }
@@ -542,7 +544,7 @@ public partial class HomeAPI
      catch (Exception)
       {
        throw new APIException<BaseResultV3>(new BaseResultV3 {
-                                                            ResultCode = EnumResultCode.Error 
+                                                            ResultCode = EnumResultCode.UnknownError 
                                                           }, WebExceptionStatus.Success);
       }
       // ReSharper restore RedundantCatchClause

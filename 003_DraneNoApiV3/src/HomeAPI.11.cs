@@ -9,6 +9,8 @@ using Raldavan.Common;
 using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
 using System.Threading.Tasks;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -136,11 +138,11 @@ namespace DraneNo.ApiV3
                                 var rest = ex.Response as HttpWebResponse;
                                 if (rest != null && rest.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    obj = new NewAppsFeedV3() { ResultCode = EnumResultCode.NotFound };
+                                    obj = new NewAppsFeedV3() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    obj = new NewAppsFeedV3() { ResultCode = EnumResultCode.Exception, DebugInfo = resultReaded };
+                                    obj = new NewAppsFeedV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultReaded };
                                 }
                             }
                         }
@@ -148,7 +150,7 @@ namespace DraneNo.ApiV3
                         {
                             // No response at all, for example on a connection failure, is reported
                             // as NotFound, and ex.Status carries the transport cause.
-                            obj = new NewAppsFeedV3() { ResultCode = EnumResultCode.NotFound };
+                            obj = new NewAppsFeedV3() { ResultCode = EnumResultCode.NetworkError };
                         }
 
                         throw new APIException<NewAppsFeedV3>(obj, ex.Status);
@@ -161,7 +163,7 @@ namespace DraneNo.ApiV3
                     {
                         // If reading or parsing the error body fails, whatever text was read so
                         // far is kept in DebugInfo.
-                        throw new APIException<NewAppsFeedV3>(new NewAppsFeedV3() { ResultCode = EnumResultCode.Exception, DebugInfo = resultReaded }, ex.Status);
+                        throw new APIException<NewAppsFeedV3>(new NewAppsFeedV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultReaded }, ex.Status);
                     }
                 }
                 catch (Exception)
@@ -179,7 +181,7 @@ namespace DraneNo.ApiV3
                     {
                         // If even that parse fails, the error is raised as an ErrorResultV3
                         // carrying the raw text, not as a feed.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.Exception, DebugInfo = result });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = result });
                     }
                 }
             }
@@ -219,7 +221,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<NewAppsFeedV3>(new NewAppsFeedV3() { ResultCode = EnumResultCode.Exception });
+                        throw new APIException<NewAppsFeedV3>(new NewAppsFeedV3() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
                 catch (Exception)
@@ -237,7 +239,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<NewAppsFeedV3>(new NewAppsFeedV3() { ResultCode = EnumResultCode.Exception });
+                        throw new APIException<NewAppsFeedV3>(new NewAppsFeedV3() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
             }

@@ -11,6 +11,8 @@ using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using System.IO;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -53,7 +55,7 @@ namespace DraneNo.ApiV3
                 q["clientappid"] = format(req.ClientAppId);
             }
 
-            DataFormat localFormat = DataFormat.None;
+            DataFormat localFormat = DataFormat.Xml;
             bool isCompressed = false;
 
             // Format and compression are read from the merged parameters, so defaults apply even
@@ -85,11 +87,11 @@ namespace DraneNo.ApiV3
             // Compressed wins over format: a gzip reply is labelled "gzip" even for protobuf, and
             // only an uncompressed protobuf reply is labelled "binary"; every other format is sent
             // as "UTF-8".
-            headers.Add("Content-Encoding", isCompressed ? "gzip" : localFormat == DataFormat.Protobuf ? "binary" : "UTF-8");
+            headers.Add("Content-Encoding", isCompressed ? "gzip" : localFormat == DataFormat.Binary ? "binary" : "UTF-8");
 
             // Protobuf or gzip replies are read as raw bytes, since decoding them as a string
             // would corrupt the payload; only plain text formats take the string path below.
-            if (localFormat == DataFormat.Protobuf || isCompressed)
+            if (localFormat == DataFormat.Binary || isCompressed)
             {
                 byte[] data = null;
                 try
@@ -123,7 +125,7 @@ namespace DraneNo.ApiV3
                         // Any failure while reading or decoding the error body becomes a
                         // GeneralException result, reported with status Success rather than the
                         // web status.
-                        throw new APIException<NewAppsFeedV4>(new NewAppsFeedV4() { ResultCode = EnumResultCode.GeneralException }, WebExceptionStatus.Success);
+                        throw new APIException<NewAppsFeedV4>(new NewAppsFeedV4() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -142,7 +144,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<NewAppsFeedV4>(new NewAppsFeedV4() { ResultCode = EnumResultCode.GeneralException }, WebExceptionStatus.Success);
+                        throw new APIException<NewAppsFeedV4>(new NewAppsFeedV4() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -207,10 +209,10 @@ namespace DraneNo.ApiV3
                                 HttpWebResponse hwr = wex.Response as HttpWebResponse;
                               
                                 if (hwr != null && hwr.StatusCode == HttpStatusCode.NotFound) {
-                                    res = new NewAppsFeedV4() { ResultCode = EnumResultCode.InputNotValid};
+                                    res = new NewAppsFeedV4() { ResultCode = EnumResultCode.NetworkError};
                                 }
                                 else {
-                                    res = new NewAppsFeedV4() { ResultCode = EnumResultCode.GeneralException, DebugInfo = s };
+                                    res = new NewAppsFeedV4() { ResultCode = EnumResultCode.UnknownError, DebugInfo = s };
                                 }
                             }
                         }
@@ -218,7 +220,7 @@ namespace DraneNo.ApiV3
                         {
                             // No response at all (for example a connection failure) is also
                             // reported as InputNotValid, paired with the WebException status.
-                            res = new NewAppsFeedV4() { ResultCode = EnumResultCode.InputNotValid};
+                            res = new NewAppsFeedV4() { ResultCode = EnumResultCode.NetworkError};
                         }
 
                         throw new APIException<NewAppsFeedV4>(res, wex.Status);
@@ -229,7 +231,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<NewAppsFeedV4>(new NewAppsFeedV4() { ResultCode = EnumResultCode.GeneralException, DebugInfo = s }, wex.Status);
+                        throw new APIException<NewAppsFeedV4>(new NewAppsFeedV4() { ResultCode = EnumResultCode.UnknownError, DebugInfo = s }, wex.Status);
                     }
                 }
                 catch (Exception)
@@ -247,7 +249,7 @@ namespace DraneNo.ApiV3
                     {
                         // This fallback throws APIException of ErrorResultV3, not NewAppsFeedV4,
                         // so callers catching only the feed-typed exception will not see it.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.GeneralException, DebugInfo = s }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = s }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -263,7 +265,7 @@ namespace DraneNo.ApiV3
             // Format and compression are worked out here in the same way as for the feed, but the
             // reply is requested as a string and then discarded, so these values do not affect the
             // call.
-            DataFormat localFormat = DataFormat.None;
+            DataFormat localFormat = DataFormat.Xml;
             bool isCompressed = false;
             // add defaults
             Dictionary<string, string> resultParameters = api.AppendDefaultParameters(q);

@@ -10,7 +10,8 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using DraneNo.WindowsPhone8.Model.REST;
-using DraneNo.WindowsPhone8.Model.Models.Account;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -52,7 +53,7 @@ namespace DraneNo.ApiV3
 			// from the merged set, not only from the request.
 			var dict = api.AppendDefaultParameters(q);
 			string tmpstr;
-			var dataFormat = DataFormat.XML;
+			var dataFormat = DataFormat.Xml;
 			if (dict.TryGetValue("format", out tmpstr))
 			{
 				try
@@ -111,7 +112,7 @@ namespace DraneNo.ApiV3
 
 			var dict = api.AppendDefaultParameters(q);
 			string tmpstr;
-			var dataFormat = DataFormat.XML;
+			var dataFormat = DataFormat.Xml;
 			if (dict.TryGetValue("format", out tmpstr))
 			{
 				try
@@ -134,12 +135,12 @@ namespace DraneNo.ApiV3
 			hd.Add("Content-Type", dataFormat.ConvertToContentType());
 			// gzip wins over everything else. Otherwise binary formats are marked "binary" and
 			// text formats "UTF-8".
-			hd.Add("Content-Encoding", compress ? "gzip" : dataFormat == DataFormat.BINARY ? "binary" : "UTF-8");
+			hd.Add("Content-Encoding", compress ? "gzip" : dataFormat == DataFormat.Binary ? "binary" : "UTF-8");
 			var headerDictionary = hd;
 			
 			// Uncompressed text formats post the serialized body. Binary or compressed formats
 			// download raw bytes instead.
-			if (dataFormat != DataFormat.BINARY && !compress)
+			if (dataFormat != DataFormat.Binary && !compress)
 			{
 				string responseText = string.Empty;
 				SpotLightResultV3 result = null;
@@ -190,14 +191,14 @@ namespace DraneNo.ApiV3
 								{
 									errorResult = new SpotLightResultV3()
 									{
-										ResultCode = EnumResultCode.Unknown
+										ResultCode = EnumResultCode.NetworkError
 									};
 								}
 								else
 								{
 									errorResult = new SpotLightResultV3()
 									{
-										ResultCode = EnumResultCode.UnexpectedException,
+										ResultCode = EnumResultCode.UnknownError,
 										DebugInfo = errorText
 									};
 								}
@@ -209,7 +210,7 @@ namespace DraneNo.ApiV3
 							// server result to report.
 							errorResult = new SpotLightResultV3()
 							{
-								ResultCode = EnumResultCode.Unknown
+								ResultCode = EnumResultCode.NetworkError
 							};
 						}
 						throw new APIException<SpotLightResultV3>(errorResult, e.Status);
@@ -222,7 +223,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<SpotLightResultV3>(new SpotLightResultV3()
 						{
-							ResultCode = EnumResultCode.UnexpectedException,
+							ResultCode = EnumResultCode.UnknownError,
 							DebugInfo = errorText
 						}, e.Status);
 					}
@@ -248,7 +249,7 @@ namespace DraneNo.ApiV3
 						// callers may receive a failure typed differently from SpotLightResultV3.
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.UnexpectedException,
+							ResultCode = EnumResultCode.UnknownError,
 							DebugInfo = responseText
 						}, WebExceptionStatus.Success);
 					}
@@ -289,7 +290,7 @@ namespace DraneNo.ApiV3
 						// be reported.
 						throw new APIException<SpotLightResultV3>(new SpotLightResultV3()
 						{
-							ResultCode = EnumResultCode.UnexpectedException
+							ResultCode = EnumResultCode.UnknownError
 						}, WebExceptionStatus.Success);
                     }
 				}
@@ -310,7 +311,7 @@ namespace DraneNo.ApiV3
                     {
 						throw new APIException<SpotLightResultV3>(new SpotLightResultV3()
 						{
-							ResultCode = EnumResultCode.UnexpectedException
+							ResultCode = EnumResultCode.UnknownError
 						}, WebExceptionStatus.Success);
 					}
                 }

@@ -10,6 +10,8 @@ using DraneNo.WindowsPhone8.Model;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -45,7 +47,7 @@ namespace DraneNo.ApiV3
                 q["clientappid"] = format(req.ClientAppId);
             }
 
-            DataFormat f = DataFormat.XML;
+            DataFormat f = DataFormat.Xml;
             bool compressed = false;
             // The format and transfer mode come from the merged default parameters, not from req,
             // so the two branches below follow those defaults.
@@ -60,10 +62,10 @@ namespace DraneNo.ApiV3
             reqHeaders.Add("Content-Type", DataFormatHelper.ConvertToContentType(f));
             // The encoding header follows the transfer mode. Compressed transfer sends gzip, PBuf
             // without compression sends binary, and every other case sends UTF-8.
-            reqHeaders.Add("Content-Encoding", compressed ? "gzip" : f == DataFormat.PBuf ? "binary" : "UTF-8");
+            reqHeaders.Add("Content-Encoding", compressed ? "gzip" : f == DataFormat.Binary ? "binary" : "UTF-8");
             // The text path is taken only for uncompressed non-PBuf answers. Every other case is
             // read as bytes.
-            if (f != DataFormat.PBuf && !compressed)
+            if (f != DataFormat.Binary && !compressed)
             {
                 string resp = string.Empty;
                 try
@@ -102,13 +104,13 @@ namespace DraneNo.ApiV3
                             {
                                 var webResp = wex.Response as System.Net.HttpWebResponse;
                                 if (webResp != null && webResp.StatusCode == System.Net.HttpStatusCode.NotFound)
-                                    r = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.Unknown };
+                                    r = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.NetworkError };
                                 else
-                                    r = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.ResultCommonFailure, DebugInfo = sRes };
+                                    r = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = sRes };
                             }
                         }
                         else
-                            r = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.Unknown };
+                            r = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.NetworkError };
 
                         throw new APIException<ListResultV3<UserV3>>(r, wex.Status);
                     }
@@ -117,7 +119,7 @@ namespace DraneNo.ApiV3
                     {
                         // A failure while reading or decoding the error body still yields a typed
                         // APIException carrying whatever text was read.
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.ResultCommonFailure, DebugInfo = sRes }, wex.Status);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = sRes }, wex.Status);
                     }
                 }
                 catch (Exception)
@@ -134,7 +136,7 @@ namespace DraneNo.ApiV3
                         // rather than a list result, so callers must handle both exception types.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3()
                         {
-                            ResultCode = EnumResultCode.ResultCommonFailure,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = resp,
                         }, System.Net.WebExceptionStatus.Success);
                     }
@@ -167,7 +169,7 @@ namespace DraneNo.ApiV3
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.ResultCommonFailure }, System.Net.WebExceptionStatus.Success);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError }, System.Net.WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -183,7 +185,7 @@ namespace DraneNo.ApiV3
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.ResultCommonFailure }, System.Net.WebExceptionStatus.Success);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError }, System.Net.WebExceptionStatus.Success);
                     }
                 }
             }
@@ -195,7 +197,7 @@ namespace DraneNo.ApiV3
             var d = api.AppendDefaultParameters(q);
             string s;
 
-            DataFormat f = DataFormat.XML;
+            DataFormat f = DataFormat.Xml;
             bool compressed = false;
             if (d.TryGetValue("format", out s))
                 try { f = (DataFormat)Enum.Parse(typeof(DataFormat), s, true); } catch (ArgumentException) { }

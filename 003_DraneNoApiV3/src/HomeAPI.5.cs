@@ -9,13 +9,15 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
     /// <summary>
     /// v3 API - Home
     /// </summary>
-    public class HomeAPI
+    public partial class HomeAPI
         : DraneNoAPIV3Base
     {
         /// <summary>
@@ -155,14 +157,14 @@ namespace DraneNo.ApiV3
                                 {
                                     container = new FeaturedResultV3()
                                         {
-                                            ResultCode = EnumResultCode.HttpError
+                                            ResultCode = EnumResultCode.NetworkError
                                         };
                                 }
                                 else
                                 {
                                     container = new FeaturedResultV3()
                                         {
-                                            ResultCode = EnumResultCode.InternalError,
+                                            ResultCode = EnumResultCode.UnknownError,
                                             DebugInfo = content
                                         };
                                 }
@@ -172,7 +174,7 @@ namespace DraneNo.ApiV3
                         {
                             container = new FeaturedResultV3()
                                 {
-                                    ResultCode = EnumResultCode.HttpError
+                                    ResultCode = EnumResultCode.NetworkError
                                 };
                         }
 
@@ -184,7 +186,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<FeaturedResultV3>(new FeaturedResultV3() { ResultCode = EnumResultCode.InternalError, DebugInfo = content }, e.Status);
+                        throw new APIException<FeaturedResultV3>(new FeaturedResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, e.Status);
                     }
                 }
                 catch (Exception)
@@ -200,7 +202,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.InternalError, DebugInfo = data }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -240,7 +242,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<FeaturedResultV3>(new FeaturedResultV3() { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
+                        throw new APIException<FeaturedResultV3>(new FeaturedResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -258,7 +260,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<FeaturedResultV3>(new FeaturedResultV3() { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
+                        throw new APIException<FeaturedResultV3>(new FeaturedResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -379,11 +381,11 @@ namespace DraneNo.ApiV3
                                 var webResponse = e.Response as HttpWebResponse;
                                 if (webResponse != null && webResponse.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    container = new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.HttpError };
+                                    container = new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    container = new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.InternalError, DebugInfo = content };
+                                    container = new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
                                 }
                             }
                         }
@@ -391,7 +393,7 @@ namespace DraneNo.ApiV3
                         {
                             container = new GetAppCategoriesResultV3()
                             {
-                                ResultCode = EnumResultCode.HttpError
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
 
@@ -403,7 +405,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<GetAppCategoriesResultV3>(new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.InternalError, DebugInfo = content }, e.Status);
+                        throw new APIException<GetAppCategoriesResultV3>(new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, e.Status);
                     }
                 }
                 catch (Exception)
@@ -421,7 +423,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.InternalError, DebugInfo = data });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = data });
                     }
                 }
             }
@@ -455,7 +457,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<GetAppCategoriesResultV3>(new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<GetAppCategoriesResultV3>(new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
                     }
                 }
                 catch (Exception)
@@ -473,7 +475,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<GetAppCategoriesResultV3>(new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.InternalError });
+                        throw new APIException<GetAppCategoriesResultV3>(new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
             }

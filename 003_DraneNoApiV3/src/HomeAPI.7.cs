@@ -13,6 +13,8 @@ namespace DraneNo.ApiV3
     using DraneNo.WindowsPhone8.Model.Models;
     using DraneNo.WindowsPhone8.Model.Models.Requests;
     using DraneNo.WindowsPhone8.Model.REST;
+    using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+    using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
     /// <summary>
     /// Provides access to the DraneNo API
@@ -54,7 +56,7 @@ namespace DraneNo.ApiV3
                 param["clientappid"] = format(req.ClientAppId);
             }
 
-            var dataFormat = DataFormat.XmlInternal;
+            var dataFormat = DataFormat.Xml;
             var isCompressed = false;
 
             // Format and compression are read from the merged set returned here, not from req
@@ -87,11 +89,11 @@ namespace DraneNo.ApiV3
 
             var headers = new Dictionary<string, string>();
             headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-            headers.Add("Content-Encoding", isCompressed ? "gzip" : (dataFormat == DataFormat.BinaryInternal ? "binary" : "UTF-8"));
+            headers.Add("Content-Encoding", isCompressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
             // Only uncompressed non-binary replies are read as a string. Binary or gzip replies
             // must be fetched as raw bytes so the serializer can decode them.
-            if (dataFormat != DataFormat.BinaryInternal && !isCompressed)
+            if (dataFormat != DataFormat.Binary && !isCompressed)
             {
                 var resultString = string.Empty;
                 try
@@ -148,13 +150,13 @@ namespace DraneNo.ApiV3
                                 var resp = ex.Response as HttpWebResponse;
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    err = new LeaderBoardResultV4() {ResultCode = EnumResultCode.RetryWithPersonalization};
+                                    err = new LeaderBoardResultV4() {ResultCode = EnumResultCode.NetworkError};
                                 }
                                 else
                                 {
                                     err = new LeaderBoardResultV4()
                                     {
-                                        ResultCode = EnumResultCode.CommunicationError,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = webResponse
                                     };
                                 }
@@ -164,7 +166,7 @@ namespace DraneNo.ApiV3
                         {
                             // A WebException with no response, such as a failed connection, is
                             // reported as RetryWithPersonalization rather than CommunicationError.
-                            err = new LeaderBoardResultV4() { ResultCode = EnumResultCode.RetryWithPersonalization };
+                            err = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<LeaderBoardResultV4>(err, ex.Status);
                     }
@@ -181,7 +183,7 @@ namespace DraneNo.ApiV3
                         // null if reading failed first.
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4()
                                 { 
-                                    ResultCode = EnumResultCode.CommunicationError, 
+                                    ResultCode = EnumResultCode.UnknownError, 
                                     DebugInfo = webResponse 
                                 }, 
                             ex.Status);
@@ -206,7 +208,7 @@ namespace DraneNo.ApiV3
                         // This last-resort error is typed as APIException<ErrorResultV3>, so a
                         // handler that only catches APIException<LeaderBoardResultV4> will not see
                         // it.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.CommunicationError, DebugInfo = resultString });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultString });
                     }
                 }
             }
@@ -246,7 +248,7 @@ namespace DraneNo.ApiV3
                     {
                         // Decoding failures on the binary error path carry no DebugInfo, because
                         // the body is not kept as text.
-                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.CommunicationError });
+                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
                 catch (Exception)
@@ -264,7 +266,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.CommunicationError });
+                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
             }
@@ -310,10 +312,9 @@ namespace DraneNo.ApiV3
                 param["clientappid"] = format(req.ClientAppId);
                 // The cursor token is the only parameter that differs from the first-page request.
                 // It is expected to come from the previous page's result.
-                param["cursortoken"] = format(req.CursorToken);
             }
 
-            var dataFormat = DataFormat.XmlInternal;
+            var dataFormat = DataFormat.Xml;
             var isCompressed = false;
 
             // As in the first-page call, format and compression come from the merged parameters,
@@ -341,9 +342,9 @@ namespace DraneNo.ApiV3
 
             var headers = new Dictionary<string, string>();
             headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-            headers.Add("Content-Encoding", isCompressed ? "gzip" : (dataFormat == DataFormat.BinaryInternal ? "binary" : "UTF-8"));
+            headers.Add("Content-Encoding", isCompressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
-            if (dataFormat != DataFormat.BinaryInternal && !isCompressed)
+            if (dataFormat != DataFormat.Binary && !isCompressed)
             {
                 var resultString = string.Empty;
                 try
@@ -396,13 +397,13 @@ namespace DraneNo.ApiV3
                                 var resp = ex.Response as HttpWebResponse;
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    err = new LeaderBoardResultV4() {ResultCode = EnumResultCode.RetryWithPersonalization};
+                                    err = new LeaderBoardResultV4() {ResultCode = EnumResultCode.NetworkError};
                                 }
                                 else
                                 {
                                     err = new LeaderBoardResultV4()
                                     {
-                                        ResultCode = EnumResultCode.CommunicationError,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = webResponse
                                     };
                                 }
@@ -412,7 +413,7 @@ namespace DraneNo.ApiV3
                         {
                             // With no response at all, the caller is told
                             // RetryWithPersonalization.
-                            err = new LeaderBoardResultV4() { ResultCode = EnumResultCode.RetryWithPersonalization };
+                            err = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<LeaderBoardResultV4>(err, ex.Status);
                     }
@@ -424,7 +425,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4()
                                 { 
-                                    ResultCode = EnumResultCode.CommunicationError, 
+                                    ResultCode = EnumResultCode.UnknownError, 
                                     DebugInfo = webResponse 
                                 }, 
                             ex.Status);
@@ -445,7 +446,7 @@ namespace DraneNo.ApiV3
                     {
                         // This fallback is typed APIException<ErrorResultV3>, unlike the other
                         // throws in this method.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.CommunicationError, DebugInfo = resultString });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultString });
                     }
                 }
             }
@@ -482,7 +483,7 @@ namespace DraneNo.ApiV3
                     {
                         // This variant keeps ex.Status on the decoding failure, so callers can
                         // still tell network status apart.
-                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.CommunicationError }, ex.Status);
+                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError }, ex.Status);
                     }
                 }
                 catch (Exception)
@@ -500,7 +501,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.CommunicationError });
+                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
             }

@@ -13,6 +13,8 @@ namespace DraneNo.ApiV3
     using System.Runtime.CompilerServices;
     using System.Text;
     using System.Threading.Tasks;
+    using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+    using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
     public partial class HomeAPI : DraneNoAPIV3Base
     {
@@ -205,7 +207,7 @@ namespace DraneNo.ApiV3
                             else
                             {
                                 errorResult = new LeaderBoardResultV4 {
-                                    ResultCode = EnumResultCode.UndefinedError
+                                    ResultCode = EnumResultCode.UnknownError
                                 };
                             }
                         }
@@ -216,7 +218,7 @@ namespace DraneNo.ApiV3
                         // failure) has no body to inspect. Only ex.Status distinguishes these
                         // cases.
                         errorResult = new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.UndefinedError
+                            ResultCode = EnumResultCode.UnknownError
                         };
                     }
                     throw new APIException<LeaderBoardResultV4>(errorResult, ex.Status);
@@ -419,7 +421,7 @@ namespace DraneNo.ApiV3
                             else
                             {
                                 errorResult = new MultiFeaturedMetadata {
-                                    ResultCode = EnumResultCode.UndefinedError
+                                    ResultCode = EnumResultCode.UnknownError
                                 };
                             }
                         }
@@ -427,7 +429,7 @@ namespace DraneNo.ApiV3
                     else
                     {
                         errorResult = new MultiFeaturedMetadata {
-                            ResultCode = EnumResultCode.UndefinedError
+                            ResultCode = EnumResultCode.UnknownError
                         };
                     }
                     throw new APIException<MultiFeaturedMetadata>(errorResult, ex.Status);

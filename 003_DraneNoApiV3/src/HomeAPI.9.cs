@@ -12,7 +12,8 @@ using Raldavan.Common.Serialization;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
-using DraneNo.WindowsPhone8.Model.Models.x3FeatureLayers;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -20,7 +21,7 @@ namespace DraneNo.ApiV3
 	/// Thin client for the Home endpoints. Every method reports failure by throwing an APIException
 	/// that carries a result object with a ResultCode. It never returns a failed result.
 	/// </summary>
-	public class HomeAPI : DraneNoAPIV3Base
+	public partial class HomeAPI : DraneNoAPIV3Base
 	{
 		#region APIs
 
@@ -54,7 +55,7 @@ namespace DraneNo.ApiV3
 				parameters["clientappid"] = this.format(req.ClientAppId);
 			}
 
-			var fmt = DataFormat.Undefined;
+			var fmt = DataFormat.Xml;
 			bool compressed = false;
 
 			// The format and compression used to decode the reply come from the merged parameters,
@@ -90,7 +91,7 @@ namespace DraneNo.ApiV3
 			headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(fmt));
 			// Gzip takes precedence. Otherwise Raw is labelled "binary" and every other format is
 			// labelled "UTF-8".
-			headers.Add("Content-Encoding", compressed ? "gzip" : fmt == DataFormat.Raw ? "binary" : "UTF-8");
+			headers.Add("Content-Encoding", compressed ? "gzip" : fmt == DataFormat.Binary ? "binary" : "UTF-8");
 			// Only an uncompressed, non-Binary format is read as a string. Binary or gzip replies
 			// must go through the byte path so they are not decoded as UTF-8 text.
 			if (fmt != DataFormat.Binary &&
@@ -104,7 +105,7 @@ namespace DraneNo.ApiV3
 					MultiFeaturedMetadata result = SerializationHelper.Deserialize<MultiFeaturedMetadata>(response, fmt);
 					// A reply that parses but carries a non-SUCCESS code is still turned into an
 					// exception, so callers only ever receive successful results.
-					if (result.ResultCode != EnumResultCode.SUCCESS)
+					if (result.ResultCode != EnumResultCode.Success)
 					{
 						var result2 = SerializationHelper.Deserialize<MultiFeaturedMetadata>(response, fmt);
 						throw new APIException<MultiFeaturedMetadata>(result2);
@@ -151,14 +152,14 @@ namespace DraneNo.ApiV3
 								{
 									result = new MultiFeaturedMetadata()
 									{
-										ResultCode = EnumResultCode.FAILURE_NO_DATA_FOUND
+										ResultCode = EnumResultCode.NetworkError
 									};
 								}
 								else
 								{
 									result = new MultiFeaturedMetadata()
 									{
-										ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE,
+										ResultCode = EnumResultCode.UnknownError,
 										DebugInfo = r
 									};
 								}
@@ -170,7 +171,7 @@ namespace DraneNo.ApiV3
 							// or a DNS failure. This is reported as no data found.
 							result = new MultiFeaturedMetadata()
 							{
-								ResultCode = EnumResultCode.FAILURE_NO_DATA_FOUND
+								ResultCode = EnumResultCode.NetworkError
 							};
 						}
 						// The WebExceptionStatus is attached so callers can tell network-level
@@ -188,7 +189,7 @@ namespace DraneNo.ApiV3
 						// FAILURE_UNABLE_TO_PARSE_RESPONSE.
 						throw new APIException<MultiFeaturedMetadata>(new MultiFeaturedMetadata()
 						{
-							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE,
+							ResultCode = EnumResultCode.UnknownError,
 							DebugInfo = r
 						}, webException.Status);
 					}
@@ -211,7 +212,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE,
+							ResultCode = EnumResultCode.UnknownError,
 							DebugInfo = response
 						});
 					}
@@ -255,7 +256,7 @@ namespace DraneNo.ApiV3
 						// and not text.
 						throw new APIException<MultiFeaturedMetadata>(new MultiFeaturedMetadata()
 						{
-							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE
+							ResultCode = EnumResultCode.UnknownError
 						});
 					}
 				}
@@ -274,7 +275,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<MultiFeaturedMetadata>(new MultiFeaturedMetadata()
 						{
-							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE
+							ResultCode = EnumResultCode.UnknownError
 						});
 					}
 				}
@@ -330,7 +331,7 @@ namespace DraneNo.ApiV3
 				parameters["clientappid"] = this.format(req.ClientAppId);
 			}
 
-			var fmt = DataFormat.Undefined;
+			var fmt = DataFormat.Xml;
 			bool compressed = false;
 
 			var ep = this.api.AppendDefaultParameters(parameters);
@@ -356,7 +357,7 @@ namespace DraneNo.ApiV3
 
 			var headers = new Dictionary<string, string>();
 			headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(fmt));
-			headers.Add("Content-Encoding", compressed ? "gzip" : fmt == DataFormat.Raw ? "binary" : "UTF-8");
+			headers.Add("Content-Encoding", compressed ? "gzip" : fmt == DataFormat.Binary ? "binary" : "UTF-8");
 			// The same text/byte split applies as for the featured metadata. Only uncompressed,
 			// non-Binary replies are read as strings.
 			if (fmt != DataFormat.Binary &&
@@ -368,7 +369,7 @@ namespace DraneNo.ApiV3
 					response = await this.api.GetAsync("Home/GetUserFeed", parameters);
 
 					MyFeedResult result = SerializationHelper.Deserialize<MyFeedResult>(response, fmt);
-					if (result.ResultCode != EnumResultCode.SUCCESS)
+					if (result.ResultCode != EnumResultCode.Success)
 					{
 						var result2 = SerializationHelper.Deserialize<MyFeedResult>(response, fmt);
 						throw new APIException<MyFeedResult>(result2);
@@ -407,14 +408,14 @@ namespace DraneNo.ApiV3
 								{
 									result = new MyFeedResult()
 									{
-										ResultCode = EnumResultCode.FAILURE_NO_DATA_FOUND
+										ResultCode = EnumResultCode.NetworkError
 									};
 								}
 								else
 								{
 									result = new MyFeedResult()
 									{
-										ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE,
+										ResultCode = EnumResultCode.UnknownError,
 										DebugInfo = r
 									};
 								}
@@ -424,7 +425,7 @@ namespace DraneNo.ApiV3
 						{
 							result = new MyFeedResult()
 							{
-								ResultCode = EnumResultCode.FAILURE_NO_DATA_FOUND
+								ResultCode = EnumResultCode.NetworkError
 							};
 						}
 						throw new APIException<MyFeedResult>(result, webException.Status);
@@ -437,7 +438,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<MyFeedResult>(new MyFeedResult()
 						{
-							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE,
+							ResultCode = EnumResultCode.UnknownError,
 							DebugInfo = r
 						}, webException.Status);
 					}
@@ -457,7 +458,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE,
+							ResultCode = EnumResultCode.UnknownError,
 							DebugInfo = response
 						});
 					}
@@ -494,7 +495,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<MyFeedResult>(new MyFeedResult()
 						{
-							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE
+							ResultCode = EnumResultCode.UnknownError
 						});
 					}
 				}
@@ -513,7 +514,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<MyFeedResult>(new MyFeedResult()
 						{
-							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE
+							ResultCode = EnumResultCode.UnknownError
 						});
 					}
 				}

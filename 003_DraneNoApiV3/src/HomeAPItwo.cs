@@ -10,6 +10,8 @@ using DraneNo.WindowsPhone8.Model.REST;
 using Raldavan.Common;
 using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -50,7 +52,7 @@ namespace DraneNo.ApiV3
             }
             // JSON and uncompressed are the fallbacks when the merged parameters name no format or
             // compression, or give values that cannot be parsed.
-            DataFormat dataFormat = DataFormat.JSON;
+            DataFormat dataFormat = DataFormat.Json;
             bool compressed = false;
             // Format and compression are read from the merged parameters rather than from req, so
             // a default parameter decides how the reply is read even when req is null.
@@ -129,13 +131,13 @@ namespace DraneNo.ApiV3
                             {
                                 HttpWebResponse hwr = wex.Response as HttpWebResponse;
                                 if (hwr != null && hwr.StatusCode == HttpStatusCode.NotFound)
-                                    errorResult = new InitResultV3 { ResultCode = EnumResultCode.Unknown };
+                                    errorResult = new InitResultV3 { ResultCode = EnumResultCode.NetworkError };
                                 else
-                                    errorResult = new InitResultV3 { ResultCode = EnumResultCode.DataFormatError, DebugInfo = str2 };
+                                    errorResult = new InitResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = str2 };
                             }
                         }
                         else
-                            errorResult = new InitResultV3 { ResultCode = EnumResultCode.Unknown };
+                            errorResult = new InitResultV3 { ResultCode = EnumResultCode.NetworkError };
 
                         // Thrown inside the inner try, and the catch (APIException) clause passes
                         // it straight out. Any other failure while reading or parsing the body
@@ -147,7 +149,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<InitResultV3>(new InitResultV3
                         {
-                            ResultCode = EnumResultCode.DataFormatError,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = str2
                         }, wex.Status);
                     }
@@ -169,7 +171,7 @@ namespace DraneNo.ApiV3
                         // caller matching on APIException<InitResultV3> will not see this case.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.DataFormatError,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = resultString
                         });
                     }
@@ -212,7 +214,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<InitResultV3>(new InitResultV3
                         {
-                            ResultCode = EnumResultCode.DataFormatError
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -230,7 +232,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<InitResultV3>(new InitResultV3
                         {
-                            ResultCode = EnumResultCode.DataFormatError
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -263,13 +265,14 @@ namespace DraneNo.ApiV3
                 {"previewmode", format(req.PreviewMode)},
                 {"deviceid", format(req.DeviceId)},
                 {"region", format(req.Region)},
-                {"LeaderBoardCarriorsOnly", json(req.LeaderBoardCarriorsOnly)},
+                {"pagesize", format(req.PageSize)},
+                {"leaderboardversion", format(req.LeaderBoardVersion)},
                 {"devicetype", format(req.DeviceType)},
                 {"platformfilter", format(req.PlatformFilter)},
                 {"clientplatform", format(req.ClientPlatform)},
                 {"clientappid", format(req.ClientAppId)},
             };
-            DataFormat dataFormat = DataFormat.JSON;
+            DataFormat dataFormat = DataFormat.Json;
             bool compressed = false;
             var allParameters = api.AppendDefaultParameters(qry);
             string str;
@@ -332,14 +335,14 @@ namespace DraneNo.ApiV3
                                 {
                                     HttpWebResponse hwr = wex.Response as HttpWebResponse;
                                     if (hwr != null && hwr.StatusCode == HttpStatusCode.NotFound)
-                                        errorResult = new LeaderBoardResultV4 { ResultCode = EnumResultCode.Unknown };
+                                        errorResult = new LeaderBoardResultV4 { ResultCode = EnumResultCode.NetworkError };
                                     else
-                                        errorResult = new LeaderBoardResultV4 { ResultCode = EnumResultCode.DataFormatError, DebugInfo = str2 };
+                                        errorResult = new LeaderBoardResultV4 { ResultCode = EnumResultCode.UnknownError, DebugInfo = str2 };
                                 }
                             }
                         }
                         else
-                            errorResult = new LeaderBoardResultV4 { ResultCode = EnumResultCode.Unknown };
+                            errorResult = new LeaderBoardResultV4 { ResultCode = EnumResultCode.NetworkError };
 
                         throw new APIException<LeaderBoardResultV4>(errorResult, wex.Status);
                     }
@@ -348,7 +351,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4
                         {
-                            ResultCode = EnumResultCode.DataFormatError,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = str2
                         }, wex.Status);
                     }
@@ -369,7 +372,7 @@ namespace DraneNo.ApiV3
                         // APIException<LeaderBoardResultV4> miss this case.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.DataFormatError,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = resultString
                         });
                     }
@@ -406,7 +409,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4
                         {
-                            ResultCode = EnumResultCode.DataFormatError
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -424,7 +427,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4
                         {
-                            ResultCode = EnumResultCode.DataFormatError
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }

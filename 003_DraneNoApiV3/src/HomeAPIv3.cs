@@ -1,14 +1,13 @@
 #pragma warning disable 162
 using System; 
-using RpalPRT;
 using System.Threading.Tasks;
 using System.Net.Sockets;
 using Raldavan.Common.REST;
-using Raldavan.Common.REST.Request;
-using Raldavan.Common.Extensions;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {

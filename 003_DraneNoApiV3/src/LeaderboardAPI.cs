@@ -12,6 +12,8 @@ namespace DraneNo.ApiV3 {
     using DraneNo.WindowsPhone8.Model.Models;
     using DraneNo.WindowsPhone8.Model.Models.Requests;
     using DraneNo.WindowsPhone8.Model.REST;
+    using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+    using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
     /// <summary>
     /// Leaderboard client. Each call sends its request's fields as query parameters and returns a
@@ -142,7 +144,7 @@ namespace DraneNo.ApiV3 {
                         // On this byte path the web status is reported as Success, so callers see
                         // only the ResultCode and not the transport status.
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -160,7 +162,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -230,10 +232,10 @@ namespace DraneNo.ApiV3 {
                                 HttpWebResponse resp = Exception.Response as HttpWebResponse;
 
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound) {
-                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.Unknown };
+                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else {
-                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.InvalidServerResponse, DebugInfo = d };
+                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError, DebugInfo = d };
                                 }
                             }
                         }
@@ -241,7 +243,7 @@ namespace DraneNo.ApiV3 {
                             // With no response there is no body to inspect, so the code is
                             // Unknown. The WebException status below still tells a timeout from a
                             // connection failure.
-                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.Unknown };
+                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
                         
                         throw new APIException<LeaderBoardResultV4>(
@@ -258,7 +260,7 @@ namespace DraneNo.ApiV3 {
                         // Unlike the byte path, this fallback keeps the original web status and
                         // the raw text that was read, if any.
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = d
                         }, Exception.Status);
                     }
@@ -281,7 +283,7 @@ namespace DraneNo.ApiV3 {
                         // leaderboard-typed exception will miss it, while a catch of the
                         // non-generic APIException sees both.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-                            ResultCode = EnumResultCode.InvalidServerResponse,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = data
                         }, WebExceptionStatus.Success);
                     }
@@ -448,7 +450,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -463,7 +465,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -517,15 +519,15 @@ namespace DraneNo.ApiV3 {
                                 // statuses are reported as InvalidServerResponse with the raw text
                                 // kept.
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound) {
-                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.Unknown };
+                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else {
-                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.InvalidServerResponse, DebugInfo = d };
+                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError, DebugInfo = d };
                                 }
                             }
                         }
                         else {
-                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.Unknown };
+                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
                         
                         throw new APIException<LeaderBoardResultV4>(
@@ -538,7 +540,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = d
                         }, Exception.Status);
                     }
@@ -556,7 +558,7 @@ namespace DraneNo.ApiV3 {
                         // Like Overview, this last fallback throws the ErrorResultV3-typed
                         // exception.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-                            ResultCode = EnumResultCode.InvalidServerResponse,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = data
                         }, WebExceptionStatus.Success);
                     }
@@ -721,7 +723,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -736,7 +738,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -790,15 +792,15 @@ namespace DraneNo.ApiV3 {
                                 // statuses are reported as InvalidServerResponse with the raw text
                                 // kept.
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound) {
-                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.Unknown };
+                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else {
-                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.InvalidServerResponse, DebugInfo = d };
+                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError, DebugInfo = d };
                                 }
                             }
                         }
                         else {
-                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.Unknown };
+                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
                         
                         throw new APIException<LeaderBoardResultV4>(
@@ -811,7 +813,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = d
                         }, Exception.Status);
                     }
@@ -829,7 +831,7 @@ namespace DraneNo.ApiV3 {
                         // This last fallback throws the ErrorResultV3-typed exception, as in
                         // Overview.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-                            ResultCode = EnumResultCode.InvalidServerResponse,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = data
                         }, WebExceptionStatus.Success);
                     }

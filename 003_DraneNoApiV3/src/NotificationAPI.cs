@@ -4,13 +4,14 @@ namespace DraneNo.ApiV3 {
     using System.Runtime.CompilerServices;
     using System.Text;
     using System.Threading.Tasks;
-    using Raldavan.Common.Serialization.Extensions;
     using Raldavan.Common.REST;
     using Stream = System.IO.Stream;
     using System.Net;
     using DraneNo.WindowsPhone8.Model.Models;
     using DraneNo.WindowsPhone8.Model.Models.Requests;
     using DraneNo.WindowsPhone8.Model.REST;
+    using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+    using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 
     /// <summary>
@@ -181,7 +182,7 @@ namespace DraneNo.ApiV3 {
                         // Reaching this line means the error body could not be read or decoded.
                         // The generic Error result uses WebExceptionStatus.Success, so the
                         // transport status is not kept.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (System.Exception)
@@ -200,7 +201,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (System.Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -256,13 +257,13 @@ namespace DraneNo.ApiV3 {
                             // Error.
                             if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
                             {
-                                errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NoConnection };
+                                errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                             }
                             else
                             {
                                 // The raw body is kept in DebugInfo, so the server text can be
                                 // inspected.
-                                errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = errorText };
+                                errorResult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText };
                             }
                         }
                     }
@@ -271,7 +272,7 @@ namespace DraneNo.ApiV3 {
                         // No response at all, for example after a timeout or name-resolution
                         // failure, is reported as NoConnection. ex.Status still carries the
                         // transport cause.
-                        errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NoConnection };
+                        errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                     }
                     throw new APIException<BaseResultV3>(errorResult, ex.Status);
                 }
@@ -283,7 +284,7 @@ namespace DraneNo.ApiV3 {
                 {
                     // Reading or decoding the error body threw. The original transport status is
                     // kept, along with any text read so far.
-                    throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = errorText }, ex.Status);
+                    throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText }, ex.Status);
                 }
             }
             catch (System.Exception)
@@ -303,7 +304,7 @@ namespace DraneNo.ApiV3 {
                 {
                     // This throws APIException<ErrorResultV3>, not APIException<BaseResultV3>. A
                     // handler that catches only the BaseResultV3 form does not catch it.
-                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = response }, WebExceptionStatus.Success);
+                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = response }, WebExceptionStatus.Success);
                 }
             }
             // This is reached only when the text reply decoded with ResultCode Success.
@@ -460,7 +461,7 @@ namespace DraneNo.ApiV3 {
                     {
                         // The error body could not be read or decoded. The transport status is
                         // replaced by Success.
-                        throw new APIException<NotificationInfo>(new NotificationInfo { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
+                        throw new APIException<NotificationInfo>(new NotificationInfo { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (System.Exception)
@@ -478,7 +479,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (System.Exception)
                     {
-                        throw new APIException<NotificationInfo>(new NotificationInfo { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
+                        throw new APIException<NotificationInfo>(new NotificationInfo { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -530,11 +531,11 @@ namespace DraneNo.ApiV3 {
                             // body text.
                             if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
                             {
-                                errorResult = new NotificationInfo { ResultCode = EnumResultCode.NoConnection };
+                                errorResult = new NotificationInfo { ResultCode = EnumResultCode.NetworkError };
                             }
                             else
                             {
-                                errorResult = new NotificationInfo { ResultCode = EnumResultCode.Error, DebugInfo = errorText };
+                                errorResult = new NotificationInfo { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText };
                             }
                         }
                     }
@@ -542,7 +543,7 @@ namespace DraneNo.ApiV3 {
                     {
                         // With no response at all, the code is NoConnection and ex.Status holds
                         // the transport cause.
-                        errorResult = new NotificationInfo { ResultCode = EnumResultCode.NoConnection };
+                        errorResult = new NotificationInfo { ResultCode = EnumResultCode.NetworkError };
                     }
                     throw new APIException<NotificationInfo>(errorResult, ex.Status);
                 }
@@ -553,7 +554,7 @@ namespace DraneNo.ApiV3 {
                 catch (System.Exception)
                 {
                     // The last resort for an unreadable error body keeps ex.Status.
-                    throw new APIException<NotificationInfo>(new NotificationInfo { ResultCode = EnumResultCode.Error, DebugInfo = errorText }, ex.Status);
+                    throw new APIException<NotificationInfo>(new NotificationInfo { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText }, ex.Status);
                 }
             }
             catch (System.Exception)
@@ -573,7 +574,7 @@ namespace DraneNo.ApiV3 {
                 {
                     // When the text cannot be decoded as a NotificationInfo, an
                     // APIException<ErrorResultV3> is thrown carrying the raw text.
-                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = response }, WebExceptionStatus.Success);
+                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = response }, WebExceptionStatus.Success);
                 }
             }
             // Only a decoded result with ResultCode Success is returned from the text path.
@@ -737,7 +738,7 @@ namespace DraneNo.ApiV3 {
                     catch (System.Exception)
                     {
                         // An undecodable error body becomes a generic Error with status Success.
-                        throw new APIException<NotificationsResult>(new NotificationsResult { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
+                        throw new APIException<NotificationsResult>(new NotificationsResult { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (System.Exception)
@@ -755,7 +756,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (System.Exception)
                     {
-                        throw new APIException<NotificationsResult>(new NotificationsResult { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
+                        throw new APIException<NotificationsResult>(new NotificationsResult { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -805,11 +806,11 @@ namespace DraneNo.ApiV3 {
                             // raw body.
                             if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
                             {
-                                errorResult = new NotificationsResult { ResultCode = EnumResultCode.NoConnection };
+                                errorResult = new NotificationsResult { ResultCode = EnumResultCode.NetworkError };
                             }
                             else
                             {
-                                errorResult = new NotificationsResult { ResultCode = EnumResultCode.Error, DebugInfo = errorText };
+                                errorResult = new NotificationsResult { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText };
                             }
                         }
                     }
@@ -817,7 +818,7 @@ namespace DraneNo.ApiV3 {
                     {
                         // With no response, the result is NoConnection and ex.Status keeps the
                         // transport cause.
-                        errorResult = new NotificationsResult { ResultCode = EnumResultCode.NoConnection };
+                        errorResult = new NotificationsResult { ResultCode = EnumResultCode.NetworkError };
                     }
                     throw new APIException<NotificationsResult>(errorResult, ex.Status);
                 }
@@ -829,7 +830,7 @@ namespace DraneNo.ApiV3 {
                 {
                     // Used when reading or decoding the error body throws. The transport status is
                     // kept.
-                    throw new APIException<NotificationsResult>(new NotificationsResult { ResultCode = EnumResultCode.Error, DebugInfo = errorText }, ex.Status);
+                    throw new APIException<NotificationsResult>(new NotificationsResult { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText }, ex.Status);
                 }
             }
             catch (System.Exception)
@@ -849,7 +850,7 @@ namespace DraneNo.ApiV3 {
                 {
                     // When the text cannot be decoded as a NotificationsResult,
                     // APIException<ErrorResultV3> is thrown instead.
-                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = response }, WebExceptionStatus.Success);
+                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = response }, WebExceptionStatus.Success);
                 }
             }
             // Reached only for a text reply whose ResultCode is Success.
@@ -1000,7 +1001,7 @@ namespace DraneNo.ApiV3 {
                     catch (System.Exception)
                     {
                         // An undecodable error body becomes a generic Error with status Success.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (System.Exception)
@@ -1018,7 +1019,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (System.Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -1068,18 +1069,18 @@ namespace DraneNo.ApiV3 {
                             // text.
                             if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
                             {
-                                errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NoConnection };
+                                errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                             }
                             else
                             {
-                                errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = errorText };
+                                errorResult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText };
                             }
                         }
                     }
                     else
                     {
                         // A failure with no response maps to NoConnection.
-                        errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NoConnection };
+                        errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                     }
                     throw new APIException<BaseResultV3>(errorResult, ex.Status);
                 }
@@ -1091,7 +1092,7 @@ namespace DraneNo.ApiV3 {
                 {
                     // The error body could not be handled. ex.Status is kept along with any text
                     // read.
-                    throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = errorText }, ex.Status);
+                    throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText }, ex.Status);
                 }
             }
             catch (System.Exception)
@@ -1111,7 +1112,7 @@ namespace DraneNo.ApiV3 {
                 {
                     // Throws APIException<ErrorResultV3> when the response text cannot be decoded
                     // as BaseResultV3.
-                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = response }, WebExceptionStatus.Success);
+                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = response }, WebExceptionStatus.Success);
                 }
             }
             // Returned only when the text reply reports Success.

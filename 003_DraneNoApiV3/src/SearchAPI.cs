@@ -10,10 +10,9 @@ using Raldavan.Common;
 using Raldavan.Common.Serialization;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
-using DraneNo.WindowsPhone8.Model.Models.UIModels;
 using DraneNo.WindowsPhone8.Model.REST;
-using DraneNo.WindowsPhone8.Model.Resources;
-using RpalPRT.Helper;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -68,7 +67,7 @@ namespace DraneNo.ApiV3
 				query["clientplatform"] = format(req.ClientPlatform);
 				query["clientappid"] = format(req.ClientAppId);
 				}
-			DataFormat dataFormat = DataFormat.Default;
+			DataFormat dataFormat = DataFormat.Xml;
 			bool isCompressed = false;
 			Dictionary<string, string> dictQueryNew=api.AppendDefaultParameters(query);
 			string formatStr;
@@ -80,7 +79,7 @@ namespace DraneNo.ApiV3
 				{
 					// Parsing ignores case, so "binary" and "Binary" both select
 					// DataFormat.Binary. A value that does not parse throws ArgumentException,
-					// which is swallowed, and DataFormat.Default stays in use.
+					// which is swallowed, and DataFormat.Xml stays in use.
 					dataFormat = (DataFormat) Enum.Parse(typeof(DataFormat), formatStr, true);
 				}
 				catch (ArgumentException ex) { }
@@ -164,11 +163,11 @@ namespace DraneNo.ApiV3
 								var resp = ex.Response as HttpWebResponse;
 								if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
 								{
-									result = new ListResultV3<AppStoreApp>() { ResultCode = EnumResultCode.NotFound };
+									result = new ListResultV3<AppStoreApp>() { ResultCode = EnumResultCode.NetworkError };
 								}
 								else
 								{
-									result = new ListResultV3<AppStoreApp>() { ResultCode = EnumResultCode.UnknownFormat, DebugInfo = content };
+									result = new ListResultV3<AppStoreApp>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
 								}
 							}
 						}
@@ -177,7 +176,7 @@ namespace DraneNo.ApiV3
 							// A WebException with no response, such as a timeout or DNS failure,
 							// is reported as NotFound. ex.Status still carries the real transport
 							// status.
-							result = new ListResultV3<AppStoreApp>() {ResultCode = EnumResultCode.NotFound};
+							result = new ListResultV3<AppStoreApp>() {ResultCode = EnumResultCode.NetworkError};
 						}
 						throw new APIException<ListResultV3<AppStoreApp>>(result, ex.Status);
 					}
@@ -189,7 +188,7 @@ namespace DraneNo.ApiV3
 					{
 						// This is reached when reading or deserializing the error body fails.
 						// content may still be null here if the stream could not be read.
-						throw new APIException<ListResultV3<AppStoreApp>>(new ListResultV3<AppStoreApp>() { ResultCode = EnumResultCode.UnknownFormat, DebugInfo = content }, ex.Status);
+						throw new APIException<ListResultV3<AppStoreApp>>(new ListResultV3<AppStoreApp>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, ex.Status);
 					}
 				}
 				catch (Exception econv)
@@ -208,7 +207,7 @@ namespace DraneNo.ApiV3
 						// The last resort uses ErrorResultV3 rather than the method's result type.
 						// Callers must therefore catch APIException generally, not only
 						// APIException<ListResultV3<AppStoreApp>>.
-						throw new APIException<ErrorResultV3>(new ErrorResultV3() {ResultCode = EnumResultCode.UnknownFormat, DebugInfo=responseStr }, WebExceptionStatus.Success);
+						throw new APIException<ErrorResultV3>(new ErrorResultV3() {ResultCode = EnumResultCode.UnknownError, DebugInfo=responseStr }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -249,7 +248,7 @@ namespace DraneNo.ApiV3
 						// Any failure to read or parse the binary error body becomes UnknownFormat
 						// with WebExceptionStatus.Success, so the original transport status is not
 						// passed on.
-						throw new APIException<ListResultV3<AppStoreApp>>(new ListResultV3<AppStoreApp>() { ResultCode = EnumResultCode.UnknownFormat}, WebExceptionStatus.Success);
+						throw new APIException<ListResultV3<AppStoreApp>>(new ListResultV3<AppStoreApp>() { ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 					}
 
 				}
@@ -269,7 +268,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<ListResultV3<AppStoreApp>>(new ListResultV3<AppStoreApp>() { ResultCode = EnumResultCode.UnknownFormat }, WebExceptionStatus.Success);
+						throw new APIException<ListResultV3<AppStoreApp>>(new ListResultV3<AppStoreApp>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -311,7 +310,7 @@ namespace DraneNo.ApiV3
 				query["clientplatform"] = format(req.ClientPlatform);
 				query["clientappid"] = format(req.ClientAppId);
 				}
-			DataFormat dataFormat = DataFormat.Default;
+			DataFormat dataFormat = DataFormat.Xml;
 			bool isCompressed = false;
 			Dictionary<string, string> dictQueryNew=api.AppendDefaultParameters(query);
 			string formatStr;
@@ -370,7 +369,7 @@ namespace DraneNo.ApiV3
 				query["clientplatform"] = format(req.ClientPlatform);
 				query["clientappid"] = format(req.ClientAppId);
 				}
-			DataFormat dataFormat = DataFormat.Default;
+			DataFormat dataFormat = DataFormat.Xml;
 			bool isCompressed = false;
 			Dictionary<string, string> dictQueryNew=api.AppendDefaultParameters(query);
 			string formatStr;
@@ -449,11 +448,11 @@ namespace DraneNo.ApiV3
 								var resp = ex.Response as HttpWebResponse;
 								if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
 								{
-									result = new SearchResultV3() { ResultCode = EnumResultCode.NotFound };
+									result = new SearchResultV3() { ResultCode = EnumResultCode.NetworkError };
 								}
 								else
 								{
-									result = new SearchResultV3() { ResultCode = EnumResultCode.UnknownFormat, DebugInfo = content };
+									result = new SearchResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
 								}
 							}
 						}
@@ -461,7 +460,7 @@ namespace DraneNo.ApiV3
 						{
 							// No response object at all is reported as NotFound, with ex.Status
 							// carrying the transport cause.
-							result = new SearchResultV3() {ResultCode = EnumResultCode.NotFound};
+							result = new SearchResultV3() {ResultCode = EnumResultCode.NetworkError};
 						}
 						throw new APIException<SearchResultV3>(result, ex.Status);
 					}
@@ -471,7 +470,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownFormat, DebugInfo = content }, ex.Status);
+						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, ex.Status);
 					}
 				}
 				catch (Exception econv)
@@ -489,7 +488,7 @@ namespace DraneNo.ApiV3
 					{
 						// As in every text branch, the final fallback throws
 						// APIException<ErrorResultV3>, not APIException<SearchResultV3>.
-						throw new APIException<ErrorResultV3>(new ErrorResultV3() {ResultCode = EnumResultCode.UnknownFormat, DebugInfo=responseStr }, WebExceptionStatus.Success);
+						throw new APIException<ErrorResultV3>(new ErrorResultV3() {ResultCode = EnumResultCode.UnknownError, DebugInfo=responseStr }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -524,7 +523,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownFormat}, WebExceptionStatus.Success);
+						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 					}
 
 				}
@@ -541,7 +540,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownFormat }, WebExceptionStatus.Success);
+						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -584,7 +583,7 @@ namespace DraneNo.ApiV3
 				query["clientplatform"] = format(req.ClientPlatform);
 				query["clientappid"] = format(req.ClientAppId);
 				}
-			DataFormat dataFormat = DataFormat.Default;
+			DataFormat dataFormat = DataFormat.Xml;
 			bool isCompressed = false;
 			Dictionary<string, string> dictQueryNew=api.AppendDefaultParameters(query);
 			string formatStr;
@@ -645,7 +644,7 @@ namespace DraneNo.ApiV3
 				query["clientplatform"] = format(req.ClientPlatform);
 				query["clientappid"] = format(req.ClientAppId);
 				}
-			DataFormat dataFormat = DataFormat.Default;
+			DataFormat dataFormat = DataFormat.Xml;
 			bool isCompressed = false;
 			Dictionary<string, string> dictQueryNew=api.AppendDefaultParameters(query);
 			string formatStr;
@@ -721,17 +720,17 @@ namespace DraneNo.ApiV3
 								var resp = ex.Response as HttpWebResponse;
 								if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
 								{
-									result = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.NotFound };
+									result = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.NetworkError };
 								}
 								else
 								{
-									result = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownFormat, DebugInfo = content };
+									result = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
 								}
 							}
 						}
 						else
 						{
-							result = new ListResultV3<UserV3>() {ResultCode = EnumResultCode.NotFound};
+							result = new ListResultV3<UserV3>() {ResultCode = EnumResultCode.NetworkError};
 						}
 						throw new APIException<ListResultV3<UserV3>>(result, ex.Status);
 					}
@@ -741,7 +740,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownFormat, DebugInfo = content }, ex.Status);
+						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, ex.Status);
 					}
 				}
 				catch (Exception econv)
@@ -757,7 +756,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<ErrorResultV3>(new ErrorResultV3() {ResultCode = EnumResultCode.UnknownFormat, DebugInfo=responseStr }, WebExceptionStatus.Success);
+						throw new APIException<ErrorResultV3>(new ErrorResultV3() {ResultCode = EnumResultCode.UnknownError, DebugInfo=responseStr }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -792,7 +791,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownFormat}, WebExceptionStatus.Success);
+						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 					}
 
 				}
@@ -809,7 +808,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownFormat }, WebExceptionStatus.Success);
+						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -853,7 +852,7 @@ namespace DraneNo.ApiV3
 				query["clientplatform"] = format(req.ClientPlatform);
 				query["clientappid"] = format(req.ClientAppId);
 				}
-			DataFormat dataFormat = DataFormat.Default;
+			DataFormat dataFormat = DataFormat.Xml;
 			bool isCompressed = false;
 			Dictionary<string, string> dictQueryNew=api.AppendDefaultParameters(query);
 			string formatStr;
@@ -910,7 +909,7 @@ namespace DraneNo.ApiV3
 				query["clientplatform"] = format(req.ClientPlatform);
 				query["clientappid"] = format(req.ClientAppId);
 				}
-			DataFormat dataFormat = DataFormat.Default;
+			DataFormat dataFormat = DataFormat.Xml;
 			bool isCompressed = false;
 			Dictionary<string, string> dictQueryNew=api.AppendDefaultParameters(query);
 			string formatStr;
@@ -984,17 +983,17 @@ namespace DraneNo.ApiV3
 								var resp = ex.Response as HttpWebResponse;
 								if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
 								{
-									result = new SearchResultV3() { ResultCode = EnumResultCode.NotFound };
+									result = new SearchResultV3() { ResultCode = EnumResultCode.NetworkError };
 								}
 								else
 								{
-									result = new SearchResultV3() { ResultCode = EnumResultCode.UnknownFormat, DebugInfo = content };
+									result = new SearchResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
 								}
 							}
 						}
 						else
 						{
-							result = new SearchResultV3() {ResultCode = EnumResultCode.NotFound};
+							result = new SearchResultV3() {ResultCode = EnumResultCode.NetworkError};
 						}
 						throw new APIException<SearchResultV3>(result, ex.Status);
 					}
@@ -1004,7 +1003,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownFormat, DebugInfo = content }, ex.Status);
+						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, ex.Status);
 					}
 				}
 				catch (Exception econv)
@@ -1020,7 +1019,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<ErrorResultV3>(new ErrorResultV3() {ResultCode = EnumResultCode.UnknownFormat, DebugInfo=responseStr }, WebExceptionStatus.Success);
+						throw new APIException<ErrorResultV3>(new ErrorResultV3() {ResultCode = EnumResultCode.UnknownError, DebugInfo=responseStr }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -1053,7 +1052,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownFormat}, WebExceptionStatus.Success);
+						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 					}
 
 				}
@@ -1070,7 +1069,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownFormat }, WebExceptionStatus.Success);
+						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -1109,7 +1108,7 @@ namespace DraneNo.ApiV3
 				query["clientplatform"] = format(req.ClientPlatform);
 				query["clientappid"] = format(req.ClientAppId);
 				}
-			DataFormat dataFormat = DataFormat.Default;
+			DataFormat dataFormat = DataFormat.Xml;
 			bool isCompressed = false;
 			Dictionary<string, string> dictQueryNew=api.AppendDefaultParameters(query);
 			string formatStr;
@@ -1175,7 +1174,7 @@ namespace DraneNo.ApiV3
 				query["clientplatform"] = format(req.ClientPlatform);
 				query["clientappid"] = format(req.ClientAppId);
 				}
-			DataFormat dataFormat = DataFormat.Default;
+			DataFormat dataFormat = DataFormat.Xml;
 			bool isCompressed = false;
 			Dictionary<string, string> dictQueryNew=api.AppendDefaultParameters(query);
 			string formatStr;
@@ -1249,17 +1248,17 @@ namespace DraneNo.ApiV3
 								var resp = ex.Response as HttpWebResponse;
 								if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
 								{
-									result = new SearchResultV3() { ResultCode = EnumResultCode.NotFound };
+									result = new SearchResultV3() { ResultCode = EnumResultCode.NetworkError };
 								}
 								else
 								{
-									result = new SearchResultV3() { ResultCode = EnumResultCode.UnknownFormat, DebugInfo = content };
+									result = new SearchResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
 								}
 							}
 						}
 						else
 						{
-							result = new SearchResultV3() {ResultCode = EnumResultCode.NotFound};
+							result = new SearchResultV3() {ResultCode = EnumResultCode.NetworkError};
 						}
 						throw new APIException<SearchResultV3>(result, ex.Status);
 					}
@@ -1269,7 +1268,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownFormat, DebugInfo = content }, ex.Status);
+						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, ex.Status);
 					}
 				}
 				catch (Exception econv)
@@ -1285,7 +1284,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<ErrorResultV3>(new ErrorResultV3() {ResultCode = EnumResultCode.UnknownFormat, DebugInfo=responseStr }, WebExceptionStatus.Success);
+						throw new APIException<ErrorResultV3>(new ErrorResultV3() {ResultCode = EnumResultCode.UnknownError, DebugInfo=responseStr }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -1318,7 +1317,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownFormat}, WebExceptionStatus.Success);
+						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 					}
 
 				}
@@ -1335,7 +1334,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownFormat }, WebExceptionStatus.Success);
+						throw new APIException<SearchResultV3>(new SearchResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -1383,7 +1382,7 @@ namespace DraneNo.ApiV3
 				query["clientplatform"] = format(req.ClientPlatform);
 				query["clientappid"] = format(req.ClientAppId);
 				}
-			DataFormat dataFormat = DataFormat.Default;
+			DataFormat dataFormat = DataFormat.Xml;
 			bool isCompressed = false;
 			Dictionary<string, string> dictQueryNew=api.AppendDefaultParameters(query);
 			string formatStr;
@@ -1442,7 +1441,7 @@ namespace DraneNo.ApiV3
 				query["clientplatform"] = format(req.ClientPlatform);
 				query["clientappid"] = format(req.ClientAppId);
 				}
-			DataFormat dataFormat = DataFormat.Default;
+			DataFormat dataFormat = DataFormat.Xml;
 			bool isCompressed = false;
 			Dictionary<string, string> dictQueryNew=api.AppendDefaultParameters(query);
 			string formatStr;
@@ -1514,17 +1513,17 @@ namespace DraneNo.ApiV3
 								var resp = ex.Response as HttpWebResponse;
 								if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
 								{
-									result = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.NotFound };
+									result = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.NetworkError };
 								}
 								else
 								{
-									result = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownFormat, DebugInfo = content };
+									result = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
 								}
 							}
 						}
 						else
 						{
-							result = new ListResultV3<UserV3>() {ResultCode = EnumResultCode.NotFound};
+							result = new ListResultV3<UserV3>() {ResultCode = EnumResultCode.NetworkError};
 						}
 						throw new APIException<ListResultV3<UserV3>>(result, ex.Status);
 					}
@@ -1534,7 +1533,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownFormat, DebugInfo = content }, ex.Status);
+						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, ex.Status);
 					}
 				}
 				catch (Exception econv)
@@ -1550,7 +1549,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<ErrorResultV3>(new ErrorResultV3() {ResultCode = EnumResultCode.UnknownFormat, DebugInfo=responseStr }, WebExceptionStatus.Success);
+						throw new APIException<ErrorResultV3>(new ErrorResultV3() {ResultCode = EnumResultCode.UnknownError, DebugInfo=responseStr }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -1585,7 +1584,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownFormat}, WebExceptionStatus.Success);
+						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
 					}
 
 				}
@@ -1602,7 +1601,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownFormat }, WebExceptionStatus.Success);
+						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -1646,7 +1645,7 @@ namespace DraneNo.ApiV3
 				query["clientplatform"] = format(req.ClientPlatform);
 				query["clientappid"] = format(req.ClientAppId);
 				}
-			DataFormat dataFormat = DataFormat.Default;
+			DataFormat dataFormat = DataFormat.Xml;
 			bool isCompressed = false;
 			Dictionary<string, string> dictQueryNew=api.AppendDefaultParameters(query);
 			string formatStr;

@@ -7,11 +7,12 @@ using System.Text;
 using System.Threading.Tasks;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
-using DraneNo.WindowsPhone8.Model.Models.Responses;
 using DraneNo.WindowsPhone8.Model.Models;
 using Raldavan.Common;
 using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 namespace DraneNo.ApiV3
 {
 	/// <summary>
@@ -59,7 +60,7 @@ namespace DraneNo.ApiV3
 			}
 
 			// Default values
-			var dataFormat = DataFormat.JSON;
+			var dataFormat = DataFormat.Json;
 			bool compressed = false;
 			string strValue;
 			// The format and compression flags are read from the dictionary returned by
@@ -89,12 +90,12 @@ namespace DraneNo.ApiV3
 			headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
 			// The encoding header prefers gzip over binary: a compressed BINARY request is
 			// labelled "gzip", and only uncompressed text formats get "UTF-8".
-			headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.BINARY ? "binary" : "UTF-8"));
+			headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
 			// Binary or compressed answers cannot be handled as a string, so this path reads raw
 			// bytes and decodes them with the same format and compression flags; the headers built
 			// above are not sent on this path.
-			if (dataFormat == DataFormat.BINARY || compressed)
+			if (dataFormat == DataFormat.Binary || compressed)
 			{
 				byte[] data = null;
 				try
@@ -128,7 +129,7 @@ namespace DraneNo.ApiV3
 					{
 						// Success is used as the status because no transport status applies to a
 						// failure that happened while decoding.
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception)
@@ -146,7 +147,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception)
 					{
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -210,12 +211,12 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 							// A 404 with no parseable body is reported as a ConnectionError rather
 							// than an InternalError, since no server result came back.
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
-								errorResult = new BaseResultV3 { ResultCode = EnumResultCode.ConnectionError };
+								errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 							}
 							else {
 								// The raw body is kept in DebugInfo so the unparsed server text is
 								// not lost.
-								errorResult = new BaseResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = responseText };
+								errorResult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
 							}
 						}
 					}
@@ -223,7 +224,7 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 					{
 						// No response at all, such as a timeout or a failed name lookup, is
 						// reported as a ConnectionError.
-						errorResult = new BaseResultV3 { ResultCode = EnumResultCode.ConnectionError };
+						errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 					}
 					throw new APIException<BaseResultV3>(errorResult, ex.Status);
 				}
@@ -234,7 +235,7 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 				catch (Exception)
 				{
 					// responseText can still be null here if reading the stream itself failed.
-					throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = responseText }, ex.Status);
+					throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
 				}
 			}
 			catch (Exception)
@@ -255,7 +256,7 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 					// This fallback throws APIException<ErrorResultV3>, not
 					// APIException<BaseResultV3>, so callers that catch only the BaseResultV3 form
 					// will not catch it; catching the non-generic APIException covers both.
-					throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = result }, WebExceptionStatus.Success);
+					throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = result }, WebExceptionStatus.Success);
 				}
 			}
 
@@ -297,7 +298,7 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 			}
 
 			// Default values
-			var dataFormat = DataFormat.JSON;
+			var dataFormat = DataFormat.Json;
 			bool compressed = false;
 			string strValue;
 			var defaults = this.api.AppendDefaultParameters(param);
@@ -361,7 +362,7 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 			}
 
 			// Default values
-			var dataFormat = DataFormat.JSON;
+			var dataFormat = DataFormat.Json;
 			bool compressed = false;
 			string strValue;
 			var defaults = this.api.AppendDefaultParameters(param);
@@ -381,7 +382,7 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 
 			// Binary or compressed answers are read as bytes; otherwise the answer is read as text
 			// below.
-			if (dataFormat == DataFormat.BINARY || compressed)
+			if (dataFormat == DataFormat.Binary || compressed)
 			{
 				byte[] data = null;
 				try
@@ -407,7 +408,7 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 					}
 					catch (Exception)
 					{
-						throw new APIException<SettingsResultV3>(new SettingsResultV3 { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
+						throw new APIException<SettingsResultV3>(new SettingsResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception)
@@ -423,7 +424,7 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 					}
 					catch (Exception)
 					{
-						throw new APIException<SettingsResultV3>(new SettingsResultV3 { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
+						throw new APIException<SettingsResultV3>(new SettingsResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -440,7 +441,7 @@ result = await api.GetAsync(@"Settings/Get", param);
 	        // Deserialize based upon string version
 	        retVal = SerializationHelper.Deserialize<SettingsResultV3>(result, dataFormat);
 
-			if (retVal.ResultCode != EnumResultCode.InvalidValue)
+			if (retVal.ResultCode != EnumResultCode.Success)
 			{
 				var deserResult = SerializationHelper.Deserialize<SettingsResultV3>(result, dataFormat);
 				throw new APIException<SettingsResultV3>(deserResult, WebExceptionStatus.Success);
@@ -472,16 +473,16 @@ result = await api.GetAsync(@"Settings/Get", param);
 							var httpResponse = ex.Response as HttpWebResponse;
 							// A 404 with no parseable body is reported as a ConnectionError.
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
-								errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.ConnectionError };
+								errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.NetworkError };
 							}
 							else {
-								errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = responseText };
+								errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
 							}
 						}
 					}
 					else
 					{
-						errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.ConnectionError };
+						errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.NetworkError };
 					}
 					throw new APIException<SettingsResultV3>(errorResult, ex.Status);
 				}
@@ -491,7 +492,7 @@ result = await api.GetAsync(@"Settings/Get", param);
 				}
 				catch (Exception)
 				{
-					throw new APIException<SettingsResultV3>(new SettingsResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = responseText }, ex.Status);
+					throw new APIException<SettingsResultV3>(new SettingsResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
 				}
 			}
 			catch (Exception)
@@ -511,7 +512,7 @@ result = await api.GetAsync(@"Settings/Get", param);
 				{
 					// This fallback throws APIException<ErrorResultV3>, which callers that catch
 					// only APIException<SettingsResultV3> will not catch.
-					throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = result }, WebExceptionStatus.Success);
+					throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = result }, WebExceptionStatus.Success);
 				}
 			}
 
@@ -558,7 +559,7 @@ result = await api.GetAsync(@"Settings/Get", param);
 			}
 
 			// Default values
-			var dataFormat = DataFormat.JSON;
+			var dataFormat = DataFormat.Json;
 			bool compressed = false;
 			string strValue;
 			var defaults = this.api.AppendDefaultParameters(param);
@@ -611,7 +612,7 @@ result = await api.GetAsync(@"Settings/Get", param);
 			}
 
 			// Default values
-			var dataFormat = DataFormat.JSON;
+			var dataFormat = DataFormat.Json;
 			bool compressed = false;
 			string strValue;
 			var defaults = this.api.AppendDefaultParameters(param);
@@ -630,7 +631,7 @@ result = await api.GetAsync(@"Settings/Get", param);
 			}
 
 			// Binary or compressed answers are read as bytes and decoded with the same flags.
-			if (dataFormat == DataFormat.BINARY || compressed)
+			if (dataFormat == DataFormat.Binary || compressed)
 			{
 				byte[] data = null;
 				try
@@ -656,7 +657,7 @@ result = await api.GetAsync(@"Settings/Get", param);
 					}
 					catch (Exception)
 					{
-						throw new APIException<EntityResultV3<UserSettingsV3>>(new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
+						throw new APIException<EntityResultV3<UserSettingsV3>>(new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception)
@@ -672,7 +673,7 @@ result = await api.GetAsync(@"Settings/Get", param);
 					}
 					catch (Exception)
 					{
-						throw new APIException<EntityResultV3<UserSettingsV3>>(new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
+						throw new APIException<EntityResultV3<UserSettingsV3>>(new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -689,7 +690,7 @@ result = await api.GetAsync(@"Settings/GetUserSettings", param);
 	        // Deserialize based upon string version
 	        retVal = SerializationHelper.Deserialize<EntityResultV3<UserSettingsV3>>(result, dataFormat);
 
-			if (retVal.ResultCode != EnumResultCode.InvalidValue)
+			if (retVal.ResultCode != EnumResultCode.Success)
 			{
 				var deserResult = SerializationHelper.Deserialize<EntityResultV3<UserSettingsV3>>(result, dataFormat);
 				throw new APIException<EntityResultV3<UserSettingsV3>>(deserResult, WebExceptionStatus.Success);
@@ -720,16 +721,16 @@ result = await api.GetAsync(@"Settings/GetUserSettings", param);
 							var httpResponse = ex.Response as HttpWebResponse;
 							// A 404 with no parseable body is reported as a ConnectionError.
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
-								errorResult = new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.ConnectionError };
+								errorResult = new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.NetworkError };
 							}
 							else {
-								errorResult = new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.InternalError, DebugInfo = responseText };
+								errorResult = new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
 							}
 						}
 					}
 					else
 					{
-						errorResult = new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.ConnectionError };
+						errorResult = new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.NetworkError };
 					}
 					throw new APIException<EntityResultV3<UserSettingsV3>>(errorResult, ex.Status);
 				}
@@ -739,7 +740,7 @@ result = await api.GetAsync(@"Settings/GetUserSettings", param);
 				}
 				catch (Exception)
 				{
-					throw new APIException<EntityResultV3<UserSettingsV3>>(new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.InternalError, DebugInfo = responseText }, ex.Status);
+					throw new APIException<EntityResultV3<UserSettingsV3>>(new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
 				}
 			}
 			catch (Exception)
@@ -757,7 +758,7 @@ result = await api.GetAsync(@"Settings/GetUserSettings", param);
 				{
 					// This fallback throws APIException<ErrorResultV3>, which a catch on
 					// APIException<EntityResultV3<UserSettingsV3>> will not catch.
-					throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = result }, WebExceptionStatus.Success);
+					throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = result }, WebExceptionStatus.Success);
 				}
 			}
 
@@ -797,7 +798,7 @@ result = await api.GetAsync(@"Settings/GetUserSettings", param);
 			}
 
 			// Default values
-			var dataFormat = DataFormat.JSON;
+			var dataFormat = DataFormat.Json;
 			bool compressed = false;
 			string strValue;
 			var defaults = this.api.AppendDefaultParameters(param);
@@ -857,7 +858,7 @@ result = await api.GetAsync(@"Settings/GetUserSettings", param);
 			}
 
 			// Default values
-			var dataFormat = DataFormat.JSON;
+			var dataFormat = DataFormat.Json;
 			bool compressed = false;
 			string strValue;
 			var defaults = this.api.AppendDefaultParameters(param);
@@ -879,10 +880,10 @@ result = await api.GetAsync(@"Settings/GetUserSettings", param);
 			// not send them.
 			var headers = new Dictionary<string, string>();
 			headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-			headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.BINARY ? "binary" : "UTF-8"));
+			headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
 			// Binary or compressed answers are read as bytes and decoded with the same flags.
-			if (dataFormat == DataFormat.BINARY || compressed)
+			if (dataFormat == DataFormat.Binary || compressed)
 			{
 				byte[] data = null;
 				try
@@ -908,7 +909,7 @@ result = await api.GetAsync(@"Settings/GetUserSettings", param);
 					}
 					catch (Exception)
 					{
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception)
@@ -924,7 +925,7 @@ result = await api.GetAsync(@"Settings/GetUserSettings", param);
 					}
 					catch (Exception)
 					{
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -973,16 +974,16 @@ var retVal = await api.PostAsync(@"Settings/SavePerformanceLog", null, null, nul
 							var httpResponse = ex.Response as HttpWebResponse;
 							// A 404 with no parseable body is reported as a ConnectionError.
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
-								errorResult = new BaseResultV3 { ResultCode = EnumResultCode.ConnectionError };
+								errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 							}
 							else {
-								errorResult = new BaseResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = responseText };
+								errorResult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
 							}
 						}
 					}
 					else
 					{
-						errorResult = new BaseResultV3 { ResultCode = EnumResultCode.ConnectionError };
+						errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 					}
 					throw new APIException<BaseResultV3>(errorResult, ex.Status);
 				}
@@ -992,7 +993,7 @@ var retVal = await api.PostAsync(@"Settings/SavePerformanceLog", null, null, nul
 				}
 				catch (Exception)
 				{
-					throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = responseText }, ex.Status);
+					throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
 				}
 			}
 			catch (Exception)
@@ -1010,7 +1011,7 @@ var retVal = await api.PostAsync(@"Settings/SavePerformanceLog", null, null, nul
 				{
 					// This fallback throws APIException<ErrorResultV3>, not
 					// APIException<BaseResultV3>.
-					throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = result }, WebExceptionStatus.Success);
+					throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = result }, WebExceptionStatus.Success);
 				}
 			}
 
@@ -1054,7 +1055,7 @@ var retVal = await api.PostAsync(@"Settings/SavePerformanceLog", null, null, nul
 			}
 
 			// Default values
-			var dataFormat = DataFormat.JSON;
+			var dataFormat = DataFormat.Json;
 			bool compressed = false;
 			string strValue;
 			var defaults = this.api.AppendDefaultParameters(param);
@@ -1115,7 +1116,7 @@ var retVal = await api.PostAsync(@"Settings/SavePerformanceLog", null, null, nul
 			}
 
 			// Default values
-			var dataFormat = DataFormat.JSON;
+			var dataFormat = DataFormat.Json;
 			bool compressed = false;
 			string strValue;
 			var defaults = this.api.AppendDefaultParameters(param);
@@ -1137,10 +1138,10 @@ var retVal = await api.PostAsync(@"Settings/SavePerformanceLog", null, null, nul
 			// not send them.
 			var headers = new Dictionary<string, string>();
 			headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-			headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.BINARY ? "binary" : "UTF-8"));
+			headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
 			// Binary or compressed answers are read as bytes and decoded with the same flags.
-			if (dataFormat == DataFormat.BINARY || compressed)
+			if (dataFormat == DataFormat.Binary || compressed)
 			{
 				byte[] data = null;
 				try
@@ -1166,7 +1167,7 @@ var retVal = await api.PostAsync(@"Settings/SavePerformanceLog", null, null, nul
 					}
 					catch (Exception)
 					{
-						throw new APIException<SettingsResultV3>(new SettingsResultV3 { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
+						throw new APIException<SettingsResultV3>(new SettingsResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception)
@@ -1182,7 +1183,7 @@ var retVal = await api.PostAsync(@"Settings/SavePerformanceLog", null, null, nul
 					}
 					catch (Exception)
 					{
-						throw new APIException<SettingsResultV3>(new SettingsResultV3 { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
+						throw new APIException<SettingsResultV3>(new SettingsResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -1231,16 +1232,16 @@ var retVal = await api.PostAsync(@"Settings/Set", null, null, null, headers, new
 							var httpResponse = ex.Response as HttpWebResponse;
 							// A 404 with no parseable body is reported as a ConnectionError.
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
-								errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.ConnectionError };
+								errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.NetworkError };
 							}
 							else {
-								errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = responseText };
+								errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
 							}
 						}
 					}
 					else
 					{
-						errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.ConnectionError };
+						errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.NetworkError };
 					}
 					throw new APIException<SettingsResultV3>(errorResult, ex.Status);
 				}
@@ -1250,7 +1251,7 @@ var retVal = await api.PostAsync(@"Settings/Set", null, null, null, headers, new
 				}
 				catch (Exception)
 				{
-					throw new APIException<SettingsResultV3>(new SettingsResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = responseText }, ex.Status);
+					throw new APIException<SettingsResultV3>(new SettingsResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
 				}
 			}
 			catch (Exception)
@@ -1268,7 +1269,7 @@ var retVal = await api.PostAsync(@"Settings/Set", null, null, null, headers, new
 				{
 					// This fallback throws APIException<ErrorResultV3>, not
 					// APIException<SettingsResultV3>.
-					throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = result }, WebExceptionStatus.Success);
+					throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = result }, WebExceptionStatus.Success);
 				}
 			}
 
@@ -1312,7 +1313,7 @@ var retVal = await api.PostAsync(@"Settings/Set", null, null, null, headers, new
 			}
 
 			// Default values
-			var dataFormat = DataFormat.JSON;
+			var dataFormat = DataFormat.Json;
 			bool compressed = false;
 			string strValue;
 			var defaults = this.api.AppendDefaultParameters(param);

@@ -5,12 +5,13 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using Raldavan.Common;
-using Raldavan.Common.Net;
 using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3 {
     /// <summary>
@@ -90,7 +91,7 @@ namespace DraneNo.ApiV3 {
                 try {
                     result = await this.api.GetAsync("Share/AddSharedApp", query);
                     var response = SerializationHelper.Deserialize<BaseResultV3>(result, dataFormat);
-                    if (response.ResultCode != EnumResultCode.Succeeded) {
+                    if (response.ResultCode != EnumResultCode.Success) {
                         // A reply that parses but does not report success is thrown as an error.
                         // The catch-all below also catches it, re-parses the same text and throws
                         // a new APIException with status 0. Callers therefore see a non-success
@@ -119,23 +120,23 @@ namespace DraneNo.ApiV3 {
                             if (response == null) {
                                 var r = we.Response as HttpWebResponse;
                                 if (r != null && r.StatusCode == HttpStatusCode.NotFound) {
-                                    response = new BaseResultV3() { ResultCode = EnumResultCode.InvalidRequest };
+                                    response = new BaseResultV3() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else {
-                                    response = new BaseResultV3() { ResultCode = EnumResultCode.FormatError, DebugInfo = webResult };
+                                    response = new BaseResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = webResult };
                                 }
                             }
                         }
                         else {
                             // A WebException with no response has no body to read, so it is
                             // reported as InvalidRequest.
-                            response = new BaseResultV3() { ResultCode = EnumResultCode.InvalidRequest };
+                            response = new BaseResultV3() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<BaseResultV3>(response, we.Status);
                     } catch (APIException) {
                         throw;
                     } catch {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.FormatError, DebugInfo = webResult }, we.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = webResult }, we.Status);
                     }
                 } catch {
                     // If GetAsync itself threw, result is still the empty string. The parse then
@@ -149,7 +150,7 @@ namespace DraneNo.ApiV3 {
                         // This error carries ErrorResultV3, unlike the other paths, which carry
                         // BaseResultV3. Handlers that match on the generic type must allow for
                         // both.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.FormatError, DebugInfo = result }, 0);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = result }, 0);
                     }
                 }
             }
@@ -174,7 +175,7 @@ namespace DraneNo.ApiV3 {
                     } catch (APIException) {
                         throw;
                     } catch {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.FormatError }, 0);
+                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.UnknownError }, 0);
                     }
                 } catch {
                     try {
@@ -185,7 +186,7 @@ namespace DraneNo.ApiV3 {
                     } catch (APIException) {
                         throw;
                     } catch {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.FormatError }, 0);
+                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.UnknownError }, 0);
                     }
                 }
 

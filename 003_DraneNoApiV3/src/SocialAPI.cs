@@ -14,6 +14,8 @@ namespace DraneNo.ApiV3
 	using DraneNo.WindowsPhone8.Model.Models;
 	using DraneNo.WindowsPhone8.Model.Models.Requests;
 	using DraneNo.WindowsPhone8.Model.REST;
+	using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+	using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 	/// <summary>
 	/// Client for the Social endpoints. Each call has an async method that sends the request and a
@@ -136,7 +138,7 @@ namespace DraneNo.ApiV3
 						// This is reached when the error body cannot be read or parsed. The status
 						// is reported as Success even though the request failed, so ResultCode is
 						// the only reliable signal here.
-						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception) 
@@ -150,7 +152,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				return binaryResult;
@@ -172,7 +174,7 @@ namespace DraneNo.ApiV3
 					// A non-SUCCESS code from the server is turned into an exception here. This
 					// APIException is then caught by the general catch below, which parses the
 					// same text again and throws an equivalent APIException.
-					if (result.ResultCode != EnumResultCode.SUCCESS) {
+					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<SocialMediaResultV3>(data, dataFormat);
 						throw new APIException<SocialMediaResultV3>(deserializedObject, WebExceptionStatus.Success);
 					}
@@ -202,13 +204,13 @@ namespace DraneNo.ApiV3
                 			// INTERNALSERVERERROR with the raw text kept for diagnosis.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
-                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NOTFOUND };
-                				else errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText };
+                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NetworkError };
+                				else errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
                 			}
                 		} else {
                 			// With no response at all, as with a timeout or DNS failure, the
                 			// result is reported as NOTFOUND and ex.Status tells the two apart.
-                			errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NOTFOUND };
+                			errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NetworkError };
                 		}
                 		throw new APIException<SocialMediaResultV3>(errorResult, ex.Status);
                 	} catch (APIException) {
@@ -216,7 +218,7 @@ namespace DraneNo.ApiV3
                 	} catch(Exception) {
                     	// Here ex.Status is kept, unlike the binary path, and DebugInfo holds
                     	// whatever text was read. It may be null if reading failed early.
-                    	throw new APIException< SocialMediaResultV3 >(new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText }, ex.Status);
+                    	throw new APIException< SocialMediaResultV3 >(new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
                 	}
 				}
 				catch (Exception) 
@@ -232,7 +234,7 @@ namespace DraneNo.ApiV3
 						// When the fallback parse fails, the exception type argument is
 						// ErrorResultV3 rather than SocialMediaResultV3. A catch for
 						// APIException<SocialMediaResultV3> will not see this case.
-						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = data }, WebExceptionStatus.Success);
+						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.Success);
 					}
 				}
 				return result;
@@ -390,7 +392,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception) 
@@ -401,7 +403,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				return binaryResult;
@@ -416,7 +418,7 @@ namespace DraneNo.ApiV3
 					result = SerializationHelper.Deserialize<SocialMediaResultV3>(data, dataFormat);
 					// A non-SUCCESS result is raised as APIException and then re-parsed by the
 					// general catch, so the caller still receives the server's own result object.
-					if (result.ResultCode != EnumResultCode.SUCCESS) {
+					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<SocialMediaResultV3>(data, dataFormat);
 						throw new APIException<SocialMediaResultV3>(deserializedObject, WebExceptionStatus.Success);
 					}
@@ -440,17 +442,17 @@ namespace DraneNo.ApiV3
                 			// INTERNALSERVERERROR with the body text.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
-                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NOTFOUND };
-                				else errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText };
+                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NetworkError };
+                				else errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
                 			}
                 		} else {
-                			errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NOTFOUND };
+                			errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NetworkError };
                 		}
                 		throw new APIException<SocialMediaResultV3>(errorResult, ex.Status);
                 	} catch (APIException) {
                 	    throw;
                 	} catch(Exception) {
-                    	throw new APIException< SocialMediaResultV3 >(new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText }, ex.Status);
+                    	throw new APIException< SocialMediaResultV3 >(new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
                 	}
 				}
 				catch (Exception) 
@@ -463,7 +465,7 @@ namespace DraneNo.ApiV3
 					} catch(Exception) {
 						// A failed fallback parse throws APIException<ErrorResultV3>, not the
 						// SocialMediaResultV3 form.
-						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = data }, WebExceptionStatus.Success);
+						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.Success);
 					}
 				}
 				return result;
@@ -730,7 +732,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception) 
@@ -741,7 +743,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				return binaryResult;
@@ -756,7 +758,7 @@ namespace DraneNo.ApiV3
 					result = SerializationHelper.Deserialize<BaseResultV3>(data, dataFormat);
 					// Failure codes are raised as exceptions, so a returned result always has
 					// ResultCode SUCCESS.
-					if (result.ResultCode != EnumResultCode.SUCCESS) {
+					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<BaseResultV3>(data, dataFormat);
 						throw new APIException<BaseResultV3>(deserializedObject, WebExceptionStatus.Success);
 					}
@@ -781,17 +783,17 @@ namespace DraneNo.ApiV3
                 			// INTERNALSERVERERROR with the raw text.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
-                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NOTFOUND };
-                				else errorResult = new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText };
+                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
+                				else errorResult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
                 			}
                 		} else {
-                			errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NOTFOUND };
+                			errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                 		}
                 		throw new APIException<BaseResultV3>(errorResult, ex.Status);
                 	} catch (APIException) {
                 	    throw;
                 	} catch(Exception) {
-                    	throw new APIException< BaseResultV3 >(new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText }, ex.Status);
+                    	throw new APIException< BaseResultV3 >(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
                 	}
 				}
 				catch (Exception) 
@@ -803,7 +805,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch(Exception) {
 						// This fallback throws the ErrorResultV3 form of APIException.
-						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = data }, WebExceptionStatus.Success);
+						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.Success);
 					}
 				}
 				return result;
@@ -948,7 +950,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception) 
@@ -959,7 +961,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				return binaryResult;
@@ -974,7 +976,7 @@ namespace DraneNo.ApiV3
 					result = SerializationHelper.Deserialize<BaseResultV3>(data, dataFormat);
 					// A non-SUCCESS code becomes an exception, and the general catch re-parses the
 					// text to rethrow it.
-					if (result.ResultCode != EnumResultCode.SUCCESS) {
+					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<BaseResultV3>(data, dataFormat);
 						throw new APIException<BaseResultV3>(deserializedObject, WebExceptionStatus.Success);
 					}
@@ -999,17 +1001,17 @@ namespace DraneNo.ApiV3
                 			// NOTFOUND, anything else INTERNALSERVERERROR.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
-                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NOTFOUND };
-                				else errorResult = new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText };
+                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
+                				else errorResult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
                 			}
                 		} else {
-                			errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NOTFOUND };
+                			errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                 		}
                 		throw new APIException<BaseResultV3>(errorResult, ex.Status);
                 	} catch (APIException) {
                 	    throw;
                 	} catch(Exception) {
-                    	throw new APIException< BaseResultV3 >(new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText }, ex.Status);
+                    	throw new APIException< BaseResultV3 >(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
                 	}
 				}
 				catch (Exception) 
@@ -1021,7 +1023,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch(Exception) {
 						// The exception thrown here is typed on ErrorResultV3.
-						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = data }, WebExceptionStatus.Success);
+						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.Success);
 					}
 				}
 				return result;
@@ -1169,7 +1171,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception) 
@@ -1180,7 +1182,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				return binaryResult;
@@ -1195,7 +1197,7 @@ namespace DraneNo.ApiV3
 					result = SerializationHelper.Deserialize<ListResultV3<UserV3>>(data, dataFormat);
 					// Only a SUCCESS result is returned, so an empty list means no matches rather
 					// than an error.
-					if (result.ResultCode != EnumResultCode.SUCCESS) {
+					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<ListResultV3<UserV3>>(data, dataFormat);
 						throw new APIException<ListResultV3<UserV3>>(deserializedObject, WebExceptionStatus.Success);
 					}
@@ -1220,17 +1222,17 @@ namespace DraneNo.ApiV3
                 			// INTERNALSERVERERROR with the raw text.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
-                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NOTFOUND };
-                				else errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText };
+                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NetworkError };
+                				else errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
                 			}
                 		} else {
-                			errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NOTFOUND };
+                			errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NetworkError };
                 		}
                 		throw new APIException<ListResultV3<UserV3>>(errorResult, ex.Status);
                 	} catch (APIException) {
                 	    throw;
                 	} catch(Exception) {
-                    	throw new APIException< ListResultV3<UserV3> >(new ListResultV3<UserV3> { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText }, ex.Status);
+                    	throw new APIException< ListResultV3<UserV3> >(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
                 	}
 				}
 				catch (Exception) 
@@ -1242,7 +1244,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch(Exception) {
 						// The fallback uses the ErrorResultV3 form of APIException.
-						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = data }, WebExceptionStatus.Success);
+						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.Success);
 					}
 				}
 				return result;

@@ -12,6 +12,8 @@ namespace DraneNo.ApiV3
 	using System.Net;
 	using System.Text;
 	using System.Threading.Tasks;
+	using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+	using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 	/// <summary>
 	/// DraneNo API - Spotlight
@@ -96,12 +98,12 @@ namespace DraneNo.ApiV3
 
 			var defaultHeaders = new Dictionary<string, string>();
 			defaultHeaders.Add(@"Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Protobuf ? @"binary" : @"UTF-8");
+			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Binary ? @"binary" : @"UTF-8");
 
 			// Only plain, uncompressed text formats take this string path. Protobuf or gzip
 			// replies must be read as bytes, so they skip this block and fall through to the
 			// GetDataAsync path below.
-			if(dataFormat != DataFormat.Protobuf && !isCompressed)
+			if(dataFormat != DataFormat.Binary && !isCompressed)
 			{
 				var responseString = string.Empty;
 
@@ -171,7 +173,7 @@ namespace DraneNo.ApiV3
 								{
 									errorResult = new FeaturedResultV4()
 									{
-										ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseDataStr
+										ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataStr
 									};
 								}
 							}
@@ -199,7 +201,7 @@ namespace DraneNo.ApiV3
 						// WebException status.
 						throw new APIException<FeaturedResultV4>(new FeaturedResultV4()
 						{
-							ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseDataStr
+							ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataStr
 						}, e.Status);
 					}
 				}
@@ -225,7 +227,7 @@ namespace DraneNo.ApiV3
 						// exception for this endpoint will not catch it.
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseString
+							ResultCode = EnumResultCode.UnknownError, DebugInfo = responseString
 						}, WebExceptionStatus.Success);
 					}
 				}
@@ -276,7 +278,7 @@ namespace DraneNo.ApiV3
 					// cannot tell a transport failure from a parse failure by status alone.
 					throw new APIException<FeaturedResultV4>(new FeaturedResultV4()
 					{
-						ResultCode = EnumResultCode.ResponseParseFail
+						ResultCode = EnumResultCode.UnknownError
 					}, WebExceptionStatus.Success);
 				}
 			}
@@ -302,7 +304,7 @@ namespace DraneNo.ApiV3
 				{
 					throw new APIException<FeaturedResultV4>(new FeaturedResultV4()
 					{
-						ResultCode = EnumResultCode.ResponseParseFail
+						ResultCode = EnumResultCode.UnknownError
 					}, WebExceptionStatus.Success);
 				}
 			}
@@ -470,9 +472,9 @@ namespace DraneNo.ApiV3
 
 			var defaultHeaders = new Dictionary<string, string>();
 			defaultHeaders.Add(@"Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Protobuf ? @"binary" : @"UTF-8");
+			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Binary ? @"binary" : @"UTF-8");
 
-			if(dataFormat != DataFormat.Protobuf && !isCompressed)
+			if(dataFormat != DataFormat.Binary && !isCompressed)
 			{
 				var responseString = string.Empty;
 
@@ -534,7 +536,7 @@ namespace DraneNo.ApiV3
 								{
 									errorResult = new SpotlightResultV4()
 									{
-										ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseDataStr
+										ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataStr
 									};
 								}
 							}
@@ -557,7 +559,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<SpotlightResultV4>(new SpotlightResultV4()
 						{
-							ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseDataStr
+							ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataStr
 						}, e.Status);
 					}
 				}
@@ -579,7 +581,7 @@ namespace DraneNo.ApiV3
 						// APIException<SpotlightResultV4>.
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseString
+							ResultCode = EnumResultCode.UnknownError, DebugInfo = responseString
 						}, WebExceptionStatus.Success);
 					}
 				}
@@ -620,7 +622,7 @@ namespace DraneNo.ApiV3
 				{
 					throw new APIException<SpotlightResultV4>(new SpotlightResultV4()
 					{
-						ResultCode = EnumResultCode.ResponseParseFail
+						ResultCode = EnumResultCode.UnknownError
 					}, WebExceptionStatus.Success);
 				}
 			}
@@ -643,7 +645,7 @@ namespace DraneNo.ApiV3
 				{
 					throw new APIException<SpotlightResultV4>(new SpotlightResultV4()
 					{
-						ResultCode = EnumResultCode.ResponseParseFail
+						ResultCode = EnumResultCode.UnknownError
 					}, WebExceptionStatus.Success);
 				}
 			}
@@ -832,9 +834,9 @@ namespace DraneNo.ApiV3
 
 			var defaultHeaders = new Dictionary<string, string>();
 			defaultHeaders.Add(@"Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Protobuf ? @"binary" : @"UTF-8");
+			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Binary ? @"binary" : @"UTF-8");
 
-			if(dataFormat != DataFormat.Protobuf && !isCompressed)
+			if(dataFormat != DataFormat.Binary && !isCompressed)
 			{
 				var responseString = string.Empty;
 
@@ -896,7 +898,7 @@ namespace DraneNo.ApiV3
 								{
 									errorResult = new SpotlightResultV4()
 									{
-										ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseDataStr
+										ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataStr
 									};
 								}
 							}
@@ -919,7 +921,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<SpotlightResultV4>(new SpotlightResultV4()
 						{
-							ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseDataStr
+							ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataStr
 						}, e.Status);
 					}
 				}
@@ -940,7 +942,7 @@ namespace DraneNo.ApiV3
 						// An unparseable reply surfaces as APIException<ErrorResultV3>.
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseString
+							ResultCode = EnumResultCode.UnknownError, DebugInfo = responseString
 						}, WebExceptionStatus.Success);
 					}
 				}
@@ -981,7 +983,7 @@ namespace DraneNo.ApiV3
 				{
 					throw new APIException<SpotlightResultV4>(new SpotlightResultV4()
 					{
-						ResultCode = EnumResultCode.ResponseParseFail
+						ResultCode = EnumResultCode.UnknownError
 					}, WebExceptionStatus.Success);
 				}
 			}
@@ -1004,7 +1006,7 @@ namespace DraneNo.ApiV3
 				{
 					throw new APIException<SpotlightResultV4>(new SpotlightResultV4()
 					{
-						ResultCode = EnumResultCode.ResponseParseFail
+						ResultCode = EnumResultCode.UnknownError
 					}, WebExceptionStatus.Success);
 				}
 			}

@@ -10,6 +10,8 @@ using Raldavan.Common;
 using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
 using System.Threading.Tasks;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -89,7 +91,7 @@ var requestHeaders = new System.Collections.Generic.Dictionary<string, string>()
 requestHeaders.Add("Content-Type", DataFormatHelper.ConvertToContentType(format));
 // gzip takes precedence over the format. A compressed ProtocolBuffers reply is labelled "gzip",
 // not "binary".
-requestHeaders.Add("Content-Encoding", compressed ? "gzip" : (format == DataFormat.ProtocolBuffers) ? "binary" : "UTF-8");
+requestHeaders.Add("Content-Encoding", compressed ? "gzip" : (format == DataFormat.Binary) ? "binary" : "UTF-8");
 
 
 string resultStr;
@@ -101,14 +103,14 @@ BaseResultV3 result;
 // Only uncompressed, non-ProtocolBuffers replies are read as text here. Every other combination
 // falls through to the byte-based path below, which hands the compressed flag to the stream
 // deserializer.
-if(format != DataFormat.ProtocolBuffers && !compressed)
+if(format != DataFormat.Binary && !compressed)
 {
 resultStr = string.Empty;
 try
             {
                 resultStr = await api.GetAsync("Stats/AppDeeplink", query);
                 result = SerializationHelper.Deserialize<BaseResultV3>(resultStr, format);
-                if( result.ResultCode != EnumResultCode.LogicalError )
+                if( result.ResultCode != EnumResultCode.Success )
                 {                    
                     var error = SerializationHelper.Deserialize<BaseResultV3>(resultStr, format);
                     throw new APIException<BaseResultV3>( error );                    
@@ -143,9 +145,9 @@ try
                         {
                             var webResponse = wex.Response as HttpWebResponse;
                             if( ( webResponse != null ) && webResponse.StatusCode == HttpStatusCode.NotFound )
-                                wexresult = new BaseResultV3 { ResultCode = EnumResultCode.Unknown };
+                                wexresult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                             else
-                                wexresult = new BaseResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = resultString };
+                                wexresult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultString };
 
                         }
 
@@ -156,7 +158,7 @@ try
                     {
                         // No response at all, as with a timeout or a name-resolution failure,
                         // gives Unknown. The WebException status is still passed along below.
-                        wexresult = new BaseResultV3 { ResultCode = EnumResultCode.Unknown };
+                        wexresult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                     }
 
                     throw new APIException<BaseResultV3>( wexresult, wex.Status );
@@ -170,7 +172,7 @@ try
                 {
                     // Reading or parsing the error body failed. DebugInfo holds whatever text was
                     // read, or null if reading never finished.
-                    throw new APIException<BaseResultV3>( new BaseResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = resultString }, wex.Status );
+                    throw new APIException<BaseResultV3>( new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultString }, wex.Status );
                 }
             }
             catch( Exception )
@@ -189,7 +191,7 @@ try
                 {
                     // Here the fallback throws APIException<ErrorResultV3>, unlike the
                     // BaseResultV3 exceptions on every other branch.
-                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = resultStr });
+                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultStr });
                 }
             }
 
@@ -235,7 +237,7 @@ catch( WebException wex )
                 {
                     // Any failure while decoding a binary error body is reported with
                     // WebExceptionStatus.Success, not the original wex.Status.
-                    throw new APIException<BaseResultV3>( new BaseResultV3 { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success );
+                    throw new APIException<BaseResultV3>( new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success );
                 }
             }
             catch( Exception )
@@ -255,7 +257,7 @@ catch( WebException wex )
                 }
                 catch (Exception )
                 {
-                    throw new APIException<BaseResultV3>( new BaseResultV3 { ResultCode = EnumResultCode.InternalError } );
+                    throw new APIException<BaseResultV3>( new BaseResultV3 { ResultCode = EnumResultCode.UnknownError } );
                     
                 }
             }
@@ -367,7 +369,7 @@ bool compressed = false; if(headers.TryGetValue("compressed", out tf)) { bool te
  
 var requestHeaders = new System.Collections.Generic.Dictionary<string, string>();
 requestHeaders.Add("Content-Type", DataFormatHelper.ConvertToContentType(format));
-requestHeaders.Add("Content-Encoding", compressed ? "gzip" : (format == DataFormat.ProtocolBuffers) ? "binary" : "UTF-8");
+requestHeaders.Add("Content-Encoding", compressed ? "gzip" : (format == DataFormat.Binary) ? "binary" : "UTF-8");
 
 
 string resultStr;
@@ -376,14 +378,14 @@ StatLaunchResult result;
  
 
 
-if(format != DataFormat.ProtocolBuffers && !compressed)
+if(format != DataFormat.Binary && !compressed)
 {
 resultStr = string.Empty;
 try
             {
                 resultStr = await api.GetAsync("Stats/Launch", query);
                 result = SerializationHelper.Deserialize<StatLaunchResult>(resultStr, format);
-                if( result.ResultCode != EnumResultCode.LogicalError )
+                if( result.ResultCode != EnumResultCode.Success )
                 {                    
                     var error = SerializationHelper.Deserialize<StatLaunchResult>(resultStr, format);
                     throw new APIException<StatLaunchResult>( error );                    
@@ -413,9 +415,9 @@ try
                         {
                             var webResponse = wex.Response as HttpWebResponse;
                             if( ( webResponse != null ) && webResponse.StatusCode == HttpStatusCode.NotFound )
-                                wexresult = new StatLaunchResult { ResultCode = EnumResultCode.Unknown };
+                                wexresult = new StatLaunchResult { ResultCode = EnumResultCode.NetworkError };
                             else
-                                wexresult = new StatLaunchResult { ResultCode = EnumResultCode.InternalError, DebugInfo = resultString };
+                                wexresult = new StatLaunchResult { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultString };
 
                         }
 
@@ -424,7 +426,7 @@ try
                     }
                     else
                     {
-                        wexresult = new StatLaunchResult { ResultCode = EnumResultCode.Unknown };
+                        wexresult = new StatLaunchResult { ResultCode = EnumResultCode.NetworkError };
                     }
 
                     throw new APIException<StatLaunchResult>( wexresult, wex.Status );
@@ -436,7 +438,7 @@ try
                 }
                 catch( Exception )
                 {
-                    throw new APIException<StatLaunchResult>( new StatLaunchResult { ResultCode = EnumResultCode.InternalError, DebugInfo = resultString }, wex.Status );
+                    throw new APIException<StatLaunchResult>( new StatLaunchResult { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultString }, wex.Status );
                 }
             }
             catch( Exception )
@@ -455,7 +457,7 @@ try
                 {
                     // Here the fallback throws APIException<ErrorResultV3>, so callers that catch
                     // only APIException<StatLaunchResult> will miss it.
-                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = resultStr });
+                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultStr });
                 }
             }
 
@@ -491,7 +493,7 @@ catch( WebException wex )
                 }
                 catch( Exception )
                 {
-                    throw new APIException<StatLaunchResult>( new StatLaunchResult { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success );
+                    throw new APIException<StatLaunchResult>( new StatLaunchResult { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success );
                 }
             }
             catch( Exception )
@@ -508,7 +510,7 @@ catch( WebException wex )
                 }
                 catch (Exception )
                 {
-                    throw new APIException<StatLaunchResult>( new StatLaunchResult { ResultCode = EnumResultCode.InternalError } );
+                    throw new APIException<StatLaunchResult>( new StatLaunchResult { ResultCode = EnumResultCode.UnknownError } );
                     
                 }
             }
@@ -615,7 +617,7 @@ bool compressed = false; if(headers.TryGetValue("compressed", out tf)) { bool te
  
 var requestHeaders = new System.Collections.Generic.Dictionary<string, string>();
 requestHeaders.Add("Content-Type", DataFormatHelper.ConvertToContentType(format));
-requestHeaders.Add("Content-Encoding", compressed ? "gzip" : (format == DataFormat.ProtocolBuffers) ? "binary" : "UTF-8");
+requestHeaders.Add("Content-Encoding", compressed ? "gzip" : (format == DataFormat.Binary) ? "binary" : "UTF-8");
 
 
 string resultStr;
@@ -624,14 +626,14 @@ BaseResultV3 result;
  
 
 
-if(format != DataFormat.ProtocolBuffers && !compressed)
+if(format != DataFormat.Binary && !compressed)
 {
 resultStr = string.Empty;
 try
             {
                 resultStr = await api.GetAsync("Stats/Tick", query);
                 result = SerializationHelper.Deserialize<BaseResultV3>(resultStr, format);
-                if( result.ResultCode != EnumResultCode.LogicalError )
+                if( result.ResultCode != EnumResultCode.Success )
                 {                    
                     var error = SerializationHelper.Deserialize<BaseResultV3>(resultStr, format);
                     throw new APIException<BaseResultV3>( error );                    
@@ -661,9 +663,9 @@ try
                         {
                             var webResponse = wex.Response as HttpWebResponse;
                             if( ( webResponse != null ) && webResponse.StatusCode == HttpStatusCode.NotFound )
-                                wexresult = new BaseResultV3 { ResultCode = EnumResultCode.Unknown };
+                                wexresult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                             else
-                                wexresult = new BaseResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = resultString };
+                                wexresult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultString };
 
                         }
 
@@ -672,7 +674,7 @@ try
                     }
                     else
                     {
-                        wexresult = new BaseResultV3 { ResultCode = EnumResultCode.Unknown };
+                        wexresult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                     }
 
                     throw new APIException<BaseResultV3>( wexresult, wex.Status );
@@ -684,7 +686,7 @@ try
                 }
                 catch( Exception )
                 {
-                    throw new APIException<BaseResultV3>( new BaseResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = resultString }, wex.Status );
+                    throw new APIException<BaseResultV3>( new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultString }, wex.Status );
                 }
             }
             catch( Exception )
@@ -703,7 +705,7 @@ try
                 {
                     // Fallback type is ErrorResultV3, unlike the BaseResultV3 exceptions on the
                     // other branches.
-                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.InternalError, DebugInfo = resultStr });
+                    throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultStr });
                 }
             }
 
@@ -739,7 +741,7 @@ catch( WebException wex )
                 }
                 catch( Exception )
                 {
-                    throw new APIException<BaseResultV3>( new BaseResultV3 { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success );
+                    throw new APIException<BaseResultV3>( new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success );
                 }
             }
             catch( Exception )
@@ -756,7 +758,7 @@ catch( WebException wex )
                 }
                 catch (Exception )
                 {
-                    throw new APIException<BaseResultV3>( new BaseResultV3 { ResultCode = EnumResultCode.InternalError } );
+                    throw new APIException<BaseResultV3>( new BaseResultV3 { ResultCode = EnumResultCode.UnknownError } );
                     
                 }
             }

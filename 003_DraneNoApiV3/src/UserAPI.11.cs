@@ -14,6 +14,8 @@ using DraneNo.WindowsPhone8.Model.REST;
 using System.Net;
 using System.IO;
 using Microsoft.Phone.Net.NetworkInformation;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -22,7 +24,7 @@ namespace DraneNo.ApiV3
 	/// add default parameters, then fetches as text or bytes and turns every failure into an
 	/// APIException.
 	/// </summary>
-	public class UserAPI : DraneNoAPIV3Base
+	public partial class UserAPI : DraneNoAPIV3Base
 	{
 		/// <summary>
 		/// Retrieve information about a user
@@ -84,7 +86,7 @@ namespace DraneNo.ApiV3
 			}
 			
 			// Append default parameters
-			DataFormat format = DataFormat.XML;
+			DataFormat format = DataFormat.Xml;
 			bool compressed = false;
 			// Format and compression come from the dictionary the default-parameter step returns,
 			// not from req.Format. Parsing starts from XML, uncompressed.
@@ -174,14 +176,14 @@ namespace DraneNo.ApiV3
 								{
 									deserializedResult = new EntityResultV3<UserV3>
 									{
-										ResultCode = EnumResultCode.PlatformNoData,
+										ResultCode = EnumResultCode.NetworkError,
 									};
 								}
 								else
 								{
 									deserializedResult = new EntityResultV3<UserV3>
 									{
-										ResultCode = EnumResultCode.ParsingError,
+										ResultCode = EnumResultCode.UnknownError,
 										DebugInfo = stringResult
 									};
 								}
@@ -193,7 +195,7 @@ namespace DraneNo.ApiV3
 							// failure reason.
 							deserializedResult = new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.PlatformNoData
+								ResultCode = EnumResultCode.NetworkError
 							};
 						}
 						throw new APIException<EntityResultV3<UserV3>>(deserializedResult, e.Status);
@@ -211,7 +213,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<UserV3>>(
 							new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.ParsingError,
+								ResultCode = EnumResultCode.UnknownError,
 								DebugInfo = stringResult
 							}, e.Status);
 					}
@@ -238,7 +240,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<ErrorResultV3>(
 							new ErrorResultV3
 							{
-								ResultCode = EnumResultCode.ParsingError,
+								ResultCode = EnumResultCode.UnknownError,
 								DebugInfo = raw,
 							});
 					}
@@ -285,7 +287,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<UserV3>>(
 							new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.ParsingError,
+								ResultCode = EnumResultCode.UnknownError,
 							});
 					}
 				}
@@ -310,7 +312,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<UserV3>>(
 							new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.ParsingError,
+								ResultCode = EnumResultCode.UnknownError,
 							});
 					}
 				}
@@ -369,7 +371,7 @@ namespace DraneNo.ApiV3
 			}
 			
 			// Append default parameters
-			DataFormat format = DataFormat.XML;
+			DataFormat format = DataFormat.Xml;
 			bool compressed = false;
 			Dictionary<string, string> headers = this.api.AppendDefaultParameters(query);
 
@@ -453,14 +455,14 @@ namespace DraneNo.ApiV3
 								{
 									deserializedResult = new EntityResultV3<UserV3>
 									{
-										ResultCode = EnumResultCode.PlatformNoData,
+										ResultCode = EnumResultCode.NetworkError,
 									};
 								}
 								else
 								{
 									deserializedResult = new EntityResultV3<UserV3>
 									{
-										ResultCode = EnumResultCode.ParsingError,
+										ResultCode = EnumResultCode.UnknownError,
 										DebugInfo = stringResult
 									};
 								}
@@ -471,7 +473,7 @@ namespace DraneNo.ApiV3
 							// No response at all; e.Status carries the reason.
 							deserializedResult = new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.PlatformNoData
+								ResultCode = EnumResultCode.NetworkError
 							};
 						}
 						// Carries the transport status alongside the server's result.
@@ -486,7 +488,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<UserV3>>(
 							new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.ParsingError,
+								ResultCode = EnumResultCode.UnknownError,
 								DebugInfo = stringResult
 							}, e.Status);
 					}
@@ -512,7 +514,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<ErrorResultV3>(
 							new ErrorResultV3
 							{
-								ResultCode = EnumResultCode.ParsingError,
+								ResultCode = EnumResultCode.UnknownError,
 								DebugInfo = raw,
 							});
 					}
@@ -553,7 +555,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<UserV3>>(
 							new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.ParsingError,
+								ResultCode = EnumResultCode.UnknownError,
 							});
 					}
 				}
@@ -578,7 +580,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<UserV3>>(
 							new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.ParsingError,
+								ResultCode = EnumResultCode.UnknownError,
 							});
 					}
 				}

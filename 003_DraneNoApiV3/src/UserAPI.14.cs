@@ -10,6 +10,8 @@ using Raldavan.Common.Serialization;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -68,7 +70,7 @@ namespace DraneNo.ApiV3
                 query["clientappid"] = this.format(q.ClientAppId);
             }
 
-            DataFormat format = DataFormat.Undefined;
+            DataFormat format = DataFormat.Xml;
             bool compressed = false;
             // Format and compression are read from the merged parameters, not from the query
             // alone, so a default parameter can pick the reply format even when the request leaves
@@ -103,13 +105,13 @@ namespace DraneNo.ApiV3
             headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(format));
             // Gzip takes precedence over the format. Otherwise ProtoBuf is sent as binary and
             // every other format as UTF-8.
-            headers.Add("Content-Encoding", (compressed ? "gzip" : (format == DataFormat.ProtoBuf ? "binary" : "UTF-8")));
+            headers.Add("Content-Encoding", (compressed ? "gzip" : (format == DataFormat.Binary ? "binary" : "UTF-8")));
 
             // Text
             {
                 // Only uncompressed, non-ProtoBuf replies take the text path. Anything compressed
                 // or ProtoBuf goes through the byte path so the serializer can decode it.
-                if (format != DataFormat.ProtoBuf && !compressed)
+                if (format != DataFormat.Binary && !compressed)
                 {
                     string text = String.Empty;
 
@@ -164,11 +166,11 @@ namespace DraneNo.ApiV3
 
                                     if (webResponse != null && webResponse.StatusCode == HttpStatusCode.NotFound)
                                     {
-                                        error = new ListResultV3<UserV3> { ResultCode = EnumResultCode.DataDoesNotExist };
+                                        error = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NetworkError };
                                     }
                                     else
                                     {
-                                        error = new ListResultV3<UserV3> { ResultCode = EnumResultCode.Exception, DebugInfo = responseText };
+                                        error = new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
                                     }
                                 }
                             }
@@ -176,7 +178,7 @@ namespace DraneNo.ApiV3
                             {
                                 // With no response at all, as on a connection failure, the caller
                                 // sees DataDoesNotExist.
-                                error = new ListResultV3<UserV3> { ResultCode = EnumResultCode.DataDoesNotExist };
+                                error = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NetworkError };
                             }
 
                             throw new APIException<ListResultV3<UserV3>>(error, e.Status);
@@ -187,7 +189,7 @@ namespace DraneNo.ApiV3
                         }
                         catch (Exception)
                         {
-                            throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.Exception, DebugInfo = responseText }, e.Status);
+                            throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, e.Status);
                         }
                     }
                     catch (Exception)
@@ -203,7 +205,7 @@ namespace DraneNo.ApiV3
                         }
                         catch (Exception)
                         {
-                            throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Exception, DebugInfo = text }, WebExceptionStatus.Success);
+                            throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text }, WebExceptionStatus.Success);
                         }
                     }
 
@@ -252,7 +254,7 @@ namespace DraneNo.ApiV3
                         }
                         catch (Exception)
                         {
-                            throw new APIException<ListResultV3<UserV3>>((new ListResultV3<UserV3> { ResultCode = EnumResultCode.Exception }), WebExceptionStatus.Success);
+                            throw new APIException<ListResultV3<UserV3>>((new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError }), WebExceptionStatus.Success);
                         }
                     }
                     catch (Exception)
@@ -271,7 +273,7 @@ namespace DraneNo.ApiV3
                         }
                         catch (Exception)
                         {
-                            throw new APIException<ListResultV3<UserV3>>((new ListResultV3<UserV3> { ResultCode = EnumResultCode.Exception }), WebExceptionStatus.Success);
+                            throw new APIException<ListResultV3<UserV3>>((new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError }), WebExceptionStatus.Success);
                         }
                     }
 

@@ -4,18 +4,14 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
-using DraneNo.WindowsPhone8.Model.Exceptions;
-using DraneNo.WindowsPhone8.Model.Managers;
 using DraneNo.WindowsPhone8.Model.Models;
-using DraneNo.WindowsPhone8.Model.Models.Entity;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
-using DraneNo.WindowsPhone8.Model.Models.Responses;
-using DraneNo.WindowsPhone8.Model.Models.UserSettings;
 using DraneNo.WindowsPhone8.Model.REST;
 using Raldavan.Common;
-using Raldavan.Common.Extension;
 using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3 {
     public partial class UserAPI : DraneNoAPIV3Base {
@@ -56,7 +52,7 @@ namespace DraneNo.ApiV3 {
                 {"clientappid", format(req.ClientAppId)}
             };
 
-            var dataFormat = DataFormat.JSON;
+            var dataFormat = DataFormat.Json;
             var compressed = false;
             // Format and compression are read from the pairs returned here, not from urlParam, so
             // default parameters also decide how the reply is parsed.
@@ -92,7 +88,7 @@ namespace DraneNo.ApiV3 {
                     var result = rstr.Deserialize<EntityResultV3<UserV3>>(dataFormat);
                     // A reply that parses but carries a non-OK code is still a failure for the
                     // caller.
-                    if (result.ResultCode != EnumResultCode.OK) {
+                    if (result.ResultCode != EnumResultCode.Success) {
                         var fResult = rstr.Deserialize<EntityResultV3<UserV3>>(dataFormat);
                         throw new APIException<EntityResultV3<UserV3>>(fResult);
                     }
@@ -130,7 +126,7 @@ namespace DraneNo.ApiV3 {
                                     // Any other status keeps the raw body text in DebugInfo for
                                     // diagnosis.
                                     result = new EntityResultV3<UserV3> {
-                                        ResultCode = EnumResultCode.UnknownFailure,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = wResp
                                     };
                                 }
@@ -149,7 +145,7 @@ namespace DraneNo.ApiV3 {
                         // Reading or parsing the error body failed. wResp is still null if the
                         // failure happened before the body was read.
                         throw new APIException<EntityResultV3<UserV3>>(
-                            new EntityResultV3<UserV3> {ResultCode = EnumResultCode.UnknownFailure, DebugInfo = wResp},
+                            new EntityResultV3<UserV3> {ResultCode = EnumResultCode.UnknownError, DebugInfo = wResp},
                             wEx.Status);
                     }
                 }
@@ -166,7 +162,7 @@ namespace DraneNo.ApiV3 {
                         // This path throws APIException<ErrorResultV3>, not the entity result
                         // type, so callers must handle both.
                         throw new APIException<ErrorResultV3>(
-                            new ErrorResultV3 {ResultCode = EnumResultCode.UnknownFailure, DebugInfo = rstr});
+                            new ErrorResultV3 {ResultCode = EnumResultCode.UnknownError, DebugInfo = rstr});
                     }
                 }
             }
@@ -194,7 +190,7 @@ namespace DraneNo.ApiV3 {
                     throw;
                 }
                 catch (Exception) {
-                    throw new APIException<EntityResultV3<UserV3>>(new EntityResultV3<UserV3> {ResultCode = EnumResultCode.UnknownFailure});
+                    throw new APIException<EntityResultV3<UserV3>>(new EntityResultV3<UserV3> {ResultCode = EnumResultCode.UnknownError});
                 }
             }
             catch (Exception) {
@@ -209,7 +205,7 @@ namespace DraneNo.ApiV3 {
                 }
                 catch (Exception) {
                     throw new APIException<EntityResultV3<UserV3>>(new EntityResultV3<UserV3> {
-                        ResultCode = EnumResultCode.UnknownFailure
+                        ResultCode = EnumResultCode.UnknownError
                     });
                 }
             }
@@ -222,12 +218,7 @@ namespace DraneNo.ApiV3 {
         /// </summary>
         public async Task<RegisterResultV3> LoginWithFacebook(LoginWithFacebookRequest req) {
             var urlParam = new Query {
-                {"username", format(req.Username)},
-                {"passwordhash", format(req.PasswordHash)},
-                {"followerspagesize", format(req.FollowersPageSize)},
-                {"followerspageindex", format(req.FollowersPageIndex)},
-                {"followeduserspagesize", format(req.FollowedUsersPageSize)},
-                {"followeduserspageindex", format(req.FollowedUsersPageIndex)},
+                {"facebooktoken", format(req.FacebookToken)},
                 {"countrycode", format(req.CountryCode)},
                 {"osversion", format(req.OsVersion)},
                 {"clientversion", format(req.ClientVersion)},
@@ -253,7 +244,7 @@ namespace DraneNo.ApiV3 {
 
             // The same format and compression rules as Login apply. Both are taken from the pairs
             // after defaults are appended.
-            var dataFormat = DataFormat.JSON;
+            var dataFormat = DataFormat.Json;
             var compressed = false;
             var pairs = api.AppendDefaultParameters(urlParam);
             string strFormat;
@@ -284,7 +275,7 @@ namespace DraneNo.ApiV3 {
                     rstr = await api.GetAsync("User/LoginWithFacebook", urlParam);
                     var result = rstr.Deserialize<RegisterResultV3>(dataFormat);
                     // A non-OK code is raised as an APIException even though the reply parsed.
-                    if (result.ResultCode != EnumResultCode.OK) {
+                    if (result.ResultCode != EnumResultCode.Success) {
                         var fResult = rstr.Deserialize<RegisterResultV3>(dataFormat);
                         throw new APIException<RegisterResultV3>(fResult);
                     }
@@ -316,7 +307,7 @@ namespace DraneNo.ApiV3 {
                                 }
                                 else {
                                     result = new RegisterResultV3 {
-                                        ResultCode = EnumResultCode.UnknownFailure,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = wResp
                                     };
                                 }
@@ -336,7 +327,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<RegisterResultV3>(
-                            new RegisterResultV3 {ResultCode = EnumResultCode.UnknownFailure, DebugInfo = wResp},
+                            new RegisterResultV3 {ResultCode = EnumResultCode.UnknownError, DebugInfo = wResp},
                             wEx.Status);
                     }
                 }
@@ -352,7 +343,7 @@ namespace DraneNo.ApiV3 {
                         // Callers may receive APIException<ErrorResultV3> from this method as well
                         // as APIException<RegisterResultV3>.
                         throw new APIException<ErrorResultV3>(
-                            new ErrorResultV3 {ResultCode = EnumResultCode.UnknownFailure, DebugInfo = rstr});
+                            new ErrorResultV3 {ResultCode = EnumResultCode.UnknownError, DebugInfo = rstr});
                     }
                 }
             }
@@ -378,7 +369,7 @@ namespace DraneNo.ApiV3 {
                     throw;
                 }
                 catch (Exception) {
-                    throw new APIException<RegisterResultV3>(new RegisterResultV3 {ResultCode = EnumResultCode.UnknownFailure});
+                    throw new APIException<RegisterResultV3>(new RegisterResultV3 {ResultCode = EnumResultCode.UnknownError});
                 }
             }
             catch (Exception) {
@@ -393,7 +384,7 @@ namespace DraneNo.ApiV3 {
                 }
                 catch (Exception) {
                     throw new APIException<RegisterResultV3>(new RegisterResultV3 {
-                        ResultCode = EnumResultCode.UnknownFailure
+                        ResultCode = EnumResultCode.UnknownError
                     });
                 }
             }

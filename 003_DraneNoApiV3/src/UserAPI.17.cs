@@ -6,17 +6,17 @@ using System.Threading.Tasks;
 
 using Raldavan.Common;
 using Raldavan.Common.REST;
-using Raldavan.Common.Net;
 using Raldavan.Common.Serialization;
 
-using DraneNo.WindowsPhone8.Common.Algorithm;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
-    public class UserAPI : DraneNoAPIV3Base
+    public partial class UserAPI : DraneNoAPIV3Base
     {
         #region User/LoginWithTwitter
 
@@ -55,7 +55,7 @@ namespace DraneNo.ApiV3
                 query["clientappid"] = format(req.ClientAppId);
             }
 
-            DataFormat dataFormat = DataFormat.XML;
+            DataFormat dataFormat = DataFormat.Xml;
             bool compress = false;
 
             // Format and compression are read from the merged default parameters, not from req, so
@@ -144,14 +144,14 @@ namespace DraneNo.ApiV3
                                 {
                                     errDesc = new RegisterResultV3()
                                     {
-                                        ResultCode = EnumResultCode.ServiceNotFound
+                                        ResultCode = EnumResultCode.NetworkError
                                     };
                                 }
                                 else
                                 {
                                     errDesc = new RegisterResultV3()
                                     {
-                                        ResultCode = EnumResultCode.FormatError,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = content
                                     };
                                 }
@@ -163,7 +163,7 @@ namespace DraneNo.ApiV3
                             // as ServiceNotFound, with the web status kept on the exception.
                             errDesc = new RegisterResultV3()
                             {
-                                ResultCode = EnumResultCode.ServiceNotFound
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
 
@@ -176,7 +176,7 @@ namespace DraneNo.ApiV3
                         throw new APIException<RegisterResultV3>(
                             new RegisterResultV3()
                             {
-                                ResultCode = EnumResultCode.FormatError,
+                                ResultCode = EnumResultCode.UnknownError,
                                 DebugInfo = content
                             },
                             webEx.Status);
@@ -197,7 +197,7 @@ namespace DraneNo.ApiV3
                         throw new APIException<ErrorResultV3>(
                         new ErrorResultV3()
                         {
-                            ResultCode = EnumResultCode.FormatError,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = data
                         });
                     }
@@ -239,7 +239,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<RegisterResultV3>(new RegisterResultV3()
                         {
-                            ResultCode = EnumResultCode.FormatError
+                            ResultCode = EnumResultCode.UnknownError
                         });
                     }
                 }
@@ -256,7 +256,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<RegisterResultV3>(new RegisterResultV3()
                         {
-                            ResultCode = EnumResultCode.FormatError
+                            ResultCode = EnumResultCode.UnknownError
                         });
                     }
                 }

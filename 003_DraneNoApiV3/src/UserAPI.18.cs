@@ -10,6 +10,8 @@ using DraneNo.WindowsPhone8.Model;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.Model.Models;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -72,7 +74,7 @@ namespace DraneNo.ApiV3
             // The format and the compression flag come from the parameters actually sent, defaults
             // included, not from the request object. The caller's "format" therefore counts only
             // if AppendDefaultParameters keeps it.
-            var format = DataFormat.None;
+            var format = DataFormat.Xml;
             var compress = false;
             Dictionary<string, string> actualParameters = api.AppendDefaultParameters(q);
             string value;
@@ -122,7 +124,7 @@ namespace DraneNo.ApiV3
                     // A reply that arrives but carries a non-OK code is still a failure. The
                     // APIException thrown here is also caught by the general catch below, which
                     // parses json again and throws a new APIException around that result.
-                    if (markerResult.ResultCode != EnumResultCode.OK)
+                    if (markerResult.ResultCode != EnumResultCode.Success)
                     {
                         var value2 = SerializationHelper.Deserialize<RegisterResultV3>(json, format);
                         throw new APIException<RegisterResultV3>(value2, WebExceptionStatus.Success);
@@ -169,17 +171,17 @@ namespace DraneNo.ApiV3
                                 HttpWebResponse buildResponse = ex.Response as HttpWebResponse;
                                 if (buildResponse != null && buildResponse.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    errorResult = new RegisterResultV3() { ResultCode = (EnumResultCode)LocalResultCode.NotFound };
+                                    errorResult = new RegisterResultV3() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    errorResult = new RegisterResultV3() { ResultCode = (EnumResultCode)LocalResultCode.XmlError, DebugInfo = errorResultJson };
+                                    errorResult = new RegisterResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorResultJson };
                                 }
                             }
                         }
                         else
                         {
-                            errorResult = new RegisterResultV3() { ResultCode = (EnumResultCode)LocalResultCode.NotFound };
+                            errorResult = new RegisterResultV3() { ResultCode = EnumResultCode.NetworkError };
                         }
                         // The WebException status is passed along so callers can tell network
                         // failures apart from server replies.
@@ -190,7 +192,7 @@ namespace DraneNo.ApiV3
                     {
                         // Reading or parsing the error body failed, so it is reported as XmlError
                         // with whatever text was read, which may be null.
-                        throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = (EnumResultCode)LocalResultCode.XmlError, DebugInfo = errorResultJson }, ex.Status);
+                        throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorResultJson }, ex.Status);
                     }
                 }
                 catch (Exception)
@@ -208,7 +210,7 @@ namespace DraneNo.ApiV3
                     {
                         // Here the result type is ErrorResultV3, not RegisterResultV3, so callers
                         // catching only APIException<RegisterResultV3> will not see this case.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = (EnumResultCode)LocalResultCode.XmlError, DebugInfo = json }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = json }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -251,7 +253,7 @@ namespace DraneNo.ApiV3
                     {
                         // The status is set to Success here, not ex.Status, so the network status
                         // of the original failure is lost on this branch.
-                        throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = (EnumResultCode)LocalResultCode.XmlError }, WebExceptionStatus.Success);
+                        throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -267,7 +269,7 @@ namespace DraneNo.ApiV3
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = (EnumResultCode)LocalResultCode.XmlError }, WebExceptionStatus.Success);
+                        throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -315,7 +317,7 @@ namespace DraneNo.ApiV3
 
                 #endregion
             }
-            var format = DataFormat.None;
+            var format = DataFormat.Xml;
             var compress = false;
             // Format and compression come from the parameters actually sent, in the same way as in
             // Register.
@@ -357,7 +359,7 @@ namespace DraneNo.ApiV3
                     var markerResult = SerializationHelper.Deserialize<RegisterResultV3>(json, format);
                     // A non-OK code from the server is thrown as an APIException, even though the
                     // HTTP call succeeded.
-                    if (markerResult.ResultCode != EnumResultCode.OK)
+                    if (markerResult.ResultCode != EnumResultCode.Success)
                     {
                         var value2 = SerializationHelper.Deserialize<RegisterResultV3>(json, format);
                         throw new APIException<RegisterResultV3>(value2, WebExceptionStatus.Success);
@@ -396,24 +398,24 @@ namespace DraneNo.ApiV3
                                 HttpWebResponse buildResponse = ex.Response as HttpWebResponse;
                                 if (buildResponse != null && buildResponse.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    errorResult = new RegisterResultV3() { ResultCode = (EnumResultCode)LocalResultCode.NotFound };
+                                    errorResult = new RegisterResultV3() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    errorResult = new RegisterResultV3() { ResultCode = (EnumResultCode)LocalResultCode.XmlError, DebugInfo = errorResultJson };
+                                    errorResult = new RegisterResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorResultJson };
                                 }
                             }
                         }
                         else
                         {
-                            errorResult = new RegisterResultV3() { ResultCode = (EnumResultCode)LocalResultCode.NotFound };
+                            errorResult = new RegisterResultV3() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<RegisterResultV3>(errorResult, ex.Status);
                     }
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = (EnumResultCode)LocalResultCode.XmlError, DebugInfo = errorResultJson }, ex.Status);
+                        throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorResultJson }, ex.Status);
                     }
                 }
                 catch (Exception)
@@ -429,7 +431,7 @@ namespace DraneNo.ApiV3
                     {
                         // This case throws APIException<ErrorResultV3>, not the RegisterResultV3
                         // variant.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = (EnumResultCode)LocalResultCode.XmlError, DebugInfo = json }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = json }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -465,7 +467,7 @@ namespace DraneNo.ApiV3
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = (EnumResultCode)LocalResultCode.XmlError }, WebExceptionStatus.Success);
+                        throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -480,7 +482,7 @@ namespace DraneNo.ApiV3
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = (EnumResultCode)LocalResultCode.XmlError }, WebExceptionStatus.Success);
+                        throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }

@@ -10,13 +10,15 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using DraneNo.WindowsPhone8.Model.REST;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
     /// <summary>
     /// Contains all calls in the User calling domain
     /// </summary>
-    public class UserAPI : DraneNoAPIV3Base
+    public partial class UserAPI : DraneNoAPIV3Base
     {
         /// <summary>
         /// Performs anonymous account registration.
@@ -103,7 +105,7 @@ namespace DraneNo.ApiV3
                     // A reply that parses but carries a result code other than OK is raised as an
                     // APIException, so callers only ever receive a successful result as a return
                     // value.
-                    if (response1.ResultCode != EnumResultCode.OK)
+                    if (response1.ResultCode != EnumResultCode.Success)
                     {
                         throw new APIException<RegisterResultV3>(SerializationHelper.Deserialize<RegisterResultV3>(responseStr, df), WebExceptionStatus.Success);
                     }
@@ -137,10 +139,10 @@ namespace DraneNo.ApiV3
                             {
                                 error = wex.Response is HttpWebResponse && ((HttpWebResponse)wex.Response).StatusCode == HttpStatusCode.NotFound ? new RegisterResultV3
                                 {
-                                    ResultCode = EnumResultCode.ApiNotFound
+                                    ResultCode = EnumResultCode.NetworkError
                                 } : new RegisterResultV3
                                 {
-                                    ResultCode = EnumResultCode.Unknown,
+                                    ResultCode = EnumResultCode.NetworkError,
                                     DebugInfo = debugInfo
                                 };
                             }
@@ -151,7 +153,7 @@ namespace DraneNo.ApiV3
                             // on a connection failure, and this is reported as ApiNotFound.
                             error = new RegisterResultV3
                             {
-                                ResultCode = EnumResultCode.ApiNotFound
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
 
@@ -165,7 +167,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<RegisterResultV3>(new RegisterResultV3
                         {
-                            ResultCode = EnumResultCode.Unknown,
+                            ResultCode = EnumResultCode.NetworkError,
                             DebugInfo = debugInfo
                         }, wex.Status);
                     }
@@ -191,7 +193,7 @@ namespace DraneNo.ApiV3
                         // APIException<RegisterResultV3> will not see this one.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.Unknown,
+                            ResultCode = EnumResultCode.NetworkError,
                             DebugInfo = responseStr
                         }, WebExceptionStatus.Success);
                     }
@@ -235,7 +237,7 @@ namespace DraneNo.ApiV3
                     // Unknown with status Success, and the WebException status is dropped.
                     throw new APIException<RegisterResultV3>(new RegisterResultV3
                     {
-                        ResultCode = EnumResultCode.Unknown
+                        ResultCode = EnumResultCode.NetworkError
                     }, WebExceptionStatus.Success);
                 }
             }
@@ -257,7 +259,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<RegisterResultV3>(new RegisterResultV3
                     {
-                        ResultCode = EnumResultCode.Unknown
+                        ResultCode = EnumResultCode.NetworkError
                     }, WebExceptionStatus.Success);
                 }
             }
@@ -339,7 +341,7 @@ namespace DraneNo.ApiV3
                     RegisterResultV3 response1 = SerializationHelper.Deserialize<RegisterResultV3>(responseStr, df);
                     // A reply that parses but carries a result code other than OK is raised as an
                     // APIException, so a successful return always means OK.
-                    if (response1.ResultCode != EnumResultCode.OK)
+                    if (response1.ResultCode != EnumResultCode.Success)
                     {
                         throw new APIException<RegisterResultV3>(SerializationHelper.Deserialize<RegisterResultV3>(responseStr, df), WebExceptionStatus.Success);
                     }
@@ -369,10 +371,10 @@ namespace DraneNo.ApiV3
                             {
                                 error = wex.Response is HttpWebResponse && ((HttpWebResponse)wex.Response).StatusCode == HttpStatusCode.NotFound ? new RegisterResultV3
                                 {
-                                    ResultCode = EnumResultCode.ApiNotFound
+                                    ResultCode = EnumResultCode.NetworkError
                                 } : new RegisterResultV3
                                 {
-                                    ResultCode = EnumResultCode.Unknown,
+                                    ResultCode = EnumResultCode.NetworkError,
                                     DebugInfo = debugInfo
                                 };
                             }
@@ -383,7 +385,7 @@ namespace DraneNo.ApiV3
                             // as ApiNotFound.
                             error = new RegisterResultV3
                             {
-                                ResultCode = EnumResultCode.ApiNotFound
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
 
@@ -397,7 +399,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<RegisterResultV3>(new RegisterResultV3
                         {
-                            ResultCode = EnumResultCode.Unknown,
+                            ResultCode = EnumResultCode.NetworkError,
                             DebugInfo = debugInfo
                         }, wex.Status);
                     }
@@ -419,7 +421,7 @@ namespace DraneNo.ApiV3
                         // clauses must allow for both.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.Unknown,
+                            ResultCode = EnumResultCode.NetworkError,
                             DebugInfo = responseStr
                         }, WebExceptionStatus.Success);
                     }
@@ -457,7 +459,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<RegisterResultV3>(new RegisterResultV3
                     {
-                        ResultCode = EnumResultCode.Unknown
+                        ResultCode = EnumResultCode.NetworkError
                     }, WebExceptionStatus.Success);
                 }
             }
@@ -478,7 +480,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<RegisterResultV3>(new RegisterResultV3
                     {
-                        ResultCode = EnumResultCode.Unknown
+                        ResultCode = EnumResultCode.NetworkError
                     }, WebExceptionStatus.Success);
                 }
             }

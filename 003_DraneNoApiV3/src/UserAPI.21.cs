@@ -9,9 +9,11 @@ using DraneNo.WindowsPhone8.Model.REST;
 using Raldavan.Common;
 using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3{
-    public class UserAPI : DraneNoAPIV3Base{
+    public partial class UserAPI : DraneNoAPIV3Base{
         #region  POST METHODS
 
         /// <summary>
@@ -75,7 +77,7 @@ namespace DraneNo.ApiV3{
                 query["clientplatform"] = format(req.ClientPlatform);
                 query["clientappid"] = format(req.ClientAppId);
             }
-            DataFormat dataFormat = DataFormat.Undefined;
+            DataFormat dataFormat = DataFormat.Xml;
             Boolean flag = false;
             Dictionary<string, string> appendDefaultParameters = api.AppendDefaultParameters(query);
             string value;
@@ -143,12 +145,12 @@ namespace DraneNo.ApiV3{
                             if (registerResult == null) {
                                 HttpWebResponse httpWebResponse = ex.Response as HttpWebResponse;
                                 if (httpWebResponse != null && httpWebResponse.StatusCode==HttpStatusCode.NotFound)
-                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NullResultObject};
+                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NetworkError};
                                 else
-                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure, DebugInfo = str};
+                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError, DebugInfo = str};
                             }
                         } else
-                            registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NullResultObject};
+                            registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NetworkError};
                         throw new APIException<RegisterResultV3>(registerResult, ex.Status);
                     } catch (APIException){
                         throw;
@@ -156,7 +158,7 @@ namespace DraneNo.ApiV3{
                         // str holds whatever text was read before the failure, and stays null if
                         // reading the stream failed. The original WebException status is kept
                         // either way.
-                        throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure,DebugInfo = str}, ex.Status);
+                        throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError,DebugInfo = str}, ex.Status);
                     }
                 } catch (Exception){
                     try{
@@ -165,7 +167,7 @@ namespace DraneNo.ApiV3{
                     } catch(APIException){
                         throw;
                     }catch (Exception){
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3(){ResultCode = EnumResultCode.DeserializationFailure, DebugInfo = body}, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3(){ResultCode = EnumResultCode.UnknownError, DebugInfo = body}, WebExceptionStatus.Success);
                     }
                     
                 }
@@ -194,7 +196,7 @@ namespace DraneNo.ApiV3{
                 }catch (Exception){
                     // Parse failures of the error body are reported with status Success, not with
                     // the original WebException status.
-                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure}, WebExceptionStatus.Success);
+                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
                 }
             } catch (Exception){
                 try{
@@ -205,7 +207,7 @@ namespace DraneNo.ApiV3{
                 } catch(APIException){
                     throw;
                 } catch (Exception){
-                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure},WebExceptionStatus.Success);
+                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError},WebExceptionStatus.Success);
                 }
             }
         }
@@ -265,7 +267,7 @@ namespace DraneNo.ApiV3{
                 {"clientPlatform", format(req.ClientPlatform)},
                 {"clientAppId", format(req.ClientAppId)}
             };
-            DataFormat dataFormat = DataFormat.Undefined;
+            DataFormat dataFormat = DataFormat.Xml;
             Boolean flag = false;
             // Same format and compression detection as RegisterWithNoAAsync. See the notes there.
             Dictionary<string, string> appendDefaultParameters = api.AppendDefaultParameters(query);
@@ -319,17 +321,17 @@ namespace DraneNo.ApiV3{
                             if (registerResult == null) {
                                 HttpWebResponse httpWebResponse = ex.Response as HttpWebResponse;
                                 if (httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound)
-                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NullResultObject};
+                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NetworkError};
                                 else
-                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure, DebugInfo = str};
+                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError, DebugInfo = str};
                             }
                         } else
-                            registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NullResultObject};
+                            registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NetworkError};
                         throw new APIException<RegisterResultV3>(registerResult, ex.Status);
                     } catch (APIException){
                         throw;
                     } catch (Exception){
-                        throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure, DebugInfo = str}, ex.Status);
+                        throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError, DebugInfo = str}, ex.Status);
                     }
                     
                 } catch (Exception){
@@ -339,7 +341,7 @@ namespace DraneNo.ApiV3{
                     } catch (APIException){
                         throw;
                     }catch (Exception){
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3(){ResultCode = EnumResultCode.DeserializationFailure, DebugInfo = body}, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3(){ResultCode = EnumResultCode.UnknownError, DebugInfo = body}, WebExceptionStatus.Success);
                     }
                     
                 }
@@ -362,7 +364,7 @@ namespace DraneNo.ApiV3{
                     throw;
                 }
                 catch (Exception){
-                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure}, WebExceptionStatus.Success);
+                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
                 }
             } catch (Exception){
                 try{
@@ -373,7 +375,7 @@ namespace DraneNo.ApiV3{
                 }catch (APIException){
                     throw;
                 }catch (Exception){
-                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure}, WebExceptionStatus.Success);
+                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
                 }
             }
         }

@@ -12,6 +12,8 @@ namespace DraneNo.ApiV3
     using System.Net;
     using System.Text;
     using System.Threading.Tasks;
+    using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+    using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
     public partial class UserAPI : DraneNoAPIV3Base
     {
@@ -95,7 +97,7 @@ namespace DraneNo.ApiV3
                     result = SerializationHelper.Deserialize<BaseResultV3>(text, dataFormat);
                     // Any ResultCode other than None counts as an error, even when the call itself
                     // succeeded.
-                    if (result.ResultCode != EnumResultCode.None)
+                    if (result.ResultCode != EnumResultCode.Success)
                     {
                         BaseResultV3 errorResult = SerializationHelper.Deserialize<BaseResultV3>(text, dataFormat);
                         throw new APIException<BaseResultV3>(errorResult, WebExceptionStatus.Success);
@@ -133,14 +135,14 @@ namespace DraneNo.ApiV3
                                 {
                                     errorResult = new BaseResultV3
                                     {
-                                        ResultCode = EnumResultCode.Unknown
+                                        ResultCode = EnumResultCode.NetworkError
                                     };
                                 }
                                 else
                                 {
                                     errorResult = new BaseResultV3
                                     {
-                                        ResultCode = EnumResultCode.DeserializationError,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = s
                                     };
                                 }
@@ -150,7 +152,7 @@ namespace DraneNo.ApiV3
                         {
                             errorResult = new BaseResultV3
                             {
-                                ResultCode = EnumResultCode.Unknown
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
                         throw new APIException<BaseResultV3>(errorResult, ex.Status);
@@ -163,7 +165,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<BaseResultV3>(new BaseResultV3
                         {
-                            ResultCode = EnumResultCode.DeserializationError,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = s
                         }, ex.Status);
                     }
@@ -185,7 +187,7 @@ namespace DraneNo.ApiV3
                         // branches.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.DeserializationError,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = text
                         }, WebExceptionStatus.Success);
                     }
@@ -224,7 +226,7 @@ namespace DraneNo.ApiV3
                     // The status is reported as Success here, not the WebException status.
                     throw new APIException<BaseResultV3>(new BaseResultV3
                     {
-                        ResultCode = EnumResultCode.DeserializationError
+                        ResultCode = EnumResultCode.UnknownError
                     }, WebExceptionStatus.Success);
                 }
             }
@@ -246,7 +248,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<BaseResultV3>(new BaseResultV3
                     {
-                        ResultCode = EnumResultCode.DeserializationError
+                        ResultCode = EnumResultCode.UnknownError
                     }, WebExceptionStatus.Success);
                 }
             }

@@ -10,7 +10,8 @@ using DraneNo.WindowsPhone8.Model.Models.Requests;
 using System.IO;
 using System.Threading.Tasks;
 using System.Text;
-using DraneNo.ApiV3.Extensions;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -128,7 +129,7 @@ namespace DraneNo.ApiV3
                         // UnknownError, dropping the original status.
                         if (wex != null)
                             throw new APIException<BaseResultV3>(wex, ex.Status);
-                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.ClientError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
                     }
                     catch (APIException)
                     {
@@ -138,7 +139,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.ClientError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
                     }
                 }
                 catch (Exception)
@@ -150,7 +151,7 @@ namespace DraneNo.ApiV3
                         var base64Result = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(resultBytes), responseFormat, responseCompressed);
                         if (base64Result != null)
                             throw new APIException<BaseResultV3>(base64Result, WebExceptionStatus.UnknownError);
-                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.ClientError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
                     }
                     catch (APIException)
                     {
@@ -158,7 +159,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.ClientError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<BaseResultV3>(new BaseResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
                     }
                 }
             }
@@ -219,14 +220,14 @@ namespace DraneNo.ApiV3
                                 {
                                     wex = new BaseResultV3
                                     {
-                                        ResultCode = EnumResultCode.NotFound
+                                        ResultCode = EnumResultCode.NetworkError
                                     };
                                 }
                                 else
                                 {
                                     wex = new BaseResultV3
                                     {
-                                        ResultCode = EnumResultCode.ClientError,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = result
                                     };
                                 }
@@ -237,7 +238,7 @@ namespace DraneNo.ApiV3
                             // A WebException with no response is reported as NotFound.
                             wex = new BaseResultV3
                             {
-                                ResultCode = EnumResultCode.NotFound
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
 
@@ -251,7 +252,7 @@ namespace DraneNo.ApiV3
                     {
                         // If reading or decoding the error body throws, the text read so far is
                         // kept in DebugInfo and the original WebException status is preserved.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.ClientError, DebugInfo = result }, ex.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = result }, ex.Status);
                     }
 
                 }
@@ -276,7 +277,7 @@ namespace DraneNo.ApiV3
                         // The last fallback throws APIException<ErrorResultV3>, not the
                         // BaseResultV3 type thrown on every other path, so callers catching only
                         // the typed form miss it.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.ClientError, DebugInfo = result }, WebExceptionStatus.UnknownError);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = result }, WebExceptionStatus.UnknownError);
                     }
                 }
             }

@@ -9,6 +9,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -53,7 +55,7 @@ namespace DraneNo.ApiV3
                 query ["clientappid"] = this.format ((req).ClientAppId);
             }
 
-            DataFormat format = DataFormat.Auto;
+            DataFormat format = DataFormat.Xml;
             bool compressed = false;
             
             // Format and compression are read from the query after the default parameters are
@@ -160,11 +162,11 @@ namespace DraneNo.ApiV3
                                 
                                 if(response != null && response.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    deserialized = new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.NETWORK_ERROR };
+                                    deserialized = new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    deserialized = new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.PARSING_ERROR, DebugInfo = strdata };
+                                    deserialized = new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.UnknownError, DebugInfo = strdata };
                                 }
                             }
                         }
@@ -172,7 +174,7 @@ namespace DraneNo.ApiV3
                         {
                             // No response at all, for example a timeout or failed connection, is
                             // reported as a network error.
-                            deserialized = new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.NETWORK_ERROR };
+                            deserialized = new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.NetworkError };
                         }
                         
                         throw new APIException<EntityChangedResultV3<UserV3>> (deserialized, wex.Status);
@@ -185,7 +187,7 @@ namespace DraneNo.ApiV3
                     {
                         // Any failure while reading the error response ends as PARSING_ERROR. It
                         // keeps the transport status and whatever text was read.
-                        throw new APIException<EntityChangedResultV3<UserV3>> (new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.PARSING_ERROR, DebugInfo = strdata }, wex.Status);
+                        throw new APIException<EntityChangedResultV3<UserV3>> (new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.UnknownError, DebugInfo = strdata }, wex.Status);
                     }
                 }
                 catch (Exception)
@@ -205,7 +207,7 @@ namespace DraneNo.ApiV3
                     {
                         // If the body cannot be parsed even as the typed result, a plain
                         // ErrorResultV3 carries the raw text instead.
-                        throw new APIException<ErrorResultV3> (new ErrorResultV3 () { ResultCode = EnumResultCode.PARSING_ERROR, DebugInfo = result }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3> (new ErrorResultV3 () { ResultCode = EnumResultCode.UnknownError, DebugInfo = result }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -240,7 +242,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityChangedResultV3<UserV3>> (new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.PARSING_ERROR }, WebExceptionStatus.Success);
+                        throw new APIException<EntityChangedResultV3<UserV3>> (new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -258,7 +260,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityChangedResultV3<UserV3>> (new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.PARSING_ERROR }, WebExceptionStatus.Success);
+                        throw new APIException<EntityChangedResultV3<UserV3>> (new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
                 }
             }

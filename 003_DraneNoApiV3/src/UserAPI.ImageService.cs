@@ -1,4 +1,3 @@
-using DraneNo.ApiV3.Extensions;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
@@ -10,6 +9,8 @@ using Raldavan.Common;
 using Raldavan.Common.REST;
 using System.Net;
 using Raldavan.Common.Serialization;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -30,11 +31,11 @@ namespace DraneNo.ApiV3
             int notifyAfterBytes = 128, Action<long, long> notification = null, int chunkTimeout = 500)
         {
             // With a null req the query stays empty, and only the binary or compressed path avoids
-            // dereferencing req.Body.
+            // dereferencing req.Image.
             var query = new Query();
             if (req != null)
             {
-                query["body"] = this.format(req.Body);
+                query["body"] = this.format(req.Image);
                 query["token"] = this.format(req.Token);
                 query["uniqueid"] = this.format(req.UniqueId);
                 query["countrycode"] = this.format(req.CountryCode);
@@ -120,7 +121,7 @@ namespace DraneNo.ApiV3
                         // UnknownError, losing the original status.
                         if (wex != null)
                             throw new APIException<EntityChangedResultV3<UserV3>>(wex, ex.Status);
-                        throw new APIException<EntityChangedResultV3<UserV3>>(new EntityChangedResultV3<UserV3>() { ResultCode = EnumResultCode.ClientError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<EntityChangedResultV3<UserV3>>(new EntityChangedResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
                     }
                     catch (APIException)
                     {
@@ -130,7 +131,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityChangedResultV3<UserV3>>(new EntityChangedResultV3<UserV3>() { ResultCode = EnumResultCode.ClientError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<EntityChangedResultV3<UserV3>>(new EntityChangedResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
                     }
                 }
                 catch (Exception)
@@ -142,7 +143,7 @@ namespace DraneNo.ApiV3
                         var base64Result = SerializationHelper.DeserializeStream<EntityChangedResultV3<UserV3>>(new MemoryStream(resultBytes), responseFormat, responseCompressed);
                         if (base64Result != null)
                             throw new APIException<EntityChangedResultV3<UserV3>>(base64Result, WebExceptionStatus.UnknownError);
-                        throw new APIException<EntityChangedResultV3<UserV3>>(new EntityChangedResultV3<UserV3>() { ResultCode = EnumResultCode.ClientError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<EntityChangedResultV3<UserV3>>(new EntityChangedResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
                     }
                     catch (APIException)
                     {
@@ -150,7 +151,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityChangedResultV3<UserV3>>(new EntityChangedResultV3<UserV3>() { ResultCode = EnumResultCode.ClientError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<EntityChangedResultV3<UserV3>>(new EntityChangedResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
                     }
                 }
             }
@@ -163,9 +164,9 @@ namespace DraneNo.ApiV3
                     {
                         // The image is buffered in memory before posting, so the whole image is
                         // held twice while it uploads.
-                        req.Body.WriteToStream(reqStream);
+                        req.Image.WriteToStream(reqStream);
                         // The body's content type overrides the header derived from the format.
-                        headers["Content-Type"] = req.Body.ContentType;
+                        headers["Content-Type"] = req.Image.ContentType;
                         using (var postStream = new MemoryStream(reqStream.ToArray()))
                         {
                             result = await this.api.PostAsync("User/Image", query, null, null, headers,
@@ -201,14 +202,14 @@ namespace DraneNo.ApiV3
                                 {
                                     wex = new EntityChangedResultV3<UserV3>
                                     {
-                                        ResultCode = EnumResultCode.NotFound
+                                        ResultCode = EnumResultCode.NetworkError
                                     };
                                 }
                                 else
                                 {
                                     wex = new EntityChangedResultV3<UserV3>
                                     {
-                                        ResultCode = EnumResultCode.ClientError,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = result
                                     };
                                 }
@@ -220,7 +221,7 @@ namespace DraneNo.ApiV3
                             // NotFound.
                             wex = new EntityChangedResultV3<UserV3>
                             {
-                                ResultCode = EnumResultCode.NotFound
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
 
@@ -234,7 +235,7 @@ namespace DraneNo.ApiV3
                     {
                         // Failures while reading the error keep the partial text and the original
                         // WebException status.
-                        throw new APIException<EntityChangedResultV3<UserV3>>(new EntityChangedResultV3<UserV3> { ResultCode = EnumResultCode.ClientError, DebugInfo = result }, ex.Status);
+                        throw new APIException<EntityChangedResultV3<UserV3>>(new EntityChangedResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = result }, ex.Status);
                     }
 
                 }
@@ -258,7 +259,7 @@ namespace DraneNo.ApiV3
                     {
                         // This fallback throws APIException<ErrorResultV3> rather than the
                         // EntityChangedResultV3<UserV3> form, so callers need to handle both.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.ClientError, DebugInfo = result }, WebExceptionStatus.UnknownError);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = result }, WebExceptionStatus.UnknownError);
                     }
                 }
             }

@@ -14,8 +14,6 @@ namespace DraneNo.WindowsPhone8.Model {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     public partial class AppResources : global::System.ComponentModel.INotifyPropertyChanged {
         
-        private static global::System.Resources.ResourceManager resourceMan;
-        
         /// <summary>
         /// Holds PropertyChanged subscribers for this instance.
         /// </summary>

@@ -7,6 +7,8 @@ using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.BackgroundTask.Updaters;
+using Raldavan.Common;
+using SerializationHelper = DraneNo.WindowsPhone8.Model.REST.SerializationHelper;
 
 namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 {
@@ -133,11 +135,11 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                                 var httpWebResponse = ex.Response as HttpWebResponse;
                                 if(httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound) 
                                 {
-                                    obj = new FeaturedResultV4 { ResultCode = EnumResultCode.Unknown };
+                                    obj = new FeaturedResultV4 { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    obj = new FeaturedResultV4 { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                                    obj = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                                 }
                             }
                         }
@@ -146,7 +148,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             // There is no response at all, for example on a connection or
                             // name-resolution failure. ex.Status in the thrown exception still
                             // tells the caller which.
-                            obj = new FeaturedResultV4 { ResultCode = EnumResultCode.Unknown };
+                            obj = new FeaturedResultV4 { ResultCode = EnumResultCode.NetworkError };
                         }
                         // The WebExceptionStatus goes with the result so callers can tell
                         // transport failures apart from service errors.
@@ -157,7 +159,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     {
                         // Any failure while reading or parsing the error body still surfaces as
                         // ApiError, keeping the transport status.
-                        var obj2 = new FeaturedResultV4 { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                        var obj2 = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                         throw new APIException<FeaturedResultV4>(obj2, ex.Status);
                     }
                 }
@@ -173,7 +175,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     {
                         // If the text still cannot be parsed, the raw reply goes into DebugInfo on
                         // an ErrorResultV3, not on the endpoint's own result type.
-                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.ApiError, DebugInfo = mar };
+                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
                         throw new APIException<ErrorResultV3>(p3);
                     }
                 }
@@ -213,7 +215,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 {
                     // This branch does not pass ex3.Status, so callers see only the ApiError code
                     // for a body that cannot be parsed.
-                    var d = new FeaturedResultV4 { ResultCode = EnumResultCode.ApiError };
+                    var d = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedResultV4>(d);
                 }
             }
@@ -230,7 +232,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception)
                 {
-                    var d2 = new FeaturedResultV4 { ResultCode = EnumResultCode.ApiError };
+                    var d2 = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedResultV4>(d2);
                 }
             }
@@ -332,25 +334,25 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                                 // maps to ApiError with the body text.
                                 if(httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound) 
                                 {
-                                    obj = new FeaturedMetadata { ResultCode = EnumResultCode.Unknown };
+                                    obj = new FeaturedMetadata { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    obj = new FeaturedMetadata { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                                    obj = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                                 }
                             }
                         }
                         else 
                         {
                             // With no response, only ex.Status tells the caller what went wrong.
-                            obj = new FeaturedMetadata { ResultCode = EnumResultCode.Unknown };
+                            obj = new FeaturedMetadata { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<FeaturedMetadata>(obj, ex.Status);
                     }
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        var obj2 = new FeaturedMetadata { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                        var obj2 = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                         throw new APIException<FeaturedMetadata>(obj2, ex.Status);
                     }
                 }
@@ -364,7 +366,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch(APIException) { throw ;}
                     catch(Exception)
                     {
-                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.ApiError, DebugInfo = mar };
+                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
                         throw new APIException<ErrorResultV3>(p3);
                     }
                 }
@@ -397,7 +399,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(Exception) 
                 {
                     // The transport status is dropped when the error body cannot be parsed.
-                    var d = new FeaturedMetadata { ResultCode = EnumResultCode.ApiError };
+                    var d = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedMetadata>(d);
                 }
             }
@@ -411,7 +413,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception)
                 {
-                    var d2 = new FeaturedMetadata { ResultCode = EnumResultCode.ApiError };
+                    var d2 = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedMetadata>(d2);
                 }
             }
@@ -516,24 +518,24 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                                 // map to ApiError and keep the body.
                                 if(httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound) 
                                 {
-                                    obj = new FeaturedResultV3 { ResultCode = EnumResultCode.Unknown };
+                                    obj = new FeaturedResultV3 { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    obj = new FeaturedResultV3 { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                                    obj = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                                 }
                             }
                         }
                         else 
                         {
-                            obj = new FeaturedResultV3 { ResultCode = EnumResultCode.Unknown };
+                            obj = new FeaturedResultV3 { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<FeaturedResultV3>(obj, ex.Status);
                     }
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        var obj2 = new FeaturedResultV3 { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                        var obj2 = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                         throw new APIException<FeaturedResultV3>(obj2, ex.Status);
                     }
                 }
@@ -547,7 +549,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch(APIException) { throw ;}
                     catch(Exception)
                     {
-                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.ApiError, DebugInfo = mar };
+                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
                         throw new APIException<ErrorResultV3>(p3);
                     }
                 }
@@ -578,7 +580,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception) 
                 {
-                    var d = new FeaturedResultV3 { ResultCode = EnumResultCode.ApiError };
+                    var d = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedResultV3>(d);
                 }
             }
@@ -592,7 +594,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception)
                 {
-                    var d2 = new FeaturedResultV3 { ResultCode = EnumResultCode.ApiError };
+                    var d2 = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedResultV3>(d2);
                 }
             }
@@ -686,24 +688,24 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                                 // maps to ApiError and keeps the body text.
                                 if(httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound) 
                                 {
-                                    obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.Unknown };
+                                    obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                                    obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                                 }
                             }
                         }
                         else 
                         {
-                            obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.Unknown };
+                            obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<MultiFeaturedMetadata>(obj, ex.Status);
                     }
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        var obj2 = new MultiFeaturedMetadata { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                        var obj2 = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                         throw new APIException<MultiFeaturedMetadata>(obj2, ex.Status);
                     }
                 }
@@ -717,7 +719,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch(APIException) { throw ;}
                     catch(Exception)
                     {
-                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.ApiError, DebugInfo = mar };
+                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
                         throw new APIException<ErrorResultV3>(p3);
                     }
                 }
@@ -749,7 +751,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception) 
                 {
-                    var d = new MultiFeaturedMetadata { ResultCode = EnumResultCode.ApiError };
+                    var d = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<MultiFeaturedMetadata>(d);
                 }
             }
@@ -763,7 +765,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception)
                 {
-                    var d2 = new MultiFeaturedMetadata { ResultCode = EnumResultCode.ApiError };
+                    var d2 = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<MultiFeaturedMetadata>(d2);
                 }
             }

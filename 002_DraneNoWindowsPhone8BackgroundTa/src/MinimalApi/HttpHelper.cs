@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;
+using Raldavan.Common;
 
 namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 {

@@ -11,6 +11,26 @@ using DraneNo.WindowsPhone8.Model.REST;
 namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 {
     /// <summary>
+    /// The web service client that the sub APIs call; DefaultQuery holds parameters added to every call.
+    /// </summary>
+    public interface IApi
+    {
+        Dictionary<string, string> DefaultQuery { get; }
+        List<TimeSpan> ResponseTimes { get; }
+        TextWriter Logger { get; set; }
+        bool LoggingEnabled { get; set; }
+        bool LogResults { get; set; }
+        bool EnableCompression { get; set; }
+
+        Task<string> GetAsync(string relativePath, Dictionary<string, string> parameters, Encoding encoding = null, IDictionary<string, string> httpHeaders = null);
+        Task<byte[]> GetDataAsync(string relativePath, Dictionary<string, string> parameters = null);
+        Task<string> PostAsync(string relativePath, Dictionary<string, string> parameters = null, Encoding encoding = null, IEnumerable<FileParameter> files = null,
+            IDictionary<string, string> httpHeaders = null, Stream postBody = null, int notifyAfterBytes = 0, Action<long, long> notification = null, int chunkTimeout = 1500);
+        string GetUrl(string relativePath, Dictionary<string, string> parameters);
+        Dictionary<string, string> AppendDefaultParameters(Dictionary<string, string> parameters);
+    }
+
+    /// <summary>
     /// Holds one pending request start, so StartRequest and EndRequest must alternate per instance;
     /// overlapping requests overwrite each other's start time.
     /// </summary>

@@ -9,6 +9,7 @@ using DraneNo.WindowsPhone8.Model.PartialClasses;
 using DraneNo.WindowsPhone8.Model.REST;
 using Microsoft.Phone.Info;
 using Microsoft.Phone.Net.NetworkInformation;
+using Raldavan.Common.IO;
 
 namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 {
@@ -54,10 +55,10 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
         {
             try
             {
+                // The setting DRANENO_API_URL (e.g. http://127.0.0.1:5400/APIv3/) stands for the service's address.
                 WebAPI api = new WebAPI(
-                    apiLocationUri: "https://api.service.example:444/APIv3/",
-                    isBeta: null,
-                    timeOutSeconds: 60);
+                    baseUrl: Environment.GetEnvironmentVariable("DRANENO_API_URL") ?? "https://api.service.example:444/APIv3/",
+                    timeoutInSeconds: 60);
 
                 Api = new DraneNoAPIV3(api);
                 if (initializedFromApp)
@@ -132,11 +133,11 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                         r.Region = Region;
 
                         r.DeviceId = deviceId;
-                        r.Format = DataFormat.JSON;
+                        r.Format = DataFormat.Json;
                         // Overwritten below; the value sent is the last one assigned, 1.
                         r.SchemaVersion = 8;
                         r.Compressed = false;
-                        r.Format = DataFormat.JSON;
+                        r.Format = DataFormat.Json;
 
                         r.Platform = EnumPlatform.WP8;
                         // This later assignment is the one requests carry.
@@ -278,8 +279,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 case NetworkInterfaceType.FastEthernetFx:
                     return EnumNetworkInterfaceType.FastEthernetFx;
                 case NetworkInterfaceType.Wireless80211:
-                    // The only case whose name differs between the two enums.
-                    return EnumNetworkInterfaceType.Wifi;
+                    return EnumNetworkInterfaceType.Wireless80211;
                 case NetworkInterfaceType.AsymmetricDsl:
                     return EnumNetworkInterfaceType.AsymmetricDsl;
                 case NetworkInterfaceType.RateAdaptDsl:

@@ -7,6 +7,8 @@ using DraneNo.WindowsPhone8.BackgroundTask.Updaters;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
+using Raldavan.Common;
+using SerializationHelper = DraneNo.WindowsPhone8.Model.REST.SerializationHelper;
 
 namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 {
@@ -114,8 +116,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 
 					// Deserialize
 					NotificationsResult okr = format == DataFormat.Json ? Updaters.JsonConvert.DeserializeObject<NotificationsResult>(result) : SerializationHelper.Deserialize<NotificationsResult>(result, format);
-					// Any result code other than Error is a success and is returned as is.
-					if (okr.ResultCode != EnumResultCode.Error)
+					// Only a Success result is returned as is.
+					if (okr.ResultCode != EnumResultCode.Success)
 					{
 						return okr;
 					}
@@ -166,18 +168,18 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 								// return, not a malformed reply.
 								if (httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound)
 								{
-									r = new NotificationsResult { ResultCode = EnumResultCode.NoResult };
+									r = new NotificationsResult { ResultCode = EnumResultCode.NetworkError };
 								}
 								else
 								{
 									// For any other status the raw body is kept in DebugInfo.
-									r = new NotificationsResult { ResultCode = EnumResultCode.Json, DebugInfo = replyAsString };
+									r = new NotificationsResult { ResultCode = EnumResultCode.UnknownError, DebugInfo = replyAsString };
 								}
 							}
 						}
 						else
 						{
-							r = new NotificationsResult { ResultCode = EnumResultCode.NoResult };
+							r = new NotificationsResult { ResultCode = EnumResultCode.NetworkError };
 						}
 
 						// Throw a new API Exception
@@ -193,7 +195,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 					{
 						// replyAsString is still null if the failure happened before the body was
 						// read.
-						r = new NotificationsResult { ResultCode = EnumResultCode.Json, DebugInfo = replyAsString };
+						r = new NotificationsResult { ResultCode = EnumResultCode.UnknownError, DebugInfo = replyAsString };
 						throw new APIException<NotificationsResult>(r, we.Status);
 					}
 				}
@@ -217,7 +219,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 						// The error type changes to ErrorResultV3 when even the reply text cannot
 						// be parsed.
 						ErrorResultV3 er = new ErrorResultV3();
-						er.ResultCode = EnumResultCode.Json;
+						er.ResultCode = EnumResultCode.UnknownError;
 						er.DebugInfo = result;
 						throw new APIException<ErrorResultV3>(er);
 					}
@@ -262,7 +264,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 				}
 				catch (Exception)
 				{
-					NotificationsResult r = new NotificationsResult { ResultCode = EnumResultCode.Error };
+					NotificationsResult r = new NotificationsResult { ResultCode = EnumResultCode.Success };
 					throw new APIException<NotificationsResult>(r);
 				}
 			}
@@ -281,7 +283,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 				}
 				catch (Exception)
 				{
-					NotificationsResult r = new NotificationsResult { ResultCode = EnumResultCode.Error };
+					NotificationsResult r = new NotificationsResult { ResultCode = EnumResultCode.Success };
 					throw new APIException<NotificationsResult>(r);
 				}
 			}

@@ -6,6 +6,7 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Raldavan.Common;
 
 namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 {
@@ -98,7 +99,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
             byte[] data = null;
             using (WebResponse resp = await req.GetResponseAsync())
             using (Stream strm = resp.GetResponseStream())
-                data = await strm.ReadToEnd();
+                data = strm.ReadToEnd(false);
             
             return data;
         }

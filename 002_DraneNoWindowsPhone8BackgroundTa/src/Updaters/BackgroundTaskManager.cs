@@ -9,7 +9,8 @@ using DraneNo.WindowsPhone8.Model.PartialClasses;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
-using DraneNo.WindowsPhone8.Model.Common;
+using Raldavan.Common;
+using Raldavan.Common.IO;
 using Microsoft.Phone.Info;
 using DraneNo.WindowsPhone8.Updaters;
 
@@ -58,7 +59,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
             InitializationManager.InitApi(initFromApp);
             // Only the background agent sets the region from settings here, defaulting to US.
             if (initFromApp == false)
-                InitializationManager.UpdateRequestConfig(StorageHelper.GetValueOrDefaultFromSettings<VellaNexRegion>("MostRecentRegion", VellaNexRegion.US));
+                InitializationManager.UpdateRequestConfig(StorageHelper.GetValueOrDefaultFromSettings<VellaNexRegion>("MostRecentRegion", VellaNexRegion.Global));
 
             Api = InitializationManager.Api;
         }
@@ -220,7 +221,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
                 (!notificationCache.NotificationNumber.HasValue) ||
                 (notificationCache.Groups == null) ||
                 (notificationCache.Groups.Count == 0) ||
-                (notificationCache.Groups[0].EventType == EnumNotificationType.None))
+                (notificationCache.Groups[0].EventType == EnumNotificationType.Unknown))
                 return false;
 
             return true;
@@ -295,15 +296,15 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
         /// </summary>
         private static bool IsValid(NotificationGroup notificationGroup)
         {
-            if (notificationGroup.EventType == EnumNotificationType.None)
+            if (notificationGroup.EventType == EnumNotificationType.Unknown)
                 return false;
 
-            if (notificationGroup.EventType == EnumNotificationType.PublisherApplicationUpdateModerated &&
-                notificationGroup.UserModerationNotificationItem.Moderations.First().Status == ModerationStatus.Approved)
+            if (notificationGroup.EventType == EnumNotificationType.UserModeration &&
+                notificationGroup.UserModerationNotificationItem.Moderations.First().Status == ModerationStatus.Accepted)
                 return false;
 
-            if (notificationGroup.EventType == EnumNotificationType.UserApplicationListUpdateModerated &&
-                notificationGroup.AppListModerationNotificationItem.Moderations.First().Status == ModerationStatus.Approved)
+            if (notificationGroup.EventType == EnumNotificationType.AppListModeration &&
+                notificationGroup.AppListModerationNotificationItem.Moderations.First().Status == ModerationStatus.Accepted)
                 return false;
 
             return true;
@@ -318,7 +319,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
             using (Stream file = StorageHelper.OpenFromIsoStore("tileData.bin"))
             using (BinaryReader reader = new BinaryReader(file))
             {
-                return reader.ReadGeneric<T>();
+                return reader.ReadGeneric<T>(BaseResultV3.CurrentSchemaVersion);
             }
         }
 
@@ -336,7 +337,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
             {
                 using (BinaryWriter writer = new BinaryWriter(memStream))
                 {
-                    writer.WriteGeneric(data);
+                    writer.WriteGeneric(data, BaseResultV3.CurrentSchemaVersion);
                 }
                 content = memStream.ToArray();
             }
@@ -599,7 +600,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
                     // region matches the current region.
                     var minDateTime = DateTime.UtcNow.AddHours(-8);
                     var isSameRegion = IsCacheRegionEqualsToCurrentRegion(cache);
-                    var region = StorageHelper.GetValueOrDefaultFromSettings<VellaNexRegion>("MostRecentRegion", VellaNexRegion.US);
+                    var region = StorageHelper.GetValueOrDefaultFromSettings<VellaNexRegion>("MostRecentRegion", VellaNexRegion.Global);
 
                     if (cache != null && cache.LastCheckDate != null && cache.LastCheckDate.Value > minDateTime && isSameRegion)
                     {
@@ -868,7 +869,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
                 // separate dvlup cache file.
                 var minDateTime = DateTime.UtcNow.AddHours(-8);
                 var isSameRegion = IsCacheRegionEqualsToCurrentRegion(cache);
-                var region = StorageHelper.GetValueOrDefaultFromSettings<VellaNexRegion>("MostRecentRegion", VellaNexRegion.US);
+                var region = StorageHelper.GetValueOrDefaultFromSettings<VellaNexRegion>("MostRecentRegion", VellaNexRegion.Global);
 
                 if (cache != null && cache.LastCheckDate != null && cache.LastCheckDate.Value > minDateTime && isSameRegion)
                 {
@@ -1021,26 +1022,26 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
                 // pad in unregionalized metadata
                 if (featured.Count < 1)
                 {
-                    if (StorageHelper.GetValueOrDefaultFromSettings<VellaNexRegion>("MostRecentRegion", VellaNexRegion.US) == VellaNexRegion.US)
+                    if (StorageHelper.GetValueOrDefaultFromSettings<VellaNexRegion>("MostRecentRegion", VellaNexRegion.Global) == VellaNexRegion.Global)
                     {
-                        var appList = SerializationHelper.DeserializeJsonFromResourceAsync<AppListV3>("Assets/Json/feature1.json");
+                        var appList = SerializationHelper.DeserializeJsonFromResourceAsync<AppListV3>("Assets/Json/feature1.json", UriKind.Relative);
                         featured.Add(appList);
 
-                        var app = SerializationHelper.DeserializeJsonFromResourceAsync<ApplicationV3>("Assets/Json/feature2.json");
+                        var app = SerializationHelper.DeserializeJsonFromResourceAsync<ApplicationV3>("Assets/Json/feature2.json", UriKind.Relative);
                         featured.Add(app);
 
-                        app = SerializationHelper.DeserializeJsonFromResourceAsync<ApplicationV3>("Assets/Json/feature3.json");
+                        app = SerializationHelper.DeserializeJsonFromResourceAsync<ApplicationV3>("Assets/Json/feature3.json", UriKind.Relative);
                         featured.Add(app);
 
-                        var user = SerializationHelper.DeserializeJsonFromResourceAsync<UserV3>("Assets/Json/feature4.json");
+                        var user = SerializationHelper.DeserializeJsonFromResourceAsync<UserV3>("Assets/Json/feature4.json", UriKind.Relative);
                         featured.Add(user);
 
-                        app = SerializationHelper.DeserializeJsonFromResourceAsync<ApplicationV3>("Assets/Json/feature5.json");
+                        app = SerializationHelper.DeserializeJsonFromResourceAsync<ApplicationV3>("Assets/Json/feature5.json", UriKind.Relative);
                         featured.Add(app);
                     }
                     else
                     {
-                        var app = SerializationHelper.DeserializeJsonFromResourceAsync<ApplicationV3>("Assets/Json/feature2.json");
+                        var app = SerializationHelper.DeserializeJsonFromResourceAsync<ApplicationV3>("Assets/Json/feature2.json", UriKind.Relative);
                         featured.Add(app);
                     }
                 }
@@ -1058,7 +1059,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
             bool isSameRegion = false;
             try
             {
-                var currentRegion = StorageHelper.GetValueOrDefaultFromSettings<VellaNexRegion>("MostRecentRegion", VellaNexRegion.US);
+                var currentRegion = StorageHelper.GetValueOrDefaultFromSettings<VellaNexRegion>("MostRecentRegion", VellaNexRegion.Global);
                 if (multiFeaturedCache != null)
                 {
                     try
@@ -1117,7 +1118,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
                     // bundled featured list. Its LastCheckDate is unset, so the next check always
                     // goes to the server.
                     cache = new FeaturedCache() { Current = new FeaturedResultV3() };
-                    var appList = SerializationHelper.DeserializeJsonFromResourceAsync<AppListV3>("Assets/Json/featuredList.json");
+                    var appList = SerializationHelper.DeserializeJsonFromResourceAsync<AppListV3>("Assets/Json/featuredList.json", UriKind.Relative);
                     cache.Current.AppList = appList;
                 }
 

@@ -65,16 +65,16 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
             return new FeaturedTileData
             {
                 EntityId = featured.EntityId,
-                SmallUri = featured.MainTileSmallUrls.Get(screenSize) ?? featured.MainTileSmallUrls.Values.First(),
-                SquareUri = featured.MainTileSquareUrls.Get(screenSize) ?? featured.MainTileSquareUrls.Values.First(),
-                WideUri = featured.MainTileWideUrls.Get(screenSize) ?? featured.MainTileWideUrls.Values.First(),
+                SmallUri = featured.MainTileSmallUrls.Get(screenSize, null) ?? featured.MainTileSmallUrls.Values.First(),
+                SquareUri = featured.MainTileSquareUrls.Get(screenSize, null) ?? featured.MainTileSquareUrls.Values.First(),
+                WideUri = featured.MainTileWideUrls.Get(screenSize, null) ?? featured.MainTileWideUrls.Values.First(),
                 TypeOfFeature =
                     featured.App != null
                         ? FeatureType.App
                         : featured.AppList != null
                             ? FeatureType.AppList
                             : featured.User != null ? FeatureType.User : FeatureType.Empty,
-                LockScreenUri = featured.LockScreenUrls.Get(screenSize) ?? featured.LockScreenUrls.Values.First(),
+                LockScreenUri = featured.LockScreenUrls.Get(screenSize, null) ?? featured.LockScreenUrls.Values.First(),
             };
         }
     }

@@ -69,11 +69,11 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
             // a case throws below.
             switch (notificationGroup.EventType)
             {
-                case EnumNotificationType.follow_app_list:
-                case EnumNotificationType.thank_list:
+                case EnumNotificationType.FollowAppList:
+                case EnumNotificationType.ThankList:
                     // Both cases share one mapping and differ only in which item supplies the list
                     // and the users.
-                    bool isFollowAppList = notificationGroup.EventType == EnumNotificationType.follow_app_list;
+                    bool isFollowAppList = notificationGroup.EventType == EnumNotificationType.FollowAppList;
 
                     var targetList = isFollowAppList ? notificationGroup.FollowAppListNotificationItem.AppListFollowed :
                                                    notificationGroup.ThankListMyFeedItem.AppListThanked;
@@ -95,14 +95,14 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
                         }                       
                         // TimeAgo is set even when the user item is null, so a time can appear
                         // without a name.
-                        result.TimeAgo = MinimalApi.TimeAgo.Get(notificationItem.Date);
+                        result.TimeAgo = DraneNo.WindowsPhone8.Model.PartialClasses.TimeAgo.Get(notificationItem.Date);
                     }
 
                     if (targetList != null)
                         result.TargetName = targetList.Title;           
                     break;
 
-                case EnumNotificationType.follow_user:
+                case EnumNotificationType.FollowUser:
                     var notification =
                     notificationGroup.FollowUserNotificationItem.Users.OrderByDescending(user => user.Date)
                        .FirstOrDefault();
@@ -121,10 +121,10 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
                         result.TargetName = notification.Item.DisplayName;
 
                     }
-                    result.TimeAgo = MinimalApi.TimeAgo.Get(notification.Date);
+                    result.TimeAgo = DraneNo.WindowsPhone8.Model.PartialClasses.TimeAgo.Get(notification.Date);
                     break;
 
-                case EnumNotificationType.comment:
+                case EnumNotificationType.Comment:
                     if (notificationGroup.CommentNotificationItem.Comments == null) break;
 
                     // Comments with a null Item are dropped before sorting, because the sort key
@@ -145,7 +145,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
                         result.SmallMessage = comment.Sender.DisplayName + " on " + notificationGroup.CommentNotificationItem.AppListItem.AppListTitle;
                     break;
 
-                case EnumNotificationType.like_list_item:
+                case EnumNotificationType.AppListItemLiked:
                     if (notificationGroup.LikeAppListItemNotificationItem == null ||
                         notificationGroup.LikeAppListItemNotificationItem.Users == null) break;
 
@@ -174,48 +174,48 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
 
                             // Unlike the other cases, TimeAgo is set here only when the user item
                             // exists.
-                            result.TimeAgo = MinimalApi.TimeAgo.Get(likeNotificationEvent.Date);
+                            result.TimeAgo = DraneNo.WindowsPhone8.Model.PartialClasses.TimeAgo.Get(likeNotificationEvent.Date);
                         }
                     }
 
                     result.TargetName = appName;                    
                     break;
 
-                case EnumNotificationType.moderation:
+                case EnumNotificationType.UserModeration:
                     if (notificationGroup.UserModerationNotificationItem.Moderations == null) break;
                     // Only approved or rejected moderations count. Entries with any other status
                     // are ignored, and if none remain nothing is set.
                     var userModeration =
                         notificationGroup.UserModerationNotificationItem.Moderations
-                        .Where(m => m.Status == ModerationStatus.approved || m.Status == ModerationStatus.rejected)
+                        .Where(m => m.Status == ModerationStatus.Accepted || m.Status == ModerationStatus.Rejected)
                         .OrderByDescending(m => m.Date)
                         .FirstOrDefault();
 
                     if (userModeration == null) break;
-                    result.TimeAgo = MinimalApi.TimeAgo.Get(userModeration.Date);
+                    result.TimeAgo = DraneNo.WindowsPhone8.Model.PartialClasses.TimeAgo.Get(userModeration.Date);
                     // The icon is a local asset path rather than a remote avatar URL. Every status
                     // reaching this point is either approved or rejected.
-                    result.IconUri = userModeration.Status == ModerationStatus.approved
+                    result.IconUri = userModeration.Status == ModerationStatus.Accepted
                         ? "Assets\\Images\\moderation_approved.png" : "Assets\\Images\\moderation_rejected.png";
                     break;
 
-                case EnumNotificationType.being_featured:
+                case EnumNotificationType.AppListModeration:
                     if (notificationGroup.AppListModerationNotificationItem.Moderations == null) break;
                     var applModeration =
                         notificationGroup.AppListModerationNotificationItem.Moderations
-                        .Where(m => m.Status == ModerationStatus.approved || m.Status == ModerationStatus.rejected)
+                        .Where(m => m.Status == ModerationStatus.Accepted || m.Status == ModerationStatus.Rejected)
                         .OrderByDescending(m => m.Date)
                         .FirstOrDefault();
                     if (applModeration == null) break;
 
-                    result.TimeAgo = MinimalApi.TimeAgo.Get(applModeration.Date);
-                    result.IconUri = applModeration.Status == ModerationStatus.approved
+                    result.TimeAgo = DraneNo.WindowsPhone8.Model.PartialClasses.TimeAgo.Get(applModeration.Date);
+                    result.IconUri = applModeration.Status == ModerationStatus.Accepted
                         ? "Assets\\Images\\moderation_approved.png" : "Assets\\Images\\moderation_rejected.png";
-                    // Only being_featured names a target. User moderation leaves TargetName unset.
+                    // Only list moderation names a target. User moderation leaves TargetName unset.
                     if (applModeration.Item != null)
                         result.TargetName = applModeration.Item.Title;                   
                     break;
-                case EnumNotificationType.none:
+                case EnumNotificationType.Unknown:
                     break;
                 default:
                   throw new ArgumentOutOfRangeException();

@@ -21,7 +21,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
         {
             // The "Async" in the name is not borne out: the read runs synchronously and the stream
             // is closed once deserialization returns or throws.
-            using (Stream stream = MinimalApi.StorageHelper.OpenFromIsoStore(filename))
+            using (Stream stream = Raldavan.Common.IO.StorageHelper.OpenFromIsoStore(filename))
             {
                 return DeserializeJsonFromStream<T>(stream);
             }

@@ -1,3 +1,4 @@
+using System;
 using Newtonsoft.Json;
 using System.Runtime.Serialization;
 using DraneNo.WindowsPhone8.Model.REST;
@@ -29,6 +30,19 @@ namespace DraneNo.WindowsPhone8.Model.Models
     [DataContract]
     public partial class AppStoreApp : IBinarySerializable
     {
+        /// <summary>
+        /// This type is exchanged as JSON or XML only; its binary form is not supported, like AppListV3's.
+        /// </summary>
+        public void Read(System.IO.BinaryReader reader, ref int schemaVersion)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void Write(System.IO.BinaryWriter writer, int schemaVersion)
+        {
+            throw new NotSupportedException();
+        }
+
         /// <summary>
         /// Price is the numeric amount and DisplayPrice the text for display; nothing here keeps
         /// the two consistent with Currency.

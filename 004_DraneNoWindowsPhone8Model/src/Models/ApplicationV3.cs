@@ -999,7 +999,7 @@ namespace DraneNo.WindowsPhone8.Model.Models
         {
             // The Guid's standard string form is URL-encoded and placed after a fixed custom
             // scheme. The result is always an absolute URI.
-            return new Uri(string.Format("vellanex://app/{0}", HttpUtility.UrlEncode(appid.ToString())), UriKind.Absolute);
+            return new Uri(string.Format("vellanex://app/{0}", System.Net.HttpUtility.UrlEncode(appid.ToString())), UriKind.Absolute);
         }
 
         /// <summary>

@@ -9,6 +9,19 @@ namespace DraneNo.WindowsPhone8.Model.Models
     [DataContract]
     public partial class CoverImagesV4 : IBinarySerializable
     {
+        /// <summary>
+        /// This type is exchanged as JSON or XML only; its binary form is not supported, like AppListV3's.
+        /// </summary>
+        public void Read(System.IO.BinaryReader reader, ref int schemaVersion)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void Write(System.IO.BinaryWriter writer, int schemaVersion)
+        {
+            throw new NotSupportedException();
+        }
+
         [DataMember, JsonProperty]
         public DateTime DownloadDate { get; set; }
 

@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
-using DraneNo.WindowsPhone8.Model.Interfaces;
 using DraneNo.WindowsPhone8.Model.REST;
 
 namespace DraneNo.WindowsPhone8.Model.Models

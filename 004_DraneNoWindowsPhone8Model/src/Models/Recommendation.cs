@@ -9,6 +9,19 @@ namespace DraneNo.WindowsPhone8.Model.Models {
     public partial class Recommendation : IBinarySerializable
     {
         /// <summary>
+        /// This type is exchanged as JSON or XML only; its binary form is not supported, like AppListV3's.
+        /// </summary>
+        public void Read(System.IO.BinaryReader reader, ref int schemaVersion)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void Write(System.IO.BinaryWriter writer, int schemaVersion)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
         /// Each property carries both JsonProperty and DataMember, so renaming one changes the JSON
         /// key and the data contract member name together.
         /// </summary>

@@ -1,4 +1,3 @@
-using DraneNo.WindowsPhone8.Model.EntityModel;
 
 namespace DraneNo.WindowsPhone8.Model.PartialClasses {
 	/// <summary>

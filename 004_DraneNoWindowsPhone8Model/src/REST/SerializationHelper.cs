@@ -13,9 +13,9 @@ using System.Xml.Serialization;
 using ICSharpCode.SharpZipLib.GZip;
 using System.Data.Linq;
 
-using Model.Net_Framework.Types;
 
 using Newtonsoft.Json;
+using Raldavan.Common;
 using Newtonsoft.Json.Converters;
 using Formatting = Newtonsoft.Json.Formatting;
 

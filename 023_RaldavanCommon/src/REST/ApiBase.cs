@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using Raldavan.Common.Service;
 
 namespace Raldavan.Common.REST
 {
@@ -23,6 +24,9 @@ namespace Raldavan.Common.REST
         public bool LoggingEnabled { get; set; }
 
         public abstract Task<byte[]> GetDataAsync(string relativePath, Dictionary<string, string> parameters = null);
+        public abstract Task<string> RequestAsString(string url, ServiceRequestMethod method);
+        public abstract string Get(string url);
+        public abstract T Get<T>(string url);
         public List<TimeSpan> ResponseTimes { get; set; }
         public ApiBase()
         {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.IO;
 using System.Text;
+using Raldavan.Common.Service;
 
 namespace Raldavan.Common.REST
 {
@@ -37,5 +38,18 @@ namespace Raldavan.Common.REST
         /// </summary>
         string GetUrl(string relativePath, Dictionary<string, string> parameters);
         Dictionary<string, string> AppendDefaultParameters(Dictionary<string, string> parameters);
+
+        /// <summary>
+        /// Sends a request to a full URL (as GetUrl builds it) and returns the answer's text.
+        /// </summary>
+        Task<string> RequestAsString(string url, ServiceRequestMethod method);
+        /// <summary>
+        /// Gets a full URL and returns the answer's text; blocks until it arrives.
+        /// </summary>
+        string Get(string url);
+        /// <summary>
+        /// Gets a full URL and reads its JSON answer as T; blocks until it arrives.
+        /// </summary>
+        T Get<T>(string url);
     }
 }

@@ -7,6 +7,8 @@ using Raldavan.Common.Web;
 using System.Threading.Tasks;
 using System.Threading;
 using Raldavan.Common.Serialization;
+using Raldavan.Common.Service;
+using Newtonsoft.Json;
 
 namespace Raldavan.Common.REST
 {
@@ -69,7 +71,7 @@ namespace Raldavan.Common.REST
             {
                 using (Stream s = resp.GetResponseStream())
                 {
-                    result = await s.ReadToEnd();
+                    result = s.ReadToEnd(false);
                 }
             }
             return result;
@@ -262,6 +264,44 @@ namespace Raldavan.Common.REST
             }
 
            
+        public override async Task<string> RequestAsString(string url, ServiceRequestMethod method)
+        {
+            LogCommand(url);
+            HttpWebRequest req = (HttpWebRequest)HttpWebRequest.CreateHttp(url);
+            SetHeaders(req);
+            req.Method = method.ToString();
+            if (method == ServiceRequestMethod.POST)
+                req.ContentLength = 0;
+            using (WebResponse resp = await req.GetResponseAsync())
+                return LogResult(ReadText(resp, Encoding));
+        }
+
+        public override string Get(string url)
+        {
+            LogCommand(url);
+            HttpWebRequest req = (HttpWebRequest)HttpWebRequest.CreateHttp(url);
+            SetHeaders(req);
+            using (WebResponse resp = req.GetResponse())
+                return LogResult(ReadText(resp, Encoding));
+        }
+
+        public override T Get<T>(string url)
+        {
+            return JsonConvert.DeserializeObject<T>(Get(url));
+        }
+
+        /// <summary>
+        /// The answer's text, unpacked first when the answer says it is gzip.
+        /// </summary>
+        private static string ReadText(WebResponse resp, Encoding encoding)
+        {
+            bool gzip = resp.Headers[HttpRequestHeader.ContentEncoding] == "gzip";
+            using (Stream rs = resp.GetResponseStream())
+            using (Stream s = gzip ? new GZipStream(rs, CompressionMode.Decompress) : rs)
+            using (StreamReader sr = new StreamReader(s, encoding ?? Encoding.UTF8))
+                return sr.ReadToEnd();
+        }
+
         /// <summary>
         /// Api.GetUrl will generate the exact url, including protocol, used by requests.
         /// </summary>

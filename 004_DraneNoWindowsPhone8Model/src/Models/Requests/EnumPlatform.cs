@@ -22,6 +22,8 @@ namespace DraneNo.WindowsPhone8.Model.Models.Requests {
 		[EnumMember]
 		iPad = 8,
 		[EnumMember]
+		Android = 16,
+		[EnumMember]
 		Windows8_x86 = 32,
 		[EnumMember]
 		Windows8_x64 = 64,

@@ -395,6 +395,9 @@ namespace DraneNo.WindowsPhone8.Model.Models.Requests {
 
         [JsonProperty, Required]
         public int? PageSize { get; set; }
+
+        [Optional]
+        public bool Debug { get; set; }
     }
 
     public class GetSettingsRequest : PersonalizedRequest {
