@@ -205,8 +205,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
                 if (hasNotifications)
                     StorageHelper.AddOrUpdateInSettings("LastAgentUpdatedNotification", DateTime.Now);
 
-                // Timestamps are already saved at this point, so if Render does nothing
-                // (lowmemory), the schedule still treats this run as done.
+                // Timestamps are already saved at this point, so if Render only stores the tile
+                // data (lowmemory), the schedule still treats this run as done.
                 await Render(notifications, featured, lowmemory, mode);
 
                 return true;
@@ -241,11 +241,6 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
             bool lowmemory,
             RenderMode mode)
         {
-            // With lowmemory (the default), nothing is converted or drawn. The caller still gets
-            // true and the timestamps stay updated.
-            if (lowmemory)
-                return;
-
             NotificationTileData notificationTileData = null;
 
             if (notifications != null && notifications.Groups != null)
@@ -262,6 +257,17 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
             FeaturedTileData featuredTileData = null;
             if (featured != null)
                 featuredTileData = await FeaturedTileData.Convert(featured);
+
+            // With lowmemory (the default, in the agent) nothing is drawn now: the tile data is
+            // stored, and the next run draws it (see the start of UpdateCacheTileAndLockScreen).
+            if (lowmemory)
+            {
+                if (mode != RenderMode.FeaturedOnly && notificationTileData != null)
+                    await SaveTileData(notificationTileData);
+                else if (featuredTileData != null)
+                    await SaveTileData(featuredTileData);
+                return;
+            }
 
             switch (mode)
 			{

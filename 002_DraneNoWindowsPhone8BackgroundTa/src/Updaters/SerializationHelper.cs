@@ -100,10 +100,10 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
         public static T DeserializeObject<T>(String json)
         {
             // The string is encoded as UTF-8 into memory first because the serializer reads only
-            // from streams.
+            // from streams; without a byte-order mark, which the serializer does not read.
             using (MemoryStream ms = new MemoryStream())
             {
-                using (StreamWriter sw = new StreamWriter(ms, System.Text.Encoding.UTF8))
+                using (StreamWriter sw = new StreamWriter(ms, new System.Text.UTF8Encoding(false)))
                 {
                     sw.Write(json);
                     sw.Flush();
