@@ -370,6 +370,8 @@ namespace AppListServer
         {
             using (HttpListenerResponse response = context.Response)
             {
+                // One call a connection, so a client never sends a call on a connection the server has let go.
+                response.KeepAlive = false;
                 string[] segments = context.Request.Url.AbsolutePath.Trim('/').Split('/');
                 string call = segments.Length < 2 ? string.Empty : segments[segments.Length - 2] + "/" + segments[segments.Length - 1];
                 lock (requests) requests.Add(call);
