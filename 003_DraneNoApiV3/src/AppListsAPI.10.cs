@@ -91,7 +91,7 @@ namespace DraneNo.ApiV3
             headers.Add("Content-Type", dataFormat.ConvertToContentType());
             headers.Add("Content-Encoding", compressed ? "gzip" : dataFormat == DataFormat.Binary ? "binary" : "UTF-8");
 
-            // Plain-text replies take the string path. Html or compressed replies are fetched as
+            // Plain-text replies take the string path. Binary or compressed replies are fetched as
             // bytes and parsed from a stream.
             if (dataFormat != DataFormat.Binary && !compressed)
             {
@@ -101,7 +101,7 @@ namespace DraneNo.ApiV3
                     result = await api.GetAsync("AppLists/Details", param);
                     var moviesResult = result.Deserialize<ListResultV3<AppListV3>>(dataFormat);
 
-                    // Only a NoResults code is returned to the caller; any other code is raised as
+                    // Only a Success code is returned to the caller; any other code is raised as
                     // an APIException carrying the parsed result. That throw is caught by the
                     // general handler below, which parses the same text again and throws it once
                     // more.
@@ -215,7 +215,7 @@ namespace DraneNo.ApiV3
                         compressed);
 
                     // The binary path returns the parsed result whatever its ResultCode. Unlike
-                    // the text path, it does not throw for codes other than NoResults.
+                    // the text path, it does not throw for codes other than Success.
                     return moviesResult;
                 }
                 catch (WebException wex)

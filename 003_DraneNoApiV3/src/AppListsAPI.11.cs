@@ -10,8 +10,6 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -150,7 +148,7 @@ namespace DraneNo.ApiV3
                                 }
                                 else
                                 {
-                                    errRes = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text2 };
+                                    errRes = new BaseResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = text2 };
                                 }
                             }
                         }
@@ -168,7 +166,7 @@ namespace DraneNo.ApiV3
                     {
                         // Reading or parsing the error body failed. Whatever text was read before
                         // the failure goes into DebugInfo.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text2 }, ex.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = text2 }, ex.Status);
                     }
                 }
                 catch (Exception)
@@ -185,7 +183,7 @@ namespace DraneNo.ApiV3
                     {
                         // This throws a different generic type, so a caller that catches only
                         // APIException<BaseResultV3> will not catch it.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = text }, WebExceptionStatus.Success);
                     }
                 }
 
@@ -223,7 +221,7 @@ namespace DraneNo.ApiV3
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -239,7 +237,7 @@ namespace DraneNo.ApiV3
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Error }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -361,7 +359,7 @@ namespace DraneNo.ApiV3
                                 }
                                 else
                                 {
-                                    errRes = new EntityResultV3<AppListV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = text2 };
+                                    errRes = new EntityResultV3<AppListV3> { ResultCode = EnumResultCode.Error, DebugInfo = text2 };
                                 }
                             }
                         }
@@ -376,7 +374,7 @@ namespace DraneNo.ApiV3
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = text2 }, ex.Status);
+                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3> { ResultCode = EnumResultCode.Error, DebugInfo = text2 }, ex.Status);
                     }
                 }
                 catch (Exception)
@@ -393,7 +391,7 @@ namespace DraneNo.ApiV3
                     {
                         // This throws an APIException<ErrorResultV3>, a different type from the
                         // one this method otherwise throws.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text }, WebExceptionStatus.UnknownError);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = text }, WebExceptionStatus.UnknownError);
                     }
                 }
 
@@ -428,7 +426,7 @@ namespace DraneNo.ApiV3
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3> { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3> { ResultCode = EnumResultCode.Error }, WebExceptionStatus.UnknownError);
                     }
                 }
                 catch (Exception)
@@ -443,7 +441,7 @@ namespace DraneNo.ApiV3
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3> { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3> { ResultCode = EnumResultCode.Error }, WebExceptionStatus.UnknownError);
                     }
                 }
             }

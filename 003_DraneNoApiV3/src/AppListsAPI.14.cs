@@ -126,7 +126,7 @@ namespace DraneNo.ApiV3
 
                         // The typed exception thrown here must escape unchanged. The catch
                         // (APIException) just below rethrows it so the general catch does not
-                        // replace it with a plain FAILURE.
+                        // replace it with a plain UnknownError.
                         throw new APIException<ActivityResultV3>(response, weex.Status);
                     }
                     catch (APIException)
@@ -163,7 +163,7 @@ namespace DraneNo.ApiV3
 
                 // Intercept errors with error type containers
                 ActivityResultV3 result = result = SerializationHelper.Deserialize<ActivityResultV3>(responseContent, dataFormat);
-                // A reply that parses but carries any code other than SUCCESS becomes an
+                // A reply that parses but carries any code other than Success becomes an
                 // APIException. A caller therefore only receives a returned result on success.
                 if (result.ResultCode != EnumResultCode.Success)
                 {
@@ -198,7 +198,7 @@ namespace DraneNo.ApiV3
 
                         response = SerializationHelper.Deserialize<ActivityResultV3>(whatHappened, dataFormat);
                         // A body that deserializes to nothing is mapped by HTTP status. A 404
-                        // gives NONE. Anything else gives FAILURE with the raw text in DebugInfo.
+                        // gives NetworkError. Anything else gives UnknownError with the raw text in DebugInfo.
                         if (response == null)
                         {
                             var res = wex.Response as HttpWebResponse;
@@ -401,7 +401,7 @@ namespace DraneNo.ApiV3
 
                 // Intercept errors with error type containers
                 ListResultV3<UserV3> result = result = SerializationHelper.Deserialize<ListResultV3<UserV3>>(responseContent, dataFormat);
-                // Any code other than SUCCESS is raised as an APIException. OnResponse still sees
+                // Any code other than Success is raised as an APIException. OnResponse still sees
                 // the error result first.
                 if (result.ResultCode != EnumResultCode.Success)
                 {
@@ -437,7 +437,7 @@ namespace DraneNo.ApiV3
                             whatHappened = streamReader.ReadToEnd();
 
                         response = SerializationHelper.Deserialize<ListResultV3<UserV3>>(whatHappened, dataFormat);
-                        // A 404 with no parsable body maps to NONE. Other statuses map to FAILURE
+                        // A 404 with no parsable body maps to NetworkError. Other statuses map to UnknownError
                         // with the raw text kept in DebugInfo.
                         if (response == null)
                         {

@@ -10,9 +10,8 @@ using DraneNo.ApiV3;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
+using DraneNo.WindowsPhone8.Utilities;
 using System.Threading.Tasks;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 namespace DraneNo.ApiV3
 {
     /// <summary>
@@ -21,7 +20,7 @@ namespace DraneNo.ApiV3
     /// APIException that carries a result object, so callers can branch on ResultCode rather than
     /// on transport exceptions.
     /// </summary>
-    public partial class AppListsAPI : DraneNoAPIV3Base
+    public class AppListsAPI : DraneNoAPIV3Base
     {
         /// <summary>
         /// Returns the page of users who liked one app list item. A non-success ResultCode, a web
@@ -129,7 +128,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.Exception }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -145,7 +144,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.Exception }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -207,7 +206,7 @@ namespace DraneNo.ApiV3
                                 }
                                 else
                                 {
-                                    exObj = new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
+                                    exObj = new ListResultV3<UserV3> { ResultCode = EnumResultCode.Exception, DebugInfo = content };
                                 }
                             }
                         }
@@ -228,7 +227,7 @@ namespace DraneNo.ApiV3
                     {
                         // This covers a failure while reading or decoding the error body. content
                         // is null if the stream read itself failed.
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, e.Status);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.Exception, DebugInfo = content }, e.Status);
                     }
                 }
                 catch (Exception)
@@ -247,7 +246,7 @@ namespace DraneNo.ApiV3
                         // When even the fallback parse fails, the exception carries an
                         // ErrorResultV3 instead of a ListResultV3. Callers matching only
                         // APIException<ListResultV3<UserV3>> will not catch this case.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = str }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Exception, DebugInfo = str }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -346,7 +345,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError }, e.Status);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.Exception }, e.Status);
                     }
                 }
                 catch (Exception)
@@ -364,7 +363,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.Exception }, WebExceptionStatus.UnknownError);
                     }
                 }
             }
@@ -408,7 +407,7 @@ namespace DraneNo.ApiV3
                                 }
                                 else
                                 {
-                                    exObj = new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
+                                    exObj = new ListResultV3<UserV3> { ResultCode = EnumResultCode.Exception, DebugInfo = content };
                                 }
                             }
                         }
@@ -427,7 +426,7 @@ namespace DraneNo.ApiV3
                     {
                         // str is still empty when the request itself failed, so DebugInfo carries
                         // no server text here.
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = str }, e.Status);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.Exception, DebugInfo = str }, e.Status);
                     }
                 }
                 catch (Exception)
@@ -443,7 +442,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = str }, WebExceptionStatus.UnknownError);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Exception, DebugInfo = str }, WebExceptionStatus.UnknownError);
                     }
                 }
             }

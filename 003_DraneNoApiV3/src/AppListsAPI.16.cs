@@ -200,7 +200,7 @@ namespace DraneNo.ApiV3
                     catch (APIException)
                     {
                         // Rethrows the APIException built above so the general catch below does
-                        // not replace it with a SerializationError.
+                        // not replace it with a UnknownError.
                         throw;
                     }
                     catch (Exception)
@@ -302,7 +302,7 @@ namespace DraneNo.ApiV3
             catch (Exception)
             {
                 // Retries deserialization of any bytes already received before giving up with
-                // SerializationError.
+                // UnknownError.
                 try
                 {
                     // Attempt to deserialize, maybe our the response was still read

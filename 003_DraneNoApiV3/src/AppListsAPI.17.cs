@@ -104,7 +104,7 @@ namespace DraneNo.ApiV3
 
             string response = string.Empty;
 
-            // PRT or compressed replies are read as raw bytes, and anything else is read as text.
+            // Binary or compressed replies are read as raw bytes, and anything else is read as text.
             // Both conditions must hold for the text path, so XML with compressed=true still goes
             // through the byte path.
             if (dataFormat != DataFormat.Binary && !compressed)
@@ -183,7 +183,7 @@ namespace DraneNo.ApiV3
                     catch (Raldavan.Common.REST.APIException)
                     {
                         // Rethrown unchanged so the typed result built just above is not replaced
-                        // by the generic ParsingError wrapper in the next clause.
+                        // by the generic UnknownError wrapper in the next clause.
                         throw;
                     }
                     catch (System.Exception )
@@ -198,7 +198,7 @@ namespace DraneNo.ApiV3
                     // An APIException thrown by the success check above lands here too, so the
                     // body is parsed a second time and a new APIException is built from it. A
                     // deserialization failure on a null or unparsable body drops to the
-                    // ParsingError branch below.
+                    // UnknownError branch below.
                     try
                     {
                         var errorResult = response.Deserialize<BaseResultV3>(dataFormat);
@@ -248,7 +248,7 @@ namespace DraneNo.ApiV3
                         {
                             // The error body here is deserialized with the same format and
                             // compression flags as a normal reply. If the server sends an error in
-                            // another shape, this falls to the ParsingError clause below.
+                            // another shape, this falls to the UnknownError clause below.
                             httpResponse = exception.Response.GetResponseStream().ReadToEnd(false);
                             result = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(httpResponse), dataFormat, compressed);
                         }
@@ -271,7 +271,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // response2 is null if GetDataAsync itself threw, so the MemoryStream
-                        // constructor throws and the ParsingError branch below is taken.
+                        // constructor throws and the UnknownError branch below is taken.
                         var errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(response2), dataFormat, compressed);
                         throw new APIException<BaseResultV3>(errorResult);
                     }
@@ -371,7 +371,7 @@ namespace DraneNo.ApiV3
 
             string response = string.Empty;
 
-            // The same choice of text or byte path applies as in LikeAppListItem: PRT or
+            // The same choice of text or byte path applies as in LikeAppListItem: Binary or
             // compressed replies take the byte path.
             if (dataFormat != DataFormat.Binary && !compressed)
             {
@@ -419,7 +419,7 @@ namespace DraneNo.ApiV3
                             // Let's try to get Error as result
                             result = errResponse.Deserialize<BaseResultV3>(dataFormat);
                             // A 404 with an unparsable body becomes code -1, and other statuses
-                            // become ParsingError with the raw text kept.
+                            // become UnknownError with the raw text kept.
                             if (result == null)
                             {
                                 var httpResp = exception.Response as HttpWebResponse;
@@ -523,7 +523,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // response2 is null when the download itself failed, which leads to the
-                        // ParsingError branch.
+                        // UnknownError branch.
                         var errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(response2), dataFormat, compressed);
                         throw new APIException<BaseResultV3>(errorResult);
                     }

@@ -15,7 +15,7 @@ namespace DraneNo.ApiV3
     /// it through the inherited api helper and either returns a success result or throws an
     /// APIException that carries a typed result object.
     /// </summary>
-    public partial class AppListsAPI : DraneNoAPIV3Base
+    public class AppListsAPI : DraneNoAPIV3Base
     {
 
         /// <summary>

@@ -201,7 +201,7 @@ namespace DraneNo.ApiV3
                             }
                             errorResultV3 = SerializationHelper.Deserialize<EntityResultV3<AppListV3>>(errorText, dataFormat);
                             // A body that parses to null counts as no result: a 404 becomes
-                            // NotReachable, and any other status becomes Error with the raw text
+                            // NetworkError, and any other status becomes Error with the raw text
                             // kept in DebugInfo.
                             if (errorResultV3 == null)
                             {
@@ -219,7 +219,7 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // A WebException with no response, such as a failed connection, is
-                            // reported as NotReachable.
+                            // reported as NetworkError.
                             errorResultV3 = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<EntityResultV3<AppListV3>>(errorResultV3, e.Status);

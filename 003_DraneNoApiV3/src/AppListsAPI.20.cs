@@ -8,13 +8,12 @@ using System;
     using System.Linq;
     using System.Text;
     using DraneNo.WindowsPhone8.Model.Models;
+using DraneNo.WindowsPhone8.Model.Models.Store;
 using Raldavan.Common.REST;
 using DraneNo.WindowsPhone8.Model.REST;
     using System.Threading.Tasks;
     using System.IO;
     using System.Net;
-    using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-    using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
     
     public partial class AppListsAPI : DraneNoAPIV3Base
     {
@@ -97,7 +96,7 @@ using DraneNo.WindowsPhone8.Model.REST;
                                                                  "Content-Encoding",
                                                                  useGZip
                                                                      ? "gzip"
-                                                                     : (responseDataFormat == DataFormat.Binary
+                                                                     : (responseDataFormat == DataFormat.Protobuf
                                                                             ? "binary"
                                                                             : "UTF-8")
                                                              }
@@ -105,7 +104,7 @@ using DraneNo.WindowsPhone8.Model.REST;
             // Only uncompressed non-Protobuf formats go through the text post with a body and
             // headers. Protobuf or gzip goes through GetDataAsync with the query and no body or
             // headers.
-            if (responseDataFormat != DataFormat.Binary && !useGZip)
+            if (responseDataFormat != DataFormat.Protobuf && !useGZip)
             {
                 EntityResultV3<BaseResultV3> result;
                 // This starts as an empty string rather than null. If the post fails before a
@@ -176,14 +175,14 @@ using DraneNo.WindowsPhone8.Model.REST;
                                 {
                                     webErrorResponse = new EntityResultV3<BaseResultV3>
                                     {
-                                        ResultCode = EnumResultCode.NetworkError
+                                        ResultCode = EnumResultCode.NotFoundException
                                     };
                                 }
                                 else
                                 {
                                     webErrorResponse = new EntityResultV3<BaseResultV3>
                                     {
-                                        ResultCode = EnumResultCode.UnknownError,
+                                        ResultCode = EnumResultCode.InvalidServerResponseException,
                                         DebugInfo = webExceptionContent
                                     };
                                 }
@@ -195,7 +194,7 @@ using DraneNo.WindowsPhone8.Model.REST;
                             // is also reported as NotFoundException.
                             webErrorResponse = new EntityResultV3<BaseResultV3>
                             {
-                                ResultCode = EnumResultCode.NetworkError
+                                ResultCode = EnumResultCode.NotFoundException
                             };
                         }
                         APIException<EntityResultV3<BaseResultV3>> exception =
@@ -213,7 +212,7 @@ using DraneNo.WindowsPhone8.Model.REST;
                             new APIException<EntityResultV3<BaseResultV3>>(
                                 new EntityResultV3<BaseResultV3>
                                 {
-                                    ResultCode = EnumResultCode.UnknownError,
+                                    ResultCode = EnumResultCode.InvalidServerResponseException,
                                     DebugInfo = webExceptionContent
                                 }, webException.Status);
                         throw exception;
@@ -245,7 +244,7 @@ using DraneNo.WindowsPhone8.Model.REST;
                         APIException<ErrorResultV3> exception = new APIException<ErrorResultV3>(
                         new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.UnknownError,
+                            ResultCode = EnumResultCode.InvalidServerResponseException,
                             DebugInfo = textResponse
                         },
                         WebExceptionStatus.Success);
@@ -295,7 +294,7 @@ using DraneNo.WindowsPhone8.Model.REST;
                             new APIException<EntityResultV3<BaseResultV3>>(
                                 new EntityResultV3<BaseResultV3>
                                 {
-                                    ResultCode = EnumResultCode.UnknownError
+                                    ResultCode = EnumResultCode.InvalidServerResponseException
                                 }, WebExceptionStatus.Success);
                         throw exception;
                     }
@@ -322,7 +321,7 @@ using DraneNo.WindowsPhone8.Model.REST;
                             new APIException<EntityResultV3<BaseResultV3>>(
                                 new EntityResultV3<BaseResultV3>
                                 {
-                                    ResultCode = EnumResultCode.UnknownError
+                                    ResultCode = EnumResultCode.InvalidServerResponseException
                                 }, WebExceptionStatus.Success);
                         throw exception;
                     }
@@ -395,14 +394,14 @@ using DraneNo.WindowsPhone8.Model.REST;
                                                                  "Content-Encoding",
                                                                  useGZip
                                                                      ? "gzip"
-                                                                     : (responseDataFormat == DataFormat.Binary
+                                                                     : (responseDataFormat == DataFormat.Protobuf
                                                                             ? "binary"
                                                                             : "UTF-8")
                                                              }
                                                          };
             // Here the fields travel as query parameters on both paths. There is no body, unlike
             // ReorderListsAsync.
-            if (responseDataFormat != DataFormat.Binary && !useGZip)
+            if (responseDataFormat != DataFormat.Protobuf && !useGZip)
             {
                 // No errors are translated in this method. A WebException or a deserialization
                 // failure reaches the caller as-is, not as an APIException.

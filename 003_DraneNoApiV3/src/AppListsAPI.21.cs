@@ -10,7 +10,7 @@ using Raldavan.Common.REST;
 
 namespace DraneNo.ApiV3
 {
-    public partial class AppListsAPI : DraneNoAPIV3Base
+    public class AppListsAPI : DraneNoAPIV3Base
     {
         /// <summary>
         /// Sends a thank for an app list and returns the parsed result. Any reply whose result code
@@ -49,7 +49,7 @@ namespace DraneNo.ApiV3
                 query["clientappid"] = format(req.ClientAppId);
             }
 
-            var outputFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat.Xml;
+            var outputFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat.XML;
             var compressed = false;
 
             // Format and compression are read from the parameters returned here, not from req
@@ -81,11 +81,11 @@ namespace DraneNo.ApiV3
 
             var headers = new Dictionary<string, string>();
             headers.Add("Content-Type", DraneNo.WindowsPhone8.Model.REST.DataFormatHelper.ConvertToContentType(outputFormat));
-            headers.Add("Content-Encoding", compressed ? "gzip" : (outputFormat == DraneNo.WindowsPhone8.Model.REST.DataFormat.Json ? "binary" : "UTF-8"));
+            headers.Add("Content-Encoding", compressed ? "gzip" : (outputFormat == DraneNo.WindowsPhone8.Model.REST.DataFormat.JSON ? "binary" : "UTF-8"));
 
             // Only uncompressed non-JSON replies are read as text. JSON or compressed replies take
             // the byte path further down.
-            if (!(outputFormat == DraneNo.WindowsPhone8.Model.REST.DataFormat.Json || compressed))
+            if (!(outputFormat == DraneNo.WindowsPhone8.Model.REST.DataFormat.JSON || compressed))
             {
                 string respString = string.Empty;
                 try
@@ -95,7 +95,7 @@ namespace DraneNo.ApiV3
 
                     // A reply that parses but carries any other code is turned into an
                     // APIException holding the parsed result.
-                    if (retval.ResultCode != EnumResultCode.Success)
+                    if (retval.ResultCode != EnumResultCode.ResultCodeValid)
                     {
                         var errresult = DraneNo.WindowsPhone8.Model.REST.SerializationHelper.Deserialize<ActivityResultV3>(respString, outputFormat);
                         throw new APIException<ActivityResultV3>(errresult);
@@ -133,11 +133,11 @@ namespace DraneNo.ApiV3
                                 var resp = webex.Response as System.Net.HttpWebResponse;
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    errobj = new ActivityResultV3 { ResultCode = EnumResultCode.NetworkError };
+                                    errobj = new ActivityResultV3 { ResultCode = EnumResultCode.NUMBER_ERR_SERVER_NOTFOUND };
                                 }
                                 else
                                 {
-                                    errobj = new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = strResp };
+                                    errobj = new ActivityResultV3 { ResultCode = EnumResultCode.ResultCodeFail, DebugInfo = strResp };
                                 }
                             }
                         }
@@ -145,7 +145,7 @@ namespace DraneNo.ApiV3
                         {
                             // With no response at all, as on a failed connection, the result is
                             // reported as not found. webex.Status still carries the network cause.
-                            errobj = new ActivityResultV3 { ResultCode = EnumResultCode.NetworkError };
+                            errobj = new ActivityResultV3 { ResultCode = EnumResultCode.NUMBER_ERR_SERVER_NOTFOUND };
                         }
                         throw new APIException<ActivityResultV3>(errobj, webex.Status);
                     }
@@ -157,7 +157,7 @@ namespace DraneNo.ApiV3
                     {
                         // Reading or parsing the error body failed. strResp holds whatever was
                         // read before the failure and may still be null.
-                        var errobj = new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = strResp };
+                        var errobj = new ActivityResultV3 { ResultCode = EnumResultCode.ResultCodeFail, DebugInfo = strResp };
                         throw new APIException<ActivityResultV3>(errobj, webex.Status);
                     }
                 }
@@ -181,7 +181,7 @@ namespace DraneNo.ApiV3
                         // ErrorResultV3 rather than an ActivityResultV3, with the raw text as
                         // DebugInfo. A handler that matches only APIException<ActivityResultV3>
                         // will not see it.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = respString });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.ResultCodeFail, DebugInfo = respString });
                     }
                 }
             }
@@ -223,7 +223,7 @@ namespace DraneNo.ApiV3
                     {
                         // This fallback does not pass webex.Status on, so the network cause is
                         // lost to the caller.
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError });
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.ResultCodeFail });
                     }
                 }
                 catch (System.Exception ex)
@@ -242,7 +242,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (System.Exception bufex)
                     {
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError });
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.ResultCodeFail });
                     }
                 }
             }
@@ -298,7 +298,7 @@ namespace DraneNo.ApiV3
                 query["clientappid"] = format(req.ClientAppId);
             }
 
-            var outputFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat.Xml;
+            var outputFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat.XML;
             var compressed = false;
 
             // Format and compression come from the merged parameters, so the defaults can override
@@ -327,10 +327,10 @@ namespace DraneNo.ApiV3
 
             var headers = new Dictionary<string, string>();
             headers.Add("Content-Type", DraneNo.WindowsPhone8.Model.REST.DataFormatHelper.ConvertToContentType(outputFormat));
-            headers.Add("Content-Encoding", compressed ? "gzip" : (outputFormat == DraneNo.WindowsPhone8.Model.REST.DataFormat.Json ? "binary" : "UTF-8"));
+            headers.Add("Content-Encoding", compressed ? "gzip" : (outputFormat == DraneNo.WindowsPhone8.Model.REST.DataFormat.JSON ? "binary" : "UTF-8"));
 
             // Uncompressed non-JSON replies are read as text. The other replies are read as bytes.
-            if (!(outputFormat == DraneNo.WindowsPhone8.Model.REST.DataFormat.Json || compressed))
+            if (!(outputFormat == DraneNo.WindowsPhone8.Model.REST.DataFormat.JSON || compressed))
             {
                 string respString = string.Empty;
                 try
@@ -340,7 +340,7 @@ namespace DraneNo.ApiV3
 
                     // A parsed reply with a non-valid code is raised as an APIException, not
                     // returned.
-                    if (retval.ResultCode != EnumResultCode.Success)
+                    if (retval.ResultCode != EnumResultCode.ResultCodeValid)
                     {
                         var errresult = DraneNo.WindowsPhone8.Model.REST.SerializationHelper.Deserialize<BaseResultV3>(respString, outputFormat);
                         throw new APIException<BaseResultV3>(errresult);
@@ -378,11 +378,11 @@ namespace DraneNo.ApiV3
                                 var resp = webex.Response as System.Net.HttpWebResponse;
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    errobj = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
+                                    errobj = new BaseResultV3 { ResultCode = EnumResultCode.NUMBER_ERR_SERVER_NOTFOUND };
                                 }
                                 else
                                 {
-                                    errobj = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = strResp };
+                                    errobj = new BaseResultV3 { ResultCode = EnumResultCode.ResultCodeFail, DebugInfo = strResp };
                                 }
                             }
                         }
@@ -390,7 +390,7 @@ namespace DraneNo.ApiV3
                         {
                             // A missing response, such as from a failed connection, is reported as
                             // not found. The cause stays in webex.Status.
-                            errobj = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
+                            errobj = new BaseResultV3 { ResultCode = EnumResultCode.NUMBER_ERR_SERVER_NOTFOUND };
                         }
                         throw new APIException<BaseResultV3>(errobj, webex.Status);
                     }
@@ -400,7 +400,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (System.Exception ex)
                     {
-                        var errobj = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = strResp };
+                        var errobj = new BaseResultV3 { ResultCode = EnumResultCode.ResultCodeFail, DebugInfo = strResp };
                         throw new APIException<BaseResultV3>(errobj, webex.Status);
                     }
                 }
@@ -421,7 +421,7 @@ namespace DraneNo.ApiV3
                     {
                         // An unparseable reply surfaces as APIException<ErrorResultV3>, not
                         // APIException<BaseResultV3>.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = respString });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.ResultCodeFail, DebugInfo = respString });
                     }
                 }
             }
@@ -458,7 +458,7 @@ namespace DraneNo.ApiV3
                     catch (System.Exception ex)
                     {
                         // webex.Status is not passed on from this fallback.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError });
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.ResultCodeFail });
                     }
                 }
                 catch (System.Exception ex)
@@ -476,7 +476,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (System.Exception bufex)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError });
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.ResultCodeFail });
                     }
                 }
             }

@@ -11,8 +11,6 @@ using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
 using SerializationHelper = DraneNo.WindowsPhone8.Model.REST.SerializationHelper;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -20,7 +18,7 @@ namespace DraneNo.ApiV3
 	/// Calls to the AppLists endpoints. Every failure reaches the caller as an APIException
 	/// carrying a result code, never as a raw WebException or parse error.
 	/// </summary>
-	public partial class AppListsAPI : DraneNoAPIV3Base {
+	public class AppListsAPI : DraneNoAPIV3Base {
 		/// <summary>
 		/// Asks the server to undo a dislike on an app list item. If req is null, the query holds
 		/// only what AppendDefaultParameters adds.
@@ -99,7 +97,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch (Exception) {
 						throw new APIException<BaseResultV3>(new BaseResultV3 {
-							ResultCode = EnumResultCode.UnknownError,
+							ResultCode = EnumResultCode.ParseError,
 						}, WebExceptionStatus.Success);
 					}
 				} catch (Exception) {
@@ -110,7 +108,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch (Exception) {
 						throw new APIException<BaseResultV3>(new BaseResultV3 {
-							ResultCode = EnumResultCode.UnknownError,
+							ResultCode = EnumResultCode.ParseError,
 						}, WebExceptionStatus.Success);
 					}
 				}
@@ -150,18 +148,18 @@ namespace DraneNo.ApiV3
 							var httpResponse = we.Response as HttpWebResponse;
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
 								res = new BaseResultV3 {
-									ResultCode = EnumResultCode.NetworkError
+									ResultCode = EnumResultCode.NotFound
 								};
 							} else {
 								res = new BaseResultV3 {
-									ResultCode = EnumResultCode.UnknownError,
+									ResultCode = EnumResultCode.ParseError,
 									DebugInfo = s,
 								};
 							}
 						}
 					} else {
 						res = new BaseResultV3 {
-							ResultCode = EnumResultCode.NetworkError,
+							ResultCode = EnumResultCode.NotFound,
 						};
 					}
 					throw new APIException<BaseResultV3>(res, we.Status);
@@ -170,7 +168,7 @@ namespace DraneNo.ApiV3
 				} catch (Exception) {
 					// s stays null if reading the stream failed, so DebugInfo may be empty here.
 					throw new APIException<BaseResultV3>(new BaseResultV3 {
-						ResultCode = EnumResultCode.UnknownError,
+						ResultCode = EnumResultCode.ParseError,
 						DebugInfo = s,
 					}, we.Status);
 				}
@@ -187,7 +185,7 @@ namespace DraneNo.ApiV3
 					// This throws APIException<ErrorResultV3>, not APIException<BaseResultV3>. A
 					// caller that catches only the BaseResultV3 form will not see it.
 					throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-						ResultCode = EnumResultCode.UnknownError,
+						ResultCode = EnumResultCode.ParseError,
 						DebugInfo = r2,
 					}, WebExceptionStatus.Success);
 				}
@@ -269,7 +267,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch (Exception) {
 						throw new APIException<ActivityResultV3>(new ActivityResultV3 {
-							ResultCode = EnumResultCode.UnknownError,
+							ResultCode = EnumResultCode.ParseError,
 						}, WebExceptionStatus.Success);
 					}
 				} catch (Exception) {
@@ -280,7 +278,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch (Exception) {
 						throw new APIException<ActivityResultV3>(new ActivityResultV3 {
-							ResultCode = EnumResultCode.UnknownError,
+							ResultCode = EnumResultCode.ParseError,
 						}, WebExceptionStatus.Success);
 					}
 				}
@@ -317,18 +315,18 @@ namespace DraneNo.ApiV3
 							var httpResponse = we.Response as HttpWebResponse;
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
 								res = new ActivityResultV3 {
-									ResultCode = EnumResultCode.NetworkError
+									ResultCode = EnumResultCode.NotFound
 								};
 							} else {
 								res = new ActivityResultV3 {
-									ResultCode = EnumResultCode.UnknownError,
+									ResultCode = EnumResultCode.ParseError,
 									DebugInfo = s,
 								};
 							}
 						}
 					} else {
 						res = new ActivityResultV3 {
-							ResultCode = EnumResultCode.NetworkError,
+							ResultCode = EnumResultCode.NotFound,
 						};
 					}
 					throw new APIException<ActivityResultV3>(res, we.Status);
@@ -336,7 +334,7 @@ namespace DraneNo.ApiV3
 					throw;
 				} catch (Exception) {
 					throw new APIException<ActivityResultV3>(new ActivityResultV3 {
-						ResultCode = EnumResultCode.UnknownError,
+						ResultCode = EnumResultCode.ParseError,
 						DebugInfo = s,
 					}, we.Status);
 				}
@@ -350,7 +348,7 @@ namespace DraneNo.ApiV3
 					// As in undoDislikeAppListItem, an unparseable reply surfaces as
 					// APIException<ErrorResultV3>, with the raw reply text in DebugInfo.
 					throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-						ResultCode = EnumResultCode.UnknownError,
+						ResultCode = EnumResultCode.ParseError,
 						DebugInfo = r2,
 					}, WebExceptionStatus.Success);
 				}

@@ -103,7 +103,7 @@ namespace DraneNo.ApiV3
                             }
                             resError = SerializationHelper.Deserialize<BaseResultV3>(strResult, dataFormat);
                             // A null parse means the body held no result object. A 404 is reported
-                            // as Cancelled. Any other status is reported as UnHandledError, with
+                            // as Cancelled. Any other status is reported as UnknownError, with
                             // the body kept as DebugInfo.
                             if (resError == null)
                             {
@@ -204,7 +204,7 @@ namespace DraneNo.ApiV3
                 {
                     // If GetDataAsync itself threw, rawResult is still null. new
                     // MemoryStream(null) then throws ArgumentNullException, which ends in the
-                    // UnHandledError fallback below.
+                    // UnknownError fallback below.
                     try
                     {
                         var res = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(rawResult), dataFormat, compress);
@@ -299,7 +299,7 @@ namespace DraneNo.ApiV3
                             }
                             resError = SerializationHelper.Deserialize<ActivityResultV3>(strResult, dataFormat);
                             // A null parse with a 404 becomes Cancelled. Any other status becomes
-                            // UnHandledError, with the body as DebugInfo.
+                            // UnknownError, with the body as DebugInfo.
                             if (resError == null)
                             {
                                 var httpResponse = ex.Response as HttpWebResponse;
@@ -385,7 +385,7 @@ namespace DraneNo.ApiV3
                 catch (Exception)
                 {
                     // rawResult is null if the download itself threw. Wrapping null in a
-                    // MemoryStream throws, which leads to the UnHandledError fallback.
+                    // MemoryStream throws, which leads to the UnknownError fallback.
                     try
                     {
                         var res = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(rawResult), dataFormat, compress);

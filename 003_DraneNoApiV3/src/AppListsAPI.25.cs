@@ -21,7 +21,7 @@ namespace DraneNo.ApiV3
     /// otherwise throws an APIException whose payload carries the result code, so callers can
     /// branch on ResultCode rather than on transport errors.
     /// </summary>
-    public partial class AppListsAPI : DraneNoAPIV3Base
+    public class AppListsAPI : DraneNoAPIV3Base
     {
         public AppListsAPI() : base(@"AppLists") { }
 

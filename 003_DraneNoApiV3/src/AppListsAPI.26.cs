@@ -141,7 +141,7 @@ namespace DraneNo.ApiV3
 							responseData = SerializationHelper.Deserialize<EntityChangedResultV3<AppListV3>>(responseDataString, requestFormat);
 
 							// A body that deserializes to nothing maps 404 to NotFound and
-							// anything else to UnspecifiedError with the raw text kept for
+							// anything else to UnknownError with the raw text kept for
 							// debugging.
 							if (responseData == null)
 							{
@@ -244,7 +244,7 @@ namespace DraneNo.ApiV3
 					try
 					{
 						// If the fetch itself threw, recordingBufferCompressed is still null, the
-						// MemoryStream constructor throws, and the UnspecifiedError result below
+						// MemoryStream constructor throws, and the UnknownError result below
 						// is used.
 						using (MemoryStream recordingStream = new MemoryStream(recordingBufferCompressed))
 						{

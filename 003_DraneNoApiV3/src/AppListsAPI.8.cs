@@ -108,7 +108,7 @@ namespace DraneNo.ApiV3
                     resultString = response;
                     var result = SerializationHelper.Deserialize<CreationResultV3<AppListV3>>(resultString, format);
                     // Creation counts as successful only when the service answers
-                    // AnonymousSpecifiedListReturned. Any other code is raised as an APIException
+                    // Success. Any other code is raised as an APIException
                     // that carries the parsed result, so callers see it in the catch below rather
                     // than as a return value.
                     if (result.ResultCode != EnumResultCode.Success)
@@ -140,8 +140,8 @@ namespace DraneNo.ApiV3
                             {
                                 resultStr = reader.ReadToEnd();
                             }
-                            // A body that deserializes to null is turned into a result: NoResults
-                            // for HTTP 404 and GenericError otherwise. In the GenericError case
+                            // A body that deserializes to null is turned into a result: NetworkError
+                            // for HTTP 404 and UnknownError otherwise. In the UnknownError case
                             // the raw text is kept in DebugInfo for diagnosis.
                             result = SerializationHelper.Deserialize<CreationResultV3<AppListV3>>(resultStr, format);
                             if (result == null)
@@ -159,7 +159,7 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // A WebException with no response at all, such as a connection
-                            // failure, is reported as NoResults rather than GenericError.
+                            // failure, is reported as NetworkError rather than UnknownError.
                             result = new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
                         }
                         // The WebExceptionStatus is passed along so callers can tell transport
@@ -202,7 +202,7 @@ namespace DraneNo.ApiV3
             else
             {
                 // This stays null if GetDataAsync itself throws. The MemoryStream constructor in
-                // the fallback then fails, and the GenericError branch handles it.
+                // the fallback then fails, and the UnknownError branch handles it.
                 byte[] stream = null;
                 try
                 {
@@ -235,7 +235,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        // On the binary path the raw bytes are not attached, so a GenericError
+                        // On the binary path the raw bytes are not attached, so a UnknownError
                         // here has no DebugInfo.
                         throw new APIException<CreationResultV3<AppListV3>>(new CreationResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError });
                     }
@@ -352,7 +352,7 @@ namespace DraneNo.ApiV3
                                 resultStr = reader.ReadToEnd();
                             }
                             var result = SerializationHelper.Deserialize<EntityResultV3<AppListV3>>(resultStr, format);
-                            // A null parse becomes NoResults on 404 and GenericError with the raw
+                            // A null parse becomes NetworkError on 404 and UnknownError with the raw
                             // text otherwise, so callers always receive a non-null result.
                             if (result == null)
                             {
@@ -372,7 +372,7 @@ namespace DraneNo.ApiV3
                             resultStr = resultString;
                             var result = SerializationHelper.Deserialize<EntityResultV3<AppListV3>>(resultStr, format);
                             // With no response available, the error is always reported as
-                            // NoResults.
+                            // NetworkError.
                             result = new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
                             throw new APIException<EntityResultV3<AppListV3>>(result, webex.Status);
                         }
@@ -414,7 +414,7 @@ namespace DraneNo.ApiV3
             else
             {
                 // This is null if GetDataAsync throws, which sends the fallback to its
-                // GenericError branch.
+                // UnknownError branch.
                 byte[] stream = null;
                 try
                 {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
+using DraneNo.WindowsPhone8.Model.Renderable.AppList;
 using DraneNo.WindowsPhone8.Model.REST;
 using Raldavan.Common;
 using Raldavan.Common.REST;
@@ -13,8 +14,6 @@ using Windows.System.Profile;
 using Windows.Networking.Connectivity;
 using System.Windows;
 using DraneNo.WindowsPhone8.Model;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -146,7 +145,7 @@ namespace DraneNo.ApiV3
                         (
                             new ListResultV3<AppListV3>()
                             {
-                                ResultCode = EnumResultCode.UnknownError
+                                ResultCode = EnumResultCode.UnexpectedError
                             },
                             WebExceptionStatus.UnknownError
                         );
@@ -170,7 +169,7 @@ namespace DraneNo.ApiV3
                         (
                             new ListResultV3<AppListV3>()
                             {
-                                ResultCode = EnumResultCode.UnknownError
+                                ResultCode = EnumResultCode.UnexpectedError
                             },
                             WebExceptionStatus.Success
                         );
@@ -224,14 +223,14 @@ namespace DraneNo.ApiV3
                                 {
                                     debug = new ListResultV3<AppListV3>
                                     {
-                                        ResultCode = EnumResultCode.NetworkError
+                                        ResultCode = EnumResultCode.NotFound
                                     };
                                 }
                                 else
                                 {
                                     debug = new ListResultV3<AppListV3>
                                     {
-                                        ResultCode = EnumResultCode.UnknownError,
+                                        ResultCode = EnumResultCode.APISerializationError,
                                         DebugInfo = streamResult
                                     };
                                 }
@@ -241,7 +240,7 @@ namespace DraneNo.ApiV3
                         {
                             debug = new ListResultV3<AppListV3>
                           {
-                              ResultCode = EnumResultCode.NetworkError
+                              ResultCode = EnumResultCode.NotFound
                           };
                         }
                         throw new APIException<ListResultV3<AppListV3>>(debug, e.Status);
@@ -257,7 +256,7 @@ namespace DraneNo.ApiV3
                         (
                             new ListResultV3<AppListV3>()
                             {
-                                ResultCode = EnumResultCode.UnknownError,
+                                ResultCode = EnumResultCode.APISerializationError,
                                 DebugInfo = streamResult
                             },
                             e.Status
@@ -287,7 +286,7 @@ namespace DraneNo.ApiV3
                         throw new APIException<ErrorResultV3>(
                             new ErrorResultV3
                             {
-                                ResultCode = EnumResultCode.UnknownError,
+                                ResultCode = EnumResultCode.APISerializationError,
                                 DebugInfo = streamResult
                             },
                             WebExceptionStatus.Success);
@@ -409,7 +408,7 @@ namespace DraneNo.ApiV3
                         (
                             new EntityResultV3<AppListV3>()
                             {
-                                ResultCode = EnumResultCode.UnknownError
+                                ResultCode = EnumResultCode.APISerializationError
                             },
                             WebExceptionStatus.Success
                         );
@@ -438,7 +437,7 @@ namespace DraneNo.ApiV3
                         (
                             new EntityResultV3<AppListV3>()
                             {
-                                ResultCode = EnumResultCode.UnknownError
+                                ResultCode = EnumResultCode.APISerializationError
                             },
                             WebExceptionStatus.Success
                         );
@@ -493,14 +492,14 @@ namespace DraneNo.ApiV3
                                 {
                                     debug = new EntityResultV3<AppListV3>
                                     {
-                                        ResultCode = EnumResultCode.NetworkError
+                                        ResultCode = EnumResultCode.NotFound
                                     };
                                 }
                                 else
                                 {
                                     debug = new EntityResultV3<AppListV3>
                                     {
-                                        ResultCode = EnumResultCode.UnknownError,
+                                        ResultCode = EnumResultCode.APISerializationError,
                                         DebugInfo = errorResult
                                     };
                                 }
@@ -510,7 +509,7 @@ namespace DraneNo.ApiV3
                         {
                             debug = new EntityResultV3<AppListV3>
                           {
-                              ResultCode = EnumResultCode.NetworkError
+                              ResultCode = EnumResultCode.NotFound
                           };
                         }
                         throw new APIException<EntityResultV3<AppListV3>>(debug, e.Status);
@@ -526,7 +525,7 @@ namespace DraneNo.ApiV3
                         (
                             new EntityResultV3<AppListV3>()
                             {
-                                ResultCode = EnumResultCode.UnknownError,
+                                ResultCode = EnumResultCode.APISerializationError,
                                 DebugInfo = errorResult
                             },
                             e.Status
@@ -554,7 +553,7 @@ namespace DraneNo.ApiV3
                         throw new APIException<ErrorResultV3>(
                             new ErrorResultV3
                             {
-                                ResultCode = EnumResultCode.UnknownError,
+                                ResultCode = EnumResultCode.APISerializationError,
                                 DebugInfo = streamResult
                             },
                             WebExceptionStatus.Success);

@@ -9,15 +9,13 @@ using System.IO;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
     /// <summary>
     /// Application List API
     /// </summary>
-    public partial class AppListsAPI : DraneNoAPIV3Base
+    public class AppListsAPI : DraneNoAPIV3Base
     {
         /// <summary>
         /// Edits an Application List item's comment
@@ -57,7 +55,7 @@ namespace DraneNo.ApiV3
                 query["clientappid"] = format(req.ClientAppId);
             }
 
-            var dataFormat = DataFormat.Json;
+            var dataFormat = DataFormat.JSON;
             var compressed = false;
 
             // Defaults are merged in here only to learn the effective format and compression. The
@@ -95,14 +93,14 @@ namespace DraneNo.ApiV3
                 { "Content-Type", DataFormatHelper.ConvertToContentType(dataFormat) },
                 { "Content-Encoding", compressed
                         ? "gzip"
-                        : dataFormat == DataFormat.Binary
+                        : dataFormat == DataFormat.BINARY
                             ? "binary"
                             : "UTF-8" }
             };
 
             // Plain JSON or XML replies are read as text. Binary or gzip replies go through the
             // byte path, which lets the deserializer decode them.
-            if (dataFormat != DataFormat.Binary && !compressed)
+            if (dataFormat != DataFormat.BINARY && !compressed)
             {
                 string responseAsString = string.Empty;
 
@@ -115,7 +113,7 @@ namespace DraneNo.ApiV3
                     // Any result code other than None counts as a failure even though HTTP
                     // succeeded. The exception thrown here is caught by the general catch below,
                     // which parses the same text again and throws a fresh APIException.
-                    if (result.ResultCode != EnumResultCode.Success)
+                    if (result.ResultCode != EnumResultCode.None)
                     {
                         var err = SerializationHelper.Deserialize<BaseResultV3>(responseAsString, dataFormat);
                         throw new APIException<BaseResultV3>(err, WebExceptionStatus.Success);
@@ -156,13 +154,13 @@ namespace DraneNo.ApiV3
                             {
                                 var httpResponse = webEx.Response as HttpWebResponse;
                                 if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
-                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
+                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Error };
                                 else
-                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
+                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = content };
                             }
                         }
                         else
-                            errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
+                            errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Error };
 
                         // The original WebException status is carried so callers can tell timeouts
                         // and connection failures from server replies.
@@ -178,7 +176,7 @@ namespace DraneNo.ApiV3
                     {
                         // The error body could not be read or parsed. The result becomes Failed,
                         // keeping whatever raw text was read.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, webEx.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = content }, webEx.Status);
                     }
                 }
                 catch (Exception ex)
@@ -200,7 +198,7 @@ namespace DraneNo.ApiV3
                     {
                         // This is the last resort when the reply cannot be parsed at all. Status
                         // is Success because no WebException status applies here.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseAsString }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = responseAsString }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -244,7 +242,7 @@ namespace DraneNo.ApiV3
                     {
                         // The error body could not be read or parsed, so a Failed result is
                         // returned without debug data.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Failed }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception ex)
@@ -263,7 +261,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception deserializeException)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Failed }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -311,7 +309,7 @@ namespace DraneNo.ApiV3
                 query["clientappid"] = format(req.ClientAppId);
             }
 
-            var dataFormat = DataFormat.Json;
+            var dataFormat = DataFormat.JSON;
             var compressed = false;
 
             var combinedQuery = api.AppendDefaultParameters(query);
@@ -343,14 +341,14 @@ namespace DraneNo.ApiV3
                 { "Content-Type", DataFormatHelper.ConvertToContentType(dataFormat) },
                 { "Content-Encoding", compressed
                         ? "gzip"
-                        : dataFormat == DataFormat.Binary
+                        : dataFormat == DataFormat.BINARY
                             ? "binary"
                             : "UTF-8" }
             };
 
             // This follows the same split as EditComment: text for uncompressed non-binary
             // formats, bytes otherwise.
-            if (dataFormat != DataFormat.Binary && !compressed)
+            if (dataFormat != DataFormat.BINARY && !compressed)
             {
                 string responseAsString = null;
 
@@ -363,7 +361,7 @@ namespace DraneNo.ApiV3
                     // A nonzero result code is parsed again as BaseResultV3, not ActivityResultV3.
                     // Callers therefore receive APIException<BaseResultV3> for server-reported
                     // errors on this call.
-                    if (result.ResultCode != EnumResultCode.Success)
+                    if (result.ResultCode != EnumResultCode.None)
                     {
                         var err = SerializationHelper.Deserialize<BaseResultV3>(responseAsString, dataFormat);
                         throw new APIException<BaseResultV3>(err, WebExceptionStatus.Success);
@@ -399,13 +397,13 @@ namespace DraneNo.ApiV3
                             {
                                 var httpResponse = webEx.Response as HttpWebResponse;
                                 if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
-                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
+                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Error };
                                 else
-                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
+                                    errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = content };
                             }
                         }
                         else
-                            errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
+                            errorResult = new BaseResultV3 { ResultCode = EnumResultCode.Error };
 
                         throw new APIException<BaseResultV3>(errorResult, webEx.Status);
                     }
@@ -419,7 +417,7 @@ namespace DraneNo.ApiV3
                     {
                         // Reading or decoding the error body failed. Whatever text was read is
                         // kept as DebugInfo.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, webEx.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = content }, webEx.Status);
                     }
                 }
                 catch (Exception ex)
@@ -439,7 +437,7 @@ namespace DraneNo.ApiV3
                     {
                         // This is the last-resort failure, typed as ErrorResultV3, with the raw
                         // reply for debugging.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseAsString }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3 { ResultCode = EnumResultCode.Failed, DebugInfo = responseAsString }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -480,7 +478,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception deserializeException)
                     {
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.Failed }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception ex)
@@ -498,7 +496,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception deserializeException)
                     {
-                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
+                        throw new APIException<ActivityResultV3>(new ActivityResultV3 { ResultCode = EnumResultCode.Failed }, WebExceptionStatus.Success);
                     }
                 }
             }

@@ -106,7 +106,7 @@ namespace DraneNo.ApiV3
 				}
 			};
             string text;
-            // Only plain text replies (not BJSON, not compressed) go through the string path. Any
+            // Only plain text replies (not Binary, not compressed) go through the string path. Any
             // other format or compression uses the byte path further down, so that the payload can
             // be decoded from raw bytes.
             if (dataFormat != DataFormat.Binary && !compressed)
@@ -155,7 +155,7 @@ namespace DraneNo.ApiV3
                             }
                             result = json.Deserialize<EntityResultV3<ApplicationV3>>(dataFormat);
                             // The body could not be turned into a result, for example because it
-                            // was empty or an HTML error page. An HTTP 404 maps to DataNotFound;
+                            // was empty or an HTML error page. An HTTP 404 maps to NetworkError;
                             // any other status keeps the raw body in DebugInfo for diagnosis.
                             if (result == null)
                             {
@@ -180,7 +180,7 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // With no response at all, such as a failed connection, the result is
-                            // reported as DataNotFound. ex.Status still tells the caller the
+                            // reported as NetworkError. ex.Status still tells the caller the
                             // transport status.
                             result = new EntityResultV3<ApplicationV3>
                             {
@@ -231,7 +231,7 @@ namespace DraneNo.ApiV3
             {
                 rowData = await api.GetDataAsync("Applications/Details", query);
                 // The byte reply is decoded according to both the format and the compressed flag.
-                // For example, BJSON with compressed=true is decompressed first and then read as
+                // For example, Binary with compressed=true is decompressed first and then read as
                 // binary.
                 return SerializationHelper.DeserializeStream<EntityResultV3<ApplicationV3>>(new global::System.IO.MemoryStream(rowData), dataFormat, compressed);
             }
@@ -463,7 +463,7 @@ namespace DraneNo.ApiV3
                                 }
                             }
                             result = json.Deserialize<BaseResultV3>(dataFormat);
-                            // An empty or unreadable error body becomes DataNotFound for a 404,
+                            // An empty or unreadable error body becomes NetworkError for a 404,
                             // otherwise UnknownError with the raw text.
                             if (result == null)
                             {
@@ -488,7 +488,7 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // No response, for example a network failure, is reported as
-                            // DataNotFound together with ex.Status.
+                            // NetworkError together with ex.Status.
                             result = new BaseResultV3
                             {
                                 ResultCode = EnumResultCode.NetworkError

@@ -217,7 +217,7 @@ namespace DraneNo.ApiV3
                             {
                                 var httpReponse = wex.Response as HttpWebResponse;
                                 // A 404 means the endpoint itself was not found, so the call is
-                                // reported as BadCall rather than a server error.
+                                // reported as NetworkError rather than a server error.
                                 if (httpReponse != null && httpReponse.StatusCode == HttpStatusCode.NotFound)
                                 {
                                     // page not found
@@ -234,7 +234,7 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // No response at all, as with a connection failure, is also reported
-                            // as BadCall.
+                            // as NetworkError.
                             errorResult = new EntityResultV3<CommentV3>() { ResultCode = EnumResultCode.NetworkError };
                         }
                         // Unlike the parse fallbacks, this carries the real transport status from
@@ -457,7 +457,7 @@ namespace DraneNo.ApiV3
                     result = await this.api.GetAsync("Comments/Delete", (Dictionary<String, String>)query);
 
                     var deserializedError =(BaseResultV3)SerializationHelper.Deserialize<BaseResultV3>(result, format);
-                    // Any code other than Success, including BadCall, becomes an APIException even
+                    // Any code other than Success, including NetworkError, becomes an APIException even
                     // though the call reached the server.
                     if (deserializedError.ResultCode != EnumResultCode.Success)
                     {
@@ -493,7 +493,7 @@ namespace DraneNo.ApiV3
                                 }
                             }
                             errorResult = (BaseResultV3)SerializationHelper.Deserialize<BaseResultV3>(body, format);
-                            // A 404 whose body does not parse is reported as BadCall. Any other
+                            // A 404 whose body does not parse is reported as NetworkError. Any other
                             // unparsed body is reported as Error with the body attached.
                             if (errorResult == null)
                             {
@@ -760,7 +760,7 @@ namespace DraneNo.ApiV3
                             if (errorResult == null)
                             {
                                 var httpReponse = wex.Response as HttpWebResponse;
-                                // An endpoint that does not exist is mapped to BadCall. A readable
+                                // An endpoint that does not exist is mapped to NetworkError. A readable
                                 // error body takes priority over this check.
                                 if (httpReponse != null && httpReponse.StatusCode == HttpStatusCode.NotFound)
                                 {

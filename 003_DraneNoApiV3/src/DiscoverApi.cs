@@ -127,13 +127,13 @@ namespace DraneNo.ApiV3
                     {
                         // An APIException thrown just above must pass through unchanged; without
                         // this clause the general catch below would replace it with a
-                        // DeserializationError.
+                        // UnknownError.
                         throw;
                     }
                     catch (System.Exception)
                     {
                         // Any failure while reading or parsing the error body is reported as
-                        // DeserializationError rather than as the original WebException.
+                        // UnknownError rather than as the original WebException.
                         throw new APIException<DiscoverResultV3>(new DiscoverResultV3 { ResultCode = EnumResultCode.UnknownError }, System.Net.WebExceptionStatus.Success);
                     }
                 }
@@ -204,7 +204,7 @@ namespace DraneNo.ApiV3
                             }
                             result = SerializationHelper.Deserialize<DiscoverResultV3>(result_debugInfo, responseformat);
                             // If the error body does not parse, a 404 is reported as
-                            // ServiceNotReachable. Any other status gives DeserializationError,
+                            // NetworkError. Any other status gives UnknownError,
                             // with the raw body kept in DebugInfo.
                             if (result == null)
                             {

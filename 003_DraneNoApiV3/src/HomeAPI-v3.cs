@@ -12,8 +12,6 @@ using Raldavan.Common.Serialization;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -161,13 +159,13 @@ public partial class HomeAPI
            if (httpResp != null && httpResp.StatusCode == HttpStatusCode.NotFound)
             {
              errResult = new ErrorResultV3 {
-                                          ResultCode = EnumResultCode.NetworkError 
+                                          ResultCode = EnumResultCode.UnknownEndOfFile 
                                         };
             }
            else
             {
              errResult = new ErrorResultV3 {
-                                          ResultCode = EnumResultCode.UnknownError, 
+                                          ResultCode = EnumResultCode.Error, 
                                           DebugInfo = error 
                                         };
             }
@@ -187,7 +185,7 @@ public partial class HomeAPI
          // Any failure while reading or parsing the error body becomes Error. DebugInfo holds
          // whatever text was read before the failure, and the original transport status is kept.
          throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-                                                               ResultCode = EnumResultCode.UnknownError, 
+                                                               ResultCode = EnumResultCode.Error, 
                                                                DebugInfo = error 
                                                              }, ex.Status);
         }
@@ -214,7 +212,7 @@ public partial class HomeAPI
        catch (Exception)
         {
          throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-                                                                 ResultCode = EnumResultCode.UnknownError, 
+                                                                 ResultCode = EnumResultCode.Error, 
                                                                  DebugInfo = sResult 
                                                                }, WebExceptionStatus.Success);
         }
@@ -261,7 +259,7 @@ public partial class HomeAPI
      catch (Exception)
       {
        throw new APIException<InitResultV3>(new InitResultV3 {
-                                                            ResultCode = EnumResultCode.UnknownError 
+                                                            ResultCode = EnumResultCode.Error 
                                                           }, WebExceptionStatus.Success);
       }
     }
@@ -285,7 +283,7 @@ public partial class HomeAPI
      catch (Exception)
       {
        throw new APIException<InitResultV3>(new InitResultV3 {
-                                                            ResultCode = EnumResultCode.UnknownError 
+                                                            ResultCode = EnumResultCode.Error 
                                                           }, WebExceptionStatus.Success);
       }
       // ReSharper restore RedundantCatchClause
@@ -420,13 +418,13 @@ public partial class HomeAPI
              if (httpResp != null && httpResp.StatusCode == HttpStatusCode.NotFound)
               {
                errResult = new BaseResultV3 {
-                                            ResultCode = EnumResultCode.NetworkError 
+                                            ResultCode = EnumResultCode.UnknownEndOfFile 
                                           };
               }
              else
               {
                errResult = new BaseResultV3 {
-                                            ResultCode = EnumResultCode.UnknownError, 
+                                            ResultCode = EnumResultCode.Error, 
                                             DebugInfo = error 
                                           };
               }
@@ -437,7 +435,7 @@ public partial class HomeAPI
            // With no response at all, this method reports UnknownEndOfFile. Init in the same case
            // reports Error with a null DebugInfo.
            errResult = new BaseResultV3 {
-                                        ResultCode = EnumResultCode.NetworkError 
+                                        ResultCode = EnumResultCode.UnknownEndOfFile 
                                       };
           }
          // This is thrown inside the try so the APIException catch rethrows it unchanged instead
@@ -453,7 +451,7 @@ public partial class HomeAPI
        catch (Exception)
         {
          throw new APIException<BaseResultV3>(new BaseResultV3 {
-                                                              ResultCode = EnumResultCode.UnknownError, 
+                                                              ResultCode = EnumResultCode.Error, 
                                                               DebugInfo = error 
                                                             }, ex.Status);
         }
@@ -479,7 +477,7 @@ public partial class HomeAPI
        catch (Exception)
         {
          throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-                                                                 ResultCode = EnumResultCode.UnknownError, 
+                                                                 ResultCode = EnumResultCode.Error, 
                                                                  DebugInfo = sResult 
                                                                }, WebExceptionStatus.Success);
         }
@@ -520,7 +518,7 @@ public partial class HomeAPI
      catch (Exception)
       {
        throw new APIException<BaseResultV3>(new BaseResultV3 {
-                                                            ResultCode = EnumResultCode.UnknownError 
+                                                            ResultCode = EnumResultCode.Error 
                                                           }, WebExceptionStatus.Success);
       }
     }
@@ -544,7 +542,7 @@ public partial class HomeAPI
      catch (Exception)
       {
        throw new APIException<BaseResultV3>(new BaseResultV3 {
-                                                            ResultCode = EnumResultCode.UnknownError 
+                                                            ResultCode = EnumResultCode.Error 
                                                           }, WebExceptionStatus.Success);
       }
       // ReSharper restore RedundantCatchClause

@@ -19,7 +19,7 @@ namespace DraneNo.ApiV3
     /// an APIException carrying a typed result, so callers can branch on ResultCode instead of on
     /// raw network errors.
     /// </summary>
-    public partial class HomeAPI : DraneNoAPIV3Base
+    public class HomeAPI : DraneNoAPIV3Base
     {
         #region MyFeed
 

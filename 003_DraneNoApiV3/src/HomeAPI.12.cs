@@ -89,7 +89,7 @@ namespace DraneNo.ApiV3
             // as "UTF-8".
             headers.Add("Content-Encoding", isCompressed ? "gzip" : localFormat == DataFormat.Binary ? "binary" : "UTF-8");
 
-            // Protobuf or gzip replies are read as raw bytes, since decoding them as a string
+            // Binary or gzip replies are read as raw bytes, since decoding them as a string
             // would corrupt the payload; only plain text formats take the string path below.
             if (localFormat == DataFormat.Binary || isCompressed)
             {
@@ -117,13 +117,13 @@ namespace DraneNo.ApiV3
                     catch (APIException)
                     {
                         // Rethrow so the APIException built just above is not swallowed by the
-                        // generic catch and replaced with a GeneralException.
+                        // generic catch and replaced with a UnknownError.
                         throw;
                     }
                     catch (Exception)
                     {
                         // Any failure while reading or decoding the error body becomes a
-                        // GeneralException result, reported with status Success rather than the
+                        // UnknownError result, reported with status Success rather than the
                         // web status.
                         throw new APIException<NewAppsFeedV4>(new NewAppsFeedV4() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
                     }
@@ -134,7 +134,7 @@ namespace DraneNo.ApiV3
                     {
                         // If the request itself threw, data is still null here, so the
                         // MemoryStream constructor throws and the inner catch turns it into a
-                        // GeneralException result.
+                        // UnknownError result.
                         NewAppsFeedV4 res = SerializationHelper.DeserializeStream<NewAppsFeedV4>(new MemoryStream(data), localFormat, isCompressed);
                         throw new APIException<NewAppsFeedV4>(res, WebExceptionStatus.Success);
                     }
@@ -219,7 +219,7 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // No response at all (for example a connection failure) is also
-                            // reported as InputNotValid, paired with the WebException status.
+                            // reported as NetworkError, paired with the WebException status.
                             res = new NewAppsFeedV4() { ResultCode = EnumResultCode.NetworkError};
                         }
 

@@ -9,12 +9,10 @@ using Raldavan.Common.Serialization;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
-    public partial class HomeAPI : DraneNoAPIV3Base
+    public class HomeAPI : DraneNoAPIV3Base
     {
         public async Task<EntityResultV3<SearchSuggestionsV3>> GetSearchSuggestions(RequestBaseV3 req)
         {
@@ -87,7 +85,7 @@ namespace DraneNo.ApiV3
                     data = await api.GetAsync("Home/SearchSuggestions", query);
                     var entityOfResult = SerializationHelper.Deserialize<EntityResultV3<SearchSuggestionsV3>>(data, dataFormat);
 
-                    if (entityOfResult.ResultCode != EnumResultCode.Success)
+                    if (entityOfResult.ResultCode != EnumResultCode.Ok)
                     {
                         var exceptionObject = SerializationHelper.Deserialize<EntityResultV3<SearchSuggestionsV3>>(data, dataFormat);
                         throw new APIException<EntityResultV3<SearchSuggestionsV3>>(exceptionObject);
@@ -131,11 +129,11 @@ namespace DraneNo.ApiV3
                                 var response = ex.Response as HttpWebResponse;
                                 if (response != null && response.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    entityResult = new EntityResultV3<SearchSuggestionsV3>() { ResultCode = EnumResultCode.NetworkError };
+                                    entityResult = new EntityResultV3<SearchSuggestionsV3>() { ResultCode = EnumResultCode.ServiceNotAvailableForCountry };
                                 }
                                 else
                                 {
-                                    entityResult = new EntityResultV3<SearchSuggestionsV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = result };
+                                    entityResult = new EntityResultV3<SearchSuggestionsV3>() { ResultCode = EnumResultCode.InvalidServiceResponse, DebugInfo = result };
                                 }
                             }
                         }
@@ -144,7 +142,7 @@ namespace DraneNo.ApiV3
                             // With no response at all (for example a connection failure), the
                             // error is reported as the service not being available for the
                             // country.
-                            entityResult = new EntityResultV3<SearchSuggestionsV3>() { ResultCode = EnumResultCode.NetworkError };
+                            entityResult = new EntityResultV3<SearchSuggestionsV3>() { ResultCode = EnumResultCode.ServiceNotAvailableForCountry };
                         }
 
                         throw new APIException<EntityResultV3<SearchSuggestionsV3>>(entityResult, ex.Status);
@@ -155,7 +153,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<SearchSuggestionsV3>>(new EntityResultV3<SearchSuggestionsV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = result }, ex.Status);
+                        throw new APIException<EntityResultV3<SearchSuggestionsV3>>(new EntityResultV3<SearchSuggestionsV3>() { ResultCode = EnumResultCode.InvalidServiceResponse, DebugInfo = result }, ex.Status);
                     }
                 }
                 catch (Exception)
@@ -177,7 +175,7 @@ namespace DraneNo.ApiV3
                     {
                         // When even the body cannot be parsed, the error type changes to
                         // ErrorResultV3, so callers must handle both APIException forms.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = data });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.InvalidServiceResponse, DebugInfo = data });
                     }
                 }
             }
@@ -220,7 +218,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<SearchSuggestionsV3>>(new EntityResultV3<SearchSuggestionsV3>() { ResultCode = EnumResultCode.UnknownError });
+                        throw new APIException<EntityResultV3<SearchSuggestionsV3>>(new EntityResultV3<SearchSuggestionsV3>() { ResultCode = EnumResultCode.InvalidServiceResponse });
                     }
                 }
                 catch (Exception)
@@ -238,7 +236,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<SearchSuggestionsV3>>(new EntityResultV3<SearchSuggestionsV3>() { ResultCode = EnumResultCode.UnknownError });
+                        throw new APIException<EntityResultV3<SearchSuggestionsV3>>(new EntityResultV3<SearchSuggestionsV3>() { ResultCode = EnumResultCode.InvalidServiceResponse });
                     }
                 }
             }
@@ -316,7 +314,7 @@ namespace DraneNo.ApiV3
 
                     // A non-Ok code is parsed again as EntityResultV3<SpotlightV3>, so the
                     // exception carries the generic result type and not SpotLightResultV3.
-                    if (obj.ResultCode != EnumResultCode.Success)
+                    if (obj.ResultCode != EnumResultCode.Ok)
                     {
                         var entityResult = SerializationHelper.Deserialize<EntityResultV3<SpotlightV3>>(data, dataFormat);
                         throw new APIException<EntityResultV3<SpotlightV3>>(entityResult);
@@ -341,7 +339,7 @@ namespace DraneNo.ApiV3
                         // Reached when the body is empty or unreadable; the raw text goes into
                         // DebugInfo and ProtocolError is reported even when the cause was a
                         // network failure.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.ProtocolError);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.InvalidServiceResponse, DebugInfo = data }, WebExceptionStatus.ProtocolError);
                     }
                 }
             }
@@ -377,7 +375,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<SpotlightV3>>(new EntityResultV3<SpotlightV3>() { ResultCode = EnumResultCode.UnknownError }, ex.Status);
+                        throw new APIException<EntityResultV3<SpotlightV3>>(new EntityResultV3<SpotlightV3>() { ResultCode = EnumResultCode.InvalidServiceResponse }, ex.Status);
                     }
                 }
                 catch (Exception)
@@ -395,7 +393,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<SpotlightV3>>(new EntityResultV3<SpotlightV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.ProtocolError);
+                        throw new APIException<EntityResultV3<SpotlightV3>>(new EntityResultV3<SpotlightV3>() { ResultCode = EnumResultCode.InvalidServiceResponse }, WebExceptionStatus.ProtocolError);
                     }
                 }
             }

@@ -182,7 +182,7 @@ namespace DraneNo.ApiV3
 							}
 							errorResult = SerializationHelper.Deserialize<SpotLightResultV3>(errorText, dataFormat);
 							// A body that doesn't deserialize becomes a synthetic result. A 404
-							// maps to Unknown, and anything else maps to UnexpectedException with
+							// maps to Unknown, and anything else maps to UnknownError with
 							// the raw text kept for debugging.
 							if (errorResult == null)
 							{

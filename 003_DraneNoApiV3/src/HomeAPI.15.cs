@@ -60,10 +60,10 @@ namespace DraneNo.ApiV3
             if (d.TryGetValue("compressed", out fs) && bool.TryParse(fs, out compressed)) { }
             Dictionary<string, string> reqHeaders = new Dictionary<string, string>();
             reqHeaders.Add("Content-Type", DataFormatHelper.ConvertToContentType(f));
-            // The encoding header follows the transfer mode. Compressed transfer sends gzip, PBuf
+            // The encoding header follows the transfer mode. Compressed transfer sends gzip, Binary
             // without compression sends binary, and every other case sends UTF-8.
             reqHeaders.Add("Content-Encoding", compressed ? "gzip" : f == DataFormat.Binary ? "binary" : "UTF-8");
-            // The text path is taken only for uncompressed non-PBuf answers. Every other case is
+            // The text path is taken only for uncompressed non-Binary answers. Every other case is
             // read as bytes.
             if (f != DataFormat.Binary && !compressed)
             {

@@ -9,15 +9,13 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
     /// <summary>
     /// v3 API - Home
     /// </summary>
-    public partial class HomeAPI
+    public class HomeAPI
         : DraneNoAPIV3Base
     {
         /// <summary>
@@ -157,14 +155,14 @@ namespace DraneNo.ApiV3
                                 {
                                     container = new FeaturedResultV3()
                                         {
-                                            ResultCode = EnumResultCode.NetworkError
+                                            ResultCode = EnumResultCode.HttpError
                                         };
                                 }
                                 else
                                 {
                                     container = new FeaturedResultV3()
                                         {
-                                            ResultCode = EnumResultCode.UnknownError,
+                                            ResultCode = EnumResultCode.InternalError,
                                             DebugInfo = content
                                         };
                                 }
@@ -174,7 +172,7 @@ namespace DraneNo.ApiV3
                         {
                             container = new FeaturedResultV3()
                                 {
-                                    ResultCode = EnumResultCode.NetworkError
+                                    ResultCode = EnumResultCode.HttpError
                                 };
                         }
 
@@ -186,7 +184,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<FeaturedResultV3>(new FeaturedResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, e.Status);
+                        throw new APIException<FeaturedResultV3>(new FeaturedResultV3() { ResultCode = EnumResultCode.InternalError, DebugInfo = content }, e.Status);
                     }
                 }
                 catch (Exception)
@@ -202,7 +200,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.InternalError, DebugInfo = data }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -242,7 +240,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<FeaturedResultV3>(new FeaturedResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
+                        throw new APIException<FeaturedResultV3>(new FeaturedResultV3() { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
                     }
                 }
                 catch (Exception)
@@ -260,7 +258,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<FeaturedResultV3>(new FeaturedResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
+                        throw new APIException<FeaturedResultV3>(new FeaturedResultV3() { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.Success);
                     }
                 }
             }
@@ -381,11 +379,11 @@ namespace DraneNo.ApiV3
                                 var webResponse = e.Response as HttpWebResponse;
                                 if (webResponse != null && webResponse.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    container = new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.NetworkError };
+                                    container = new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.HttpError };
                                 }
                                 else
                                 {
-                                    container = new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
+                                    container = new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.InternalError, DebugInfo = content };
                                 }
                             }
                         }
@@ -393,7 +391,7 @@ namespace DraneNo.ApiV3
                         {
                             container = new GetAppCategoriesResultV3()
                             {
-                                ResultCode = EnumResultCode.NetworkError
+                                ResultCode = EnumResultCode.HttpError
                             };
                         }
 
@@ -405,7 +403,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<GetAppCategoriesResultV3>(new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content }, e.Status);
+                        throw new APIException<GetAppCategoriesResultV3>(new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.InternalError, DebugInfo = content }, e.Status);
                     }
                 }
                 catch (Exception)
@@ -423,7 +421,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = data });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.InternalError, DebugInfo = data });
                     }
                 }
             }
@@ -457,7 +455,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<GetAppCategoriesResultV3>(new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.UnknownError);
+                        throw new APIException<GetAppCategoriesResultV3>(new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.InternalError }, WebExceptionStatus.UnknownError);
                     }
                 }
                 catch (Exception)
@@ -475,7 +473,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<GetAppCategoriesResultV3>(new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.UnknownError });
+                        throw new APIException<GetAppCategoriesResultV3>(new GetAppCategoriesResultV3() { ResultCode = EnumResultCode.InternalError });
                     }
                 }
             }

@@ -17,7 +17,7 @@ namespace DraneNo.ApiV3
  /// Client for the "Home" endpoints; each method builds a query, picks a wire format from the
  /// merged parameters, and turns every failure into an APIException carrying a typed result.
  /// </summary>
- public partial class HomeAPI : DraneNoAPIV3Base
+ public class HomeAPI : DraneNoAPIV3Base
  {
   /// <summary>
   /// Returns the categories only when the reply parses and its ResultCode is Ok; any other outcome

@@ -69,11 +69,11 @@ namespace DraneNo.ApiV3
                 try
                 {
                     // Parsing ignores case. An unknown name throws ArgumentException, which is
-                    // swallowed so the format stays XmlInternal.
+                    // swallowed so the format stays Xml.
                     dataFormat = (DataFormat)Enum.Parse(typeof(DataFormat), value, true);
                 }
                 catch (ArgumentException)
-                {} //default to XmlInternal
+                {} //default to Xml
             }
 
             if (parameters.TryGetValue("compressed", out value))
@@ -142,8 +142,8 @@ namespace DraneNo.ApiV3
                              }
                             err = SerializationHelper.Deserialize<LeaderBoardResultV4>(webResponse, dataFormat);
                             // When the error body does not deserialize to a result, the HTTP
-                            // status decides the code. A 404 maps to RetryWithPersonalization, and
-                            // anything else maps to CommunicationError with the raw body kept in
+                            // status decides the code. A 404 maps to NetworkError, and
+                            // anything else maps to UnknownError with the raw body kept in
                             // DebugInfo.
                             if (err == null)
                             {
@@ -165,7 +165,7 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // A WebException with no response, such as a failed connection, is
-                            // reported as RetryWithPersonalization rather than CommunicationError.
+                            // reported as NetworkError rather than UnknownError.
                             err = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<LeaderBoardResultV4>(err, ex.Status);
@@ -179,7 +179,7 @@ namespace DraneNo.ApiV3
                     catch (Exception)
                     {
                         // Any failure while reading or decoding the error body becomes
-                        // CommunicationError. DebugInfo holds whatever text was read, which is
+                        // UnknownError. DebugInfo holds whatever text was read, which is
                         // null if reading failed first.
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4()
                                 { 
@@ -215,7 +215,7 @@ namespace DraneNo.ApiV3
             else 
             {
                 // This stays null if GetDataAsync throws, so the catch-all below fails on new
-                // MemoryStream(null) and falls through to CommunicationError.
+                // MemoryStream(null) and falls through to UnknownError.
                 byte[] resultData = null;
                 try
                 {
@@ -256,7 +256,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // A bad success payload is decoded a second time here; if that also fails,
-                        // the outer handler reports CommunicationError.
+                        // the outer handler reports UnknownError.
                         LeaderBoardResultV4 err = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(resultData), dataFormat, isCompressed);
                         throw new APIException<LeaderBoardResultV4>(err);
                     }
@@ -328,7 +328,7 @@ namespace DraneNo.ApiV3
                     dataFormat = (DataFormat)Enum.Parse(typeof(DataFormat), value, true);
                 }
                 catch (ArgumentException)
-                { } //default to XmlInternal
+                { } //default to Xml
             }
 
             if (parameters.TryGetValue("compressed", out value))
@@ -390,8 +390,8 @@ namespace DraneNo.ApiV3
                              }
                             err = SerializationHelper.Deserialize<LeaderBoardResultV4>(webResponse, dataFormat);
                             // An undecodable error body falls back to the HTTP status: 404 gives
-                            // RetryWithPersonalization, and any other status gives
-                            // CommunicationError.
+                            // NetworkError, and any other status gives
+                            // UnknownError.
                             if (err == null)
                             {
                                 var resp = ex.Response as HttpWebResponse;
@@ -412,7 +412,7 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // With no response at all, the caller is told
-                            // RetryWithPersonalization.
+                            // NetworkError.
                             err = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<LeaderBoardResultV4>(err, ex.Status);
@@ -467,7 +467,7 @@ namespace DraneNo.ApiV3
                         if (ex.Response != null)
                         {
                             // The error body overwrites resultData. If decoding then fails, the
-                            // catch on this path still reports CommunicationError with the web
+                            // catch on this path still reports UnknownError with the web
                             // status.
                             resultData = StreamHelper.ReadToEnd(ex.Response.GetResponseStream(), false);
                             err = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(resultData), dataFormat, isCompressed);
@@ -491,7 +491,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // resultData is null when GetDataAsync threw, so the MemoryStream
-                        // constructor throws and the result becomes CommunicationError.
+                        // constructor throws and the result becomes UnknownError.
                         LeaderBoardResultV4 err = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(resultData), dataFormat, isCompressed);
                         throw new APIException<LeaderBoardResultV4>(err);
                     }

@@ -13,8 +13,6 @@ namespace DraneNo.ApiV3
     using System.Runtime.CompilerServices;
     using System.Text;
     using System.Threading.Tasks;
-    using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-    using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
     public partial class HomeAPI : DraneNoAPIV3Base
     {
@@ -207,7 +205,7 @@ namespace DraneNo.ApiV3
                             else
                             {
                                 errorResult = new LeaderBoardResultV4 {
-                                    ResultCode = EnumResultCode.UnknownError
+                                    ResultCode = EnumResultCode.UndefinedError
                                 };
                             }
                         }
@@ -218,7 +216,7 @@ namespace DraneNo.ApiV3
                         // failure) has no body to inspect. Only ex.Status distinguishes these
                         // cases.
                         errorResult = new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.UnknownError
+                            ResultCode = EnumResultCode.UndefinedError
                         };
                     }
                     throw new APIException<LeaderBoardResultV4>(errorResult, ex.Status);
@@ -421,7 +419,7 @@ namespace DraneNo.ApiV3
                             else
                             {
                                 errorResult = new MultiFeaturedMetadata {
-                                    ResultCode = EnumResultCode.UnknownError
+                                    ResultCode = EnumResultCode.UndefinedError
                                 };
                             }
                         }
@@ -429,7 +427,7 @@ namespace DraneNo.ApiV3
                     else
                     {
                         errorResult = new MultiFeaturedMetadata {
-                            ResultCode = EnumResultCode.UnknownError
+                            ResultCode = EnumResultCode.UndefinedError
                         };
                     }
                     throw new APIException<MultiFeaturedMetadata>(errorResult, ex.Status);

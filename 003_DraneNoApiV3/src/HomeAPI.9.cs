@@ -12,8 +12,7 @@ using Raldavan.Common.Serialization;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
+using DraneNo.WindowsPhone8.Model.Models.x3FeatureLayers;
 
 namespace DraneNo.ApiV3
 {
@@ -21,7 +20,7 @@ namespace DraneNo.ApiV3
 	/// Thin client for the Home endpoints. Every method reports failure by throwing an APIException
 	/// that carries a result object with a ResultCode. It never returns a failed result.
 	/// </summary>
-	public partial class HomeAPI : DraneNoAPIV3Base
+	public class HomeAPI : DraneNoAPIV3Base
 	{
 		#region APIs
 
@@ -55,7 +54,7 @@ namespace DraneNo.ApiV3
 				parameters["clientappid"] = this.format(req.ClientAppId);
 			}
 
-			var fmt = DataFormat.Xml;
+			var fmt = DataFormat.Undefined;
 			bool compressed = false;
 
 			// The format and compression used to decode the reply come from the merged parameters,
@@ -91,7 +90,7 @@ namespace DraneNo.ApiV3
 			headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(fmt));
 			// Gzip takes precedence. Otherwise Raw is labelled "binary" and every other format is
 			// labelled "UTF-8".
-			headers.Add("Content-Encoding", compressed ? "gzip" : fmt == DataFormat.Binary ? "binary" : "UTF-8");
+			headers.Add("Content-Encoding", compressed ? "gzip" : fmt == DataFormat.Raw ? "binary" : "UTF-8");
 			// Only an uncompressed, non-Binary format is read as a string. Binary or gzip replies
 			// must go through the byte path so they are not decoded as UTF-8 text.
 			if (fmt != DataFormat.Binary &&
@@ -105,7 +104,7 @@ namespace DraneNo.ApiV3
 					MultiFeaturedMetadata result = SerializationHelper.Deserialize<MultiFeaturedMetadata>(response, fmt);
 					// A reply that parses but carries a non-SUCCESS code is still turned into an
 					// exception, so callers only ever receive successful results.
-					if (result.ResultCode != EnumResultCode.Success)
+					if (result.ResultCode != EnumResultCode.SUCCESS)
 					{
 						var result2 = SerializationHelper.Deserialize<MultiFeaturedMetadata>(response, fmt);
 						throw new APIException<MultiFeaturedMetadata>(result2);
@@ -152,14 +151,14 @@ namespace DraneNo.ApiV3
 								{
 									result = new MultiFeaturedMetadata()
 									{
-										ResultCode = EnumResultCode.NetworkError
+										ResultCode = EnumResultCode.FAILURE_NO_DATA_FOUND
 									};
 								}
 								else
 								{
 									result = new MultiFeaturedMetadata()
 									{
-										ResultCode = EnumResultCode.UnknownError,
+										ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE,
 										DebugInfo = r
 									};
 								}
@@ -171,7 +170,7 @@ namespace DraneNo.ApiV3
 							// or a DNS failure. This is reported as no data found.
 							result = new MultiFeaturedMetadata()
 							{
-								ResultCode = EnumResultCode.NetworkError
+								ResultCode = EnumResultCode.FAILURE_NO_DATA_FOUND
 							};
 						}
 						// The WebExceptionStatus is attached so callers can tell network-level
@@ -189,7 +188,7 @@ namespace DraneNo.ApiV3
 						// FAILURE_UNABLE_TO_PARSE_RESPONSE.
 						throw new APIException<MultiFeaturedMetadata>(new MultiFeaturedMetadata()
 						{
-							ResultCode = EnumResultCode.UnknownError,
+							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE,
 							DebugInfo = r
 						}, webException.Status);
 					}
@@ -212,7 +211,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.UnknownError,
+							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE,
 							DebugInfo = response
 						});
 					}
@@ -256,7 +255,7 @@ namespace DraneNo.ApiV3
 						// and not text.
 						throw new APIException<MultiFeaturedMetadata>(new MultiFeaturedMetadata()
 						{
-							ResultCode = EnumResultCode.UnknownError
+							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE
 						});
 					}
 				}
@@ -275,7 +274,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<MultiFeaturedMetadata>(new MultiFeaturedMetadata()
 						{
-							ResultCode = EnumResultCode.UnknownError
+							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE
 						});
 					}
 				}
@@ -331,7 +330,7 @@ namespace DraneNo.ApiV3
 				parameters["clientappid"] = this.format(req.ClientAppId);
 			}
 
-			var fmt = DataFormat.Xml;
+			var fmt = DataFormat.Undefined;
 			bool compressed = false;
 
 			var ep = this.api.AppendDefaultParameters(parameters);
@@ -357,7 +356,7 @@ namespace DraneNo.ApiV3
 
 			var headers = new Dictionary<string, string>();
 			headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(fmt));
-			headers.Add("Content-Encoding", compressed ? "gzip" : fmt == DataFormat.Binary ? "binary" : "UTF-8");
+			headers.Add("Content-Encoding", compressed ? "gzip" : fmt == DataFormat.Raw ? "binary" : "UTF-8");
 			// The same text/byte split applies as for the featured metadata. Only uncompressed,
 			// non-Binary replies are read as strings.
 			if (fmt != DataFormat.Binary &&
@@ -369,7 +368,7 @@ namespace DraneNo.ApiV3
 					response = await this.api.GetAsync("Home/GetUserFeed", parameters);
 
 					MyFeedResult result = SerializationHelper.Deserialize<MyFeedResult>(response, fmt);
-					if (result.ResultCode != EnumResultCode.Success)
+					if (result.ResultCode != EnumResultCode.SUCCESS)
 					{
 						var result2 = SerializationHelper.Deserialize<MyFeedResult>(response, fmt);
 						throw new APIException<MyFeedResult>(result2);
@@ -408,14 +407,14 @@ namespace DraneNo.ApiV3
 								{
 									result = new MyFeedResult()
 									{
-										ResultCode = EnumResultCode.NetworkError
+										ResultCode = EnumResultCode.FAILURE_NO_DATA_FOUND
 									};
 								}
 								else
 								{
 									result = new MyFeedResult()
 									{
-										ResultCode = EnumResultCode.UnknownError,
+										ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE,
 										DebugInfo = r
 									};
 								}
@@ -425,7 +424,7 @@ namespace DraneNo.ApiV3
 						{
 							result = new MyFeedResult()
 							{
-								ResultCode = EnumResultCode.NetworkError
+								ResultCode = EnumResultCode.FAILURE_NO_DATA_FOUND
 							};
 						}
 						throw new APIException<MyFeedResult>(result, webException.Status);
@@ -438,7 +437,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<MyFeedResult>(new MyFeedResult()
 						{
-							ResultCode = EnumResultCode.UnknownError,
+							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE,
 							DebugInfo = r
 						}, webException.Status);
 					}
@@ -458,7 +457,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.UnknownError,
+							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE,
 							DebugInfo = response
 						});
 					}
@@ -495,7 +494,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<MyFeedResult>(new MyFeedResult()
 						{
-							ResultCode = EnumResultCode.UnknownError
+							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE
 						});
 					}
 				}
@@ -514,7 +513,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<MyFeedResult>(new MyFeedResult()
 						{
-							ResultCode = EnumResultCode.UnknownError
+							ResultCode = EnumResultCode.FAILURE_UNABLE_TO_PARSE_RESPONSE
 						});
 					}
 				}

@@ -124,7 +124,7 @@ namespace DraneNo.ApiV3
                                 str2 = reader.ReadToEnd();
                             }
                             // A body that parses to null is told apart by status: 404 maps to
-                            // Unknown, and any other status maps to DataFormatError with the raw
+                            // Unknown, and any other status maps to UnknownError with the raw
                             // text kept for debugging.
                             errorResult = SerializationHelper.Deserialize<InitResultV3>(str2, dataFormat);
                             if (errorResult == null)
@@ -141,7 +141,7 @@ namespace DraneNo.ApiV3
 
                         // Thrown inside the inner try, and the catch (APIException) clause passes
                         // it straight out. Any other failure while reading or parsing the body
-                        // becomes DataFormatError.
+                        // becomes UnknownError.
                         throw new APIException<InitResultV3>(errorResult, wex.Status);
                     }
                     catch (APIException) { throw; }
@@ -223,7 +223,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // resultData is null if GetDataAsync itself failed. The MemoryStream
-                        // constructor then throws, and the catch below reports DataFormatError.
+                        // constructor then throws, and the catch below reports UnknownError.
                         InitResultV3 errorResult = SerializationHelper.DeserializeStream<InitResultV3>(new MemoryStream(resultData), dataFormat, compressed);
                         throw new APIException<InitResultV3>(errorResult, WebExceptionStatus.Success);
                     }
@@ -418,7 +418,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // resultData is null when the request itself failed. The MemoryStream
-                        // constructor throws, and the catch below reports DataFormatError.
+                        // constructor throws, and the catch below reports UnknownError.
                         LeaderBoardResultV4 errorResult = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(resultData), dataFormat, compressed);
                         throw new APIException<LeaderBoardResultV4>(errorResult, WebExceptionStatus.Success);
                     }

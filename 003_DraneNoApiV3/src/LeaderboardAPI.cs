@@ -101,7 +101,7 @@ namespace DraneNo.ApiV3 {
             // corrupt them before deserialization.
             if (responseFormat == DataFormat.Binary || responseCompressed) {
                 // Stays null if GetDataAsync throws. The final catch then builds a MemoryStream
-                // from null, which throws, and that ends in an InvalidServerResponse result.
+                // from null, which throws, and that ends in an UnknownError result.
                 byte[] data = null;
 
                 try {
@@ -121,7 +121,7 @@ namespace DraneNo.ApiV3 {
                         if (Exception.Response != null) {
                             // The error body is decoded with the same format and compression that
                             // were requested. A server error page in a different shape fails to
-                            // parse and lands in the InvalidServerResponse fallback below.
+                            // parse and lands in the UnknownError fallback below.
                             d = StreamHelper.ReadToEnd(Exception.Response.GetResponseStream(), false);
                             a = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(d), responseFormat, responseCompressed);
                         }
@@ -137,7 +137,7 @@ namespace DraneNo.ApiV3 {
                     catch (APIException) {
                         // This catch must stay before catch (Exception). Otherwise the
                         // APIException thrown just above would be caught and replaced by the
-                        // generic InvalidServerResponse one.
+                        // generic UnknownError one.
                         throw;
                     }
                     catch (Exception) {
@@ -226,7 +226,7 @@ namespace DraneNo.ApiV3 {
 
                             // A null from Deserialize means the body was not a leaderboard result.
                             // A 404 is reported as Unknown. Anything else is reported as
-                            // InvalidServerResponse, with the raw text kept in DebugInfo for
+                            // UnknownError, with the raw text kept in DebugInfo for
                             // diagnosis.
                             if (a == null) {
                                 HttpWebResponse resp = Exception.Response as HttpWebResponse;
@@ -516,7 +516,7 @@ namespace DraneNo.ApiV3 {
                                 HttpWebResponse resp = Exception.Response as HttpWebResponse;
 
                                 // A 404 with an unparsable body is reported as Unknown. Other
-                                // statuses are reported as InvalidServerResponse with the raw text
+                                // statuses are reported as UnknownError with the raw text
                                 // kept.
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound) {
                                     a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
@@ -789,7 +789,7 @@ namespace DraneNo.ApiV3 {
                                 HttpWebResponse resp = Exception.Response as HttpWebResponse;
 
                                 // A 404 with an unparsable body is reported as Unknown. Other
-                                // statuses are reported as InvalidServerResponse with the raw text
+                                // statuses are reported as UnknownError with the raw text
                                 // kept.
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound) {
                                     a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };

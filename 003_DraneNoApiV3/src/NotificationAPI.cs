@@ -253,7 +253,7 @@ namespace DraneNo.ApiV3 {
                         if (errorResult == null)
                         {
                             var httpResponse = ex.Response as HttpWebResponse;
-                            // A 404 with no decodable body is reported as NoConnection rather than
+                            // A 404 with no decodable body is reported as NetworkError rather than
                             // Error.
                             if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
                             {
@@ -270,7 +270,7 @@ namespace DraneNo.ApiV3 {
                     else
                     {
                         // No response at all, for example after a timeout or name-resolution
-                        // failure, is reported as NoConnection. ex.Status still carries the
+                        // failure, is reported as NetworkError. ex.Status still carries the
                         // transport cause.
                         errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                     }
@@ -527,7 +527,7 @@ namespace DraneNo.ApiV3 {
                         if (errorResult == null)
                         {
                             var httpResponse = ex.Response as HttpWebResponse;
-                            // 404 maps to NoConnection. Any other status maps to Error with the
+                            // 404 maps to NetworkError. Any other status maps to Error with the
                             // body text.
                             if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
                             {
@@ -541,7 +541,7 @@ namespace DraneNo.ApiV3 {
                     }
                     else
                     {
-                        // With no response at all, the code is NoConnection and ex.Status holds
+                        // With no response at all, the code is NetworkError and ex.Status holds
                         // the transport cause.
                         errorResult = new NotificationInfo { ResultCode = EnumResultCode.NetworkError };
                     }
@@ -802,7 +802,7 @@ namespace DraneNo.ApiV3 {
                         if (errorResult == null)
                         {
                             var httpResponse = ex.Response as HttpWebResponse;
-                            // 404 becomes NoConnection. Other statuses become Error carrying the
+                            // 404 becomes NetworkError. Other statuses become Error carrying the
                             // raw body.
                             if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
                             {
@@ -816,7 +816,7 @@ namespace DraneNo.ApiV3 {
                     }
                     else
                     {
-                        // With no response, the result is NoConnection and ex.Status keeps the
+                        // With no response, the result is NetworkError and ex.Status keeps the
                         // transport cause.
                         errorResult = new NotificationsResult { ResultCode = EnumResultCode.NetworkError };
                     }
@@ -1065,7 +1065,7 @@ namespace DraneNo.ApiV3 {
                         if (errorResult == null)
                         {
                             var httpResponse = ex.Response as HttpWebResponse;
-                            // 404 maps to NoConnection. Anything else maps to Error with the body
+                            // 404 maps to NetworkError. Anything else maps to Error with the body
                             // text.
                             if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound)
                             {
@@ -1079,7 +1079,7 @@ namespace DraneNo.ApiV3 {
                     }
                     else
                     {
-                        // A failure with no response maps to NoConnection.
+                        // A failure with no response maps to NetworkError.
                         errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                     }
                     throw new APIException<BaseResultV3>(errorResult, ex.Status);

@@ -156,7 +156,7 @@ namespace DraneNo.ApiV3
 							result = content.Deserialize<ListResultV3<AppStoreApp>>(dataFormat);
 
 							// When the error body does not deserialize to a result, a 404 maps to
-							// NotFound. Any other status maps to UnknownFormat, with the raw body
+							// NotFound. Any other status maps to UnknownError, with the raw body
 							// kept in DebugInfo for diagnosis.
 							if (result == null)
 							{
@@ -245,7 +245,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception tx)
 					{
-						// Any failure to read or parse the binary error body becomes UnknownFormat
+						// Any failure to read or parse the binary error body becomes UnknownError
 						// with WebExceptionStatus.Success, so the original transport status is not
 						// passed on.
 						throw new APIException<ListResultV3<AppStoreApp>>(new ListResultV3<AppStoreApp>() { ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
@@ -258,7 +258,7 @@ namespace DraneNo.ApiV3
 					{
 						// When response is still null, the MemoryStream constructor throws
 						// ArgumentNullException. That lands in the generic catch below and becomes
-						// UnknownFormat.
+						// UnknownError.
 						var data = SerializationHelper.DeserializeStream<ListResultV3<AppStoreApp>>(new MemoryStream(response), dataFormat, isCompressed);
 						throw new APIException<ListResultV3<AppStoreApp>>(data, WebExceptionStatus.Success);
 					}
@@ -442,7 +442,7 @@ namespace DraneNo.ApiV3
 							result = content.Deserialize<SearchResultV3>(dataFormat);
 
 							// A null result means the body could not be read as a SearchResultV3.
-							// The HTTP status then decides between NotFound and UnknownFormat.
+							// The HTTP status then decides between NotFound and UnknownError.
 							if (result == null)
 							{
 								var resp = ex.Response as HttpWebResponse;

@@ -208,8 +208,8 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 						if (errorResult == null)
 						{
 							var httpResponse = ex.Response as HttpWebResponse;
-							// A 404 with no parseable body is reported as a ConnectionError rather
-							// than an InternalError, since no server result came back.
+							// A 404 with no parseable body is reported as a NetworkError rather
+							// than an UnknownError, since no server result came back.
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
 								errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 							}
@@ -223,7 +223,7 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 					else
 					{
 						// No response at all, such as a timeout or a failed name lookup, is
-						// reported as a ConnectionError.
+						// reported as a NetworkError.
 						errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 					}
 					throw new APIException<BaseResultV3>(errorResult, ex.Status);
@@ -471,7 +471,7 @@ result = await api.GetAsync(@"Settings/Get", param);
 						if (errorResult == null)
 						{
 							var httpResponse = ex.Response as HttpWebResponse;
-							// A 404 with no parseable body is reported as a ConnectionError.
+							// A 404 with no parseable body is reported as a NetworkError.
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
 								errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.NetworkError };
 							}
@@ -719,7 +719,7 @@ result = await api.GetAsync(@"Settings/GetUserSettings", param);
 						if (errorResult == null)
 						{
 							var httpResponse = ex.Response as HttpWebResponse;
-							// A 404 with no parseable body is reported as a ConnectionError.
+							// A 404 with no parseable body is reported as a NetworkError.
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
 								errorResult = new EntityResultV3<UserSettingsV3> { ResultCode = EnumResultCode.NetworkError };
 							}
@@ -972,7 +972,7 @@ var retVal = await api.PostAsync(@"Settings/SavePerformanceLog", null, null, nul
 						if (errorResult == null)
 						{
 							var httpResponse = ex.Response as HttpWebResponse;
-							// A 404 with no parseable body is reported as a ConnectionError.
+							// A 404 with no parseable body is reported as a NetworkError.
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
 								errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
 							}
@@ -1230,7 +1230,7 @@ var retVal = await api.PostAsync(@"Settings/Set", null, null, null, headers, new
 						if (errorResult == null)
 						{
 							var httpResponse = ex.Response as HttpWebResponse;
-							// A 404 with no parseable body is reported as a ConnectionError.
+							// A 404 with no parseable body is reported as a NetworkError.
 							if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) {
 								errorResult = new SettingsResultV3 { ResultCode = EnumResultCode.NetworkError };
 							}

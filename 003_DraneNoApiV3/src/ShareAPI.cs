@@ -115,7 +115,7 @@ namespace DraneNo.ApiV3 {
                             }
                             response = SerializationHelper.Deserialize<BaseResultV3>(webResult, dataFormat);
                             // A body that does not deserialize still yields a typed result. A 404
-                            // becomes InvalidRequest. Any other status becomes FormatError and
+                            // becomes NetworkError. Any other status becomes UnknownError and
                             // carries the raw text in DebugInfo.
                             if (response == null) {
                                 var r = we.Response as HttpWebResponse;
@@ -129,7 +129,7 @@ namespace DraneNo.ApiV3 {
                         }
                         else {
                             // A WebException with no response has no body to read, so it is
-                            // reported as InvalidRequest.
+                            // reported as NetworkError.
                             response = new BaseResultV3() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<BaseResultV3>(response, we.Status);
@@ -140,7 +140,7 @@ namespace DraneNo.ApiV3 {
                     }
                 } catch {
                     // If GetAsync itself threw, result is still the empty string. The parse then
-                    // fails and the error falls through to the FormatError branch.
+                    // fails and the error falls through to the UnknownError branch.
                     try {
                         BaseResultV3 response = SerializationHelper.Deserialize<BaseResultV3>(result, dataFormat);
                         throw new APIException<BaseResultV3>(response, 0);
@@ -180,7 +180,7 @@ namespace DraneNo.ApiV3 {
                 } catch {
                     try {
                         // If GetDataAsync threw, data is null. Building the stream then fails, and
-                        // the error is reported as FormatError.
+                        // the error is reported as UnknownError.
                         var res = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(data), dataFormat, compressed);
                         throw new APIException<BaseResultV3>(res, 0);
                     } catch (APIException) {

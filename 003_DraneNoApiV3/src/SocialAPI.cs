@@ -29,7 +29,7 @@ namespace DraneNo.ApiV3
         /// <summary>
         /// Links a Facebook account using the token in the request. A null request sends only what
         /// AppendDefaultParameters adds. On success this returns the parsed result; on failure it
-        /// throws an APIException, never returning a non-SUCCESS result from the text path.
+        /// throws an APIException, never returning a non-Success result from the text path.
         /// </summary>
         public async Task<SocialMediaResultV3> AttachFacebook(FacebookAttachRequest req = null)
         {
@@ -104,7 +104,7 @@ namespace DraneNo.ApiV3
 			{
 				// This stays null if GetDataAsync throws before returning. The general catch below
 				// then fails on new MemoryStream(null) and falls through to the
-				// INTERNALSERVERERROR result.
+				// UnknownError result.
 				var __data = (byte[])null;
 				SocialMediaResultV3 binaryResult;
 				try
@@ -171,7 +171,7 @@ namespace DraneNo.ApiV3
 					// throw NullReferenceException. That exception is handled by the general
 					// catch.
 					result = SerializationHelper.Deserialize<SocialMediaResultV3>(data, dataFormat);
-					// A non-SUCCESS code from the server is turned into an exception here. This
+					// A non-Success code from the server is turned into an exception here. This
 					// APIException is then caught by the general catch below, which parses the
 					// same text again and throws an equivalent APIException.
 					if (result.ResultCode != EnumResultCode.Success) {
@@ -200,8 +200,8 @@ namespace DraneNo.ApiV3
                 			}
                 			errorResult = SerializationHelper.Deserialize<SocialMediaResultV3>(responseText, dataFormat);
                 			// An empty or unparseable body that gives null is mapped from the HTTP
-                			// status. A 404 becomes NOTFOUND; anything else becomes
-                			// INTERNALSERVERERROR with the raw text kept for diagnosis.
+                			// status. A 404 becomes NetworkError; anything else becomes
+                			// UnknownError with the raw text kept for diagnosis.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
                 				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NetworkError };
@@ -209,7 +209,7 @@ namespace DraneNo.ApiV3
                 			}
                 		} else {
                 			// With no response at all, as with a timeout or DNS failure, the
-                			// result is reported as NOTFOUND and ex.Status tells the two apart.
+                			// result is reported as NetworkError and ex.Status tells the two apart.
                 			errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NetworkError };
                 		}
                 		throw new APIException<SocialMediaResultV3>(errorResult, ex.Status);
@@ -369,7 +369,7 @@ namespace DraneNo.ApiV3
 			if(dataFormat == DataFormat.Binary || useCompression)
 			{
 				// This is null until GetDataAsync returns, so a failure before that ends in
-				// INTERNALSERVERERROR through the general catch.
+				// UnknownError through the general catch.
 				var __data = (byte[])null;
 				SocialMediaResultV3 binaryResult;
 				try
@@ -416,7 +416,7 @@ namespace DraneNo.ApiV3
 				{
 					data = await api.GetAsync("Social/AttachTwitter", query, null, null);
 					result = SerializationHelper.Deserialize<SocialMediaResultV3>(data, dataFormat);
-					// A non-SUCCESS result is raised as APIException and then re-parsed by the
+					// A non-Success result is raised as APIException and then re-parsed by the
 					// general catch, so the caller still receives the server's own result object.
 					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<SocialMediaResultV3>(data, dataFormat);
@@ -438,8 +438,8 @@ namespace DraneNo.ApiV3
                 				responseText = reader.ReadToEnd();
                 			}
                 			errorResult = SerializationHelper.Deserialize<SocialMediaResultV3>(responseText, dataFormat);
-                			// A null parse maps 404 to NOTFOUND and anything else to
-                			// INTERNALSERVERERROR with the body text.
+                			// A null parse maps 404 to NetworkError and anything else to
+                			// UnknownError with the body text.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
                 				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NetworkError };
@@ -710,7 +710,7 @@ namespace DraneNo.ApiV3
 			if(dataFormat == DataFormat.Binary || useCompression)
 			{
 				// This stays null if the request throws, and the general catch then reports
-				// INTERNALSERVERERROR.
+				// UnknownError.
 				var __data = (byte[])null;
 				BaseResultV3 binaryResult;
 				try
@@ -757,7 +757,7 @@ namespace DraneNo.ApiV3
 					data = await api.GetAsync("Social/DetachFacebook", query, null, null);
 					result = SerializationHelper.Deserialize<BaseResultV3>(data, dataFormat);
 					// Failure codes are raised as exceptions, so a returned result always has
-					// ResultCode SUCCESS.
+					// ResultCode Success.
 					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<BaseResultV3>(data, dataFormat);
 						throw new APIException<BaseResultV3>(deserializedObject, WebExceptionStatus.Success);
@@ -779,8 +779,8 @@ namespace DraneNo.ApiV3
                 				responseText = reader.ReadToEnd();
                 			}
                 			errorResult = SerializationHelper.Deserialize<BaseResultV3>(responseText, dataFormat);
-                			// A 404 with no parseable body becomes NOTFOUND; other statuses become
-                			// INTERNALSERVERERROR with the raw text.
+                			// A 404 with no parseable body becomes NetworkError; other statuses become
+                			// UnknownError with the raw text.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
                 				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
@@ -974,7 +974,7 @@ namespace DraneNo.ApiV3
 				{
 					data = await api.GetAsync("Social/DetachTwitter", query, null, null);
 					result = SerializationHelper.Deserialize<BaseResultV3>(data, dataFormat);
-					// A non-SUCCESS code becomes an exception, and the general catch re-parses the
+					// A non-Success code becomes an exception, and the general catch re-parses the
 					// text to rethrow it.
 					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<BaseResultV3>(data, dataFormat);
@@ -998,7 +998,7 @@ namespace DraneNo.ApiV3
                 			}
                 			errorResult = SerializationHelper.Deserialize<BaseResultV3>(responseText, dataFormat);
                 			// An empty error body is told apart only by HTTP status: 404 becomes
-                			// NOTFOUND, anything else INTERNALSERVERERROR.
+                			// NetworkError, anything else UnknownError.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
                 				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
@@ -1149,7 +1149,7 @@ namespace DraneNo.ApiV3
 			if(dataFormat == DataFormat.Binary || useCompression)
 			{
 				// This is null until the bytes arrive, so an early failure ends in
-				// INTERNALSERVERERROR.
+				// UnknownError.
 				var __data = (byte[])null;
 				ListResultV3<UserV3> binaryResult;
 				try
@@ -1195,7 +1195,7 @@ namespace DraneNo.ApiV3
 				{
 					data = await api.GetAsync("Social/FindFriends", query, null, null);
 					result = SerializationHelper.Deserialize<ListResultV3<UserV3>>(data, dataFormat);
-					// Only a SUCCESS result is returned, so an empty list means no matches rather
+					// Only a Success result is returned, so an empty list means no matches rather
 					// than an error.
 					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<ListResultV3<UserV3>>(data, dataFormat);
@@ -1218,8 +1218,8 @@ namespace DraneNo.ApiV3
                 				responseText = reader.ReadToEnd();
                 			}
                 			errorResult = SerializationHelper.Deserialize<ListResultV3<UserV3>>(responseText, dataFormat);
-                			// An unparseable body maps 404 to NOTFOUND and anything else to
-                			// INTERNALSERVERERROR with the raw text.
+                			// An unparseable body maps 404 to NetworkError and anything else to
+                			// UnknownError with the raw text.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
                 				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NetworkError };

@@ -100,7 +100,7 @@ namespace DraneNo.ApiV3
 			defaultHeaders.Add(@"Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
 			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Binary ? @"binary" : @"UTF-8");
 
-			// Only plain, uncompressed text formats take this string path. Protobuf or gzip
+			// Only plain, uncompressed text formats take this string path. Binary or gzip
 			// replies must be read as bytes, so they skip this block and fall through to the
 			// GetDataAsync path below.
 			if(dataFormat != DataFormat.Binary && !isCompressed)
@@ -157,7 +157,7 @@ namespace DraneNo.ApiV3
 							errorResult = SerializationHelper.Deserialize<FeaturedResultV4>(responseDataStr, dataFormat);
 
 							// A body that does not parse produces a synthetic result. A 404
-							// becomes code -1. Any other status becomes ResponseParseFail and
+							// becomes code -1. Any other status becomes UnknownError and
 							// carries the raw text in DebugInfo.
 							if(errorResult == null)
 							{
@@ -211,7 +211,7 @@ namespace DraneNo.ApiV3
 					{
 						// If GetAsync threw before returning, responseString is still empty.
 						// Parsing it then usually fails, and the failure lands in the
-						// ResponseParseFail branch.
+						// UnknownError branch.
 						var errorResult = SerializationHelper.Deserialize<FeaturedResultV4>(responseString, dataFormat);
 
 						throw new APIException<FeaturedResultV4>(errorResult, WebExceptionStatus.Success);
@@ -233,7 +233,7 @@ namespace DraneNo.ApiV3
 				}
 			}
 
-			// Byte path for Protobuf or compressed replies. The bytes stay null until GetDataAsync
+			// Byte path for Binary or compressed replies. The bytes stay null until GetDataAsync
 			// succeeds.
 			var responseData = (byte[])null;
 
@@ -288,7 +288,7 @@ namespace DraneNo.ApiV3
 				{
 					// If GetDataAsync threw before assigning, responseData is null and the
 					// MemoryStream constructor throws ArgumentNullException. That sends this case
-					// to the ResponseParseFail branch.
+					// to the UnknownError branch.
 					var result = (FeaturedResultV4)SerializationHelper.DeserializeStream<FeaturedResultV4>(
 						new MemoryStream(responseData), dataFormat, isCompressed);
 
@@ -521,7 +521,7 @@ namespace DraneNo.ApiV3
 							errorResult = SerializationHelper.Deserialize<SpotlightResultV4>(responseDataStr, dataFormat);
 
 							// A body that cannot be parsed becomes code -1 for a 404, or
-							// ResponseParseFail with the raw text for any other status.
+							// UnknownError with the raw text for any other status.
 							if(errorResult == null)
 							{
 								var httpResponse = e.Response as HttpWebResponse;
@@ -591,7 +591,7 @@ namespace DraneNo.ApiV3
 
 			try
 			{
-				// Byte path for Protobuf or compressed replies. The result code is not checked, so
+				// Byte path for Binary or compressed replies. The result code is not checked, so
 				// a non-success result is returned to the caller.
 				responseData = await this.api.GetDataAsync("Spotlight/V4", query);
 
@@ -631,7 +631,7 @@ namespace DraneNo.ApiV3
 				try
 				{
 					// If GetDataAsync threw, responseData is null and this parse fails, so the
-					// caller gets ResponseParseFail.
+					// caller gets UnknownError.
 					var result = (SpotlightResultV4)SerializationHelper.DeserializeStream<SpotlightResultV4>(
 						new MemoryStream(responseData), dataFormat, isCompressed);
 
@@ -882,7 +882,7 @@ namespace DraneNo.ApiV3
 
 							errorResult = SerializationHelper.Deserialize<SpotlightResultV4>(responseDataStr, dataFormat);
 
-							// A null parse becomes code -1 for a 404, or ResponseParseFail with
+							// A null parse becomes code -1 for a 404, or UnknownError with
 							// the raw text otherwise.
 							if(errorResult == null)
 							{
@@ -952,7 +952,7 @@ namespace DraneNo.ApiV3
 
 			try
 			{
-				// Byte path for Protobuf or compressed replies. The result is returned without
+				// Byte path for Binary or compressed replies. The result is returned without
 				// checking its result code.
 				responseData = await this.api.GetDataAsync("Spotlight/V5", query);
 
@@ -992,7 +992,7 @@ namespace DraneNo.ApiV3
 				try
 				{
 					// A null responseData here means the request itself failed, so the caller gets
-					// ResponseParseFail.
+					// UnknownError.
 					var result = (SpotlightResultV4)SerializationHelper.DeserializeStream<SpotlightResultV4>(
 						new MemoryStream(responseData), dataFormat, isCompressed);
 

@@ -89,7 +89,7 @@ bool compressed = false; if(headers.TryGetValue("compressed", out tf)) { bool te
  
 var requestHeaders = new System.Collections.Generic.Dictionary<string, string>();
 requestHeaders.Add("Content-Type", DataFormatHelper.ConvertToContentType(format));
-// gzip takes precedence over the format. A compressed ProtocolBuffers reply is labelled "gzip",
+// gzip takes precedence over the format. A compressed Binary reply is labelled "gzip",
 // not "binary".
 requestHeaders.Add("Content-Encoding", compressed ? "gzip" : (format == DataFormat.Binary) ? "binary" : "UTF-8");
 
@@ -100,7 +100,7 @@ BaseResultV3 result;
  
 
 
-// Only uncompressed, non-ProtocolBuffers replies are read as text here. Every other combination
+// Only uncompressed, non-Binary replies are read as text here. Every other combination
 // falls through to the byte-based path below, which hands the compressed flag to the stream
 // deserializer.
 if(format != DataFormat.Binary && !compressed)
@@ -139,7 +139,7 @@ try
 
                         wexresult = SerializationHelper.Deserialize<BaseResultV3>( resultString, format );
                         // A body that yields no result object is classified by HTTP status. A 404
-                        // becomes Unknown. Anything else becomes InternalError with the raw body
+                        // becomes Unknown. Anything else becomes UnknownError with the raw body
                         // kept in DebugInfo.
                         if( wexresult == null )
                         {
@@ -230,7 +230,7 @@ catch( WebException wex )
                 catch ( APIException )
                 {
                     // Keeps the APIException thrown just above from being replaced by the generic
-                    // InternalError.
+                    // UnknownError.
                     throw;
                 }
                 catch( Exception )
@@ -247,7 +247,7 @@ catch( WebException wex )
 
                     // resultData is still null if GetDataAsync threw something other than
                     // WebException. new MemoryStream(null) then throws ArgumentNullException,
-                    // which ends in the InternalError result below.
+                    // which ends in the UnknownError result below.
                     var error = SerializationHelper.DeserializeStream<BaseResultV3>( new MemoryStream( resultData ),format,compressed );
                     throw new APIException<BaseResultV3>( error );
                 }

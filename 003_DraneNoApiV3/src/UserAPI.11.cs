@@ -14,8 +14,6 @@ using DraneNo.WindowsPhone8.Model.REST;
 using System.Net;
 using System.IO;
 using Microsoft.Phone.Net.NetworkInformation;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -24,7 +22,7 @@ namespace DraneNo.ApiV3
 	/// add default parameters, then fetches as text or bytes and turns every failure into an
 	/// APIException.
 	/// </summary>
-	public partial class UserAPI : DraneNoAPIV3Base
+	public class UserAPI : DraneNoAPIV3Base
 	{
 		/// <summary>
 		/// Retrieve information about a user
@@ -86,7 +84,7 @@ namespace DraneNo.ApiV3
 			}
 			
 			// Append default parameters
-			DataFormat format = DataFormat.Xml;
+			DataFormat format = DataFormat.XML;
 			bool compressed = false;
 			// Format and compression come from the dictionary the default-parameter step returns,
 			// not from req.Format. Parsing starts from XML, uncompressed.
@@ -176,14 +174,14 @@ namespace DraneNo.ApiV3
 								{
 									deserializedResult = new EntityResultV3<UserV3>
 									{
-										ResultCode = EnumResultCode.NetworkError,
+										ResultCode = EnumResultCode.PlatformNoData,
 									};
 								}
 								else
 								{
 									deserializedResult = new EntityResultV3<UserV3>
 									{
-										ResultCode = EnumResultCode.UnknownError,
+										ResultCode = EnumResultCode.ParsingError,
 										DebugInfo = stringResult
 									};
 								}
@@ -195,7 +193,7 @@ namespace DraneNo.ApiV3
 							// failure reason.
 							deserializedResult = new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.NetworkError
+								ResultCode = EnumResultCode.PlatformNoData
 							};
 						}
 						throw new APIException<EntityResultV3<UserV3>>(deserializedResult, e.Status);
@@ -213,7 +211,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<UserV3>>(
 							new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.UnknownError,
+								ResultCode = EnumResultCode.ParsingError,
 								DebugInfo = stringResult
 							}, e.Status);
 					}
@@ -240,7 +238,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<ErrorResultV3>(
 							new ErrorResultV3
 							{
-								ResultCode = EnumResultCode.UnknownError,
+								ResultCode = EnumResultCode.ParsingError,
 								DebugInfo = raw,
 							});
 					}
@@ -287,7 +285,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<UserV3>>(
 							new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.UnknownError,
+								ResultCode = EnumResultCode.ParsingError,
 							});
 					}
 				}
@@ -312,7 +310,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<UserV3>>(
 							new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.UnknownError,
+								ResultCode = EnumResultCode.ParsingError,
 							});
 					}
 				}
@@ -371,7 +369,7 @@ namespace DraneNo.ApiV3
 			}
 			
 			// Append default parameters
-			DataFormat format = DataFormat.Xml;
+			DataFormat format = DataFormat.XML;
 			bool compressed = false;
 			Dictionary<string, string> headers = this.api.AppendDefaultParameters(query);
 
@@ -455,14 +453,14 @@ namespace DraneNo.ApiV3
 								{
 									deserializedResult = new EntityResultV3<UserV3>
 									{
-										ResultCode = EnumResultCode.NetworkError,
+										ResultCode = EnumResultCode.PlatformNoData,
 									};
 								}
 								else
 								{
 									deserializedResult = new EntityResultV3<UserV3>
 									{
-										ResultCode = EnumResultCode.UnknownError,
+										ResultCode = EnumResultCode.ParsingError,
 										DebugInfo = stringResult
 									};
 								}
@@ -473,7 +471,7 @@ namespace DraneNo.ApiV3
 							// No response at all; e.Status carries the reason.
 							deserializedResult = new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.NetworkError
+								ResultCode = EnumResultCode.PlatformNoData
 							};
 						}
 						// Carries the transport status alongside the server's result.
@@ -488,7 +486,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<UserV3>>(
 							new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.UnknownError,
+								ResultCode = EnumResultCode.ParsingError,
 								DebugInfo = stringResult
 							}, e.Status);
 					}
@@ -514,7 +512,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<ErrorResultV3>(
 							new ErrorResultV3
 							{
-								ResultCode = EnumResultCode.UnknownError,
+								ResultCode = EnumResultCode.ParsingError,
 								DebugInfo = raw,
 							});
 					}
@@ -555,7 +553,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<UserV3>>(
 							new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.UnknownError,
+								ResultCode = EnumResultCode.ParsingError,
 							});
 					}
 				}
@@ -580,7 +578,7 @@ namespace DraneNo.ApiV3
 						throw new APIException<EntityResultV3<UserV3>>(
 							new EntityResultV3<UserV3>
 							{
-								ResultCode = EnumResultCode.UnknownError,
+								ResultCode = EnumResultCode.ParsingError,
 							});
 					}
 				}

@@ -93,7 +93,7 @@ namespace DraneNo.ApiV3
                         // though the HTTP call succeeded. The APIException thrown here lands in
                         // the general handler below, which parses rr again and throws a fresh
                         // APIException with the same result.
-                        if (qQK.ResultCode != EnumResultCode.Success)
+                        if (qQK.ResultCode != EnumResultCode.S_OK)
                         {
                             var result = SerializationHelper.Deserialize<EntityResultV3<UserV3>>(rr, dataFormat);
                             throw new APIException<EntityResultV3<UserV3>>(result);
@@ -124,9 +124,9 @@ namespace DraneNo.ApiV3
                                 if (failresult == null)
                                 {
                                     if (wex.Response is System.Net.HttpWebResponse && ((System.Net.HttpWebResponse)wex.Response).StatusCode == HttpStatusCode.NotFound)
-                                        failresult = new EntityResultV3<UserV3> { ResultCode = EnumResultCode.NetworkError };
+                                        failresult = new EntityResultV3<UserV3> { ResultCode = EnumResultCode.NotFound };
                                     else
-                                        failresult = new EntityResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
+                                        failresult = new EntityResultV3<UserV3> { ResultCode = EnumResultCode.S_INVALIDPARAMETER, DebugInfo = responseText };
                                 }
                             }
                             else
@@ -134,7 +134,7 @@ namespace DraneNo.ApiV3
                                 // With no response at all (for example, a DNS or connection
                                 // failure) the result is reported as NotFound. The WebException
                                 // status still tells the cause apart.
-                                failresult = new EntityResultV3<UserV3> { ResultCode = EnumResultCode.NetworkError };
+                                failresult = new EntityResultV3<UserV3> { ResultCode = EnumResultCode.NotFound };
                             }
                             throw new APIException<EntityResultV3<UserV3>>(failresult, wex.Status);
                         }
@@ -144,7 +144,7 @@ namespace DraneNo.ApiV3
                         }
                         catch (System.Exception)
                         {
-                            throw new APIException<EntityResultV3<UserV3>>(new EntityResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, wex.Status);
+                            throw new APIException<EntityResultV3<UserV3>>(new EntityResultV3<UserV3>() { ResultCode = EnumResultCode.S_INVALIDPARAMETER, DebugInfo = responseText }, wex.Status);
                         }
                     }
                     catch (System.Exception ex)
@@ -164,7 +164,7 @@ namespace DraneNo.ApiV3
                             // type. A handler written for APIException<EntityResultV3<UserV3>>
                             // will not match it, but one catching the non-generic APIException
                             // will. DebugInfo carries the raw response text.
-                            throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = rr });
+                            throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.S_INVALIDPARAMETER, DebugInfo = rr });
                         }
                     }
                     // Reached only when the first parse reported S_OK, so the body is parsed a
@@ -210,7 +210,7 @@ namespace DraneNo.ApiV3
                         }
                         catch (System.Exception)
                         {
-                            throw new APIException<EntityResultV3<UserV3>>(new EntityResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError });
+                            throw new APIException<EntityResultV3<UserV3>>(new EntityResultV3<UserV3>() { ResultCode = EnumResultCode.S_INVALIDPARAMETER });
                         }
                     }
                     catch (System.Exception ex)
@@ -226,7 +226,7 @@ namespace DraneNo.ApiV3
                         }
                         catch (System.Exception parseException)
                         {
-                            throw new APIException<EntityResultV3<UserV3>>(new EntityResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError });
+                            throw new APIException<EntityResultV3<UserV3>>(new EntityResultV3<UserV3>() { ResultCode = EnumResultCode.S_INVALIDPARAMETER });
                         }
                     }
                 }
@@ -330,16 +330,16 @@ namespace DraneNo.ApiV3
                                 if (failresult == null)
                                 {
                                     if (wex.Response is System.Net.HttpWebResponse && ((System.Net.HttpWebResponse)wex.Response).StatusCode == HttpStatusCode.NotFound)
-                                        failresult = new MyFeedResult { ResultCode = EnumResultCode.NetworkError };
+                                        failresult = new MyFeedResult { ResultCode = EnumResultCode.NotFound };
                                     else
-                                        failresult = new MyFeedResult { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
+                                        failresult = new MyFeedResult { ResultCode = EnumResultCode.S_INVALIDPARAMETER, DebugInfo = responseText };
                                 }
                             }
                             else
                             {
                                 // With no HTTP response at all the result is reported as NotFound,
                                 // and the WebException status is kept alongside it.
-                                failresult = new MyFeedResult { ResultCode = EnumResultCode.NetworkError };
+                                failresult = new MyFeedResult { ResultCode = EnumResultCode.NotFound };
                             }
                             throw new APIException<MyFeedResult>(failresult, wex.Status);
                         }
@@ -349,7 +349,7 @@ namespace DraneNo.ApiV3
                         }
                         catch (System.Exception)
                         {
-                            throw new APIException<MyFeedResult>(new MyFeedResult() { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, wex.Status);
+                            throw new APIException<MyFeedResult>(new MyFeedResult() { ResultCode = EnumResultCode.S_INVALIDPARAMETER, DebugInfo = responseText }, wex.Status);
                         }
                     }
                     catch (System.Exception ex)
@@ -367,7 +367,7 @@ namespace DraneNo.ApiV3
                         {
                             // As in Edit, an unparseable body raises an APIException of
                             // ErrorResultV3, not of MyFeedResult.
-                            throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = rr });
+                            throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.S_INVALIDPARAMETER, DebugInfo = rr });
                         }
                     }
                     return SerializationHelper.Deserialize<MyFeedResult>(rr, dataFormat);
@@ -405,7 +405,7 @@ namespace DraneNo.ApiV3
                         }
                         catch (System.Exception)
                         {
-                            throw new APIException<MyFeedResult>(new MyFeedResult() { ResultCode = EnumResultCode.UnknownError });
+                            throw new APIException<MyFeedResult>(new MyFeedResult() { ResultCode = EnumResultCode.S_INVALIDPARAMETER });
                         }
                     }
                     catch (System.Exception ex)
@@ -421,7 +421,7 @@ namespace DraneNo.ApiV3
                         }
                         catch (System.Exception parseException)
                         {
-                            throw new APIException<MyFeedResult>(new MyFeedResult() { ResultCode = EnumResultCode.UnknownError });
+                            throw new APIException<MyFeedResult>(new MyFeedResult() { ResultCode = EnumResultCode.S_INVALIDPARAMETER });
                         }
                     }
                 }

@@ -6,12 +6,12 @@ using System.Text;
 using System.Threading.Tasks;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
+using DraneNo.WindowsPhone8.Model.Models.Responses;
 using DraneNo.WindowsPhone8.Model.REST;
 using Raldavan.Common;
 using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
+using DraneNo.WindowsPhone8.Model.Constants;
 
 namespace DraneNo.ApiV3
 {
@@ -66,13 +66,13 @@ namespace DraneNo.ApiV3
                               "Content-Encoding",
                               compressed
                                   ? "gzip"
-                                  : format == DataFormat.Binary ? "binary" : "UTF-8"
+                                  : format == DataFormat.Protocol ? "binary" : "UTF-8"
                               }, 
                       };
             string text = string.Empty;
             // Only uncompressed text formats are read as a string. Protocol or gzip replies go
             // through the byte path below.
-            if (format != DataFormat.Binary && compressed == false)
+            if (format != DataFormat.Protocol && compressed == false)
             {
                 text = await api.GetAsync(Routes.MultiUser, query);
                 ListResultV3<UserV3> r = null;
@@ -123,7 +123,7 @@ namespace DraneNo.ApiV3
                                 }
                                 else
                                 {
-                                    errorObj = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
+                                    errorObj = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.InternalError, DebugInfo = content };
                                 }
 
                             }
@@ -147,7 +147,7 @@ namespace DraneNo.ApiV3
                     {
                         // Reached when reading or parsing the error body fails. DebugInfo holds
                         // the body if it was read before the failure, otherwise null.
-                        var errobj = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = content };
+                        var errobj = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.InternalError, DebugInfo = content };
                         throw new APIException<ListResultV3<UserV3>>(errobj, err.Status);
                     }
                 }
@@ -169,7 +169,7 @@ namespace DraneNo.ApiV3
                         // When the text cannot be parsed at all, the payload type is
                         // ErrorResultV3, not ListResultV3<UserV3>. A handler that catches only
                         // APIException<ListResultV3<UserV3>> will miss this case.
-                        var errobj = new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
+                        var errobj = new ErrorResultV3() { ResultCode = EnumResultCode.InternalError, DebugInfo = text };
                         throw new APIException<ErrorResultV3>(errobj, 0);
                     }
                 }
@@ -213,7 +213,7 @@ namespace DraneNo.ApiV3
                     {
                         // Unlike the text path, the status here is 0, not the WebException status,
                         // and DebugInfo is left unset.
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError }, 0);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.InternalError }, 0);
                     }
                 }
                 catch (Exception)
@@ -231,7 +231,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.UnknownError }, 0);
+                        throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3>() { ResultCode = EnumResultCode.InternalError }, 0);
                     }
                 }
             }
@@ -301,10 +301,10 @@ namespace DraneNo.ApiV3
             }
             var headers = new Dictionary<string, string>();
             headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(format));
-            headers.Add("Content-Encoding", compressed ? "gzip" : ((format == DataFormat.Binary) ? "binary" : "UTF-8"));
+            headers.Add("Content-Encoding", compressed ? "gzip" : ((format == DataFormat.Protocol) ? "binary" : "UTF-8"));
             string text = string.Empty;
             // Only uncompressed non-Protocol replies are handled as text.
-            if ((format != DataFormat.Binary) && !compressed)
+            if ((format != DataFormat.Protocol) && !compressed)
             {
                 text = await this.api.GetAsync("User/Feed", query);
                 MyFeedResult result = null;
@@ -360,7 +360,7 @@ namespace DraneNo.ApiV3
                                 {
                                     errorObj = new MyFeedResult
                                     {
-                                        ResultCode = EnumResultCode.UnknownError,
+                                        ResultCode = EnumResultCode.InternalError,
                                         DebugInfo = content
                                     };
                                 }
@@ -384,7 +384,7 @@ namespace DraneNo.ApiV3
                     {
                         MyFeedResult fallbackResult = new MyFeedResult
                         {
-                            ResultCode = EnumResultCode.UnknownError,
+                            ResultCode = EnumResultCode.InternalError,
                             DebugInfo = content
                         };
                         throw new APIException<MyFeedResult>(fallbackResult, exception.Status);
@@ -407,7 +407,7 @@ namespace DraneNo.ApiV3
                         // MyFeedResult.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.UnknownError,
+                            ResultCode = EnumResultCode.InternalError,
                             DebugInfo = text
                         }, 0);
                     }
@@ -445,7 +445,7 @@ namespace DraneNo.ApiV3
                     // Status is 0 here, and no body is attached.
                     throw new APIException<MyFeedResult>(new MyFeedResult
                     {
-                        ResultCode = EnumResultCode.UnknownError
+                        ResultCode = EnumResultCode.InternalError
                     }, 0);
                 }
             }
@@ -464,7 +464,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<MyFeedResult>(new MyFeedResult
                     {
-                        ResultCode = EnumResultCode.UnknownError
+                        ResultCode = EnumResultCode.InternalError
                     }, 0);
                 }
             }

@@ -103,14 +103,14 @@ namespace DraneNo.ApiV3
 
             Dictionary<String, String> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(format));
-            // Gzip takes precedence over the format. Otherwise ProtoBuf is sent as binary and
+            // Gzip takes precedence over the format. Otherwise Binary is sent as binary and
             // every other format as UTF-8.
             headers.Add("Content-Encoding", (compressed ? "gzip" : (format == DataFormat.Binary ? "binary" : "UTF-8")));
 
             // Text
             {
-                // Only uncompressed, non-ProtoBuf replies take the text path. Anything compressed
-                // or ProtoBuf goes through the byte path so the serializer can decode it.
+                // Only uncompressed, non-Binary replies take the text path. Anything compressed
+                // or Binary goes through the byte path so the serializer can decode it.
                 if (format != DataFormat.Binary && !compressed)
                 {
                     string text = String.Empty;
@@ -158,7 +158,7 @@ namespace DraneNo.ApiV3
                                 error = SerializationHelper.Deserialize<ListResultV3<UserV3>>(responseText, format);
 
                                 // A body that deserializes to null falls back to the HTTP status.
-                                // 404 maps to DataDoesNotExist, and anything else maps to
+                                // 404 maps to NetworkError, and anything else maps to
                                 // Exception with the raw text kept as DebugInfo.
                                 if (error == null)
                                 {
@@ -177,7 +177,7 @@ namespace DraneNo.ApiV3
                             else
                             {
                                 // With no response at all, as on a connection failure, the caller
-                                // sees DataDoesNotExist.
+                                // sees NetworkError.
                                 error = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NetworkError };
                             }
 

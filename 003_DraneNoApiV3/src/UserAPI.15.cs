@@ -196,7 +196,7 @@ namespace DraneNo.ApiV3 {
             catch (Exception) {
                 try {
                     // byteArray is null if GetDataAsync threw. The MemoryStream constructor then
-                    // throws ArgumentNullException, which ends in UnknownFailure.
+                    // throws ArgumentNullException, which ends in UnknownError.
                     var result = SerializationHelper.DeserializeStream<EntityResultV3<UserV3>>(new MemoryStream(byteArray), dataFormat, compressed);
                     throw new APIException<EntityResultV3<UserV3>>(result);
                 }
@@ -296,7 +296,7 @@ namespace DraneNo.ApiV3 {
                             }
                             result = wResp.Deserialize<RegisterResultV3>(dataFormat);
                             // With no parsable body, a 404 maps to code -1. Any other status maps
-                            // to UnknownFailure with the raw text.
+                            // to UnknownError with the raw text.
                             if (result == null) {
                                 var resp = wEx.Response as HttpWebResponse;
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound) {
@@ -375,7 +375,7 @@ namespace DraneNo.ApiV3 {
             catch (Exception) {
                 try {
                     // If GetDataAsync threw, byteArray is null and this line throws. The handler
-                    // below then reports UnknownFailure.
+                    // below then reports UnknownError.
                     var result = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(byteArray), dataFormat, compressed);
                     throw new APIException<RegisterResultV3>(result);
                 }

@@ -135,7 +135,7 @@ namespace DraneNo.ApiV3
                             errDesc = SerializationHelper.Deserialize<RegisterResultV3>(content, dataFormat);
 
                             // A body that does not deserialize into a result is classed by status:
-                            // 404 becomes ServiceNotFound, anything else FormatError with the raw
+                            // 404 becomes NetworkError, anything else UnknownError with the raw
                             // body kept as DebugInfo.
                             if (errDesc == null)
                             {
@@ -160,7 +160,7 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // No response at all, as with a connection failure, is also reported
-                            // as ServiceNotFound, with the web status kept on the exception.
+                            // as NetworkError, with the web status kept on the exception.
                             errDesc = new RegisterResultV3()
                             {
                                 ResultCode = EnumResultCode.NetworkError

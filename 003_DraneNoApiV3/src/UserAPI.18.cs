@@ -164,7 +164,7 @@ namespace DraneNo.ApiV3
 
                             errorResult = SerializationHelper.Deserialize<RegisterResultV3>(errorResultJson, format);
                             // A body that parses to nothing is classed by HTTP status. A 404
-                            // becomes NotFound. Anything else becomes XmlError with the raw text
+                            // becomes NotFound. Anything else becomes UnknownError with the raw text
                             // kept for debugging.
                             if (errorResult == null)
                             {
@@ -190,7 +190,7 @@ namespace DraneNo.ApiV3
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        // Reading or parsing the error body failed, so it is reported as XmlError
+                        // Reading or parsing the error body failed, so it is reported as UnknownError
                         // with whatever text was read, which may be null.
                         throw new APIException<RegisterResultV3>(new RegisterResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorResultJson }, ex.Status);
                     }
@@ -261,7 +261,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // If the download failed before data was set, building the stream throws,
-                        // and the catch below reports XmlError.
+                        // and the catch below reports UnknownError.
                         var errorObject = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(data), format, compress);
 
                         throw new APIException<RegisterResultV3>(errorObject, WebExceptionStatus.Success);
@@ -392,7 +392,7 @@ namespace DraneNo.ApiV3
 
                             errorResult = SerializationHelper.Deserialize<RegisterResultV3>(errorResultJson, format);
                             // A 404 with an unparseable body is NotFound. Any other status is
-                            // XmlError, with the raw body kept.
+                            // UnknownError, with the raw body kept.
                             if (errorResult == null)
                             {
                                 HttpWebResponse buildResponse = ex.Response as HttpWebResponse;
@@ -474,7 +474,7 @@ namespace DraneNo.ApiV3
                 {
                     try
                     {
-                        // If data was never assigned, this throws and ends as XmlError.
+                        // If data was never assigned, this throws and ends as UnknownError.
                         var errorObject = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(data), format, compress);
 
                         throw new APIException<RegisterResultV3>(errorObject, WebExceptionStatus.Success);

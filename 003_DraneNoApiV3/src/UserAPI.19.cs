@@ -133,7 +133,7 @@ namespace DraneNo.ApiV3
                             }
                             error = SerializationHelper.Deserialize<RegisterResultV3>(debugInfo, df);
                             // If the body does not parse into a result, HTTP 404 maps to
-                            // ApiNotFound. Any other status maps to Unknown, and the raw body is
+                            // NetworkError. Any other status maps to Unknown, and the raw body is
                             // kept in DebugInfo for diagnosis.
                             if (error == null)
                             {
@@ -150,7 +150,7 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // No response means the request never got an HTTP reply, for example
-                            // on a connection failure, and this is reported as ApiNotFound.
+                            // on a connection failure, and this is reported as NetworkError.
                             error = new RegisterResultV3
                             {
                                 ResultCode = EnumResultCode.NetworkError
@@ -365,7 +365,7 @@ namespace DraneNo.ApiV3
                                 debugInfo = reader.ReadToEnd();
                             }
                             error = SerializationHelper.Deserialize<RegisterResultV3>(debugInfo, df);
-                            // If the body does not parse, HTTP 404 maps to ApiNotFound. Any other
+                            // If the body does not parse, HTTP 404 maps to NetworkError. Any other
                             // status maps to Unknown, with the raw body kept in DebugInfo.
                             if (error == null)
                             {
@@ -382,7 +382,7 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // No response means no HTTP reply was received, and this is reported
-                            // as ApiNotFound.
+                            // as NetworkError.
                             error = new RegisterResultV3
                             {
                                 ResultCode = EnumResultCode.NetworkError

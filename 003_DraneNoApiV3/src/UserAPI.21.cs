@@ -9,11 +9,9 @@ using DraneNo.WindowsPhone8.Model.REST;
 using Raldavan.Common;
 using Raldavan.Common.REST;
 using Raldavan.Common.Serialization;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3{
-    public partial class UserAPI : DraneNoAPIV3Base{
+    public class UserAPI : DraneNoAPIV3Base{
         #region  POST METHODS
 
         /// <summary>
@@ -77,7 +75,7 @@ namespace DraneNo.ApiV3{
                 query["clientplatform"] = format(req.ClientPlatform);
                 query["clientappid"] = format(req.ClientAppId);
             }
-            DataFormat dataFormat = DataFormat.Xml;
+            DataFormat dataFormat = DataFormat.Undefined;
             Boolean flag = false;
             Dictionary<string, string> appendDefaultParameters = api.AppendDefaultParameters(query);
             string value;
@@ -145,12 +143,12 @@ namespace DraneNo.ApiV3{
                             if (registerResult == null) {
                                 HttpWebResponse httpWebResponse = ex.Response as HttpWebResponse;
                                 if (httpWebResponse != null && httpWebResponse.StatusCode==HttpStatusCode.NotFound)
-                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NetworkError};
+                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NullResultObject};
                                 else
-                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError, DebugInfo = str};
+                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure, DebugInfo = str};
                             }
                         } else
-                            registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NetworkError};
+                            registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NullResultObject};
                         throw new APIException<RegisterResultV3>(registerResult, ex.Status);
                     } catch (APIException){
                         throw;
@@ -158,7 +156,7 @@ namespace DraneNo.ApiV3{
                         // str holds whatever text was read before the failure, and stays null if
                         // reading the stream failed. The original WebException status is kept
                         // either way.
-                        throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError,DebugInfo = str}, ex.Status);
+                        throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure,DebugInfo = str}, ex.Status);
                     }
                 } catch (Exception){
                     try{
@@ -167,7 +165,7 @@ namespace DraneNo.ApiV3{
                     } catch(APIException){
                         throw;
                     }catch (Exception){
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3(){ResultCode = EnumResultCode.UnknownError, DebugInfo = body}, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3(){ResultCode = EnumResultCode.DeserializationFailure, DebugInfo = body}, WebExceptionStatus.Success);
                     }
                     
                 }
@@ -196,7 +194,7 @@ namespace DraneNo.ApiV3{
                 }catch (Exception){
                     // Parse failures of the error body are reported with status Success, not with
                     // the original WebException status.
-                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
+                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure}, WebExceptionStatus.Success);
                 }
             } catch (Exception){
                 try{
@@ -207,7 +205,7 @@ namespace DraneNo.ApiV3{
                 } catch(APIException){
                     throw;
                 } catch (Exception){
-                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError},WebExceptionStatus.Success);
+                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure},WebExceptionStatus.Success);
                 }
             }
         }
@@ -267,7 +265,7 @@ namespace DraneNo.ApiV3{
                 {"clientPlatform", format(req.ClientPlatform)},
                 {"clientAppId", format(req.ClientAppId)}
             };
-            DataFormat dataFormat = DataFormat.Xml;
+            DataFormat dataFormat = DataFormat.Undefined;
             Boolean flag = false;
             // Same format and compression detection as RegisterWithNoAAsync. See the notes there.
             Dictionary<string, string> appendDefaultParameters = api.AppendDefaultParameters(query);
@@ -321,17 +319,17 @@ namespace DraneNo.ApiV3{
                             if (registerResult == null) {
                                 HttpWebResponse httpWebResponse = ex.Response as HttpWebResponse;
                                 if (httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound)
-                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NetworkError};
+                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NullResultObject};
                                 else
-                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError, DebugInfo = str};
+                                    registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure, DebugInfo = str};
                             }
                         } else
-                            registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NetworkError};
+                            registerResult = new RegisterResultV3(){ResultCode = EnumResultCode.NullResultObject};
                         throw new APIException<RegisterResultV3>(registerResult, ex.Status);
                     } catch (APIException){
                         throw;
                     } catch (Exception){
-                        throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError, DebugInfo = str}, ex.Status);
+                        throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure, DebugInfo = str}, ex.Status);
                     }
                     
                 } catch (Exception){
@@ -341,7 +339,7 @@ namespace DraneNo.ApiV3{
                     } catch (APIException){
                         throw;
                     }catch (Exception){
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3(){ResultCode = EnumResultCode.UnknownError, DebugInfo = body}, WebExceptionStatus.Success);
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3(){ResultCode = EnumResultCode.DeserializationFailure, DebugInfo = body}, WebExceptionStatus.Success);
                     }
                     
                 }
@@ -364,7 +362,7 @@ namespace DraneNo.ApiV3{
                     throw;
                 }
                 catch (Exception){
-                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
+                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure}, WebExceptionStatus.Success);
                 }
             } catch (Exception){
                 try{
@@ -375,7 +373,7 @@ namespace DraneNo.ApiV3{
                 }catch (APIException){
                     throw;
                 }catch (Exception){
-                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.UnknownError}, WebExceptionStatus.Success);
+                    throw new APIException<RegisterResultV3>(new RegisterResultV3(){ResultCode = EnumResultCode.DeserializationFailure}, WebExceptionStatus.Success);
                 }
             }
         }

@@ -55,7 +55,7 @@ namespace DraneNo.ApiV3
                 query["clientplatform"] = format(req.ClientPlatform);
                 query["clientappid"] = format(req.ClientAppId);
             }
-            Model.REST.DataFormat dataFormat = Model.REST.DataFormat.Xml;
+            Model.REST.DataFormat dataFormat = Model.REST.DataFormat.Plain;
             bool compressed = false;
             // Must run after the request fields are copied in, since the format and compression
             // flags are read back from what this returns, not from the request; a value set on the
@@ -148,14 +148,14 @@ namespace DraneNo.ApiV3
                                 {
                                     err = new RegisterResultV3()
                                     {
-                                        ResultCode = Model.Models.EnumResultCode.NetworkError
+                                        ResultCode = Model.Models.EnumResultCode.NotFound
                                     };
                                 }
                                 else
                                 {
                                     err = new RegisterResultV3()
                                     {
-                                        ResultCode = EnumResultCode.UnknownError,
+                                        ResultCode = EnumResultCode.DeserializationError,
                                         DebugInfo = responseString
                                     };
                                 }
@@ -165,7 +165,7 @@ namespace DraneNo.ApiV3
                         {
                             err = new RegisterResultV3()
                             {
-                                ResultCode = Model.Models.EnumResultCode.NetworkError
+                                ResultCode = Model.Models.EnumResultCode.NotFound
                             };
                         }
                         throw new APIException<RegisterResultV3>(err, exception.Status);
@@ -178,7 +178,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<RegisterResultV3>(new RegisterResultV3()
                         {
-                            ResultCode = EnumResultCode.UnknownError,
+                            ResultCode = EnumResultCode.DeserializationError,
                             DebugInfo = responseString
                         }, exception.Status);
                     }
@@ -200,7 +200,7 @@ namespace DraneNo.ApiV3
                         // callers catching only APIException<RegisterResultV3> will not see it.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.UnknownError,
+                            ResultCode = EnumResultCode.DeserializationError,
                             DebugInfo = rawResult
                         }, 0);
                     }
@@ -241,7 +241,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<RegisterResultV3>(new RegisterResultV3
                     {
-                        ResultCode = EnumResultCode.UnknownError
+                        ResultCode = EnumResultCode.DeserializationError
                     }, 0);
                 }
             }
@@ -262,7 +262,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<RegisterResultV3>(new RegisterResultV3
                     {
-                        ResultCode = EnumResultCode.UnknownError
+                        ResultCode = EnumResultCode.DeserializationError
                     }, 0);
                 }
             }
@@ -301,7 +301,7 @@ namespace DraneNo.ApiV3
                 query[DataFlag.CLINETPLATFORM] = format(req.ClientPlatform);
                 query[DataFlag.CLIENTAPPID] = format(req.ClientAppId);
             }
-            Model.REST.DataFormat dataFormat = Model.REST.DataFormat.Xml;
+            Model.REST.DataFormat dataFormat = Model.REST.DataFormat.Plain;
             bool compressed = false;
             // Format and compression are taken from what this returns, so defaults added here
             // decide which path is used below.
@@ -383,14 +383,14 @@ namespace DraneNo.ApiV3
                                 {
                                     err = new BaseResultV3()
                                     {
-                                        ResultCode = Model.Models.EnumResultCode.NetworkError
+                                        ResultCode = Model.Models.EnumResultCode.NotFound
                                     };
                                 }
                                 else
                                 {
                                     err = new BaseResultV3()
                                     {
-                                        ResultCode = EnumResultCode.UnknownError,
+                                        ResultCode = EnumResultCode.DeserializationError,
                                         DebugInfo = responseString
                                     };
                                 }
@@ -400,7 +400,7 @@ namespace DraneNo.ApiV3
                         {
                             err = new BaseResultV3()
                             {
-                                ResultCode = Model.Models.EnumResultCode.NetworkError
+                                ResultCode = Model.Models.EnumResultCode.NotFound
                             };
                         }
                         throw new APIException<BaseResultV3>(err, exception.Status);
@@ -413,7 +413,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<BaseResultV3>(new BaseResultV3()
                         {
-                            ResultCode = EnumResultCode.UnknownError,
+                            ResultCode = EnumResultCode.DeserializationError,
                             DebugInfo = responseString
                         }, exception.Status);
                     }
@@ -435,7 +435,7 @@ namespace DraneNo.ApiV3
                         // APIException<BaseResultV3> like the other failures in this method.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.UnknownError,
+                            ResultCode = EnumResultCode.DeserializationError,
                             DebugInfo = rawResult
                         }, 0);
                     }
@@ -470,7 +470,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<BaseResultV3>(new BaseResultV3
                     {
-                        ResultCode = EnumResultCode.UnknownError
+                        ResultCode = EnumResultCode.DeserializationError
                     }, 0);
                 }
             }
@@ -491,7 +491,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<BaseResultV3>(new BaseResultV3
                     {
-                        ResultCode = EnumResultCode.UnknownError
+                        ResultCode = EnumResultCode.DeserializationError
                     }, 0);
                 }
             }

@@ -126,7 +126,7 @@ namespace DraneNo.ApiV3
                             }
                             errorResult = SerializationHelper.Deserialize<BaseResultV3>(s, dataFormat);
                             // An error body that does not parse is reported as Unknown for a 404.
-                            // Otherwise it is reported as DeserializationError with the raw body
+                            // Otherwise it is reported as UnknownError with the raw body
                             // kept in DebugInfo.
                             if (errorResult == null)
                             {
@@ -236,7 +236,7 @@ namespace DraneNo.ApiV3
                 {
                     // If GetDataAsync failed before returning, data is still null, and new
                     // MemoryStream(null) throws. The inner catch then reports
-                    // DeserializationError.
+                    // UnknownError.
                     BaseResultV3 errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(data), dataFormat, flag);
                     throw new APIException<BaseResultV3>(errorResult, WebExceptionStatus.Success);
                 }

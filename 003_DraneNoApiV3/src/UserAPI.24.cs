@@ -1,3 +1,4 @@
+using DraneNo.WindowsPhone8.Core.Common;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using Raldavan.Common.Serialization;
@@ -16,10 +17,10 @@ using System.Windows;
 using System.Xml;
 using Raldavan.Common;
 using DraneNo.WindowsPhone8.Model;
+using DraneNo.WindowsPhone8.Model.Constants;
 using DraneNo.WindowsPhone8.Model.REST;
+using MultipartExtensions = DraneNo.WindowsPhone8.Core.Extensions.MultipartExtensions;
 using WindowsDispatcher = System.Windows.Threading.Dispatcher;
-using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
-using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -28,7 +29,7 @@ namespace DraneNo.ApiV3
     /// the wire format from the merged parameters, and turns every failure into an APIException
     /// carrying a BaseResultV3 or ErrorResultV3.
     /// </summary>
-    public partial class UserAPI : DraneNoAPIV3Base
+    public class UserAPI : DraneNoAPIV3Base
     {
         /// <summary>
         /// <para>The content of /v3/user/unfollow response depends upon the provide query and the Accept http header.</para>
@@ -149,7 +150,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<DraneNo.WindowsPhone8.Model.Models.BaseResultV3>(new BaseResultV3
                         {
-                            ResultCode = EnumResultCode.UnknownError
+                            ResultCode = EnumResultCode.ServerError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -171,7 +172,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<DraneNo.WindowsPhone8.Model.Models.BaseResultV3>(new BaseResultV3
                         {
-                            ResultCode = EnumResultCode.UnknownError
+                            ResultCode = EnumResultCode.ServerError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -227,18 +228,18 @@ namespace DraneNo.ApiV3
                             var response = ex.Response as HttpWebResponse;
                             if (response != null && response.StatusCode == HttpStatusCode.NotFound)
                             {
-                                eai = new BaseResultV3{ ResultCode = EnumResultCode.NetworkError };
+                                eai = new BaseResultV3{ ResultCode = EnumResultCode.NotFound };
                             }
                             else
                             {
-                                eai = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError , DebugInfo = str2 };
+                                eai = new BaseResultV3 { ResultCode = EnumResultCode.ServerError , DebugInfo = str2 };
                             }
                         }       
                     }
                     else
                     {
                         // No response at all, e.g. a connection failure, is reported as NotFound.
-                        eai = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
+                        eai = new BaseResultV3 { ResultCode = EnumResultCode.NotFound };
                     }
                     throw new APIException<DraneNo.WindowsPhone8.Model.Models.BaseResultV3>(eai, ex.Status);
                 }
@@ -252,7 +253,7 @@ namespace DraneNo.ApiV3
                     // never finished.
                     throw new APIException<DraneNo.WindowsPhone8.Model.Models.BaseResultV3>(new BaseResultV3
                     {
-                        ResultCode = EnumResultCode.UnknownError,
+                        ResultCode = EnumResultCode.ServerError,
                         DebugInfo = str2
                     }, ex.Status);
                 }
@@ -276,7 +277,7 @@ namespace DraneNo.ApiV3
                     // text is thrown instead of BaseResultV3.
                     throw new APIException<ErrorResultV3>(new ErrorResultV3
                     {
-                        ResultCode = EnumResultCode.UnknownError,
+                        ResultCode = EnumResultCode.ServerError,
                         DebugInfo = result
                     }, WebExceptionStatus.Success);
                 }
@@ -419,7 +420,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<BaseResultV3>(new BaseResultV3
                     {
-                        ResultCode = EnumResultCode.UnknownError
+                        ResultCode = EnumResultCode.ServerError
                     }, WebExceptionStatus.Success);
                 }
             }
@@ -440,7 +441,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<BaseResultV3>(new BaseResultV3
                     {
-                        ResultCode = EnumResultCode.UnknownError
+                        ResultCode = EnumResultCode.ServerError
                     }, WebExceptionStatus.Success);
                 }
             }

@@ -125,7 +125,7 @@ namespace DraneNo.ApiV3
                             wex = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(result), responseFormat, responseCompressed);
                         }
 
-                        // A null decode result or a missing response both end as ClientError with
+                        // A null decode result or a missing response both end as UnknownError with
                         // UnknownError, dropping the original status.
                         if (wex != null)
                             throw new APIException<BaseResultV3>(wex, ex.Status);
@@ -147,7 +147,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // Any other failure retries the decode on the same bytes; if it fails
-                        // again, a generic ClientError is thrown.
+                        // again, a generic UnknownError is thrown.
                         var base64Result = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(resultBytes), responseFormat, responseCompressed);
                         if (base64Result != null)
                             throw new APIException<BaseResultV3>(base64Result, WebExceptionStatus.UnknownError);
@@ -211,7 +211,7 @@ namespace DraneNo.ApiV3
 
                             wex = SerializationHelper.Deserialize<BaseResultV3>(result, responseFormat);
                             // When the error body does not decode to a result, an HTTP 404 becomes
-                            // NotFound and anything else becomes ClientError with the raw text
+                            // NotFound and anything else becomes UnknownError with the raw text
                             // kept in DebugInfo.
                             if (wex == null)
                             {

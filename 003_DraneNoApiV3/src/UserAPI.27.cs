@@ -154,7 +154,7 @@ namespace DraneNo.ApiV3
                             deserialized = SerializationHelper.Deserialize<EntityChangedResultV3<UserV3>> (strdata, format);
                             
                             // An error body that does not deserialize becomes a NOT_FOUND mapped
-                            // to NETWORK_ERROR. Any other such body becomes PARSING_ERROR, with
+                            // to NetworkError. Any other such body becomes UnknownError, with
                             // the raw text kept in DebugInfo.
                             if(deserialized == null)
                             {
@@ -185,7 +185,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        // Any failure while reading the error response ends as PARSING_ERROR. It
+                        // Any failure while reading the error response ends as UnknownError. It
                         // keeps the transport status and whatever text was read.
                         throw new APIException<EntityChangedResultV3<UserV3>> (new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.UnknownError, DebugInfo = strdata }, wex.Status);
                     }
@@ -250,7 +250,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // If GetDataAsync threw, data is still null. Constructing the MemoryStream
-                        // then throws, so the handler below reports PARSING_ERROR.
+                        // then throws, so the handler below reports UnknownError.
                         var deserialized = SerializationHelper.DeserializeStream<EntityChangedResultV3<UserV3>> (new MemoryStream(data), format, compressed);
                         throw new APIException<EntityChangedResultV3<UserV3>> (deserialized, WebExceptionStatus.Success);
                     }

@@ -117,7 +117,7 @@ namespace DraneNo.ApiV3
                             wex = SerializationHelper.DeserializeStream<EntityChangedResultV3<UserV3>>(new MemoryStream(result), responseFormat, responseCompressed);
                         }
 
-                        // An undecodable error or a missing response becomes ClientError with
+                        // An undecodable error or a missing response becomes UnknownError with
                         // UnknownError, losing the original status.
                         if (wex != null)
                             throw new APIException<EntityChangedResultV3<UserV3>>(wex, ex.Status);
@@ -139,7 +139,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // A second decode of the same bytes; any failure here gives a generic
-                        // ClientError.
+                        // UnknownError.
                         var base64Result = SerializationHelper.DeserializeStream<EntityChangedResultV3<UserV3>>(new MemoryStream(resultBytes), responseFormat, responseCompressed);
                         if (base64Result != null)
                             throw new APIException<EntityChangedResultV3<UserV3>>(base64Result, WebExceptionStatus.UnknownError);
@@ -185,7 +185,7 @@ namespace DraneNo.ApiV3
                         {
                             // Unlike UpdateInstalledAppsAsync, Content-Encoding is not checked
                             // here, so a gzip error reply is read as UTF-8 text and will likely
-                            // fall to ClientError.
+                            // fall to UnknownError.
                             using (var reader = new StreamReader(ex.Response.GetResponseStream(), System.Text.Encoding.UTF8))
                             {
                                 result = reader.ReadToEnd();
@@ -194,7 +194,7 @@ namespace DraneNo.ApiV3
                             wex = SerializationHelper.Deserialize<EntityChangedResultV3<UserV3>>(result, responseFormat);
 
                             // An undecodable error body becomes NotFound on HTTP 404, otherwise
-                            // ClientError with the raw text in DebugInfo.
+                            // UnknownError with the raw text in DebugInfo.
                             if (wex == null)
                             {
                                 var httpResponse = ex.Response as HttpWebResponse;

@@ -109,7 +109,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                         if(ex.Response != null) 
                         {
                             // A gzip error body is not decoded here. The NotSupportedException is
-                            // caught below and turned into an ApiError result with no body text.
+                            // caught below and turned into an UnknownError result with no body text.
                             if(ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
                             {
                                 throw new NotSupportedException("Gzip is not supported in minimal api");
@@ -130,7 +130,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             if(obj == null) 
                             {
                                 // When the body cannot be read as a result, a 404 maps to Unknown.
-                                // Any other status maps to ApiError, with the raw body kept in
+                                // Any other status maps to UnknownError, with the raw body kept in
                                 // DebugInfo for diagnosis.
                                 var httpWebResponse = ex.Response as HttpWebResponse;
                                 if(httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound) 
@@ -158,7 +158,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch (Exception)
                     {
                         // Any failure while reading or parsing the error body still surfaces as
-                        // ApiError, keeping the transport status.
+                        // UnknownError, keeping the transport status.
                         var obj2 = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                         throw new APIException<FeaturedResultV4>(obj2, ex.Status);
                     }
@@ -182,7 +182,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
             }
             // Stays null if GetDataAsync fails with anything other than a WebException. new
             // MemoryStream(null) then throws ArgumentNullException in the catch-all, which ends in
-            // a plain ApiError result.
+            // a plain UnknownError result.
             byte[] dr = null;
             try 
             {
@@ -213,7 +213,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception) 
                 {
-                    // This branch does not pass ex3.Status, so callers see only the ApiError code
+                    // This branch does not pass ex3.Status, so callers see only the UnknownError code
                     // for a body that cannot be parsed.
                     var d = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedResultV4>(d);
@@ -311,7 +311,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                         FeaturedMetadata obj = null;
                         if(ex.Response != null) 
                         {
-                            // A gzip error body ends as ApiError through the general catch,
+                            // A gzip error body ends as UnknownError through the general catch,
                             // because it is not decoded here.
                             if(ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
                             {
@@ -331,7 +331,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             {
                                 var httpWebResponse = ex.Response as HttpWebResponse;
                                 // A 404 with an unreadable body maps to Unknown; any other status
-                                // maps to ApiError with the body text.
+                                // maps to UnknownError with the body text.
                                 if(httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound) 
                                 {
                                     obj = new FeaturedMetadata { ResultCode = EnumResultCode.NetworkError };
@@ -372,7 +372,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 }
             }
             // A null value here makes the MemoryStream constructor throw, so a non-web download
-            // failure ends as ApiError.
+            // failure ends as UnknownError.
             byte[] dr = null;
             try 
             {
@@ -495,7 +495,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                         FeaturedResultV3 obj = null;
                         if(ex.Response != null) 
                         {
-                            // A gzip error body is not decoded; it ends as ApiError with null
+                            // A gzip error body is not decoded; it ends as UnknownError with null
                             // DebugInfo.
                             if(ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
                             {
@@ -515,7 +515,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             {
                                 var httpWebResponse = ex.Response as HttpWebResponse;
                                 // A 404 with an unreadable body maps to Unknown; other statuses
-                                // map to ApiError and keep the body.
+                                // map to UnknownError and keep the body.
                                 if(httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound) 
                                 {
                                     obj = new FeaturedResultV3 { ResultCode = EnumResultCode.NetworkError };
@@ -555,7 +555,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 }
             }
             // Null after a non-web failure, which makes the catch-all's MemoryStream throw and end
-            // in ApiError.
+            // in UnknownError.
             byte[] dr = null;
             try 
             {
@@ -668,7 +668,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                         MultiFeaturedMetadata obj = null;
                         if(ex.Response != null) 
                         {
-                            // A gzip error body falls through to ApiError without being decoded.
+                            // A gzip error body falls through to UnknownError without being decoded.
                             if(ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
                             {
                                 throw new NotSupportedException("Gzip is not supported in minimal api");
@@ -685,7 +685,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             {
                                 var httpWebResponse = ex.Response as HttpWebResponse;
                                 // A 404 with an unreadable body maps to Unknown; anything else
-                                // maps to ApiError and keeps the body text.
+                                // maps to UnknownError and keeps the body text.
                                 if(httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound) 
                                 {
                                     obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.NetworkError };
@@ -725,7 +725,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 }
             }
             // Null if the download failed without a WebException; the catch-all then ends in
-            // ApiError.
+            // UnknownError.
             byte[] dr = null;
             try 
             {
