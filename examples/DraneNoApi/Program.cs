@@ -1,4 +1,4 @@
-// The app-list client as the app uses it: `DRANENO_API_URL=http://127.0.0.1:5400/APIv3/ dotnet run --project examples/DraneNoApi`
+// The app-list client as the app uses it: `DRANENO_API_URL=http://127.0.0.1:5410/APIv3/ dotnet run --project examples/DraneNoApi`
 // registers Carla and logs her in, reads the featured and home data, builds a list, lets Anna (a user of the
 // service's data, password hash a1b2c3) like, follow and comment on it, searches, and shows Carla's notifications.
 using System;
@@ -16,7 +16,13 @@ namespace DraneNoApiExample
     {
         public static async Task Main()
         {
-            var api = new DraneNoAPIV3(new WebAPI(Environment.GetEnvironmentVariable("DRANENO_API_URL") ?? "http://127.0.0.1:5400/APIv3/"));
+            string url = Environment.GetEnvironmentVariable("DRANENO_API_URL");
+            if (string.IsNullOrEmpty(url))
+            {
+                Console.Error.WriteLine("Set DRANENO_API_URL to the service's address (the AppListServer's, plus APIv3/).");
+                return;
+            }
+            var api = new DraneNoAPIV3(new WebAPI(url));
 
             RegisterResultV3 registered = await api.User.Register(new RegisterRequest { Email = "carla@example.org", Username = "carla", PasswordHash = "c7d8e9" });
             string carla = (await api.User.Login(new LoginRequest { Username = "carla", PasswordHash = "c7d8e9" })).Entity.Token;

@@ -55,7 +55,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
         {
             try
             {
-                // The setting DRANENO_API_URL (e.g. http://127.0.0.1:5400/APIv3/) stands for the service's address.
+                // The setting DRANENO_API_URL (e.g. http://127.0.0.1:5410/APIv3/) stands for the service's address.
                 WebAPI api = new WebAPI(
                     baseUrl: Environment.GetEnvironmentVariable("DRANENO_API_URL") ?? "https://api.service.example:444/APIv3/",
                     timeoutInSeconds: 60);

@@ -51,7 +51,7 @@ namespace AppListServer
             Task.Run(Serve);
         }
 
-        /// <summary>The server's own address, e.g. http://127.0.0.1:5400/ (the API's base URL may add a path such as APIv3/).</summary>
+        /// <summary>The server's own address, e.g. http://127.0.0.1:5410/ (the API's base URL may add a path such as APIv3/).</summary>
         public Uri Address { get; private set; }
 
         /// <summary>The calls made so far ("AppLists/Create", "images/tile.png", ...), in order.</summary>
