@@ -12,6 +12,8 @@ namespace DraneNo.ApiV3
 	using System.Net;
 	using System.Text;
 	using System.Threading.Tasks;
+	using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+	using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 	/// <summary>
 	/// DraneNo API - Spotlight
@@ -96,12 +98,12 @@ namespace DraneNo.ApiV3
 
 			var defaultHeaders = new Dictionary<string, string>();
 			defaultHeaders.Add(@"Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Protobuf ? @"binary" : @"UTF-8");
+			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Binary ? @"binary" : @"UTF-8");
 
-			// Only plain, uncompressed text formats take this string path. Protobuf or gzip
+			// Only plain, uncompressed text formats take this string path. Binary or gzip
 			// replies must be read as bytes, so they skip this block and fall through to the
 			// GetDataAsync path below.
-			if(dataFormat != DataFormat.Protobuf && !isCompressed)
+			if(dataFormat != DataFormat.Binary && !isCompressed)
 			{
 				var responseString = string.Empty;
 
@@ -155,7 +157,7 @@ namespace DraneNo.ApiV3
 							errorResult = SerializationHelper.Deserialize<FeaturedResultV4>(responseDataStr, dataFormat);
 
 							// A body that does not parse produces a synthetic result. A 404
-							// becomes code -1. Any other status becomes ResponseParseFail and
+							// becomes code -1. Any other status becomes UnknownError and
 							// carries the raw text in DebugInfo.
 							if(errorResult == null)
 							{
@@ -171,7 +173,7 @@ namespace DraneNo.ApiV3
 								{
 									errorResult = new FeaturedResultV4()
 									{
-										ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseDataStr
+										ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataStr
 									};
 								}
 							}
@@ -199,7 +201,7 @@ namespace DraneNo.ApiV3
 						// WebException status.
 						throw new APIException<FeaturedResultV4>(new FeaturedResultV4()
 						{
-							ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseDataStr
+							ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataStr
 						}, e.Status);
 					}
 				}
@@ -209,7 +211,7 @@ namespace DraneNo.ApiV3
 					{
 						// If GetAsync threw before returning, responseString is still empty.
 						// Parsing it then usually fails, and the failure lands in the
-						// ResponseParseFail branch.
+						// UnknownError branch.
 						var errorResult = SerializationHelper.Deserialize<FeaturedResultV4>(responseString, dataFormat);
 
 						throw new APIException<FeaturedResultV4>(errorResult, WebExceptionStatus.Success);
@@ -225,13 +227,13 @@ namespace DraneNo.ApiV3
 						// exception for this endpoint will not catch it.
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseString
+							ResultCode = EnumResultCode.UnknownError, DebugInfo = responseString
 						}, WebExceptionStatus.Success);
 					}
 				}
 			}
 
-			// Byte path for Protobuf or compressed replies. The bytes stay null until GetDataAsync
+			// Byte path for Binary or compressed replies. The bytes stay null until GetDataAsync
 			// succeeds.
 			var responseData = (byte[])null;
 
@@ -276,7 +278,7 @@ namespace DraneNo.ApiV3
 					// cannot tell a transport failure from a parse failure by status alone.
 					throw new APIException<FeaturedResultV4>(new FeaturedResultV4()
 					{
-						ResultCode = EnumResultCode.ResponseParseFail
+						ResultCode = EnumResultCode.UnknownError
 					}, WebExceptionStatus.Success);
 				}
 			}
@@ -286,7 +288,7 @@ namespace DraneNo.ApiV3
 				{
 					// If GetDataAsync threw before assigning, responseData is null and the
 					// MemoryStream constructor throws ArgumentNullException. That sends this case
-					// to the ResponseParseFail branch.
+					// to the UnknownError branch.
 					var result = (FeaturedResultV4)SerializationHelper.DeserializeStream<FeaturedResultV4>(
 						new MemoryStream(responseData), dataFormat, isCompressed);
 
@@ -302,7 +304,7 @@ namespace DraneNo.ApiV3
 				{
 					throw new APIException<FeaturedResultV4>(new FeaturedResultV4()
 					{
-						ResultCode = EnumResultCode.ResponseParseFail
+						ResultCode = EnumResultCode.UnknownError
 					}, WebExceptionStatus.Success);
 				}
 			}
@@ -470,9 +472,9 @@ namespace DraneNo.ApiV3
 
 			var defaultHeaders = new Dictionary<string, string>();
 			defaultHeaders.Add(@"Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Protobuf ? @"binary" : @"UTF-8");
+			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Binary ? @"binary" : @"UTF-8");
 
-			if(dataFormat != DataFormat.Protobuf && !isCompressed)
+			if(dataFormat != DataFormat.Binary && !isCompressed)
 			{
 				var responseString = string.Empty;
 
@@ -519,7 +521,7 @@ namespace DraneNo.ApiV3
 							errorResult = SerializationHelper.Deserialize<SpotlightResultV4>(responseDataStr, dataFormat);
 
 							// A body that cannot be parsed becomes code -1 for a 404, or
-							// ResponseParseFail with the raw text for any other status.
+							// UnknownError with the raw text for any other status.
 							if(errorResult == null)
 							{
 								var httpResponse = e.Response as HttpWebResponse;
@@ -534,7 +536,7 @@ namespace DraneNo.ApiV3
 								{
 									errorResult = new SpotlightResultV4()
 									{
-										ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseDataStr
+										ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataStr
 									};
 								}
 							}
@@ -557,7 +559,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<SpotlightResultV4>(new SpotlightResultV4()
 						{
-							ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseDataStr
+							ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataStr
 						}, e.Status);
 					}
 				}
@@ -579,7 +581,7 @@ namespace DraneNo.ApiV3
 						// APIException<SpotlightResultV4>.
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseString
+							ResultCode = EnumResultCode.UnknownError, DebugInfo = responseString
 						}, WebExceptionStatus.Success);
 					}
 				}
@@ -589,7 +591,7 @@ namespace DraneNo.ApiV3
 
 			try
 			{
-				// Byte path for Protobuf or compressed replies. The result code is not checked, so
+				// Byte path for Binary or compressed replies. The result code is not checked, so
 				// a non-success result is returned to the caller.
 				responseData = await this.api.GetDataAsync("Spotlight/V4", query);
 
@@ -620,7 +622,7 @@ namespace DraneNo.ApiV3
 				{
 					throw new APIException<SpotlightResultV4>(new SpotlightResultV4()
 					{
-						ResultCode = EnumResultCode.ResponseParseFail
+						ResultCode = EnumResultCode.UnknownError
 					}, WebExceptionStatus.Success);
 				}
 			}
@@ -629,7 +631,7 @@ namespace DraneNo.ApiV3
 				try
 				{
 					// If GetDataAsync threw, responseData is null and this parse fails, so the
-					// caller gets ResponseParseFail.
+					// caller gets UnknownError.
 					var result = (SpotlightResultV4)SerializationHelper.DeserializeStream<SpotlightResultV4>(
 						new MemoryStream(responseData), dataFormat, isCompressed);
 
@@ -643,7 +645,7 @@ namespace DraneNo.ApiV3
 				{
 					throw new APIException<SpotlightResultV4>(new SpotlightResultV4()
 					{
-						ResultCode = EnumResultCode.ResponseParseFail
+						ResultCode = EnumResultCode.UnknownError
 					}, WebExceptionStatus.Success);
 				}
 			}
@@ -832,9 +834,9 @@ namespace DraneNo.ApiV3
 
 			var defaultHeaders = new Dictionary<string, string>();
 			defaultHeaders.Add(@"Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Protobuf ? @"binary" : @"UTF-8");
+			defaultHeaders.Add(@"Content-Encoding", isCompressed ? @"gzip" : dataFormat == DataFormat.Binary ? @"binary" : @"UTF-8");
 
-			if(dataFormat != DataFormat.Protobuf && !isCompressed)
+			if(dataFormat != DataFormat.Binary && !isCompressed)
 			{
 				var responseString = string.Empty;
 
@@ -880,7 +882,7 @@ namespace DraneNo.ApiV3
 
 							errorResult = SerializationHelper.Deserialize<SpotlightResultV4>(responseDataStr, dataFormat);
 
-							// A null parse becomes code -1 for a 404, or ResponseParseFail with
+							// A null parse becomes code -1 for a 404, or UnknownError with
 							// the raw text otherwise.
 							if(errorResult == null)
 							{
@@ -896,7 +898,7 @@ namespace DraneNo.ApiV3
 								{
 									errorResult = new SpotlightResultV4()
 									{
-										ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseDataStr
+										ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataStr
 									};
 								}
 							}
@@ -919,7 +921,7 @@ namespace DraneNo.ApiV3
 					{
 						throw new APIException<SpotlightResultV4>(new SpotlightResultV4()
 						{
-							ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseDataStr
+							ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataStr
 						}, e.Status);
 					}
 				}
@@ -940,7 +942,7 @@ namespace DraneNo.ApiV3
 						// An unparseable reply surfaces as APIException<ErrorResultV3>.
 						throw new APIException<ErrorResultV3>(new ErrorResultV3()
 						{
-							ResultCode = EnumResultCode.ResponseParseFail, DebugInfo = responseString
+							ResultCode = EnumResultCode.UnknownError, DebugInfo = responseString
 						}, WebExceptionStatus.Success);
 					}
 				}
@@ -950,7 +952,7 @@ namespace DraneNo.ApiV3
 
 			try
 			{
-				// Byte path for Protobuf or compressed replies. The result is returned without
+				// Byte path for Binary or compressed replies. The result is returned without
 				// checking its result code.
 				responseData = await this.api.GetDataAsync("Spotlight/V5", query);
 
@@ -981,7 +983,7 @@ namespace DraneNo.ApiV3
 				{
 					throw new APIException<SpotlightResultV4>(new SpotlightResultV4()
 					{
-						ResultCode = EnumResultCode.ResponseParseFail
+						ResultCode = EnumResultCode.UnknownError
 					}, WebExceptionStatus.Success);
 				}
 			}
@@ -990,7 +992,7 @@ namespace DraneNo.ApiV3
 				try
 				{
 					// A null responseData here means the request itself failed, so the caller gets
-					// ResponseParseFail.
+					// UnknownError.
 					var result = (SpotlightResultV4)SerializationHelper.DeserializeStream<SpotlightResultV4>(
 						new MemoryStream(responseData), dataFormat, isCompressed);
 
@@ -1004,7 +1006,7 @@ namespace DraneNo.ApiV3
 				{
 					throw new APIException<SpotlightResultV4>(new SpotlightResultV4()
 					{
-						ResultCode = EnumResultCode.ResponseParseFail
+						ResultCode = EnumResultCode.UnknownError
 					}, WebExceptionStatus.Success);
 				}
 			}
