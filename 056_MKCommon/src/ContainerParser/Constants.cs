@@ -2,6 +2,20 @@ namespace ContainerParser
 {
     public class Constants
     {
+        /* Track fragment header (tfhd) flags */
+        public static readonly uint BASE_DATA_OFFSET_PRESENT = 0x000001u;
+        public static readonly uint SAMPLE_DESCRIPTION_INDEX_PRESENT = 0x000002u;
+        public static readonly uint DEFAULT_SAMPLE_DURATION_PRESENT = 0x000008u;
+        public static readonly uint DEFAULT_SAMPLE_SIZE_PRESENT = 0x000010u;
+        public static readonly uint DEFAULT_SAMPLE_FLAGS_PRESENT = 0x000020u;
+        /* Track fragment run (trun) flags */
+        public static readonly uint DATA_OFFSET_PRESENT = 0x000001u;
+        public static readonly uint FIRST_SAMPLE_FLAGS_PRESENT = 0x000004u;
+        public static readonly uint SAMPLE_DURATION_PRESENT = 0x000100u;
+        public static readonly uint SAMPLE_SIZE_PRESENT = 0x000200u;
+        public static readonly uint SAMPLE_FLAGS_PRESENT = 0x000400u;
+        public static readonly uint SAMPLE_COMPOSITION_TIME_OFFSET_PRESENT = 0x000800u;
+
         public static readonly uint AVC1 = 1635148593u;
         public static readonly uint MP4V = 1836070006u;
         public static readonly uint MP4A = 1836069985u;

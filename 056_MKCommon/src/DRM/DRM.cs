@@ -70,7 +70,7 @@ public class DRM
         if (null != aKeys)
         {
             // find key if aKeys is not NULL
-            if (MKResult.MK_FAIL(lRes = DRMExternalApi.MK_ElranexDrmKeysFind(aKeys, aKeyId, out aEncKey, out aEncKeyLen)))
+            if (MKResult.MK_FAIL(lRes = DRMExternalApi.MK_ElranexDrmKeysFind(aKeys, aKeyId, ref aEncKey, ref aEncKeyLen)))
             {
                 Log.MK_LOGDBG("<DRM> ElranexDrmLocal_SetAesKey keyId {0} not found, lRes=0x{1:x}", aKeyId, lRes);
                 goto end;
@@ -78,26 +78,26 @@ public class DRM
         }
 
         // hash the key
-        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_MD5(aEncKey, 0, aEncKeyLen, out lKeyHash, out lKeyHashLen)))
+        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_MD5(aEncKey, 0, aEncKeyLen, ref lKeyHash, ref lKeyHashLen)))
         {
             Log.MK_LOGDBG("<DRM> ElranexDrmLocal_SetAesKey calculate MD5 hash failed, lRes=0x{0:x}", lRes);
             goto end;
         }
 
         // setup the key
-        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_SetAesKey(aEncKey, aEncKeyLen, lKeyHash, lKeyHashLen, out aAESKey, out aAESIV)))
+        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_SetAesKey(aEncKey, aEncKeyLen, lKeyHash, lKeyHashLen, ref aAESKey, ref aAESIV)))
         {
             Log.MK_LOGDBG("<DRM> ElranexDrmLocal_SetAesKey set AES key failed, lRes=0x{0:x}", lRes);
             goto end;
         }
 
         lKeyHash = null;
-        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmLocal_SetAesKey\t0x{0:x} \"{1}\"", MKResult.MK_S_OK, DRMResult.MK_DRM_GetResultDesc(MKResult.MK_S_OK, out lResultDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmLocal_SetAesKey\t0x{0:x} \"{1}\"", MKResult.MK_S_OK, DRMResult.MK_DRM_GetResultDesc(MKResult.MK_S_OK, ref lResultDescr));
         return MKResult.MK_S_OK;
 
     end:
         lKeyHash = null;
-        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmLocal_SetAesKey\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResultDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmLocal_SetAesKey\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResultDescr));
         return lRes;
     }
 
@@ -192,10 +192,10 @@ public class DRM
         else
         {
             // verify the SHA-256 key frame hash, protect the main header content status
-            if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_SHA256(aBuf, DRM.MP4_BOX_HEADER_SIZE, lBoxLen1 - DRM.SHA256_DIGEST_LENGTH - DRM.MP4_BOX_HEADER_SIZE, out lSha256, out lSha256Len)))
+            if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_SHA256(aBuf, DRM.MP4_BOX_HEADER_SIZE, lBoxLen1 - DRM.SHA256_DIGEST_LENGTH - DRM.MP4_BOX_HEADER_SIZE, ref lSha256, ref lSha256Len)))
             {
                 string lResDes = null;
-                Log.MK_LOGDBG("<DRM> ElranexDrmUtil_ParseMbdc calculate SHA-256 hash failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDes));
+                Log.MK_LOGDBG("<DRM> ElranexDrmUtil_ParseMbdc calculate SHA-256 hash failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDes));
             }
             else if (Memory.MK_Mem_Cmp(aBuf, lSHAoffset, lSha256, 0, DRM.SHA256_DIGEST_LENGTH) != 0)
             {
@@ -206,7 +206,7 @@ public class DRM
             {
                 Log.MK_LOGTRAC("<DRM> InventoryID={0}, Header parsed and verified", aMbdc.mInventoryID);
                 lSha256 = null;
-                Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_ParseMbdc\t0x{0:x} \"{1}\"", MKResult.MK_S_OK, DRMResult.MK_DRM_GetResultDesc(MKResult.MK_S_OK, out lResDescr));
+                Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_ParseMbdc\t0x{0:x} \"{1}\"", MKResult.MK_S_OK, DRMResult.MK_DRM_GetResultDesc(MKResult.MK_S_OK, ref lResDescr));
                 return MKResult.MK_S_OK;
             }
         }
@@ -214,7 +214,7 @@ public class DRM
     bail:
         lSha256 = null;
         Log.MK_LOGTRAC("<DRM> InventoryID={0}, failure parsing this Header:", aMbdc.mInventoryID);
-        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_ParseMbdc\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_ParseMbdc\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
         return lRes;
     }
 
@@ -413,7 +413,7 @@ public class DRM
                     // find the appropriate AES key
                     if (MKResult.MK_FAIL(lRes = ElranexDrmLocal_SetAesKey(aPkgKeys, aMbdl.mKeyID, null, 0, ref lCryptoParams.mAesKey, ref lCryptoParams.mAesIvKey)))
                     {
-                        Log.MK_LOGDBG("<DRM> ElranexDrmUtil_ParseMbdl set AES key ID {0} failed, lRes=0x{1:x} \"{2}\"", aMbdl.mKeyID, lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+                        Log.MK_LOGDBG("<DRM> ElranexDrmUtil_ParseMbdl set AES key ID {0} failed, lRes=0x{1:x} \"{2}\"", aMbdl.mKeyID, lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
                         goto bail;
                     }
 
@@ -423,7 +423,7 @@ public class DRM
                     lRes = CryptoTools.DecryptAES(lCryptoParams.mAesKey, lCryptoParams.mAesIvKey, lMBDLplain, 0, ref lLicenseDecryptLen);
                     if (MKResult.MK_FAIL(lRes))
                     {
-                        Log.MK_LOGDBG("<DRM> ElranexDrmUtil_ParseMbdl decrypt (algorithm={AES}) failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+                        Log.MK_LOGDBG("<DRM> ElranexDrmUtil_ParseMbdl decrypt (algorithm={AES}) failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
                         goto bail;
                     }
                 }
@@ -462,7 +462,7 @@ public class DRM
                         lRes = CryptoTools.DecryptRSA(lRsaPrivKey, lRsaPrivKeyLen, lMBDLplain, lOffset, ref lLicenseCount);
                         if (MKResult.MK_FAIL(lRes))
                         {
-                            Log.MK_LOGDBG("<DRM> ElranexDrmUtil_ParseMbdl decrypt (algorithm=RSA) failed, lRes=0x{0:X} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+                            Log.MK_LOGDBG("<DRM> ElranexDrmUtil_ParseMbdl decrypt (algorithm=RSA) failed, lRes=0x{0:X} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
                             goto bail;
                         }
                         lOffset += lLicenseCount;
@@ -470,9 +470,9 @@ public class DRM
                 }
 
                 // verify the SHA-256 content hash, protect the IDs and keys
-                if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_SHA256(aBuf, DRM.MP4_BOX_HEADER_SIZE, lDrmLen, out lSha256, out lSha256Len)))
+                if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_SHA256(aBuf, DRM.MP4_BOX_HEADER_SIZE, lDrmLen, ref lSha256, ref lSha256Len)))
                 {
-                    Log.MK_LOGDBG("<DRM> ElranexDrmUtil_ParseMbdl calculate SHA-256 hash failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+                    Log.MK_LOGDBG("<DRM> ElranexDrmUtil_ParseMbdl calculate SHA-256 hash failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
                     goto bail;
                 }
                 if (Memory.MK_Mem_Cmp(lMBDLplain, 0, lSha256, 0, DRM.SHA256_DIGEST_LENGTH) != 0)
@@ -556,14 +556,14 @@ public class DRM
             }
 
             Log.MK_LOGTRAC("<DRM> InventoryID={0}, License parsed and verified", aMbdl.mInventoryID);
-            Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_ParseMbdl\t0x{0} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+            Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_ParseMbdl\t0x{0} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
             return lRes;
         }
     bail:
         lSha256 = null;
         lMBDLplain = null;
         Log.MK_LOGTRAC("<DRM> InventoryID={0}, failure parsing this License:", aMbdl.mInventoryID);
-        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_ParseMbdl\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_ParseMbdl\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
         return lRes;
     }
 
@@ -609,7 +609,7 @@ public class DRM
             UInt32 lRsaPubKeyLen = 0;
             if (MKResult.MK_FAIL(lRes = ElranexDrmUtil_LoadRsaKeys(aOptions.mKeyF, aOptions.mIDs.mDeviceID, aOptions.mIDs.mDeviceIDLen, ref aPriv, ref aPrivLen, ref lRsaPubKey, ref lRsaPubKeyLen)))
             {
-                Log.MK_LOGERR("<DRM> MK_ElranexDrmCreateDecrypt ElranexDrmUtil_LoadRsaKeys failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+                Log.MK_LOGERR("<DRM> MK_ElranexDrmCreateDecrypt ElranexDrmUtil_LoadRsaKeys failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
                 goto bail;
             }
         }
@@ -652,12 +652,12 @@ public class DRM
         // indicate caller that we are done
         aPtr = lDrmParams;
         Log.MK_LOGDBG("<DRM> InventoryID={0}, CreateDecrypt OK", lLicInfo.mInventoryID);
-        Log.MK_LOGTRAC("<DRM> <<< leave MK_ElranexDrmCreateDecrypt\t0x{0:x} \"{1}\"", MKResult.MK_S_OK, DRMResult.MK_DRM_GetResultDesc(MKResult.MK_S_OK, out lDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave MK_ElranexDrmCreateDecrypt\t0x{0:x} \"{1}\"", MKResult.MK_S_OK, DRMResult.MK_DRM_GetResultDesc(MKResult.MK_S_OK, ref lDescr));
         return MKResult.MK_S_OK;
 
     bail:
         MK_ElranexDrmDestroyDecrypt(lDrmParams);
-        Log.MK_LOGTRAC("<DRM> <<< leave MK_ElranexDrmCreateDecrypt\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave MK_ElranexDrmCreateDecrypt\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
         return lRes;
     }
 
@@ -709,7 +709,7 @@ public class DRM
             lRes = CryptoTools.DecryptAES(lCryptoParams.mAesKey, lCryptoParams.mAesIvKey, aBuf, lStart, ref lLen);
             if (MKResult.MK_FAIL(lRes))
             {
-                Log.MK_LOGDBG("<DRM> MK_ElranexDrmDecryptSample decrypt AES failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+                Log.MK_LOGDBG("<DRM> MK_ElranexDrmDecryptSample decrypt AES failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
                 break;
             }
 
@@ -717,7 +717,7 @@ public class DRM
         }
 
     end:
-        Log.MK_LOGTRAC("<DRM> <<< leave MK_ElranexDrmDecryptSample\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave MK_ElranexDrmDecryptSample\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
         return lRes;
     }
 
@@ -803,7 +803,7 @@ public class DRM
             #endregion
         } while (lContinue && MKResult.MK_S_OK == lRes);
 
-        Log.MK_LOGTRAC("<DRM> <<< leave MK_ElranexDrmDecryptBox\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave MK_ElranexDrmDecryptBox\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
         return lRes;
     }
     #endregion
@@ -831,19 +831,19 @@ public class DRM
         lUnencHash += lMagic;
         lUnencHash += System.Text.Encoding.UTF8.GetString(aDeviceID, 0, (int)aDeviceIDLen);
 
-        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_SHA256(System.Text.Encoding.UTF8.GetBytes(lUnencHash), 0, (uint)lUnencHash.Length, out lHash1, out lHashLen1)))
+        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_SHA256(System.Text.Encoding.UTF8.GetBytes(lUnencHash), 0, (uint)lUnencHash.Length, ref lHash1, ref lHashLen1)))
         {
             return lRes;
         }
-        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_MD5(lHash1, 0, lHashLen1, out lHash, out lHashLen)))
+        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_MD5(lHash1, 0, lHashLen1, ref lHash, ref lHashLen)))
         {
             return lRes;
         }
 
         // Set the AES key and iv
-        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_SetAesKey(lHash1, lHashLen1, lHash, lHashLen, out lAESkey, out lAESiv)))
+        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_SetAesKey(lHash1, lHashLen1, lHash, lHashLen, ref lAESkey, ref lAESiv)))
         {
-            Log.MK_LOGDBG("<DRM> ElranexDrmUtil_EncryptRsaKeyFile CryptoTools_SetAesKey failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+            Log.MK_LOGDBG("<DRM> ElranexDrmUtil_EncryptRsaKeyFile CryptoTools_SetAesKey failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
             goto bail;
         }
 
@@ -871,7 +871,7 @@ public class DRM
         lHash = null;
         lAESkey = null;
 
-        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_EncryptRsaKeyFile\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_EncryptRsaKeyFile\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
         return lRes;
     }
 
@@ -922,7 +922,7 @@ public class DRM
         Memory.MK_Mem_Copy(aPubKey, 0, lFileBuffer, lOffset, aPubKeyLen);
         lOffset += aPubKeyLen;
 
-        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_SHA256(lFileBuffer, 8, lOffset - 8, out lHash, out lHashLen)))
+        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_SHA256(lFileBuffer, 8, lOffset - 8, ref lHash, ref lHashLen)))
         {
             return lRes;
         }
@@ -930,13 +930,13 @@ public class DRM
 
         if (MKResult.MK_FAIL(lRes = ElranexDrmUtil_EncryptRsaKeyFile(aDeviceID, aDeviceIDLen, lFileBuffer, 8, lBoxLen - 8, true)))
         {
-            Log.MK_LOGDBG("<DRM> ElranexDrmUtil_StoreRsaKeys ElranexDrmUtil_EncryptRsaKeyFile failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+            Log.MK_LOGDBG("<DRM> ElranexDrmUtil_StoreRsaKeys ElranexDrmUtil_EncryptRsaKeyFile failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
             goto bail;
         }
 
         if (MKResult.MK_FAIL(lRes = lFd.MK_File_Open(aPath, FileMode.Open, FileAccess.Write)))
         {
-            Log.MK_LOGERR("<DRM> ElranexDrmUtil_StoreRsaKeys MK_File_Open failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+            Log.MK_LOGERR("<DRM> ElranexDrmUtil_StoreRsaKeys MK_File_Open failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
             goto bail;
         }
         lCount = (int)lFd.MK_File_Write(lFileBuffer, lBoxLen);
@@ -952,7 +952,7 @@ public class DRM
         lFd.MK_File_Close();
         lHash = null;
 
-        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_StoreRsaKeys\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_StoreRsaKeys\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
         return lRes;
     }
 
@@ -986,7 +986,7 @@ public class DRM
 
         if (MKResult.MK_FAIL(lRes = lFd.MK_File_Open(aPath, FileMode.Open, FileAccess.Read)))
         {
-            Log.MK_LOGERR("<DRM> ElranexDrmUtil_LoadRsaKeys MK_File_Open failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+            Log.MK_LOGERR("<DRM> ElranexDrmUtil_LoadRsaKeys MK_File_Open failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
             lRes = DRMResult.MK_E_DRM_KEYFNFOUND;
             goto bail;
         }
@@ -1019,7 +1019,7 @@ public class DRM
 
         if (MKResult.MK_FAIL(lRes = ElranexDrmUtil_EncryptRsaKeyFile(aDeviceID, aDeviceIDLen, lFileBuffer, 8, lFileSize - 8, false)))
         {
-            Log.MK_LOGDBG("<DRM> ElranexDrmUtil_LoadRsaKeys ElranexDrmUtil_EncryptRsaKeyFile failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+            Log.MK_LOGDBG("<DRM> ElranexDrmUtil_LoadRsaKeys ElranexDrmUtil_EncryptRsaKeyFile failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
             goto bail;
         }
 
@@ -1062,7 +1062,7 @@ public class DRM
         Array.Copy(lFileBuffer, (int)lOffset, aPubKey, 0, (int)aPubKeyLen);
         lOffset += aPubKeyLen;
 
-        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_SHA256(lFileBuffer, 8, lOffset - 8, out lHash, out lHashLen)))
+        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoTools_CalculateHash_SHA256(lFileBuffer, 8, lOffset - 8, ref lHash, ref lHashLen)))
         {
             Log.MK_LOGERR("<DRM> CryptoTools_CalculateHash_SHA256 failed, lRes=0x{0:x}", lRes);
             return lRes;
@@ -1094,7 +1094,7 @@ public class DRM
             aPubKey = null;
         }
 
-        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_LoadRsaKeys\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmUtil_LoadRsaKeys\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
         return lRes;
     }
 
@@ -1106,7 +1106,7 @@ public class DRM
         byte[] lPkcs1 = null;
         UInt32 lPkcs1Len = 0;
 
-        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoToolsUtil_Pkcs1_PackPub(aParams.Modulus, (UInt32)aParams.Modulus.Length, aParams.Exponent, (UInt32)aParams.Exponent.Length, out lPkcs1, out lPkcs1Len)))
+        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoToolsUtil_Pkcs1_PackPub(aParams.Modulus, (UInt32)aParams.Modulus.Length, aParams.Exponent, (UInt32)aParams.Exponent.Length, ref lPkcs1, ref lPkcs1Len)))
         {
             Log.MK_LOGERR("CryptoToolsUtil_Pkcs1_PackPub failed {0:x}", lRes);
             return lRes;
@@ -1126,10 +1126,10 @@ public class DRM
             return MKResult.MK_E_FAIL;
         }
 
-        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoToolsUtil_Pkcs8_PackPkcs1Pub(lBuf, 0, lBufLen, out aPub, out aPubSz)))
+        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoToolsUtil_Pkcs8_PackPkcs1Pub(lBuf, 0, lBufLen, ref aPub, ref aPubSz)))
         {
             string lDescr = null;
-            Log.MK_LOGDBG("<DRM> CryptoTools_GetRsaKeys CryptoToolsUtil_Pkcs8_PackPkcs1Pub failed 0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+            Log.MK_LOGDBG("<DRM> CryptoTools_GetRsaKeys CryptoToolsUtil_Pkcs8_PackPkcs1Pub failed 0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
             return lRes;
         }
         return lRes;
@@ -1143,7 +1143,7 @@ public class DRM
         byte[] lPkcs1 = null;
         UInt32 lPkcs1Len = 0;
 
-        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoToolsUtil_Pkcs1_PackPriv(aParams, out lPkcs1, out lPkcs1Len)))
+        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoToolsUtil_Pkcs1_PackPriv(aParams, ref lPkcs1, ref lPkcs1Len)))
         {
             Log.MK_LOGERR("CryptoToolsUtil_Pkcs1_PackPriv failed {0:x}", lRes);
             return lRes;
@@ -1151,10 +1151,10 @@ public class DRM
         Array.Copy(lPkcs1, 0, lBuf, 0, (int)lPkcs1Len);
         lBufLen = lPkcs1Len;
 
-        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoToolsUtil_Pkcs8_PackPkcs1Priv(lBuf, lBufLen, out aPriv, out aPrivSz)))
+        if (MKResult.MK_FAIL(lRes = CryptoTools.CryptoToolsUtil_Pkcs8_PackPkcs1Priv(lBuf, lBufLen, ref aPriv, ref aPrivSz)))
         {
             string lDescr = null;
-            Log.MK_LOGERR("<DRM> CryptoTools_GetRsaKeys CryptoToolsUtil_Pkcs8_PackPkcs1Priv failed 0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lDescr));
+            Log.MK_LOGERR("<DRM> CryptoTools_GetRsaKeys CryptoToolsUtil_Pkcs8_PackPkcs1Priv failed 0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lDescr));
             return lRes;
         }
         return lRes;
@@ -1202,7 +1202,7 @@ public class DRM
         }
 
         Log.MK_LOGDBG("<DRM> InventoryID={0}, CNTK OK", aDrmParams.mInventoryID);
-        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmLocal_HandleCntk\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmLocal_HandleCntk\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
         return lRes;
     }
 
@@ -1240,7 +1240,7 @@ public class DRM
         // extract license info and add keys
         if (MKResult.MK_FAIL(lRes = ElranexDrmUtil_ParseMbdl(aDrmParams.mCryptoHandle, lBoxBuf, aBoxLength, aDrmParams.mCurrentTime, null, aDrmParams.mKeys, ref lLicInfo, lKeys)))
         {
-            Log.MK_LOGDBG("<DRM> ElranexDrmLocal_HandleMbdl ElranexDrmUtil_ParseMbdl failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+            Log.MK_LOGDBG("<DRM> ElranexDrmLocal_HandleMbdl ElranexDrmUtil_ParseMbdl failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
             goto bail;
         }
 
@@ -1256,7 +1256,7 @@ public class DRM
         CryptoParams lCryptoParams = (CryptoParams)aDrmParams.mCryptoHandle;
         if (MKResult.MK_FAIL(lRes = ElranexDrmLocal_SetAesKey(lKeys, 1, null, 0, ref lCryptoParams.mAesKey, ref lCryptoParams.mAesIvKey)))
         {
-            Log.MK_LOGDBG("<DRM> ElranexDrmLocal_HandleMbdl set AES key failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+            Log.MK_LOGDBG("<DRM> ElranexDrmLocal_HandleMbdl set AES key failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
             goto bail;
         }
 
@@ -1274,7 +1274,7 @@ public class DRM
     bail:
         lBoxBuf = null;
         lKeys = null;
-        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmLocal_HandleMbdl\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmLocal_HandleMbdl\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
         return lRes;
     }
 
@@ -1367,7 +1367,7 @@ public class DRM
 
     bail:
         lBoxBuf = null;
-        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmLocal_HandleMbdc\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmLocal_HandleMbdc\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
         return lRes;
     }
 
@@ -1416,7 +1416,7 @@ public class DRM
         if (MKResult.MK_FAIL(lRes = CryptoTools.DecryptAES(lCryptoParams.mAesKey, lCryptoParams.mAesIvKey, lBoxBuf, MP4_BOX_HEADER_SIZE, ref lDecryptCount)))
         {
             string lResDescr2 = null;
-            Log.MK_LOGDBG("<DRM> ElranexDrmLocal_HandleMoovMoof decrypt AES failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr2));
+            Log.MK_LOGDBG("<DRM> ElranexDrmLocal_HandleMoovMoof decrypt AES failed, lRes=0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr2));
             goto bail;
         }
 
@@ -1429,7 +1429,7 @@ public class DRM
         int lWriteRes = aDrmParams.mRBufDecrypted.WriteAll(lBoxBuf, (int)aBoxLength);
         if (0 > lWriteRes)
         {
-            Log.MK_LOGERR("<DRM> ElranexDrmLocal_HandleMoovMoof write decrypted Box failed, lRes=0x{0:x} \"{1}\"", lWriteRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+            Log.MK_LOGERR("<DRM> ElranexDrmLocal_HandleMoovMoof write decrypted Box failed, lRes=0x{0:x} \"{1}\"", lWriteRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
             lRes = lWriteRes;
             goto bail;
         }
@@ -1440,7 +1440,7 @@ public class DRM
     bail:
         lBoxBuf = null;
 
-        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmLocal_HandleMoovMoof\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, out lResDescr));
+        Log.MK_LOGTRAC("<DRM> <<< leave ElranexDrmLocal_HandleMoovMoof\t0x{0:x} \"{1}\"", lRes, DRMResult.MK_DRM_GetResultDesc(lRes, ref lResDescr));
         return lRes;
     }
 

@@ -30,7 +30,7 @@ namespace FileMgr
 
             // An undefined asset type is inferred from the command: "live" in any case means live,
             // anything else VOD.
-            if (mAssetType == HC.MK_AssetType.kAssetType_Undefined)
+            if (mAssetType == HC.MK_AssetType.kAssetType_Unknown)
             {
                 MK_Url          u       = null;
                 String          s       = null;
@@ -39,7 +39,7 @@ namespace FileMgr
                 {
                     if ((s = u.MK_Url_GetCmd()) != null)
                     {
-                        mAssetType      = s.Equals(MK_Url.LIVE_CMD, StringComparison.InvariantCultureIgnoreCase) ? HC.MK_AssetType.kAssetType_Live : HC.MK_AssetType.kAssetType_VOD;
+                        mAssetType      = s.Equals(MK_Url.LIVE_CMD, StringComparison.InvariantCultureIgnoreCase) ? HC.MK_AssetType.kAssetType_Live : HC.MK_AssetType.kAssetType_Vod;
                     }
                 }
             }

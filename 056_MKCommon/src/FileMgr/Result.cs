@@ -8,7 +8,7 @@ namespace FileMgr
     /// Result codes for the file-manager and HTTP categories, with lookups that turn a code into a
     /// name and description.
     /// </summary>
-    public class Result
+    public class Result : MKResult
     {
         /// <summary>
         /// The file-manager category is passed raw to MK_S/MK_E, while HTTP goes through
@@ -174,7 +174,7 @@ namespace FileMgr
 
             // DRM and base descriptions are tried first, and the first non-null result wins. A
             // category they recognise is never reported as File Manager or HTTP.
-            if ((rDesc = DRM.DRMResult.MK_DRM_GetCategoryDesc(aRes, ref aName)) != null ||
+            if ((rDesc = DRMResult.MK_DRM_GetCategoryDesc(aRes, ref aName)) != null ||
                 (rDesc = ElvaZo.MKResult.MK_GetCategoryDesc(aRes, ref aName)) != null)
             {
                 return rDesc;
@@ -197,7 +197,7 @@ namespace FileMgr
             String rDesc = null;
 
             // Same order as the category lookup: DRM, then base, then the local categories.
-            if ((rDesc = DRM.DRMResult.MK_DRM_GetResultDesc(aRes, ref aName)) != null ||
+            if ((rDesc = DRMResult.MK_DRM_GetResultDesc(aRes, ref aName)) != null ||
                 (rDesc = ElvaZo.MKResult.MK_GetResultDesc(aRes, ref aName)) != null)
             {
                     return rDesc;

@@ -54,7 +54,9 @@ public enum MK_Event
 public enum MK_ItemType
 {   
     kItemType_Unknown,
-    kItemType_Frag 
+    kItemType_Frag,
+    MK_kItemType_HTTP,
+    MK_kItemType_Local
 };
 
 /// <summary>

@@ -143,7 +143,7 @@ namespace MKCommon {
       seqHeader[1] = 0;
       seqHeader[2] = 0;
       seqHeader[3] = 1;
-      Buffer.BlockCopy(SPS[0].Buf, 0, seqHeader, 4, SPS[0].Buf.Length);
+      System.Buffer.BlockCopy(SPS[0].Buf, 0, seqHeader, 4, SPS[0].Buf.Length);
 
       // The PPS start code goes right after the first start code (4 bytes) and the SPS bytes.
       Int32 j = ( SPS[0].Buf.Length + 4 );
@@ -152,7 +152,7 @@ namespace MKCommon {
       seqHeader[j+2] = 0;
       seqHeader[j+3] = 1;
       j += 4 ;
-      Buffer.BlockCopy(PPS[0].Buf, 0, seqHeader, j, PPS[0].Buf.Length);
+      System.Buffer.BlockCopy(PPS[0].Buf, 0, seqHeader, j, PPS[0].Buf.Length);
       
       return seqHeader;
     }

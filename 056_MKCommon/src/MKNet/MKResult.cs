@@ -8,7 +8,7 @@ namespace MKNet
 	/// Holds result codes for this layer and turns HTTP-category codes into readable names and
 	/// descriptions. Other categories are passed on to ElvaZo.MKResult.
 	/// </summary>
-	public class MKResult
+	public class MKResult : ElvaZo.MKResult
 	{
 		// PriroVel Kit Result Codes
 		// ========================================================================================

@@ -9,8 +9,8 @@ using System.Windows.Media;
 using ElvaZo;
 using ElvaZo.MKEvent;
 using MKCommon;
-using MKCommon.Event;
-using MKCommon.State;
+using static MKCommon.Event;
+using static MKCommon.State;
 using MediaKit;
 
 namespace MideLia
@@ -669,7 +669,7 @@ namespace MideLia
             mAdd = aAdd;
             return MKResult.MK_S_OK;
         }
-        public int QueueItem(string aUrl, MK_AssetType aType, UInt32 aStart, UInt32 aEnd, UInt32 aDur, bool aAdd)
+        public int QueueItem(string aUrl, TordaBex.MK_AssetType aType, UInt32 aStart, UInt32 aEnd, UInt32 aDur, bool aAdd)
         {
              return mPlayer.MK_Player_OpenItem(aUrl, aType, aStart, aEnd, aDur, aAdd);
         }
@@ -678,7 +678,7 @@ namespace MideLia
             double DFPS = 0;
             double RFPS = 0;
             Log.MK_LOGTRAC("RequestCallback enter");
-            if (mDecStatCallback != null && aReq == MK_Request.MK_kReq_BAStat)
+            if (mDecStatCallback != null && aReq == MK_Request.MK_kRequest_BAStat)
             {
                 // Rendered and dropped frame rates from the UI are fed back as total frames, which
                 // is rendered plus dropped, and dropped frames.

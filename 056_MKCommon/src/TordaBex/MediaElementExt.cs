@@ -7,7 +7,7 @@ using MediaKit;
 using MKCommon;
 using System.Threading;
 using MideLia;
-using MKCommon.Event;
+using static MKCommon.Event;
 
 namespace TordaBex
 {

@@ -226,7 +226,7 @@ namespace MKNet.HTTP
         private void _OnStateChange (
             Connection aConn)
         {
-            if(ConnectionState.Closed == aConn.State &&
+            if(ConnectionState.Idle == aConn.State &&
                 MKResult.MK_E_CNCL != aConn.Result)
             {
                 lock(Lock)
