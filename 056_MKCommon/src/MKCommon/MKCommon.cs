@@ -48,7 +48,21 @@ public enum MK_Event
     MK_kEvent_ItemStart,
     MK_kEvent_ItemEnd,
     MK_kEvent_PlaylistStart,    
-    MK_kEvent_PlaylistEnd 
+    MK_kEvent_PlaylistEnd,
+    // The names the scripted runtime's event handler uses: the same events, and the player
+    // events this engine does not raise.
+    MK_Event_Started = MK_kEvent_Start,
+    MK_Event_FragStart = MK_kEvent_FragStart,
+    MK_Event_FragEnd = MK_kEvent_FragEnd,
+    MK_Event_ItemStart = MK_kEvent_ItemStart,
+    MK_Event_ItemEnd = MK_kEvent_ItemEnd,
+    MK_Event_Completed = MK_kEvent_PlaylistEnd,
+    MP_Event_ItemChange = MK_kEvent_PlaylistEnd + 1,
+    MK_Event_Close,
+    MK_Event_Connected,
+    MK_Event_Shutdown,
+    MK_Event_Opening,
+    MK_Event_Closed
 };
 
 public enum MK_ItemType

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace dorledex
+namespace dorledex.CustomControls
 {
 	/// <summary>
 	/// Default for every ICustom member. Each accessor throws NotImplementedException naming the

@@ -37,7 +37,7 @@ namespace dorledex.CustomControls
         /// </summary>
         private List<Brush> backGroundBrushes;
 
-        private IDictionary<string, com.prirovel.client.luaj.IElranexTableTemplate> templates;
+        private IDictionary<string, IElranexTableTemplate> templates;
         private IElranexTableRow[] rows;
         SysUINamedAttributeID[] attributes;
 

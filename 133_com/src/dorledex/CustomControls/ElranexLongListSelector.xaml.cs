@@ -20,7 +20,7 @@ namespace dorledex.CustomControls
         private ObservableCollection<GroupedShows<Show>> groupedShows;
         private ObservableCollection<Show> groupOfShows;
         private System.Windows.Media.Color groupHeaderBackgroundColor;
-        private IDictionary<string, com.prirovel.client.luaj.IElranexTableTemplate> templates;
+        private IDictionary<string, IElranexTableTemplate> templates;
         private IElranexTableRow[] rows;
         SysUINamedAttributeID[] attributes;
         private int i;

@@ -41,7 +41,7 @@ namespace dorledex.CustomControls
             {
                 UIElement rootVisual = Application.Current.RootVisual;
                 frame = rootVisual as PhoneApplicationFrame;
-                frame.Navigated += new NavigatedEventHandler(frame_Navigated);
+                frame.Navigated += frame_Navigated;
             }
         }
 

@@ -12,7 +12,7 @@ namespace System.Windows.Input
         }
 
         public bool Handled { get; set; }
-        public UIElement ManipulationContainer { get; private set; }
+        public UIElement ManipulationContainer { get; set; }
         public Point ManipulationOrigin { get; private set; }
         public void Complete() { }
     }

@@ -2390,7 +2390,7 @@ namespace com.prirovel.client.luaj
                                 
                                 if (evnt != null)
                                 {
-                                    String error = String.Empty;
+                                    String error = string.Empty;
                                     bool status = true;
                                     bool valid = true;
                                     evnt.postPushRegisterEvent(error, status, valid, channelUri);
@@ -2564,7 +2564,7 @@ namespace com.prirovel.client.luaj
         void pushChannel_HttpNotificationReceived(object sender, HttpNotificationEventArgs e)
         {
             WinmoEvent evnt = WinmoEvent.getWinmoEvnet();
-            String stringEvent = String.Empty;
+            String stringEvent = string.Empty;
             String message = "Raw Data Push";
             LTable rawdata = new LTable();            
 
@@ -2580,11 +2580,11 @@ namespace com.prirovel.client.luaj
         void pushChannel_ShellToastNotificationReceived(object sender, NotificationEventArgs e)
         {
             WinmoEvent evnt = WinmoEvent.getWinmoEvnet();
-            String stringEvent = String.Empty;
-            String title = String.Empty;
-            String body = String.Empty;
-            String toast = String.Empty;
-            String param = String.Empty;
+            String stringEvent = string.Empty;
+            String title = string.Empty;
+            String body = string.Empty;
+            String toast = string.Empty;
+            String param = string.Empty;
 
             if (evnt != null) {
                 if (e.Collection.ContainsKey("wp:Text1")) {
@@ -2639,7 +2639,7 @@ namespace com.prirovel.client.luaj
             WinmoEvent evnt = WinmoEvent.getWinmoEvnet();
             if (evnt != null)
             {
-                String error = String.Empty;
+                String error = string.Empty;
                 bool status = true;
                 bool valid = true;
                 channelUri  = e.ChannelUri.ToString();
@@ -2767,7 +2767,7 @@ namespace com.prirovel.client.luaj
                 k = vm.tolstring(-2);
                 if (k.Equals(SysConstants.USE_PROXY))
                 {
-                    vm.argcheck(vm.type(-1) == LUA_TBOOLEAN, narg, string.Concat (k.toNativeString(), ": boolean expected, got ", vm.typename(-1)));
+                    vm.argcheck(vm.type(-1) == Lua.LUA_TBOOLEAN, narg, string.Concat (k.toNativeString(), ": boolean expected, got ", vm.typename(-1)));
                     // helper is 0 for auto, 1 for proxy and 2 for direct connection.
                     helper = (vm.toboolean(-1) ? 1 : 2); // proxy : direct
                 }
@@ -2938,7 +2938,7 @@ namespace com.prirovel.client.luaj
         private LFunction optFunction(LuaState vm, int index)
         {
             if (!vm.isnil(index))
-                return (LFunction)vm.checktype(index, LUA_TFUNCTION);
+                return (LFunction)vm.checktype(index, Lua.LUA_TFUNCTION);
             return null;
         }
 
@@ -2975,7 +2975,7 @@ namespace com.prirovel.client.luaj
             LValue lv = args.getValu(key);
             // Userdata of the wrong type and non-nil values both raise an error. nil yields null
             // only when allowNil is set.
-            if (lv.luaGetType() == LUA_TUSERDATA)
+            if (lv.luaGetType() == Lua.LUA_TUSERDATA)
             {
                 object o = lv.toNativeInstance();
                 if (expected.IsInstanceOfType(o))

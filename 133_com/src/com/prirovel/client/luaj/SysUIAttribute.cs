@@ -56,5 +56,6 @@ namespace com.prirovel.client.luaj
         noop,
         page,
         pages,
+        _EMPTY,
     }
 }

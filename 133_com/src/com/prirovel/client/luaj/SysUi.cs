@@ -292,7 +292,7 @@ public partial class SysUi: LFunction {
 				vm.pushuserdata(e, uielement_metatable);
 			} else {
 				vm.pushnil ();
-				string logStr = String.Format("attempt to index field '{0}' (a nil value)", key);
+				string logStr = string.Format("attempt to index field '{0}' (a nil value)", key);
 				sys.log.log(logStr);
 			}
 			return 1;
@@ -431,12 +431,12 @@ private void attributeCheck(SysUIAttribute a, UIElement e, LValue v, LuaState vm
 	result = SysUiAttributeCheck.CheckAttributeType(a, v.GetType().Name);
 	if ( result == SysUiAttributeCheck.AttributeCheckType.invalid) 
 		UiInvoker.callOnUiThread (delegate (object[] param) {
-			sys.log.log(String.Format("Invalid lua type \"{0}\" for attribute \"{1}\"", v.luaGetTypeName(), a.ToString().Trim(new Char[]{'_'})));
+			sys.log.log(string.Format("Invalid lua type \"{0}\" for attribute \"{1}\"", v.luaGetTypeName(), a.ToString().Trim(new Char[]{'_'})));
 			return null;
 		});
 	else if (result == SysUiAttributeCheck.AttributeCheckType.not_found)
 		UiInvoker.callOnUiThread (delegate (object[] param) {
-			sys.log.log(String.Format("Unknown attribute \"{0}\"", a.ToString()));
+			sys.log.log(string.Format("Unknown attribute \"{0}\"", a.ToString()));
 			return null;
 		});
 		
@@ -446,14 +446,14 @@ private void attributeCheck(SysUIAttribute a, UIElement e, LValue v, LuaState vm
 		result = SysUiAttributeCheck.CheckAttributeElement(a, e.GetType().Name);
 		if (result == SysUiAttributeCheck.AttributeCheckType.invalid) {
 			UiInvoker.callOnUiThread (delegate (object[] param) {
-				sys.log.log(String.Format("Invalid attribute \"{0}\" for class \"{1}\"", a.ToString().Trim(new Char[]{'_'}), e.ToString()));
+				sys.log.log(string.Format("Invalid attribute \"{0}\" for class \"{1}\"", a.ToString().Trim(new Char[]{'_'}), e.ToString()));
 				return null;
 			});
 			return;
 		}
 		else if (result == SysUiAttributeCheck.AttributeCheckType.not_found) {
 			UiInvoker.callOnUiThread (delegate (object[] param) {
-				sys.log.log(String.Format("Unknown attribute \"{0}\"", a.ToString()));
+				sys.log.log(string.Format("Unknown attribute \"{0}\"", a.ToString()));
 				return null;
 			});
 		}

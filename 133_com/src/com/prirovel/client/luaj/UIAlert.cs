@@ -154,7 +154,7 @@ namespace com.prirovel.client.luaj
                         popup = new Popup();
                         // A UIElement can have only one parent, so it's detached from its current
                         // panel or popup before being reparented.
-                        DependencyObject op = uie.Parent;
+                        DependencyObject op = ((FrameworkElement)uie).Parent;
                         if (op is Panel)
                         {
                             Panel p = (Panel)op;

@@ -16,6 +16,7 @@ using System.Windows.Media;
 using System.Windows.Controls.Primitives;
 using Microsoft.Phone.Controls;
 using dorledex;
+using Screen = dorledex.Screen;
 
 namespace com.prirovel.client.luaj
 {

@@ -5,7 +5,7 @@ namespace com.prirovel.client.sys
     /// </summary>
     public interface Schedule
     {
-        Task queue(Callback callback, object[] args);
+        Task queue(Callback callback, params object[] args);
         Task queue(int priority, Callback callback, object[] args);
         /// <summary>
         /// Runs after initialDelay, then every repeatDelay, up to repeatCount times.

@@ -204,8 +204,8 @@ namespace com.prirovel.client.luaj.SysBindingUI
                         entry.hashSet(new LString("Name"), key);
                         // The child table gets the same __index and __newindex handlers as its
                         // parent, which lets nested element lookups chain.
-                        mt.setFunction(sys, "__index", 119);
-                        mt.setFunction(sys, "__newindex", 123);
+                        SysBinding.setFunction(mt, sys, "__index", 119);
+                        SysBinding.setFunction(mt, sys, "__newindex", 123);
                         entry.luaSetMetatable(mt);
 
                         // A child of a Table element is stored on its parent and keyed as

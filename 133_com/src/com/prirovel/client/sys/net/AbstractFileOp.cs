@@ -12,6 +12,7 @@ namespace com.prirovel.client.sys.net
     /// </summary>
     public abstract class AbstractFileOp :CSISocket
     {
+        private const int ERROR_GENERAL = Net_Fields.GENERAL;
         // bytes to read for each NetNotification.onPacket() operation. Used only for type FILE reads, not writes.
         private const int BLOCK_SIZE = 1024 * 2;
 

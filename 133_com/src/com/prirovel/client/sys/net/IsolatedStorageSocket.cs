@@ -10,6 +10,8 @@ namespace com.prirovel.client.sys.net
     /// </summary>
     public class IsolatedStorageSocket : CSISocket
     {
+        private const int ERROR_GENERAL = Net_Fields.GENERAL;
+        private const int ERROR_FNF = Net_Fields.NOT_FOUND;
         private bool isOpen;
 
         /// <summary>

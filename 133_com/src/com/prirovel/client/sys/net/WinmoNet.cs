@@ -6,6 +6,7 @@ using System.IO;
 using System.IO.IsolatedStorage;
 
 using Microsoft.Phone;
+using Microsoft.Phone.Net.NetworkInformation;
 namespace com.prirovel.client.sys.net
 {
     public class WinmoNet : AbstractNet

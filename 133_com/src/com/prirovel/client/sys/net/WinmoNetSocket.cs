@@ -5,6 +5,7 @@ using System.Net.NetworkInformation;
 
 using com.prirovel.client.csi;
 
+using Microsoft.Phone.Net.NetworkInformation;
 namespace com.prirovel.client.sys.net
 {
     /// <summary>

@@ -49,7 +49,7 @@ namespace com.prirovel.client.sys.task
 
 		static private int MSEC_DELAY_BETWEEN_LUA = 1;
 
-		public Task queue(Callback callback, object[] args)
+		public Task queue(Callback callback, params object[] args)
 		{
 			TaskImpl task = new TaskImpl(3, this, callback, args, 1, 0);
 			reschedule(task, 0);
