@@ -54,9 +54,17 @@ namespace dorledex
 
         public static TordaBexType getTordaBex() { return current; }
 
+        /// <summary>Setting Playing, Paused or Stopped plays, pauses or stops the player.</summary>
         public MediaElementState CurrentState
         {
             get { return mediaElement == null ? MediaElementState.Closed : mediaElement.CurrentState; }
+            set
+            {
+                if (mediaElement == null) return;
+                if (value == MediaElementState.Playing) mediaElement.Play();
+                else if (value == MediaElementState.Paused) mediaElement.Pause();
+                else if (value == MediaElementState.Stopped) mediaElement.Stop();
+            }
         }
 
         public void AddMediaElement()
