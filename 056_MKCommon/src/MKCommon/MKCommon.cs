@@ -69,8 +69,10 @@ public enum MK_ItemType
 {   
     kItemType_Unknown,
     kItemType_Frag,
-    MK_kItemType_HTTP,
-    MK_kItemType_Local
+    // The names the item's constructor uses: an HTTP item is played by the HTTP chain, which takes
+    // fragmented items only; a local one is a plain file.
+    MK_kItemType_HTTP = kItemType_Frag,
+    MK_kItemType_Local = kItemType_Unknown
 };
 
 /// <summary>

@@ -5,7 +5,14 @@
 // GET guide/v3/lineup/<carrier>/<product>/<version>/tv-live.json gives the channels;
 // GET guide/v3/program/<carrier>/<product>/<version>/<inventoryId>/<start>.<seconds>.json gives the
 // programs of that channel that overlap the window (startTime in Unix seconds, duration in minutes),
-// in start order. Anything else is 404.
+// in start order.
+// For the TV app the same keys may hold "vod": [ {"id", "title", "description", "genre", "duration" (minutes),
+// "premium"}, ... ]:
+// GET guide/v3/vod/<carrier>/<product>/<version>/catalog.json gives that catalogue;
+// GET guide/v3/search/<carrier>/<product>/<version>/<text>.json gives the VOD entries, the channels and the
+// programs whose title holds the text (any case), as [ {"type": "vod"|"channel"|"program", "id", "title", ...} ];
+// GET stream/<variant>/<id>/<command>/<arg>[.fmp4] gives the short MP4 that Mp4Maker makes (video/mp4) for a VOD
+// id or a channel's inventoryId of any key. Anything else is 404.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -67,7 +74,46 @@ namespace TvGuideServer
                     return new KeyValuePair<int, string>(200, overlapping.ToString(Formatting.None));
                 }
             }
+            else if (parts.Length == 7 && parts[0] == "guide" && parts[1] == "v3" && parts[2] == "vod" && parts[6] == "catalog.json")
+            {
+                JToken vod = data.SelectToken(Key(parts, 3) + ".vod");
+                if (vod != null) return new KeyValuePair<int, string>(200, vod.ToString(Formatting.None));
+            }
+            else if (parts.Length == 7 && parts[0] == "guide" && parts[1] == "v3" && parts[2] == "search" && parts[6].EndsWith(".json"))
+            {
+                JObject product = data.SelectToken(Key(parts, 3)) as JObject;
+                if (product != null) return new KeyValuePair<int, string>(200, Search(product, Uri.UnescapeDataString(parts[6].Substring(0, parts[6].Length - 5))).ToString(Formatting.None));
+            }
             return new KeyValuePair<int, string>(404, "{\"error\":\"not found\"}");
+        }
+
+        private static JArray Search(JObject product, string text)
+        {
+            Func<JToken, string, bool> holds = (t, field) => ((string)t[field] ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
+            JArray hits = new JArray();
+            foreach (JToken v in product["vod"] ?? new JArray())
+                if (holds(v, "title")) hits.Add(new JObject { ["type"] = "vod", ["id"] = v["id"], ["title"] = v["title"], ["description"] = v["description"] });
+            foreach (JToken c in product["channels"] ?? new JArray())
+                if (holds(c, "displayName")) hits.Add(new JObject { ["type"] = "channel", ["id"] = c["inventoryId"], ["title"] = c["displayName"] });
+            foreach (JProperty channel in (product["programs"] as JObject ?? new JObject()).Properties())
+                foreach (JToken p in channel.Value)
+                    if (holds(p, "title")) hits.Add(new JObject { ["type"] = "program", ["id"] = channel.Name, ["title"] = p["title"], ["startTime"] = p["startTime"] });
+            return hits;
+        }
+
+        /// <summary>The MP4 for a stream path (e.g. "stream/main/m1/start/0.fmp4"), or null when the path names none.</summary>
+        public byte[] Stream(string path)
+        {
+            string[] parts = path.Trim('/').Split('/');
+            if (parts.Length < 4 || parts[0] != "stream") return null;
+            string id = parts[2];
+            foreach (JProperty product in data.Properties())
+            {
+                if ((product.Value["vod"] ?? new JArray()).Any(v => (string)v["id"] == id)
+                    || (product.Value["channels"] ?? new JArray()).Any(c => (string)c["inventoryId"] == id))
+                    return Mp4Maker.Make(2, 320, 240);
+            }
+            return null;
         }
 
         private static string Key(string[] parts, int from)
@@ -99,11 +145,13 @@ namespace TvGuideServer
                 Uri target;
                 string path = Uri.TryCreate(line[1], UriKind.Absolute, out target) ? target.AbsolutePath : line[1].Split('?')[0];
                 lock (requests) requests.Add(path);
-                KeyValuePair<int, string> answer = string.Equals(line[0], "GET", StringComparison.OrdinalIgnoreCase)
+                bool get = string.Equals(line[0], "GET", StringComparison.OrdinalIgnoreCase);
+                byte[] video = get ? Stream(path) : null;
+                KeyValuePair<int, string> answer = video != null ? new KeyValuePair<int, string>(200, null) : get
                     ? Answer(path) : new KeyValuePair<int, string>(405, "{\"error\":\"method not allowed\"}");
-                byte[] body = Encoding.UTF8.GetBytes(answer.Value);
-                byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + answer.Key + " " + (answer.Key == 200 ? "OK" : "Error") + "\r\nContent-Type: application/json\r\nContent-Length: "
-                    + body.Length + "\r\nConnection: close\r\n\r\n");
+                byte[] body = video ?? Encoding.UTF8.GetBytes(answer.Value);
+                byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + answer.Key + " " + (answer.Key == 200 ? "OK" : "Error") + "\r\nContent-Type: "
+                    + (video != null ? "video/mp4" : "application/json") + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
                 stream.Write(head, 0, head.Length);
                 stream.Write(body, 0, body.Length);
             }
