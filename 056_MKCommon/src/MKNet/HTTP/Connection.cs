@@ -428,7 +428,8 @@ public class Connection {
 	/*** SVR INTERNAL HELPERS - RECEIVE ********************************************/
 	
 	private void _InitiateReceive() {
-		while (_Receive()) _CompleteReceive(Socket, IArgs);
+		// A receive that completes at once may end the connection (Socket is then null).
+		while (Socket != null && _Receive()) _CompleteReceive(Socket, IArgs);
 	}
 	
 	private bool _Receive() {

@@ -23,10 +23,19 @@ namespace dorledex.CustomControls
             set { Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
         }
 
+        /// <summary>The labels, comma-separated.</summary>
+        public override string Text
+        {
+            get { return labels == null ? "" : string.Join(", ", labels); }
+        }
+
+        private string[] labels;
+
         public override string[] Labels
         {
             set
             {
+                labels = value;
                 items.Children.Clear();
                 for (int i = 0; value != null && i < value.Length; i++)
                 {
