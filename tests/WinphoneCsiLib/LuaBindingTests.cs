@@ -1,0 +1,91 @@
+using System;
+using org.luaj.vm;
+using Xunit;
+
+namespace Tests.WinphoneCsiLib
+{
+    /// <summary>The VM's stack API as the runtime's bindings call it, with the script on the other side.</summary>
+    public class LuaBindingTests
+    {
+        /// <summary>A binding: adds its two number arguments and also returns the count of arguments.</summary>
+        private sealed class Add : LFunction
+        {
+            public override int invoke(LuaState vm)
+            {
+                vm.pushnumber(vm.checknumber(1).toNativeDouble() + vm.checknumber(2).toNativeDouble());
+                vm.pushinteger(vm.gettop() - 1);
+                return 2;
+            }
+        }
+
+        /// <summary>An __index binding: the key times ten, from the userdata's object.</summary>
+        private sealed class Index : LFunction
+        {
+            public override int invoke(LuaState vm)
+            {
+                vm.checkudata(1, typeof(Uri));
+                vm.pushinteger(vm.checkint(2) * 10);
+                return 1;
+            }
+        }
+
+        private static LValue Run(LuaState vm, string script)
+        {
+            vm.getglobal("load");
+            vm.pushstring(script);
+            vm.call(1, 1);
+            vm.call(0, 1);
+            return vm.poplvalue();
+        }
+
+        [Fact]
+        public void Script_CallsABinding_AndABindingCallsTheScriptBack()
+        {
+            LuaState vm = org.luaj.vm.Platform.defaultLuaState();
+            vm._G.put("add", new Add());
+            Assert.Equal("7 2", Run(vm, "local s, n = add(3, 4) return s .. ' ' .. n").toNativeString());
+
+            Run(vm, "function twice(x) return x * 2, 'twice' end");
+            vm.getglobal("twice");
+            vm.pushinteger(21);
+            vm.call(1, 2);
+            Assert.Equal("twice", vm.poplvalue().toNativeString());
+            Assert.Equal(42, vm.poplvalue().toNativeInt());
+
+            // A binding's argument error reaches the script as a Lua error.
+            Assert.Equal("false", Run(vm, "return tostring(pcall(add, 'x'))").toNativeString());
+        }
+
+        [Fact]
+        public void TablesAndUserdata_AreTheSameObjectsOnBothSides()
+        {
+            LuaState vm = org.luaj.vm.Platform.defaultLuaState();
+            LTable shared = new LTable();
+            shared.put("name", "tv");
+            vm._G.put("shared", shared);
+            Run(vm, "shared.count = #'\\xC3\\xA9t\\xC3\\xA9'");
+            Assert.Equal(5, shared.getValu("count").toNativeInt());
+
+            LTable meta = new LTable();
+            meta.put(LValue.TM_INDEX, new Index());
+            vm._G.put("box", new LUserData(new Uri("http://127.0.0.1/"), meta));
+            Assert.Equal("userdata", Run(vm, "return type(box)").toNativeString());
+            Assert.Equal(30, Run(vm, "return box[3]").toNativeInt());
+            Assert.True(vm.luaV_gettable(shared, LString.valueOf("name")).toNativeString() == "tv");
+        }
+
+        [Fact]
+        public void Pcall_LeavesTheErrorMessage_AndTheStackAsItWas()
+        {
+            LuaState vm = org.luaj.vm.Platform.defaultLuaState();
+            int top = vm.gettop();
+            vm.getglobal("error");
+            vm.pushstring("no channel");
+            Assert.NotEqual(0, vm.pcall(1, 0));
+            Assert.Contains("no channel", vm.poplvalue().toNativeString());
+            Assert.Equal(top, vm.gettop());
+            Assert.Throws<LuaErrorException>(() => { vm.getglobal("error"); vm.pushstring("boom"); vm.call(1, 0); });
+            vm.settop(top);
+        }
+    }
+}
