@@ -55,12 +55,12 @@ namespace Launcher
                 sprintEnabled = (int)runtime.GetRegDwordValue(MSFT_COMMON_KEY, MSFT_COMMON_SPRINT_ENABLED_NAME);
                 if (sprintEnabled == 1)
                 {
-                    dialCodeMap.Add("3282", @"/LorsaRexApp;component/MainPage.xaml?action=data");
-                    dialCodeMap.Add("33284", @"/LorsaRexApp;component/Views/ReadPage.xaml?group=debug&editable=false");
-                    dialCodeMap.Add("6343", @"/LorsaRexApp;component/Views/DetailsPage.xaml?id=30&editable=false");
-                    dialCodeMap.Add("873283", @"/LorsaRexApp;component/Views/UpdatePage.xaml");
-                    dialCodeMap.Add("72786", @"/LorsaRexApp;component/Views/ScrtnPage.xaml");
-                    dialCodeMap.Add("786", @"/LorsaRexApp;component/MainPage.xaml?action=rtn");
+                    dialCodeMap.Add("3282", @"/CyreLia;component/MainPage.xaml?action=data");
+                    dialCodeMap.Add("33284", @"/CyreLia;component/Views/ReadPage.xaml?group=debug&editable=false");
+                    dialCodeMap.Add("6343", @"/CyreLia;component/Views/DetailsPage.xaml?id=30&editable=false");
+                    dialCodeMap.Add("873283", @"/CyreLia;component/Views/UpdatePage.xaml");
+                    dialCodeMap.Add("72786", @"/CyreLia;component/Views/ScrtnPage.xaml");
+                    dialCodeMap.Add("786", @"/CyreLia;component/MainPage.xaml?action=rtn");
 
 
                     // "3424" goes straight to the diagnostic page only when the operator name is
@@ -71,7 +71,7 @@ namespace Launcher
                         sprintMOID = runtime.GetRegStringValue(MSFT_DEVICE_INFO_KEY, MSFT_DEVICE_INFO_MOID_VALUE_NAME);
                         if (sprintMOID != null && sprintMOID.Equals(SPRINT_US_MOID))
                         {
-                            dialCodeMap.Add("3424", @"/LorsaRexApp;component/Views/DiagPage.xaml");
+                            dialCodeMap.Add("3424", @"/CyreLia;component/Views/DiagPage.xaml");
                             // The companion app is launched here, while the map is still being
                             // built. The marker entries only let the lookup below succeed, so the
                             // caller knows not to navigate. "*2" and "*3" are compared before "*#"
@@ -85,12 +85,12 @@ namespace Launcher
                         }
                         else
                         {
-                            dialCodeMap.Add("3424", @"/LorsaRexApp;component/Views/UserAuthenticationPage.xaml?action=Diag");
+                            dialCodeMap.Add("3424", @"/CyreLia;component/Views/UserAuthenticationPage.xaml?action=Diag");
                         }
                     }
                     else
                     {
-                        dialCodeMap.Add("3424", @"/LorsaRexApp;component/Views/UserAuthenticationPage.xaml?action=Diag");
+                        dialCodeMap.Add("3424", @"/CyreLia;component/Views/UserAuthenticationPage.xaml?action=Diag");
                     }
                 }
                 else

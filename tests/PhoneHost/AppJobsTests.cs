@@ -127,7 +127,7 @@ namespace Tests.PhoneHost
                 Environment.SetEnvironmentVariable("PHONE_REGISTRY", file);
                 Assert.Equal("/FTDComponent;component/Views/MainPage.xaml", Launcher.Mapper.MatchDialCode("3282"));
                 File.WriteAllText(file, "[Software\\Qualcomm\\RIL\\Common]\n\"SprintEnabled\"=dword:00000001\n");
-                Assert.Equal("/LorsaRexApp;component/MainPage.xaml?action=data", Launcher.Mapper.MatchDialCode("*#3282"));
+                Assert.Equal("/CyreLia;component/MainPage.xaml?action=data", Launcher.Mapper.MatchDialCode("*#3282"));
                 Assert.Null(Launcher.Mapper.MatchDialCode("777"));
             }
             finally

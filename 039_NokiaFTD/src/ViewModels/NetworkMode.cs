@@ -5,6 +5,19 @@ namespace Nokia.FTD.ViewModels
 	/// </summary>
 	class NetworkMode
 	{
+		/// <summary>
+		/// The network modes as masks of the radios' bits, as the band pickers combine them.
+		/// </summary>
+		public enum NetworkModeMask : uint
+		{
+			MaskModeGsm = 2,
+			MaskModeWcdma = 4,
+			MaskModeGsmWcdma = 6,
+			MaskModeLte = 8,
+			MaskModeGsmLte = 10,
+			MaskModeWcdmaLte = 12
+		}
+
 		public FtdNetworkMode Mode { get; private set; }
 		public string Name { get; private set; }
 

@@ -5,7 +5,6 @@ using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using System.ComponentModel;
-using Nokia.FTD.Model;
 using System.Diagnostics;
 using Nokia.FTD.ViewModels;
 

@@ -13,7 +13,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Threading.Tasks;
 using LorsaRex.ViewModels;
-using CSX;
 using System.ComponentModel;
 using Windows.Networking.Connectivity;
 using Windows.Networking;

@@ -1,0 +1,7 @@
+// Stands in for the phone's native field-test bridge: an LTE band, by its number (0: none chosen).
+namespace Nokia.FTD
+{
+    public enum FtdLTEBand
+    {
+    }
+}
