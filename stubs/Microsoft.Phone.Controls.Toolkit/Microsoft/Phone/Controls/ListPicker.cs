@@ -1,11 +1,13 @@
 // Replaces the phone toolkit's Microsoft.Phone.Controls.ListPicker: picks one of its items (or, in Multiple mode,
 // several). In Single mode an item is always selected once there are items: the first, unless another is chosen.
 // SelectedIndex and SelectedItem are kept in step, and each change of selection raises SelectionChanged. Nothing is
-// drawn: the host picks an item by setting SelectedIndex.
+// drawn: the host picks an item by setting SelectedIndex (in Multiple mode, checks or unchecks it). A change of
+// SelectedItems in Multiple mode makes the summary again with SummaryForSelectedItemsDelegate.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -130,6 +132,13 @@ namespace Microsoft.Phone.Controls
                 try { picker.SelectedIndex = (int)e.OldValue; } finally { picker.updating = false; }
                 throw new InvalidOperationException("SelectedIndex must always be set to a valid value.");
             }
+            if (picker.SelectionMode == SelectionMode.Multiple && index >= 0)
+            {
+                // In Multiple mode the host's pick checks or unchecks that item in the full-screen list, then confirms.
+                List<object> chosen = picker.SelectedItems != null ? new List<object>(picker.SelectedItems.Cast<object>()) : new List<object>();
+                if (!chosen.Remove(picker.Items[index])) chosen.Add(picker.Items[index]);
+                picker.SelectedItems = chosen;
+            }
             picker.Select(index);
         }
 
@@ -163,6 +172,11 @@ namespace Microsoft.Phone.Controls
                 SelectionChangedEventArgs args = new SelectionChangedEventArgs(removed, added);
                 args.OriginalSource = picker;
                 handler(picker, args);
+            }
+            // The summary shown for the selected items is made again.
+            if (picker.SelectionMode == SelectionMode.Multiple && picker.SummaryForSelectedItemsDelegate != null)
+            {
+                picker.SummaryForSelectedItemsDelegate((IList)e.NewValue);
             }
         }
     }
