@@ -18,7 +18,7 @@ namespace Tests.ProductSupportTool
             {
                 "spc|1234|2",
                 "page|1|General", "group|Network", "item|0|0|Mode|LTE",
-                "page|2|Protected", "group|Radio", "group|Audio",
+                "page|2|Protected", "group|Radio", "item|1|0|Band|Auto|Auto;PCS", "item|0|1|PRL|61234", "group|Audio",
                 "page|2|Locked", "group|Secret",
                 "page|3|Info", "group|Versions",
             });
@@ -62,6 +62,48 @@ namespace Tests.ProductSupportTool
             host.Execute("tap btn_OK");
             Assert.Equal("Product_Support_Tool.GroupList", host.Page.GetType().FullName);
             Assert.Contains("GroupListBox (ListBox) items=2", host.Execute("show"));
+        }
+
+        [Fact]
+        public void DialledGroupList_OpensAGroupsItems_AndAnItemEditedIsWrittenToTheRadio()
+        {
+            Host host = new Host();
+            host.Start("Launcher", "/MainPage.xaml?DialString=*%23778");
+            host.Execute("tap Protected");
+            host.Execute("text PWDBox 1234");
+            host.Execute("tap btn_OK");
+            host.Execute("select GroupListBox 0");
+            Assert.Equal("Product_Support_Tool.ItemList", host.Page.GetType().FullName);
+            Assert.Contains("\"PRL | 61234\"", host.Execute("show"));
+
+            host.Execute("select ItemListBox 0");
+            host.Execute("select OptionList 1");
+            host.Execute("tap btnSave");
+            Assert.Contains("\"Band | PCS\"", host.Execute("show"));
+            host.Execute("back");
+            host.Execute("select GroupListBox 0");
+            Assert.Contains("\"Band | PCS\"", host.Execute("show"));
+        }
+
+        [Fact]
+        public void ItemList_EditsNoReadOnlyItem_NorAnyItemOfAPageOpenedToView()
+        {
+            Host host = new Host();
+            host.Start("ProductSupportTool");
+            host.Execute("tap Protected");
+            host.Execute("text PWDBox 1234");
+            host.Execute("tap btn_OK");
+            host.Execute("select GroupListBox 0");
+            host.Execute("select ItemListBox 1");
+            Assert.Contains("EditPanel (StackPanel) collapsed", host.Execute("show"));
+
+            Host viewer = new Host();
+            viewer.Start("ProductSupportTool");
+            viewer.Execute("tap General");
+            viewer.Execute("tap btnView");
+            viewer.Execute("select GroupListBox 0");
+            viewer.Execute("select ItemListBox 0");
+            Assert.Contains("EditPanel (StackPanel) collapsed", viewer.Execute("show"));
         }
 
         [Fact]
