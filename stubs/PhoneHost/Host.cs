@@ -16,6 +16,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
+using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Xml.Linq;
@@ -103,7 +104,7 @@ namespace PhoneHost
                 {
                     case "show": Show(); break;
                     case "tap": Tap(arg); break;
-                    case "text": SetProperty(Named(words, 3), words[2], "Text", "Password"); break;
+                    case "text": TypeText(Named(words, 3), words[2]); break;
                     case "select": SetProperty(Named(words, 3), int.Parse(words[2]), "SelectedIndex"); break;
                     case "appbar": AppBar(arg); break;
                     case "answer": Answer(arg); break;
@@ -383,6 +384,24 @@ namespace PhoneHost
             finally
             {
                 openBox = null;
+            }
+        }
+
+        /// <summary>Puts the text in the element; into a text box the phone's keyboard types it, a key press a character
+        /// (KeyDown and KeyUp, the character in the box between them).</summary>
+        private static void TypeText(UIElement element, string value)
+        {
+            TextBox box = element as TextBox;
+            if (box == null)
+            {
+                SetProperty(element, value, "Text", "Password");
+                return;
+            }
+            box.Text = "";
+            foreach (char c in value)
+            {
+                Key key = c >= '0' && c <= '9' ? Key.D0 + (c - '0') : char.IsLetter(c) && c < 128 ? Key.A + (char.ToUpperInvariant(c) - 'A') : Key.Unknown;
+                box.RaiseKey(key, char.ToUpperInvariant(c), () => box.Text += c);
             }
         }
 

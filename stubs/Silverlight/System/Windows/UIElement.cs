@@ -120,13 +120,15 @@ namespace System.Windows
         /// <summary>What the element itself does on a tap (ButtonBase: its click); nothing for other elements.</summary>
         internal virtual void OnTapAction() { }
 
-        /// <summary>The host's key press: KeyDown then KeyUp on this element.</summary>
-        public void RaiseKey(Key key)
+        /// <summary>The host's key press: KeyDown then KeyUp on this element, with the platform's key code; what the key
+        /// does (a character typed) is done between them.</summary>
+        public void RaiseKey(Key key, int platformKeyCode = 0, Action pressed = null)
         {
-            KeyEventArgs e = new KeyEventArgs(key);
+            KeyEventArgs e = new KeyEventArgs(key, platformKeyCode);
             e.OriginalSource = this;
             OnKeyDown(e);
-            KeyEventArgs up = new KeyEventArgs(key);
+            if (pressed != null) pressed();
+            KeyEventArgs up = new KeyEventArgs(key, platformKeyCode);
             up.OriginalSource = this;
             OnKeyUp(up);
         }
