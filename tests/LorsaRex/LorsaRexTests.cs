@@ -106,6 +106,20 @@ namespace Tests.LorsaRex
         }
 
         [Fact]
+        public void Edit_AValueTheDeviceRefuses_FailsAndTheGroupIsReadAgain()
+        {
+            Host host = EditGroup(0);
+            host.Execute("text ItemText home@example.net");
+            // Meanwhile the device has come to keep the item itself.
+            File.WriteAllText(deviceFile, Device().Replace("item|1|NAI|0|1|", "item|1|NAI|0|0|"));
+            host.Execute("tap BtnSave");
+            string shown = host.Execute("show");
+            Assert.Contains("\"Save Failed\"", shown);
+            Assert.Contains("\"NAI | user@example.net\"", shown);
+            Assert.Contains("item|1|NAI|0|0|user@example.net", Device());
+        }
+
+        [Fact]
         public void Edit_LeavesNoItemOpenThatTheDeviceKeepsOrThatIsNotApplicable()
         {
             EditGroup(0);

@@ -5,8 +5,8 @@
 //                           code: a write is right only with that code, and is not kept)
 //   item|ID|NAME|UITYPE|EDITABLE|VALUE[|VALID;VALUES]   UITYPE 0 text, 1 password, 2 list, 3 toggle, 4 custom;
 //                           EDITABLE 0 or 1
-// A group written with SetGroup has its modified items checked (editable; a list's or toggle's value one of its valid
-// values) and, if all pass, saved back into the file; the operation result is then 0, else E_FAIL.
+// A group written with SetGroup has its modified items checked against the file's (editable; a list's or toggle's value
+// one of its valid values) and, if all pass, saved back into the file; the operation result is then 0, else E_FAIL.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,22 +83,27 @@ namespace LorsaRex.Runtime
             HostRecords.Add("device", "reboot");
         }
 
+        /// <summary>Checks the modified items against the device's own (the file's) and, if all pass, saves them.</summary>
         private bool Write(LorsaRexGroup group)
         {
             List<LorsaRexItem> modified = group.Items.Where(i => i.IsValueModified).ToList();
             string code = group.Flags.Split(',').Where(f => f.StartsWith("code=")).Select(f => f.Substring(5)).FirstOrDefault();
             if (code != null) return modified.Count > 0 && modified.All(i => i.Value == code);
-            if (!modified.All(i => i.IsEditable && (i.ValidValues.Length == 0 || i.UIType < 2 || i.ValidValues.Contains(i.Value))))
-                return false;
-            string path = Environment.GetEnvironmentVariable("PHONE_LORSAREX");
             string[][] lines = Lines();
             if (lines == null) return false;
-            foreach (int i in ItemLines(lines, group.Id))
+            List<int> stored = ItemLines(lines, group.Id).ToList();
+            foreach (LorsaRexItem item in modified)
+            {
+                LorsaRexItem own = stored.Select(i => Item(lines[i])).FirstOrDefault(i => i.Id == item.Id);
+                bool listed = own != null && (own.UIType == 2 || own.UIType == 3);
+                if (own == null || !own.IsEditable || (listed && !own.ValidValues.Contains(item.Value))) return false;
+            }
+            foreach (int i in stored)
             {
                 LorsaRexItem item = modified.FirstOrDefault(m => m.Id == int.Parse(lines[i][1]));
                 if (item != null) lines[i][5] = item.Value;
             }
-            File.WriteAllLines(path, lines.Select(f => string.Join("|", f)));
+            File.WriteAllLines(Environment.GetEnvironmentVariable("PHONE_LORSAREX"), lines.Select(f => string.Join("|", f)));
             if (group.HasFlag("reset")) HostRecords.Add("device", "reset to factory defaults (" + group.Name + ")");
             if (group.HasFlag("reboot")) HostRecords.Add("device", "reboot (" + group.Name + ")");
             return true;
