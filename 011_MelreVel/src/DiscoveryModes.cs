@@ -48,7 +48,7 @@ namespace MelreVel
             ulong currentStoreRevisionNumber = GetRevisionNumberChange();
             //Store the current revisionNumber
             ulong lastSyncedStoreRevisionNumber = FlagStateManager.getContactStoreRevisionNumber();
-            LoggingHelper.LogMessage(ZONE_TYPE.BACKGROUND_AGENT, TAG, "isContactDatabaseIsModified : currentRevision=" + currentStoreRevisionNumber + " lastSyncedRevision=" + lastSyncedStoreRevisionNumber);
+            LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "isContactDatabaseIsModified : currentRevision=" + currentStoreRevisionNumber + " lastSyncedRevision=" + lastSyncedStoreRevisionNumber);
             if (currentStoreRevisionNumber == lastSyncedStoreRevisionNumber)
             {
                 return false;
@@ -78,7 +78,7 @@ namespace MelreVel
             }
             catch (InvalidOperationException e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.BACKGROUND_AGENT, TAG, "OpenStore InvalidOperationException " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "OpenStore InvalidOperationException " + e.Message);
             }
             return contactStore != null;
         }

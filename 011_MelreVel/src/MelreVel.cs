@@ -148,7 +148,7 @@ namespace MelreVel
             // Outside a debugger the exception is not logged or handled here.
             if (Debugger.IsAttached)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "ScheduledAgent_UnhandledException");
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "ScheduledAgent_UnhandledException");
                 // An unhandled exception has occurred; break into the debugger
                 Debugger.Break();
             }
@@ -195,7 +195,7 @@ namespace MelreVel
             // shows no toast.
             if (mRetrySchedule.isRetryTimeReached())
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.BACKGROUND_AGENT, TAG, "CheckRetryTimeReach +  :- time reached");
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "CheckRetryTimeReach +  :- time reached");
                 //Let the application know that reminder is reached
                 UpdateNotification(RetrySchedule.BACKGROUND_AGENT_SOURCE_RETRY);
             }
@@ -242,7 +242,7 @@ namespace MelreVel
                 // date.
                 if (hours >= tLastSyncDaysRepeat)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.BACKGROUND_AGENT, TAG, "CheckApplicationLaunchStatus +  :-discovery days passed");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "CheckApplicationLaunchStatus +  :-discovery days passed");
 
                     int tDRHO = IxtaDorerancesManager.getNoSyncRepeatHoursOffset();
 
@@ -263,7 +263,7 @@ namespace MelreVel
 
                 if (tDaysSinceLaunch >= DiscoveryModes.DISCOVERYMODE_DAYS)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.BACKGROUND_AGENT, TAG, "CheckApplicationLaunchStatus +  :-No Launch discovery days passed");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "CheckApplicationLaunchStatus +  :-No Launch discovery days passed");
 
                     // Resetting the date means the next no-launch reminder comes at least 30 days
                     // after this one.
@@ -314,14 +314,14 @@ namespace MelreVel
                     break;
 
                 case DiscoveryModes.BACKGROUND_AGENT_SOURCE_NOSYNC:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BACKGROUND_AGENT, TAG, "DisplayToast Discovery Mode No Sync");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "DisplayToast Discovery Mode No Sync");
                     t_ToastFuncId = DiscoveryModes.INITIATED_DISCOVERYMODE_NOSYNC;
                     shellToast.Content = getTextResource(TOAST_CONTENT_NOSYNC);
                     shellToast.Title = getTextResource(TOAST_TITLE_NOSYNC);
                     break;
 
                 case DiscoveryModes.BACKGROUND_AGENT_SOURCE_NOLAUNCH:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BACKGROUND_AGENT, TAG, "DisplayToast Discovery Mode No launch");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "DisplayToast Discovery Mode No launch");
                     t_ToastFuncId = DiscoveryModes.INITIATED_DISCOVERYMODE_NOLAUNCH;
                     shellToast.Content = getTextResource(TOAST_CONTENT_NOLAUNCH);
                     shellToast.Title = getTextResource(TOAST_TITLE_NOLAUNCH);
@@ -330,7 +330,7 @@ namespace MelreVel
                 // Sources 4098 and 4099 set no id, so their link ends in "?initiated=" with an
                 // empty value.
                 case 4099:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BACKGROUND_AGENT, TAG, "DisplayToast Max Slice");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "DisplayToast Max Slice");
                     shellToast.Content = getTextResource(TOAST_CONTENT_CPT_SUSPEND_BA);
                     shellToast.Title = getTextResource(TOAST_TITLE_CPT_SUSPEND_BA);
                     break;
@@ -444,7 +444,7 @@ namespace MelreVel
                                         
 
                     // Only the primary tile is reset before both tiles are updated.
-                    TileTools.ResetTile(appTile, TypeOfTile.Flip);
+                    TileTools.ResetTile(appTile, TypeOfTile.FLIP);
                     FlipTileData Sync_Next_Succeded_Flip_Template = new FlipTileData();
 
                     Sync_Next_Succeded_Flip_Template.Title = getTextResource(TILE_TITLE);
@@ -489,7 +489,7 @@ namespace MelreVel
 
                     // Any source without its own case restores the default tile and clears the
                     // retry state, just as a successful sync does.
-                    TileTools.ResetTile(appTile, TypeOfTile.Flip);
+                    TileTools.ResetTile(appTile, TypeOfTile.FLIP);
 
                     FlipTileData Default_Flip_Template = new FlipTileData();
 

@@ -94,7 +94,7 @@ namespace MelreVel
 
             if (tReached)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.BACKGROUND_AGENT, TAG, "isRetryTimeReached  RetryTimeReached !");
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "isRetryTimeReached  RetryTimeReached !");
             }
             
             return tReached;

@@ -50,7 +50,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException e)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "load AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "load AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
                 }
 
                 // A fresh data context is opened and disposed on each call, so no LINQ to SQL
@@ -74,7 +74,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "load Exception : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "load Exception : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -100,7 +100,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException e)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "loadAll AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "loadAll AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
                 }
 
                 using (var db = new SharedDataViewModel(ConnectionString))
@@ -119,7 +119,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "loadAll Exception : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "loadAll Exception : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -139,7 +139,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException e)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "add AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "add AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
                 }
 
                 using (var db = new SharedDataViewModel(ConnectionString))
@@ -157,7 +157,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "add Exception : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "add Exception : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -179,7 +179,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException e)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateContact AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateContact AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
                 }
 
                 using (var db = new SharedDataViewModel(ConnectionString))
@@ -225,7 +225,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateContact Exception : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateContact Exception : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -243,7 +243,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException e)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "deleteContact AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "deleteContact AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
                 }
 
                 using (var db = new SharedDataViewModel(ConnectionString))
@@ -266,7 +266,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "deleteContact Exception : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "deleteContact Exception : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -288,7 +288,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException e)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "isContactExsist AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "isContactExsist AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
                 }
 
                 using (var db = new SharedDataViewModel(ConnectionString))
@@ -315,7 +315,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "isContactExsist Exception : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "isContactExsist Exception : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -337,7 +337,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException e)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getUid AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getUid AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
                 }
 
                 using (var db = new SharedDataViewModel(ConnectionString))
@@ -360,7 +360,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getUid Exception : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getUid Exception : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -382,7 +382,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException e)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getContactType AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getContactType AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
                 }
 
                 using (var db = new SharedDataViewModel(ConnectionString))
@@ -402,7 +402,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getContactType Exception : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getContactType Exception : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -424,7 +424,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException e)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getProductType AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getProductType AbandonedMutexException : Another thread crashed while holding the mutex " + e.Message);
                 }
 
                 using (var db = new SharedDataViewModel(ConnectionString))
@@ -444,7 +444,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getProductType Exception : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getProductType Exception : Failed writing to log file: " + e.Message);
             }
             finally
             {

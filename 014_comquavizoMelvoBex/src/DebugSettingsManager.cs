@@ -112,7 +112,7 @@ namespace com.quavizo.MelvoBex
             {
                 // Errors are swallowed after logging, so a failed read is indistinguishable from
                 // missing data.
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "load : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "load : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -157,7 +157,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "add : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "add : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -199,7 +199,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateIotUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateIotUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -248,7 +248,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getIotUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getIotUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -287,7 +287,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateqaUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateqaUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -326,7 +326,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getIotUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getIotUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -364,7 +364,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "UpdateSyncPlatform : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "UpdateSyncPlatform : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -405,7 +405,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "CurrSyncConfig : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "CurrSyncConfig : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -442,7 +442,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateIotUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateIotUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -483,7 +483,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getProdUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getProdUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -520,7 +520,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updatepreProdUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updatepreProdUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -559,7 +559,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getPreProdUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getPreProdUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -598,7 +598,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateTempUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateTempUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -637,7 +637,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getTempUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getTempUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -674,7 +674,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateIotUrlWifi : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateIotUrlWifi : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -715,7 +715,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getIotUrlWifi : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getIotUrlWifi : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -753,7 +753,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateqaUrlWifi : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateqaUrlWifi : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -792,7 +792,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getIotUrlWifi : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getIotUrlWifi : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -829,7 +829,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateIotUrlWifi : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateIotUrlWifi : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -870,7 +870,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getProdUrlWifi : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getProdUrlWifi : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -907,7 +907,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updatepreProdUrlWifi : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updatepreProdUrlWifi : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -946,7 +946,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getPreProdUrlWifi : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getPreProdUrlWifi : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -985,7 +985,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateTempUrlWifi : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateTempUrlWifi : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -1024,7 +1024,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getTempUrlWifi : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getTempUrlWifi : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -1061,7 +1061,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateQASoapUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateQASoapUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -1100,7 +1100,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getQASoapUrl: Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getQASoapUrl: Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -1137,7 +1137,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateProdSoapUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateProdSoapUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -1176,7 +1176,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getProdSoapUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getProdSoapUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -1213,7 +1213,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updatePreProdSoapUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updatePreProdSoapUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -1252,7 +1252,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getPreProdSoapUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getPreProdSoapUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -1289,7 +1289,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateIOTSoapUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateIOTSoapUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -1328,7 +1328,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getIOTSoapUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getIOTSoapUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -1366,7 +1366,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "updateManualSoapUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateManualSoapUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -1405,7 +1405,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "getManualSoapUrl : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getManualSoapUrl : Failed writing to log file: " + e.Message);
             }
             finally
             {

@@ -74,7 +74,7 @@ namespace com.quavizo.MelvoBex
             {
                 // Every failure is logged and swallowed here. Callers of load never see an
                 // exception and receive the default object, or null for an empty table.
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "load : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "load : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -117,7 +117,7 @@ namespace com.quavizo.MelvoBex
             {
                 // Insert failures, for example a constraint violation, end here. The caller gets
                 // no signal that the row was not stored.
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "add : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "add : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -157,7 +157,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateIsApplicationLaunched: Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateIsApplicationLaunched: Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -205,7 +205,7 @@ namespace com.quavizo.MelvoBex
             {
                 // Errors are logged and the false default is returned, so a read failure looks the
                 // same as "not launched".
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getIsApplicationLaunched : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getIsApplicationLaunched : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -245,7 +245,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateApplicationLastLaunchDate : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateApplicationLastLaunchDate : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -290,7 +290,7 @@ namespace com.quavizo.MelvoBex
             catch (Exception e)
             {
                 // A failure leaves the MinValue default in place.
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getApplicationLastLaunchDate : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getApplicationLastLaunchDate : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -330,7 +330,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateLastSyncDate : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateLastSyncDate : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -374,7 +374,7 @@ namespace com.quavizo.MelvoBex
             catch (Exception e)
             {
                 // A failure leaves the MinValue default in place.
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getLastSyncDate : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getLastSyncDate : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -415,7 +415,7 @@ namespace com.quavizo.MelvoBex
             catch (Exception e)
             {
                 // The logged name says hour, but this is the days setter.
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateNoSyncRepeatHour : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateNoSyncRepeatHour : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -460,7 +460,7 @@ namespace com.quavizo.MelvoBex
             {
                 // The logged name says hour, but this is the days getter. Search logs by this text
                 // when tracing it.
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getNoSyncRepeatHour : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getNoSyncRepeatHour : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -484,7 +484,7 @@ namespace com.quavizo.MelvoBex
                 {
                     // Only this method logs the abandoned case. The mutex is still held here just
                     // as in the other methods.
-                    LoggingHelper.LogMessage(ZONE_TYPE.Info, "ATTBG", "AbandonedMutexException ");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_INFO, "ATTBG", "AbandonedMutexException ");
                 }
                 using (SharedDataViewModelIxtaDor r = new SharedDataViewModelIxtaDor("Data Source=isostore:/IxtaDorSharedData.sdf"))
                 {
@@ -502,7 +502,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateNoSyncRepeatHoursOffset : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateNoSyncRepeatHoursOffset : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -546,7 +546,7 @@ namespace com.quavizo.MelvoBex
             catch (Exception e)
             {
                 // A failure returns the default offset of 24.
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getNoSyncRepeatHoursOffset: Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getNoSyncRepeatHoursOffset: Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -588,7 +588,7 @@ namespace com.quavizo.MelvoBex
             {
                 // The logged name differs from the method name. Search logs by this text when
                 // tracing it.
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "launchapplicationonstart : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "launchapplicationonstart : Failed writing to log file: " + e.Message);
             }
             finally
             {
@@ -632,7 +632,7 @@ namespace com.quavizo.MelvoBex
             catch (Exception e)
             {
                 // A failure returns false.
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getLaunchSyncOnStart : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getLaunchSyncOnStart : Failed writing to log file: " + e.Message);
             }
             finally
             {

@@ -52,7 +52,7 @@ namespace com.quavizo.MelvoBex
                     // When this exception is thrown the wait has still acquired ownership, so the
                     // method goes on to use the database and the finally block releases it as
                     // usual.
-                    LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "load AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "load AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
                 }
 
                 // A new context is opened and disposed on each call, so no entity stays attached
@@ -76,7 +76,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception ex)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "load Exception : Failed writing to log file: " + ex.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "load Exception : Failed writing to log file: " + ex.Message);
             }
             finally
             {
@@ -102,7 +102,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException lEx)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "add AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "add AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
                 }
 
                 using (
@@ -121,7 +121,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception ex)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "add Exception : Failed writing to log file: " + ex.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "add Exception : Failed writing to log file: " + ex.Message);
             }
             finally
             {
@@ -145,7 +145,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException lEx)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "updateRetryTime1 AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateRetryTime1 AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
                 }
 
                 using (
@@ -168,7 +168,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception ex)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "updateRetryTime1  Exception : Failed writing to log file: " + ex.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateRetryTime1  Exception : Failed writing to log file: " + ex.Message);
             }
             finally
             {
@@ -193,7 +193,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException lEx)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "getRetryTime1 AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getRetryTime1 AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
                 }
 
                 using (
@@ -222,7 +222,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception ex)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "getRetryTime1 Exception : Failed writing to log file: " + ex.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getRetryTime1 Exception : Failed writing to log file: " + ex.Message);
             }
             finally
             {
@@ -245,7 +245,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException lEx)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "updateRetryTime2 AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateRetryTime2 AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
                 }
 
                 using (
@@ -264,7 +264,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception ex)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "updateRetryTime2 Exception : Failed writing to log file: " + ex.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateRetryTime2 Exception : Failed writing to log file: " + ex.Message);
             }
             finally
             {
@@ -288,7 +288,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException lEx)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "getRetryTime2 AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getRetryTime2 AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
                 }
 
                 using (
@@ -312,7 +312,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception ex)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "getRetryTime2  Exception : Failed writing to log file: " + ex.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getRetryTime2  Exception : Failed writing to log file: " + ex.Message);
             }
             finally
             {
@@ -335,7 +335,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException lEx)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "updateRetryTime3 AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateRetryTime3 AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
                 }
 
                 using (
@@ -354,7 +354,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception ex)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "updateRetryTime3 Exception : Failed writing to log file: " + ex.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateRetryTime3 Exception : Failed writing to log file: " + ex.Message);
             }
             finally
             {
@@ -378,7 +378,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException lEx)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "getRetryTime3 AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getRetryTime3 AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
                 }
 
                 using (
@@ -402,7 +402,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception ex)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "getRetryTime3 Exception : Failed writing to log file: " + ex.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getRetryTime3 Exception : Failed writing to log file: " + ex.Message);
             }
             finally
             {
@@ -426,7 +426,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException lEx)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "updateCurrentCheck AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateCurrentCheck AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
                 }
 
                 using (
@@ -445,7 +445,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception ex)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "updateCurrentCheck Exception : Failed writing to log file: " + ex.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateCurrentCheck Exception : Failed writing to log file: " + ex.Message);
             }
             finally
             {
@@ -468,7 +468,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException lEx)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "getCurrentCheck AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getCurrentCheck AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
                 }
 
                 using (
@@ -492,7 +492,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception ex)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "getCurrentCheck Exception : Failed writing to log file: " + ex.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getCurrentCheck Exception : Failed writing to log file: " + ex.Message);
             }
             finally
             {
@@ -516,7 +516,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException lEx)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "updateCurErrorCount AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateCurErrorCount AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
                 }
 
                 using (
@@ -535,7 +535,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception ex)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "updateCurErrorCount Exception  : Failed writing to log file: " + ex.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateCurErrorCount Exception  : Failed writing to log file: " + ex.Message);
             }
             finally
             {
@@ -559,7 +559,7 @@ namespace com.quavizo.MelvoBex
                 }
                 catch (AbandonedMutexException lEx)
                 {
-                    LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "getCurErrorCount AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getCurErrorCount AbandonedMutexException : Another thread crashed while holding the mutex " + lEx.Message);
                 }
 
                 using (
@@ -583,7 +583,7 @@ namespace com.quavizo.MelvoBex
             }
             catch (Exception ex)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.EXCEPTION, TAG, "getCurErrorCount Exception : Failed writing to log file: " + ex.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getCurErrorCount Exception : Failed writing to log file: " + ex.Message);
             }
             finally
             {

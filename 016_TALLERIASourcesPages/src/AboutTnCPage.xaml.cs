@@ -9,11 +9,11 @@ namespace TALLERIA.Sources.Pages
     using Microsoft.Phone.Controls;
     using IXNOTIAAppResources;
     using com.quavizo;
+    using MelvoBex = com.quavizo.MelvoBex;
     using com.tortatra.app;
     using com.tortatra.basis;
     using com.tortatra.service.phonebackupClient;
     using Phonebackup;
-    using com.tortatra.service.utils;
     using System.Threading.Tasks;
 
     public partial class AboutTnCPage : PhoneApplicationPage

@@ -7,6 +7,7 @@ namespace TALLERIA.Sources.Pages
     using System.Windows.Media.Animation;
     using Microsoft.Phone.Controls;
     using com.quavizo;
+    using MelvoBex = com.quavizo.MelvoBex;
     using com.tortatra.basis;
     using com.tortatra.service.phonebackupClient;
 

@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using Microsoft.Phone.Controls;
 using com.tortatra.basis;
 using com.tortatra.service.phonebackupClient;
-using com.quavizo.PhoneBackupPrefDatabase;
 using com.quavizo.MelvoBex;
 using com.quavizo.app;
 using Phonebackup;

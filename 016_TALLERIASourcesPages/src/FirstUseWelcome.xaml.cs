@@ -14,7 +14,6 @@ using Microsoft.Phone.Tasks;
 using IXNOTIAAppResources;
 
 using com.tortatra.service.phonebackupClient;
-using com.quavizo.PhoneBackupPrefDatabase;
 using com.quavizo.MelvoBex;
 using com.tortatra.basis;
 using com.quavizo;

@@ -12,19 +12,13 @@ using Microsoft.Phone.Controls.Primitives;
 using System.Windows.Threading;
 using System.Windows.Resources;
 using Microsoft.Phone.Tasks;
-using TALLERIA.Sources.Misc;
 
-using com.ixnotia.android.attsmartwifi;
 using com.tortatra.service;
-using com.tortatra.service.http.protocol;
-using com.tortatra.service.lowlayer;
 using com.tortatra.service.phonebackupClient;
-using com.tortatra.service.preferences;
 using com.tortatra.service.sync;
 using com.tortatra.basis;
 
 using PhoneBackupPrefDatabase;
-using PhonebackupNativeManager;
 using Logging;
 
 namespace TALLERIA.Sources.Pages

@@ -13,13 +13,11 @@ using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using System.Text;
 
-using com.ixnotia.android.attsmartwifi;
 using com.tortatra.service;
 using com.tortatra.service.phonebackupClient;
 using com.tortatra.service.sync;
 using com.tortatra.basis;
 
-using PhonebackupNativeManager;
 using Logging;
 
 namespace TALLERIA.Sources.Pages

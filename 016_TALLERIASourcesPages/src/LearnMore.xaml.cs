@@ -12,18 +12,14 @@ using System.IO.IsolatedStorage;
 using System.Windows.Resources;
 using com.quavizo.app;
 using com.quavizo.MelvoBex;
-using com.tortatra.net;
 using Phonebackup;
 
 using com.tortatra.service.sync;
 using com.tortatra.service.phonebackupClient;
-using com.tortatra.service.sync.util;
-using com.tortatra.basis.store;
 
-using com.tortatra.telephony.provider;
-using TALLERIA.Sources.ResolutionDependant;
 using com.tortatra.basis;
 using IXNOTIAAppResources;
+using TALLERIA.Sources.ResolutionDependant;
 
 namespace TALLERIA.Sources.Pages
 {
@@ -369,7 +365,7 @@ namespace TALLERIA.Sources.Pages
                     Task.Factory.StartNew(() =>
                         {
                             MessageBoxResult result;
-                            result = MyMessageBox.Show(TextResources.WifiErrorTxt, TextResources.WifiErrorTitle, TextResources.WifiErrorButtonOK, null);
+                            result = (MessageBoxResult)MyMessageBox.Show(TextResources.WifiErrorTxt, TextResources.WifiErrorTitle, TextResources.WifiErrorButtonOK, null);
 
                             if (result == MessageBoxResult.OK)
                             {
@@ -383,7 +379,7 @@ namespace TALLERIA.Sources.Pages
                     Task.Factory.StartNew(() =>
                     {
                         MessageBoxResult result;
-                        result = MyMessageBox.Show(TextResources.NetworkUnavailable, TextResources.NetworkUnavailableTitle, TextResources.WifiErrorButtonOK, null);
+                        result = (MessageBoxResult)MyMessageBox.Show(TextResources.NetworkUnavailable, TextResources.NetworkUnavailableTitle, TextResources.WifiErrorButtonOK, null);
 
                         if (result == MessageBoxResult.OK)
                         {

@@ -16,9 +16,6 @@ using com.quavizo.MelvoBex;
 
 using com.tortatra.service.sync;
 using com.tortatra.service.phonebackupClient;
-using com.tortatra.service.sync.util;
-using com.tortatra.basis.log;
-using com.tortatra.basis.store;
 
 using Phonebackup;
 

@@ -15,14 +15,12 @@ using Microsoft.Devices;
 using com.tortatra.service.phonebackupClient;
 
 using com.tortatra.app;
-using com.tortatra.service.pop;
 using com.tortatra.service.sync;
 using com.tortatra.service.impl;
 using Phonebackup;
 using Microsoft.Phone.Scheduler;
 using System.Windows.Threading;
 using com.tortatra.backgroundagent;
-using MelvoBex;
 using MelreVel;
 using Microsoft.Xna.Framework.Media;
 using com.quavizo;
@@ -30,7 +28,6 @@ using com.quavizo.MelvoBex;
 using PhoneBackupPrefDatabase;
 using com.quavizo.app;
 using System.Threading.Tasks;
-using com.tortatra.service.exception;
 using IXNOTIAAppResources;
 using System.Threading;
 using System.Xml.Schema;
@@ -499,7 +496,7 @@ namespace TALLERIA.Sources.Pages
                     // Runs on a worker task, and the app is terminated when the box returns None.
                     Task.Factory.StartNew(() =>
                     {
-                        if (MyMessageBox.Show(TextResources.WifiErrorTxt, TextResources.WifiErrorTitle, TextResources.WifiErrorButtonOK,
+                        if ((MessageBoxResult)MyMessageBox.Show(TextResources.WifiErrorTxt, TextResources.WifiErrorTitle, TextResources.WifiErrorButtonOK,
                             null) == MessageBoxResult.None)
                         {
                             // Terminate Application
@@ -511,7 +508,7 @@ namespace TALLERIA.Sources.Pages
                 case 8218:
                     Task.Factory.StartNew(() =>
                     {
-                        if (MyMessageBox.Show(IXNOTIAAppResources.TextResources.NetworkUnavailable, IXNOTIAAppResources.TextResources.NetworkUnavailableTitle, IXNOTIAAppResources.TextResources.WifiErrorButtonOK, null) == MessageBoxResult.None)
+                        if ((MessageBoxResult)MyMessageBox.Show(IXNOTIAAppResources.TextResources.NetworkUnavailable, IXNOTIAAppResources.TextResources.NetworkUnavailableTitle, IXNOTIAAppResources.TextResources.WifiErrorButtonOK, null) == MessageBoxResult.None)
                         {
                             // Terminate Application
                             Application.Current.Terminate();
@@ -697,7 +694,7 @@ namespace TALLERIA.Sources.Pages
                 {
                     Task.Factory.StartNew(() =>
                         {
-                            if (MyMessageBox.Show(TextResources.SimSwapErrorTxt, TextResources.SimSwapErrorTitle, TextResources.SimSwapErrorButtonOK,
+                            if ((MessageBoxResult)MyMessageBox.Show(TextResources.SimSwapErrorTxt, TextResources.SimSwapErrorTitle, TextResources.SimSwapErrorButtonOK,
                                 null) == MessageBoxResult.None)
                             {
                                 // Terminate Application

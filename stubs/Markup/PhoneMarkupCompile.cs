@@ -41,7 +41,8 @@ public class PhoneMarkupCompile : Task
         foreach (ITaskItem item in Xaml)
         {
             string full = Path.GetFullPath(Path.Combine(ProjectDir, item.ItemSpec));
-            string rel = Relative(root, full) ?? Relative(ProjectDir, full) ?? Path.GetFileName(full);
+            string rel = item.GetMetadata("Link");
+            if (string.IsNullOrEmpty(rel)) rel = Relative(root, full) ?? Relative(ProjectDir, full) ?? Path.GetFileName(full);
             var res = new TaskItem(full);
             res.SetMetadata("LogicalName", rel);
             resources.Add(res);

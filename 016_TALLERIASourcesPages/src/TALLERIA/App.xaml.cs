@@ -22,7 +22,6 @@ namespace TALLERIA
     using System.Threading;
     using TALLERIA.Sources;
     using IXNOTIAAppResources;
-    using MelreVel;
     using System.Threading.Tasks;
 
     public partial class App : Application
@@ -124,8 +123,8 @@ namespace TALLERIA
             ZONE_TYPE zone = ZONE_TYPE.ZONE_INFO;
             if (BAppConfig.DEBUG)
             {
-                zone |= ZONE_TYPE.ZONE_HTTP;
-                zone |= ZONE_TYPE.ZONE_DEBUG;
+                zone |= ZONE_TYPE.ZONE_TRACE;
+                zone |= ZONE_TYPE.ZONE_TRACE;
             }
             if (BAppConfig.VERBOSE)
             {

@@ -52,69 +52,69 @@ namespace PhonebackupBackgroundAgent
             switch ((SyncEngineState)a_nSyncState)
             {
                 case SyncEngineState.STATE_NOT_CONNECTED:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_NOT_CONNECTED");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_NOT_CONNECTED");
                     break;
                 case SyncEngineState.STATE_INITIALIZE:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_INITIALIZE");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_INITIALIZE");
                     
                     break;
                 case SyncEngineState.STATE_CONNECTING:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_CONNECTING");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_CONNECTING");
                     
                     break;
                 case SyncEngineState.STATE_CONNECTED:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_CONNECTED");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_CONNECTED");
                     
                     break;
                 case SyncEngineState.STATE_AUTHENTICATING:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_AUTHENTICATING");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_AUTHENTICATING");
                     
                     break;
                 case SyncEngineState.STATE_AUTHENTICATED:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_AUTHENTICATED");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_AUTHENTICATED");
                     
                     break;
                 case SyncEngineState.STATE_COMPUTING_CHANGES:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_COMPUTING_CHANGES");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_COMPUTING_CHANGES");
 
                     break;
                 case SyncEngineState.STATE_SENDING_ITEMS:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_SENDING_ITEMS " + a_lParam2 + "/" + a_lParam3 + " " + a_sParam2);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_SENDING_ITEMS " + a_lParam2 + "/" + a_lParam3 + " " + a_sParam2);
 
                     break;
                 case SyncEngineState.STATE_START_RECEIVING:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_START_RECEIVING");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_START_RECEIVING");
                     
                     break;
                 case SyncEngineState.STATE_RECEIVING_NUMBER_OF_ITEMS:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_RECEIVING_NUMBER_OF_ITEMS");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_RECEIVING_NUMBER_OF_ITEMS");
                     
                     break;
                 case SyncEngineState.STATE_RECEIVING_ITEMS:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_RECEIVING_ITEMS " + a_lParam2 + "/" + a_lParam3 + " " + a_sParam2);
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_RECEIVING_ITEMS " + a_lParam2 + "/" + a_lParam3 + " " + a_sParam2);
                     
                     break;
                 case SyncEngineState.STATE_SUSPENDING:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_SUSPENDING");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_SUSPENDING");
                     // Suspending and suspended both set this flag so STATE_END can tell a
                     // time-sliced sync that will resume from one that finished. It is cleared only
                     // at the end of STATE_END handling.
                     _suspending = true;
                     break;
                 case SyncEngineState.STATE_SUSPENDED:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_SUSPENDED");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_SUSPENDED");
                     _suspending = true;
                     break;
                 case SyncEngineState.STATE_ABORTING:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_ABORTING");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_ABORTING");
                     
                     break;
                 case SyncEngineState.STATE_FINALIZING:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_FINALIZING");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_FINALIZING");
                     
                     break;
 				case SyncEngineState.STATE_END:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_END");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_END");
                     // The raw exit status is converted before it is stored, so the flag state and
                     // the switch below both use managed SynchroStatusCode values, not native
                     // codes.
@@ -130,7 +130,7 @@ namespace PhonebackupBackgroundAgent
                         counterMaxSlice++;
                         SyncLauncher.SetPreference(PreferenceManagerKeys.BackgroundAgentCounterMaxSlices, Convert.ToString(counterMaxSlice));
 
-                        LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "Counter Max Slice  : " + counterMaxSlice);
+                        LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "Counter Max Slice  : " + counterMaxSlice);
 
                         if (counterMaxSlice > ConfigurationParameter.BackgroundAgentMaxSlices())
                         {
@@ -168,7 +168,7 @@ namespace PhonebackupBackgroundAgent
                             counterMaxSliceBis++;
                             SyncLauncher.SetPreference(PreferenceManagerKeys.BackgroundAgentCounterMaxSlices, Convert.ToString(counterMaxSliceBis));
 
-                            LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "Counter Max Slice  : " + counterMaxSliceBis);
+                            LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "Counter Max Slice  : " + counterMaxSliceBis);
 
                             if (counterMaxSliceBis > ConfigurationParameter.BackgroundAgentMaxSlices())
                             {
@@ -189,23 +189,23 @@ namespace PhonebackupBackgroundAgent
                     _suspending = false;
                     break;
 				case SyncEngineState.STATE_CREATE_MESSAGE:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_CREATE_MESSAGE");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_CREATE_MESSAGE");
                     
                     break;
                 case SyncEngineState.STATE_PROCESS_MESSAGE:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_PROCESS_MESSAGE");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_PROCESS_MESSAGE");
                     
                     break;
                 case SyncEngineState.STATE_SYNCING_CONNECTOR:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_SYNCING_CONNECTOR");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_SYNCING_CONNECTOR");
                     
                     break;
                 case SyncEngineState.STATE_SENDING_REQUEST:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_SENDING_REQUEST");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_SENDING_REQUEST");
                     
                     break;
                 case SyncEngineState.STATE_ENDING_CONNECTOR:
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "SendEvent : STATE_ENDING_CURRENT_CONNECTOR");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "SendEvent : STATE_ENDING_CURRENT_CONNECTOR");
                     break;
                 default:
                     break;
@@ -324,7 +324,7 @@ namespace PhonebackupBackgroundAgent
 
             mBackgroundAgentResources = a_BackgroundAgentResources;
 
-            LoggingHelper.SetZone(ZONE_TYPE.Error | ZONE_TYPE.Warning | ZONE_TYPE.BackgroundAgent);
+            LoggingHelper.SetZone(ZONE_TYPE.ZONE_ERROR | ZONE_TYPE.ZONE_WARNING | ZONE_TYPE.ZONE_TRACE);
             LoggingHelper.LogToFile = true;
             LoggingHelper.ShowTimestamp = true;
             LoggingHelper.ShowMemoryUsage = false;
@@ -347,7 +347,7 @@ namespace PhonebackupBackgroundAgent
             Task t = Task.Factory.StartNew(() =>
             {
 
-                LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "start task");
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "start task");
                 Thread.Sleep(3000);
                 long timeout = 0;
 
@@ -375,9 +375,9 @@ namespace PhonebackupBackgroundAgent
                 {
                     
                     mSyncLauncher.StopSync(true, true);
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "sync canceled");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "sync canceled");
                 }
-				else LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "task sync yet finished");
+				else LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "task sync yet finished");
 
             });
 
@@ -387,16 +387,16 @@ namespace PhonebackupBackgroundAgent
                 // Scheduled runs may stop early.
                 stopIfNoChange = (caller != EngineCaller.INCOMING_REQUEST);
                 mSyncLauncher.startSync(databaseNames, syncModes, stopIfNoChange);
-                LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "sync ended");
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "sync ended");
                 // The launcher is destroyed only after the watchdog has finished, so the watchdog
                 // never calls StopSync on a destroyed launcher.
                 t.Wait();
                 mSyncLauncher.Destroy(); 
-                LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "Destroyed");
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "Destroyed");
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessageWithContext("OnInvoke: exception " + e.Message, ZONE_TYPE.Error);
+                LoggingHelper.LogMessageWithContext("OnInvoke: exception " + e.Message, ZONE_TYPE.ZONE_ERROR);
             }
             finally
             {
@@ -478,7 +478,7 @@ namespace PhonebackupBackgroundAgent
             String mnc = myNative.GetMNC();
             String imsi = myNative.GetIMSI();
 
-            LoggingHelper.LogMessage(ZONE_TYPE.Preferences, TAG, "ImsiVaue : mcc=" + mcc + " mnc=" + mnc + " imsi=" + imsi);
+            LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "ImsiVaue : mcc=" + mcc + " mnc=" + mnc + " imsi=" + imsi);
 
             if (mcc != null && mcc.Length > 0 && mnc != null && mnc.Length > 0)
             {
@@ -534,7 +534,7 @@ namespace PhonebackupBackgroundAgent
         {
             this.stopWatch = stopWatch;
 
-            LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "RUNNING AS " + task.GetType().ToString());
+            LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "RUNNING AS " + task.GetType().ToString());
 
             // If no SIM status arrives within 2 s, or a swap was detected, the agent does nothing.
             // A missing upgrade-flag preference defaults to true, which also stops the run.
@@ -589,7 +589,7 @@ namespace PhonebackupBackgroundAgent
                     // The agent type addressed by this invoke is a periodic task
                     // or an intensive task; its execution is the same for both.
                     mSyncLauncher = new SyncLauncher((task is PeriodicTask) ? EngineCaller.PERIODIC_TASK : EngineCaller.RESOURCE_TASK, deviceManufacturer, deviceName, deviceUniqueId, osMajorVersion, osMinorVersion, null);
-                    LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "PeriodicTask after new synclauncher");
+                    LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "PeriodicTask after new synclauncher");
 
                     // Scheduled runs sync every configured database, but only when the backup mode
                     // is not manual.
@@ -598,7 +598,7 @@ namespace PhonebackupBackgroundAgent
                         int backupMode = Convert.ToInt32(SyncLauncher.GetPreference(PreferenceManagerKeys.ConfigSyncMode, Convert.ToInt32(PreferenceManagerBackupModes.BackupModeManual).ToString()));
                         if (backupMode != Convert.ToInt32(PreferenceManagerBackupModes.BackupModeManual))
                         {
-                            LoggingHelper.LogMessage(ZONE_TYPE.BackgroundAgent, TAG, "PeriodicTask startSync");
+                            LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "PeriodicTask startSync");
                             ConfigurationDatabase[] configDatabases = ConfigurationParameter.GetDatabasesConf();
                             string[] databaseName = new string[configDatabases.Length];
                             int[] syncMode = new int[configDatabases.Length];

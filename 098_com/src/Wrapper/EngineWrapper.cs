@@ -1,6 +1,5 @@
 using System;
 
-using com.tortatra.add_ons.sync;
 using com.tortatra.basis;
 using com.tortatra.service.sync;
 using com.tortatra.service.phonebackupClient;

@@ -59,7 +59,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "load : Failed writing to log file: " + e.StackTrace);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "load : Failed writing to log file: " + e.StackTrace);
             }
             return flagState;
         }
@@ -76,7 +76,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "add : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "add : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -88,7 +88,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "add : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "add : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -104,7 +104,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateStartSyncBackgroundAgent : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateStartSyncBackgroundAgent : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -121,7 +121,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getStartSyncBackgroundAgent : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getStartSyncBackgroundAgent : Failed writing to log file: " + e.Message);
             }
             return StartSyncBackgroundAgent;
         }
@@ -138,7 +138,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateSyncBackgroundAgentSource : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateSyncBackgroundAgentSource : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -155,7 +155,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getSyncBackgroundAgentSource : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getSyncBackgroundAgentSource : Failed writing to log file: " + e.Message);
             }
             return SyncBackgroundAgentSource;
         }
@@ -172,7 +172,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateSyncSuspendState : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateSyncSuspendState : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -189,7 +189,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getSyncSuspendState : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getSyncSuspendState : Failed writing to log file: " + e.Message);
             }
             return SyncSuspendState;
         }
@@ -206,7 +206,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateTileCount : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateTileCount : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -226,7 +226,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getTileCount : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getTileCount : Failed writing to log file: " + e.Message);
             }
             return tileCount;
         }
@@ -244,7 +244,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateContactStoreRevisionNumber : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateContactStoreRevisionNumber : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -264,7 +264,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getContactStoreRevisionNumber : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getContactStoreRevisionNumber : Failed writing to log file: " + e.Message);
             }
 
             return contactStoreRevisionNumber;
@@ -283,7 +283,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateScheduleModeHasChanged : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateScheduleModeHasChanged : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -300,7 +300,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getScheduleModeHasChanged : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getScheduleModeHasChanged : Failed writing to log file: " + e.Message);
             }
             return scheduleModeHasChanged;
         }
@@ -317,7 +317,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateScheduleModeHasChanged : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateScheduleModeHasChanged : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -330,7 +330,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getScheduleModeHasChanged : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getScheduleModeHasChanged : Failed writing to log file: " + e.Message);
             }
             return a_syncStatus;
         }
@@ -354,7 +354,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateScheduleModeHasChanged : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateScheduleModeHasChanged : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -389,7 +389,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getScheduleModeHasChanged : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getScheduleModeHasChanged : Failed writing to log file: " + e.Message);
             }
             return mySanSyncModes;
         }
@@ -411,7 +411,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateScheduleModeHasChanged : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateScheduleModeHasChanged : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -429,7 +429,7 @@ namespace PhoneBackupPrefDatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getScheduleModeHasChanged : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getScheduleModeHasChanged : Failed writing to log file: " + e.Message);
             }
             return mySanDatabasesNames;
         }

@@ -19,6 +19,10 @@ namespace com.tortatra.basis
     {
         private const string TAG = "Context - ";
 
+        /// <summary>Log tags of the application and of its services.</summary>
+        public const string LOG_TAG = "PHONEBACKUP";
+        public const string LOG_TAG_SRV = "PHONEBACKUP_SRV";
+
         private SyncViewModel _viewModel;
         /// <summary>
         /// list of all intent receiver associated to an intent

@@ -10,6 +10,8 @@ namespace com.tortatra.basis
     /// </summary>
     public class Log : com.tortatra.utils.BSyncDBLogger
     {
+        /// <summary>Log tag of the services.</summary>
+        public const string PHONEBACKUP_SRV = Context.LOG_TAG_SRV;
 
         /// <summary>
         /// Error message.
@@ -28,7 +30,7 @@ namespace com.tortatra.basis
         /// <param name="a_Text2">Additional text to be logged.</param>
         public static void e(string a_Text1, string a_Text2)
         {
-            LoggingHelper.LogMessage(ZONE_TYPE.ERROR, a_Text1, a_Text2);
+            LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, a_Text1, a_Text2);
         }
 
         /// <summary>
@@ -84,7 +86,7 @@ namespace com.tortatra.basis
         /// <param name="a_Text2">Additional text to be logged.</param>
         public static void d(string a_Text1, string a_Text2)
         {
-            LoggingHelper.LogMessage(ZONE_TYPE.WARNING, a_Text1, a_Text2);
+            LoggingHelper.LogMessage(ZONE_TYPE.ZONE_WARNING, a_Text1, a_Text2);
         }
 
         public static void d(string a_Text1, string a_Text2, Exception a_Exception)
@@ -105,7 +107,7 @@ namespace com.tortatra.basis
 
         public static void w(string a_Text1, string a_Text2)
         {
-            LoggingHelper.LogMessage(ZONE_TYPE.WARNING, a_Text1, a_Text2);
+            LoggingHelper.LogMessage(ZONE_TYPE.ZONE_WARNING, a_Text1, a_Text2);
         }
 
         public static void w(string a_Text1, string a_Text2, Exception a_Exception)
@@ -120,7 +122,7 @@ namespace com.tortatra.basis
         /// <param name="a_Text2">Additional text to be logged.</param>
         public static void v(string a_Text1, string a_Text2)
         {
-            LoggingHelper.LogMessage(ZONE_TYPE.TRACE, a_Text1, a_Text2);
+            LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, a_Text1, a_Text2);
         }
 
         /// <summary>
@@ -141,7 +143,7 @@ namespace com.tortatra.basis
         /// <param name="a_Text2">Additional text to be logged.</param>
         public static void i(string a_Text1, string a_Text2)
         {
-            LoggingHelper.LogMessage(ZONE_TYPE.INFORMATION, a_Text1, a_Text2);
+            LoggingHelper.LogMessage(ZONE_TYPE.ZONE_INFO, a_Text1, a_Text2);
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Threading;
 using com.tortatra.app;
 using com.tortatra.basis;
-using com.tortatra.service.phone;
 using com.tortatra.service.devices;
 using com.tortatra.utils;
 using IApplicationLifetimeAware = System.Windows.IApplicationLifetimeAware;

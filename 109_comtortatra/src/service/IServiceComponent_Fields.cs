@@ -1,17 +1,11 @@
-using ConfigurationParameters = com.tortatra.phonebackup.ConfigurationParameters;
 
 
 namespace com.tortatra.service
 {
     using Context = com.tortatra.basis.Context;
-    using Dialog = com.tortatra.basis.Dialog;
     using Log = com.tortatra.basis.Log;
-    using BConfig = com.tortatra.common.BConfig;
     using SyncCoreServices = com.tortatra.service.sync.SyncCoreServices;
     using PreferenceManager = com.tortatra.service.impl.PreferenceManager;
-    using Strings = com.tortatra.service.sync.Strings;
-    using PlatformLib = com.tortatra.util.PlatformLib;
-    using StringUtils = com.tortatra.utils.StringUtils;
     using IPreferenceManager = com.tortatra.tools.IPreferenceManager;
 
     /// <summary>

@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
-using ConfigurationParameters = com.tortatra.phonebackup.ConfigurationParameters;
 using PreferenceManager = com.tortatra.service.impl.PreferenceManager;
 using SyncCoreServices = com.tortatra.service.sync.SyncCoreServices;
 using ClassInstanciation = com.tortatra.utils.ClassInstanciation;
 using Intent = com.tortatra.basis.Intent;
 using Context = com.tortatra.basis.Context;
 using Log = com.tortatra.basis.Log;
-using PlatformLib = com.tortatra.util.PlatformLib;
-using ConfigurationManagerFactory = com.tortatra.phonebackup.ConfigurationManagerFactory;
-using ModelFactory = com.tortatra.sync.client.Model.Entities.ModelFactory;
 
 
 using IPreferenceManager = com.tortatra.tools.IPreferenceManager;

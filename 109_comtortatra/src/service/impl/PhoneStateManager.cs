@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using com.tortatra.service.ioplugin.sqlite;
-using com.tortatra.database;
 using com.tortatra.basis;
 using com.tortatra.app;
-using NetworkManager;
+using static com.tortatra.service.impl.NetworkManager;
 using System.Threading;
 using Microsoft.Phone.Net.NetworkInformation;
 using com.tortatra.service.sync;

@@ -112,7 +112,7 @@ namespace com.tortatra.backgroundagent
             }
             catch(IOException)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "parse IOException");
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "parse IOException");
                 Error = SMS_ERR_EXTRACTING;
             }
         }

@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Phone.Shell;
 using com.tortatra.backgroundagent;
 using Logging;
-using com.tortatra.defaultprefrenceDBHelpers;
 
 namespace com.tortatra.backgroundagent
 {
@@ -23,7 +22,7 @@ namespace com.tortatra.backgroundagent
             foreach (ShellTile currentTiles in ShellTile.ActiveTiles)
             {
                 Uri activeTileUri = currentTiles.NavigationUri;
-                LoggingHelper.LogMessage(ZONE_TYPE.BACKGROUNDTASKS, TAG, "getSecondaryTile " + activeTileUri);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "getSecondaryTile " + activeTileUri);
 
             }
 
@@ -103,7 +102,7 @@ namespace com.tortatra.backgroundagent
             }
             catch
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.ERROR, TAG, "DeleteTile - You didn't delete primary tile");
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "DeleteTile - You didn't delete primary tile");
             }
         }    
     } 

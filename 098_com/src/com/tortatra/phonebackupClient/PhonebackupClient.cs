@@ -99,7 +99,7 @@ namespace com.tortatra.phonebackupClient
             {
                 // The suspending flag is set before the stop request so that the sync side can see
                 // the interruption was intended.
-                FlagStateManager.updateSyncSuspendState((int)FlagStateManager.SyncSuspendState.Suspending);
+                FlagStateManager.updateSyncSuspendState(FlagStateManager.SYNC_SUSPEND_SUSPENDING);
                 if (BAppConfig.DEBUG)
                 {
                     Log.d("PhonebackupClient - Set suspending flag");

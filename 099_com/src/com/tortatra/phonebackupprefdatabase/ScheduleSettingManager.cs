@@ -29,7 +29,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "load : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "load : Failed writing to log file: " + e.Message);
             }
 
             return scheduleSetting;
@@ -47,7 +47,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "add : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "add : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -63,7 +63,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateAutoSyncMode : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateAutoSyncMode : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -82,7 +82,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getAutoSyncMode : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getAutoSyncMode : Failed writing to log file: " + e.Message);
             }
             return AutoSyncMode;
         }
@@ -99,7 +99,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateAutoSyncDayOfMonth : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateAutoSyncDayOfMonth : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -116,7 +116,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getAutoSyncDayOfMonth : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getAutoSyncDayOfMonth : Failed writing to log file: " + e.Message);
             }
             return AutoSyncDayOfMonth;
         }
@@ -133,7 +133,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateAutoSyncDayOfWeek : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateAutoSyncDayOfWeek : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -150,7 +150,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getAutoSyncDayOfWeek : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getAutoSyncDayOfWeek : Failed writing to log file: " + e.Message);
             }
             return AutoSyncDayOfWeek;
         }
@@ -167,7 +167,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateScheduleMinHour : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateScheduleMinHour : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -184,7 +184,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getScheduleMinHour : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getScheduleMinHour : Failed writing to log file: " + e.Message);
             }
             return scheduleMinHour;
         }
@@ -201,7 +201,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateScheduleMaxHour : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateScheduleMaxHour : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -220,7 +220,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getScheduleMaxHour : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getScheduleMaxHour : Failed writing to log file: " + e.Message);
             }
             return scheduleMaxHour;
         }
@@ -237,7 +237,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateScheduleHour : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateScheduleHour : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -254,7 +254,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getScheduleHour : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getScheduleHour : Failed writing to log file: " + e.Message);
             }
             return scheduleHour;
         }
@@ -271,7 +271,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateScheduleMinute : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateScheduleMinute : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -288,7 +288,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getScheduleMinute : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getScheduleMinute : Failed writing to log file: " + e.Message);
             }
             return scheduleMinute;
         }
@@ -305,7 +305,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "updateScheduleTime : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "updateScheduleTime : Failed writing to log file: " + e.Message);
             }
         }
 
@@ -324,7 +324,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getScheduleTime : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getScheduleTime : Failed writing to log file: " + e.Message);
             }
             return scheduleTime;
         }
@@ -342,7 +342,7 @@ namespace com.tortatra.phonebackupprefdatabase
             }
             catch (Exception e)
             {
-                LoggingHelper.LogMessage(ZONE_TYPE.Error, TAG, "getStopIfNoChange : Failed writing to log file: " + e.Message);
+                LoggingHelper.LogMessage(ZONE_TYPE.ZONE_ERROR, TAG, "getStopIfNoChange : Failed writing to log file: " + e.Message);
             }
             return StopIfNoChange;
         }

@@ -9,6 +9,8 @@ namespace com.tortatra.service.phonebackupClient
         LOG_HTTP_PACKET = 0x1000,
         FIRST_VERSION_BACKGROUND_CLIENT = 0x2000,
         SYNC_URL = 0x3000,
-        SYNC_URL_WIFI = 0x4000
+        SYNC_URL_WIFI = 0x4000,
+        UPGRADE_VERSION_FOR_IXNOTIA = 0x5000,
+        DEBUGMODE_CONFIG_PARAM = 0x6000
     }
 }

@@ -13,7 +13,7 @@ namespace com.tortatra.service.phonebackupClient
     /// Description : Class des services de synchronisation de whitelabel
     /// 
     /// </summary>
-    public class PhonebackupSyncCoreServices
+    public class PhonebackupSyncCoreServices : SyncCoreServices
     {
         /// <summary>
         /// TAG

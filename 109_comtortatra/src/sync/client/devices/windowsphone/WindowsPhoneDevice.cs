@@ -6,7 +6,7 @@ using com.tortatra.app; //BAppConfig
 using com.tortatra.basis; //Context, Log
 using com.tortatra.http; //ITransportParams
 using com.tortatra.service.devices; //IWindowsPhoneDevice
-using com.tortatra.sync.client.encoder.pim; //BFields
+using com.tortatra.sync.client.engine.encoder.pim; //BFields
 using com.tortatra.sync.client.engine.engineclient; //IDevice_Fields, TDeviceInfo
 using com.tortatra.sync.client.engine.pim.api; //PIMList
 using com.tortatra.utils; // BSyncDBLogger

@@ -3,7 +3,6 @@ using com.tortatra.http;
 using com.tortatra.sync.client.engine.encoder;
 using com.tortatra.sync.client.engine.encoder.pim;
 using com.tortatra.sync.client.engine.pim.api;
-using com.tortatra.sync.client.engine.pim.impl;
 
 namespace com.tortatra.sync.client.engine.engineclient
 {

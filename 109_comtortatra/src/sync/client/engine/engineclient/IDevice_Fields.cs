@@ -3,13 +3,6 @@ using System.Runtime.CompilerServices;
 
 namespace com.tortatra.sync.client.engine.engineclient
 {
-    using PIMException = com.tortatra.sync.client.engine.pim.api.PIMException;
-    using IDevice_Abstract = com.tortatra.sync.client.libs.client.device.IDevice_Abstract;
-    using TDevicePlatform = com.tortatra.sync.client.libs.client.device.TDevicePlatform;
-    using BFile = com.tortatra.sync.device.filesystem.BFile;
-    using BFileFilter = com.tortatra.sync.device.filesystem.BFileFilter;
-    using BFileLabel = com.tortatra.sync.device.filesystem.BFileLabel;
-    using BFileManager = com.tortatra.sync.device.filesystem.BFileManager;
 
     public struct IDevice_Fields
     {

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 
 namespace com.tortatra.sync.client.engine.engineclient
 {
-    using BStringBuffer = com.tortatra.sync.client.engine.util.api.BStringBuffer;
 
     /// <summary>
     /// Device details. Every field starts as an empty string, never null.

@@ -8,9 +8,7 @@ using com.tortatra.sync.client.engine.pim.api;
 namespace com.tortatra.sync.client.engine.encoder.pim
 {
     using System;
-    using ArrayBinaryReader = com.tortatra.sync.client.engine.engineclient.ArrayBinaryReader;
     using BPersistentObject = com.tortatra.sync.client.engine.engineclient.BPersistentObject;
-    using IEngineEncoder_Fields = com.tortatra.sync.client.engine.engineclient.IEngineEncoder_Fields;
     using PIMList = com.tortatra.sync.client.engine.pim.api.PIMList;
     using IFields = com.tortatra.sync.client.engine.pim.api.IFields;
     using BUtils = com.tortatra.utils.BUtils;

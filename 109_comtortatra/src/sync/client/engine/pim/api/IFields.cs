@@ -1,5 +1,4 @@
 using System;
-using SyncEngine;
 
 namespace com.tortatra.sync.client.engine.pim.api
 {

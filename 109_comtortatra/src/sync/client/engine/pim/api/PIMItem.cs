@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using SyncEngine;
 using com.tortatra.sync.client.engine.pim.api;
 
 namespace com.tortatra.sync.client.engine.pim.api

@@ -3,12 +3,7 @@ using System;
 namespace com.tortatra.sync.client.engine.pim.api
 {
     using System;
-    using BDataOutputStream = com.tortatra.io.BDataOutputStream;
-    using IEngineEncoder_Fields = com.tortatra.sync.client.engine.engineclient.IEngineEncoder_Fields;
     using TSyncId = com.tortatra.sync.client.engine.engineclient.TSyncId;
-    using EStreamValueType = com.tortatra.sync.client.engine.pim.api.transformers.EStreamValueType;
-    using ETransformerType = com.tortatra.sync.client.engine.pim.api.transformers.ETransformerType;
-    using BStringBuffer = com.tortatra.sync.client.engine.util.api.BStringBuffer;
     using BUtils = com.tortatra.utils.BUtils;
 
     /// <summary>
