@@ -2,7 +2,8 @@
 // a plain frame, navigates to the start page and runs the user's commands on it, printing what the phone
 // would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords and
 // WindowsRecords get it.
-// Commands: show, tap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, back, go URI, agent CLASS, quit.
+// Commands: show, tap NAME, doubletap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, back, go URI,
+// agent CLASS [MESSAGE-FILE], quit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -90,6 +91,7 @@ namespace PhoneHost
                 {
                     case "show": Show(); break;
                     case "tap": Named(words, 2).RaiseTap(); break;
+                    case "doubletap": Named(words, 2).RaiseDoubleTap(); break;
                     case "text": SetProperty(Named(words, 3), words[2], "Text", "Password"); break;
                     case "select": SetProperty(Named(words, 3), int.Parse(words[2]), "SelectedIndex"); break;
                     case "appbar": AppBar(arg); break;
@@ -264,8 +266,11 @@ namespace PhoneHost
             tap.Invoke(item, null);
         }
 
-        private void Agent(string className)
+        private void Agent(string arg)
         {
+            // CLASS [MESSAGE-FILE]: a network message (three lines of hex: digest, header, body) invokes the agent with it.
+            string[] parts = arg.Split(' ');
+            string className = parts[0];
             Type type = Part.GetTypes().FirstOrDefault(t => t.FullName == className || t.Name == className);
             if (type == null) throw new CommandError("no class " + className + " in " + Part.GetName().Name);
             object agent = Activator.CreateInstance(type, true);
@@ -273,9 +278,17 @@ namespace PhoneHost
                 ?? type.GetMethod("Run", BindingFlags.Public | BindingFlags.Instance)
                 ?? type.GetMethod("Boot", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
             if (run == null) throw new CommandError(className + " has no OnInvoke, Run or Boot");
-            object[] args = run.GetParameters().Select(p => ArgumentFor(p.ParameterType, className)).ToArray();
+            object[] args = run.GetParameters().Select(p => parts.Length > 1 && p.ParameterType.IsAssignableFrom(typeof(Microsoft.Phone.NetworkOperators.IncomingMobileNetworkMessageTask))
+                ? NetworkMessage(className, parts[1]) : ArgumentFor(p.ParameterType, className)).ToArray();
             Print("agent " + type.FullName + "." + run.Name);
             run.Invoke(agent, args);
+        }
+
+        private static object NetworkMessage(string name, string file)
+        {
+            byte[][] hex = File.ReadAllLines(file).Where(l => l.Trim().Length > 0).Select(l => Convert.FromHexString(l.Trim())).ToArray();
+            if (hex.Length != 3) throw new CommandError(file + " holds no digest, header and body lines");
+            return new Microsoft.Phone.NetworkOperators.IncomingMobileNetworkMessageTask(name, hex[0], hex[1], hex[2]);
         }
 
         /// <summary>A task object for an agent's entry: the parameter's type or a concrete one deriving from it.</summary>

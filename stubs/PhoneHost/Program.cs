@@ -20,6 +20,8 @@ namespace PhoneHost
             {
                 Console.Write(host.Execute(line));
             }
+            // The phone ends the app's process when the user leaves it, whatever threads the app still runs.
+            Environment.Exit(0);
             return 0;
         }
     }

@@ -71,7 +71,7 @@ namespace com.tortatra.app
 		protected internal virtual void parse(string a_RessourceName)
 		{
                 // Opening or malformed XML throws out of parse; nothing here catches it.
-                using ( XmlReader reader = XmlReader.Create( a_RessourceName ) )
+                using ( XmlReader reader = XmlReader.Create( a_RessourceName, new XmlReaderSettings { XmlResolver = new XmlXapResolver() } ) )
                 {
                     // True only between <Main> and </Main>; elements outside that section are
                     // ignored.

@@ -648,7 +648,7 @@ namespace com.tortatra.service
                 return;
             }
 
-            using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create((String)a_RessourceName))
+            using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create((String)a_RessourceName, new System.Xml.XmlReaderSettings { XmlResolver = new System.Xml.XmlXapResolver() }))
             {
                 bool bIsService = false;
                 String name = null;

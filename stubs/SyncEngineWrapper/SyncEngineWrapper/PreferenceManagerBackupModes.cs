@@ -1,10 +1,10 @@
-// Stands in for the native sync engine's SyncEngineWrapper.PreferenceManagerBackupModes.
+// Stands in for the native sync engine's SyncEngineWrapper.PreferenceManagerBackupModes: the values of the
+// app's "backupmode" (1 off, 6 daily backup while not roaming).
 namespace SyncEngineWrapper
 {
     public enum PreferenceManagerBackupModes
     {
-        BackupModeManual = 0,
-        BackupModeAuto = 1,
-        BackupModeAutoWithoutRoaming = 2
+        BackupModeManual = 1,
+        BackupModeAutoWithoutRoaming = 6
     }
 }

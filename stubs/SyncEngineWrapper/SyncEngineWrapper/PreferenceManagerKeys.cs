@@ -1,12 +1,16 @@
 // Stands in for the native sync engine's SyncEngineWrapper.PreferenceManagerKeys: the engine's preference
-// names (0 is no key). A preference that the managed code writes and reads under two names is one key.
+// names (0 is no key). A preference that the managed code writes and reads under two names is one key:
+// the agent reads the app's first-launch flag, backup mode ("backupmode": 1 manual, 6 daily) and SIM
+// number under their Config* names.
 namespace SyncEngineWrapper
 {
     public enum PreferenceManagerKeys
     {
         FIRST_LAUNCH = 1,
+        ConfigUpgradeFlag = FIRST_LAUNCH,
         TC_ACCEPTED,
         ENGINE_BACKUP_MODE,
+        ConfigSyncMode = ENGINE_BACKUP_MODE,
         DEVICE_UNIQUE_ID,
         DEVICE_NAME,
         ENGINE_SUBSCRIBER_NUMBER,
@@ -15,11 +19,9 @@ namespace SyncEngineWrapper
         CPT_SUSPEND_BA,
         DO_CHANGE_AUTO_SYNC,
         BackgroundAgentCounterMaxSlices,
-        ConfigIMSI,
-        ConfigSyncMode,
-        ConfigUpgradeFlag,
         MarkedToResetMode,
         PhoneNumber,
+        ConfigIMSI = PhoneNumber,
         START_SYNC_BACKGROUNDAGENT,
         START_SYNCBGAGENT = START_SYNC_BACKGROUNDAGENT,
         SYNC_BACKGROUNDAGENT_SOURCE,
@@ -48,7 +50,6 @@ namespace SyncEngineWrapper
         SYNC_LOGIN,
         SYNC_PASSWORD,
         SYNC_URL,
-        SYNC_URL_WIFI,
-        SYNC_ANCHOR
+        SYNC_URL_WIFI
     }
 }

@@ -174,7 +174,7 @@ namespace SyncEngineWrapper
         {
             ContactStore store = ContactStore.CreateOrOpenAsync(ContactStoreSystemAccessMode.ReadWrite, ContactStoreApplicationAccessMode.ReadOnly).AsTask().Result;
             string anchor = store.RevisionNumber.ToString();
-            if (stopIfNoChange && GetPreference(PreferenceManagerKeys.SYNC_ANCHOR, "") == anchor) return 104;
+            if (stopIfNoChange && GetPreference(PreferenceManagerKeys.CONTACTSTORE_REVISION_NUMBER, "") == anchor) return 104;
 
             Send(SyncEngineState.STATE_CONNECTED);
             Send(SyncEngineState.STATE_AUTHENTICATING);
@@ -231,7 +231,7 @@ namespace SyncEngineWrapper
                 Send(SyncEngineState.STATE_RECEIVING_ITEMS, contact.DisplayName, database, 0, i + 1, received.Count);
             }
             Send(SyncEngineState.STATE_ENDING_CONNECTOR, null, database, 0, 0, items.Count + received.Count);
-            SetPreference(PreferenceManagerKeys.SYNC_ANCHOR, store.RevisionNumber.ToString());
+            SetPreference(PreferenceManagerKeys.CONTACTSTORE_REVISION_NUMBER, store.RevisionNumber.ToString());
             return 0;
         }
 
@@ -287,7 +287,7 @@ namespace SyncEngineWrapper
         public void CleanService()
         {
             resetHistories();
-            SetPreference(PreferenceManagerKeys.SYNC_ANCHOR, "");
+            SetPreference(PreferenceManagerKeys.CONTACTSTORE_REVISION_NUMBER, "0");
         }
 
         public void Destroy()

@@ -35,7 +35,7 @@ namespace TALLERIA.Sources
             _textRessourceVersion = TextResources.IXNOTIAVersionText;
 
             // This reads the packaged manifest each time an instance is created.
-            XDocument appManifest = XDocument.Load("WMAppManifest.xml");
+            XDocument appManifest = XDocument.Load(System.Xml.XmlReader.Create("WMAppManifest.xml", new System.Xml.XmlReaderSettings { XmlResolver = new System.Xml.XmlXapResolver() }));
             _appVersion = appManifest.Root.Element("App").Attribute("Version").Value;
 
             string[] versions = _appVersion.Split('.');

@@ -1,5 +1,6 @@
 // Stand-in for the phone's Windows.Phone.PersonalInformation.ContactStore (Windows Runtime): the app's own
-// contacts, kept for the run. Every change raises RevisionNumber.
+// contacts, kept for the run. Every change raises RevisionNumber. The store starts with the contacts of the
+// file that PHONE_CONTACTS names, one a line: "Display name|Telephone|Email" (the last two may be empty).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +17,16 @@ namespace Windows.Phone.PersonalInformation
 
         private ContactStore()
         {
+            string file = Environment.GetEnvironmentVariable("PHONE_CONTACTS");
+            if (string.IsNullOrEmpty(file) || !global::System.IO.File.Exists(file)) return;
+            foreach (string[] f in global::System.IO.File.ReadAllLines(file).Select(l => l.Split('|')).Where(f => f[0].Trim().Length > 0))
+            {
+                StoredContact contact = new StoredContact(this) { DisplayName = f[0].Trim() };
+                IDictionary<string, object> properties = contact.GetPropertiesAsync().AsTask().Result;
+                if (f.Length > 1 && f[1].Trim().Length > 0) properties[KnownContactProperties.Telephone] = f[1].Trim();
+                if (f.Length > 2 && f[2].Trim().Length > 0) properties[KnownContactProperties.Email] = f[2].Trim();
+                Save(contact);
+            }
         }
 
         public ulong RevisionNumber { get; private set; }

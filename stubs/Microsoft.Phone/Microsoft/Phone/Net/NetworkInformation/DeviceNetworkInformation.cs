@@ -1,5 +1,6 @@
 // Stands in for the phone's Microsoft.Phone.Net.NetworkInformation.DeviceNetworkInformation (Microsoft.Phone.dll):
-// fixed plain facts, the host being on Wi-Fi with cellular data off.
+// fixed plain facts, the host being on Wi-Fi with cellular data off (on mobile data with Wi-Fi off when
+// PHONE_NETWORK=cellular).
 using System;
 using System.Net;
 using System.Threading;
@@ -17,18 +18,18 @@ namespace Microsoft.Phone.Net.NetworkInformation
 
         public static bool IsWiFiEnabled
         {
-            get { return true; }
+            get { return NetworkInterfaceInfo.Host == NetworkInterfaceInfo.HostWiFi; }
         }
 
         public static bool IsCellularDataEnabled
         {
-            get { return false; }
+            get { return NetworkInterfaceInfo.Host == NetworkInterfaceInfo.HostCellular; }
         }
 
         // The host resolves no names; the callback reports the interface a lookup would go through.
         public static void ResolveHostNameAsync(DnsEndPoint endPoint, NameResolutionCallback callback, object context)
         {
-            NameResolutionResult result = new NameResolutionResult(endPoint, NetworkInterfaceInfo.HostWiFi, context);
+            NameResolutionResult result = new NameResolutionResult(endPoint, NetworkInterfaceInfo.Host, context);
             ThreadPool.QueueUserWorkItem(_ => callback(result));
         }
     }

@@ -5,7 +5,7 @@ namespace Microsoft.Phone.Net.NetworkInformation
     {
         public static NetworkInterfaceType NetworkInterfaceType
         {
-            get { return NetworkInterfaceInfo.HostWiFi.InterfaceType; }
+            get { return NetworkInterfaceInfo.Host.InterfaceType; }
         }
 
         public static bool GetIsNetworkAvailable()

@@ -16,6 +16,15 @@ namespace Microsoft.Phone.Net.NetworkInformation
         internal static readonly NetworkInterfaceInfo HostWiFi =
             new NetworkInterfaceInfo("wlan0", NetworkInterfaceType.Wireless80211, NetworkInterfaceSubType.WiFi);
 
+        // The phone's mobile data, when PHONE_NETWORK=cellular: Wi-Fi is then off.
+        internal static readonly NetworkInterfaceInfo HostCellular =
+            new NetworkInterfaceInfo("rmnet0", NetworkInterfaceType.MobileBroadbandGsm, NetworkInterfaceSubType.Cellular_3G);
+
+        internal static NetworkInterfaceInfo Host
+        {
+            get { return System.Environment.GetEnvironmentVariable("PHONE_NETWORK") == "cellular" ? HostCellular : HostWiFi; }
+        }
+
         public string InterfaceName { get; private set; }
 
         public NetworkInterfaceType InterfaceType { get; private set; }
