@@ -243,7 +243,7 @@ namespace SyncEngineWrapper
             lock (sync)
             {
                 List<string> lines = ReadLines(HistoryFile).ToList();
-                lines.Add(string.Join("|", new[] { start.UtcTicks, status, duration }.Concat(counts)));
+                lines.Insert(0, string.Join("|", new[] { start.UtcTicks, status, duration }.Concat(counts)));
                 WriteLines(HistoryFile, lines);
             }
         }
@@ -253,6 +253,7 @@ namespace SyncEngineWrapper
             lock (sync) return ReadLines(HistoryFile).Select(l => l.Split('|').Select(long.Parse).ToArray()).ToArray();
         }
 
+        /// <summary>The dates of the syncs in the history, newest first.</summary>
         public void getHistoriesDates(out DateTimeOffset[] dates)
         {
             dates = Histories().Select(h => new DateTimeOffset(h[0], TimeSpan.Zero)).ToArray();

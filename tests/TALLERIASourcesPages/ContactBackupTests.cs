@@ -1,0 +1,112 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using com.quavizo.MelvoBex;
+using PhoneHost;
+using Xunit;
+
+namespace Tests.TALLERIASourcesPages
+{
+    [Collection("PhoneHost")]
+    public class ContactBackupTests
+    {
+        [Fact]
+        public void DebugPage_SwitchesToTheManualServers()
+        {
+            using (BackupPhone phone = new BackupPhone(BackupPhone.ValidSim, false))
+            {
+                string output = phone.PointAtServers(phone.Start());
+                Assert.Contains("page: TALLERIA.Sources.Pages.DebugPage", output);
+                Assert.Equal("manual", DebugSettingsManager.getCurrSyncConfig());
+                Assert.Equal(phone.Server.Address + "soap", DebugSettingsManager.getManualSoapUrl());
+            }
+        }
+
+        [Fact]
+        public void FirstUse_ValidatesTheNewSubscriberAndActivatesItWithTheTerms()
+        {
+            using (BackupPhone phone = new BackupPhone(BackupPhone.ValidSim, false, "Ann Lee"))
+            {
+                phone.PointAtServers(phone.Start());
+                Host host = phone.Start();
+                BackupPhone.Until(host, "FirstUseWelcome");
+                string output = BackupPhone.Until(host, "RemoveExistingContacts", "tap FirstUseButtonStart");
+                Assert.Contains("page: TALLERIA.Sources.Pages.RemoveExistingContacts", output);
+                JsonObject subscriber = phone.Data["subscribers"][BackupPhone.ValidImsi].AsObject();
+                Assert.True((bool)subscriber["activated"]);
+                Assert.Equal("3_eng", (string)subscriber["versionID"]);
+            }
+        }
+
+        [Fact]
+        public void FirstUse_ShowsTheRefusalOfAPrepaidLine()
+        {
+            using (BackupPhone phone = new BackupPhone(BackupPhone.PrepaidSim, false))
+            {
+                phone.PointAtServers(phone.Start());
+                Host host = phone.Start();
+                BackupPhone.Until(host, "FirstUseWelcome");
+                string output = BackupPhone.Until(host, "OtherError", "tap FirstUseButtonStart");
+                Assert.Contains("ErrorText (TextBlock) text=\"Prepaid lines cannot subscribe.\"", output);
+                Assert.Equal(1, RetrySettingsManager.getCurErrorCount());
+            }
+        }
+
+        [Fact]
+        public void SyncNow_BacksUpTheStoresContactsAndKeepsAHistoryEntry()
+        {
+            using (BackupPhone phone = new BackupPhone(BackupPhone.ValidSim, true, "Ann Lee", "Bob Stone"))
+            {
+                Host host = phone.Provisioned();
+                new global::Windows.Phone.PersonalInformation.StoredContact(new Phonebackup.ContactStoreUtils().getStore()) { DisplayName = "Carla Diaz" }.SaveAsync().AsTask().Wait();
+                BackupPhone.Until(host, "lstMainMenu", "go /Sources/Pages/MainMenu.xaml");
+                host.Execute("select lstMainMenu 0");
+                Assert.Equal(new[] { "Ann Lee", "Bob Stone", "Carla Diaz" }, phone.Backup(host, 3));
+                Assert.Contains("Last backup: ", BackupPhone.Until(host, "Last backup: "));
+
+                Assert.Contains("listBox1 (ListBox) items=2", BackupPhone.Until(host, "listBox1", "select lstMainMenu 1"));
+                string output = BackupPhone.Until(host, "HistoryDetailsPage", "select listBox1 0");
+                Assert.Contains("ValueStatus1 (TextBlock) text=\"History details page status succed\"", output);
+            }
+        }
+
+        [Fact]
+        public void SyncNow_WithTheServerDown_ReportsTheNetworkAndSchedulesARetry()
+        {
+            using (BackupPhone phone = new BackupPhone(BackupPhone.ValidSim, true, "Ann Lee"))
+            {
+                Host host = phone.Provisioned();
+                phone.Server.Dispose();
+                string output = BackupPhone.Until(host, "Net error txt", "go /Sources/Pages/Sync.xaml?initiated=FromMenu");
+                Assert.Contains("[messagebox] Popup connection errors title | Net error txt", output);
+                Assert.Equal(8233, PhoneBackupPrefDatabase.FlagStateManager.getSyncStatus());
+                Assert.Equal(1, RetrySettingsManager.getCurrentCheck());
+            }
+        }
+
+        [Fact]
+        public void Settings_TurnsTheDailyBackupOffAndOn()
+        {
+            using (BackupPhone phone = new BackupPhone(BackupPhone.ValidSim, true, "Ann Lee"))
+            {
+                Host host = phone.Provisioned();
+                TALLERIA.App app = (TALLERIA.App)host.App;
+                BackupPhone.Until(host, "TglSettings", "go /Sources/Pages/Settings.xaml");
+                BackupPhone.Until(host, "MainMenu", "tap TglSettings");
+                Assert.Equal(1, app.Client.readScheduleMode());
+                BackupPhone.Until(host, "MainMenu", "go /Sources/Pages/Settings.xaml", "tap TglSettings");
+                Assert.Equal(6, app.Client.readScheduleMode());
+            }
+        }
+
+        [Fact]
+        public void Help_OpensTheHelpPage()
+        {
+            using (BackupPhone phone = new BackupPhone(BackupPhone.ValidSim, true, "Ann Lee"))
+            {
+                Host host = phone.Provisioned();
+                Assert.Contains("[browser] Navigate help.html", BackupPhone.Until(host, "Help", "go /Sources/Pages/MainMenu.xaml", "select lstMainMenu 3"));
+            }
+        }
+    }
+}
