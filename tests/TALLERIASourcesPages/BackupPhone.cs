@@ -99,9 +99,16 @@ namespace Tests.TALLERIASourcesPages
             foreach (Host host in hosts)
             {
                 TALLERIA.App app = host.App as TALLERIA.App;
-                if (app != null) app.stopThreadPromptSan();
+                if (app == null) continue;
+                app.stopThreadPromptSan();
+                // A sync still running would hold the engine for the next test's app.
+                for (DateTime end = DateTime.UtcNow.AddSeconds(20); com.tortatra.service.phonebackupClient.PhonebackupSyncCoreServices.isSyncing(app.Client) && DateTime.UtcNow < end; host.Execute("show")) { }
             }
             Server.Dispose();
+            // The app and its agent set the process's logging; the other parts' tests expect its defaults.
+            global::Logging.LoggingHelper.LogToFile = false;
+            global::Logging.LoggingHelper.ShowProcThreadId = true;
+            global::Logging.LoggingHelper.SetZone(global::Logging.ZONE_TYPE.ZONE_NONE);
             Environment.SetEnvironmentVariable("PHONE_SIM", null);
             Environment.SetEnvironmentVariable("PHONE_NETWORK", null);
             File.Delete(dataFile);

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using com.tortatra.basis;
+using Xunit;
+
+namespace Tests.comtortatra
+{
+    public class ContextTests
+    {
+        private sealed class Receiver : IIntentReceiver, IIntentResponder
+        {
+            public readonly List<string> Received = new List<string>();
+            private readonly int code;
+
+            public Receiver(int code = 0) { this.code = code; }
+
+            public void onReceiveIntent(Intent a_Intent) { Received.Add(a_Intent.getAction()); }
+
+            public int onRespondIntent(Intent a_InIntent, Intent a_OutIntent)
+            {
+                a_OutIntent.putExtra("by", code);
+                return code;
+            }
+        }
+
+        [Fact]
+        public void Broadcast_ReachesEveryReceiverOfItsAction_UntilUnregistered()
+        {
+            Context context = new Context();
+            Receiver byFilter = new Receiver(), byName = new Receiver();
+            IntentFilter filter = new IntentFilter("a");
+            filter.AddAction("b");
+            context.registerIntentReceiver(byFilter, filter);
+            context.registerIntentReceiver(byName, "a");
+
+            Assert.True(context.sendBroadcast(new Intent("a")));
+            Assert.True(context.sendBroadcast(new Intent("b")));
+            Assert.False(context.sendBroadcast(new Intent("c")));
+            context.unregisterIntentReceiver(byFilter);
+            context.sendBroadcast(new Intent("a"));
+
+            Assert.Equal(new[] { "a", "b" }, byFilter.Received);
+            Assert.Equal(new[] { "a", "a" }, byName.Received);
+        }
+
+        [Fact]
+        public void Request_IsAnsweredByTheFirstResponderOnly()
+        {
+            Context context = new Context();
+            context.registerIntentResponder(new Receiver(7), "get");
+            context.registerIntentResponder(new Receiver(9), "get");
+            Intent answer = new Intent("get");
+
+            Assert.Equal(7, context.SendAndReceiveBroadcast(new Intent("get"), answer));
+            Assert.Equal(7, answer.getIntExtra("by", 0));
+            Assert.Equal(-1, context.SendAndReceiveBroadcast(new Intent("other"), new Intent("other")));
+        }
+    }
+}
