@@ -17,9 +17,9 @@ using Phonebackup;
 using com.tortatra.service.sync;
 using com.tortatra.service.phonebackupClient;
 
+using TALLERIA.Sources.ResolutionDependant;
 using com.tortatra.basis;
 using IXNOTIAAppResources;
-using TALLERIA.Sources.ResolutionDependant;
 
 namespace TALLERIA.Sources.Pages
 {

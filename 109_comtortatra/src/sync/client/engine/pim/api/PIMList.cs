@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using com.tortatra.sync.client.engine.engineclient;
 using com.tortatra.util;
+using com.tortatra.sync.client.engine.engineclient;
 using com.tortatra.sync.client.engine.pim.api;
 
 namespace com.tortatra.sync.client.engine.pim.api
