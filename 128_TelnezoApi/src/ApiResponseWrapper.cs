@@ -16,5 +16,9 @@ namespace Telnezo.Api {
         public string StringContent { get; set; }
 
         public TelnezoQuery Query { get; set; }
+
+        public bool IsSuccess {
+            get { return Query != null && Query.IsSuccessStatusCode; }
+        }
     }
 }

@@ -17,7 +17,7 @@ namespace Telnezo.Api
 {
     public partial class TelnezoClient
     {
-        public async Task<VerifyUserResponse> VerifyFacebookUser(string facebookUserId, string facebookToken, DateTime expiryDate, bool rememberPassword)
+        public async Task<VerifyUserResponse> VerifyFacebookUser(string facebookUserId, string facebookToken, DateTime expiryDate, bool rememberPassword = true)
         {
             VerifyUserResponse response = null;
             // The round-trip ("o") format keeps the full date and offset, and the same string is
@@ -130,7 +130,7 @@ namespace Telnezo.Api
             return deviceId;
         }
 
-        private async Task<ApiResponseWrapper<T>> ProcessRequest<T>(Operation operation, object postData, Func<JObject, T> action, bool canRetry = false, bool hasTimeout = false, CancellationTokenSource cancelToken = null)
+        private async Task<ApiResponseWrapper<T>> ProcessRequest<T>(Operation operation, object postData = null, Func<JObject, T> action = null, bool canRetry = false, bool hasTimeout = false, CancellationTokenSource cancelToken = null)
         {
             T t = default(T);
             Stream underlyingStream = null;

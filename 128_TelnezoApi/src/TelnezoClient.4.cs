@@ -55,14 +55,6 @@ namespace Telnezo.Api
             return new UserProfileResponse(apiResponse.Query, apiResponse.Value);
         }
 
-        public async Task<SetUserAvatarResponse> SetUserAvatar(UserCard user, StorageFile value)
-        {
-            // Both trailing arguments are passed as null.
-            var apiResponse = await ProcessAvatarUpload(GetOperation("avatarUploadParameter", user.Operations), value, null, null);
-
-            return new SetUserAvatarResponse(apiResponse.Query, apiResponse.Value);
-        }
-
         #endregion
 
         #region upload

@@ -39,7 +39,7 @@ namespace Telnezo.Api {
             // string.
             operation.Url = operation.Url + paramStr.ToString();
             
-            var request = await ProcessRequest<Tuple<List<Cut>, Operation>>(operation, processModel: (json) => {
+            var request = await ProcessRequest<Tuple<List<Cut>, Operation>>(operation, action: (json) => {
                 
                 var movies = new List<Cut>();
                 Operation nextOp = null;
@@ -93,7 +93,7 @@ namespace Telnezo.Api {
             if (operation == null)
                 return null;
 
-            var request = await ProcessRequest<Tuple<List<Cut>, Operation>>(operation, processModel: (json) =>
+            var request = await ProcessRequest<Tuple<List<Cut>, Operation>>(operation, action: (json) =>
             {
                 var movies = new List<Cut>();
                 Operation next = null;
@@ -112,7 +112,7 @@ namespace Telnezo.Api {
                 }
 
                 return Tuple.Create(movies, next);
-            }, useJwt: true);
+            });
 
             return new MoviesResponse(request.Query, request.Value);
         }
@@ -134,7 +134,7 @@ namespace Telnezo.Api {
         }
 
         public async Task<FeedsResponse> GetFeedMovies(Operation op) {
-            var request = await ProcessRequest<Tuple<List<Feed>, Operation>>(op, processModel: (json) => {
+            var request = await ProcessRequest<Tuple<List<Feed>, Operation>>(op, action: (json) => {
                 
                 var movies = new List<Feed>();
                 Operation next = null;
@@ -160,7 +160,7 @@ namespace Telnezo.Api {
                 }
 
                 return Tuple.Create(movies, next);
-            }, useJwt: true);
+            });
 
             return new FeedsResponse(request.Query, request.Value);
         }
@@ -179,38 +179,6 @@ namespace Telnezo.Api {
             return response;
         }
         
-        public async Task<FolloweesResponse> GetFollowees(Operation op) {
-
-            var request = await ProcessRequest<Tuple<List<UserCard>, Operation, Operation>>(op, processModel: (json) => {
-                
-                var followees = new List<UserCard>();
-                Operation self = null;
-
-                var jFollowees = (JArray) json["results"]["data"];
-
-                // operations.self is optional. When it is absent, request.Operation is what the
-                // response is built on.
-                if (json["results"]["operations"]["self"] != null)
-                    self = json["results"]["operations"]["self"].ToObject<Operation>();
-
-                foreach (var jFollowee in jFollowees.Children())
-                    followees.Add(ObjectFactory.DeserializeJObject<UserCard>((JObject) jFollowee));
-
-                // The third item is always null. The follow-up operation is built after the
-                // request instead.
-                return new Tuple<List<UserCard>, Operation, Operation>(followees, self, null);
-            });
-
-            // The operation handed back always asks for 10 items, whatever limit the first call
-            // used.
-            var paginatedOp = new Operation(request.Operation);
-            var param = new StringBuilder("?");
-            param.AppendFormat("limit={0}&", new object[] { 10 });
-            param.AppendFormat("before={0}", new object[] { string.Empty });
-            paginatedOp.Url = request.Operation.Url + param;
-
-            return new FolloweesResponse(request.Query, paginatedOp, request.Value.Item1);
-        }
         
     }
     

@@ -109,7 +109,7 @@ namespace Telnezo.Api
             // reload fails, the original card is kept and the lookup below runs on it again.
             if (GetOperation("follow", user.Operations) == null)
             {
-                var resp = await GetUserInfo(user.Id);
+                var resp = await GetUserById(user.Id);
                 if (resp.IsSuccess)
                 {
                     user = resp.Value;

@@ -10,7 +10,6 @@ namespace Telnezo.Api
     using System.Text;
     using System.Threading.Tasks;
     using Telnezo.Api.Authentication;
-    using Telnezo.Api.Exception;
     using Newtonsoft.Json.Linq;
     using GalaSoft.MvvmLight.Messaging;
     using Newtonsoft.Json;
@@ -86,7 +85,7 @@ namespace Telnezo.Api
                 return Tuple.Create(result, nextPageOperation);
             };
 
-            var response = await ProcessRequest<Tuple<List<Cut>, Operation>>(operation, parserFunction: cutExtractor);
+            var response = await ProcessRequest<Tuple<List<Cut>, Operation>>(operation, action: cutExtractor);
 
             var actualResponse = new MoviesResponse(response.Query, response.Value);
 
@@ -129,7 +128,7 @@ namespace Telnezo.Api
                 return Tuple.Create(result, nextPageOperation);
             };
 
-            var response = await ProcessRequest<Tuple<List<Cut>, Operation>>(operation, parserFunction: cutExtractor);
+            var response = await ProcessRequest<Tuple<List<Cut>, Operation>>(operation, action: cutExtractor);
 
             var actualResponse = new MoviesResponse(response.Query, response.Value);
 
@@ -178,7 +177,7 @@ namespace Telnezo.Api
                 return Tuple.Create(result, nextPageOperation);
             };
 
-            var response = await ProcessRequest<Tuple<List<Cut>, Operation>>(operation, parserFunction: cutExtractor);
+            var response = await ProcessRequest<Tuple<List<Cut>, Operation>>(operation, action: cutExtractor);
 
             var actualResponse = new MoviesResponse(response.Query, response.Value);
 
@@ -218,7 +217,7 @@ namespace Telnezo.Api
                 return Tuple.Create(result, nextPageOperation);
             };
 
-            var response = await ProcessRequest<Tuple<List<Cut>, Operation>>(operation, parserFunction: cutExtractor);
+            var response = await ProcessRequest<Tuple<List<Cut>, Operation>>(operation, action: cutExtractor);
 
             var actualResponse = new MoviesResponse(response.Query, response.Value);
 
@@ -231,7 +230,7 @@ namespace Telnezo.Api
             // card without it cannot give a feed here.
             var operation = GetOperation("followeeActivity", userCard.Operations);
 
-            var response = await GetActivities(operation);
+            var response = await GetActivityAsync(operation);
 
             return response;
         }
@@ -242,7 +241,7 @@ namespace Telnezo.Api
             // instead of "followeeActivity".
             var operation = GetOperation("activity", userCard.Operations);
 
-            var response = await GetActivities(operation);
+            var response = await GetActivityAsync(operation);
 
             return response;
         }

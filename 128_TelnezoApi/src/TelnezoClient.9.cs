@@ -11,7 +11,7 @@ using Telnezo.Api.Response;
 
 namespace Telnezo.Api
 {
-    public class TelnezoClient
+    public partial class TelnezoClient
     {
         public async Task<ActivityResponse> GetActivityAsync(Operation op)
         {
@@ -53,8 +53,7 @@ namespace Telnezo.Api
                     // Item2 is the next page and Item3 the previous page; callers reading the
                     // tuple rely on that order.
                     return Tuple.Create(activities, nextPage, prevPage);
-                },
-                displayFailingDialog: true);
+                });
 
             return new ActivityResponse(wrapper.Query, wrapper.Value);
         }
@@ -78,8 +77,7 @@ namespace Telnezo.Api
             var wrapper = await ProcessRequest<Cut>(
                 op,
                 null, 
-                json => ObjectFactory.DeserializeJObject<Cut>((JObject) json["cut"]),
-                displayFailingDialog: true);
+                json => ObjectFactory.DeserializeJObject<Cut>((JObject) json["cut"]));
             return new MovieInfoResponse(wrapper.Query, wrapper.Value);
         }
 
@@ -101,8 +99,7 @@ namespace Telnezo.Api
                 var wrapper = await ProcessRequest<Cut>(
                     op,
                     null,
-                    json => ObjectFactory.DeserializeJObject<Cut>((JObject) json["cut"]),
-                    displayFailingDialog: true);
+                    json => ObjectFactory.DeserializeJObject<Cut>((JObject) json["cut"]));
                 return new MovieInfoResponse(wrapper.Query, wrapper.Value);
             }
             return null;

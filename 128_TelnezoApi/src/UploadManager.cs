@@ -108,7 +108,7 @@ namespace Telnezo.Api
                 for (var i = item.CurrentPart; i < initiateUpload.Parts.Count; i++)
                 {
                     System.Diagnostics.Debug.WriteLine(string.Format("Uploading part {0} from {1}", i, initiateUpload.Parts.Count));
-                    var part = await client.InitializeUploadPart(initiateUpload, i);
+                    var part = await client.NewResumeUpload(initiateUpload, i);
                     tries = 0;
                     bool uploaded = false;
 

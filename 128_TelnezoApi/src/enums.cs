@@ -67,6 +67,8 @@ namespace Telnezo.Api
     {
         ContributorOnly = 10,
         All = 100,
+        PRIVATE = ContributorOnly,
+        PUBLIC = All,
     }
 
     /// <summary>

@@ -7,5 +7,6 @@ namespace Telnezo.Api.Model
     {
         other,
         self,
+        SELF = self,
     }
 }

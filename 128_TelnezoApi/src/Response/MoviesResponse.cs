@@ -11,7 +11,7 @@ namespace Telnezo.Api.Response
     /// </summary>
     public sealed class MoviesResponse : BaseResponse<MoviesStatusCodes>
     {
-        public MoviesResponse(TelnezoQuery query, Tuple<List<Cut>, Operation> value) : base(query)
+        public MoviesResponse(TelnezoQuery query, Tuple<List<Cut>, Operation> value = null) : base(query)
         {
             if (value != null)
             {

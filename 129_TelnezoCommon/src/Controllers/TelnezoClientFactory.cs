@@ -33,7 +33,7 @@ namespace Telnezo.Common.Controllers
 
         public static async Task InitializeAsync()
         {
-            await TelnezoClientFactory.Client.InitializeAsync();
+            await TelnezoClientFactory.Client.Initialize();
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace Telnezo.Common.ViewModels
                         // is shown instead.
                         if (client.AreOperationsAvailable)
                         {
-                            bool result = await client.ResetPassword(this.userName);
+                            bool result = await client.ResetPasswordAsync(this.userName);
 
                             // A false result is reported as user not found, with an empty caption,
                             // and the page stays open.

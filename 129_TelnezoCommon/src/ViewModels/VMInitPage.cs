@@ -157,7 +157,7 @@ namespace Telnezo.Common.ViewModels
 
             // Only a fresh navigation is sent to the no-connection page; back or refresh
             // navigation continues without a network.
-            if (!this.networkService.IsNetworkAvailable() && e.NavigationMode == System.Windows.Navigation.NavigationMode.New)
+            if (!this.networkService.IsNetworkAvailable() && e.NavigationMode == NavigationMode.New)
             {
                 this.navService.NavigateToNoConnection();
 

@@ -1,0 +1,7 @@
+namespace Telnezo.Api
+{
+    /// <summary>The base class that TelnezoClient.6.cs names for the client; the client's members are its own.</summary>
+    public abstract class AbstractClient
+    {
+    }
+}

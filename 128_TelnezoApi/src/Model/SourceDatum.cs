@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace Telnezo.Api.Model
+{
+    /// <summary>One source of a movie: where it starts in the movie and how long it runs.</summary>
+    [DataContract]
+    public class SourceDatum
+    {
+        [DataMember(Name = "sourceId")]
+        public string SourceID { get; set; }
+
+        [DataMember(Name = "offset")]
+        public double Offset { get; set; }
+
+        [DataMember(Name = "duration")]
+        public double Duration { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace Telnezo.Api.Model
+{
+    /// <summary>A user as the service shows them to the signed-in user, with what may be done with them.</summary>
+    [DataContract]
+    public class UserCard
+    {
+        [DataMember(Name = "id")]
+        public string Id { get; set; }
+
+        [DataMember(Name = "displayName")]
+        public string DisplayName { get; set; }
+
+        [DataMember(Name = "avatarUrl")]
+        public string AvatarUrl { get; set; }
+
+        [DataMember(Name = "largeAvatarUrl")]
+        public string LargeAvatarUrl { get; set; }
+
+        [DataMember(Name = "observer")]
+        public UserCardObserver Observer { get; set; }
+
+        [DataMember(Name = "operations")]
+        public Dictionary<string, Operation> Operations { get; set; }
+    }
+}

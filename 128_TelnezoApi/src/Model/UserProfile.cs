@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace Telnezo.Api.Model
+{
+    /// <summary>A user's profile.</summary>
+    [DataContract]
+    public class UserProfile
+    {
+        [DataMember(Name = "username")]
+        public string Username { get; set; }
+    }
+}

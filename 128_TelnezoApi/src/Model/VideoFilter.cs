@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace Telnezo.Api.Model
+{
+    /// <summary>A filter that may be applied to a video.</summary>
+    [DataContract]
+    public class VideoFilter
+    {
+        [DataMember(Name = "code")]
+        public string Code { get; set; }
+
+        [DataMember(Name = "name")]
+        public string Name { get; set; }
+    }
+}
