@@ -20,6 +20,7 @@ namespace Telnezo.Api
         SHARED,
         MOVIEWASLIKED,
         WASSHARED,
+        Recording,
     }
 
     /// <summary>
@@ -39,6 +40,11 @@ namespace Telnezo.Api
         /// Edit. Uses original cliops and clip trims only.
         /// </summary>
         EDIT,
+        /// <summary>
+        /// The movies a profile shows to watch: all of the user's kinds.
+        /// </summary>
+        Watch,
+        Original = AUTO,
     }
 
     /// <summary>
@@ -57,6 +63,7 @@ namespace Telnezo.Api
     {
         Recording,
         Ready,
+        All,
     }
 
     /// <summary>
@@ -69,6 +76,9 @@ namespace Telnezo.Api
         All = 100,
         PRIVATE = ContributorOnly,
         PUBLIC = All,
+        Everybody = All,
+        Private = PRIVATE,
+        Public = PUBLIC,
     }
 
     /// <summary>
@@ -79,5 +89,6 @@ namespace Telnezo.Api
         NONE = 0,
         CONTRIBUTORS = 10,
         EVERYONE = 100,
+        Public = EVERYONE,
     }
 }

@@ -82,17 +82,17 @@ namespace Telnezo.ViewModels
             // Three sources share the contacts page, and the AddFriendsEnum value cast to int
             // tells that page which list to show, so the enum values and the way that page reads
             // them must stay in step.
-            navService.NavigateToAddFriendsContactsPage((int)AddFriendsEnum.Contacts);
+            navService.NavigateToAddFriendsContactsPage((int)AddFriendsOptions.MyContacts);
         }
 
         private void FindFacebookCommandExecute()
         {
-            navService.NavigateToAddFriendsContactsPage((int)AddFriendsEnum.Facebook);
+            navService.NavigateToAddFriendsContactsPage((int)AddFriendsOptions.Facebook);
         }
 
         private void SuggestedCommandExecute()
         {
-            navService.NavigateToAddFriendsContactsPage((int)AddFriendsEnum.Suggested);
+            navService.NavigateToAddFriendsContactsPage((int)AddFriendsOptions.Suggested);
         }
     }
 }

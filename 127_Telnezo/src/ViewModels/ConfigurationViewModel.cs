@@ -513,7 +513,7 @@ namespace Telnezo.ViewModels
 
                     if (!error)
                     {
-                        var response = await _telnezoClient.ChangePassword(TelnezoClientFactory.CurrentUserCard, OldPassword, Password);
+                        var response = await _telnezoClient.ChangePasswordAsync(TelnezoClientFactory.CurrentUserCard, OldPassword, Password);
                         if (response.IsSuccess == false)
                         {
                             if (response.Reason == Api.Response.StatusCodes.ChangePasswordStatusCodes.ConflictWithCurrentState)
@@ -538,7 +538,7 @@ namespace Telnezo.ViewModels
                     userProfile.Profile = new UserProfile();
                     userProfile.Profile.DisplayName = ProfileName;
 
-                    var response = await _telnezoClient.SetProfile(TelnezoClientFactory.CurrentUserCard, userProfile);
+                    var response = await _telnezoClient.SetUserProfile(TelnezoClientFactory.CurrentUserCard, userProfile);
 
                     if (response.IsSuccess == false)
                     {
@@ -667,7 +667,7 @@ namespace Telnezo.ViewModels
                     // The server returns new small and large URLs, and these replace the ones on
                     // the current user card. LoadAvatar then reads LargeAvatarUrl, so it must run
                     // after the card is updated.
-                    var response = await telnezoClients.SetUserAvatar(TelnezoClientFactory.CurrentUserCard, avatarFile);
+                    var response = await telnezoClients.SetUserAvatarAsync(TelnezoClientFactory.CurrentUserCard, avatarFile);
                     if (response.IsSuccess)
                     {
                         TelnezoClientFactory.CurrentUserCard.AvatarUrl = response.AvatarUrl;
@@ -706,7 +706,7 @@ namespace Telnezo.ViewModels
             TelnezoClient telnezoClients = TelnezoClientFactory.Client;
 
             // RESET PROFILE IMAGE.
-            var response = await telnezoClients.ResetAvatar(TelnezoClientFactory.CurrentUserCard);
+            var response = await telnezoClients.ResetUserAvatarAsync(TelnezoClientFactory.CurrentUserCard);
 
             if (response.IsSuccess)
             {

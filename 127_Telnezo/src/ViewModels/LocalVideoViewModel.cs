@@ -436,7 +436,7 @@ namespace Telnezo.ViewModels
                 {
                     if (this.uploadState.VideoUploadState == VideoUploadState.Uploaded)
                     {
-                        var sourceTask = await TelnezoClient.Instance.GetSourceInfo(this.source);
+                        var sourceTask = await TelnezoClient.Instance.GetSourceLinkAsync(this.source);
                         var source = sourceTask;
 
                         // Polls once a minute (60000 ms) until the service reports an "autocut"
@@ -447,11 +447,11 @@ namespace Telnezo.ViewModels
                             try
                             {
                                 await Task.Delay(60000);
-                                source = await TelnezoClient.Instance.GetSourceInfo(this.source);
+                                source = await TelnezoClient.Instance.GetSourceLinkAsync(this.source);
 
                                 if (source.Operations.Keys.Contains("autocut"))
                                 {
-                                    var uploadedCutTask = await TelnezoClient.Instance.GetMovieInfoFromOperation(source.Operations["autocut"]);
+                                    var uploadedCutTask = await TelnezoClient.Instance.GetMovieInfoAsync(source.Operations["autocut"]);
                                     var uploadedCut = uploadedCutTask;
                                     this.uploadedCut = uploadedCut.Value;
                                     this.uploadState.VideoUploadState = VideoUploadState.Completed;
@@ -655,7 +655,7 @@ namespace Telnezo.ViewModels
                     {
                         var client = TelnezoClientFactory.Client;
 
-                        var task = await client.GetMovieInfo(this.uploadState.VideoId);
+                        var task = await client.GetRandomClipAsync(this.uploadState.VideoId);
                         var info = task;
                         if (info != null && info.IsSuccess)
                         {
@@ -670,7 +670,7 @@ namespace Telnezo.ViewModels
                     this.State = Telnezo.Resources.AppResources.VideoStatePublished;
                     if (!string.IsNullOrEmpty(this.uploadState.VideoId))
                     {
-                        var sourceTask = await TelnezoClient.Instance.GetSourceInfo(this.source);
+                        var sourceTask = await TelnezoClient.Instance.GetSourceLinkAsync(this.source);
                         var source = sourceTask;
 
                         // Same once-a-minute polling as in InitializeAsync, entered only when a
@@ -681,11 +681,11 @@ namespace Telnezo.ViewModels
                             try
                             {
                                 await Task.Delay(60000);
-                                source = await TelnezoClient.Instance.GetSourceInfo(this.source);
+                                source = await TelnezoClient.Instance.GetSourceLinkAsync(this.source);
 
                                 if (source.Operations.Keys.Contains("autocut"))
                                 {
-                                    var uploadedCutTask = await TelnezoClient.Instance.GetMovieInfoFromOperation(source.Operations["autocut"]);
+                                    var uploadedCutTask = await TelnezoClient.Instance.GetMovieInfoAsync(source.Operations["autocut"]);
                                     var uploadedCut = uploadedCutTask;
                                     this.uploadedCut = uploadedCut.Value;
                                     this.uploadState.VideoUploadState = VideoUploadState.Completed;
@@ -918,7 +918,7 @@ namespace Telnezo.ViewModels
                                 this.State = Telnezo.Resources.AppResources.VideoStatePublished;
                                 await this.mixService.SendEvent("Uploaded Source");
 
-                                await TelnezoClient.Instance.GetSourceInfo(response.Value);
+                                await TelnezoClient.Instance.GetSourceLinkAsync(response.Value);
                                 this.source = response.Value;
 
                                 await this.UpdateStateAsync();

@@ -91,10 +91,10 @@ namespace Telnezo.ViewModels
 
                 // The comment is posted with the fetched movie info rather than the raw ID, so the
                 // lookup must succeed before anything is sent.
-                var movieInfoResponse = await vClient.GetMovieInfo(this.movieID);
+                var movieInfoResponse = await vClient.GetRandomClipAsync(this.movieID);
                 if (movieInfoResponse.IsSuccess == true)
                 {
-                    var response = await vClient.AddMovieComment(movieInfoResponse.Value, this.Message);
+                    var response = await vClient.AddComment(movieInfoResponse.Value, this.Message);
                     if (response.IsSuccess == true)
                     {
                         if (this.navService != null && this.navService.CanGoBack)

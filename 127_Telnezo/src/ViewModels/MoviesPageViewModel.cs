@@ -214,7 +214,7 @@ namespace Telnezo.ViewModels
         {
             IsBusy = true;
             var client = TelnezoClientFactory.Client;
-            var response = await client.GetTrendingMovies();
+            var response = await client.GetTrendingMoviesAsync();
             if (response.IsSuccess)
             {
                 FeaturedMovies.Clear();
@@ -281,7 +281,7 @@ namespace Telnezo.ViewModels
                     try{
                         
                         var client = TelnezoClientFactory.Client;
-                        var response = await client.NearMovies(finalSearchParams);
+                        var response = await client.GetLocalCutsAsync(finalSearchParams);
 
                         if (response != null && response.IsSuccess)
                         {

@@ -259,7 +259,7 @@ namespace Telnezo.ViewModels
                 if (client == null)
                     client = TelnezoClientFactory.Client;
 
-                var response = await client.NearMovies(serchLocation);
+                var response = await client.GetLocalCutsAsync(serchLocation);
                 
                 if (response != null && response.IsSuccess)
                 {

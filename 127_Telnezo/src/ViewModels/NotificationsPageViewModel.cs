@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Telnezo.Api;
 using Telnezo.Api.Model;
+using Activity = Telnezo.Api.Model.Activity;
 using Telnezo.Api.Response;
 using Telnezo.Common.Component;
 using Telnezo.Common.Controllers;
@@ -219,10 +220,10 @@ namespace Telnezo.ViewModels
             switch (ActivitiesCriteria)
             {
                 case ActivitiesSearchCriteria.Followees:
-                    response = await client.GetFolloweeActivity(TelnezoClientFactory.CurrentUserCard);
+                    response = await client.GetActivityAsync(TelnezoClientFactory.CurrentUserCard);
                     break;
                 case ActivitiesSearchCriteria.Self:
-                    response = await client.GetUserActivity(TelnezoClientFactory.CurrentUserCard);
+                    response = await client.GetAktivityAsync(TelnezoClientFactory.CurrentUserCard);
                     break;
             }
 
@@ -236,7 +237,7 @@ namespace Telnezo.ViewModels
             IsBusy = true;
 
             TelnezoClient client = TelnezoClientFactory.Client;
-            ActivityResponse mediaInfosResponse = await client.GetActivities(operation);
+            ActivityResponse mediaInfosResponse = await client.GetActivityAsync(operation);
 
             HandleResponse(mediaInfosResponse);
 

@@ -419,7 +419,7 @@ namespace Telnezo.ViewModels
                 }
 
                 UserInfoResponse userInfoResponse =
-                    await TelnezoClientFactory.Client.GetUserInfo(receivedUserId);
+                    await TelnezoClientFactory.Client.GetUserById(receivedUserId);
 
                 if (userInfoResponse.IsSuccess)
                 {
@@ -464,7 +464,7 @@ namespace Telnezo.ViewModels
             // was opened.
             IsLoggedUser = receivedUserId == TelnezoClientFactory.CurrentUserCard.Id;
             UserInfoResponse userInfoResponse =
-                await TelnezoClientFactory.Client.GetUserInfo(receivedUserId);
+                await TelnezoClientFactory.Client.GetUserById(receivedUserId);
 
             if (!userInfoResponse.IsSuccess)
             {
@@ -640,7 +640,7 @@ namespace Telnezo.ViewModels
             if (nextMoviesOperation == null) return;
             IsMoviesLoading = true;
             MoviesResponse moviesResponse =
-                await TelnezoClientFactory.Client.GetNextMovies(nextMoviesOperation);
+                await TelnezoClientFactory.Client.GetNextPage(nextMoviesOperation);
 
             if (moviesResponse.IsSuccess)
             {
@@ -750,7 +750,7 @@ namespace Telnezo.ViewModels
 
             // The first page holds 30 members. Later pages follow the server's next operation and
             // are not limited here.
-            var followersResponse = await TelnezoClientFactory.Client.GetFollowers(UserCard.Model, count: 30);
+            var followersResponse = await TelnezoClientFactory.Client.GetFollowers(UserCard.Model, limit: 30);
 
             if (followersResponse.IsSuccess)
             {
@@ -805,7 +805,7 @@ namespace Telnezo.ViewModels
             followees.Clear();
 
             // The first page holds 30 members. Later pages follow the server's next operation.
-            var followeesResponse = await TelnezoClientFactory.Client.GetFollowees(UserCard.Model, count: 30);
+            var followeesResponse = await TelnezoClientFactory.Client.GetFollowees(UserCard.Model, limit: 30);
 
             if (followeesResponse.IsSuccess)
             {
@@ -843,8 +843,7 @@ namespace Telnezo.ViewModels
             // pages come through nextMoviesOperation.
             MoviesResponse moviesResponse =
                 await TelnezoClientFactory.Client.GetMovies(UserCard.Model, MovieKind.Watch,
-                                                            getAllowed: true, detailed: true,
-                                                            skr: 0, count: MOVIELIMIT);
+                                                            start: 0, limit: MOVIELIMIT);
 
             if (moviesResponse.IsSuccess)
             {

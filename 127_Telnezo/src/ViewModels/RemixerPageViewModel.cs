@@ -247,7 +247,7 @@ namespace Telnezo.ViewModels
 
                 IsBusy = true;
 
-                var response = await api.GetMovieInfo(movieID);
+                var response = await api.GetRandomClipAsync(movieID);
 
                 if (!response.IsSuccess)
                 {
@@ -279,7 +279,7 @@ namespace Telnezo.ViewModels
 
                 // Edit data is fetched for the cut that was just loaded, so it must come after the
                 // movie info.
-                var editDataResponse = await api.GetEditData(cutModel);
+                var editDataResponse = await api.GetEditDataAsync(cutModel);
 
                 if (!editDataResponse.IsSuccess)
                 {
@@ -422,7 +422,7 @@ namespace Telnezo.ViewModels
                 List<EditCutPoint> editedCutPoints = CutPointControls.Select(ecppp => ecppp.OriginalEditCutPoint).ToList();
 
                 // Remixes are always created with public visibility.
-                var response = await api.CreateCutEdit(editDataModel, editedCutPoints, VisibilityLevel.Public);
+                var response = await api.CreateCutEditAsync(editDataModel, editedCutPoints, VisibilityLevel.Public, null);
 
                 if (!response.IsSuccess)
                 {

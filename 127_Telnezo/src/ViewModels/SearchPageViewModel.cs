@@ -166,7 +166,7 @@ namespace Telnezo.ViewModels
                 this.SearchResults.Clear();
 
                 // No null check here: response is assumed non-null, unlike the contacts call.
-                var response = await TelnezoClientFactory.Client.SearchMovies(searchTerms);
+                var response = await TelnezoClientFactory.Client.SearchMovies(null, searchTerms);
                 if(response.IsSuccess)
                 {
                     this.SearchResults.Clear();

@@ -85,7 +85,7 @@ namespace Telnezo.ViewModels
         {
             IsBusy = true;
             var client = TelnezoClientFactory.Client;
-            var v_response = await client.GetTrendingMovies();
+            var v_response = await client.GetTrendingMoviesAsync();
 
             // Built in a local list and assigned once at the end, so the view sees a single
             // VideoInfoCollection change rather than per-item updates on a plain List.

@@ -99,7 +99,7 @@ namespace Telnezo.ViewModels
         private async void LoadFilters()
         {
             this.LoadingFilters = true;
-            VideoFiltersResponse filtersResult = await TelnezoClientFactory.Client.GetVideoFilters();
+            VideoFiltersResponse filtersResult = await TelnezoClientFactory.Client.GetVideoFiltersAsync();
             // On a failed or null response the existing (initially empty) filter list is kept and
             // only the loading flag is reset.
             if (filtersResult != null && filtersResult.IsSuccess)

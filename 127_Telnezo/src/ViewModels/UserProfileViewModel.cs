@@ -329,7 +329,7 @@ namespace Telnezo.ViewModels
                 if (!errorFlag)
                 {
                     TelnezoClient client = TelnezoClientFactory.Client;
-                    ChangePasswordResponse res = await client.ChangePassword(TelnezoClientFactory.CurrentUserCard, this.OldPassword, this.Password);
+                    ChangePasswordResponse res = await client.ChangePasswordAsync(TelnezoClientFactory.CurrentUserCard, this.OldPassword, this.Password);
 
                     if (!res.IsSuccess)
                     {
@@ -363,7 +363,7 @@ namespace Telnezo.ViewModels
                     profileModel.Profile = new UserProfile();
                     profileModel.Profile.DisplayName = this.DisplayName;
 
-                    UserProfileResponse userProfileResponse = await client.SetProfile(TelnezoClientFactory.CurrentUserCard, profileModel);
+                    UserProfileResponse userProfileResponse = await client.SetUserProfile(TelnezoClientFactory.CurrentUserCard, profileModel);
                     if (!userProfileResponse.IsSuccess)
                     {
                         errorFlag = true;
@@ -414,7 +414,7 @@ namespace Telnezo.ViewModels
                 try
                 {
                     SetUserAvatarResponse avatarResponse =
-                        await client.SetUserAvatar(TelnezoClientFactory.CurrentUserCard, file);
+                        await client.SetUserAvatarAsync(TelnezoClientFactory.CurrentUserCard, file);
 
                     if (!avatarResponse.IsSuccess)
                     {
@@ -508,7 +508,7 @@ namespace Telnezo.ViewModels
         {
             TelnezoClient client = TelnezoClientFactory.Client;
 
-            SetUserAvatarResponse response = await client.ResetAvatar(TelnezoClientFactory.CurrentUserCard);
+            SetUserAvatarResponse response = await client.ResetUserAvatarAsync(TelnezoClientFactory.CurrentUserCard);
 
             if (!response.IsSuccess)
             {

@@ -622,7 +622,7 @@ namespace Telnezo.ViewModels
                         else
                             kind = NearbyKind.All;
 
-                        NearbyResponse nearby = await client.GetUserNearby(TelnezoClientFactory.CurrentUserCard, this.currentPosition.Coordinate.Latitude, this.currentPosition.Coordinate.Longitude, kind);
+                        NearbyResponse nearby = await client.NearbyAsync(TelnezoClientFactory.CurrentUserCard, this.currentPosition.Coordinate.Latitude, this.currentPosition.Coordinate.Longitude, kind);
 
                         if (nearby.IsSuccess)
                         {

@@ -377,7 +377,7 @@ namespace Telnezo.ViewModels
         {
             // Asks the server for the opposite privacy level, then replaces the local cut with the
             // copy the server returns.
-            var response = await TelnezoClientFactory.Client.ChangeCutPrivacy(this.GetOppositePrivacy(this.Privacy), this.cut);
+            var response = await TelnezoClientFactory.Client.ChangeMoviePrivacy(this.cut, this.GetOppositePrivacy(this.Privacy));
 
             if (response != null && response.IsSuccess)
             {
@@ -445,7 +445,7 @@ namespace Telnezo.ViewModels
             var comments = new List<Comment>();
             Operation nextOperation = null;
 
-            var response = await TelnezoClientFactory.Client.GetMovieComments(this.cut, limit);
+            var response = await TelnezoClientFactory.Client.GetMovieCommentsAsync(this.cut, limit);
             if (response != null && response.IsSuccess)
             {
                 comments = new List<Comment>(response.Comments);
@@ -474,7 +474,7 @@ namespace Telnezo.ViewModels
             List<UserCard> likers = null;
             Operation nextOperation = null;
 
-            var response = await TelnezoClientFactory.Client.GetLikers(this.cut);
+            var response = await TelnezoClientFactory.Client.GetLikersAsync(this.cut);
             if (response != null)
             {
                 if (response.IsSuccess)
@@ -562,7 +562,7 @@ namespace Telnezo.ViewModels
 
             if ((result == MessageBoxResult.OK || result == MessageBoxResult.Yes) && this.cut != null)
             {
-                await TelnezoClientFactory.Client.DeleteMovie(this.cut);
+                await TelnezoClientFactory.Client.DeleteMovieAsync(this.cut);
 
                 // Marks videos as changed under DirtyVideoKey before navigating back, so the
                 // previous page can see that a clip was deleted.

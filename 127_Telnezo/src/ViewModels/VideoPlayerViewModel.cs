@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using Microsoft.PlayerFramework;
 using Telnezo.Common.Model.EventArgs;
+using Telnezo.Common.Model;
 using Telnezo.Common.Model.Models;
 using Telnezo.Common.ServicesDefinition.IsolatedStorage;
 using Telnezo.Common.ServicesDefinition.Navigation;

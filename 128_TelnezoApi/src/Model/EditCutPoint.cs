@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace Telnezo.Api.Model
@@ -12,5 +11,8 @@ namespace Telnezo.Api.Model
 
         [DataMember(Name = "timeOffset")]
         public double TimeOffset { get; set; }
+
+        [DataMember(Name = "vidgridPosition")]
+        public GridPosition VidgridPosition { get; set; }
     }
 }

@@ -7,6 +7,24 @@ namespace Telnezo.Api.Model
     [DataContract]
     public class EditData
     {
+        [DataMember(Name = "id")]
+        public string Id { get; set; }
+
+        [DataMember(Name = "duration")]
+        public double Duration { get; set; }
+
+        [DataMember(Name = "vidgridSize")]
+        public GridSize VidgridSize { get; set; }
+
+        [DataMember(Name = "vidgridMedia")]
+        public CutMedia VidgridMedia { get; set; }
+
+        [DataMember(Name = "datum")]
+        public List<SourceDatum> Datum { get; set; }
+
+        [DataMember(Name = "cutPoints")]
+        public List<EditCutPoint> CutPoints { get; set; }
+
         [DataMember(Name = "operations")]
         public Dictionary<string, Operation> Operations { get; set; }
     }

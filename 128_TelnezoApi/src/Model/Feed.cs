@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace Telnezo.Api.Model
@@ -7,7 +6,10 @@ namespace Telnezo.Api.Model
     [DataContract]
     public class Feed
     {
-        [DataMember(Name = "cut")]
-        public Cut Cut { get; set; }
+        [DataMember(Name = "type")]
+        public string Type { get; set; }
+
+        [DataMember(Name = "detail")]
+        public FeedDetail Detail { get; set; }
     }
 }

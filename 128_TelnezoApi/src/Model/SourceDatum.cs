@@ -1,9 +1,8 @@
-using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace Telnezo.Api.Model
 {
-    /// <summary>One source of a movie: where it starts in the movie and how long it runs.</summary>
+    /// <summary>One source of a movie: where it starts in the movie, how long it runs, and its cell of the video grid.</summary>
     [DataContract]
     public class SourceDatum
     {
@@ -15,5 +14,8 @@ namespace Telnezo.Api.Model
 
         [DataMember(Name = "duration")]
         public double Duration { get; set; }
+
+        [DataMember(Name = "vidgridPosition")]
+        public GridPosition VidgridPosition { get; set; }
     }
 }

@@ -10,6 +10,9 @@ namespace Telnezo.Api.Model
         [DataMember(Name = "id")]
         public string Id { get; set; }
 
+        [DataMember(Name = "name")]
+        public string Name { get; set; }
+
         [DataMember(Name = "displayName")]
         public string DisplayName { get; set; }
 
@@ -18,6 +21,24 @@ namespace Telnezo.Api.Model
 
         [DataMember(Name = "largeAvatarUrl")]
         public string LargeAvatarUrl { get; set; }
+
+        [DataMember(Name = "likes")]
+        public int Likes { get; set; }
+
+        [DataMember(Name = "followees")]
+        public int Followees { get; set; }
+
+        [DataMember(Name = "followers")]
+        public int Followers { get; set; }
+
+        [DataMember(Name = "movies")]
+        public int Movies { get; set; }
+
+        [DataMember(Name = "isFollowed")]
+        public bool IsFollowedByLoggedInUser { get; set; }
+
+        [DataMember(Name = "isBlocked")]
+        public bool IsBlockedByLoggedInUser { get; set; }
 
         [DataMember(Name = "observer")]
         public UserCardObserver Observer { get; set; }

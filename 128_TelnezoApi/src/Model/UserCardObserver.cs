@@ -8,5 +8,6 @@ namespace Telnezo.Api.Model
         other,
         self,
         SELF = self,
+        Self = self,
     }
 }

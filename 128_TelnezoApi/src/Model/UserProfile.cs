@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace Telnezo.Api.Model
@@ -9,5 +8,11 @@ namespace Telnezo.Api.Model
     {
         [DataMember(Name = "username")]
         public string Username { get; set; }
+
+        [DataMember(Name = "displayName")]
+        public string DisplayName { get; set; }
+
+        [DataMember(Name = "email")]
+        public string Email { get; set; }
     }
 }

@@ -12,5 +12,8 @@ namespace Telnezo.Api.Model
 
         [DataMember(Name = "name")]
         public string Name { get; set; }
+
+        [DataMember(Name = "operations")]
+        public Dictionary<string, Operation> Operations { get; set; }
     }
 }

@@ -22,6 +22,8 @@ namespace Telnezo.Api.Response
         /// <summary>
         /// Returned when a vidgrid with the given vidgridId is not found.
         /// </summary>
-        MissingVidgrid = 404
+        MissingVidgrid = 404,
+        NEED_AUTHENTICATION = AuthRequired,
+        MISSING_VIDGRID = MissingVidgrid,
     }
 }

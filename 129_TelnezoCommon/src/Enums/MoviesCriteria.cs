@@ -11,5 +11,8 @@ namespace Telnezo.Common.Enums
         feeds = 2,        //最新的待更新的视频
         likes = 3,        //点赞过的视频
         selectedUserMovies=5,   //特定用户的视频
+        Feed = feeds,
+        Popular = trending,
+        Movie = selectedUserMovies,
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Telnezo.Common.Model
 {
@@ -12,6 +13,10 @@ namespace Telnezo.Common.Model
         public ContactsModel(K key, IEnumerable<I> items) : base(items)
         {
             Key = key;          
+        }
+
+        public ContactsModel(IGrouping<K, I> group) : this(group.Key, group)
+        {
         }
 
     }

@@ -19,5 +19,7 @@ namespace Telnezo.Common.Model
         Completed,
         //上传错误
         Error,
+        None = PendingUpload,
+        Uploaded = Publised,
     }
 }

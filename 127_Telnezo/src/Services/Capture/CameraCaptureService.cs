@@ -324,6 +324,11 @@ namespace Telnezo.Services.Capture
             await Task.Delay(STOPDELAY);
         }
 
+        /// <summary>The viewfinder shows the preview through the video brush; a frame needs nothing more.</summary>
+        void OnHandlePreviewCapture(ICameraCaptureDevice sender, object args)
+        {
+        }
+
         void OnCaptureFailed(AudioVideoCaptureDevice sender, CaptureFailedEventArgs args)
         {
             State = CameraCaptureState.Error;

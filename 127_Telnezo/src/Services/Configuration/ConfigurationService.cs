@@ -105,7 +105,7 @@ namespace Telnezo.Services.Configuration
         public async Task Initialize()
         {
             var client = TelnezoClientFactory.Client;
-            var capabilitiesResponse = await client.GetUserCapabilities(TelnezoClientFactory.CurrentUserCard);
+            var capabilitiesResponse = await client.GetUserCapabilitiesAsync(TelnezoClientFactory.CurrentUserCard, null, null);
             
             if (!capabilitiesResponse.IsSuccess)
             {
@@ -132,7 +132,7 @@ namespace Telnezo.Services.Configuration
                     TelnezoClientFactory.Reset();
                     // The client was read before Reset, so Logout runs on the instance that held
                     // the session.
-                    await client.Logout();
+                    await client.LogoutUser();
                 }
                 catch
                 {

@@ -70,7 +70,7 @@ namespace Telnezo.Services.Login
       // The card is set on the factory and saved to transient state before configuration loads, so
       // both hold the same user.
       TelnezoClientFactory.CurrentUserCard = response.Value;
-      this.transientStateService.Save( Resources.AppResources.UserCardKey, response.Value );
+      this.transientStateService.Save( AppResources.UserCardKey, response.Value );
 
       // Configuration loads only after verification succeeds; every failure path returns before
       // reaching it.
@@ -84,13 +84,13 @@ namespace Telnezo.Services.Login
       switch ( statusCode )
       {
         case VerifyUserStatusCodes.BadRequest:
-          content = Resources.AppResources.LoginErrorMissingNamePassword;
+          content = AppResources.LoginErrorMissingNamePassword;
           break;
         case VerifyUserStatusCodes.UserNotFound:
-          content = Resources.AppResources.LoginErrorUserNotFound;
+          content = AppResources.LoginErrorUserNotFound;
           break;
         case VerifyUserStatusCodes.InvalidPassword:
-          content = Resources.AppResources.LoginErrorWrongPassword;
+          content = AppResources.LoginErrorWrongPassword;
           break;
       }
 
@@ -203,7 +203,7 @@ namespace Telnezo.Services.Login
       // The client is read into a local before Reset, so the server sign-out still runs on the
       // session being ended rather than on a fresh client.
       TelnezoClientFactory.Reset();
-      await client.Logout();
+      await client.LogoutUser();
     }
 
     public async Task<bool> CreateUser( string userName, string password,

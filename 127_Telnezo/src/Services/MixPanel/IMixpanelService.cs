@@ -8,6 +8,6 @@ namespace Telnezo.Services.MixPanel
     /// </summary>
     public interface IMixpanelService
     {
-        Task SendEvent(string eventName, IDictionary<string, object> properties);
+        Task SendEvent(string eventName, IDictionary<string, object> properties = null);
     }
 }

@@ -21,7 +21,7 @@ namespace Telnezo.Services.Navigation
     using Telnezo.Common.ServicesDefinition.Resources;
     using Telnezo.Common.Controllers;
     using Model;
-    using Resources;
+    using Telnezo.Resources;
     using Services.MixPanel;
 
     using Telnezo.Pages;

@@ -22,5 +22,7 @@ namespace Telnezo.Api.Response.StatusCodes
         /// Missing movie. Invalid movieId.
         /// </summary>
         MissingMovie = 404,
+        NotAurhorized = AuthRequired,
+        NotFound = MissingMovie,
     }
 }

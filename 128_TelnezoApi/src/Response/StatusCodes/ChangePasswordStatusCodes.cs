@@ -10,5 +10,7 @@ namespace Telnezo.Api.Response.StatusCodes
         /// A 409 here means the given current password did not match.
         /// </summary>
         CurrentPasswordDoesNotMatch = 409,
+        ConflictWithCurrentState = CurrentPasswordDoesNotMatch,
+        PasswordsMismatch = CurrentPasswordDoesNotMatch,
     }
 }

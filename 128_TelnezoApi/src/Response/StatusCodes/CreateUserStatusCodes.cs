@@ -21,6 +21,8 @@ namespace Telnezo.Api.Response.StatusCodes
         /// <summary>
         /// Duplicate username or email.
         /// </summary>
-        DuplicateNameOrEmail = 409
+        DuplicateNameOrEmail = 409,
+        BadRequest = MissingNameEmailOrPassword,
+        UserExists = DuplicateNameOrEmail,
     }
 }

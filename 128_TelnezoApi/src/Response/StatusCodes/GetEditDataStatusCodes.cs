@@ -21,6 +21,8 @@ namespace Telnezo.Api.Response.StatusCodes
         /// <summary>
         /// Returned when the movie with the given movieId was not found.
         /// </summary>
-        MissingMovie = 404
+        MissingMovie = 404,
+        NEED_AUTHENTICATION = AuthenticationRequired,
+        UNKNOWN = 0,
     }
 }

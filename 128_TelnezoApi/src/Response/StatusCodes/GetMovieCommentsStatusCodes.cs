@@ -17,5 +17,6 @@ namespace Telnezo.Api.Response.StatusCodes
         /// Returned when the movie with the given movieId was not found.
         /// </summary>
         MissingMovie = 404,
+        MovieNotFound = MissingMovie,
     }
 }

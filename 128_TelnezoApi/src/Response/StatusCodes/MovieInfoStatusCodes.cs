@@ -26,6 +26,13 @@ namespace Telnezo.Api.Response.StatusCodes
         /// <summary>
         /// Missing movie.
         /// </summary>
-        MissingMovie = 404
+        MissingMovie = 404,
+        NoAccessToMovie = 403,
+        BadRequest = MissingOrInvalidMovieId,
+        NotAurhorized = AuthenticantionRequired,
+        NEED_AUTHENTICATION = AuthenticantionRequired,
+        NotFound = MissingMovie,
+        MISSING_MOVIE = MissingMovie,
+        UNKNOWN = 0,
     }
 }

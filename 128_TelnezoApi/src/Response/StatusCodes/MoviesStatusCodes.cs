@@ -13,6 +13,7 @@ namespace Telnezo.Api.Response.StatusCodes
         /// <summary>
         /// Returned when the user is not found.
         /// </summary>
-        UserNotFound = 404
+        UserNotFound = 404,
+        NoAccessToMovie = 403,
     }
 }

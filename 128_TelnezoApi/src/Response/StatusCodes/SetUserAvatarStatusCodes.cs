@@ -19,5 +19,6 @@ namespace Telnezo.Api.Response.StatusCodes
         /// Invalid userId.
         /// </summary>
         NoSuchUser = 404,
+        SessionExpired = SessionExpiredNoSession,
     }
 }

@@ -22,6 +22,8 @@ namespace Telnezo.Api.Response.StatusCodes
         /// <summary>
         /// Authentication required or session data incorrect: no userSessionToken or facebookSessionToken.
         /// </summary>
-        SessionExpiredOrNoSession = 401
+        SessionExpiredOrNoSession = 401,
+        INVALID_PARAMS = InvalidOrOutRangeLocationData,
+        FORBIDDEN = 403,
     }
 }

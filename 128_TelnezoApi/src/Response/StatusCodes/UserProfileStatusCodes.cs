@@ -21,5 +21,6 @@ namespace Telnezo.Api.Response.StatusCodes
         /// Returned when a user with the given userId was not found.
         /// </summary>
         NoSuchUser = 404,
+        SessionExpired = SessionExpiredNoSession,
     }
 }

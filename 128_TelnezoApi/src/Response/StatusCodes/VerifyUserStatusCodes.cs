@@ -23,6 +23,8 @@ namespace Telnezo.Api.Response.StatusCodes
         /// <summary>
         /// Returned when a user with the given username was not found.
         /// </summary>
-        UserNotFound = 404
+        UserNotFound = 404,
+        BadRequest = MissingNamePassword,
+        InvalidPassword = WrongPassword,
     }
 }

@@ -19,6 +19,11 @@ namespace Telnezo.Model
         //阻止不同的导航事件，允许发送页面ID改变的相同事件。例如从viewertile到viewertile，要发送给不同的视频，这种情况是被允许的。
         BlockChangeReplaceSame, 
         //阻止如果页面ID相同的导航事件，但是允许发送不同的导航事件。这个情况发生在，你想从strem返回播放器，是可以的。
-        BlockSameReplaceChange
+        BlockSameReplaceChange,
+        Standard,
+        Custom,
+        ComeFromMovieDetail,
+        ComeFromMovieDetailAndContributor,
+        ComeFromProfileSummary
     }
 }

@@ -49,6 +49,12 @@ namespace Microsoft.Phone.Controls
             Source = uri;
         }
 
+        /// <summary>The browser keeps no cookies here, so there are none to clear.</summary>
+        public System.Threading.Tasks.Task ClearCookiesAsync()
+        {
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+
         public void NavigateToString(string html)
         {
             if (Go(null))
