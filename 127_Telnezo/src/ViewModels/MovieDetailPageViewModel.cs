@@ -133,7 +133,7 @@ namespace Telnezo.ViewModels
 
         private async Task Refresh()
         {
-            var movie = await TelnezoClientFactory.Client.GetMovieInfoAsync(new Operation { Url = VideoInfo.Cut.Operations["self"].Url });
+            var movie = await TelnezoClientFactory.Client.GetRandomClipAsync(VideoInfo.MovieID);
             if (movie.IsSuccess && movie.Value != null)
             {
                 VideoInfo.Cut = movie.Value;

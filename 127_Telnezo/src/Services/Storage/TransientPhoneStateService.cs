@@ -72,9 +72,9 @@ namespace Telnezo.Services.Storage
         /// <returns>The Deserialized Object</returns>
         private T Deserialize<T>(string xml)
         {
-            // The text is re-encoded as UTF-16 before parsing. The XML reader detects that
-            // encoding, so the round trip through Serialize still parses.
-            using (var ms = new System.IO.MemoryStream(System.Text.Encoding.Unicode.GetBytes(xml)))
+            // The text is encoded back as UTF-8, the serializer's own encoding, which its reader takes
+            // without an XML declaration.
+            using (var ms = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)))
             {
                 var s = new System.Runtime.Serialization.DataContractSerializer(typeof(T));
 

@@ -1,6 +1,6 @@
 // Stands in for the phone's Microsoft.Phone.Controls.LongListSelector (Microsoft.Phone.dll): nothing is drawn
 // and nothing scrolls out of view, so every item of ItemsSource (and, when grouping, every group header) gets
-// a container at once and is reported through ItemRealized; a removed item is reported through
+// a container at once, a child of the list, and is reported through ItemRealized; a removed item is reported through
 // ItemUnrealized. SelectedItem raises SelectionChanged.
 // It also answers to the older list's names that a part uses (IsFlatList, GroupItemTemplate...).
 using System;
@@ -155,6 +155,7 @@ namespace Microsoft.Phone.Controls
                 if (!wanted.Exists(w => ReferenceEquals(w.Key, old.Key)))
                 {
                     realized.Remove(old);
+                    RemoveTreeChild(old.Value);
                     Raise(ItemUnrealized, old.Value, (LongListSelectorItemKind)old.Value.Tag);
                 }
             }
@@ -168,9 +169,15 @@ namespace Microsoft.Phone.Controls
                     container.Content = item.Key;
                     container.DataContext = item.Key;
                     realized.Add(new KeyValuePair<object, ContentPresenter>(item.Key, container));
+                    AddTreeChild(container);
                     Raise(ItemRealized, container, item.Value);
                 }
             }
+        }
+
+        internal override IEnumerable<UIElement> LogicalChildren
+        {
+            get { foreach (KeyValuePair<object, ContentPresenter> item in realized) yield return item.Value; }
         }
 
         private void Raise(EventHandler<ItemRealizationEventArgs> handler, ContentPresenter container, LongListSelectorItemKind kind)

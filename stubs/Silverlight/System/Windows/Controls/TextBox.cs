@@ -21,7 +21,7 @@ namespace System.Windows.Controls
 
         public TextBox() { }
 
-        public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value ?? string.Empty); } }
+        public string Text { get { return (string)GetValue(TextProperty) ?? string.Empty; } set { SetValue(TextProperty, value ?? string.Empty); } }
         public int MaxLength { get { return (int)GetValue(MaxLengthProperty); } set { SetValue(MaxLengthProperty, value); } }
         public bool IsReadOnly { get { return (bool)GetValue(IsReadOnlyProperty); } set { SetValue(IsReadOnlyProperty, value); } }
         public bool AcceptsReturn { get { return (bool)GetValue(AcceptsReturnProperty); } set { SetValue(AcceptsReturnProperty, value); } }
@@ -87,6 +87,8 @@ namespace System.Windows.Controls
         private static void OnTextPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TextBox box = (TextBox)d;
+            // A binding's null is the empty text, as on the phone: no change then.
+            if ((string)e.OldValue == ((string)e.NewValue ?? string.Empty)) return;
             int length = box.Text.Length;
             if (box.selectionStart > length) box.selectionStart = length;
             if (box.selectionStart + box.selectionLength > length) box.selectionLength = length - box.selectionStart;
