@@ -180,6 +180,7 @@ namespace Tests.IxnotiaLockerApi
             {
                 var session = Locker.Session(server);
                 session.RestoreSavedState(Locker.Token, true, "Cookies.Expired.xml");
+                session.SaveCookies();
                 session.DeleteSavedState();
                 session.RestoreSavedState(Locker.Token, true, "Cookies.Expired.xml");
 
