@@ -292,7 +292,7 @@ namespace EvvoLor {
 			}
 			if (scope.IsRemoteOperation()) {
 				PendingRequests++;
-				melsanor.RetrieveAll(melsanorReqHandle, response => {
+				melsanor.RetrieveAll<T>(melsanorReqHandle, response => {
 					PendingRequests--;
 					if (response.Status != MelsanorResponseStatus.Completed) {
 						DispatchResponse(response, callback, string.Format("Failed to retrieve {0}: {1}, ", typeof(T).Name, response.HttpStatusDescription));
@@ -370,7 +370,7 @@ namespace EvvoLor {
 				PendingRequests++;
 
 				// update from remote
-				melsanor.RetrieveById(melsanorReqHandle, id, response => {
+				melsanor.RetrieveById<T>(melsanorReqHandle, id, response => {
 					PendingRequests--;
 					if (response.Status != MelsanorResponseStatus.Completed) {
 						DispatchResponse(response, callback, string.Format("Failed to retrieve {0} by id: {1}, ", typeof(T).Name, response.HttpStatusDescription));
@@ -776,7 +776,7 @@ namespace EvvoLor {
 
 			// from this point on local failure is as important as cloud failure, it prohibits proceeding w/Sync
 			PendingRequests++;
-			melsanor.RetrieveAllSince(melsanorReqHandle, retrieveResponse => {
+			melsanor.RetrieveAllSince<T>(melsanorReqHandle, retrieveResponse => {
 				PendingRequests--;
 				melsanor.RequestPageSize = saveReqPageSize;
 				if (retrieveResponse.Status != MelsanorResponseStatus.Completed) {
@@ -906,7 +906,7 @@ namespace EvvoLor {
 				PendingRequests++;
 
 				// update from remote
-				melsanor.RetrieveById(melsanorReqHandle, accessKeyId, response =>
+				melsanor.RetrieveById<T>(melsanorReqHandle, accessKeyId, response =>
 				{
 					PendingRequests--;
 					if (response.Status != MelsanorResponseStatus.Completed)
@@ -1060,7 +1060,7 @@ namespace EvvoLor {
 				accessKeyFilterId = accessKeyId;				
 
 				// update from remote using the collectionAK
-				melsanor.RetrieveAll(melsanorReqHandle, response =>
+				melsanor.RetrieveAll<T>(melsanorReqHandle, response =>
 							{
 								PendingRequests--;
 
@@ -1176,7 +1176,7 @@ namespace EvvoLor {
 				accessKeyFilterId = accessKeyId;
 
 				// update from remote
-				melsanor.RetrieveAll(melsanorReqHandle, response =>
+				melsanor.RetrieveAll<T>(melsanorReqHandle, response =>
 				{
 					PendingRequests--;
 						//Handle case where we have an AccessKey for a datamodel that was deleted.

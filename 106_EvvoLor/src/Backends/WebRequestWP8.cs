@@ -219,7 +219,7 @@ namespace EvvoLor.Backends
 				}
 				// Only a NotSet status is mapped. Below 300 becomes Completed, for example 204.
 				// From 300 up becomes Error, for example 302 or 500.
-				if (httpResponse.Status == MelsanorResponseStatus.NotSet) {
+				if (httpResponse.Status == MelsanorResponseStatus.None) {
 						if (httpResponse.HttpStatusCode < HttpStatusCode.MultipleChoices) {
 							httpResponse.Status = MelsanorResponseStatus.Completed;
 						}

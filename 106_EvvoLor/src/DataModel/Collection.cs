@@ -1,0 +1,15 @@
+namespace EvvoLor.DataModel
+{
+    /// <summary>A named collection of objects; members keep the ids of the collections they are in.</summary>
+    [MelsanorDataModel("collection", Sync = true)]
+    public class Collection : MelsanorObject
+    {
+        public string name { get; set; }
+
+        /// <summary>The id members record: the service's id, else the local one.</summary>
+        public string formatId()
+        {
+            return id ?? "local-" + localId;
+        }
+    }
+}
