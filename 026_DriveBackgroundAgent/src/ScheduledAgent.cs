@@ -9,7 +9,7 @@ namespace Drive.BackgroundAgent
     using Drive.Services.Interfaces;
     using Microsoft.Phone.Scheduler;
     using Microsoft.Phone.Shell;
-    using Nokia.MyRouteAgent;
+    using Nokia.NMAA;
     using System.Linq;
     using System.Windows.Threading;
     using System.Windows;

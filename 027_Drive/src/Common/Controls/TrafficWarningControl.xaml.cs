@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using Drive.Common.Assets.i18n;
 using Drive.Common.Entities;
-using Drive.Common.ViewModels;
 using Drive.Utils;
 using Drive.Entities;
 using System.Windows;

@@ -16,8 +16,17 @@ namespace System.Device.Location
 
         public GeoCoordinateWatcher(GeoPositionAccuracy desiredAccuracy) { DesiredAccuracy = desiredAccuracy; }
 
-        /// <summary>The phone's position as the host sets it; null when the phone has no fix.</summary>
-        public static GeoCoordinate DevicePosition { get; set; }
+        /// <summary>The phone's position as the host sets it (at start, PHONE_LOCATION "lat,lon" when set); null when the phone has no fix.</summary>
+        public static GeoCoordinate DevicePosition { get; set; } = FromSetting(Environment.GetEnvironmentVariable("PHONE_LOCATION"));
+
+        private static GeoCoordinate FromSetting(string text)
+        {
+            string[] parts = (text ?? "").Split(',');
+            double latitude, longitude;
+            return parts.Length == 2 && double.TryParse(parts[0], Globalization.NumberStyles.Float, Globalization.CultureInfo.InvariantCulture, out latitude)
+                && double.TryParse(parts[1], Globalization.NumberStyles.Float, Globalization.CultureInfo.InvariantCulture, out longitude)
+                ? new GeoCoordinate(latitude, longitude) : null;
+        }
 
         public GeoPositionAccuracy DesiredAccuracy { get; private set; }
         public double MovementThreshold { get; set; }

@@ -1,0 +1,79 @@
+using System;
+using System.Device.Location;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Threading;
+using Microsoft.Phone.Shell;
+using Nokia.NMAA;
+using PhoneHost;
+using Xunit;
+
+namespace Tests.DriveBackgroundAgent
+{
+    [Collection("PhoneHost")]
+    public class ScheduledAgentTests : IDisposable
+    {
+        private const string CommuteTile = "/_default?view=myroute";
+        private const string ProductId = "{7C4D1E2A-0B6E-4C43-9A51-3E5F0D2B8A10}";
+        private readonly string manifest = Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml");
+        private readonly IMyRoute myRoute = MyRoute.Instance();
+
+        public ScheduledAgentTests()
+        {
+            File.WriteAllText(manifest, "<Deployment><App ProductID=\"" + ProductId + "\" Title=\"Drive\"/></Deployment>");
+            myRoute.Initialize(@"C:\Data\Users\DefApps\AppData\" + ProductId + @"\Local\MyRoute\");
+            myRoute.DeleteLocalData();
+            GeoCoordinateWatcher.DevicePosition = new GeoCoordinate(60.1699, 24.9384);
+            ShellTile.Create(new Uri(CommuteTile, UriKind.Relative), new FlipTileData { Title = "Commute" });
+        }
+
+        public void Dispose()
+        {
+            IsolatedStorageSettings.ApplicationSettings.Remove("online");
+            ShellTile.ActiveTiles.First(t => t.NavigationUri.OriginalString == CommuteTile).Delete();
+            GeoCoordinateWatcher.DevicePosition = null;
+            myRoute.DeleteLocalData();
+            File.Delete(manifest);
+        }
+
+        private static string RunAgent()
+        {
+            Host host = new Host();
+            host.Start("Drive.BackgroundAgent");
+            string output = host.Execute("agent ScheduledAgent");
+            for (DateTime end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end && !output.Contains("[tile] Update " + CommuteTile);)
+            {
+                Thread.Sleep(50);
+                output += host.Execute("show");
+            }
+            return output;
+        }
+
+        [Fact]
+        public void Agent_DrawsTheSuggestedCommuteOnTheCommuteTile()
+        {
+            IMyPlace home, work;
+            myRoute.CreatePlace(new GeoCoordinates(60.1700, 24.9380), "Home", null, out home);
+            myRoute.CreatePlace(new GeoCoordinates(60.2055, 24.6559), "Work", null, out work);
+            myRoute.CreateCommute(home, work, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+
+            string output = RunAgent();
+
+            Assert.Contains("[tile] Update " + CommuteTile + " FlipTileData", output);
+            Assert.Contains(@"WideBackgroundImage=isostore:\Shared\ShellContent\WideTile.png", output);
+            Assert.Contains("SmallBackgroundImage=Assets/Images/commute_empty_tile_small.png", output);
+        }
+
+        [Fact]
+        public void Agent_Offline_ShowsTheWarningTile()
+        {
+            IsolatedStorageSettings.ApplicationSettings["online"] = false;
+
+            string output = RunAgent();
+
+            Assert.Contains("[tile] Update " + CommuteTile + " FlipTileData", output);
+            Assert.Contains("SmallBackgroundImage=Assets/Images/commute_warning_tile_small.png", output);
+        }
+    }
+}
