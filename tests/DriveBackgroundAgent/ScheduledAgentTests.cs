@@ -15,13 +15,12 @@ namespace Tests.DriveBackgroundAgent
     public class ScheduledAgentTests : IDisposable
     {
         private const string CommuteTile = "/_default?view=myroute";
+        // The app's id in its WMAppManifest.xml, which the agent reads.
         private const string ProductId = "{7C4D1E2A-0B6E-4C43-9A51-3E5F0D2B8A10}";
-        private readonly string manifest = Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml");
         private readonly IMyRoute myRoute = MyRoute.Instance();
 
         public ScheduledAgentTests()
         {
-            File.WriteAllText(manifest, "<Deployment><App ProductID=\"" + ProductId + "\" Title=\"Drive\"/></Deployment>");
             myRoute.Initialize(@"C:\Data\Users\DefApps\AppData\" + ProductId + @"\Local\MyRoute\");
             myRoute.DeleteLocalData();
             GeoCoordinateWatcher.DevicePosition = new GeoCoordinate(60.1699, 24.9384);
@@ -34,7 +33,6 @@ namespace Tests.DriveBackgroundAgent
             ShellTile.ActiveTiles.First(t => t.NavigationUri.OriginalString == CommuteTile).Delete();
             GeoCoordinateWatcher.DevicePosition = null;
             myRoute.DeleteLocalData();
-            File.Delete(manifest);
         }
 
         private static string RunAgent()
