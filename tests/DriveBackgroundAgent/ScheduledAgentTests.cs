@@ -21,6 +21,8 @@ namespace Tests.DriveBackgroundAgent
 
         public ScheduledAgentTests()
         {
+            // Another part's test may have replaced the app's manifest beside the tests.
+            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml"), "<Deployment><App ProductID=\"" + ProductId + "\"/></Deployment>");
             myRoute.Initialize(@"C:\Data\Users\DefApps\AppData\" + ProductId + @"\Local\MyRoute\");
             myRoute.DeleteLocalData();
             GeoCoordinateWatcher.DevicePosition = new GeoCoordinate(60.1699, 24.9384);
