@@ -5,7 +5,6 @@ using Drive.Controls;
 using Drive.Entities;
 using Drive.FrameworkExtensions;
 using Drive.Pages.Interfaces;
-using Drive.UIManagers.Navigation;
 
 namespace Drive.Pages
 {

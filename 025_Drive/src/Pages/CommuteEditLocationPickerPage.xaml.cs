@@ -4,7 +4,6 @@ using Drive.Common.Assets.i18n;
 using Microsoft.Phone.Shell;
 using Drive.FrameworkExtensions;
 using Drive.Pages.Interfaces;
-using Drive.UIManagers.Navigation;
 
 namespace Drive.Pages
 {

@@ -6,12 +6,10 @@ using Drive.Common;
 using Drive.Common.Assets.i18n;
 using Drive.Controls;
 using Drive.Entities;
-using Drive.AppSpecificStorage;
-using Drive.Middleware.Navigation;
 using Drive.FrameworkExtensions;
 using Drive.Pages.Interfaces;
-using Drive.UIManagers.Navigation;
 using Microsoft.Phone.Controls;
+using GestureEventArgs = System.Windows.Input.GestureEventArgs;
 
 namespace Drive.Pages
 {

@@ -6,7 +6,6 @@ using Drive.Controls;
 using Drive.Entities;
 using Drive.FrameworkExtensions;
 using Drive.Pages.Interfaces;
-using Drive.UIManagers.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Controls.Primitives;
 using Microsoft.Phone.Shell;

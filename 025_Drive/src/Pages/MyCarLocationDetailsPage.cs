@@ -1,5 +1,4 @@
 using Drive.Common;
-using Drive.Common.Storage.Entities;
 using Drive.Entities;
 using Drive.FrameworkExtensions;
 using Drive.Pages.Interfaces;

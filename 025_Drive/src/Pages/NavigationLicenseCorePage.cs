@@ -1,5 +1,4 @@
 using System.Windows;
-using Drive.CommonContracts.Helper;
 using Drive.Controls;
 using Drive.FrameworkExtensions;
 using Drive.Utils;

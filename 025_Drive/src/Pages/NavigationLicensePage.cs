@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Drive.Common.Assets.i18n;
 using Drive.FrameworkExtensions;
-using Drive.Managers;
 using Drive.Pages.Interfaces;
 using Drive.Utils;
 

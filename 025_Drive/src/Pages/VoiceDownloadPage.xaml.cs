@@ -10,9 +10,7 @@ using Drive.Common.Assets.i18n;
 using Drive.Controls;
 using Drive.Controls.Toolkit;
 using Drive.FrameworkExtensions;
-using Drive.Pages.Entities;
 using Drive.Pages.Interfaces;
-using Drive.Pages.Internal;
 using Drive.Utils;
 using Microsoft.Phone.Controls;
 

@@ -7,7 +7,6 @@ namespace Drive.Services {
     using System.Windows.Navigation;
     using System.Xml.Linq;
     using Drive.Common.Assets.i18n;
-    using Drive.Factories;
     using Drive.FrameworkExtensions;
     using Drive.Model;
     using Drive.Model.Interfaces;

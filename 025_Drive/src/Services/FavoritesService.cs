@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Device.Location;
 using System.Linq;
 using System.Threading.Tasks;
-using Drive.ApplicationContext;
 using Drive.Entities;
 using Drive.NoA;
 using Drive.Services.Interfaces;
@@ -26,7 +25,7 @@ namespace Drive.Services
     {
         #region Constants
 
-        const MelsanorEnvironment MelsanorEnv = MelsanorEnvironment.TEST;
+        const MelsanorEnvironment MelsanorEnv = MelsanorEnvironment.ExternalTestingEnvironment;
 
         #endregion Constants
 
@@ -99,7 +98,7 @@ namespace Drive.Services
                              // The collection is only changed once the store confirms the local
                              // update; the edited destination replaces the entry with the same
                              // FavoriteId at the same index, so the sort order is not recomputed.
-                             if (response.Status == MelsanorResponseStatus.OPERATION_DONE_LOCALLY)
+                             if (response.Status == MelsanorResponseStatus.Completed)
                              {
                                  //Override the contents in the favorites collection
                                  int count = 0;
@@ -114,7 +113,7 @@ namespace Drive.Services
                                  }
                              }
                          }),
-                    OperationScope.LOCAL);
+                    OperationScope.LocalScope);
                 analytics.LogEvent("Fav_edited", "param", "menu setting");
             }
         }
@@ -130,7 +129,7 @@ namespace Drive.Services
                     FavoritePlace melsanorFavorite = melsanorClient.LocalMelsanorObject<FavoritePlace>(FavoritesHelper.GetFavoriteId(this, destination));
                     // Deletion here does not wait for confirmation; each entry leaves the
                     // collection as soon as the delete is issued.
-                    melsanorClient.Delete(melsanorFavorite, null, OperationScope.LOCAL);
+                    melsanorClient.Delete(melsanorFavorite, null, OperationScope.LocalScope);
                     favorites.Remove(destination);
                     analytics.LogEvent("Fav_deleted");
                 }
@@ -149,11 +148,11 @@ namespace Drive.Services
                 melsanorClient.Delete(melsanorFavorite, response =>
                 {
                     // The collection only changes after the store confirms the local delete.
-                    if (response.Status == MelsanorResponseStatus.OPERATION_DONE_LOCALLY)
+                    if (response.Status == MelsanorResponseStatus.Completed)
                     {
                         favorites.Remove(destination);
                     }
-                }, OperationScope.LOCAL);
+                }, OperationScope.LocalScope);
                 analytics.LogEvent("Fav_deleted");
             }
         }
@@ -166,7 +165,7 @@ namespace Drive.Services
         {
             melsanorClient.RetrieveAll<FavoritePlace>(response =>
                                                       {
-                                                          if (response.Status == MelsanorResponseStatus.OPERATION_DONE_LOCALLY)
+                                                          if (response.Status == MelsanorResponseStatus.Completed)
                                                           {
                                                              // Places with no location, no position or an
                                                              // out-of-range coordinate pair are skipped before
@@ -200,7 +199,7 @@ namespace Drive.Services
                                                               }
                                                           }
                                                       }
-                                                      ,OperationScope.LOCAL);
+                                                      ,OperationScope.LocalScope);
         }
 
         /// <summary>
@@ -284,7 +283,7 @@ namespace Drive.Services
 
             melsanorClient.Register(melsanorFavorite, delegate(MelsanorResponse<FavoritePlace> response)
             {
-                if (response.Status == MelsanorResponseStatus.OPERATION_DONE_LOCALLY)
+                if (response.Status == MelsanorResponseStatus.Completed)
                 {
                     destination.FavoriteId = response.Data.localId;
                     // The insert index is the count of favorites whose AddressTitle sorts at or
@@ -294,7 +293,7 @@ namespace Drive.Services
                     int index = favorites.Count(x => destination.AddressTitle.CompareTo(x.AddressTitle) >= 0);
                     favorites.Insert(index, destination);
                 }
-            }, OperationScope.LOCAL);
+            }, OperationScope.LocalScope);
         }
 
         #region Statics methods
@@ -319,7 +318,7 @@ namespace Drive.Services
 
             if (destination.Address != null)
             {
-                melsanorFavorite.location.address = new Address
+                melsanorFavorite.location.address = new EvvoLor.DataModel.Address
                 {
                     city = destination.Address.City,
                     country = destination.Address.Country,
@@ -434,11 +433,11 @@ namespace Drive.Services
             if (synchronizationTaskSource == null) { return; }
             var favoriteResponse = new FavoriteSyncronizedResponse
             {
-                Succeeded = (melsanorResponse.Status != MelsanorResponseStatus.INVALID_REQUEST &&
-                            melsanorResponse.Status != MelsanorResponseStatus.REQUEST_TIMED_OUT &&
-                            melsanorResponse.Status != MelsanorResponseStatus.OPERATION_CANCELLED),
+                Succeeded = (melsanorResponse.Status != MelsanorResponseStatus.Error &&
+                            melsanorResponse.Status != MelsanorResponseStatus.TimedOut &&
+                            melsanorResponse.Status != MelsanorResponseStatus.Aborted),
 
-                Cancelled = melsanorResponse.Status == MelsanorResponseStatus.OPERATION_CANCELLED
+                Cancelled = melsanorResponse.Status == MelsanorResponseStatus.Aborted
             };
 
             if (!favoriteResponse.Succeeded)

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Threading;
 using Drive.FrameworkExtensions;
 using Drive.Utils;
-using Drive.Resources;
 
 namespace Drive.Services 
 {

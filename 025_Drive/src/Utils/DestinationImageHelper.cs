@@ -1,7 +1,6 @@
 namespace Drive.Utils
 {
     using Nokia.Maps;
-    using FrameworkExtensions;
 
     /// <summary>
     /// Picks the destination marker image and its anchor for the current screen resolution; both

@@ -40,7 +40,7 @@ namespace Drive.Utils
         {
             features = new Dictionary<string, bool>();
 
-            var doc = XDocument.Load(FEATURES_FILE);
+            var doc = XDocument.Load(Application.GetResourceStream(new Uri(FEATURES_FILE, UriKind.Relative)).Stream);
             IEnumerable<XElement> featureItems = doc.Descendants("feature");
             foreach (XElement item in featureItems)
             {

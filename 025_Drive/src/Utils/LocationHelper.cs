@@ -1,5 +1,4 @@
 using System.Device.Location;
-using Drive.ApplicationContext;
 using Drive.Entities;
 using Drive.Model;
 using Drive.Model.Interfaces;

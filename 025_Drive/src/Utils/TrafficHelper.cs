@@ -1,4 +1,3 @@
-using Drive.ApplicationContext;
 using Drive.FrameworkExtensions;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Drive.ApplicationContext;
 using Drive.FrameworkExtensions;
 using Nokia.NMAA;
 using System;

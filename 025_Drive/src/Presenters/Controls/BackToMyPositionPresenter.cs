@@ -1,7 +1,6 @@
 using Drive.Controls.Interfaces;
 using Drive.Entities;
 using Drive.FrameworkExtensions;
-using Drive.Models;
 using Drive.Presenters.Controls.Interfaces;
 using Drive.Services.Interfaces;
 using Drive.Utils;

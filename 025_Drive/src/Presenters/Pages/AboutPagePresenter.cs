@@ -7,7 +7,6 @@ using Drive.Services.Interfaces;
 using Microsoft.Phone.Controls;
 using Drive.Presenters.Controls.Interfaces;
 using Drive.FrameworkExtensions;
-using Drive.Presenters.Popups.Interfaces;
 using Drive.Utils;
 
 namespace Drive.Presenters.Pages

@@ -11,7 +11,6 @@ using Drive.Presenters.Pages.Interfaces;
 using Drive.Services;
 using Drive.Services.Interfaces;
 using Drive.Utils;
-using Drive.View.SliderListPicker;
 using Microsoft.Phone.Controls;
 using Nokia.NMAA;
 

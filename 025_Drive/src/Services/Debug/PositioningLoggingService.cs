@@ -1,7 +1,6 @@
 using System;
 using System.Device.Location;
 using System.Runtime.InteropServices.WindowsRuntime;
-using Drive.ApplicationContext;
 using Drive.FrameworkExtensions;
 using Drive.Services.Interfaces;
 using Drive.Utils;
@@ -37,6 +36,15 @@ namespace Drive.Services.Debug
             sensorsPositionService.PositionChanged += OnSensorsPositionChanged;
             geoWatcherService.PositionChanged += OnGeoWatcherPositionChanged;
             geoWatcherService.Start();
+        }
+
+        public void Stop()
+        {
+            if (mapMatcher != null)
+                mapMatcher.PropertyChanged -= OnMapMatcherPropertyChanged;
+            sensorsPositionService.PositionChanged -= OnSensorsPositionChanged;
+            geoWatcherService.PositionChanged -= OnGeoWatcherPositionChanged;
+            geoWatcherService.Stop();
         }
 
         private void OnMapMatcherPropertyChanged(string propName)

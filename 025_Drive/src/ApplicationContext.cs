@@ -1,0 +1,6 @@
+namespace Drive
+{
+    public class ApplicationContext
+    {
+    }
+}

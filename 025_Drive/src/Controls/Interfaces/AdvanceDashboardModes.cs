@@ -1,0 +1,11 @@
+namespace Drive.Controls.Interfaces
+{
+    public enum AdvanceDashboardModes
+    {
+        Reset,
+        Distance,
+        Time,
+        SpeedLimit,
+        MapOrientation
+    }
+}

@@ -1,0 +1,6 @@
+namespace Drive.Controls.Interfaces
+{
+    public interface IRichMap
+    {
+    }
+}

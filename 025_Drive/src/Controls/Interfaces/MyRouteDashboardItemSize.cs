@@ -1,0 +1,9 @@
+namespace Drive.Controls.Interfaces
+{
+    public enum MyRouteDashboardItemSize
+    {
+        Small,
+        Normal,
+        Large
+    }
+}

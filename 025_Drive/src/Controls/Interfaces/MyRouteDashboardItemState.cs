@@ -1,0 +1,11 @@
+namespace Drive.Controls.Interfaces
+{
+    public enum MyRouteDashboardItemState
+    {
+        Normal,
+        NewTrack,
+        TrafficAlert,
+        Alert,
+        Blocked
+    }
+}

@@ -1,0 +1,8 @@
+namespace Drive.Controls.Interfaces
+{
+    public enum RoutePlannerPlanningState
+    {
+        DestinationBrowser,
+        ReverseGeoCodingPosition
+    }
+}

@@ -1,0 +1,9 @@
+namespace Drive.Controls.Interfaces
+{
+    public enum TrackBrowserItemStates
+    {
+        Normal,
+        Selected,
+        Collapsed
+    }
+}

@@ -1,0 +1,6 @@
+namespace Drive.Converters
+{
+    public class DistanceConverter
+    {
+    }
+}

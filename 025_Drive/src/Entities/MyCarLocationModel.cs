@@ -1,0 +1,6 @@
+namespace Drive.Entities
+{
+    public class MyCarLocationModel
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Drive.Entities
+{
+    public enum TrafficIncidentSeverity
+    {
+        None,
+        Low,
+        Medium,
+        High,
+        Blocking
+    }
+}

@@ -1,0 +1,9 @@
+namespace Drive.Entities
+{
+    public enum UnitSystem
+    {
+        Metric,
+        ImperialUK,
+        ImperialUS
+    }
+}

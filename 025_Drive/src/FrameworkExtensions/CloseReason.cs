@@ -1,0 +1,10 @@
+namespace Drive.FrameworkExtensions
+{
+    public enum CloseReason
+    {
+        FirstButton,
+        SecondButton,
+        BackKey,
+        Closed
+    }
+}

@@ -1,0 +1,9 @@
+namespace Drive.Model
+{
+    public enum AppInitializationState
+    {
+        Initializing,
+        Initialized,
+        ErrorDiskFull
+    }
+}

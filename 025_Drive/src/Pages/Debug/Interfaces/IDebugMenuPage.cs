@@ -1,0 +1,6 @@
+namespace Drive.Pages.Debug.Interfaces
+{
+    public interface IDebugMenuPage
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Drive.Pages.Interfaces.FTU
+{
+    public enum MyRouteIntroState
+    {
+        First,
+        Middle,
+        Last
+    }
+}

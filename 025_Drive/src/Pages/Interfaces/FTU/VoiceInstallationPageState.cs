@@ -1,0 +1,10 @@
+namespace Drive.Pages.Interfaces.FTU
+{
+    public enum VoiceInstallationPageState
+    {
+        Initial,
+        Download,
+        Completed,
+        Skipped
+    }
+}

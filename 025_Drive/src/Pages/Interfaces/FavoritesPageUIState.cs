@@ -1,0 +1,12 @@
+namespace Drive.Pages.Interfaces
+{
+    public enum FavoritesPageUIState
+    {
+        LoadingService,
+        NoFavorites,
+        Favorites,
+        FavoritesShown,
+        Sync,
+        SyncEmpty
+    }
+}

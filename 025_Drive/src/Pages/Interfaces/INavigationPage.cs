@@ -1,0 +1,6 @@
+namespace Drive.Pages.Interfaces
+{
+    public interface INavigationPage
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Drive.Pages.Interfaces
+{
+    public enum PlaceListItemTapType
+    {
+        Item,
+        Icon
+    }
+}

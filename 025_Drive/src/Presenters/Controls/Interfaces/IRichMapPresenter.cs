@@ -1,0 +1,6 @@
+namespace Drive.Presenters.Controls.Interfaces
+{
+    public interface IRichMapPresenter
+    {
+    }
+}

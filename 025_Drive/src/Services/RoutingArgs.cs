@@ -1,0 +1,6 @@
+namespace Drive.Services
+{
+    public class RoutingArgs
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Drive.Utils
+{
+    public class AnalyticsHelper
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stands in for the native map, routing, guidance and voice engine Nokia.NMAA.
+namespace Nokia.NMAA
+{
+    public interface IDebugContentHandler
+    {
+    }
+}
