@@ -17,6 +17,7 @@ namespace Drive.FrameworkExtensions
         private readonly StackPanel body = new StackPanel();
         private readonly Button firstButton = new Button { Name = "FirstButton" };
         private readonly Button secondButton = new Button { Name = "SecondButton" };
+        private readonly StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal };
         private IDialogPage parentPage;
 
         public Dialog()
@@ -24,7 +25,6 @@ namespace Drive.FrameworkExtensions
             panel.Children.Add(message);
             panel.Children.Add(description);
             panel.Children.Add(body);
-            var buttons = new StackPanel { Orientation = Orientation.Horizontal };
             buttons.Children.Add(firstButton);
             buttons.Children.Add(secondButton);
             panel.Children.Add(buttons);
@@ -60,6 +60,13 @@ namespace Drive.FrameworkExtensions
         }
 
         public Action<CloseReason> CloseCallback { get; set; }
+
+        /// <summary>Buttons side by side or one under the other.</summary>
+        public ButtonLayout ButtonsLayout
+        {
+            get { return buttons.Orientation == Orientation.Horizontal ? ButtonLayout.Horizontal : ButtonLayout.Vertical; }
+            set { buttons.Orientation = value == ButtonLayout.Horizontal ? Orientation.Horizontal : Orientation.Vertical; }
+        }
 
         /// <summary>The callback runs when the closing animation ends; the stand-in has none, so at once either way.</summary>
         public bool CloseCallbackAfterAnimation { get; set; }

@@ -1,7 +1,5 @@
 // Stands in for the native map, routing, guidance and voice engine Nokia.NMAA.
 namespace Nokia.NMAA
 {
-    public enum MapScheme
-    {
-    }
+    public enum MapScheme { NormalDay, NormalNight, SatelliteDay, SatelliteNight, TerrainDay }
 }

@@ -1,7 +1,5 @@
 // Stands in for the native map, routing, guidance and voice engine Nokia.NMAA.
 namespace Nokia.NMAA
 {
-    public enum VoiceList_EngineState
-    {
-    }
+    public enum VoiceList_EngineState { Idle, DownloadingCatalog, Installing, Error }
 }

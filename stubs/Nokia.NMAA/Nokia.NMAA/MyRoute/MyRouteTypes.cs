@@ -29,6 +29,11 @@ namespace Nokia.NMAA
     {
         double Latitude { get; }
         double Longitude { get; }
+        double Altitude { get; }
+        /// <summary>Degrees clockwise from north.</summary>
+        double Course { get; }
+        /// <summary>Metres per second.</summary>
+        double Speed { get; }
     }
 
     public sealed class GeoCoordinates : IGeoCoordinates
@@ -43,6 +48,14 @@ namespace Nokia.NMAA
 
         public double Latitude { get; set; }
         public double Longitude { get; set; }
+        public double Altitude { get; set; }
+        public double Course { get; set; }
+        public double Speed { get; set; }
+
+        public static implicit operator System.Device.Location.GeoCoordinate(GeoCoordinates c)
+        {
+            return c == null ? null : new System.Device.Location.GeoCoordinate(c.Latitude, c.Longitude) { Course = c.Course, Speed = c.Speed };
+        }
 
         /// <summary>Great-circle distance in metres.</summary>
         public static double Distance(IGeoCoordinates a, IGeoCoordinates b)

@@ -88,7 +88,7 @@ namespace Drive.Presenters.Pages.FTU
 			MyRouteMenuTileInfo myRouteMenuTileInfo = new MyRouteMenuTileInfo();
 			myRouteMenuTileInfo.TravelTime = TimeSpan.FromMinutes(45.0);
 			myRouteMenuTileInfo.EstimatedTime = TimeSpan.FromMinutes(45.0);
-			myRouteMenuTileInfo.Warning = WarningLevel.High;
+			myRouteMenuTileInfo.Warning = WarningLevel.TrafficWarning;
 			myRouteMenuTileInfo.DestinationName = StringResources.WP_Drive_FTU_Fake_Work;
 			myRouteMenuTileInfo.HasCommute = true;
 			myRouteMenuTileInfo.IsOnline = true;

@@ -1,0 +1,11 @@
+namespace Drive.FrameworkExtensions
+{
+    /// <summary>
+    /// How a dialog lays out its buttons.
+    /// </summary>
+    public enum ButtonLayout
+    {
+        Horizontal,
+        Vertical
+    }
+}
