@@ -1,6 +1,12 @@
+using System.Windows.Controls;
+
 namespace Drive.Controls
 {
-    public class InstalledVoiceItem
+    /// <summary>
+    /// An installed voice in the voice list; the checked one is the voice that speaks.
+    /// </summary>
+    public class InstalledVoiceItem : RadioButton
     {
+        public int Id { get; set; }
     }
 }

@@ -1,6 +1,11 @@
+using System.Windows.Controls;
+
 namespace Drive.Controls
 {
-    public class MenuTile
+    /// <summary>
+    /// A tile of the app's menus; its content is what it shows.
+    /// </summary>
+    public class MenuTile : Button
     {
     }
 }

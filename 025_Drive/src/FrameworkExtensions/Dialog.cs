@@ -94,6 +94,14 @@ namespace Drive.FrameworkExtensions
             page.DialogContainer.Children.Add(this);
         }
 
+        /// <summary>Shows the dialog and closes it by itself after the given time (0: stays open).</summary>
+        public void Show(IDialogPage page, int autoCloseTimeMS)
+        {
+            Show(page);
+            if (autoCloseTimeMS > 0)
+                Deferred.Execute(() => Close(CloseReason.Closed), autoCloseTimeMS);
+        }
+
         public void Close(CloseReason reason)
         {
             if (parentPage == null)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Microsoft.Phone.Controls;
@@ -20,6 +21,12 @@ namespace Drive.FrameworkExtensions
         public static void Navigate(string uri)
         {
             Frame.Navigate(new Uri(uri, UriKind.Relative));
+        }
+
+        /// <summary>Goes to the page with the parameters as its query string.</summary>
+        public static void Navigate(string uri, IDictionary<string, string> parameters)
+        {
+            Navigate(uri + Drive.Utils.UriParamHelper.ToQueryString(parameters));
         }
 
         /// <summary>Goes to the page the app starts on (the uri mapper picks it), keeping the given page's query.</summary>

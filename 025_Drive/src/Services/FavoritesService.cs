@@ -384,7 +384,7 @@ namespace Drive.Services
             {
                 if (favoritePlace.location.address != null)
                 {
-                    destination.Address = new Address
+                    destination.Address = new Drive.Entities.Address
                     {
                         City = favoritePlace.location.address.city,
                         Country = favoritePlace.location.address.country,

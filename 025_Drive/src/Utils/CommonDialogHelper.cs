@@ -33,6 +33,11 @@ namespace Drive.Utils
         /// okAction must not be null, as it is called without a check; cancelAction runs on every
         /// close that is not the first button.
         /// </summary>
+        public static void ShowDiskFullErrorDialog(Action okAction, Action cancelAction)
+        {
+            ShowDiskFullErrorDialog(okAction ?? cancelAction);
+        }
+
         public static void ShowGoOnlineDialog(string message, Action okAction, IDialogPage parentPage = null, bool closeCallbackAfterAnimation = false, Action cancelAction = null, string yesButtonText = null, string noButtonText = null)
         {
             CheckBox stayOnline = new CheckBox();

@@ -99,7 +99,7 @@ namespace Nokia.NMAA
         string RoadName { get; }
         string NextRoadName { get; }
         /// <summary>Metres from the previous maneuver.</summary>
-        double DistanceFromPrevious { get; }
+        int DistanceFromPrevious { get; }
         IList<IRouteElement> RouteElements { get; }
     }
 
@@ -191,7 +191,7 @@ namespace Nokia.NMAA
         public int IconId { get; set; }
         public string RoadName { get; set; }
         public string NextRoadName { get; set; }
-        public double DistanceFromPrevious { get; set; }
+        public int DistanceFromPrevious { get; set; }
         public IList<IRouteElement> RouteElements { get; set; }
     }
 
@@ -223,7 +223,7 @@ namespace Nokia.NMAA
                     Action = i == 0 ? ManeuverAction.Depart : i == stopovers.Count - 1 ? ManeuverAction.Arrive : ManeuverAction.Stopover,
                     GeoCoordinates = stopovers[i],
                     IconId = i == 0 ? 0 : i == stopovers.Count - 1 ? 2 : 1,
-                    DistanceFromPrevious = i == 0 ? 0 : GeoCoordinates.Distance(stopovers[i - 1], stopovers[i]),
+                    DistanceFromPrevious = i == 0 ? 0 : (int)Math.Round(GeoCoordinates.Distance(stopovers[i - 1], stopovers[i])),
                     RouteElements = i == 0 ? new List<IRouteElement>() : new List<IRouteElement> { elements[i - 1] },
                     RoadName = "",
                     NextRoadName = ""
@@ -255,7 +255,7 @@ namespace Nokia.NMAA
         }
 
         public IGeoCoordinates Location { get; private set; }
-        public double DistanceFromPrevious { get; private set; }
+        public int DistanceFromPrevious { get; private set; }
         public IList<string> RouteElementIds { get; private set; }
     }
 }

@@ -3,19 +3,23 @@ using System;
 
 namespace Nokia.NMAA
 {
-    public enum ConnectionMode { Offline, Online }
+    /// <summary>Whether the engine may use the network.</summary>
+    public class Connection
+    {
+        public bool Online { get; set; }
+    }
 
     public interface IRuntime
     {
         string MapVersion { get; }
-        ConnectionMode Connection { get; set; }
+        Connection Connection { get; }
         void Exit();
     }
 
     public class Runtime : IRuntime
     {
         public string MapVersion { get { return "stand-in 1.0"; } }
-        public ConnectionMode Connection { get; set; }
+        public Connection Connection { get; }
         public bool Exited { get; private set; }
 
         public void Exit()

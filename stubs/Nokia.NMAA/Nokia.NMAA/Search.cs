@@ -8,7 +8,7 @@ namespace Nokia.NMAA
         LocationType Type { get; }
         IGeoCoordinates GeoCoordinate { get; }
         string PlaceName { get; }
-        int PlaceCategoryId { get; }
+        string PlaceCategoryId { get; }
         string StreetName { get; }
         string HouseNumber { get; }
         string DistrictName { get; }

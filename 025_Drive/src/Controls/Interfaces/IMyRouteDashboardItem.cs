@@ -27,5 +27,7 @@ namespace Drive.Controls.Interfaces
         Brush BackgroundBrush { get; set; }
         bool IsDayColor { get; set; }
         bool IsPrimary { get; set; }
+            event EventHandler<EventArgs> NewTrackButtonClick;
+        uint TrackId { get; set; }
     }
 }

@@ -20,5 +20,6 @@ namespace Drive.Controls.Interfaces
         double ActualWidth { get; }
         UIElementCollection Children { get; }
         double Height { get; }
+            void AddElement(UIElement element, string name);
     }
 }

@@ -37,5 +37,6 @@ namespace Drive.Controls.Interfaces
         double MinHeight { get; set; }
         System.Windows.Thickness Margin { get; set; }
         void SetValue(System.Windows.DependencyProperty property, object value);
+            event EventHandler<EventArgs> StartButtonClick;
     }
 }

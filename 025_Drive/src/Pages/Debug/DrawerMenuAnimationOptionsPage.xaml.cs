@@ -5,6 +5,7 @@ using System.Windows.Media.Animation;
 using Drive.Controls.Toolkit;
 using Drive.Utils;
 using Microsoft.Phone.Controls;
+using ListPicker = Drive.Controls.Toolkit.ListPicker;
 using Drive.FrameworkExtensions;
 using System.ComponentModel;
 

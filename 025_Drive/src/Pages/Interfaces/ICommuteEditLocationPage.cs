@@ -16,5 +16,8 @@ namespace Drive.Pages.Interfaces
         event RoutedEventHandler LocationButtonClick;
         bool LocationButtonEnabled { get; set; }
         void UpdateItems(Destination destination, bool isStartPoint, bool isCurrentPosition = false);
+            event System.EventHandler<KeyEventArgs> NameTextBoxKeyUp;
+        string NameText { get; set; }
+        void CloseSoftwareKeyboard();
     }
 }

@@ -17,5 +17,8 @@ namespace Drive.Pages.Interfaces
         event System.EventHandler<GestureEventArgs> MyPositionItemTapped;
         void DisableMyPositionItem();
         void EnableMyPositionItem();
+            event System.EventHandler<GestureEventArgs> SearchItemTapped;
+        Controls.ScrollableContainer PageScrollableContainer { get; }
+        void DisableRecentsItem();
     }
 }

@@ -26,5 +26,7 @@ namespace Drive.Pages.Interfaces
         void ApplyEditState (string title);
         void ApplyPinToStartState (MyRouteMenuTileInfo tileInfo);
         void UpdateItems (CommuteEditInfo commuteEditInfo);
+            event RoutedEventHandler ToButtonClick;
+        string PageTitleText { set; }
     }
 }

@@ -21,5 +21,8 @@ namespace Drive.Pages.Interfaces
         event EventHandler<DateTimeValueChangedEventArgs> TimeToValueChanged;
         event EventHandler<DateTimeValueChangedEventArgs> TimeBackValueChanged;
         event RoutedEventHandler GoingBackCheckBoxClick;
+            event EventHandler<GestureEventArgs> TimeToPickerTapped;
+        bool GoingBackCheckBoxChecked { get; set; }
+        void UpdateItems(CommuteEditInfo commuteEditInfo);
     }
 }

@@ -24,5 +24,8 @@ namespace Drive.Pages.Interfaces
         DateTime? Value { get; set; }
         void RemoveSelector(CommuteTimeSelector selector);
         void SetFlowDirection(FlowDirection flowDirection);
+            event EventHandler OkButtonClick;
+        string Hours { get; set; }
+        void AddSelector(CommuteTimeSelector selector);
     }
 }

@@ -14,5 +14,8 @@ namespace Drive.Pages.Interfaces
         event EventHandler<EventArgs> FavoritesItemTapped;
         event EventHandler<EventArgs> RecentsItemTapped;
         event EventHandler<EventArgs> FromMapItemTapped;
+            event EventHandler<EventArgs> SearchItemTapped;
+        void DisableRecentsItem();
+        ScrollableContainer PageScrollableContainer { get; }
     }
 }

@@ -32,5 +32,9 @@ namespace Drive.Pages.Interfaces
         void SaveStateTo(IDictionary<String, Object> state);
         void LoadStateFrom(IDictionary<String, Object> state);
         void SetUIState(FavoritesPageUIState uiState, int favoritesCount = 0);
+            event EventHandler<System.ComponentModel.CancelEventArgs> BackKeyPress;
+        event EventHandler SyncButtonClicked;
+        IEnumerable<Destination> ItemsSource { set; }
+        void ShowDialog(Dialog dialog, int autoCloseTimeMS = 0);
     }
 }

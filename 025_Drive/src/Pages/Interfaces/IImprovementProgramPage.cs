@@ -18,5 +18,7 @@ namespace Drive.Pages.Interfaces
         event EventHandler<RoutedEventArgs> AnalyticsToggleSwitchClick;
         ScrollableContainer PageScrollableContainer { get; }
         bool AnalyticsEnabled { get; set; }
+            event EventHandler<System.Windows.Input.GestureEventArgs> MoreInfoLinkTap;
+            void ShowGoOnlineDialog(Action action);
     }
 }

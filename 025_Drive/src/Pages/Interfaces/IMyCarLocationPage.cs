@@ -39,5 +39,8 @@ namespace Drive.Pages.Interfaces
         void SlideInPanoramaDrawer();
         void SlideOutPanoramaDrawer();
         void UpdateMapViewport(double animationDuration = 0);
+            MyCarLocationPanoramaDrawerModel MyCarLocationData { get; }
+        event RoutedEventHandler GetDirectionsItemClick;
+        void ShowDisabledUI();
     }
 }

@@ -9,7 +9,7 @@ namespace Drive.Pages.Interfaces
     /// <summary>
     /// The object MyRouteSettingsPage as its callers see it.
     /// </summary>
-    public interface IMyRouteSettingsPage
+    public interface IMyRouteSettingsPage : Drive.FrameworkExtensions.IPage
     {
         event EventHandler<System.Windows.RoutedEventArgs> AutoSyncItemClick;
         string UserUserEnabledExplanationText { set; }
@@ -17,5 +17,9 @@ namespace Drive.Pages.Interfaces
         bool IsAutoSyncEnabled { set; }
         bool IsSignedIn { set; }
         ScrollableContainer PageScrollableContainer { get; }
+                event EventHandler PinToStartLinkTap;
+        event EventHandler<System.Windows.RoutedEventArgs> UserEnabledItemClick;
+        string UserEnabledStateText { set; }
+        void SetupPinToStartLink(bool isPinnedToStart);
     }
 }

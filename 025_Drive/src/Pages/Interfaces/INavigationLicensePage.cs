@@ -21,5 +21,7 @@ namespace Drive.Pages.Interfaces
         bool IsUpgradePossible { set; }
         void SetCountryList(IEnumerable<string> licensedCountries);
         void SetupDescription(bool isGlobalLicense);
+            event System.Windows.RoutedEventHandler UpgradeButtonClick;
+        bool IsGlobalLicense { set; }
     }
 }

@@ -19,5 +19,6 @@ namespace Drive.Pages.Interfaces
         event RoutedEventHandler SuppliersClick;
         event RoutedEventHandler OpenSourceClick;
         ScrollableContainer PageScrollableContainer { get; }
+            void ShowGoOnlineDialog(Action proceedAction);
     }
 }

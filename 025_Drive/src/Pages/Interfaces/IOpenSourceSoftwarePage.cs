@@ -9,5 +9,6 @@ namespace Drive.Pages.Interfaces
     /// </summary>
     public interface IOpenSourceSoftwarePage : Drive.FrameworkExtensions.IPage
     {
+            void AddTextBlock(TextBlock textBlock);
     }
 }

@@ -20,5 +20,6 @@ namespace Drive.Pages.Interfaces
         event RoutedEventHandler PrivacyClick;
         event EventHandler<GestureEventArgs> YourPrivacyTap;
         ScrollableContainer PageScrollableContainer { get; }
+            void ShowGoOnlineDialog(Action proceedAction);
     }
 }

@@ -14,5 +14,7 @@ namespace Drive.Pages.Interfaces
     {
         void CheckShortestItem();
         void CheckEconomicItem();
+            ScrollableContainer PageScrollableContainer { get; }
+        void CheckFastestItem();
     }
 }

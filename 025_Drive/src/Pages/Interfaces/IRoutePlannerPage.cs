@@ -14,5 +14,6 @@ namespace Drive.Pages.Interfaces
         IRichMap MapControl { get; }
             Visibility Visibility { get; set; }
         void UpdateLayout();
+            RoutePlannerPanel RoutePlanner { get; }
     }
 }

@@ -19,5 +19,6 @@ namespace Drive.Pages.Interfaces
         CheckBoxListItem UnpavedRoadsControl { get; }
         ListItem OptimizationControl { get; }
         System.Windows.Controls.CheckBox SaveAsDefaultsControl { get; }
+            CheckBoxListItem MotorwaysControl { get; }
     }
 }

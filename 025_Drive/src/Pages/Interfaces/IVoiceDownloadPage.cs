@@ -37,5 +37,6 @@ namespace Drive.Pages.Interfaces
         void ScrollToVoiceItem(int voiceId);
         NotInstalledVoiceItem GetVoiceItemById(int voiceId);
         void ResetUI();
+            NavigationContext PageNavigationContext { get; }
     }
 }

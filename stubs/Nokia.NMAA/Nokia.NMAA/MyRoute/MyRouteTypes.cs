@@ -34,6 +34,8 @@ namespace Nokia.NMAA
         double Course { get; }
         /// <summary>Metres per second.</summary>
         double Speed { get; }
+        /// <summary>Metres to the other point.</summary>
+        double DistanceTo(IGeoCoordinates other);
     }
 
     public sealed class GeoCoordinates : IGeoCoordinates
@@ -51,6 +53,11 @@ namespace Nokia.NMAA
         public double Altitude { get; set; }
         public double Course { get; set; }
         public double Speed { get; set; }
+
+        public double DistanceTo(IGeoCoordinates other)
+        {
+            return Distance(this, other);
+        }
 
         public static implicit operator System.Device.Location.GeoCoordinate(GeoCoordinates c)
         {

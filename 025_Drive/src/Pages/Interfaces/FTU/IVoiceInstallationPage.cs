@@ -30,5 +30,7 @@ namespace Drive.Pages.Interfaces.FTU
         void ShowInstalationErrorDialog();
         void ShowMemoryFullErrorDialog();
         void UpdateDownloadProgress(double progress, string subtitle);
+            event EventHandler<EventArgs> SelectVoiceButtonClick;
+        VoiceInstallationPageState CurrentState { get; }
     }
 }

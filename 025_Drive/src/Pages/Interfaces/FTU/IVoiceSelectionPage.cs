@@ -17,5 +17,7 @@ namespace Drive.Pages.Interfaces.FTU
         void AddItemToVoiceList(NotInstalledVoiceItem voiceItem);
         int GetItemInxed(NotInstalledVoiceItem selectedVoiceItem);
         void ScrollToVoiceItem(NotInstalledVoiceItem voiceItem);
+            event EventHandler<EventArgs> PageLoaded;
+        ScrollableContainer PageScrollableContainer { get; }
     }
 }

@@ -13,5 +13,7 @@ namespace Drive.Pages.MapOptions.Interfaces
     public interface IManageMapsPage : Drive.FrameworkExtensions.IPage
     {
         event RoutedEventHandler UpdateMapsButtonClick;
+            event RoutedEventHandler DownloadMapsButtonClick;
+        string PageTitle { set; }
     }
 }

@@ -14,5 +14,6 @@ namespace Drive.Pages.MapOptions.Interfaces
         event RoutedEventHandler DayModeClicked;
         event RoutedEventHandler NightModeClicked;
         void SetCurrentValue(DayNightModes dayNightModes);
+            event RoutedEventHandler AutoModeClicked;
     }
 }

@@ -36,5 +36,8 @@ namespace Drive.Presenters.Controls.Interfaces
         void NavigatedFromPage();
         void HandleGoBackRoutine(Action CannotGoBackAction);
         void Reset(bool preserveMapRoute = false);
+            event EventHandler Reseted;
+        Action<IMapRoute> RoutePlannerCustomNavigationPageLaunch { get; set; }
+        void AttachFavoriteIconsPresenter(IFavoriteIconsPresenter presenter);
     }
 }

@@ -7,6 +7,11 @@ namespace Microsoft.Phone.Controls
 {
     public class FlickGestureEventArgs : GestureEventArgs
     {
+        /// <summary>A flick reported with its final velocity only.</summary>
+        public FlickGestureEventArgs(Point velocity) : this(null, new Point(), velocity)
+        {
+        }
+
         public FlickGestureEventArgs(object originalSource, Point position, Point velocity)
             : base(originalSource, position)
         {

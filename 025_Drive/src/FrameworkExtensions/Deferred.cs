@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Threading;
 
-namespace Drive
+namespace Drive.FrameworkExtensions
 {
     /// <summary>
     /// Runs an action on the UI thread after the given delay (0: when the dispatcher is next free).

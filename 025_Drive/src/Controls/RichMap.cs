@@ -1,0 +1,6 @@
+namespace Drive.Controls
+{
+    public class RichMap
+    {
+    }
+}
