@@ -61,6 +61,12 @@ namespace Drive.FrameworkExtensions
 
         public Action<CloseReason> CloseCallback { get; set; }
 
+        /// <summary>Covers the whole page rather than its top.</summary>
+        public bool FullScreen { get; set; }
+
+        /// <summary>Whether the back key closes the dialog (else the page gets it).</summary>
+        public bool CanConsumeBackButtonEvent { get; set; } = true;
+
         /// <summary>Buttons side by side or one under the other.</summary>
         public ButtonLayout ButtonsLayout
         {
