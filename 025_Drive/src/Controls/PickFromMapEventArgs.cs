@@ -1,5 +1,5 @@
 using System;
-using System.Device.Location;
+using Nokia.NMAA;
 
 namespace Drive.Controls
 {
@@ -8,11 +8,11 @@ namespace Drive.Controls
     /// </summary>
     public class PickFromMapEventArgs : EventArgs
     {
-        public PickFromMapEventArgs(GeoCoordinate position)
+        public PickFromMapEventArgs(IGeoCoordinates position)
         {
             Position = position;
         }
 
-        public GeoCoordinate Position { get; private set; }
+        public IGeoCoordinates Position { get; private set; }
     }
 }

@@ -36,7 +36,7 @@ namespace Drive.FrameworkExtensions
             return IsLandscape(rootFrame.Orientation);
         }
 
-        public static bool IsLandscape(PageOrientation orientation)
+        public static bool IsLandscape(this PageOrientation orientation)
         {
             switch (orientation)
             {
@@ -116,7 +116,7 @@ namespace Drive.FrameworkExtensions
             return string.Format("#{0:X2}{1:X2}{2:X2}", color.R, color.G, color.B);
         }
 
-        public static BitmapImage GetBitmapImage(string imagePath)
+        public static BitmapImage GetBitmapImage(this string imagePath)
         {
             // CreateOptions None decodes the image at once, not on first display.
             return new BitmapImage(new Uri("/Assets/Images/" + imagePath, UriKind.Relative))
@@ -140,7 +140,7 @@ namespace Drive.FrameworkExtensions
         /// <summary>
         /// Without a stored key this returns default(T), for example 0 for an int.
         /// </summary>
-        public static T LoadValueFrom<T>(IDictionary<string, object> state, string key)
+        public static T LoadValueFrom<T>(this IDictionary<string, object> state, string key)
         {
             return LoadValueFrom<T>(state, key, default(T));
         }
@@ -148,7 +148,7 @@ namespace Drive.FrameworkExtensions
         /// <summary>
         /// The entry is removed once read, so a second load of the same key returns the default.
         /// </summary>
-        public static T LoadValueFrom<T>(IDictionary<string, object> state, string key, T defaultValue)
+        public static T LoadValueFrom<T>(this IDictionary<string, object> state, string key, T defaultValue)
         {
             T value = defaultValue;
             if (state.ContainsKey(key))
@@ -164,7 +164,7 @@ namespace Drive.FrameworkExtensions
         /// Default values are never stored, because a later load without the key already yields
         /// that same default.
         /// </summary>
-        public static void SaveValueTo<T>(IDictionary<string, object> state, string key, T value)
+        public static void SaveValueTo<T>(this IDictionary<string, object> state, string key, T value)
         {
             if (value == null
                 || value.Equals(default(T)))
@@ -178,7 +178,7 @@ namespace Drive.FrameworkExtensions
         /// <summary>
         /// Converts the three HTML line-break spellings in translations into newlines.
         /// </summary>
-        public static string ReplaceBreakTags(string translation)
+        public static string ReplaceBreakTags(this string translation)
         {
             var caption = translation;
 

@@ -522,7 +522,7 @@ namespace Drive.Utils
         /// </summary>
         /// <param name="categoryIdString">the uri</param>
         /// <returns>the integer</returns>
-        public static int ConvertNewToOldCategory(string categoryIdString)
+        public static int ConvertNewToOldCategory(this string categoryIdString)
         {
             // A null or empty string, or a name that is not in the table, returns -1. That value
             // resolves to the "address" fallback icon.

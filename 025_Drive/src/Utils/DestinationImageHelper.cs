@@ -1,6 +1,7 @@
 namespace Drive.Utils
 {
     using Nokia.Maps;
+    using Drive.FrameworkExtensions;
 
     /// <summary>
     /// Picks the destination marker image and its anchor for the current screen resolution; both

@@ -11,7 +11,7 @@ namespace Drive.Utils
 {
     public static class UriParamHelper
     {
-        public static string GetString(IDictionary<string, string> uriParams, string paramName)
+        public static string GetString(this IDictionary<string, string> uriParams, string paramName)
         {
             string value = null;
             // Keys are stored lower-cased by ParseQueryString, so the lookup lower-cases the name
@@ -20,7 +20,7 @@ namespace Drive.Utils
             return value;
         }
 
-        public static double? GetDouble(IDictionary<string, string> uriParams, string paramName)
+        public static double? GetDouble(this IDictionary<string, string> uriParams, string paramName)
         {
             string value = GetString(uriParams, paramName);
             double parsedValue = 0.0;
@@ -40,7 +40,7 @@ namespace Drive.Utils
             }
         }
 
-        public static bool? GetBoolean(IDictionary<string, string> uriParams, string paramName)
+        public static bool? GetBoolean(this IDictionary<string, string> uriParams, string paramName)
         {
             var value = GetString(uriParams, paramName);
             bool parsedValue;
@@ -57,7 +57,7 @@ namespace Drive.Utils
         /// Returns null unless both values parse and lie in range (latitude -90..90, longitude
         /// -180..180), so callers never get a half-filled or out-of-range coordinate.
         /// </summary>
-        public static GeoCoordinate GetCoordinate(IDictionary<string, string> uriParams,
+        public static GeoCoordinate GetCoordinate(this IDictionary<string, string> uriParams,
                                                   string latitudeKey, string longitudeKey)
         {
 

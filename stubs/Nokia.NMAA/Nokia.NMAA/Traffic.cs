@@ -25,7 +25,7 @@ namespace Nokia.NMAA
 
     public interface ITrafficEvent
     {
-        bool IsOnRoute { get; }
+        bool IsOnRoute(IRoute route);
         /// <summary>Metres per second on the affected road.</summary>
         double SpeedLimit { get; }
         double EstimatedSpeedLimit { get; }

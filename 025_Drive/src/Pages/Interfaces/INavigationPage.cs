@@ -1,6 +1,24 @@
+using System;
+using System.Windows;
+using System.Windows.Documents;
+using Drive.Controls;
+
 namespace Drive.Pages.Interfaces
 {
-    public interface INavigationPage
+    /// <summary>
+    /// The map page the app drives on, with its drawer menu.
+    /// </summary>
+    public interface INavigationPage : Drive.FrameworkExtensions.IPage
     {
+        event EventHandler MyRouteTileClick;
+        event EventHandler SaveLocationTileClick;
+        event EventHandler FeedbackTileClick;
+        event EventHandler SignInTileClick;
+        event EventHandler UpgradeTileClick;
+        event EventHandler MyCarLocationTileClick;
+        event EventHandler OutdoorAdsTileClick;
+        NavigationDrawerMenu DrawerMenu { get; }
+        bool IsSignedIn { get; set; }
+        void ShowGoOnlineDialog(string message, Action action);
     }
 }

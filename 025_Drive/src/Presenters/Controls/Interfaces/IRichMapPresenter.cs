@@ -11,7 +11,7 @@ namespace Drive.Presenters.Controls.Interfaces
     /// </summary>
     public interface IRichMapPresenter
     {
-        event EventHandler CenterChanged;
+        event EventHandler<Microsoft.Phone.Maps.Controls.MapCenterChangedEventArgs> CenterChanged;
         IRichMap Map { get; }
         GeoCoordinate Center { get; set; }
         double Pitch { get; }

@@ -17,6 +17,8 @@ namespace Microsoft.Phone.Controls
 
         public bool IsOpen { get { return (bool)GetValue(IsOpenProperty); } set { SetValue(IsOpenProperty, value); } }
 
+        public event RoutedEventHandler Opened;
+
         /// <summary>The element the menu is attached to.</summary>
         public FrameworkElement Owner
         {
@@ -70,6 +72,7 @@ namespace Microsoft.Phone.Controls
                 headers.Add(menuItem != null ? string.Concat(menuItem.Header) : string.Concat(item));
             }
             PhoneHostRuntime.HostRecords.Add("contextmenu", string.Join(" | ", headers));
+            if (menu.Opened != null) menu.Opened(menu, new RoutedEventArgs());
         }
     }
 }
