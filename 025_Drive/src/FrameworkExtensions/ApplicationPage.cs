@@ -13,7 +13,7 @@ namespace Drive.FrameworkExtensions
     /// <summary>
     /// The base of the app's pages. The app creates each page's presenter by reflection from
     /// Presenter: the name set on the page, else the page's own name with "Presenter" in
-    /// Drive.Presenters.Pages (Drive.Pages.FTU.WelcomePage has Drive.Presenters.Pages.FTU.WelcomePagePresenter).
+    /// Drive.Presenters.Pages (Drive.Pages.FTU.WelcomePage has Drive.Presenters.Pages.FTU.WelcomePagePresenter). Pages that make their presenter themselves have none here.
     /// The page raises its navigation events for the presenter.
     /// </summary>
     public class ApplicationPage : PhoneApplicationPage, IPage
@@ -36,7 +36,8 @@ namespace Drive.FrameworkExtensions
                 {
                     string ns = GetType().Namespace ?? "";
                     string name = (ns.StartsWith("Drive.Pages") ? "Drive.Presenters.Pages" + ns.Substring("Drive.Pages".Length) : ns) + "." + GetType().Name + "Presenter";
-                    presenter = GetType().Assembly.GetType(name) != null ? name : "";
+                    Type type = GetType().Assembly.GetType(name);
+                    presenter = type != null && typeof(Drive.Presenters.Pages.ApplicationPagePresenter).IsAssignableFrom(type) ? name : "";
                 }
                 return presenter;
             }
