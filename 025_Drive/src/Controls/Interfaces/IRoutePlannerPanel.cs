@@ -15,5 +15,12 @@ namespace Drive.Controls.Interfaces
         DestinationsBrowser DestinationsBrowser { get; }
         void SetMaximizedState(bool maximized, bool animate, double animationDuration);
         void LoadStateFrom(IDictionary<string, object> state);
+        void SaveStateTo(IDictionary<string, object> state);
+        IRichMap Map { get; }
+        System.Windows.Controls.TextBlock DestinationTitle { get; }
+        System.Windows.Controls.TextBlock DestinationSubTitle { get; }
+        System.Windows.Controls.TextBlock RouteSummary { get; }
+        System.Windows.Controls.Button StartButton { get; }
+        System.Windows.Controls.Button DirectionsButton { get; }
     }
 }

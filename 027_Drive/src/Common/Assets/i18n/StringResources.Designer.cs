@@ -200,5 +200,9 @@ namespace Drive.Common.Assets.i18n
         public static string wplegal_notice_text_safety { get { return ResourceManager.GetString("wplegal_notice_text_safety", Culture); } }
         public static string wplegal_privacy_supplement_information { get { return ResourceManager.GetString("wplegal_privacy_supplement_information", Culture); } }
         public static string wplegal_terms_acceptance { get { return ResourceManager.GetString("wplegal_terms_acceptance", Culture); } }
+        public static string wp7_drive_drive_btn { get { return ResourceManager.GetString("wp7_drive_drive_btn", Culture); } }
+        public static string wp7_drive_directions_btn { get { return ResourceManager.GetString("wp7_drive_directions_btn", Culture); } }
+        public static string wp7_drive_calculating_route { get { return ResourceManager.GetString("wp7_drive_calculating_route", Culture); } }
+        public static string wp7_drive_no_position { get { return ResourceManager.GetString("wp7_drive_no_position", Culture); } }
     }
 }
