@@ -1,7 +1,0 @@
-// Stands in for the native map, routing, guidance and voice engine Nokia.NMAA.
-namespace Nokia.NMAA
-{
-    public interface ICommuteOverview
-    {
-    }
-}
