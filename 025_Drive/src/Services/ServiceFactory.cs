@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Drive.NoA;
 using Drive.Services.Debug;
+using Drive.Services.Settings;
 using Drive.Services.Interfaces;
 
 namespace Drive.Services
