@@ -184,7 +184,7 @@ namespace Drive.Services {
         public static string GetCurrentVersionNumber() {
             // Reads the Version attribute of the App element in the package manifest; throws if
             // either is missing.
-            XDocument doc = XDocument.Load("WMAppManifest.xml");
+            XDocument doc = XDocument.Load(Application.GetResourceStream(new Uri("WMAppManifest.xml", UriKind.Relative)).Stream);
             var versionNumberString = doc.Root.Element("App").Attribute("Version").Value;
             return versionNumberString;
         }

@@ -19,7 +19,7 @@ namespace Nokia.NMAA
     public class Runtime : IRuntime
     {
         public string MapVersion { get { return "stand-in 1.0"; } }
-        public Connection Connection { get; }
+        public Connection Connection { get; } = new Connection();
         public bool Exited { get; private set; }
 
         public void Exit()
