@@ -204,5 +204,7 @@ namespace Drive.Common.Assets.i18n
         public static string wp7_drive_directions_btn { get { return ResourceManager.GetString("wp7_drive_directions_btn", Culture); } }
         public static string wp7_drive_calculating_route { get { return ResourceManager.GetString("wp7_drive_calculating_route", Culture); } }
         public static string wp7_drive_no_position { get { return ResourceManager.GetString("wp7_drive_no_position", Culture); } }
+        public static string wp7_drive_app_name { get { return ResourceManager.GetString("wp7_drive_app_name", Culture); } }
+        public static string wp7_drive_app_name_capital { get { return ResourceManager.GetString("wp7_drive_app_name_capital", Culture); } }
     }
 }

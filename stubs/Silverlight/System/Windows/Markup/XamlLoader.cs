@@ -95,6 +95,8 @@ namespace System.Windows.Markup
         {
             Type type = existing != null ? existing.GetType() : ResolveType(e.Name.NamespaceName, e.Name.LocalName);
             if (type == null) return null;
+            // A string or number written as an element (<sys:String x:Key="...">text</sys:String>) is its text.
+            if (existing == null && (type == typeof(string) || type.IsPrimitive)) return ConvertText(e.Value, type, e);
             object obj = existing ?? Activator.CreateInstance(type, true);
             if (nameScope == null) nameScope = obj as FrameworkElement;
 
