@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Device.Location;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+using Drive;
+using Drive.Entities;
+using Drive.ProtocolHandlers;
+using Drive.Services;
+using Drive.Services.Settings;
+using Drive.Utils;
+using MelsanorServer;
+using Nokia.NMAA;
+using PhoneHost;
+using Windows.ApplicationModel.Store;
+using Xunit;
+
+namespace Tests.DriveApp
+{
+    [Collection("PhoneHost")]
+    public class DriveAppTests
+    {
+        private static Host Start()
+        {
+            var host = new Host();
+            host.Start("Drive", "/_default");
+            return host;
+        }
+
+        private static T Wait<T>(Task<T> task)
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(10); !task.IsCompleted && DateTime.UtcNow < end;)
+            {
+                DispatcherLoop.Current.Pump();
+                Thread.Sleep(10);
+            }
+            return task.Result;
+        }
+
+        [Fact]
+        public void Start_EndsAtTheRegionalLicenceGate()
+        {
+            var host = Start();
+            Assert.Contains("page: Drive.Pages.DeviceAccessDeniedPage /_default", host.Execute("show"));
+            Assert.False(ApplicationContext.Services.LicenseService.DeviceLicensed);
+        }
+
+        [Fact]
+        public void LaunchUris_MapToTheErrorPageOrTheGate()
+        {
+            Start();
+            var s = ApplicationContext.Services;
+            var mapper = new UriMapper(s.AppSettings, Drive.Model.ApplicationModel.Instance, s.GuidanceSettings, s.NoAService, s.LicenseService, s.MyRouteAvailability);
+            Assert.StartsWith("/Pages/ErrorPage.xaml?view=", mapper.MapUri(new Uri("/_default?view=radio", UriKind.Relative)).OriginalString);
+            Assert.StartsWith("/Pages/ErrorPage.xaml?destination.longitude=", mapper.MapUri(new Uri("/Protocol?encodedLaunchUri=ms-drive-to%3A%3Fdestination.latitude%3D60.2", UriKind.Relative)).OriginalString);
+            // A valid start goes through the licence gate first, whatever view it asks for.
+            Assert.Equal("/Pages/DeviceAccessDeniedPage.xaml?view=myroute", mapper.MapUri(new Uri("/_default?view=myroute", UriKind.Relative)).OriginalString);
+            Assert.Equal("/Pages/AboutPage.xaml", mapper.MapUri(new Uri("/Pages/AboutPage.xaml", UriKind.Relative)).OriginalString);
+        }
+
+        [Theory]
+        [InlineData("/_default", true, "navigation")]
+        [InlineData("/_default?destination.latitude=60.17&destination.longitude=24.94", true, "preview")]
+        [InlineData("ms-drive-to:?destination.latitude=60.17&destination.longitude=24.94", false, "preview")]
+        [InlineData("/_default?view=mycarlocation", true, "mycarlocation")]
+        public void ProtocolHandler_TakesTheViewOrItsDefault(string uri, bool isDefault, string view)
+        {
+            IDictionary<string, string> errors;
+            var parameters = new DefaultProtocolHandler(uri, isDefault).TryParseParameters(out errors);
+            Assert.Empty(errors);
+            Assert.Equal(view, parameters["view"]);
+        }
+
+        [Fact]
+        public void ProtocolHandler_ADriveToLaunchNeedsAValidDestination()
+        {
+            IDictionary<string, string> errors;
+            new DefaultProtocolHandler("ms-drive-to:?destination.latitude=95&view=preview", false).TryParseParameters(out errors);
+            Assert.Equal(new[] { "destination.latitude", "destination.longitude" }, errors.Keys.OrderBy(k => k));
+            Assert.True(App2AppProtocolHandler.Match("encodedLaunchUri=drive:?view=myroute"));
+            new App2AppProtocolHandler("encodedLaunchUri=drive:?view=myroute").TryParseParameters(out errors);
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void RouteSettings_ChangesCountUntilSavedAndTheLaunchCanSetThem()
+        {
+            var storage = new SettingsStorageService();
+            foreach (var key in new[] { "RouteType", "Ferry", "Motorway", "RailFerry", "TollRoad", "Tunnell", "UnpavedRoad" })
+                System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings.Remove("RouteSettings." + key);
+            var settings = new RouteSettingsService(storage);
+            Assert.False(settings.AllowTollRoads);
+            Assert.False(settings.AllSettingsOn);
+            settings.RouteType = settings.RouteType;
+            Assert.False(settings.HasChanges);
+
+            new Dictionary<string, string> { { "route.type", "shortest" }, { "route.allowtollroads", "true" } }.PopulateRouteSettings(settings);
+            Assert.Equal(TRouteType.rtShortest, settings.RouteType);
+            Assert.True(settings.HasChanges);
+            settings.RestoreDefaults();
+            Assert.Equal(TRouteType.rtFastest, settings.RouteType);
+
+            settings.EnableAll();
+            settings.SaveAsDefaults();
+            Assert.True(new RouteSettingsService(storage).AllSettingsOn);
+        }
+
+        [Theory]
+        [InlineData(-5, " - min")]
+        [InlineData(0, "0min")]
+        [InlineData(30, "1min")]
+        [InlineData(150, "2min")]
+        [InlineData(3725, "1:02h")]
+        [InlineData(37800, "10h")]
+        public void TimeHelper_RoundsToMinutesAndHours(double seconds, string text)
+        {
+            Assert.Equal(text, TimeHelper.GetReadableTimeString(seconds));
+        }
+
+        [Fact]
+        public void InAppPurchase_TheStoreAnswersUnpaid()
+        {
+            var host = Start();
+            var purchaser = ApplicationContext.Services.InAppPurchaser;
+            purchaser.PurchaseProductAsync("MyCarLocation");
+            string output = host.Execute("show");
+            Assert.Contains("[store] purchase MyCarLocation (unpaid)", output);
+            Assert.False(purchaser.HasBeenBought("MyCarLocation"));
+
+            CurrentApp.SetProductLicense("MyCarLocation", true);
+            try { Assert.True(purchaser.HasBeenBought("MyCarLocation")); }
+            finally { CurrentApp.SetProductLicense("MyCarLocation", false); }
+        }
+
+        [Fact]
+        public void Commutes_AreStoredWithTheirPlacesAndBothWays()
+        {
+            Start();
+            var storage = ApplicationContext.Services.MyRouteStorage;
+            foreach (var commute in storage.GetAllCommutes()) storage.DeleteCommute(commute);
+            // Favourites known to the account (synced ones carry the service's id).
+            // The app's data stays between runs, so the places are new ones each time.
+            double shift = new Random().NextDouble() / 100;
+            var home = new Destination { RemoteId = "fav-home-" + shift, CustomTitle = "Home", Position = new GeoCoordinate(60.17 + shift, 24.94), Address = new Address { City = "Helsinki" } };
+            var work = new Destination { RemoteId = "fav-work-" + shift, CustomTitle = "Work", Position = new GeoCoordinate(60.20 + shift, 24.66), Address = new Address { City = "Espoo" } };
+
+            var created = Wait(storage.CreateCommuteAsync(home, work, DateTime.Today.AddHours(8), DateTime.Today.AddHours(17)));
+
+            Assert.Equal(MyRouteError.None, created.Error);
+            var commutes = storage.GetAllCommutes();
+            Assert.Equal(2, commutes.Count);
+            Assert.Equal(new[] { "Home", "Work" }, commutes.Select(c => c.DestinationName).OrderBy(n => n));
+            Assert.Single(storage.GetCommutesAround(new GeoCoordinate(60.171 + shift, 24.941)));
+            Assert.True(storage.DeleteCommute(commutes[0]));
+            Assert.Single(storage.GetAllCommutes());
+        }
+    }
+}
