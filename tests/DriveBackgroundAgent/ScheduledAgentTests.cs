@@ -22,7 +22,7 @@ namespace Tests.DriveBackgroundAgent
         public ScheduledAgentTests()
         {
             // Another part's test may have replaced the app's manifest beside the tests.
-            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml"), "<Deployment><App ProductID=\"" + ProductId + "\"/></Deployment>");
+            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml"), "<Deployment><App ProductID=\"" + ProductId + "\" Version=\"1.0.0.0\"/></Deployment>");
             myRoute.Initialize(@"C:\Data\Users\DefApps\AppData\" + ProductId + @"\Local\MyRoute\");
             myRoute.DeleteLocalData();
             GeoCoordinateWatcher.DevicePosition = new GeoCoordinate(60.1699, 24.9384);
