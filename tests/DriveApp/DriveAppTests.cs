@@ -142,6 +142,44 @@ namespace Tests.DriveApp
         }
 
         [Fact]
+        public void Favorites_AreAddedRenamedRemovedAndSyncedWithTheAccount()
+        {
+            string data = Path.GetTempFileName();
+            using (var server = new SyncServer(data))
+            {
+                Environment.SetEnvironmentVariable("EVVOLOR_SERVICE_URL", server.Address.ToString());
+                try
+                {
+                    Start();
+                    var favorites = ApplicationContext.Services.FavoritesService;
+                    double shift = new Random().NextDouble() / 100;
+                    var cafe = new Destination { CustomTitle = "Cafe", Position = new GeoCoordinate(60.16 + shift, 24.93), Address = new Address { City = "Helsinki" } };
+                    var shop = new Destination { CustomTitle = "Shop", Position = new GeoCoordinate(60.18 + shift, 24.95), Address = new Address { City = "Helsinki" } };
+                    favorites.Add(cafe);
+                    favorites.Add(shop);
+                    Assert.Contains(cafe, favorites.Favorites);
+
+                    cafe.CustomTitle = "Coffee";
+                    favorites.Update(cafe);
+                    favorites.Remove(shop);
+                    Assert.DoesNotContain(favorites.Favorites, f => f.Equals(shop));
+
+                    var synced = Wait(favorites.Syncronize());
+                    Assert.True(synced.Succeeded, synced.ErrorMessage);
+                    string account = ApplicationContext.Services.NoAService.AccountId;
+                    var stored = server.Objects(account, "favoritePlace").Select(o => (string)o["name"]).ToList();
+                    Assert.Contains("Coffee", stored);
+                    Assert.DoesNotContain("Shop", stored);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("EVVOLOR_SERVICE_URL", null);
+                    File.Delete(data);
+                }
+            }
+        }
+
+        [Fact]
         public void Commutes_AreStoredWithTheirPlacesAndBothWays()
         {
             Start();
