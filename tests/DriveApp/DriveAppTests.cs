@@ -170,6 +170,13 @@ namespace Tests.DriveApp
                     var stored = server.Objects(account, "favoritePlace").Select(o => (string)o["name"]).ToList();
                     Assert.Contains("Coffee", stored);
                     Assert.DoesNotContain("Shop", stored);
+                    // The sync then records its time at the service (an update, else a register);
+                    // the test waits for it so that no request outlives the service.
+                    Assert.Equal(1, Wait(Task.Run(() =>
+                    {
+                        for (var end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end && server.Objects(account, "favoritesUser").Count == 0;) Thread.Sleep(20);
+                        return server.Objects(account, "favoritesUser").Count;
+                    })));
                 }
                 finally
                 {

@@ -63,6 +63,8 @@ namespace Tests.EvvoLor
             Wait(() => phone.LocalMelsanorObject<FavoritePlace>(registered.Data.localId).id);
             Assert.False(phone.LocalMelsanorObject<FavoritePlace>(registered.Data.localId).locallyModified);
 
+            long recorded = (long)Wait(() => server.Objects(user, "favoritesUser").Count == 1 ? server.Objects(user, "favoritesUser") : null)[0]["lastModified"];
+
             // Another device of the user adds a place; the next sync brings it as new.
             var other = SignedIn(user);
             MelsanorResponse<FavoritePlace> remote = null;
@@ -72,6 +74,8 @@ namespace Tests.EvvoLor
             MelsanorSynchronizeResponse<FavoritePlace> second = null;
             phone.Synchronize<FavoritePlace>(r => second = r);
             Assert.Equal(new[] { "Work" }, Wait(() => second).New.Select(p => p.name));
+            // Each sync records its time at the service; the test waits for it so that no request outlives the service.
+            Assert.NotNull(Wait(() => (long)server.Objects(user, "favoritesUser")[0]["lastModified"] != recorded ? "" : null));
         }
     }
 }

@@ -3,7 +3,8 @@
 //   { "<user id>": { "<model>": [ {object}, ... ] } }
 // written back after every change. The user is the X-MELSANOR-User-ID header; a request without it,
 // or without a bearer token, is 401. Paths below the root:
-//   POST <model> (one object) and POST <model>/batch (a list): stores them with a new id, the user as
+//   POST <model> (one object) and POST <model>/batch (a list): stores them with their id (a new one when
+//     they have none or it is taken), the user as
 //     creatorId and the service time as lastModified; answers them.
 //   GET <model>?since=&offset=&limit=[&deleted=true] answers {"timestamp": now, "items": [...]}: the
 //     objects changed after since (deleted ones too when since > 0 or deleted=true), oldest first.
@@ -173,7 +174,8 @@ namespace MelsanorServer
 
         private JsonObject Create(string user, string model, JsonObject obj)
         {
-            obj["id"] = Guid.NewGuid().ToString("N");
+            if (obj["id"] == null || Find(user, model, (string)obj["id"]) != null)
+                obj["id"] = Guid.NewGuid().ToString("N");
             obj["creatorId"] = user;
             List(user, model).Add(obj);
             Touch(obj);
