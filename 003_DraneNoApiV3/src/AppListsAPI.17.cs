@@ -10,6 +10,8 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using DraneNo.WindowsPhone8.Model.REST;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
@@ -60,7 +62,7 @@ namespace DraneNo.ApiV3
 
             #region Request settings
 
-            DataFormat dataFormat = DataFormat.XML;
+            DataFormat dataFormat = DataFormat.Xml;
             bool compressed = false;
 
             // The format and compressed settings are read from the merged parameters, not from
@@ -94,7 +96,7 @@ namespace DraneNo.ApiV3
 
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-            headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.PRT ? "binary" : "UTF-8"));
+            headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
             #endregion
 
@@ -102,10 +104,10 @@ namespace DraneNo.ApiV3
 
             string response = string.Empty;
 
-            // PRT or compressed replies are read as raw bytes, and anything else is read as text.
+            // Binary or compressed replies are read as raw bytes, and anything else is read as text.
             // Both conditions must hold for the text path, so XML with compressed=true still goes
             // through the byte path.
-            if (dataFormat != DataFormat.PRT && !compressed)
+            if (dataFormat != DataFormat.Binary && !compressed)
             {
                 #region Sending request
 
@@ -163,7 +165,7 @@ namespace DraneNo.ApiV3
                                 }
                                 else
                                 {
-                                    result = new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError, DebugInfo = errResponse };
+                                    result = new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError, DebugInfo = errResponse };
                                 }
                             }
                         }
@@ -181,14 +183,14 @@ namespace DraneNo.ApiV3
                     catch (Raldavan.Common.REST.APIException)
                     {
                         // Rethrown unchanged so the typed result built just above is not replaced
-                        // by the generic ParsingError wrapper in the next clause.
+                        // by the generic UnknownError wrapper in the next clause.
                         throw;
                     }
                     catch (System.Exception )
                     {
                         // The error body could not be read or parsed. errResponse is null if the
                         // failure happened before ReadToEnd finished.
-                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError, DebugInfo = errResponse }, exception.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError, DebugInfo = errResponse }, exception.Status);
                     }
                 }
                 catch (Exception)
@@ -196,7 +198,7 @@ namespace DraneNo.ApiV3
                     // An APIException thrown by the success check above lands here too, so the
                     // body is parsed a second time and a new APIException is built from it. A
                     // deserialization failure on a null or unparsable body drops to the
-                    // ParsingError branch below.
+                    // UnknownError branch below.
                     try
                     {
                         var errorResult = response.Deserialize<BaseResultV3>(dataFormat);
@@ -212,7 +214,7 @@ namespace DraneNo.ApiV3
                         // than <BaseResultV3>, so callers catching only the BaseResultV3 form will
                         // miss it. DebugInfo keeps the raw text, which is empty when the request
                         // itself failed.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.ParsingError, DebugInfo = response });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = response });
                     }
                 }
 
@@ -246,7 +248,7 @@ namespace DraneNo.ApiV3
                         {
                             // The error body here is deserialized with the same format and
                             // compression flags as a normal reply. If the server sends an error in
-                            // another shape, this falls to the ParsingError clause below.
+                            // another shape, this falls to the UnknownError clause below.
                             httpResponse = exception.Response.GetResponseStream().ReadToEnd(false);
                             result = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(httpResponse), dataFormat, compressed);
                         }
@@ -261,7 +263,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError });
+                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError });
                     }
                 }
                 catch (Exception)
@@ -269,7 +271,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // response2 is null if GetDataAsync itself threw, so the MemoryStream
-                        // constructor throws and the ParsingError branch below is taken.
+                        // constructor throws and the UnknownError branch below is taken.
                         var errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(response2), dataFormat, compressed);
                         throw new APIException<BaseResultV3>(errorResult);
                     }
@@ -279,7 +281,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError });
+                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError });
                     }
                 }
 
@@ -302,15 +304,10 @@ namespace DraneNo.ApiV3
 
             if (req != null)
             {
-                // The parameter names must match the server's query keys. They differ from
-                // LikeAppListItem in appguid, operation, appid, mobileap and storeid.
+                // The parameter names must match the server's query keys: the item to remove and
+                // the list that holds it.
+                args["applistitemid"] = this.format(req.AppListItemId);
                 args["applistid"] = this.format(req.AppListId);
-                args["publisherid"] = this.format(req.PublisherId);
-                args["appguid"] = this.format(req.AppGuid);
-                args["operation"] = this.format(req.Operation);
-                args["appid"] = this.format(req.AppId);
-                args["mobileap"] = this.format(req.MobileAp);
-                args["storeid"] = this.format(req.StoreId);
                 args["token"] = this.format(req.Token);
                 args["uniqueid"] = this.format(req.UniqueId);
                 args["countrycode"] = this.format(req.CountryCode);
@@ -338,7 +335,7 @@ namespace DraneNo.ApiV3
 
             #region Request settings
 
-            DataFormat dataFormat = DataFormat.XML;
+            DataFormat dataFormat = DataFormat.Xml;
             bool compressed = false;
 
             // The format and compression are taken from the merged parameters, so defaults added
@@ -366,7 +363,7 @@ namespace DraneNo.ApiV3
 
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-            headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.PRT ? "binary" : "UTF-8"));
+            headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
             #endregion
 
@@ -374,9 +371,9 @@ namespace DraneNo.ApiV3
 
             string response = string.Empty;
 
-            // The same choice of text or byte path applies as in LikeAppListItem: PRT or
+            // The same choice of text or byte path applies as in LikeAppListItem: Binary or
             // compressed replies take the byte path.
-            if (dataFormat != DataFormat.PRT && !compressed)
+            if (dataFormat != DataFormat.Binary && !compressed)
             {
                 #region Sending request
 
@@ -422,7 +419,7 @@ namespace DraneNo.ApiV3
                             // Let's try to get Error as result
                             result = errResponse.Deserialize<BaseResultV3>(dataFormat);
                             // A 404 with an unparsable body becomes code -1, and other statuses
-                            // become ParsingError with the raw text kept.
+                            // become UnknownError with the raw text kept.
                             if (result == null)
                             {
                                 var httpResp = exception.Response as HttpWebResponse;
@@ -432,7 +429,7 @@ namespace DraneNo.ApiV3
                                 }
                                 else
                                 {
-                                    result = new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError, DebugInfo = errResponse };
+                                    result = new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError, DebugInfo = errResponse };
                                 }
                             }
                         }
@@ -452,7 +449,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (System.Exception )
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError, DebugInfo = errResponse }, exception.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError, DebugInfo = errResponse }, exception.Status);
                     }
                 }
                 catch (Exception)
@@ -472,7 +469,7 @@ namespace DraneNo.ApiV3
                     {
                         // This raises the ErrorResultV3 form, unlike the other failure paths in
                         // this method.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.ParsingError, DebugInfo = response });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = response });
                     }
                 }
 
@@ -518,7 +515,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError });
+                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError });
                     }
                 }
                 catch (Exception)
@@ -526,7 +523,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // response2 is null when the download itself failed, which leads to the
-                        // ParsingError branch.
+                        // UnknownError branch.
                         var errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(response2), dataFormat, compressed);
                         throw new APIException<BaseResultV3>(errorResult);
                     }
@@ -536,7 +533,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.ParsingError });
+                        throw new APIException<BaseResultV3>(new BaseResultV3() {  ResultCode = EnumResultCode.UnknownError });
                     }
                 }
 

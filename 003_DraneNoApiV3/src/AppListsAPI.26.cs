@@ -12,6 +12,8 @@ using Raldavan.Common.Serialization;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 
 
@@ -139,18 +141,18 @@ namespace DraneNo.ApiV3
 							responseData = SerializationHelper.Deserialize<EntityChangedResultV3<AppListV3>>(responseDataString, requestFormat);
 
 							// A body that deserializes to nothing maps 404 to NotFound and
-							// anything else to UnspecifiedError with the raw text kept for
+							// anything else to UnknownError with the raw text kept for
 							// debugging.
 							if (responseData == null)
 							{
 								HttpWebResponse firefallResponse = webEx.Response as HttpWebResponse;
 								if (firefallResponse != null && firefallResponse.StatusCode == HttpStatusCode.NotFound)
 								{
-									responseData = new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.NotFound };
+									responseData = new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
 								}
 								else
 								{
-									responseData = new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnspecifiedError, DebugInfo = responseDataString };
+									responseData = new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataString };
 								}
 							}
 						}
@@ -158,7 +160,7 @@ namespace DraneNo.ApiV3
 						{
 							// No response at all (for example a connection failure) is reported as
 							// NotFound.
-							responseData = new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.NotFound };
+							responseData = new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.NetworkError };
 						}
 
 						throw new APIException<EntityChangedResultV3<AppListV3>>(responseData, webEx.Status);
@@ -169,7 +171,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception)
 					{
-						throw new APIException<EntityChangedResultV3<AppListV3>>(new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnspecifiedError, DebugInfo = responseDataString }, webEx.Status);
+						throw new APIException<EntityChangedResultV3<AppListV3>>(new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseDataString }, webEx.Status);
 					}
 				}
 				catch (Exception)
@@ -190,7 +192,7 @@ namespace DraneNo.ApiV3
 					{
 						// This path throws an ErrorResultV3 exception, unlike the others, so
 						// callers catching only the EntityChangedResultV3 form will miss it.
-						throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnspecifiedError, DebugInfo = responseString }, WebExceptionStatus.Success);
+						throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseString }, WebExceptionStatus.Success);
 					}
 				}
 			}
@@ -233,7 +235,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception)
 					{
-						throw new APIException<EntityChangedResultV3<AppListV3>>(new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnspecifiedError }, WebExceptionStatus.Success);
+						throw new APIException<EntityChangedResultV3<AppListV3>>(new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception)
@@ -242,7 +244,7 @@ namespace DraneNo.ApiV3
 					try
 					{
 						// If the fetch itself threw, recordingBufferCompressed is still null, the
-						// MemoryStream constructor throws, and the UnspecifiedError result below
+						// MemoryStream constructor throws, and the UnknownError result below
 						// is used.
 						using (MemoryStream recordingStream = new MemoryStream(recordingBufferCompressed))
 						{
@@ -256,7 +258,7 @@ namespace DraneNo.ApiV3
 					}
 					catch (Exception)
 					{
-						throw new APIException<EntityChangedResultV3<AppListV3>>(new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnspecifiedError }, WebExceptionStatus.Success);
+						throw new APIException<EntityChangedResultV3<AppListV3>>(new EntityChangedResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 			}

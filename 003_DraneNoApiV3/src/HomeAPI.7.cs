@@ -13,6 +13,8 @@ namespace DraneNo.ApiV3
     using DraneNo.WindowsPhone8.Model.Models;
     using DraneNo.WindowsPhone8.Model.Models.Requests;
     using DraneNo.WindowsPhone8.Model.REST;
+    using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+    using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
     /// <summary>
     /// Provides access to the DraneNo API
@@ -54,7 +56,7 @@ namespace DraneNo.ApiV3
                 param["clientappid"] = format(req.ClientAppId);
             }
 
-            var dataFormat = DataFormat.XmlInternal;
+            var dataFormat = DataFormat.Xml;
             var isCompressed = false;
 
             // Format and compression are read from the merged set returned here, not from req
@@ -67,11 +69,11 @@ namespace DraneNo.ApiV3
                 try
                 {
                     // Parsing ignores case. An unknown name throws ArgumentException, which is
-                    // swallowed so the format stays XmlInternal.
+                    // swallowed so the format stays Xml.
                     dataFormat = (DataFormat)Enum.Parse(typeof(DataFormat), value, true);
                 }
                 catch (ArgumentException)
-                {} //default to XmlInternal
+                {} //default to Xml
             }
 
             if (parameters.TryGetValue("compressed", out value))
@@ -87,11 +89,11 @@ namespace DraneNo.ApiV3
 
             var headers = new Dictionary<string, string>();
             headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-            headers.Add("Content-Encoding", isCompressed ? "gzip" : (dataFormat == DataFormat.BinaryInternal ? "binary" : "UTF-8"));
+            headers.Add("Content-Encoding", isCompressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
             // Only uncompressed non-binary replies are read as a string. Binary or gzip replies
             // must be fetched as raw bytes so the serializer can decode them.
-            if (dataFormat != DataFormat.BinaryInternal && !isCompressed)
+            if (dataFormat != DataFormat.Binary && !isCompressed)
             {
                 var resultString = string.Empty;
                 try
@@ -140,21 +142,21 @@ namespace DraneNo.ApiV3
                              }
                             err = SerializationHelper.Deserialize<LeaderBoardResultV4>(webResponse, dataFormat);
                             // When the error body does not deserialize to a result, the HTTP
-                            // status decides the code. A 404 maps to RetryWithPersonalization, and
-                            // anything else maps to CommunicationError with the raw body kept in
+                            // status decides the code. A 404 maps to NetworkError, and
+                            // anything else maps to UnknownError with the raw body kept in
                             // DebugInfo.
                             if (err == null)
                             {
                                 var resp = ex.Response as HttpWebResponse;
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    err = new LeaderBoardResultV4() {ResultCode = EnumResultCode.RetryWithPersonalization};
+                                    err = new LeaderBoardResultV4() {ResultCode = EnumResultCode.NetworkError};
                                 }
                                 else
                                 {
                                     err = new LeaderBoardResultV4()
                                     {
-                                        ResultCode = EnumResultCode.CommunicationError,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = webResponse
                                     };
                                 }
@@ -163,8 +165,8 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // A WebException with no response, such as a failed connection, is
-                            // reported as RetryWithPersonalization rather than CommunicationError.
-                            err = new LeaderBoardResultV4() { ResultCode = EnumResultCode.RetryWithPersonalization };
+                            // reported as NetworkError rather than UnknownError.
+                            err = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<LeaderBoardResultV4>(err, ex.Status);
                     }
@@ -177,11 +179,11 @@ namespace DraneNo.ApiV3
                     catch (Exception)
                     {
                         // Any failure while reading or decoding the error body becomes
-                        // CommunicationError. DebugInfo holds whatever text was read, which is
+                        // UnknownError. DebugInfo holds whatever text was read, which is
                         // null if reading failed first.
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4()
                                 { 
-                                    ResultCode = EnumResultCode.CommunicationError, 
+                                    ResultCode = EnumResultCode.UnknownError, 
                                     DebugInfo = webResponse 
                                 }, 
                             ex.Status);
@@ -206,14 +208,14 @@ namespace DraneNo.ApiV3
                         // This last-resort error is typed as APIException<ErrorResultV3>, so a
                         // handler that only catches APIException<LeaderBoardResultV4> will not see
                         // it.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.CommunicationError, DebugInfo = resultString });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultString });
                     }
                 }
             }
             else 
             {
                 // This stays null if GetDataAsync throws, so the catch-all below fails on new
-                // MemoryStream(null) and falls through to CommunicationError.
+                // MemoryStream(null) and falls through to UnknownError.
                 byte[] resultData = null;
                 try
                 {
@@ -246,7 +248,7 @@ namespace DraneNo.ApiV3
                     {
                         // Decoding failures on the binary error path carry no DebugInfo, because
                         // the body is not kept as text.
-                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.CommunicationError });
+                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
                 catch (Exception)
@@ -254,7 +256,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // A bad success payload is decoded a second time here; if that also fails,
-                        // the outer handler reports CommunicationError.
+                        // the outer handler reports UnknownError.
                         LeaderBoardResultV4 err = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(resultData), dataFormat, isCompressed);
                         throw new APIException<LeaderBoardResultV4>(err);
                     }
@@ -264,7 +266,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.CommunicationError });
+                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
             }
@@ -310,10 +312,9 @@ namespace DraneNo.ApiV3
                 param["clientappid"] = format(req.ClientAppId);
                 // The cursor token is the only parameter that differs from the first-page request.
                 // It is expected to come from the previous page's result.
-                param["cursortoken"] = format(req.CursorToken);
             }
 
-            var dataFormat = DataFormat.XmlInternal;
+            var dataFormat = DataFormat.Xml;
             var isCompressed = false;
 
             // As in the first-page call, format and compression come from the merged parameters,
@@ -327,7 +328,7 @@ namespace DraneNo.ApiV3
                     dataFormat = (DataFormat)Enum.Parse(typeof(DataFormat), value, true);
                 }
                 catch (ArgumentException)
-                { } //default to XmlInternal
+                { } //default to Xml
             }
 
             if (parameters.TryGetValue("compressed", out value))
@@ -341,9 +342,9 @@ namespace DraneNo.ApiV3
 
             var headers = new Dictionary<string, string>();
             headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
-            headers.Add("Content-Encoding", isCompressed ? "gzip" : (dataFormat == DataFormat.BinaryInternal ? "binary" : "UTF-8"));
+            headers.Add("Content-Encoding", isCompressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
-            if (dataFormat != DataFormat.BinaryInternal && !isCompressed)
+            if (dataFormat != DataFormat.Binary && !isCompressed)
             {
                 var resultString = string.Empty;
                 try
@@ -389,20 +390,20 @@ namespace DraneNo.ApiV3
                              }
                             err = SerializationHelper.Deserialize<LeaderBoardResultV4>(webResponse, dataFormat);
                             // An undecodable error body falls back to the HTTP status: 404 gives
-                            // RetryWithPersonalization, and any other status gives
-                            // CommunicationError.
+                            // NetworkError, and any other status gives
+                            // UnknownError.
                             if (err == null)
                             {
                                 var resp = ex.Response as HttpWebResponse;
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound)
                                 {
-                                    err = new LeaderBoardResultV4() {ResultCode = EnumResultCode.RetryWithPersonalization};
+                                    err = new LeaderBoardResultV4() {ResultCode = EnumResultCode.NetworkError};
                                 }
                                 else
                                 {
                                     err = new LeaderBoardResultV4()
                                     {
-                                        ResultCode = EnumResultCode.CommunicationError,
+                                        ResultCode = EnumResultCode.UnknownError,
                                         DebugInfo = webResponse
                                     };
                                 }
@@ -411,8 +412,8 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // With no response at all, the caller is told
-                            // RetryWithPersonalization.
-                            err = new LeaderBoardResultV4() { ResultCode = EnumResultCode.RetryWithPersonalization };
+                            // NetworkError.
+                            err = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<LeaderBoardResultV4>(err, ex.Status);
                     }
@@ -424,7 +425,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4()
                                 { 
-                                    ResultCode = EnumResultCode.CommunicationError, 
+                                    ResultCode = EnumResultCode.UnknownError, 
                                     DebugInfo = webResponse 
                                 }, 
                             ex.Status);
@@ -445,7 +446,7 @@ namespace DraneNo.ApiV3
                     {
                         // This fallback is typed APIException<ErrorResultV3>, unlike the other
                         // throws in this method.
-                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.CommunicationError, DebugInfo = resultString });
+                        throw new APIException<ErrorResultV3>(new ErrorResultV3() { ResultCode = EnumResultCode.UnknownError, DebugInfo = resultString });
                     }
                 }
             }
@@ -466,7 +467,7 @@ namespace DraneNo.ApiV3
                         if (ex.Response != null)
                         {
                             // The error body overwrites resultData. If decoding then fails, the
-                            // catch on this path still reports CommunicationError with the web
+                            // catch on this path still reports UnknownError with the web
                             // status.
                             resultData = StreamHelper.ReadToEnd(ex.Response.GetResponseStream(), false);
                             err = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(resultData), dataFormat, isCompressed);
@@ -482,7 +483,7 @@ namespace DraneNo.ApiV3
                     {
                         // This variant keeps ex.Status on the decoding failure, so callers can
                         // still tell network status apart.
-                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.CommunicationError }, ex.Status);
+                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError }, ex.Status);
                     }
                 }
                 catch (Exception)
@@ -490,7 +491,7 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // resultData is null when GetDataAsync threw, so the MemoryStream
-                        // constructor throws and the result becomes CommunicationError.
+                        // constructor throws and the result becomes UnknownError.
                         LeaderBoardResultV4 err = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(resultData), dataFormat, isCompressed);
                         throw new APIException<LeaderBoardResultV4>(err);
                     }
@@ -500,7 +501,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.CommunicationError });
+                        throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError });
                     }
                 }
             }

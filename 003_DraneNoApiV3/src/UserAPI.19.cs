@@ -10,13 +10,15 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using DraneNo.WindowsPhone8.Model.REST;
+using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 namespace DraneNo.ApiV3
 {
     /// <summary>
     /// Contains all calls in the User calling domain
     /// </summary>
-    public class UserAPI : DraneNoAPIV3Base
+    public partial class UserAPI : DraneNoAPIV3Base
     {
         /// <summary>
         /// Performs anonymous account registration.
@@ -103,7 +105,7 @@ namespace DraneNo.ApiV3
                     // A reply that parses but carries a result code other than OK is raised as an
                     // APIException, so callers only ever receive a successful result as a return
                     // value.
-                    if (response1.ResultCode != EnumResultCode.OK)
+                    if (response1.ResultCode != EnumResultCode.Success)
                     {
                         throw new APIException<RegisterResultV3>(SerializationHelper.Deserialize<RegisterResultV3>(responseStr, df), WebExceptionStatus.Success);
                     }
@@ -131,16 +133,16 @@ namespace DraneNo.ApiV3
                             }
                             error = SerializationHelper.Deserialize<RegisterResultV3>(debugInfo, df);
                             // If the body does not parse into a result, HTTP 404 maps to
-                            // ApiNotFound. Any other status maps to Unknown, and the raw body is
+                            // NetworkError. Any other status maps to Unknown, and the raw body is
                             // kept in DebugInfo for diagnosis.
                             if (error == null)
                             {
                                 error = wex.Response is HttpWebResponse && ((HttpWebResponse)wex.Response).StatusCode == HttpStatusCode.NotFound ? new RegisterResultV3
                                 {
-                                    ResultCode = EnumResultCode.ApiNotFound
+                                    ResultCode = EnumResultCode.NetworkError
                                 } : new RegisterResultV3
                                 {
-                                    ResultCode = EnumResultCode.Unknown,
+                                    ResultCode = EnumResultCode.NetworkError,
                                     DebugInfo = debugInfo
                                 };
                             }
@@ -148,10 +150,10 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // No response means the request never got an HTTP reply, for example
-                            // on a connection failure, and this is reported as ApiNotFound.
+                            // on a connection failure, and this is reported as NetworkError.
                             error = new RegisterResultV3
                             {
-                                ResultCode = EnumResultCode.ApiNotFound
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
 
@@ -165,7 +167,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<RegisterResultV3>(new RegisterResultV3
                         {
-                            ResultCode = EnumResultCode.Unknown,
+                            ResultCode = EnumResultCode.NetworkError,
                             DebugInfo = debugInfo
                         }, wex.Status);
                     }
@@ -191,7 +193,7 @@ namespace DraneNo.ApiV3
                         // APIException<RegisterResultV3> will not see this one.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.Unknown,
+                            ResultCode = EnumResultCode.NetworkError,
                             DebugInfo = responseStr
                         }, WebExceptionStatus.Success);
                     }
@@ -235,7 +237,7 @@ namespace DraneNo.ApiV3
                     // Unknown with status Success, and the WebException status is dropped.
                     throw new APIException<RegisterResultV3>(new RegisterResultV3
                     {
-                        ResultCode = EnumResultCode.Unknown
+                        ResultCode = EnumResultCode.NetworkError
                     }, WebExceptionStatus.Success);
                 }
             }
@@ -257,7 +259,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<RegisterResultV3>(new RegisterResultV3
                     {
-                        ResultCode = EnumResultCode.Unknown
+                        ResultCode = EnumResultCode.NetworkError
                     }, WebExceptionStatus.Success);
                 }
             }
@@ -339,7 +341,7 @@ namespace DraneNo.ApiV3
                     RegisterResultV3 response1 = SerializationHelper.Deserialize<RegisterResultV3>(responseStr, df);
                     // A reply that parses but carries a result code other than OK is raised as an
                     // APIException, so a successful return always means OK.
-                    if (response1.ResultCode != EnumResultCode.OK)
+                    if (response1.ResultCode != EnumResultCode.Success)
                     {
                         throw new APIException<RegisterResultV3>(SerializationHelper.Deserialize<RegisterResultV3>(responseStr, df), WebExceptionStatus.Success);
                     }
@@ -363,16 +365,16 @@ namespace DraneNo.ApiV3
                                 debugInfo = reader.ReadToEnd();
                             }
                             error = SerializationHelper.Deserialize<RegisterResultV3>(debugInfo, df);
-                            // If the body does not parse, HTTP 404 maps to ApiNotFound. Any other
+                            // If the body does not parse, HTTP 404 maps to NetworkError. Any other
                             // status maps to Unknown, with the raw body kept in DebugInfo.
                             if (error == null)
                             {
                                 error = wex.Response is HttpWebResponse && ((HttpWebResponse)wex.Response).StatusCode == HttpStatusCode.NotFound ? new RegisterResultV3
                                 {
-                                    ResultCode = EnumResultCode.ApiNotFound
+                                    ResultCode = EnumResultCode.NetworkError
                                 } : new RegisterResultV3
                                 {
-                                    ResultCode = EnumResultCode.Unknown,
+                                    ResultCode = EnumResultCode.NetworkError,
                                     DebugInfo = debugInfo
                                 };
                             }
@@ -380,10 +382,10 @@ namespace DraneNo.ApiV3
                         else
                         {
                             // No response means no HTTP reply was received, and this is reported
-                            // as ApiNotFound.
+                            // as NetworkError.
                             error = new RegisterResultV3
                             {
-                                ResultCode = EnumResultCode.ApiNotFound
+                                ResultCode = EnumResultCode.NetworkError
                             };
                         }
 
@@ -397,7 +399,7 @@ namespace DraneNo.ApiV3
                     {
                         throw new APIException<RegisterResultV3>(new RegisterResultV3
                         {
-                            ResultCode = EnumResultCode.Unknown,
+                            ResultCode = EnumResultCode.NetworkError,
                             DebugInfo = debugInfo
                         }, wex.Status);
                     }
@@ -419,7 +421,7 @@ namespace DraneNo.ApiV3
                         // clauses must allow for both.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3
                         {
-                            ResultCode = EnumResultCode.Unknown,
+                            ResultCode = EnumResultCode.NetworkError,
                             DebugInfo = responseStr
                         }, WebExceptionStatus.Success);
                     }
@@ -457,7 +459,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<RegisterResultV3>(new RegisterResultV3
                     {
-                        ResultCode = EnumResultCode.Unknown
+                        ResultCode = EnumResultCode.NetworkError
                     }, WebExceptionStatus.Success);
                 }
             }
@@ -478,7 +480,7 @@ namespace DraneNo.ApiV3
                 {
                     throw new APIException<RegisterResultV3>(new RegisterResultV3
                     {
-                        ResultCode = EnumResultCode.Unknown
+                        ResultCode = EnumResultCode.NetworkError
                     }, WebExceptionStatus.Success);
                 }
             }
