@@ -39,7 +39,7 @@ namespace RenraVel
         /// The caller's name and eventName reach GATrack in swapped positions, so eventName lands
         /// in its second (action) slot and name in its third (label) slot.
         /// </summary>
-        public void Track(string category, string name, string eventName, int? value)
+        public void Track(string category, string name, string eventName, int? value = null)
         {
             GoogleAnalytic.Instance.GATrack(category, eventName, name, value);
         }

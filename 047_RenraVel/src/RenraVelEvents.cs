@@ -81,6 +81,16 @@ namespace RenraVel
         toast,
         toast_success_click,
         toast_failed_relocate,
+
+        // The events that FamilyMap's pages track (categories, actions and labels), numbered on from 45.
+        ACCURACY, Button_AddMember, CancelAccount, ClickOnSave, CreateSchedule, DeleteFamilyMember,
+        DeleteLandmark, DeleteScheduleYes, EFlash, EFlashGoHome, EMAIL, ENone, EReset, ESubmitFailed,
+        EVENT_ADD_PLACE, EVENT_ADD_PLACE_ADD, EditFamilyMember, EditLandmark, Family_Tracker, LOCATE_FAILED,
+        LOCATE_RETRY, LOCATE_SUCCESS, LOCATE_TRIGGERED, LOCATION, LandmarkScreen, MainLargeMapPage,
+        OS_BUTTONS, OS_BUTTON_CLICK, OnNavigatedTo, PASSWORD_PROMPT, PLACES, RESEND_VERIFICATION_CODE,
+        SAVE_PLACE, SETTINGS, SETTING_CHANGED, SIGN_OUT, Schedules, Setting, SignIn, SignInSuccess,
+        Signup360, SignupFinish, TIME, TIMEZONE, TOASTCLICKED, TOASTSURFACED, UpdateSchedule, VERIFICATION_SCREEN,
+        WEBREQUEST_FAILED,
     }
 
     public sealed class RenraVelEvents

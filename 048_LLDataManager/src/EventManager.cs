@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CyvoTro.Constants;
+using static CyvoTro.Constants;
 using DALVERO;
 
 namespace LLDataManager
@@ -42,7 +42,7 @@ namespace LLDataManager
         /// Subscriptions go through syncRoot so concurrent add and remove calls do not lose
         /// handlers.
         /// </summary>
-        event EventHandler ILocatingTimeEvent.OnLocatingTimeEvent
+        public event EventHandler OnLocatingTimeEvent
         {
             add
             {

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows;
 using LLFinderAPI;
 using CyvoTro;
-using CyvoTro.Constants;
+using static CyvoTro.Constants;
 using Windows.Devices.Geolocation;
 
 namespace LLDataManager

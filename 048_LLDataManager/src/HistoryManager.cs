@@ -195,7 +195,7 @@ namespace LLDataManager
         /// Returns the existing model for the asset, else creates and registers one when
         /// createModel is true, else returns null.
         /// </summary>
-        public HistoryViewModelCommon GetHistoryViewModelById(long assetId, bool createModel)
+        public HistoryViewModelCommon GetHistoryViewModelById(long assetId, bool createModel = false)
         {
             HistoryViewModelCommon hvm = null;
 

@@ -12,5 +12,10 @@ namespace LLDataManager
         HAS_LOCATED = 2184,
         HAS_FAILD = 2185,
         NOT_FOUND = 2186,
+        SUCCESS = HAS_LOCATED, Success = HAS_LOCATED,
+        FAILURE = HAS_FAILD, Failed = HAS_FAILD,
+        PENDING = BEING_LOCATED, Pending = BEING_LOCATED,
+        LOCATING = START_LOCATING, InProgress = START_LOCATING,
+        RELOCATED = 2187, Received = 2188,
     }
 }

@@ -6,7 +6,7 @@ using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using CyvoTro.Constants;
+using static CyvoTro.Constants;
 using Microsoft.Phone.Shell;
 using Coding4Fun.Toolkit.Controls;
 using System.Windows.Media.Imaging;

@@ -7,7 +7,7 @@ using DALVERO;
 using System.IO;
 using Windows.Storage.Streams;
 using System.Runtime.Serialization.Json;
-using CyvoTro.Constants;
+using static CyvoTro.Constants;
 using CyvoTro.JsonConverter;
 using System.Windows;
 using System.Windows.Resources;

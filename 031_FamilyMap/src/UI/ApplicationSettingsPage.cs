@@ -15,7 +15,7 @@ using RenraVel;
 using CyvoTro;
 using LLDataManager.Parser;
 using LLDataManager.Parser.Utils;
-using CyvoTro.Constants;
+using static CyvoTro.Constants;
 using Windows.Storage;
 
 namespace FamilyMap.UI

@@ -14,6 +14,7 @@ using Microsoft.Phone.Maps.Toolkit;
 using LLFinderAPI;
 using Microsoft.Phone.Maps.Controls;
 using CyvoTro;
+using static CyvoTro.Constants;
 
 namespace FamilyMap.UI{
     public static class IXNOTIAUtils

@@ -7,7 +7,7 @@ using CyvoTro;
 using LLDataManager.Store;
 using LLDataManager.Parser.Utils;
 using LLDataManager.Parser;
-using CyvoTro.Constants;
+using static CyvoTro.Constants;
 using Windows.System.UserProfile;
 using Windows.Storage;
 using Windows.ApplicationModel.Store;

@@ -2,7 +2,7 @@ using LLDataManager;
 using DALVERO;
 using LLFinderAPI;
 using CyvoTro;
-using CyvoTro.Constants;
+using static CyvoTro.Constants;
 using Microsoft.Phone.Maps.Controls;
 using Microsoft.Phone.Shell;
 using System;

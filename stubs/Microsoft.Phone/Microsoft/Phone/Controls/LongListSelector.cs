@@ -1,7 +1,8 @@
 // Stands in for the phone's Microsoft.Phone.Controls.LongListSelector (Microsoft.Phone.dll): nothing is drawn
 // and nothing scrolls out of view, so every item of ItemsSource (and, when grouping, every group header) gets
 // a container at once and is reported through ItemRealized; a removed item is reported through
-// ItemUnrealized. SelectedItem raises SelectionChanged.
+// ItemUnrealized. The containers are the list's children in the tree; a tap on an item's container selects
+// the item. SelectedItem raises SelectionChanged.
 // It also answers to the older list's names that a part uses (IsFlatList, GroupItemTemplate...).
 using System;
 using System.Collections;
@@ -83,6 +84,26 @@ namespace Microsoft.Phone.Controls
 
         public bool ShowListFooter { get; set; }
 
+        internal override IEnumerable<UIElement> LogicalChildren
+        {
+            get { foreach (KeyValuePair<object, ContentPresenter> item in realized.ToArray()) yield return item.Value; }
+        }
+
+        // A tap on (something in) an item's container selects that item.
+        protected override void OnTap(System.Windows.Input.GestureEventArgs e)
+        {
+            base.OnTap(e);
+            for (UIElement element = e.OriginalSource as UIElement; element != null; element = element.TreeParent)
+            {
+                ContentPresenter container = element as ContentPresenter;
+                if (container != null && element.TreeParent == this && (LongListSelectorItemKind)container.Tag == LongListSelectorItemKind.Item)
+                {
+                    SelectedItem = container.Content;
+                    return;
+                }
+            }
+        }
+
         // Every item is already in view, so scrolling to one changes nothing.
         public void ScrollTo(object item)
         {
@@ -155,6 +176,7 @@ namespace Microsoft.Phone.Controls
                 if (!wanted.Exists(w => ReferenceEquals(w.Key, old.Key)))
                 {
                     realized.Remove(old);
+                    RemoveTreeChild(old.Value);
                     Raise(ItemUnrealized, old.Value, (LongListSelectorItemKind)old.Value.Tag);
                 }
             }
@@ -168,6 +190,7 @@ namespace Microsoft.Phone.Controls
                     container.Content = item.Key;
                     container.DataContext = item.Key;
                     realized.Add(new KeyValuePair<object, ContentPresenter>(item.Key, container));
+                    AddTreeChild(container);
                     Raise(ItemRealized, container, item.Value);
                 }
             }

@@ -15,7 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Ink;
 using CyvoTro;
-using CyvoTro.Constants;
+using static CyvoTro.Constants;
 using DALVERO;
 using LLDataManager;
 using LLFinderAPI;

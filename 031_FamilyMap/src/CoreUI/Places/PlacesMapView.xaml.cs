@@ -14,6 +14,7 @@ namespace FamilyMap.UI
     using LLDataManager;
     using DALVERO;
     using LLFinderAPI.Helper;
+    using GestureEventArgs = System.Windows.Input.GestureEventArgs;
 
     public partial class PlacesMapView : PhoneApplicationPage
     {

@@ -287,7 +287,7 @@ namespace FamilyMap.UI
 
         protected override void OnBackKeyPress(CancelEventArgs e)
         {
-            LocalStorageManager storage;
+            IStorageInterface storage;
             if (this.isSignupInComplete)
             {
                 storage = LocalStorageManager.GetLocalStorage();
