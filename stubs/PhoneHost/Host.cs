@@ -216,6 +216,9 @@ namespace PhoneHost
             StringBuilder sb = new StringBuilder();
             PropertyInfo text = element.GetType().GetProperty("Text", typeof(string));
             if (text != null) sb.Append(" text=\"" + text.GetValue(element) + "\"");
+            // a web browser's page (one given as text, as the app wrote it)
+            MethodInfo page = element.GetType().GetMethod("SaveToString", Type.EmptyTypes);
+            if (page != null) sb.Append(" page=\"" + page.Invoke(element, null) + "\"");
             ContentControl content = element as ContentControl;
             if (content != null && content.Content != null)
                 sb.Append(" content=\"" + (content.Content is UIElement ? content.Content.GetType().Name : content.Content.ToString()) + "\"");
@@ -312,7 +315,9 @@ namespace PhoneHost
             {
                 UIElement found = Elements(screen).FirstOrDefault(e => e.Name == name)
                     // a button the code made without a name is tapped by what it shows
-                    ?? Elements(screen).OfType<ButtonBase>().FirstOrDefault(b => string.IsNullOrEmpty(b.Name) && b.Content != null && b.Content.ToString() == name);
+                    ?? Elements(screen).OfType<ButtonBase>().FirstOrDefault(b => string.IsNullOrEmpty(b.Name) && b.Content != null && b.Content.ToString() == name)
+                    // else an element without a name by the text it shows (a list's row) or by its type (a box the code made)
+                    ?? Elements(screen).FirstOrDefault(e => string.IsNullOrEmpty(e.Name) && (ShownText(e) == name || e.GetType().Name == name));
                 if (found != null) return found;
             }
             FrameworkElement page = Page as FrameworkElement;

@@ -1,4 +1,5 @@
 using System;
+using CyvoTro;
 using System.Windows;
 using System.Windows.Navigation;
 using DALVERO;
@@ -13,9 +14,13 @@ namespace FamilyMap.UI
     /// </summary>
     public partial class SignupScreen : PhoneApplicationPage
     {
+        private LoggingInCalls loggingInCall;
+
         public SignupScreen()
         {
             InitializeComponent();
+            loggingInCall = new LoggingInCalls();
+            loggingInCall.serverCallStatusDelegate += ServerCallStatus;
         }
 
         /// <summary>Coming back from the verification screen, the fields hold what was typed before.</summary>
@@ -31,6 +36,25 @@ namespace FamilyMap.UI
         {
             progress_bar.IsIndeterminate = true;
             btn_signup.IsEnabled = false;
+            // As on the sign-in pages: without the service's address yet, it is loaded first.
+            if (AccountManager.Instance.ApiUrl == null)
+                loggingInCall.LoadingBaseURL();
+            else
+                RequestCode();
+        }
+
+        private void ServerCallStatus(ServerCallName callType, Constants.ServerCallStatus callStatus, object extraPara)
+        {
+            if (callType != ServerCallName.ELoadingBaseURL)
+                return;
+            if (callStatus == Constants.ServerCallStatus.ECompeleted)
+                Dispatcher.BeginInvoke(RequestCode);
+            else if (callStatus == Constants.ServerCallStatus.EFailed)
+                CodeFailed(extraPara as Exception);
+        }
+
+        private void RequestCode()
+        {
             SignupManager.Instance.successCallback += CodeSent;
             SignupManager.Instance.failedCallback += CodeFailed;
             SignupManager.Instance.RequestCredential(new TDescriptor { data = txt_phone_number.PhoneNumber, type = "PHONENUMBER" });

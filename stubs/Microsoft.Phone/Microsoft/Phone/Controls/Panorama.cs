@@ -1,7 +1,9 @@
 // Stands in for the phone's Microsoft.Phone.Controls.Panorama (Microsoft.Phone.dll): its sections are its
 // items; DefaultItem chooses the section shown, which becomes the selection. Unlike Pivot's, its
-// SelectionChanged is an EventHandler<SelectionChangedEventArgs>.
+// SelectionChanged is an EventHandler<SelectionChangedEventArgs>, and it is not raised for the section that
+// the first item (or the items' changing) selects, only when another section is chosen.
 using System;
+using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone.Controls.Primitives;
@@ -15,6 +17,8 @@ namespace Microsoft.Phone.Controls
 
         public static readonly DependencyProperty DefaultItemProperty =
             DependencyProperty.Register("DefaultItem", typeof(object), typeof(Panorama), new PropertyMetadata(null, OnDefaultItemChanged));
+
+        private bool itemsChanging;
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
@@ -30,8 +34,16 @@ namespace Microsoft.Phone.Controls
             set { SetValue(DefaultItemProperty, value); }
         }
 
+        protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+        {
+            itemsChanging = true;
+            try { base.OnItemsChanged(e); }
+            finally { itemsChanging = false; }
+        }
+
         internal override void RaiseSelectionChanged(SelectionChangedEventArgs e)
         {
+            if (itemsChanging) return;
             EventHandler<SelectionChangedEventArgs> handler = SelectionChanged;
             if (handler != null) handler(this, e);
         }

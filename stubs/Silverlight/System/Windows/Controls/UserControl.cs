@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 namespace System.Windows.Controls
 {
+    [System.Windows.Markup.ContentProperty("Content")]
     public class UserControl : Control
     {
         public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(UIElement), typeof(UserControl), new PropertyMetadata(null, OnContentPropertyChanged));
