@@ -7,7 +7,6 @@ using velneNex.Umbrella.Extensions;
 using System.Windows;
 using System.Reactive.Linq;
 using velneNex.Umbrella.Phone.Utilities.Tasks.Tile.Service;
-using velneNex.Umbrella.Exceptions;
 using velneNex.Umbrella;
 using System.Windows.Controls;
 using System.Reactive;

@@ -5,7 +5,6 @@ using Microsoft.Devices;
 using velneNex.Umbrella.Extensions;
 using velneNex.Umbrella.Phone.Utilities.Tasks.Tile.Service;
 using System.Windows;
-using velneNex.Umbrella.Phone.Utilities.Core.DevicePlatformServices.MediaHubIntegration;
 
 namespace velneNex.Umbrella.Phone.Utilities.Tasks.MediaPlayer
 {

@@ -10,7 +10,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Microsoft.Phone.BackgroundTransfer;
 using velneNex.Umbrella.Collections;
-using velneNex.Umbrella.Diagnostics;
 using velneNex.Umbrella.Extensions;
 using velneNex.Umbrella.Services.Contract.BackgroundTransfer;
 using velneNex.Umbrella.Services.Contract.Persistence;
@@ -54,8 +53,8 @@ namespace velneNex.Umbrella.Services.BackgroundTransfer
 			_legacyDispactherSchedulerDoNotUse = dispatcherScheduler;
 			// Both schedulers fall back to the default here, and the dispatcher is only used for
 			// the obsolete GetStats.
-			_interactionScheduler = Concurrency.Schedulers.Default;
-			_backgroundWorkScheduler = Concurrency.Schedulers.Default;
+			_interactionScheduler = velneNex.Umbrella.Concurrency.Schedulers.Default;
+			_backgroundWorkScheduler = velneNex.Umbrella.Concurrency.Schedulers.Default;
 		}
 		
 		public BackgroundTransferService(IIsolatedStorageService storageService, IScheduler interactionScheduler, IScheduler backgroundWorkScheduler)
@@ -197,6 +196,7 @@ namespace velneNex.Umbrella.Services.BackgroundTransfer
 		}
 
 		public IAsyncValue<IEnumerable<KeyValuePair<T, bool>>> AreInQueue<T>(string scope, IEnumerable<T> items, Func<T, Expression<Func<IBackgroundTransferItem, bool>>> equalityComparerFactory, IScheduler scheduler)
+			where T : IBackgroundTransferItem
 		{
 			throw new NotSupportedException();
 		}

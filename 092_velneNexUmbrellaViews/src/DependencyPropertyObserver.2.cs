@@ -26,7 +26,7 @@ namespace velneNex.Umbrella.Views
                 result = _buildPropertyObserver(propertyName);
                 var dependencyProperty = result.T;
 
-                var binding = new Binding();
+                var binding = new System.Windows.Data.Binding();
                 binding.Path = new PropertyPath(propertyName);
                 binding.Source = instance;
 

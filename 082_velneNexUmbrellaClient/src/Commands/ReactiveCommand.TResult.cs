@@ -17,7 +17,7 @@ namespace velneNex.Umbrella.Client.Commands
 	/// kept. The source's value goes to the subscriber and then to each dependency as that
 	/// dependency's parameter.
 	/// </summary>
-	public class ReactiveCommand<TParam, TResult> : IAsyncCommand2
+	public class ReactiveCommand<TParam, TResult> : IAsyncCommand2, IDisposable
 	{
 		private static readonly ILog Log = LogManager.GetLogger(typeof(ReactiveCommand<TParam, TResult>));
 

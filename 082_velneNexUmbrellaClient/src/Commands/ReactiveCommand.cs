@@ -16,7 +16,7 @@ namespace velneNex.Umbrella.Client.Commands
 	/// Runs a synchronous action. It may run only when the predicate allows it, it is not already
 	/// running, and every dependency can run too.
 	/// </summary>
-	public class ReactiveCommand<TParam> : IAsyncCommand2
+	public class ReactiveCommand<TParam> : IAsyncCommand2, IDisposable
 	{
 		private static readonly ILog Log = LogManager.GetLogger(typeof(ReactiveCommand<TParam>));
 

@@ -7,7 +7,6 @@ using System.Reactive;
 using velneNex.Umbrella.Extensions;
 using velneNex.Umbrella.Presentation.Light.Extensions;
 using velneNex.Umbrella.Presentation.Light.Extensions.DynamicProperties;
-using Nito.AsyncEx;
 
 namespace velneNex.Umbrella.Presentation.Light
 {
@@ -29,14 +28,14 @@ namespace velneNex.Umbrella.Presentation.Light
         {
             // FindOrCreateExtension keeps one provider per view model, so BuildProvider and its
             // gate wiring run once per view model.
-            return viewModel.FindOrCreateExtension(() => BuildProvider(viewModel));
+            return ((IViewModelExtensionProvider)viewModel).FindOrCreateExtension(() => BuildProvider(viewModel));
         }
 
         public static void DeclareAsyncValueViewModel<TValue>(this ViewModelBase viewModel, string name, Func<IAsyncValueViewModelBuilder<TValue, TValue>, IAsyncValueViewModelBuilder<TValue, TValue>> build) where TValue : class
         {
             viewModel.Build(vmb => vmb
                 .Properties(pb => pb
-                    .Attach(name, () => viewModel.AsyncValueViewModelProvider().Get(name, build)))
+                    .Attach(name, () => viewModel.AsyncValueViewModelProvider().Get<TValue>(name, build)))
                 );
         }
 
@@ -50,7 +49,7 @@ namespace velneNex.Umbrella.Presentation.Light
                     var name = dynamicProperty().Name;
 
                     return pb
-                        .Attach(name, () => viewModel.AsyncValueViewModelProvider().Get(name, build));
+                        .Attach(name, () => viewModel.AsyncValueViewModelProvider().Get<TValue>(name, build));
                 }));
         }
 

@@ -5,9 +5,7 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using velneNex.Umbrella.Client.Commands;
 using velneNex.Umbrella.Extensions;
-using velneNex.Umbrella.Extensions.Data;
 using velneNex.Umbrella.Presentation.Light.Extensions.DynamicProperties;
-using Null = velneNex.Umbrella.Presentation.Light.Extensions.DynamicProperties.DynamicPropertyBuilderExtensions;
 
 namespace velneNex.Umbrella.Presentation.Light
 {

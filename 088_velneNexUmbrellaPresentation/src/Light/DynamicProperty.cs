@@ -1,6 +1,8 @@
 using System;
 using System.Linq.Expressions;
 using System.Reactive.Concurrency;
+using System.Reactive;
+using System.Reactive.Linq;
 using System.Reactive.Subjects;
 
 namespace velneNex.Umbrella.Presentation.Light
@@ -60,6 +62,18 @@ namespace velneNex.Umbrella.Presentation.Light
     {
         private readonly IDynamicProperty _inner;
         private readonly ISubject<T, T> _value;
+
+        /// <summary>
+        /// Typed view of the owner's property: a value set here is sent as the owner's message, and
+        /// each message's value is read back as a T (default when it is not one).
+        /// </summary>
+        public DynamicProperty(object owner, IDynamicProperty inner)
+        {
+            _inner = inner;
+            _value = Subject.Create<T>(
+                Observer.Create<T>(value => inner.Value.OnNext(new PropertyChangedMessage(owner, value)), inner.Value.OnError, inner.Value.OnCompleted),
+                inner.Value.Select(message => message.Value is T ? (T)message.Value : default(T)));
+        }
 
         public void Dispose()
         {

@@ -15,7 +15,7 @@ using velneNex.Umbrella.Threading;
 
 namespace velneNex.Umbrella.Presentation.Light
 {
-	public class ViewModelBase : Injectable, IDisposable, INotifyPropertyChanged, IViewModelExtensionProvider, IViewModelExtensionSource
+	public class ViewModelBase : Injectable, IDisposable, INotifyPropertyChanged, IViewModelExtensionProvider, IViewModelExtensionSource, IViewModelExtension
 	{
 		private IView _view;
 		private readonly ViewModelBuilder _builder;
@@ -321,7 +321,7 @@ namespace velneNex.Umbrella.Presentation.Light
 			_registerExtensions = registerExtensions;
 		}
 
-		ISynchronizable<System.Collections.Generic.IDictionary<string,object>> IViewModelExtensionSource.VolatileStore { get { return _volatileStore; } }
+		public ISynchronizable<System.Collections.Generic.IDictionary<string,object>> VolatileStore { get { return _volatileStore; } }
 
 		private ISynchronizable<System.Collections.Generic.IDictionary<string,object>> _items = new SynchronizedDictionary<string, object>();
 		private ISynchronizable<System.Collections.Generic.IDictionary<string,object>> _volatileStore = new SynchronizedDictionary<string, object>();

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using velneNex.Umbrella.Extensions;
-using velneNex.Umbrella.Conversion;
-using velneNex.Umbrella.Collections.PropertyChanges;
 namespace velneNex.Umbrella.Presentation.Light
 {
 	public static class ViewModelExtensionSourceExtensions

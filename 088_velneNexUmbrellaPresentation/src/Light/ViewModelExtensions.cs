@@ -37,7 +37,7 @@ namespace velneNex.Umbrella.Presentation.Light
          return owner.DynamicProperties.Register(name);
       }
 
-      public static IDynamicProperty<T> GetProperty<T>(this ViewModelBase model, string propertyName)
+      public static IDynamicProperty<T> GetProperty<T>(this ViewModelBase model, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
       {
          var owner = (IViewModelExtensionSource)model;
          // Cached under "TypedProperty_" plus the name, so repeated calls for one name return the

@@ -15,7 +15,6 @@ using velneNex.Umbrella.Logging;
 using velneNex.Umbrella.Presentation.Navigation;
 using velneNex.Umbrella.Services.Diagnostics;
 using Microsoft.Practices.ServiceLocation;
-using velneNex.Umbrella.Reactive;
 
 namespace velneNex.Umbrella.Presentation.Light
 {

@@ -35,7 +35,7 @@ namespace velneNex.Umbrella.Presentation.Localization
 
 		public static CultureInfoDecorator GetNearest(this ISupportedCulturesRegistry registry, CultureInfoDecorator current)
 		{
-			var value = ((IEnumerable<CultureInfoDecorator>)registry).GetNearest(current);
+			var value = ((IEnumerable<CultureInfoDecorator>)registry).GetNearest(current.CultureInfo);
 
 			// Reaching the invariant culture means no supported culture matched, so the registry
 			// fallback is used.

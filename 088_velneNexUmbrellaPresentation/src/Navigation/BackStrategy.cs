@@ -9,6 +9,14 @@ namespace velneNex.Umbrella.Presentation.Navigation
 
         NoParameters,
 
-        NoBack
+        NoBack,
+
+        // The strategies under the names that the navigation controller reads: how a target is
+        // matched in the history (page only, page and parameters, or never).
+        Page = NoParameters,
+
+        PageAndState = Standard,
+
+        Full = NoBack
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Reactive.Concurrency;
 using Windows.UI.Core;
 using velneNex.Umbrella.Extensions;
-using velneNex.Umbrella.Reactive;
 
 namespace velneNex.Umbrella.Concurrency
 {

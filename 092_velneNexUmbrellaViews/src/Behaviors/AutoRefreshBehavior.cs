@@ -36,7 +36,7 @@ namespace velneNex.Umbrella.Views.Behaviors
 
 		IDisposable subscription;
 		DependencyProperty dependencyProperty;
-		Binding binding;
+		System.Windows.Data.Binding binding;
 
 
 		public string PropertyName { get; set; }
@@ -85,7 +85,7 @@ namespace velneNex.Umbrella.Views.Behaviors
 
 				// A new Binding is built because a binding already in use cannot be changed. Only
 				// these settings are carried over.
-				binding = new Binding
+				binding = new System.Windows.Data.Binding
 				{
 					BindsDirectlyToSource = currentBinding.BindsDirectlyToSource,
 					ConverterCulture = currentBinding.ConverterCulture,

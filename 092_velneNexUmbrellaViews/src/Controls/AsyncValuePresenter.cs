@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using velneNex.Umbrella.Extensions;
 using velneNex.Umbrella.Presentation.Light.Extensions;
-using velneNex.Umbrella.Views.Controls.Resources;
 using velneNex.Umbrella.Web.Query.Cache;
 using System.Reactive.Disposables;
 using System.Reactive.Concurrency;

@@ -162,5 +162,10 @@ namespace velneNex.Umbrella.Views.Extensions
 
             return observable;
         }
+
+        public static IObservable<EventPattern<SizeChangedEventArgs>> ObserveSizeChanged(this FrameworkElement element)
+        {
+            return Observable.FromEventPattern<SizeChangedEventHandler, SizeChangedEventArgs>(h => element.SizeChanged += h, h => element.SizeChanged -= h);
+        }
     }
 }

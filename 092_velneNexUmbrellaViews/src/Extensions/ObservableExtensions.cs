@@ -50,5 +50,10 @@ namespace velneNex.Umbrella.Views.Extensions
             // subscription is disposed or the stream terminates.
             return transform.Subscribe(observer);
         }
+    
+        public static IDisposable SubscribeToElement<T>(this IObservable<T> source, FrameworkElement element, Action<T> onNext, Action<Exception> onError, SubscribeToElementOptions options = SubscribeToElementOptions.Default)
+        {
+            return source.SubscribeToElement(element, onNext, onError, () => { }, options);
+        }
     }
 }

@@ -6,9 +6,7 @@ using System.Reactive.Subjects;
 using System.Windows;
 using System.Windows.Controls;
 using velneNex.Umbrella.Extensions;
-using velneNex.Umbrella.Exceptions;
 using velneNex.Umbrella.Logging;
-using velneNex.Umbrella.Properties;
 using velneNex.Umbrella.Concurrency;
 
 namespace velneNex.Umbrella.Views.Extensions
@@ -24,5 +22,8 @@ namespace velneNex.Umbrella.Views.Extensions
         Default                            = StartLoaded | ResubscribeOnLoadEvenIfCompleted,
         StartLoaded                        = 0x01 << 0,
         ResubscribeOnLoadEvenIfCompleted   = 0x01 << 1,
+        // The same two flags under the names that SubscribeToElement reads.
+        SubscribeWhileUnloaded             = StartLoaded,
+        DisposeOnCompletedOrError          = ResubscribeOnLoadEvenIfCompleted,
     }
 }

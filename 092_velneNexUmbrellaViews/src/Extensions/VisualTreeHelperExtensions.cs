@@ -41,5 +41,19 @@ namespace velneNex.Umbrella.Views.Extensions
 
 			return null;
 		}
+
+		/// <summary>
+		/// The nearest ancestor of the type, starting from the element itself when asked; null when
+		/// there is none.
+		/// </summary>
+		public static T FindFirstParent<T>( this DependencyObject element, bool includeSelf = false ) where T : DependencyObject
+		{
+			var current = includeSelf ? element : System.Windows.Media.VisualTreeHelper.GetParent( element );
+			while ( current != null && !( current is T ) )
+			{
+				current = System.Windows.Media.VisualTreeHelper.GetParent( current );
+			}
+			return (T)current;
+		}
 	}
 }

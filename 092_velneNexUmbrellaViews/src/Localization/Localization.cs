@@ -71,7 +71,7 @@ namespace velneNex.Umbrella.Views.Localization
 
         private static IList<Tuple<DependencyObject, string>> InitEvents
         {
-            get { return Lazy.Lazy.Get(ref __initEvents, () => new List<Tuple<DependencyObject, string>>()); }
+            get { return Lazy.Get(ref __initEvents, () => new List<Tuple<DependencyObject, string>>()); }
         }
 
         internal static IObservable<Unit> Refresh
@@ -177,7 +177,7 @@ namespace velneNex.Umbrella.Views.Localization
             {
                 // The registry is resolved on first use, which therefore has to come after
                 // ServiceLocator is set, either directly or by CompleteInit.
-                return Lazy.Lazy.Get(
+                return Lazy.Get(
                     ref localizationResourceRegistry,
                     () => ServiceLocator.GetInstance<ILocalizationResourceRegistry>()
                     );
@@ -316,7 +316,7 @@ namespace velneNex.Umbrella.Views.Localization
         private static ILog _log;
         private static ILog Log
         {
-            get { return Lazy.Lazy.Get(ref _log, () => LogManager.GetLogger(typeof(Localization))); }
+            get { return Lazy.Get(ref _log, () => LogManager.GetLogger(typeof(Localization))); }
         }
 
         #endregion

@@ -6,6 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Reactive.Concurrency;
+using velneNex.Umbrella.Extensions;
+using velneNex.Umbrella.Views.Extensions;
 
 namespace velneNex.Umbrella.Views
 {

@@ -6,7 +6,6 @@ using System.Reactive.Linq;
 using System.Reactive.Concurrency;
 using System.Reactive;
 using System.Reactive.Subjects;
-using velneNex.Umbrella.Comparison;
 using velneNex.Umbrella.Utilities.Tiles.Layouts;
 
 namespace velneNex.Umbrella.Utilities.Tiles

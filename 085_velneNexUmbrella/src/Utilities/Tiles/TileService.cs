@@ -6,7 +6,6 @@ using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using velneNex.Umbrella.Concurrency;
-using velneNex.Umbrella.Diagnostics;
 using velneNex.Umbrella.Extensions;
 using velneNex.Umbrella.Phone.Utilities.Core.Tiles;
 using velneNex.Umbrella.Services.Contract.ApplicationState;

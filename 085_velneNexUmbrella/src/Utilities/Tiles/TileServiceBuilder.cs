@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
-using velneNex.Umbrella.Diagnostics;
 using velneNex.Umbrella.Extensions;
 using velneNex.Umbrella.Phone.Utilities.Core.Tiles;
 

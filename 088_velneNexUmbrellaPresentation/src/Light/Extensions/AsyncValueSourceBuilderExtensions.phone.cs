@@ -1,8 +1,6 @@
 using System;
 using velneNex.Umbrella.Patterns;
-using velneNex.Umbrella.Web.Operations;
 using velneNex.Umbrella.Web.Query.Cache;
-using PropertyChanged;
 using System.Collections;
 using velneNex.Umbrella.Concurrency;
 using System.Reactive;

@@ -7,7 +7,6 @@ using System.Reactive.Linq;
 using System.Reactive;
 using velneNex.Umbrella.Concurrency;
 using velneNex.Umbrella.Patterns;
-using velneNex.Umbrella.Web.FileManagement;
 using velneNex.Umbrella.Extensions;
 
 namespace velneNex.Umbrella.Presentation.Light.Extensions

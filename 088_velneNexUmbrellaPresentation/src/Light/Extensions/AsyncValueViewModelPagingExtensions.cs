@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using velneNex.Umbrella.Client.Local.Light;
 using velneNex.Umbrella.Presentation.Light.Extensions.AVVM.Paging;
 
 namespace velneNex.Umbrella.Presentation.Light.Extensions

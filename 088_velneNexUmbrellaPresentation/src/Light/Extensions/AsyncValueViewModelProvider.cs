@@ -12,10 +12,8 @@ using System.Windows.Input;
 using velneNex.Umbrella.Client;
 using velneNex.Umbrella.Collections;
 using velneNex.Umbrella.Concurrency;
-using velneNex.Umbrella.Exceptions;
 using velneNex.Umbrella.Extensions;
 using velneNex.Umbrella.Logging;
-using velneNex.Umbrella.Web.Notifications;
 using velneNex.Umbrella.Web.Query;
 using velneNex.Umbrella.Web.Query.Cache;
 
@@ -81,7 +79,7 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions
 			where T : class
 		{
 			var name = selector;
-			return FindOrCreate(name, bld =>
+			return FindOrCreate<T, T>(name, bld =>
 			{
 				var builder = vmFactory(bld);
 				// The identity mapping is forced after the caller's factory, so any ToResult set

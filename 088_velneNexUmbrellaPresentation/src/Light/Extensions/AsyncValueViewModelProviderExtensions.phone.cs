@@ -1,7 +1,5 @@
 using velneNex.Umbrella.Patterns;
-using velneNex.Umbrella.Web.Operations;
 using velneNex.Umbrella.Web.Query.Cache;
-using PropertyChanged;
 using System;
 using System.Reactive;
 using velneNex.Umbrella.Extensions;

@@ -10,6 +10,6 @@ namespace velneNex.Umbrella.Presentation.Light.Resources
         /// <summary>
         /// Lookup narrowed by view and scope, in addition to the plain id form.
         /// </summary>
-        string Get(string id, IView view, string scope);
+        string Get(string id, IView view = null, string scope = null);
     }
 }

@@ -7,7 +7,6 @@ using Microsoft.Practices.ServiceLocation;
 using velneNex.Umbrella.Client.Commands;
 using velneNex.Umbrella.Concurrency;
 using velneNex.Umbrella.Extensions;
-using velneNex.Umbrella.Patterns.Cqrs;
 using velneNex.Umbrella.Presentation.Light;
 using velneNex.Umbrella.Presentation.Light.Extensions.DynamicProperties;
 using velneNex.Umbrella.Services.Messaging;
@@ -95,7 +94,9 @@ namespace velneNex.Umbrella.Presentation.Messaging.Prompt
 			
 			Text = 1,
 
-			Password = 2
+			Password = 2,
+
+			Phone = 3
 		}
 	}
 }

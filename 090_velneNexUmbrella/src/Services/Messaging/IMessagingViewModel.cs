@@ -11,7 +11,13 @@ namespace velneNex.Umbrella.Services.Messaging
 	public enum MessagingResult
 	{
 		Complete,
-		Cancel
+		Cancel,
+		// The same two results under the names that the messaging callers read.
+		Ok = Complete,
+		Yes = Complete,
+		Unknown = Complete,
+		Canceled = Cancel,
+		No = Cancel
 	}
 
 	/// <summary>

@@ -45,7 +45,7 @@ namespace velneNex.Umbrella.Services.Settings
 
 		public IObservable<TValue> GetValue<TValue>(TKey key, Func<TValue> defaultSelector = null)
 		{
-			return GetValue(key, defaultSelector.SelectOrDefault(selector => () => AsyncValue.DeferredStart(() => selector(), _scheduler)));
+			return GetValue(key, defaultSelector.SelectOrDefault<Func<TValue>, Func<IAsyncValue<TValue>>>(selector => () => AsyncValue.DeferredStart(() => selector(), _scheduler)));
 		}
 		
 		public IAsyncValue<Unit> SetValue<T>(TKey key, T value)

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using velneNex.Umbrella.Presentation.Messaging.Prompt;
-using velneNex.Umbrella.Services.Messaging.Prompt;
 
 namespace velneNex.Umbrella.Views.Messaging.Prompt
 {

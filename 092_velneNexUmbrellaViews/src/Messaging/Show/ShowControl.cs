@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using velneNex.Umbrella.Presentation.Messaging.Show;
-using velneNex.Umbrella.Services.Messaging.Prompt;
 
 namespace velneNex.Umbrella.Views.Messaging.Show
 {

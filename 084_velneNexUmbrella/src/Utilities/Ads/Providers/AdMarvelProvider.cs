@@ -1,5 +1,6 @@
 namespace velneNex.Umbrella.Utilities.Ads.Providers
 {
+    using System.Net;
     using velneNex.Umbrella.Extensions;
     using velneNex.Umbrella.Utilities.Core.Ads;
     using velneNex.Umbrella.Utilities.Core.Ads.Entity;

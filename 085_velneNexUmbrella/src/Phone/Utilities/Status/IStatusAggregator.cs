@@ -11,7 +11,14 @@ namespace velneNex.Umbrella.Phone.Utilities.Status
 	{
 		Idle,
 		Busy,
-		Locating
+		Locating,
+		// Work under way that shows no busy indicator.
+		PartialProgress,
+		// The states under the names that the progress sources report.
+		None = Idle,
+		Complete = Idle,
+		DisplayBusy = Busy,
+		DisplayLocating = Locating
 	}
 
 	/// <summary>

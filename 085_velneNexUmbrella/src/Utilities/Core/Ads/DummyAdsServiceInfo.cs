@@ -39,7 +39,7 @@ namespace velneNex.Umbrella.Utilities.Core.Ads
 					// Tries a configured size larger than the container first, then the closest
 					// size of any kind, then the container's own render size. With no sizes
 					// configured, the render size is always used.
-					Size? size = _sizes.FindClosest( s => s.Value, containerSize, SizeExtensions.ClosestOption.PreferLargerThanContainer ) ??
+					Size? size = _sizes.FindClosest( s => s.Value, containerSize, SizeExtensions.ClosestOption.UpperOnly ) ??
 						_sizes.FindClosest( s => s.Value, containerSize ) ??
 							(Size?)info.Container.RenderSize;
 					Size actualSize = size.Value;

@@ -7,7 +7,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using velneNex.Umbrella.Extensions;
 using velneNex.Umbrella.Logging;
-using Actions = velneNex.Umbrella.Extensions.Actions;
+using Actions = velneNex.Umbrella.Actions;
 
 namespace velneNex.Umbrella.Presentation.Light.Extensions.DynamicProperties
 {

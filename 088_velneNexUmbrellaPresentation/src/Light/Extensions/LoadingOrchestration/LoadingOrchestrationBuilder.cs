@@ -178,6 +178,17 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions.LoadingOrchestration
             viewModelBase.AsyncValueViewModelProvider().Gate = gate;
         }
 
+        /// <summary>
+        /// The properties of the view model wait, each time the view loads, until the orchestrator
+        /// lets the view they are bound to load.
+        /// </summary>
+        internal static IDynamicPropertiesViewModelBuilder EnableViewLoadingBehavior(this IDynamicPropertiesViewModelBuilder builder)
+        {
+            ILoadingOrchestrationBuilder orchestration = null;
+            builder.ParentBuilder.LoadingOrchestration(o => orchestration = o);
+            return builder.ConfigureViewLoadedProvider(viewName => orchestration.CreateViewLoadedProvider(viewName));
+        }
+
         internal static ILoadingOrchestrationBuilderInternal Internal(this ILoadingOrchestrationBuilder builder)
         {
             return (ILoadingOrchestrationBuilderInternal)builder;

@@ -123,7 +123,7 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions.LoadingOrchestration
 		/// which might be useful in the event of bouncing behavior in the app.</param>
 		/// <remarks>This simply says you <i>can</i> load. To have your code actually
 		/// run, you should call <see cref="GetCanLoad"/> or <see cref="ObserveCanLoad"/>.</remarks>
-		protected void SetCanLoad(string name, bool canLoad, TimeSpan? defer)
+		protected void SetCanLoad(string name, bool canLoad, TimeSpan? defer = null)
 		{
 			var namesToNotify = new List<CanLoadState>();
 			if (name == anyViewName)

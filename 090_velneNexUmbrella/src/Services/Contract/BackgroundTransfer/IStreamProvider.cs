@@ -17,7 +17,7 @@ namespace velneNex.Umbrella.Services.Contract.BackgroundTransfer
 
 	public enum StreamMode
 	{
-		ReadWrite,
+		Undefined,
 		Read,
 		Write
 	}

@@ -7,7 +7,9 @@ namespace velneNex.Umbrella.Services.Contract.BackgroundTransfer
 		Waiting,
 		Paused,
 		Transferring,
-		Complete
+		Complete,
+		// Complete under the name that the tile image download reads.
+		Completed = Complete
 	}
 	
 	/// <summary>
@@ -22,7 +24,12 @@ namespace velneNex.Umbrella.Services.Contract.BackgroundTransfer
 		WaitingForWifi = 1 << 1,
 		WaitingForPower = 1 << 2,
 		BatteryTooLow = 1 << 3,
-		WaitingForNetwork = 1 << 4
+		WaitingForNetwork = 1 << 4,
+		// The reasons under the names that the phone transfer service maps its statuses to.
+		None = Unknown,
+		NetworkConnectSuggested = WaitingForWifi,
+		RetryableNetworkingError = WaitingForPower,
+		SufficientStorageRequired = WaitingForNetwork
 	}
 
 }

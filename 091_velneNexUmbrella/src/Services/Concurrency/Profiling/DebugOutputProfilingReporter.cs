@@ -52,7 +52,7 @@ namespace velneNex.Umbrella.Services.Concurrency.Profiling
 					return;
 
 				// Only terminated items are graded; any other status is always a warning.
-				if (item.Status == ScheduledItemStatus.Terminated)
+				if (item.Status == ScheduledItemStatus.TerminatedNormally)
 				{
 					// Either delay or duration above a limit counts, e.g. a delay of 0.7 s with
 					// defaults is a warning, 1.2 s an error.

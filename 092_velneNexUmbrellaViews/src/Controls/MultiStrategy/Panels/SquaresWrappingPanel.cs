@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using velneNex.Umbrella.Extensions;
-using velneNex.Umbrella.Framework;
 using velneNex.Umbrella.Views.Controls.MultiStrategy.Panels.Strategies;
 
 namespace velneNex.Umbrella.Views.Controls.MultiStrategy.Panels {

@@ -1,5 +1,6 @@
 // Stands in for the phone's Microsoft.Phone.BackgroundTransfer.BackgroundTransferService (Microsoft.Phone.dll):
-// the app's queued requests, kept in memory; each change is recorded for the host to print.
+// the app's queued requests, kept in memory; each change is recorded for the host to print. An added request
+// runs in the background (see BackgroundTransferRequest) and stays queued until the app removes it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +33,7 @@ namespace Microsoft.Phone.BackgroundTransfer
             }
             HostRecords.Add("transfer", "Add " + request.Method + " " + request.RequestUri);
             request.SetStatus(TransferStatus.Waiting);
+            System.Threading.Tasks.Task.Run(() => request.Run());
         }
 
         public static BackgroundTransferRequest Find(string requestId)

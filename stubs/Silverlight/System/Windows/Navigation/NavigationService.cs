@@ -24,7 +24,7 @@ namespace System.Windows.Navigation
         }
 
         public event NavigatingCancelEventHandler Navigating;
-        public event NavigationEventHandler Navigated;
+        public event NavigatedEventHandler Navigated;
         public event NavigationFailedEventHandler NavigationFailed;
 
         public Uri Source { get; set; }

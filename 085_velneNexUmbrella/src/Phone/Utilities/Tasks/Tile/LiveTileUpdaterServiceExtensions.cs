@@ -1,7 +1,6 @@
 using System;
 using System.Reactive;
 
-using velneNex.Umbrella.Phone.Tasks;
 
 namespace velneNex.Umbrella.Phone.Utilities.Tasks.Tile
 {

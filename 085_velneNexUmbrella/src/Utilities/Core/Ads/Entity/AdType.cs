@@ -9,6 +9,10 @@ namespace velneNex.Umbrella.Utilities.Core.Ads.Entity
 		Text,
 		Image,
 		Xhtml,
-		Error
+		Error,
+		// The kinds under the names that the ad definitions, providers and reply reader use.
+		None = Unknown,
+		Literal = Text,
+		Web = Xhtml
 	}
 }

@@ -10,7 +10,6 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions.AVVM.Paging
     using System.Reactive.Linq;
     using System.Reactive.Subjects;
     using System.Windows.Input;
-    using Client.Local.Light;
     using Logging;
     using Microsoft.Practices.ServiceLocation;
 

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using velneNex.Umbrella.Extensions;
-using velneNex.Umbrella.Framework;
 using velneNex.Umbrella.Views.Controls.MultiStrategy.Panels.Strategies;
 
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
-using velneNex.Umbrella.Framework;
 using velneNex.Umbrella.Views.Controls.MultiStrategy.Panels.Strategies;
 
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reactive.Concurrency;
 using System.Text;
 using Microsoft.Practices.ServiceLocation;
-using velneNex.Umbrella.Extensions.Linq;
 
 namespace velneNex.Umbrella.Web.Query
 {

@@ -1,5 +1,6 @@
 using System.Net;
 using Microsoft.Practices.ServiceLocation;
+using velneNex.Umbrella.Web.Phone;
 
 namespace velneNex.Umbrella.Web.Query
 {

@@ -4,7 +4,6 @@ using System.Data.Linq.Mapping;
 using velneNex.Umbrella.Extensions;
 using velneNex.Umbrella.Phone.Utilities.Tasks.Tile;
 using Microsoft.Phone.Shell;
-using velneNex.Umbrella.Services.Phone.Tiles;
 
 namespace velneNex.Umbrella.Phone.Utilities.Tasks.Tile.Service
 {

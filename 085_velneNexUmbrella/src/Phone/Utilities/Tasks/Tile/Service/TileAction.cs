@@ -11,6 +11,8 @@ namespace velneNex.Umbrella.Phone.Utilities.Tasks.Tile.Service
 		/// </summary>
 		None,
 		Add,
-		Remove
+		Remove,
+		// None under the name that the tile visibility rule reads.
+		Nothing = None
 	}
 }

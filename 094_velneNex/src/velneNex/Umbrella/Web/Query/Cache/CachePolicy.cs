@@ -34,6 +34,11 @@ namespace velneNex.Umbrella.Web.Query.Cache
 		/// <summary>
 		///   Always query the remote service, discard all local data
 		/// </summary>
-		Discard
+		Discard,
+
+		/// <summary>
+		///   NoCache under the name that the async value presenter reads
+		/// </summary>
+		NetworkOnly = NoCache
 	}
 }

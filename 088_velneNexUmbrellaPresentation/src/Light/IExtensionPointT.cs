@@ -1,0 +1,7 @@
+namespace velneNex.Umbrella.Presentation.Light
+{
+	public interface IExtensionPoint<TExtended> : IExtensionPoint
+	{
+		new TExtended ExtendedValue { get; }
+	}
+}

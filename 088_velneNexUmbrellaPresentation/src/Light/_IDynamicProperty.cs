@@ -1,0 +1,7 @@
+namespace velneNex.Umbrella.Presentation.Light
+{
+	internal interface _IDynamicProperty
+	{
+		object GetLastValue();
+	}
+}
