@@ -1,7 +1,7 @@
 namespace velneNex.Umbrella.Logging
 {
 	/// <summary>
-	/// A log output: it receives the events at or above its level.
+	/// A log output; its level tells how verbose the log must be for it.
 	/// </summary>
 	public interface ILogger
 	{

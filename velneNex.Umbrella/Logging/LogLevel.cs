@@ -1,7 +1,7 @@
 namespace velneNex.Umbrella.Logging
 {
 	/// <summary>
-	/// From the most verbose to the most severe; a logger receives the events at or above its level.
+	/// From the most verbose to the most severe; a logger's level is the least severe entry it asks for.
 	/// </summary>
 	public enum LogLevel
 	{

@@ -5,8 +5,8 @@ using System.Linq;
 namespace velneNex.Umbrella.Logging
 {
 	/// <summary>
-	/// Hands out the log of a source type; entries go to the loggers of the current repository
-	/// whose level they reach.
+	/// Hands out the log of a source; an entry is written when it reaches the level of the most
+	/// verbose logger of the current repository, and then every logger receives it.
 	/// </summary>
 	public static class LogManager
 	{
@@ -55,7 +55,7 @@ namespace velneNex.Umbrella.Logging
 			}
 
 			var loggingEvent = new LoggingEvent(source, level, text, exception);
-			foreach (var logger in repository.Loggers.Where(l => level >= l.LogLevel))
+			foreach (var logger in repository.Loggers)
 			{
 				logger.Log(loggingEvent);
 			}

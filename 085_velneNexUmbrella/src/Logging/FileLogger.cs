@@ -112,8 +112,8 @@ namespace velneNex.Umbrella.Logging
 					_loggingDisposables.SafeDispose();
 					_loggingDisposables = new CompositeDisposable();
 					_isoStore.CreateDirectory( "Logs" );
-					// FileShare.Read lets the log be read while it is still being written.
-					var fileStream = _isoStore.OpenFile( filename, FileMode.Create, FileAccess.Write, FileShare.Read ).DisposeWith( _loggingDisposables );
+					// FileShare.Read lets the log be read while it is still being written; the writer closes it.
+					var fileStream = _isoStore.OpenFile( filename, FileMode.Create, FileAccess.Write, FileShare.Read );
 
 					var writer = new StreamWriter( fileStream ).DisposeWith( _loggingDisposables );
 					writer.AutoFlush = true;

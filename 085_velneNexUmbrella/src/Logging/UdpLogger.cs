@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Reactive;
 using System.Reactive.Concurrency;
@@ -67,7 +68,7 @@ namespace velneNex.Umbrella.Logging
 			// When disabled no socket is created, and WriteToSocket then drops every entry.
 			if (this.IsEnabled)
 			{
-				_endpoint = new DnsEndPoint(this.RemoteHost, _port);
+				_endpoint = new IPEndPoint(Dns.GetHostAddresses(this.RemoteHost).First(a => a.AddressFamily == AddressFamily.InterNetwork), _port);
 				_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 			}
 		}
@@ -129,7 +130,7 @@ namespace velneNex.Umbrella.Logging
 
 				  // The endpoint is rebuilt at once, so later sends go to the new host even before
 				  // Save completes.
-				  _endpoint = new DnsEndPoint(this.RemoteHost, _port);
+				  _endpoint = new IPEndPoint(Dns.GetHostAddresses(this.RemoteHost).First(a => a.AddressFamily == AddressFamily.InterNetwork), _port);
 			  }
 		  }
 

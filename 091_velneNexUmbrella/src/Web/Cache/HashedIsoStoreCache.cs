@@ -179,7 +179,7 @@ namespace velneNex.Umbrella.Web.Cache
                     var file = GetCacheEntry(key, dir);
                     if (file != null)
                     {
-                        using (Stream fileStream = _isoStore.OpenFile(dir + "\\" + file.UniqueId.ToString(), FileMode.Open, FileAccess.Read, FileShare.Read))
+                        using (Stream fileStream = _isoStore.OpenFile(Path.Combine(dir, file.UniqueId.ToString()), FileMode.Open, FileAccess.Read, FileShare.Read))
                         {
                             // The whole file is read into memory so the returned stream stays
                             // usable after the file and the read lock are released.
@@ -242,10 +242,10 @@ namespace velneNex.Umbrella.Web.Cache
                 dictionary =>
                 {
                     EnsureFolder(directory);
-                    var files = _isoStore.GetFileNames(directory + "\\*");
+                    var files = _isoStore.GetFileNames(Path.Combine(directory, "*"));
                     cacheFiles = files
                         .Where(fileName => fileName.EndsWith(MetadataExtension, StringComparison.OrdinalIgnoreCase))
-                        .Select(fileName => new CacheFile(_isoStore, directory + "\\" + fileName))
+                        .Select(fileName => new CacheFile(_isoStore, Path.Combine(directory, fileName)))
                         .Where(cf => cf.UniqueId != Guid.Empty)
                         .ToArray();
                     dictionary[directory] = cacheFiles;
@@ -353,7 +353,7 @@ namespace velneNex.Umbrella.Web.Cache
                 .Select(directory =>
                         AsyncValue.DeferredStart(
                             () => Performance.Measure("HashedIsoStore.GetFilesForFolders",
-                                                        () => _isoStore.GetFileNames(Path.Combine(CacheDirectoryPrefix, directory) + "\\*.info2")
+                                                        () => _isoStore.GetFileNames(Path.Combine(Path.Combine(CacheDirectoryPrefix, directory), "*.info2"))
                                                             .Select(file => Path.Combine(Path.Combine(CacheDirectoryPrefix, directory), file))
                                                             .ToArray()),
                     _cleanupScheduler)

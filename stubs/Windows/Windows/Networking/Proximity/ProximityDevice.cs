@@ -1,7 +1,11 @@
 // Stand-in for the phone's Windows.Networking.Proximity.ProximityDevice (Windows Runtime): the NFC radio.
-// There is none here, so GetDefault answers null as the phone does without one.
+// There is none here, so GetDefault answers null as the phone does without one, unless PHONE_NFC=on: then it
+// gives a device whose publications are recorded (WindowsRecords, "nfc") and whose subscriptions get the
+// messages that a nearby phone sends (PhoneHostRuntime.NfcPeer); nothing is transmitted.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using PhoneHostRuntime;
 using Windows.Storage.Streams;
 
 namespace Windows.Networking.Proximity
@@ -16,9 +20,26 @@ namespace Windows.Networking.Proximity
         {
         }
 
+        private static readonly ProximityDevice radio = new ProximityDevice();
+        private readonly Dictionary<long, string> subscribedTypes = new Dictionary<long, string>();
+
         public static ProximityDevice GetDefault()
         {
-            return null;
+            return Environment.GetEnvironmentVariable("PHONE_NFC") == "on" ? radio : null;
+        }
+
+        /// <summary>Hands a message of a nearby phone to the subscriptions of its type ("NDEF" takes every NDEF:... type).</summary>
+        internal static void Receive(string messageType, IBuffer data)
+        {
+            KeyValuePair<long, MessageReceivedHandler>[] matching;
+            lock (radio.publications)
+            {
+                matching = radio.subscriptions.Where(s => messageType == radio.subscribedTypes[s.Key] || messageType.StartsWith(radio.subscribedTypes[s.Key] + ":")).ToArray();
+            }
+            foreach (KeyValuePair<long, MessageReceivedHandler> subscription in matching)
+            {
+                subscription.Value(radio, new ProximityMessage(messageType, subscription.Key, data));
+            }
         }
 
         public event DeviceArrivedEventHandler DeviceArrived;
@@ -30,6 +51,7 @@ namespace Windows.Networking.Proximity
             {
                 long id = nextId++;
                 publications[id] = messageType;
+                WindowsRecords.Add("nfc", "Publish " + messageType + " " + message.Length + " bytes");
                 return id;
             }
         }
@@ -55,6 +77,7 @@ namespace Windows.Networking.Proximity
             {
                 long id = nextId++;
                 subscriptions[id] = messageReceivedHandler;
+                subscribedTypes[id] = messageType;
                 return id;
             }
         }
