@@ -1,3 +1,4 @@
+using System;
 using System.Reactive.Concurrency;
 using System.Windows.Threading;
 using Microsoft.Practices.ServiceLocation;
@@ -16,7 +17,7 @@ namespace Tests
             Schedulers.Provider = new DefaultSchedulersProvider(Scheduler.Default);
             var container = new Container();
 #pragma warning disable 618
-            container.Register<ISchedulers>(new GenericSchedulers(e => { throw e; }));
+            container.Register<ISchedulers>(new GenericSchedulers(e => { throw new InvalidOperationException("Scheduled work failed", e); }));
 #pragma warning restore 618
             container.Register<IQueryBuilderFactory>(c => new QueryBuilderFactory(c, Scheduler.Default));
             ServiceLocator.SetLocatorProvider(() => container);

@@ -18,7 +18,9 @@ namespace velneNex.Umbrella
 
 			public ObservableAsyncValue(IObservable<T> source)
 			{
-				_source = source;
+				// An async value is one value at most: the first one ends it, and ending it
+				// unsubscribes from the source (a dialog's Finally closes its popup there).
+				_source = source.Take(1);
 			}
 
 			public IDisposable Subscribe(IObserver<T> observer)
@@ -28,7 +30,8 @@ namespace velneNex.Umbrella
 		}
 
 		/// <summary>
-		/// Wraps an observable; one that already is an async value is returned as it is.
+		/// Wraps an observable as an async value, which ends with the observable's first value; one
+		/// that already is an async value is returned as it is.
 		/// </summary>
 		public static IAsyncValue<T> AsAsyncValue<T>(this IObservable<T> source)
 		{

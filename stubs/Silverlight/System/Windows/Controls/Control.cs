@@ -1,5 +1,6 @@
 // Stands in for the phone's System.Windows.Controls.Control (Silverlight): the control's look properties, and its
 // Template: when applied, the template's content becomes the control's one child and OnApplyTemplate is called.
+// On load, a control with no style or template takes the default style of its DefaultStyleKey (ThemeStyles).
 using System.Collections.Generic;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -75,6 +76,9 @@ namespace System.Windows.Controls
 
         internal override void OnLoadedCore()
         {
+            // A control with neither style nor template takes its default style from its theme.
+            Type key = DefaultStyleKey as Type;
+            if (Style == null && Template == null && key != null) Style = ThemeStyles.Find(key);
             ApplyTemplate();
         }
 

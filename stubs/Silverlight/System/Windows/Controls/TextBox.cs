@@ -87,6 +87,7 @@ namespace System.Windows.Controls
         private static void OnTextPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             TextBox box = (TextBox)d;
+            if (e.NewValue == null) { box.SetValue(TextProperty, string.Empty); return; }
             int length = box.Text.Length;
             if (box.selectionStart > length) box.selectionStart = length;
             if (box.selectionStart + box.selectionLength > length) box.selectionLength = length - box.selectionStart;

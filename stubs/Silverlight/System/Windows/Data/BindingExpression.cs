@@ -1,6 +1,7 @@
 // Stands in for the phone's System.Windows.Data.BindingExpression (Silverlight): reads the binding's path from its source
 // (Source, ElementName, RelativeSource, else the target's inherited DataContext) into the target property, again on
-// INotifyPropertyChanged.PropertyChanged of any object on the path and on a DataContext change; TwoWay writes back on set.
+// INotifyPropertyChanged.PropertyChanged of any object on the path ("Item[key]" for an index) and on a DataContext change; TwoWay
+// writes back on set, through an indexer when the path ends in [key].
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -253,7 +254,8 @@ namespace System.Windows.Data
             string[] segments = Segments();
             bool indexed = Array.Exists(segments, s => s.StartsWith("["));
             bool relevant = string.IsNullOrEmpty(e.PropertyName) || Array.IndexOf(segments, e.PropertyName) >= 0
-                || (indexed && (e.PropertyName == "Item[]" || e.PropertyName == "Item"));
+                || (indexed && (e.PropertyName == "Item[]" || e.PropertyName == "Item"
+                    || (e.PropertyName.StartsWith("Item[") && Array.IndexOf(segments, e.PropertyName.Substring(4)) >= 0)));
             if (relevant) Refresh();
         }
 
@@ -302,6 +304,11 @@ namespace System.Windows.Data
             }
             if (leaf == null) return;
             string last = segments[segments.Length - 1];
+            if (last.StartsWith("["))
+            {
+                WriteToIndexer(leaf, last.Substring(1, last.Length - 2), value);
+                return;
+            }
             PropertyInfo property = FindProperty(leaf.GetType(), last);
             Type propertyType = property != null ? property.PropertyType : null;
             FieldInfo dpField = property == null && leaf is DependencyObject ? FindDependencyPropertyField(leaf.GetType(), last) : null;
@@ -333,6 +340,26 @@ namespace System.Windows.Data
                     element.RaiseBindingValidationError(new System.Windows.Controls.ValidationErrorEventArgs(e.InnerException, System.Windows.Controls.ValidationErrorEventAction.Added));
                 }
                 if (!binding.ValidatesOnExceptions) throw;
+            }
+        }
+
+        /// <summary>A TwoWay path that ends in an index, [key], writes through the source's one-parameter indexer.</summary>
+        private void WriteToIndexer(object leaf, string index, object value)
+        {
+            foreach (PropertyInfo p in leaf.GetType().GetProperties())
+            {
+                ParameterInfo[] ps = p.GetIndexParameters();
+                if (ps.Length != 1 || !p.CanWrite) continue;
+                object key;
+                if (!TryConvert(index, ps[0].ParameterType, out key)) continue;
+                if (binding.Converter != null)
+                {
+                    value = binding.Converter.ConvertBack(value, p.PropertyType, binding.ConverterParameter, binding.ConverterCulture ?? CultureInfo.CurrentCulture);
+                }
+                object converted;
+                if (!TryConvert(value, p.PropertyType, out converted)) return;
+                p.SetValue(leaf, converted, new object[] { key });
+                return;
             }
         }
 

@@ -1,0 +1,109 @@
+using System;
+using System.Linq;
+using System.Reactive.Concurrency;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Threading;
+using Microsoft.Phone.Controls;
+using velneNex.Umbrella.Concurrency;
+using velneNex.Umbrella.Presentation.Light;
+using velneNex.Umbrella.Presentation.Messaging;
+using velneNex.Umbrella.Presentation.Messaging.Prompt;
+using velneNex.Umbrella.Presentation.Messaging.Show;
+using velneNex.Umbrella.Views;
+using velneNex.Umbrella.Views.Messaging;
+using velneNex.Umbrella.Views.Messaging.DisplayStrategies;
+using velneNex.Umbrella.Views.Messaging.Prompt;
+using velneNex.Umbrella.Views.Messaging.Show;
+using Xunit;
+
+namespace Tests.UmbrellaViews
+{
+    [Collection("PhoneHost")]
+    public class MessagingTests
+    {
+        private static AsyncMessagingService Service(out velneNex.Umbrella.Patterns.IoC.Container container)
+        {
+            container = UmbrellaApp.Start();
+            var dispatcher = container.Resolve<ISchedulers>().Dispatcher;
+            var frame = new PhoneApplicationFrame();
+            var popups = new PhonePopupManager(frame, dispatcher);
+            return new AsyncMessagingService(view => new PopupDisplayStrategy(popups, frame.CreatePopup(view, dispatcher), Scheduler.Default),
+                    view => new GenericView(view, dispatcher), dispatcher, Scheduler.Default)
+                .Register<PromptViewModel, PromptControl>()
+                .Register<ShowViewModel, ShowControl>();
+        }
+
+        private static T Shown<T>() where T : FrameworkElement
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end; Thread.Sleep(10))
+            {
+                DispatcherLoop.Current.Pump();
+                var control = Popup.OpenPopups.Select(p => ((Panel)p.Child).Children[0]).OfType<T>().FirstOrDefault();
+                if (control != null && ((FrameworkElement)control.FindName("Caption")) != null && ((TextBlock)control.FindName("Caption")).Text != null) return control;
+            }
+            throw new TimeoutException("No " + typeof(T).Name + " was shown.");
+        }
+
+        private static void PumpUntil(Func<bool> condition)
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(10); !condition(); Thread.Sleep(10))
+            {
+                if (DateTime.UtcNow > end) throw new TimeoutException("The condition never held.");
+                DispatcherLoop.Current.Pump();
+            }
+        }
+
+        [Fact]
+        public void Prompt_ShowsItsControlInAPopup_AndGivesWhatTheUserTyped()
+        {
+            velneNex.Umbrella.Patterns.IoC.Container container;
+            var service = Service(out container);
+            string answer = null;
+            var done = false;
+            service.Prompt(container, "Rename", "The video's new name", Scheduler.Default, defaultValue: "Lake").Subscribe(a => answer = a, () => done = true);
+
+            var prompt = Shown<PromptControl>();
+            Assert.Equal("The video's new name", ((TextBlock)prompt.FindName("Text")).Text);
+            var box = (TextBox)prompt.FindName("PART_TextBox");
+            PumpUntil(() => box.Text == "Lake");
+            box.Text = "Lake at dawn";
+            PumpUntil(() => ((Button)prompt.FindName("Ok")).Command != null);
+            ((Button)prompt.FindName("Ok")).RaiseTap();
+            PumpUntil(() => done);
+
+            Assert.Equal("Lake at dawn", answer);
+            PumpUntil(() => !Popup.OpenPopups.Any());
+        }
+
+        [Fact]
+        public void Show_ReportsTheButtonTapped_AndACancelledPromptGivesNothing()
+        {
+            velneNex.Umbrella.Patterns.IoC.Container container;
+            var service = Service(out container);
+            var result = MessagingButtonResult.None;
+            service.Show(container, "Delete", "Delete this video?", MessagingButton.Yes, MessagingButton.No).Subscribe(r => result = r);
+
+            var show = Shown<ShowControl>();
+            PumpUntil(() => ((ItemsControl)show.FindName("Commands")).Items.Count == 2);
+            var yes = ((ItemsControl)show.FindName("Commands")).Items.Cast<MessagingCommand>().First();
+            Assert.Equal("Yes", yes.Text);
+            yes.Command.Execute(null);
+            PumpUntil(() => result != MessagingButtonResult.None);
+            Assert.Equal(MessagingButtonResult.Yes, result);
+            PumpUntil(() => !Popup.OpenPopups.Any());
+
+            var cancelled = false;
+            string answer = null;
+            service.Prompt(container, "Rename", "New name", Scheduler.Default).Subscribe(a => answer = a, () => cancelled = true);
+            var prompt = Shown<PromptControl>();
+            PumpUntil(() => ((Button)prompt.FindName("Cancel")).Command != null);
+            ((Button)prompt.FindName("Cancel")).RaiseTap();
+            PumpUntil(() => cancelled);
+            Assert.Null(answer);
+            PumpUntil(() => !Popup.OpenPopups.Any());
+        }
+    }
+}
