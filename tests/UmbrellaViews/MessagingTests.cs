@@ -41,10 +41,15 @@ namespace Tests.UmbrellaViews
             for (var end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end; Thread.Sleep(10))
             {
                 DispatcherLoop.Current.Pump();
-                var control = Popup.OpenPopups.Select(p => ((Panel)p.Child).Children[0]).OfType<T>().FirstOrDefault();
+                var control = Popup.OpenPopups.Select(p => p.Child as Panel).Where(p => p != null).SelectMany(p => p.Children).OfType<T>().FirstOrDefault();
                 if (control != null && ((FrameworkElement)control.FindName("Caption")) != null && ((TextBlock)control.FindName("Caption")).Text != null) return control;
             }
             throw new TimeoutException("No " + typeof(T).Name + " was shown.");
+        }
+
+        private static bool IsOpen(FrameworkElement control)
+        {
+            return Popup.OpenPopups.Any(p => p.Child is Panel && ((Panel)p.Child).Children.Contains(control));
         }
 
         private static void PumpUntil(Func<bool> condition)
@@ -75,7 +80,7 @@ namespace Tests.UmbrellaViews
             PumpUntil(() => done);
 
             Assert.Equal("Lake at dawn", answer);
-            PumpUntil(() => !Popup.OpenPopups.Any());
+            PumpUntil(() => !IsOpen(prompt));
         }
 
         [Fact]
@@ -93,7 +98,7 @@ namespace Tests.UmbrellaViews
             yes.Command.Execute(null);
             PumpUntil(() => result != MessagingButtonResult.None);
             Assert.Equal(MessagingButtonResult.Yes, result);
-            PumpUntil(() => !Popup.OpenPopups.Any());
+            PumpUntil(() => !IsOpen(show));
 
             var cancelled = false;
             string answer = null;
@@ -103,7 +108,7 @@ namespace Tests.UmbrellaViews
             ((Button)prompt.FindName("Cancel")).RaiseTap();
             PumpUntil(() => cancelled);
             Assert.Null(answer);
-            PumpUntil(() => !Popup.OpenPopups.Any());
+            PumpUntil(() => !IsOpen(prompt));
         }
     }
 }

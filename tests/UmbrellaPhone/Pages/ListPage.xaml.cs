@@ -1,0 +1,13 @@
+using Microsoft.Phone.Controls;
+
+namespace Tests.UmbrellaPhone.Pages
+{
+    /// <summary>A page of the navigation tests' app.</summary>
+    public partial class ListPage : PhoneApplicationPage
+    {
+        public ListPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
