@@ -171,9 +171,7 @@ namespace System.Windows
                 if (e.resources != null && e.resources.TryGetValue(GetType(), out found) && found is Style) { Style = (Style)found; return; }
             }
             Application app = Application.Current;
-            if (app != null && app.Resources != null && app.Resources.TryGetValue(GetType(), out found) && found is Style) { Style = (Style)found; return; }
-            Control control = this as Control;
-            if (control != null) Style = control.ThemeStyle();
+            if (app != null && app.Resources != null && app.Resources.TryGetValue(GetType(), out found) && found is Style) Style = (Style)found;
         }
 
         /// <summary>Registers a named object (x:Name of an object that is no element, e.g. a storyboard) in this element's scope.</summary>

@@ -50,27 +50,6 @@ namespace System.Windows.Controls
 
         protected object DefaultStyleKey { get; set; }
 
-        private static readonly Dictionary<Reflection.Assembly, ResourceDictionary> themes = new Dictionary<Reflection.Assembly, ResourceDictionary>();
-
-        /// <summary>The default style of the control's DefaultStyleKey type: the one keyed by that type in Themes/generic.xaml of its assembly.</summary>
-        internal Style ThemeStyle()
-        {
-            Type key = DefaultStyleKey as Type;
-            if (key == null) return null;
-            ResourceDictionary theme;
-            lock (themes)
-            {
-                if (!themes.TryGetValue(key.Assembly, out theme))
-                {
-                    Xml.Linq.XElement root = Markup.XamlResources.LoadXaml(key.Assembly, "Themes/generic.xaml");
-                    if (root != null) Markup.XamlLoader.Load(root, theme = new ResourceDictionary(), key.Assembly);
-                    themes[key.Assembly] = theme;
-                }
-            }
-            object found;
-            return theme != null && theme.TryGetValue(key, out found) ? found as Style : null;
-        }
-
         public event DependencyPropertyChangedEventHandler IsEnabledChanged;
 
         /// <summary>Builds the template's content (once per template) and calls OnApplyTemplate; true when it was built now.</summary>
