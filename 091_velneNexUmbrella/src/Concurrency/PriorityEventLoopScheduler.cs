@@ -174,7 +174,11 @@ namespace velneNex.Umbrella.Concurrency
 				lock ( _gate )
 				{
 					if ( _disposed )
+					{
+						// The loop's thread is the one that waits on the event: it releases it.
+						_evt.Dispose();
 						break;
+					}
 
 					if ( _queue.Count == 0 )
 					{
@@ -421,7 +425,6 @@ namespace velneNex.Umbrella.Concurrency
 				_disposed = true;
 				_evt.Set();
 			}
-			_evt.Dispose();
 		}
 
 		IDisposable IScheduler.Schedule<TState>( TState state, DateTimeOffset dueTime, Func<IScheduler, TState, IDisposable> action )
