@@ -1,7 +1,8 @@
 // Stands in for the phone's Microsoft.Phone.Controls.LongListSelector (Microsoft.Phone.dll): nothing is drawn
 // and nothing scrolls out of view, so every item of ItemsSource (and, when grouping, every group header) gets
-// a container at once, a child of the list, and is reported through ItemRealized; a removed item is reported through
-// ItemUnrealized. SelectedItem raises SelectionChanged.
+// a container at once and is reported through ItemRealized; a removed item is reported through
+// ItemUnrealized. The containers are the list's children in the tree; a tap on an item's container selects
+// the item. SelectedItem raises SelectionChanged.
 // It also answers to the older list's names that a part uses (IsFlatList, GroupItemTemplate...).
 using System;
 using System.Collections;
@@ -82,6 +83,26 @@ namespace Microsoft.Phone.Controls
         public bool DisplayAllGroups { get; set; }
 
         public bool ShowListFooter { get; set; }
+
+        internal override IEnumerable<UIElement> LogicalChildren
+        {
+            get { foreach (KeyValuePair<object, ContentPresenter> item in realized.ToArray()) yield return item.Value; }
+        }
+
+        // A tap on (something in) an item's container selects that item.
+        protected override void OnTap(System.Windows.Input.GestureEventArgs e)
+        {
+            base.OnTap(e);
+            for (UIElement element = e.OriginalSource as UIElement; element != null; element = element.TreeParent)
+            {
+                ContentPresenter container = element as ContentPresenter;
+                if (container != null && element.TreeParent == this && (LongListSelectorItemKind)container.Tag == LongListSelectorItemKind.Item)
+                {
+                    SelectedItem = container.Content;
+                    return;
+                }
+            }
+        }
 
         // Every item is already in view, so scrolling to one changes nothing.
         public void ScrollTo(object item)
@@ -173,11 +194,6 @@ namespace Microsoft.Phone.Controls
                     Raise(ItemRealized, container, item.Value);
                 }
             }
-        }
-
-        internal override IEnumerable<UIElement> LogicalChildren
-        {
-            get { foreach (KeyValuePair<object, ContentPresenter> item in realized) yield return item.Value; }
         }
 
         private void Raise(EventHandler<ItemRealizationEventArgs> handler, ContentPresenter container, LongListSelectorItemKind kind)
