@@ -34,7 +34,7 @@ namespace Telnezo.ViewModels
         private readonly IMixpanelService mixService;
         private readonly IUIMessagesService messages;
         private VideoInfoViewModel videoInfo;
-        private IList<UserCard> likers = new List<UserCard>();
+        private IList<UserCardViewModel> likers = new List<UserCardViewModel>();
         private ObservableCollection<CommentViewModel> comments = new ObservableCollection<CommentViewModel>();
         private ObservableCollection<VideoInfoViewModel> related = new ObservableCollection<VideoInfoViewModel>();
         private string message = string.Empty;
@@ -78,12 +78,12 @@ namespace Telnezo.ViewModels
             get { return videoInfo != null && videoInfo.Cut.Operations != null && videoInfo.Cut.Operations.ContainsKey("editData"); }
         }
 
-        public IList<UserCard> Likers
+        public IList<UserCardViewModel> Likers
         {
             get { return likers; }
             private set
             {
-                likers = value ?? new List<UserCard>();
+                likers = value ?? new List<UserCardViewModel>();
                 RaisePropertyChanged("Likers");
             }
         }
@@ -143,7 +143,7 @@ namespace Telnezo.ViewModels
             {
                 comments.Add(new CommentViewModel(comment, resourcesService, navService));
             }
-            Likers = (await VideoInfo.GetLikers()).Item1;
+            Likers = (await VideoInfo.GetLikers()).Item1.Select(u => new UserCardViewModel(u)).ToList();
             related.Clear();
             foreach (var cut in (await VideoInfo.GetRelatedMovies(MovieKind.REMIX, MovieScope.EVENT)).Item1)
             {

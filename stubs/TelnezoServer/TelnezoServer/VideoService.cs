@@ -265,9 +265,10 @@ namespace TelnezoServer
             }
             else
             {
-                ops[followed ? "unfollow" : "follow"] = Op(basePath + (followed ? "unfollow" : "follow"), "POST");
+                ops["follow"] = Op(basePath + "follow", "POST");
+                ops["unfollow"] = Op(basePath + "unfollow", "POST");
             }
-            string avatar = (string)u["avatarUrl"] ?? string.Empty;
+            string avatar = (string)u["avatarUrl"] ?? DefaultAvatar;
             return new JObject
             {
                 ["id"] = id, ["name"] = u["username"], ["displayName"] = (string)u["displayName"] ?? (string)u["username"],
@@ -279,6 +280,12 @@ namespace TelnezoServer
                 ["isFollowed"] = followed, ["isBlocked"] = false, ["observer"] = self ? "self" : "other",
                 ["operations"] = ops,
             };
+        }
+
+        /// <summary>The picture of a user who has set none (not served: the client keeps its own).</summary>
+        private string DefaultAvatar
+        {
+            get { return new Uri(Address, "avatars/defaultAvatar.png").ToString(); }
         }
 
         private JObject Cut(JObject c, JObject viewer)
@@ -603,10 +610,9 @@ namespace TelnezoServer
             switch (part[2])
             {
                 case "feed":
-                    var feed = activities.Where(a => (string)a["type"] == "UPLOAD" || (string)a["type"] == "MOVIE")
-                                         .Where(a => Follows(myId, (string)a["actor"]) || (string)a["actor"] == myId)
-                                         .Select(a => Cuts(me).FirstOrDefault(c => (string)c["id"] == (string)a["cut"])).Where(c => c != null)
-                                         .Select(c => new JObject { ["type"] = "MOVIE", ["detail"] = new JObject { ["cut"] = Cut(c, me) } });
+                    var feed = Cuts(me).Where(c => Contributors(c).Any(o => o == myId || Follows(myId, o)))
+                                       .OrderByDescending(c => (string)c["timestamp"])
+                                       .Select(c => new JObject { ["type"] = "MOVIE", ["detail"] = new JObject { ["cut"] = Cut(c, me) } });
                     return Page(feed, query, path, "activity", true);
                 case "followeeActivity":
                     return Page(activities.Where(a => Follows(myId, (string)a["actor"])).Select(a => ActivityJson(a, me)), query, path, "activity", true);
@@ -624,7 +630,7 @@ namespace TelnezoServer
                     return Json(new JObject { ["recording"] = recording, ["ready"] = ready });
                 case "avatar" when part.Length > 3:
                     u["avatarUrl"] = null;
-                    return Json(new JObject { ["user"] = new JObject { ["avatarUrl"] = string.Empty, ["largeAvatarUrl"] = string.Empty } });
+                    return Json(new JObject { ["user"] = new JObject { ["avatarUrl"] = DefaultAvatar, ["largeAvatarUrl"] = DefaultAvatar } });
                 case "avatar":
                     string name = "avatars/" + id + "-" + (++next) + ".jpg";
                     files[name] = body;

@@ -18,6 +18,7 @@ namespace System.Windows.Controls
 
         private int selectionStart;
         private int selectionLength;
+        private string shownText = string.Empty;
 
         public TextBox() { }
 
@@ -30,6 +31,9 @@ namespace System.Windows.Controls
         public InputScope InputScope { get { return (InputScope)GetValue(InputScopeProperty); } set { SetValue(InputScopeProperty, value); } }
         public Brush SelectionForeground { get { return (Brush)GetValue(SelectionForegroundProperty); } set { SetValue(SelectionForegroundProperty, value); } }
         public Brush SelectionBackground { get { return (Brush)GetValue(SelectionBackgroundProperty); } set { SetValue(SelectionBackgroundProperty, value); } }
+
+        /// <summary>A tap puts the caret in the box: it takes the focus.</summary>
+        internal override void OnTapAction() { Focus(); }
 
         public event TextChangedEventHandler TextChanged;
         public event RoutedEventHandler SelectionChanged;
@@ -88,6 +92,9 @@ namespace System.Windows.Controls
         {
             TextBox box = (TextBox)d;
             if (e.NewValue == null) { box.SetValue(TextProperty, string.Empty); return; }
+            // A binding's null shows as the empty text: TextChanged only when the shown text changes.
+            if ((string)e.NewValue == box.shownText) return;
+            box.shownText = (string)e.NewValue;
             int length = box.Text.Length;
             if (box.selectionStart > length) box.selectionStart = length;
             if (box.selectionStart + box.selectionLength > length) box.selectionLength = length - box.selectionStart;

@@ -1,0 +1,169 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using PhoneHost;
+using Xunit;
+using static Tests.Telnezo.TelnezoApp;
+
+namespace Tests.Telnezo
+{
+    /// <summary>The short-video app's jobs, from its splash screen on, against the replacement video service.</summary>
+    [Collection("PhoneHost")]
+    public class TelnezoJobsTests
+    {
+        private static JObject Cut(string id)
+        {
+            return (JObject)Server.Data["cuts"].First(c => (string)c["id"] == id);
+        }
+
+        private static JObject User(string id)
+        {
+            return (JObject)Server.Data["users"].First(u => (string)u["id"] == id);
+        }
+
+        private static bool Follows(string follower, string followee)
+        {
+            return Server.Data["follows"].Any(f => (string)f["follower"] == follower && (string)f["followee"] == followee);
+        }
+
+        [Fact]
+        public void Register_AcceptsTheTerms_AndOpensTheHub()
+        {
+            Host host = Start();
+            host.Execute("tap registerButton");
+            host.Execute("text usernameField dora");
+            host.Execute("text emailField dora@example.net");
+            host.Execute("text passwordField secret1");
+            host.Execute("text repeatPasswordField secret1");
+            Until(host, "page: Telnezo.Pages.TermsOfUsePage", "appbar register");
+            string hub = Until(host, "page: Telnezo.Pages.MainHubPage", "appbar accept");
+            Assert.Contains("[messagebox] register: Welcome, dora", hub);
+            Assert.Contains(Server.Data["users"], u => (string)u["username"] == "dora" && (string)u["passwordHash"] == global::Telnezo.Api.MD5.GetHashString("secret1"));
+        }
+
+        [Fact]
+        public void LogIn_RefusesAWrongPassword_ThenShowsTheHubsFeeds()
+        {
+            Host host = Start();
+            host.Execute("tap loginButton");
+            host.Execute("text usernameTextField anna");
+            host.Execute("text passwordTextField wrong");
+            Until(host, "[messagebox] log in: Wrong password.", "appbar log in");
+            host.Execute("text passwordTextField anna2026");
+            string hub = Until(host, "\"Ben | Amsterdam\"", "appbar log in");
+            Assert.Contains("page: Telnezo.Pages.MainHubPage", hub);
+            Assert.Contains("Carla | Paris", Until(host, "TelnezoPicksControl"));
+        }
+
+        [Fact]
+        public void ResetPassword_AsksTheServiceForTheUser()
+        {
+            Host host = Start();
+            host.Execute("tap loginButton");
+            Until(host, "page: Telnezo.Pages.ResetPasswordPage", "tap forgotPasswordButton");
+            host.Execute("text usernameTextBox ben");
+            Until(host, "[messagebox] Reset password ok caption: Reset password ok dialog", "appbar reset");
+        }
+
+        [Fact]
+        public void MovieDetails_ShowTheMovie_TakeAComment_AndALike()
+        {
+            Host host = LogIn("carla", "carla2026");
+            Until(host, "(Button) content=\"Ben\"");
+            string details = Until(host, "commentText (TextBlock) text=\"Great canal shot\"", "tap Ben");
+            Assert.Contains("movieLocation (TextBlock) text=\"Amsterdam\"", details);
+            host.Execute("select PanoContainer 1");
+            host.Execute("tap CommentMessage");
+            host.Execute("text CommentMessage Lovely light");
+            Until(host, "commentText (TextBlock) text=\"Lovely light\"", "appbar comment");
+            Assert.Contains(Cut("c1")["comments"], c => (string)c["message"] == "Lovely light" && (string)c["author"] == "u3");
+
+            Until(host, "appbar button: like", "appbar unlike");
+            Assert.DoesNotContain("u3", Cut("c1")["likes"].Select(l => (string)l));
+            Until(host, "appbar button: unlike", "appbar like");
+            Assert.Contains("u3", Cut("c1")["likes"].Select(l => (string)l));
+        }
+
+        [Fact]
+        public void FollowAndUnfollow_ALikerOfAMovie()
+        {
+            Host host = LogIn("ben", "ben2026");
+            Until(host, "(Button) content=\"Ben\"");
+            host.Execute("tap Ben");
+            Until(host, "followed (CheckBox) checked=False", "select PanoContainer 2");
+            Until(host, "followed (CheckBox) checked=True", "tap followButton");
+            Assert.True(Follows("u2", "u3"));
+            host.Execute("tap unfollowButton");
+            for (DateTime end = DateTime.UtcNow.AddSeconds(20); Follows("u2", "u3") && DateTime.UtcNow < end; System.Threading.Thread.Sleep(50)) { }
+            Assert.False(Follows("u2", "u3"));
+            Assert.DoesNotContain("checked=True", host.Execute("show"));
+        }
+
+        [Fact]
+        public void Search_FindsMoviesByTag()
+        {
+            Host host = LogIn("anna", "anna2026");
+            host.Execute("appbar search");
+            host.Execute("text SearchTermsTextBox street");
+            string found = Until(host, "\"Paris\"", "tap searchButton");
+            Assert.DoesNotContain("\"Amsterdam\"", found.Substring(found.LastIndexOf("page: ", StringComparison.Ordinal)));
+        }
+
+        [Fact]
+        public void Notifications_ShowWhatOthersDidToTheUsersMovies()
+        {
+            Host liker = LogIn("anna", "anna2026");
+            liker.Execute("tap Ben");
+            Until(liker, "appbar button: unlike", "appbar like");
+            Host host = LogIn("ben", "ben2026");
+            host.Execute("tap notificationsButton");
+            Assert.Contains("\"anna\"", Until(host, "\"MOVIEWASLIKED\"", "appbar You"));
+        }
+
+        [Fact]
+        public void EditProfile_SavesTheNewName()
+        {
+            Host host = LogIn("eve", "eve2026");
+            host.Execute("tap settingsButton");
+            host.Execute("text profileNameField Eve Ever");
+            Until(host, "page: Telnezo.Pages.SettingsPage", "appbar save");
+            for (DateTime end = DateTime.UtcNow.AddSeconds(20); (string)User("u4")["displayName"] != "Eve Ever" && DateTime.UtcNow < end; System.Threading.Thread.Sleep(50)) { }
+            Assert.Equal("Eve Ever", (string)User("u4")["displayName"]);
+        }
+
+        [Fact]
+        public void Upload_SendsARecordedMovieInParts_AndMakesItAMovie()
+        {
+            Host host = LogIn("eve", "eve2026");
+            byte[] movie = System.Text.Encoding.ASCII.GetBytes("a short movie");
+            string folder = System.IO.Path.Combine(global::Windows.Storage.ApplicationData.Current.LocalFolder.Path, "u4");
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(folder, "clip.mp4"), movie);
+            Until(host, "clip.mp4 | Video state pending upload", "tap uploadsButton");
+            Until(host, "clip.mp4 | Video state published", "tap upload");
+            JObject cut = (JObject)Server.Data["cuts"].Last(c => (string)c["owner"] == "u4");
+            Assert.Equal("AUTO", (string)cut["kind"]);
+            using (var http = new System.Net.Http.HttpClient())
+                Assert.Equal(movie, http.GetByteArrayAsync(Server.Address + "media/" + cut["id"] + ".mp4").Result);
+        }
+
+        [Fact]
+        public void Remix_MakesANewCutOfTheMoviesSources()
+        {
+            Host host = LogIn("eve", "eve2026");
+            host.Execute("tap Ben");
+            Until(host, "appbar button: remix");
+            Until(host, "CutPointsList (ItemsControl) items=2", "appbar remix");
+            Until(host, "Your remix is made.", "tap uploadButton");
+            Assert.Contains(Server.Data["cuts"], c => (string)c["owner"] == "u4" && (string)c["remixOf"] == "c1");
+        }
+
+        [Fact]
+        public void Nearby_OpensTheMapAtThePhonesPlace()
+        {
+            Host host = LogIn("anna", "anna2026");
+            Until(host, "[maps] ReverseGeocodeQuery", "tap nearbyButton");
+            Until(host, "page: Telnezo.Pages.NearbyPage");
+        }
+    }
+}
