@@ -159,11 +159,22 @@ namespace Tests.Telnezo
         }
 
         [Fact]
-        public void Nearby_OpensTheMapAtThePhonesPlace()
+        public void Nearby_PutsTheMoviesNearThePhoneOnTheMap()
         {
             Host host = LogIn("anna", "anna2026");
-            Until(host, "[maps] ReverseGeocodeQuery", "tap nearbyButton");
-            Until(host, "page: Telnezo.Pages.NearbyPage");
+            Environment.SetEnvironmentVariable("PHONE_LOCATION", "52.37,4.89");
+            try
+            {
+                Until(host, "[maps] ReverseGeocodeQuery 52.37, 4.89", "tap nearbyButton");
+                var map = (System.Windows.DependencyObject)((System.Windows.FrameworkElement)host.Page).FindName("nearbyMap");
+                var pins = Microsoft.Phone.Maps.Toolkit.MapExtensions.GetChildren(map).OfType<Microsoft.Phone.Maps.Toolkit.MapItemsControl>().First();
+                for (DateTime end = DateTime.UtcNow.AddSeconds(20); pins.Items.Count == 0 && DateTime.UtcNow < end; System.Threading.Thread.Sleep(50)) host.Execute("show");
+                Assert.Equal(new[] { "c1" }, pins.Items.Cast<global::Telnezo.Model.MoviePushpin>().Select(p => p.CutId));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_LOCATION", null);
+            }
         }
     }
 }
