@@ -31,6 +31,23 @@ namespace Platform
         private Uri m_currentAddress;
 
         public List<string> Reports { get; set; }
+
+        /// <summary>
+        /// As on the phone, true by default: OpenReadCompleted then gets the whole body in memory;
+        /// false hands it the stream as it arrives (the request's own setting does the work).
+        /// </summary>
+        public new bool AllowReadStreamBuffering { get; set; } = true;
+
+        protected override WebRequest GetWebRequest(Uri address)
+        {
+            WebRequest request = base.GetWebRequest(address);
+            HttpWebRequest http = request as HttpWebRequest;
+            if (http != null)
+            {
+                http.AllowReadStreamBuffering = AllowReadStreamBuffering;
+            }
+            return request;
+        }
         public int RetriesRemaining { get; private set; }
         public bool IsTimedOut { get; private set; }
 

@@ -7,8 +7,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using BaseRadioControllers.Controller;
-using BaseRadioControllers.Model;
-using LastFmController;
 using Logger;
 using Mirovia;
 using Mirovia.Radio.Pages;
@@ -19,8 +17,6 @@ using Mirovia.Radio;
 using System.ComponentModel;
 using Microsoft.Phone.Controls;
 using System.Windows.Controls.Primitives;
-using BaseRadioControllers.Control;
-using BaseRadioControllers.Pages;
 
 namespace Mirovia {
 	public partial class PlayerUserControl : UserControl {

@@ -1,4 +1,5 @@
   using Platform;
+  using System.Net;
   using System.Xml;
   using System.Xml.Linq;
 

@@ -1,6 +1,7 @@
   using System;
 
   using Platform;
+  using System.Net;
   using System.Windows;
   using System.Xml.Linq;
 

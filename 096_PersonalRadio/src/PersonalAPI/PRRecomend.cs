@@ -1,4 +1,5 @@
 using System.Net.NetworkInformation;
+using System.Net;
 using System.Windows;
 using System.Xml.Linq;
 using System.IO.IsolatedStorage;

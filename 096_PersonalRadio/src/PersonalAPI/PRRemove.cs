@@ -1,4 +1,5 @@
   using Platform;
+  using System.Net;
   using System.Windows;
   using System.Xml.Linq;
 

@@ -1,4 +1,5 @@
 using System.IO.IsolatedStorage;
+using System.Net;
 using System.Windows;
 using System.Xml.Linq;
 namespace PersonalRadio.PersonalAPI

@@ -1,4 +1,8 @@
-// Replacement for the outside MediaParsers library's BitTools: masked byte-pattern search over a buffer.
+// Replacement for the outside MediaParsers library's BitTools: masked byte-pattern search over a buffer,
+// and the ICY header block that some stations send at the start of the body.
+using System.IO;
+using System.Text;
+
 namespace MediaParsers
 {
     public static class BitTools
@@ -30,6 +34,16 @@ namespace MediaParsers
             for (int i = 0; i < data.Length; i++)
                 result[i] = (byte)(data[i] & (i < mask.Length ? mask[i] : 0xFF));
             return result;
+        }
+
+        /// <summary>The header lines at the stream's start, read up to and including the blank line that ends them (ICY or HTTP form); null when the stream holds none.</summary>
+        public static char[] parseOutHeader(Stream stream)
+        {
+            StringBuilder header = new StringBuilder();
+            int b;
+            while (!header.ToString().EndsWith("\r\n\r\n") && (b = stream.ReadByte()) >= 0)
+                header.Append((char)b);
+            return header.Length > 0 ? header.ToString().ToCharArray() : null;
         }
     }
 }

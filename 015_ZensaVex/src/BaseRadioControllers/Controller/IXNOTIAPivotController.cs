@@ -3,7 +3,6 @@ using Platform;
 using Mirovia.Controller.Menu;
 using Mirovia.Radio;
 using Mirovia.Radio.Pages;
-using Mirovia.Radio.Pages.Personal;
 
 namespace BaseRadioControllers.Controller
 {

@@ -8,6 +8,7 @@ using Microsoft.Phone.Controls;
 using Mirovia.Controller.Alerts;
 using Mirovia.Radio;
 using Platform;
+using System.Net;
 using System.Windows.Input;
 
 namespace BaseRadioControllers.Pages
@@ -88,14 +89,14 @@ namespace BaseRadioControllers.Pages
             BaseRadioApplication.HideBusy();
             switch (result)
             {
-                case WEBAPI_RESULT.TIMEOUT:
-                case WEBAPI_RESULT.FAILURE:
+                case WEBAPI_RESULT.CANCEL:
+                case WEBAPI_RESULT.ERROR:
                     SendProblemAlert("We were unable to connect to the server. Please try again later.", true);
                     break;
-                case WEBAPI_RESULT.OK:
+                case WEBAPI_RESULT.SUCCESS:
                     // An OK transport result can still carry a server-side rejection, whose
                     // Message is shown before going home.
-                    if (MDNController.Result != ATTMDNController.IXNOTIA_MDN_RESULT.RQST_SUCCESS)
+                    if (MDNController.Result != MDN_RESULT.SUCCESS)
                     {
                         SendProblemAlert(MDNController.Message, true);
                     }

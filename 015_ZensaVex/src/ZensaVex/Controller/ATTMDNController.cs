@@ -2,6 +2,7 @@ using System;
 using System.Xml.Linq;
 using System.Windows.Threading;
 using Platform;
+using System.Net;
 using System.Windows.Controls;
 using System.ComponentModel;
 
@@ -96,7 +97,7 @@ namespace ZensaVex.Controller
         {
             // Only NO_ERROR, SMS_FAIL and NO_MDN raise WebAPIResultEvent; any other code raises
             // nothing.
-            if (this.Result == MDN_RESULT.NO_ERROR)
+            if (this.Result == MDN_RESULT.SUCCESS)
             {
                 OnSuccess(null);
 
@@ -107,7 +108,7 @@ namespace ZensaVex.Controller
             {
                 OnFail();
                 if (WebAPIResultEvent != null)
-                    WebAPIResultEvent(WEBAPI_RESULT.REQUEST_FAILED);
+                    WebAPIResultEvent(WEBAPI_RESULT.FAIL);
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Platform;
+using System.Net;
 using System.Xml.Linq;
 using System.ComponentModel;
 

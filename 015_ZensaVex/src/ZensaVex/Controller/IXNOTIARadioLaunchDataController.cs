@@ -449,7 +449,7 @@ namespace ZensaVex.Controller
             // Starts unsubscribed so that a response with neither element, or a trial with no time
             // left, never keeps an earlier state. TRIALALERT is checked first, so if both elements
             // are present SUBSCRIBED is ignored.
-            AccessInfo.Basic = SUBSCRIPTION_STATE.UNSUBSCRIBED;
+            AccessInfo.Basic = SUBSCRIPTION_STATE.DENIED;
             if (xe.Element("TRIALALERT") != null)
             {
                 if (bTrialTimeLeft)
@@ -548,7 +548,7 @@ namespace ZensaVex.Controller
             
                 if (AccessInfo.Basic != SUBSCRIPTION_STATE.SUBSCRIBED)
                 {
-                    AccessInfo.Basic = SUBSCRIPTION_STATE.UNSUBSCRIBED;
+                    AccessInfo.Basic = SUBSCRIPTION_STATE.DENIED;
 
                     Dispatcher dp = BaseRadioApplication.getInstance().RootFrame.Dispatcher;
                     dp.BeginInvoke(() =>

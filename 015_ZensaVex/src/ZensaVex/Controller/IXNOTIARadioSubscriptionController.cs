@@ -6,7 +6,7 @@ using BaseRadioControllers.Controller;
 using Microsoft.Phone.Shell;
 using Mirovia.Radio;
 using Platform;
-using Logger;
+using Log = Logger.Log;
 
 namespace ZensaVex.Controller
 {
@@ -51,7 +51,7 @@ namespace ZensaVex.Controller
                 if (result == 200)
                 {
                     IXNOTIARadioLaunchDataController controller = BaseRadioApplication.GetLaunchDataController() as IXNOTIARadioLaunchDataController;
-                    controller.SetSubscription(SUBSCRIPTION_STATE.ACTIVE);
+                    controller.SetSubscription(SUBSCRIPTION_STATE.SUBSCRIBED);
                 }
                 mLastResult = result;
                 // Saved in the application state so the last result is still there after the app
@@ -95,7 +95,7 @@ namespace ZensaVex.Controller
                 {
                     mWebClient.OpenReadCompleted += new OpenReadCompletedEventHandler(mWebClient_OpenReadCompleted);
                     mWebClient.AllowReadStreamBuffering = true;
-                    State = SubscriptionStates.WAITING;
+                    State = SubscriptionStates.SUBSCRIBING;
                     // Appending the current tick count makes each URL unique, so a cached reply is
                     // not reused.
                     mWebClient.OpenReadAsync(new Uri(mSubscriptionUrl + "?" + HttpUtility.HtmlEncode(DateTime.Now.Ticks.ToString())));

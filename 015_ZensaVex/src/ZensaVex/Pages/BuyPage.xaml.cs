@@ -95,13 +95,13 @@ namespace ZensaVex.Pages
 
             switch (result)
             {
-                case WEBAPI_RESULT.OPTION_ERROR:
+                case WEBAPI_RESULT.ERROR:
                     SendProblemAlert("We were unable to connect to the server. Please try again later.", true);
                     break;
-                case WEBAPI_RESULT.CAD_ERROR:
+                case WEBAPI_RESULT.CANCEL:
                     SendProblemAlert("We were unable to connect to the server. Please try again later.", true);
                     break;
-                case WEBAPI_RESULT.SUCCESS_RESPONSE:
+                case WEBAPI_RESULT.SUCCESS:
                     if (MDNController.Result != 0)
                         SendProblemAlert(MDNController.Message, true);
                     else

@@ -132,13 +132,13 @@ namespace ZensaVex.Pages
 
             switch (result)
             {
-                case WEBAPI_RESULT.OPTION_ERROR:
+                case WEBAPI_RESULT.ERROR:
                     SendProblemAlert("We were unable to connect to the server. Please try again later.", true);
                     break;
-                case WEBAPI_RESULT.CAD_ERROR:
+                case WEBAPI_RESULT.CANCEL:
                     SendProblemAlert("We were unable to connect to the server. Please try again later.", true);
                     break;
-                case WEBAPI_RESULT.SUCCESS_RESPONSE:
+                case WEBAPI_RESULT.SUCCESS:
                     // A transport success can still carry a non-zero server result, whose message
                     // is shown and the user sent home.
                     if (MDNController.Result != 0)

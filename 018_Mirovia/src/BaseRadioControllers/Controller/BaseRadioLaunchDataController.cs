@@ -6,14 +6,12 @@ using System.Net;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using LinkLabel;
-using Logger.Log;
+using Log = Logger.Log;
 using Microsoft.MobilePartner.Controls.Panorama;
 using Microsoft.Phone.Shell;
 using Mirovia.Controller.Alerts;
 using Mirovia.Radio;
 using Mirovia.Radio.UserControls;
-using Mirovia.Radio.Utilities;
 using Platform;
 using System.Windows.Controls;
 using System.Xml;
@@ -68,7 +66,21 @@ namespace BaseRadioControllers.Controller
             ERROR,
             EULA,
             EULADISMISSED,
-            GETTINGLOCATION
+            GETTINGLOCATION,
+            // The operator variant's names for the same states.
+            Init = NONE,
+            CheckForEulaGetLaunchData = EULA,
+            EulaAccepted = EULADISMISSED,
+            CheckForDataWarningGetLaunchData = DATAWARNING,
+            DataWarningAccepted = DATAWARNINGDISMISSED,
+            Connect = GETTINGLAUNCHDATA,
+            ConnectError = ERROR,
+            BeginParse = PARSINGLAUNCHDATA,
+            DisplayUpgradeAlert = UPGRADEALERTDISPLAYED,
+            DisplaySubscriptionAlert = SUBSCRIPTIONALERTDISPLAYED,
+            DisplayAnnoucementAndUpsellAlert = GENERALALERTDISPLAYED,
+            GetLocation = GETTINGLOCATION,
+            Exit = COMPLETE
         }
 
         #endregion
@@ -158,13 +170,13 @@ namespace BaseRadioControllers.Controller
         /// </summary>
         protected virtual void Init()
         {
-            mIsCheckingSubscription = PhoneApplicationService.Current.State.TryGetValue(ISCHECKINGSUBSCRIPTION_KEY, true);
-            mLaunchState = PhoneApplicationService.Current.State.TryGetValue(LAUNCHSTATE_KEY, LaunchStates.NONE);
-            mServerGeneralAlertMessage = PhoneApplicationService.Current.State.TryGetValue(GENERALALERTMESSAGE_KEY, (String)null);
-            mIsServerGeneralAlert = PhoneApplicationService.Current.State.TryGetValue(ISGENERALALERT_KEY, false);
-            mIsServerUpgradeAlert = PhoneApplicationService.Current.State.TryGetValue(ISUPGRADEALERT_KEY, false);
-            mIsServerUpgradeAlertForced = PhoneApplicationService.Current.State.TryGetValue(ISFORCEDUPGRADEALERT_KEY, false);
-            mServerUpgradeUrl = PhoneApplicationService.Current.State.TryGetValue(UPGRADEALERTURL_KEY, (String)null);
+            mIsCheckingSubscription = Platform.Platform.TryGetValue(PhoneApplicationService.Current.State, ISCHECKINGSUBSCRIPTION_KEY, true);
+            mLaunchState = Platform.Platform.TryGetValue(PhoneApplicationService.Current.State, LAUNCHSTATE_KEY, LaunchStates.NONE);
+            mServerGeneralAlertMessage = Platform.Platform.TryGetValue(PhoneApplicationService.Current.State, GENERALALERTMESSAGE_KEY, (String)null);
+            mIsServerGeneralAlert = Platform.Platform.TryGetValue(PhoneApplicationService.Current.State, ISGENERALALERT_KEY, false);
+            mIsServerUpgradeAlert = Platform.Platform.TryGetValue(PhoneApplicationService.Current.State, ISUPGRADEALERT_KEY, false);
+            mIsServerUpgradeAlertForced = Platform.Platform.TryGetValue(PhoneApplicationService.Current.State, ISFORCEDUPGRADEALERT_KEY, false);
+            mServerUpgradeUrl = Platform.Platform.TryGetValue(PhoneApplicationService.Current.State, UPGRADEALERTURL_KEY, (String)null);
         }
 
         #endregion CONSTRUCTOR
@@ -383,7 +395,7 @@ namespace BaseRadioControllers.Controller
                 // instead.
                 if (mLaunchDataResult == null)
                 {
-                    data = PhoneApplicationService.Current.State.TryGetValue(LAUNCHDATARESULT_KEY, (string)null);
+                    data = Platform.Platform.TryGetValue(PhoneApplicationService.Current.State, LAUNCHDATARESULT_KEY, (string)null);
                 }
                 else
                 {

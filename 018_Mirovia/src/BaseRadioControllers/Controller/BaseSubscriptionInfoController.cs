@@ -7,17 +7,12 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Resources;
 using Platform;
 using Microsoft.Phone.Net.NetworkInformation;
-using PersonalRadio.DRM;
 using System.Device.Location;
 using Microsoft.Phone;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using Mirovia.Enumeration;
-using BaseRadioControllers.Resources;
 using Microsoft.Phone;
 using Microsoft.Phone.Shell;
-using Mirovia.Radio.ViewModel;
-using Mirovia.Radio.Panorama;
 using Microsoft.Phone.Controls;
 
 using System.Windows;
@@ -28,13 +23,10 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Resources;
 using Platform;
 using Microsoft.Phone.Net.NetworkInformation;
-using PersonalRadio.DRM;
 using System.Device.Location;
 using Microsoft.Phone;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using Mirovia.Enumeration;
-using BaseRadioControllers.Resources;
 
 namespace BaseRadioControllers.Controller
 {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Windows;
-using Logger;
+using Log = Logger.Log;
 using Mirovia.Radio;
 
 namespace BaseRadioControllers.Controller

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using Mirovia.Controller.Media;
 namespace BaseRadioControllers.Controller
 {
     /// <summary>

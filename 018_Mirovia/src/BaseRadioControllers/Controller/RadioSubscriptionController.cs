@@ -7,7 +7,6 @@ using System.Diagnostics;
 using Mirovia.Radio;
 using Microsoft.Phone.Shell;
 using System.Reflection;
-using Mirovia.Controller.Media;
 using Mirovia.Radio.Pages;
 
 namespace BaseRadioControllers.Controller

@@ -183,7 +183,8 @@ namespace Mirovia.Radio
             RECENT,
             OPENMENU,
             OPENEXTRAMENU,
-            UNDEFINED
+            UNDEFINED,
+            GO_LISTEN_TO_PERSONAL_RADIO_INTRO
         };
 
         public enum StreamQualityType
@@ -575,7 +576,7 @@ namespace Mirovia.Radio
             IsLaunching = true;
             MyAppLaunchingOrActivating();
 
-            Microsoft.Unsupported.TiltEffect.SetIsTiltEnabled(RootFrame, true);
+            Microsoft.Phone.Controls.TiltEffect.SetIsTiltEnabled(RootFrame, true);
 
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
@@ -594,7 +595,7 @@ namespace Mirovia.Radio
 
             // These keys are written in Application_Deactivated. The unguarded casts need that
             // write to have happened in the same session state, or the lookup throws.
-            Microsoft.Unsupported.TiltEffect.SetIsTiltEnabled(RootFrame, (bool)PhoneApplicationService.Current.State["tilt"]);
+            Microsoft.Phone.Controls.TiltEffect.SetIsTiltEnabled(RootFrame, (bool)PhoneApplicationService.Current.State["tilt"]);
             // The single "redraw" flag saved from EnableCacheVisualization drives both debug
             // settings.
             Host.Settings.EnableCacheVisualization = (bool)PhoneApplicationService.Current.State["redraw"];
@@ -613,7 +614,7 @@ namespace Mirovia.Radio
             mIsDeactivated = true;
             Logger.Log.Logger.Log("[Lifetime]DeActivate");
 
-            PhoneApplicationService.Current.State["tilt"] = Microsoft.Unsupported.TiltEffect.GetIsTiltEnabled(RootFrame);
+            PhoneApplicationService.Current.State["tilt"] = Microsoft.Phone.Controls.TiltEffect.GetIsTiltEnabled(RootFrame);
             PhoneApplicationService.Current.State["redraw"] = Host.Settings.EnableCacheVisualization;
         }
 
@@ -624,11 +625,11 @@ namespace Mirovia.Radio
             MyAppClosingOrDeActivating();
 
             // Clean up if user missed the nag or declined the EULA.
-            if (BaseRadioApplication.PropertiesManager.ContainsProperty(BaseRadioApplication.DECLINEDDATA))
+            if (PropertiesManager.ContainsProperty(BaseRadioApplication.DECLINEDDATA))
             {
-                BaseRadioApplication.PropertiesManager.RemoveProperty(BaseRadioApplication.DECLINEDDATA);
-                BaseRadioApplication.PropertiesManager.RemoveProperty(BaseRadioApplication.DONTSHOWDATAWARNING);
-                BaseRadioApplication.PropertiesManager.RemoveProperty(BaseRadioApplication.UNDERLOCKSCREEN_KEY);
+                PropertiesManager.RemoveProperty(BaseRadioApplication.DECLINEDDATA);
+                PropertiesManager.RemoveProperty(BaseRadioApplication.DONTSHOWDATAWARNING);
+                PropertiesManager.RemoveProperty(BaseRadioApplication.UNDERLOCKSCREEN_KEY);
             }
         }
 

@@ -1,6 +1,5 @@
 #region Imports
 
-using LinqToXsd;
 using System.Windows.Controls;
 
 #endregion // Imports

@@ -1,9 +1,7 @@
 #region Imports
 
 using System.Windows ;
-using LinqToXsd;
 using Media.Playlist;
-using UriHelper;
 using Media;
 using Mirovia.Media;
 using Logger.Log;

@@ -8,14 +8,8 @@ using System.Windows.Media ;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Threading;
-using Mp3MediaStreamSource.Events;
-using UriHelper;
-using WebBrowserHelper;
 using System.Threading;
-using Mp3MediaStreamSourceDemo.UI;
 using MediaParsers;
-using InitiateMediaStreamSource.Utils;
-using AudioLib;
 using Logger.Log;
 using Platform;
 

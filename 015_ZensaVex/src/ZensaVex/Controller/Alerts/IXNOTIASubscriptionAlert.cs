@@ -53,7 +53,7 @@ namespace ZensaVex.Controller.Alerts
 
             string uriString = string.Empty;
             // Any non-success result only hides busy and leaves the alert showing.
-            if (result == WEBAPI_RESULT.SUCCESS_RESPONSE)
+            if (result == WEBAPI_RESULT.SUCCESS)
             {
                 // 201 continues the base subscribe path; 202 and 203 send the user to number
                 // entry; 204, 611 and unlisted codes keep the alert up with nothing more done.

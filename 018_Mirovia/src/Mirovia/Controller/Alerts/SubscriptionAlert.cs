@@ -1,4 +1,3 @@
-using Mirovia.Controller.Media;
 using Mirovia.Radio.Pages;
 using Mirovia.Radio;
 using System.Windows;

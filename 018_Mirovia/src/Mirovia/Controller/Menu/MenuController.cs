@@ -279,11 +279,11 @@ namespace Mirovia.Controller.Menu
             if (mSaveURL != null)
                 {
                 Platform.Platform.UriType type = Platform.Platform.GetUriType(mSaveURL);
-                if (type == Platform.Platform.UriType.File)
+                if (type == Platform.Platform.UriType.FILE)
                 {
                     WriteToFile();
                 }
-                else if (type == Platform.Platform.UriType.Settings)
+                else if (type == Platform.Platform.UriType.SETTINGS)
                 {
                     WriteToSettings();
                 }

@@ -131,16 +131,16 @@ namespace Mirovia.Controller.Menu
                         // URL types other than Http, File or Settings leave the result at FAIL.
                         Platform.Platform.UriType type = Platform.Platform.GetUriType(mMenuURL);
 
-                        if (type == Platform.Platform.UriType.Http)
+                        if (type == Platform.Platform.UriType.HTTP)
                         {
                             Logger.Log.Logger.Log("LoadFromWeb() url=" + mMenuURL);
                             loadState = loadFromWeb();
                         }
-                        else if (type == Platform.Platform.UriType.File)
+                        else if (type == Platform.Platform.UriType.FILE)
                         {
                             loadState = loadFromFile();
                         }
-                        else if (type == Platform.Platform.UriType.Settings)
+                        else if (type == Platform.Platform.UriType.SETTINGS)
                         {
                             loadState = loadFromSettings();
                         }

@@ -454,7 +454,7 @@ namespace Mirovia.Radio.Pages
         {
             BaseRadioApplication.HideBusy();
 
-            if (result != Platform.WEBAPI_RESULT.Success)
+            if (result != Platform.WEBAPI_RESULT.SUCCESS)
             {
                 MessageBox.Show("Unable to search for similar artists. Please try again.\n\ncode = " + result.ToString());
             }
@@ -464,7 +464,7 @@ namespace Mirovia.Radio.Pages
         {
             BaseRadioApplication.HideBusy();
 
-            if (result != Platform.WEBAPI_RESULT.Success)
+            if (result != Platform.WEBAPI_RESULT.SUCCESS)
             {
                 MessageBox.Show("Unable to search for similar songs. Please try again.\n\ncode = " + result.ToString());
             }
@@ -530,7 +530,7 @@ namespace Mirovia.Radio.Pages
 
         private void CreateResultEvent(Platform.WEBAPI_RESULT result)
         {
-            if (result != Platform.WEBAPI_RESULT.Success)
+            if (result != Platform.WEBAPI_RESULT.SUCCESS)
             {
                 BaseRadioApplication.HideBusy();
                 // The message box is shown through the dispatcher because this web result callback
@@ -689,7 +689,7 @@ namespace Mirovia.Radio.Pages
             // reports failures. Earlier replies only tally.
             --removeStationCount;
 
-            if (result != Platform.WEBAPI_RESULT.Success)
+            if (result != Platform.WEBAPI_RESULT.SUCCESS)
             {
                 ++removeStationFailCount;
             }

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using BaseRadioControllers.Controller;
-using Logger;
+using Log = Logger.Log;
 using Media.Playlist;
 using Microsoft.Devices;
 using Microsoft.Phone.Controls;
@@ -180,8 +180,8 @@ namespace Mirovia.Radio.Pages
                     // Play is offered only for a live playlist that has not failed and is not
                     // still fetching song links.
                     AppBarPlay.IsEnabled = (mPC.bCurrentPlaylistIsAlive()
-                                            && mPC.PlaylistState != Playlist.PlaylistState.FAILED
-                                            && mPC.PlaylistState != Playlist.PlaylistState.GET_SONG_LINKS);
+                                            && mPC.PlaylistState != Playlist.PlaylistState.ERROR
+                                            && mPC.PlaylistState != Playlist.PlaylistState.UNDERRUN);
                 }
 
 
@@ -232,11 +232,11 @@ namespace Mirovia.Radio.Pages
         void inDebugMode_HomeKeyTogglesStreamQuality()
         {
             BaseRadioApplication.debugStreamQuality =
-                BaseRadioApplication.debugStreamQuality == BaseRadioApplication.StreamQualityType.AUTO
-                ? BaseRadioApplication.StreamQualityType.WIFI
-                : BaseRadioApplication.StreamQualityType.AUTO;
+                BaseRadioApplication.debugStreamQuality == BaseRadioApplication.StreamQualityType.LOW
+                ? BaseRadioApplication.StreamQualityType.HIGH
+                : BaseRadioApplication.StreamQualityType.LOW;
             //vibrate controller should work even when sound is off
-            if (BaseRadioApplication.debugStreamQuality == BaseRadioApplication.StreamQualityType.AUTO)
+            if (BaseRadioApplication.debugStreamQuality == BaseRadioApplication.StreamQualityType.LOW)
             {
                 // Trigger the vibration device on.
                 VibrateController controller = VibrateController.Default;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Xml.Linq;
-using Platform.Utility;
+using Media.Playlist;
 using System.Windows;
 using System.Collections.Generic;
 using System.Windows.Controls;

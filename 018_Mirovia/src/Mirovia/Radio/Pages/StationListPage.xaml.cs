@@ -15,12 +15,10 @@ using System.Windows.Threading;
 using Microsoft.Phone.Info;
 using Microsoft.Phone.Net.NetworkInformation;
 using System.Windows.Media.Animation;
-using Mirovia.Radio.ListMenu;
 using Mirovia.Controller.Menu;
 using Microsoft.MobilePartner.Controls.Panorama;
 using Mirovia.Radio.UserControls;
 using Controls = System.Windows.Controls;
-using InteractiveTimer = Mirovia.Controller.InteractiveTimer;
 
 namespace Mirovia.Radio.Pages
 {

@@ -32,5 +32,10 @@ namespace Microsoft.Phone.Controls
         {
             source.SetValue(IsTiltEnabledProperty, value);
         }
+
+        /// <summary>Ends the animation that returns a tilted element to rest; nothing is tilted here, since nothing is drawn.</summary>
+        public static void StopTiltReturnStoryboardAndCleanup()
+        {
+        }
     }
 }

@@ -17,7 +17,7 @@ namespace System.Windows.Controls
         }
 
         public event NavigatingCancelEventHandler Navigating;
-        public event NavigationEventHandler Navigated;
+        public event NavigatedEventHandler Navigated;
         public event NavigationFailedEventHandler NavigationFailed;
         public event NavigationStoppedEventHandler NavigationStopped;
         public event FragmentNavigationEventHandler FragmentNavigation;
