@@ -55,6 +55,7 @@ namespace Logger.Log
 
         public PageLogger()
         {
+            InitDebug();
             this.Register();
         }
 

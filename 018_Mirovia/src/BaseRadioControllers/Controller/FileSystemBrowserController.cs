@@ -122,7 +122,7 @@ namespace BaseRadioControllers.Controller
             // The listing is read again here, so the index must have been taken from a listing of
             // the same folder.
             string[] contents = GetContentsInDirectory();
-            if (contents != null && index < contents.Length)
+            if (contents != null && index >= 0 && index < contents.Length)
             {
                 string item = contents[index];
 

@@ -202,6 +202,7 @@ namespace Mirovia.Radio
             // Defaults to dark until Launching or Activated reads the theme resource on the
             // dispatcher.
             BaseRadioApplication.DarkThemeUI = true;
+            InitializeLoggers();
 
             // The first tick comes 30 minutes after construction, so this timer does not fetch the
             // first location.

@@ -188,6 +188,8 @@ public class SilverlightMediaStreamSourceHandler : IMediaHandler
         }
           //trigger async codec parser
       }else {
+        // The metadata was asked for whatever the codec, so its interval is read here too.
+        mMetaintValue = Convert.ToInt32(wc.ResponseHeaders["icy-metaint"]);
         SetSourceCodecAndReportBufferingFinished(e.Result, mMetaintValue) ;
       }
     }else {

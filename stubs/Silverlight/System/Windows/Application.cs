@@ -43,11 +43,23 @@ namespace System.Windows
             set { startAssembly = value; }
         }
 
+        private UIElement rootVisual;
+
         public ResourceDictionary Resources { get; set; }
 
         public IList ApplicationLifetimeObjects { get { return lifetimeObjects; } }
 
-        public UIElement RootVisual { get; set; }
+        /// <summary>What the app shows: once set, it is in the live tree, and Loaded is raised on it.</summary>
+        public UIElement RootVisual
+        {
+            get { return rootVisual; }
+            set
+            {
+                rootVisual = value;
+                FrameworkElement element = value as FrameworkElement;
+                if (element != null) element.RaiseLoaded();
+            }
+        }
 
         public SilverlightHost Host { get { return host; } }
 

@@ -115,8 +115,11 @@ namespace System.Windows
             FrameworkElement oldParent = element.parent;
             element.parent = this;
             element.OnInheritanceParentChanged(oldParent);
-            if (isLoaded) element.RaiseLoaded();
+            if (isLoaded && !DefersLoadOf(element)) element.RaiseLoaded();
         }
+
+        /// <summary>Whether a child added now is loaded later than at once (a frame's new page).</summary>
+        internal virtual bool DefersLoadOf(FrameworkElement child) { return false; }
 
         internal void RemoveTreeChild(object child)
         {

@@ -74,8 +74,15 @@ namespace System.Windows.Controls
         /// <summary>Shows the page the navigation arrived at.</summary>
         internal virtual void SetPage(object content, Uri uri)
         {
+            arriving = content;
             Content = content;
+            arriving = null;
         }
+
+        private object arriving;
+
+        /// <summary>A page is loaded once its OnNavigatedTo has run (PageShown), as on the phone, not when it becomes the content.</summary>
+        internal override bool DefersLoadOf(FrameworkElement child) { return child == arriving; }
 
         /// <summary>Called once the new page's OnNavigatedTo has run: it is loaded now.</summary>
         internal void PageShown(object content)

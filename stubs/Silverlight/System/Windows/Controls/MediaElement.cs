@@ -126,8 +126,12 @@ namespace System.Windows.Controls
         {
             if (state == value) return;
             state = value;
-            RoutedEventHandler handler = CurrentStateChanged;
-            if (handler != null) handler(this, new RoutedEventArgs { OriginalSource = this });
+            // As on the phone, the change is announced afterwards: a handler reads the state the element has then.
+            Dispatcher.Main.BeginInvoke(new Action(() =>
+            {
+                RoutedEventHandler handler = CurrentStateChanged;
+                if (handler != null) handler(this, new RoutedEventArgs { OriginalSource = this });
+            }));
         }
 
         void IMediaStreamSink.OnOpened(IDictionary<MediaSourceAttributesKeys, string> attributes, List<MediaStreamDescription> opened)

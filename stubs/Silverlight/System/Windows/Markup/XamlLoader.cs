@@ -95,6 +95,8 @@ namespace System.Windows.Markup
         {
             Type type = existing != null ? existing.GetType() : ResolveType(e.Name.NamespaceName, e.Name.LocalName);
             if (type == null) return null;
+            // A string, number, enum or other plain value (a resource such as <sys:String>) is its text.
+            if (existing == null && (type == typeof(string) || type.IsValueType)) return ConvertText(e.Value.Trim(), type, e);
             object obj = existing ?? Activator.CreateInstance(type, true);
             if (nameScope == null) nameScope = obj as FrameworkElement;
 

@@ -93,7 +93,18 @@ namespace Microsoft.Phone.Controls.Primitives
             SetQuietly(index, newItem);
             IList removed = oldItem != null ? new List<object> { oldItem } : new List<object>();
             IList added = newItem != null ? new List<object> { newItem } : new List<object>();
-            RaiseSelectionChanged(new SelectionChangedEventArgs(removed, added) { OriginalSource = this });
+            SelectionChangedEventArgs args = new SelectionChangedEventArgs(removed, added) { OriginalSource = this };
+            if (IsLoaded)
+            {
+                RaiseSelectionChanged(args);
+            }
+            else
+            {
+                // As on the phone, a selection made while the page is built is announced once the control is loaded.
+                RoutedEventHandler raise = null;
+                raise = (s, e) => { Loaded -= raise; RaiseSelectionChanged(args); };
+                Loaded += raise;
+            }
             OnSelected(oldIndex, index);
         }
 
