@@ -4,7 +4,7 @@
 //     <song disc="1001" cut="1" artist="..." album="..." title="..." seconds="20" writer="..." copyright="...">lyrics</song>
 //     <artist name="..." similar="name;name"/>
 //     <menu id="genre|newstalk|local"> <folder id="..." title="..."> ... </folder>
-//       <station id="..." title="..." songs="1001_1 1002_3" [codec="aac"] [playlist="pls|m3u"] [seconds="300"] [metaint="4096"]/> </menu>
+//       <station id="..." title="..." songs="1001_1 1002_3" [codec="aac"] [playlist="pls|m3u"] [seconds="300"] [metaint="1024"]/> </menu>
 //   </radio>
 // Replies are computed from the requests and from what each listener (by X_MIROVIA_ID) did before: personal stations,
 // loves and bans, number, PIN and subscription. Streams are silent MP3 or ADTS AAC frames, sent at playing speed, with
@@ -74,6 +74,9 @@ namespace RadioServer
             get { lock (this) return reports.ToList(); }
         }
 
+        /// <summary>When the last report batch came (UTC).</summary>
+        public DateTime LastReport { get; private set; }
+
         /// <summary>The billing says the number's subscription is paid.</summary>
         public void SetPaid(string mdn)
         {
@@ -92,12 +95,13 @@ namespace RadioServer
                 HttpListenerContext ctx;
                 try { ctx = http.GetContext(); }
                 catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ =>
+                // A thread of its own: a stream is sent at playing speed for minutes.
+                new Thread(() =>
                 {
                     try { Answer(ctx); }
                     catch (Exception) { }
                     finally { try { ctx.Response.Close(); } catch (Exception) { } }
-                });
+                }) { IsBackground = true }.Start();
             }
         }
 
@@ -198,6 +202,7 @@ namespace RadioServer
         {
             Dictionary<string, string> batch = ctx.Request.Headers.AllKeys.Where(k => k.StartsWith("X_MIROVIA_HLOG_")).ToDictionary(k => k, k => ctx.Request.Headers[k]);
             reports.Add(batch);
+            LastReport = DateTime.UtcNow;
             foreach (KeyValuePair<string, string> list in batch)
                 Print("report " + list.Key + ": " + list.Value);
             Bytes(ctx, "text/plain", Encoding.UTF8.GetBytes("OK"));
@@ -353,7 +358,7 @@ namespace RadioServer
             {
                 XElement[] songs = ((string)station.Attribute("songs") ?? string.Empty).Split(' ').Select(Song).Where(s => s != null).ToArray();
                 bool icy = ctx.Request.Headers["Icy-MetaData"] == "1";
-                Stream(ctx, (string)station.Attribute("codec") ?? "mp3", songs, Seconds(station, 300), icy ? (int?)station.Attribute("metaint") ?? 4096 : 0);
+                Stream(ctx, (string)station.Attribute("codec") ?? "mp3", songs, Seconds(station, 300), icy ? (int?)station.Attribute("metaint") ?? 1024 : 0);
             }
         }
 

@@ -181,7 +181,7 @@ namespace Mirovia.Radio.Pages
                     // still fetching song links.
                     AppBarPlay.IsEnabled = (mPC.bCurrentPlaylistIsAlive()
                                             && mPC.PlaylistState != Playlist.PlaylistState.ERROR
-                                            && mPC.PlaylistState != Playlist.PlaylistState.UNDERRUN);
+                                            && mPC.PlaylistState != Playlist.PlaylistState.STOPPED);
                 }
 
 

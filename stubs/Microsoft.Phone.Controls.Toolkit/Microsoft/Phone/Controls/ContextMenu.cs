@@ -63,6 +63,11 @@ namespace Microsoft.Phone.Controls
             {
                 return;
             }
+            // As the toolkit's menu does, it shows its owner's data.
+            if (menu.owner != null)
+            {
+                menu.DataContext = menu.owner.DataContext;
+            }
             List<string> headers = new List<string>();
             foreach (object item in menu.Items)
             {

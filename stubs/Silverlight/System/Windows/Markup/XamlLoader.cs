@@ -420,11 +420,12 @@ namespace System.Windows.Markup
             string property = local.Substring(dot + 1);
             Type owner = ResolveType(pe.Name.NamespaceName, local.Substring(0, dot));
             List<object> values = new List<object>();
+            List<XElement> sources = new List<XElement>();
             foreach (XElement child in pe.Elements())
             {
                 if (ignorable.Contains(child.Name.NamespaceName)) continue;
                 object value = Build(child, null);
-                if (value != null) values.Add(value);
+                if (value != null) { values.Add(value); sources.Add(child); }
             }
             string text = pe.HasElements ? null : pe.Value.Trim();
 
@@ -463,11 +464,10 @@ namespace System.Windows.Markup
                 return;
             }
             object current = pi != null ? pi.GetValue(obj) : ((DependencyObject)obj).GetValue(dp);
-            foreach (object value in values)
+            for (int i = 0; i < values.Count; i++)
             {
-                XElement source = pe.Elements().ElementAtOrDefault(values.IndexOf(value)) ?? pe;
-                if (current is IDictionary) AddToDictionary((IDictionary)current, value, source);
-                else if (current is IList) ((IList)current).Add(value);
+                if (current is IDictionary) AddToDictionary((IDictionary)current, values[i], sources[i]);
+                else if (current is IList) ((IList)current).Add(values[i]);
             }
         }
 
