@@ -12,6 +12,8 @@ namespace DraneNo.ApiV3 {
     using DraneNo.WindowsPhone8.Model.Models;
     using DraneNo.WindowsPhone8.Model.Models.Requests;
     using DraneNo.WindowsPhone8.Model.REST;
+    using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+    using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
     /// <summary>
     /// Leaderboard client. Each call sends its request's fields as query parameters and returns a
@@ -99,7 +101,7 @@ namespace DraneNo.ApiV3 {
             // corrupt them before deserialization.
             if (responseFormat == DataFormat.Binary || responseCompressed) {
                 // Stays null if GetDataAsync throws. The final catch then builds a MemoryStream
-                // from null, which throws, and that ends in an InvalidServerResponse result.
+                // from null, which throws, and that ends in an UnknownError result.
                 byte[] data = null;
 
                 try {
@@ -119,7 +121,7 @@ namespace DraneNo.ApiV3 {
                         if (Exception.Response != null) {
                             // The error body is decoded with the same format and compression that
                             // were requested. A server error page in a different shape fails to
-                            // parse and lands in the InvalidServerResponse fallback below.
+                            // parse and lands in the UnknownError fallback below.
                             d = StreamHelper.ReadToEnd(Exception.Response.GetResponseStream(), false);
                             a = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(d), responseFormat, responseCompressed);
                         }
@@ -135,14 +137,14 @@ namespace DraneNo.ApiV3 {
                     catch (APIException) {
                         // This catch must stay before catch (Exception). Otherwise the
                         // APIException thrown just above would be caught and replaced by the
-                        // generic InvalidServerResponse one.
+                        // generic UnknownError one.
                         throw;
                     }
                     catch (Exception) {
                         // On this byte path the web status is reported as Success, so callers see
                         // only the ResultCode and not the transport status.
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -160,7 +162,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -224,16 +226,16 @@ namespace DraneNo.ApiV3 {
 
                             // A null from Deserialize means the body was not a leaderboard result.
                             // A 404 is reported as Unknown. Anything else is reported as
-                            // InvalidServerResponse, with the raw text kept in DebugInfo for
+                            // UnknownError, with the raw text kept in DebugInfo for
                             // diagnosis.
                             if (a == null) {
                                 HttpWebResponse resp = Exception.Response as HttpWebResponse;
 
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound) {
-                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.Unknown };
+                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else {
-                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.InvalidServerResponse, DebugInfo = d };
+                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError, DebugInfo = d };
                                 }
                             }
                         }
@@ -241,7 +243,7 @@ namespace DraneNo.ApiV3 {
                             // With no response there is no body to inspect, so the code is
                             // Unknown. The WebException status below still tells a timeout from a
                             // connection failure.
-                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.Unknown };
+                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
                         
                         throw new APIException<LeaderBoardResultV4>(
@@ -258,7 +260,7 @@ namespace DraneNo.ApiV3 {
                         // Unlike the byte path, this fallback keeps the original web status and
                         // the raw text that was read, if any.
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = d
                         }, Exception.Status);
                     }
@@ -281,7 +283,7 @@ namespace DraneNo.ApiV3 {
                         // leaderboard-typed exception will miss it, while a catch of the
                         // non-generic APIException sees both.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-                            ResultCode = EnumResultCode.InvalidServerResponse,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = data
                         }, WebExceptionStatus.Success);
                     }
@@ -448,7 +450,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -463,7 +465,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -514,18 +516,18 @@ namespace DraneNo.ApiV3 {
                                 HttpWebResponse resp = Exception.Response as HttpWebResponse;
 
                                 // A 404 with an unparsable body is reported as Unknown. Other
-                                // statuses are reported as InvalidServerResponse with the raw text
+                                // statuses are reported as UnknownError with the raw text
                                 // kept.
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound) {
-                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.Unknown };
+                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else {
-                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.InvalidServerResponse, DebugInfo = d };
+                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError, DebugInfo = d };
                                 }
                             }
                         }
                         else {
-                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.Unknown };
+                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
                         
                         throw new APIException<LeaderBoardResultV4>(
@@ -538,7 +540,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = d
                         }, Exception.Status);
                     }
@@ -556,7 +558,7 @@ namespace DraneNo.ApiV3 {
                         // Like Overview, this last fallback throws the ErrorResultV3-typed
                         // exception.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-                            ResultCode = EnumResultCode.InvalidServerResponse,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = data
                         }, WebExceptionStatus.Success);
                     }
@@ -721,7 +723,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -736,7 +738,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse
+                            ResultCode = EnumResultCode.UnknownError
                         }, WebExceptionStatus.Success);
                     }
                 }
@@ -787,18 +789,18 @@ namespace DraneNo.ApiV3 {
                                 HttpWebResponse resp = Exception.Response as HttpWebResponse;
 
                                 // A 404 with an unparsable body is reported as Unknown. Other
-                                // statuses are reported as InvalidServerResponse with the raw text
+                                // statuses are reported as UnknownError with the raw text
                                 // kept.
                                 if (resp != null && resp.StatusCode == HttpStatusCode.NotFound) {
-                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.Unknown };
+                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else {
-                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.InvalidServerResponse, DebugInfo = d };
+                                    a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.UnknownError, DebugInfo = d };
                                 }
                             }
                         }
                         else {
-                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.Unknown };
+                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
                         
                         throw new APIException<LeaderBoardResultV4>(
@@ -811,7 +813,7 @@ namespace DraneNo.ApiV3 {
                     }
                     catch (Exception) {
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4 {
-                            ResultCode = EnumResultCode.InvalidServerResponse,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = d
                         }, Exception.Status);
                     }
@@ -829,7 +831,7 @@ namespace DraneNo.ApiV3 {
                         // This last fallback throws the ErrorResultV3-typed exception, as in
                         // Overview.
                         throw new APIException<ErrorResultV3>(new ErrorResultV3 {
-                            ResultCode = EnumResultCode.InvalidServerResponse,
+                            ResultCode = EnumResultCode.UnknownError,
                             DebugInfo = data
                         }, WebExceptionStatus.Success);
                     }

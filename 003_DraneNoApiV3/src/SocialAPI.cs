@@ -14,6 +14,8 @@ namespace DraneNo.ApiV3
 	using DraneNo.WindowsPhone8.Model.Models;
 	using DraneNo.WindowsPhone8.Model.Models.Requests;
 	using DraneNo.WindowsPhone8.Model.REST;
+	using DataFormat = DraneNo.WindowsPhone8.Model.REST.DataFormat;
+	using DataFormatHelper = DraneNo.WindowsPhone8.Model.REST.DataFormatHelper;
 
 	/// <summary>
 	/// Client for the Social endpoints. Each call has an async method that sends the request and a
@@ -27,7 +29,7 @@ namespace DraneNo.ApiV3
         /// <summary>
         /// Links a Facebook account using the token in the request. A null request sends only what
         /// AppendDefaultParameters adds. On success this returns the parsed result; on failure it
-        /// throws an APIException, never returning a non-SUCCESS result from the text path.
+        /// throws an APIException, never returning a non-Success result from the text path.
         /// </summary>
         public async Task<SocialMediaResultV3> AttachFacebook(FacebookAttachRequest req = null)
         {
@@ -102,7 +104,7 @@ namespace DraneNo.ApiV3
 			{
 				// This stays null if GetDataAsync throws before returning. The general catch below
 				// then fails on new MemoryStream(null) and falls through to the
-				// INTERNALSERVERERROR result.
+				// UnknownError result.
 				var __data = (byte[])null;
 				SocialMediaResultV3 binaryResult;
 				try
@@ -136,7 +138,7 @@ namespace DraneNo.ApiV3
 						// This is reached when the error body cannot be read or parsed. The status
 						// is reported as Success even though the request failed, so ResultCode is
 						// the only reliable signal here.
-						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception) 
@@ -150,7 +152,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				return binaryResult;
@@ -169,10 +171,10 @@ namespace DraneNo.ApiV3
 					// throw NullReferenceException. That exception is handled by the general
 					// catch.
 					result = SerializationHelper.Deserialize<SocialMediaResultV3>(data, dataFormat);
-					// A non-SUCCESS code from the server is turned into an exception here. This
+					// A non-Success code from the server is turned into an exception here. This
 					// APIException is then caught by the general catch below, which parses the
 					// same text again and throws an equivalent APIException.
-					if (result.ResultCode != EnumResultCode.SUCCESS) {
+					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<SocialMediaResultV3>(data, dataFormat);
 						throw new APIException<SocialMediaResultV3>(deserializedObject, WebExceptionStatus.Success);
 					}
@@ -198,17 +200,17 @@ namespace DraneNo.ApiV3
                 			}
                 			errorResult = SerializationHelper.Deserialize<SocialMediaResultV3>(responseText, dataFormat);
                 			// An empty or unparseable body that gives null is mapped from the HTTP
-                			// status. A 404 becomes NOTFOUND; anything else becomes
-                			// INTERNALSERVERERROR with the raw text kept for diagnosis.
+                			// status. A 404 becomes NetworkError; anything else becomes
+                			// UnknownError with the raw text kept for diagnosis.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
-                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NOTFOUND };
-                				else errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText };
+                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NetworkError };
+                				else errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
                 			}
                 		} else {
                 			// With no response at all, as with a timeout or DNS failure, the
-                			// result is reported as NOTFOUND and ex.Status tells the two apart.
-                			errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NOTFOUND };
+                			// result is reported as NetworkError and ex.Status tells the two apart.
+                			errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NetworkError };
                 		}
                 		throw new APIException<SocialMediaResultV3>(errorResult, ex.Status);
                 	} catch (APIException) {
@@ -216,7 +218,7 @@ namespace DraneNo.ApiV3
                 	} catch(Exception) {
                     	// Here ex.Status is kept, unlike the binary path, and DebugInfo holds
                     	// whatever text was read. It may be null if reading failed early.
-                    	throw new APIException< SocialMediaResultV3 >(new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText }, ex.Status);
+                    	throw new APIException< SocialMediaResultV3 >(new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
                 	}
 				}
 				catch (Exception) 
@@ -232,7 +234,7 @@ namespace DraneNo.ApiV3
 						// When the fallback parse fails, the exception type argument is
 						// ErrorResultV3 rather than SocialMediaResultV3. A catch for
 						// APIException<SocialMediaResultV3> will not see this case.
-						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = data }, WebExceptionStatus.Success);
+						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.Success);
 					}
 				}
 				return result;
@@ -367,7 +369,7 @@ namespace DraneNo.ApiV3
 			if(dataFormat == DataFormat.Binary || useCompression)
 			{
 				// This is null until GetDataAsync returns, so a failure before that ends in
-				// INTERNALSERVERERROR through the general catch.
+				// UnknownError through the general catch.
 				var __data = (byte[])null;
 				SocialMediaResultV3 binaryResult;
 				try
@@ -390,7 +392,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception) 
@@ -401,7 +403,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<SocialMediaResultV3>(new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				return binaryResult;
@@ -414,9 +416,9 @@ namespace DraneNo.ApiV3
 				{
 					data = await api.GetAsync("Social/AttachTwitter", query, null, null);
 					result = SerializationHelper.Deserialize<SocialMediaResultV3>(data, dataFormat);
-					// A non-SUCCESS result is raised as APIException and then re-parsed by the
+					// A non-Success result is raised as APIException and then re-parsed by the
 					// general catch, so the caller still receives the server's own result object.
-					if (result.ResultCode != EnumResultCode.SUCCESS) {
+					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<SocialMediaResultV3>(data, dataFormat);
 						throw new APIException<SocialMediaResultV3>(deserializedObject, WebExceptionStatus.Success);
 					}
@@ -436,21 +438,21 @@ namespace DraneNo.ApiV3
                 				responseText = reader.ReadToEnd();
                 			}
                 			errorResult = SerializationHelper.Deserialize<SocialMediaResultV3>(responseText, dataFormat);
-                			// A null parse maps 404 to NOTFOUND and anything else to
-                			// INTERNALSERVERERROR with the body text.
+                			// A null parse maps 404 to NetworkError and anything else to
+                			// UnknownError with the body text.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
-                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NOTFOUND };
-                				else errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText };
+                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NetworkError };
+                				else errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
                 			}
                 		} else {
-                			errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NOTFOUND };
+                			errorResult = new SocialMediaResultV3 { ResultCode = EnumResultCode.NetworkError };
                 		}
                 		throw new APIException<SocialMediaResultV3>(errorResult, ex.Status);
                 	} catch (APIException) {
                 	    throw;
                 	} catch(Exception) {
-                    	throw new APIException< SocialMediaResultV3 >(new SocialMediaResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText }, ex.Status);
+                    	throw new APIException< SocialMediaResultV3 >(new SocialMediaResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
                 	}
 				}
 				catch (Exception) 
@@ -463,7 +465,7 @@ namespace DraneNo.ApiV3
 					} catch(Exception) {
 						// A failed fallback parse throws APIException<ErrorResultV3>, not the
 						// SocialMediaResultV3 form.
-						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = data }, WebExceptionStatus.Success);
+						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.Success);
 					}
 				}
 				return result;
@@ -708,7 +710,7 @@ namespace DraneNo.ApiV3
 			if(dataFormat == DataFormat.Binary || useCompression)
 			{
 				// This stays null if the request throws, and the general catch then reports
-				// INTERNALSERVERERROR.
+				// UnknownError.
 				var __data = (byte[])null;
 				BaseResultV3 binaryResult;
 				try
@@ -730,7 +732,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception) 
@@ -741,7 +743,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				return binaryResult;
@@ -755,8 +757,8 @@ namespace DraneNo.ApiV3
 					data = await api.GetAsync("Social/DetachFacebook", query, null, null);
 					result = SerializationHelper.Deserialize<BaseResultV3>(data, dataFormat);
 					// Failure codes are raised as exceptions, so a returned result always has
-					// ResultCode SUCCESS.
-					if (result.ResultCode != EnumResultCode.SUCCESS) {
+					// ResultCode Success.
+					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<BaseResultV3>(data, dataFormat);
 						throw new APIException<BaseResultV3>(deserializedObject, WebExceptionStatus.Success);
 					}
@@ -777,21 +779,21 @@ namespace DraneNo.ApiV3
                 				responseText = reader.ReadToEnd();
                 			}
                 			errorResult = SerializationHelper.Deserialize<BaseResultV3>(responseText, dataFormat);
-                			// A 404 with no parseable body becomes NOTFOUND; other statuses become
-                			// INTERNALSERVERERROR with the raw text.
+                			// A 404 with no parseable body becomes NetworkError; other statuses become
+                			// UnknownError with the raw text.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
-                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NOTFOUND };
-                				else errorResult = new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText };
+                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
+                				else errorResult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
                 			}
                 		} else {
-                			errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NOTFOUND };
+                			errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                 		}
                 		throw new APIException<BaseResultV3>(errorResult, ex.Status);
                 	} catch (APIException) {
                 	    throw;
                 	} catch(Exception) {
-                    	throw new APIException< BaseResultV3 >(new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText }, ex.Status);
+                    	throw new APIException< BaseResultV3 >(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
                 	}
 				}
 				catch (Exception) 
@@ -803,7 +805,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch(Exception) {
 						// This fallback throws the ErrorResultV3 form of APIException.
-						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = data }, WebExceptionStatus.Success);
+						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.Success);
 					}
 				}
 				return result;
@@ -948,7 +950,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception) 
@@ -959,7 +961,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				return binaryResult;
@@ -972,9 +974,9 @@ namespace DraneNo.ApiV3
 				{
 					data = await api.GetAsync("Social/DetachTwitter", query, null, null);
 					result = SerializationHelper.Deserialize<BaseResultV3>(data, dataFormat);
-					// A non-SUCCESS code becomes an exception, and the general catch re-parses the
+					// A non-Success code becomes an exception, and the general catch re-parses the
 					// text to rethrow it.
-					if (result.ResultCode != EnumResultCode.SUCCESS) {
+					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<BaseResultV3>(data, dataFormat);
 						throw new APIException<BaseResultV3>(deserializedObject, WebExceptionStatus.Success);
 					}
@@ -996,20 +998,20 @@ namespace DraneNo.ApiV3
                 			}
                 			errorResult = SerializationHelper.Deserialize<BaseResultV3>(responseText, dataFormat);
                 			// An empty error body is told apart only by HTTP status: 404 becomes
-                			// NOTFOUND, anything else INTERNALSERVERERROR.
+                			// NetworkError, anything else UnknownError.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
-                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NOTFOUND };
-                				else errorResult = new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText };
+                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
+                				else errorResult = new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
                 			}
                 		} else {
-                			errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NOTFOUND };
+                			errorResult = new BaseResultV3 { ResultCode = EnumResultCode.NetworkError };
                 		}
                 		throw new APIException<BaseResultV3>(errorResult, ex.Status);
                 	} catch (APIException) {
                 	    throw;
                 	} catch(Exception) {
-                    	throw new APIException< BaseResultV3 >(new BaseResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText }, ex.Status);
+                    	throw new APIException< BaseResultV3 >(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
                 	}
 				}
 				catch (Exception) 
@@ -1021,7 +1023,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch(Exception) {
 						// The exception thrown here is typed on ErrorResultV3.
-						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = data }, WebExceptionStatus.Success);
+						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.Success);
 					}
 				}
 				return result;
@@ -1147,7 +1149,7 @@ namespace DraneNo.ApiV3
 			if(dataFormat == DataFormat.Binary || useCompression)
 			{
 				// This is null until the bytes arrive, so an early failure ends in
-				// INTERNALSERVERERROR.
+				// UnknownError.
 				var __data = (byte[])null;
 				ListResultV3<UserV3> binaryResult;
 				try
@@ -1169,7 +1171,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				catch (Exception) 
@@ -1180,7 +1182,7 @@ namespace DraneNo.ApiV3
 					} catch(APIException) {
 						throw;
 					} catch(Exception) {
-						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.INTERNALSERVERERROR }, WebExceptionStatus.Success);
+						throw new APIException<ListResultV3<UserV3>>(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 					}
 				}
 				return binaryResult;
@@ -1193,9 +1195,9 @@ namespace DraneNo.ApiV3
 				{
 					data = await api.GetAsync("Social/FindFriends", query, null, null);
 					result = SerializationHelper.Deserialize<ListResultV3<UserV3>>(data, dataFormat);
-					// Only a SUCCESS result is returned, so an empty list means no matches rather
+					// Only a Success result is returned, so an empty list means no matches rather
 					// than an error.
-					if (result.ResultCode != EnumResultCode.SUCCESS) {
+					if (result.ResultCode != EnumResultCode.Success) {
 						var deserializedObject = SerializationHelper.Deserialize<ListResultV3<UserV3>>(data, dataFormat);
 						throw new APIException<ListResultV3<UserV3>>(deserializedObject, WebExceptionStatus.Success);
 					}
@@ -1216,21 +1218,21 @@ namespace DraneNo.ApiV3
                 				responseText = reader.ReadToEnd();
                 			}
                 			errorResult = SerializationHelper.Deserialize<ListResultV3<UserV3>>(responseText, dataFormat);
-                			// An unparseable body maps 404 to NOTFOUND and anything else to
-                			// INTERNALSERVERERROR with the raw text.
+                			// An unparseable body maps 404 to NetworkError and anything else to
+                			// UnknownError with the raw text.
                 			if (errorResult == null) {
                 				var httpResponse = ex.Response as HttpWebResponse;
-                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NOTFOUND };
-                				else errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText };
+                				if (httpResponse != null && httpResponse.StatusCode == HttpStatusCode.NotFound) errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NetworkError };
+                				else errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText };
                 			}
                 		} else {
-                			errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NOTFOUND };
+                			errorResult = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NetworkError };
                 		}
                 		throw new APIException<ListResultV3<UserV3>>(errorResult, ex.Status);
                 	} catch (APIException) {
                 	    throw;
                 	} catch(Exception) {
-                    	throw new APIException< ListResultV3<UserV3> >(new ListResultV3<UserV3> { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = responseText }, ex.Status);
+                    	throw new APIException< ListResultV3<UserV3> >(new ListResultV3<UserV3> { ResultCode = EnumResultCode.UnknownError, DebugInfo = responseText }, ex.Status);
                 	}
 				}
 				catch (Exception) 
@@ -1242,7 +1244,7 @@ namespace DraneNo.ApiV3
 						throw;
 					} catch(Exception) {
 						// The fallback uses the ErrorResultV3 form of APIException.
-						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.INTERNALSERVERERROR, DebugInfo = data }, WebExceptionStatus.Success);
+						throw new APIException< ErrorResultV3 >(new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = data }, WebExceptionStatus.Success);
 					}
 				}
 				return result;

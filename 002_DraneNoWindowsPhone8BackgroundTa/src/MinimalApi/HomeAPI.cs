@@ -7,6 +7,8 @@ using DraneNo.WindowsPhone8.Model.Models;
 using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
 using DraneNo.WindowsPhone8.BackgroundTask.Updaters;
+using Raldavan.Common;
+using SerializationHelper = DraneNo.WindowsPhone8.Model.REST.SerializationHelper;
 
 namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 {
@@ -107,7 +109,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                         if(ex.Response != null) 
                         {
                             // A gzip error body is not decoded here. The NotSupportedException is
-                            // caught below and turned into an ApiError result with no body text.
+                            // caught below and turned into an UnknownError result with no body text.
                             if(ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
                             {
                                 throw new NotSupportedException("Gzip is not supported in minimal api");
@@ -128,16 +130,16 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             if(obj == null) 
                             {
                                 // When the body cannot be read as a result, a 404 maps to Unknown.
-                                // Any other status maps to ApiError, with the raw body kept in
+                                // Any other status maps to UnknownError, with the raw body kept in
                                 // DebugInfo for diagnosis.
                                 var httpWebResponse = ex.Response as HttpWebResponse;
                                 if(httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound) 
                                 {
-                                    obj = new FeaturedResultV4 { ResultCode = EnumResultCode.Unknown };
+                                    obj = new FeaturedResultV4 { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    obj = new FeaturedResultV4 { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                                    obj = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                                 }
                             }
                         }
@@ -146,7 +148,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             // There is no response at all, for example on a connection or
                             // name-resolution failure. ex.Status in the thrown exception still
                             // tells the caller which.
-                            obj = new FeaturedResultV4 { ResultCode = EnumResultCode.Unknown };
+                            obj = new FeaturedResultV4 { ResultCode = EnumResultCode.NetworkError };
                         }
                         // The WebExceptionStatus goes with the result so callers can tell
                         // transport failures apart from service errors.
@@ -156,8 +158,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch (Exception)
                     {
                         // Any failure while reading or parsing the error body still surfaces as
-                        // ApiError, keeping the transport status.
-                        var obj2 = new FeaturedResultV4 { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                        // UnknownError, keeping the transport status.
+                        var obj2 = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                         throw new APIException<FeaturedResultV4>(obj2, ex.Status);
                     }
                 }
@@ -173,14 +175,14 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     {
                         // If the text still cannot be parsed, the raw reply goes into DebugInfo on
                         // an ErrorResultV3, not on the endpoint's own result type.
-                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.ApiError, DebugInfo = mar };
+                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
                         throw new APIException<ErrorResultV3>(p3);
                     }
                 }
             }
             // Stays null if GetDataAsync fails with anything other than a WebException. new
             // MemoryStream(null) then throws ArgumentNullException in the catch-all, which ends in
-            // a plain ApiError result.
+            // a plain UnknownError result.
             byte[] dr = null;
             try 
             {
@@ -211,9 +213,9 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception) 
                 {
-                    // This branch does not pass ex3.Status, so callers see only the ApiError code
+                    // This branch does not pass ex3.Status, so callers see only the UnknownError code
                     // for a body that cannot be parsed.
-                    var d = new FeaturedResultV4 { ResultCode = EnumResultCode.ApiError };
+                    var d = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedResultV4>(d);
                 }
             }
@@ -230,7 +232,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception)
                 {
-                    var d2 = new FeaturedResultV4 { ResultCode = EnumResultCode.ApiError };
+                    var d2 = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedResultV4>(d2);
                 }
             }
@@ -309,7 +311,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                         FeaturedMetadata obj = null;
                         if(ex.Response != null) 
                         {
-                            // A gzip error body ends as ApiError through the general catch,
+                            // A gzip error body ends as UnknownError through the general catch,
                             // because it is not decoded here.
                             if(ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
                             {
@@ -329,28 +331,28 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             {
                                 var httpWebResponse = ex.Response as HttpWebResponse;
                                 // A 404 with an unreadable body maps to Unknown; any other status
-                                // maps to ApiError with the body text.
+                                // maps to UnknownError with the body text.
                                 if(httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound) 
                                 {
-                                    obj = new FeaturedMetadata { ResultCode = EnumResultCode.Unknown };
+                                    obj = new FeaturedMetadata { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    obj = new FeaturedMetadata { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                                    obj = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                                 }
                             }
                         }
                         else 
                         {
                             // With no response, only ex.Status tells the caller what went wrong.
-                            obj = new FeaturedMetadata { ResultCode = EnumResultCode.Unknown };
+                            obj = new FeaturedMetadata { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<FeaturedMetadata>(obj, ex.Status);
                     }
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        var obj2 = new FeaturedMetadata { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                        var obj2 = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                         throw new APIException<FeaturedMetadata>(obj2, ex.Status);
                     }
                 }
@@ -364,13 +366,13 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch(APIException) { throw ;}
                     catch(Exception)
                     {
-                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.ApiError, DebugInfo = mar };
+                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
                         throw new APIException<ErrorResultV3>(p3);
                     }
                 }
             }
             // A null value here makes the MemoryStream constructor throw, so a non-web download
-            // failure ends as ApiError.
+            // failure ends as UnknownError.
             byte[] dr = null;
             try 
             {
@@ -397,7 +399,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(Exception) 
                 {
                     // The transport status is dropped when the error body cannot be parsed.
-                    var d = new FeaturedMetadata { ResultCode = EnumResultCode.ApiError };
+                    var d = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedMetadata>(d);
                 }
             }
@@ -411,7 +413,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception)
                 {
-                    var d2 = new FeaturedMetadata { ResultCode = EnumResultCode.ApiError };
+                    var d2 = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedMetadata>(d2);
                 }
             }
@@ -493,7 +495,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                         FeaturedResultV3 obj = null;
                         if(ex.Response != null) 
                         {
-                            // A gzip error body is not decoded; it ends as ApiError with null
+                            // A gzip error body is not decoded; it ends as UnknownError with null
                             // DebugInfo.
                             if(ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
                             {
@@ -513,27 +515,27 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             {
                                 var httpWebResponse = ex.Response as HttpWebResponse;
                                 // A 404 with an unreadable body maps to Unknown; other statuses
-                                // map to ApiError and keep the body.
+                                // map to UnknownError and keep the body.
                                 if(httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound) 
                                 {
-                                    obj = new FeaturedResultV3 { ResultCode = EnumResultCode.Unknown };
+                                    obj = new FeaturedResultV3 { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    obj = new FeaturedResultV3 { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                                    obj = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                                 }
                             }
                         }
                         else 
                         {
-                            obj = new FeaturedResultV3 { ResultCode = EnumResultCode.Unknown };
+                            obj = new FeaturedResultV3 { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<FeaturedResultV3>(obj, ex.Status);
                     }
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        var obj2 = new FeaturedResultV3 { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                        var obj2 = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                         throw new APIException<FeaturedResultV3>(obj2, ex.Status);
                     }
                 }
@@ -547,13 +549,13 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch(APIException) { throw ;}
                     catch(Exception)
                     {
-                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.ApiError, DebugInfo = mar };
+                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
                         throw new APIException<ErrorResultV3>(p3);
                     }
                 }
             }
             // Null after a non-web failure, which makes the catch-all's MemoryStream throw and end
-            // in ApiError.
+            // in UnknownError.
             byte[] dr = null;
             try 
             {
@@ -578,7 +580,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception) 
                 {
-                    var d = new FeaturedResultV3 { ResultCode = EnumResultCode.ApiError };
+                    var d = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedResultV3>(d);
                 }
             }
@@ -592,7 +594,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception)
                 {
-                    var d2 = new FeaturedResultV3 { ResultCode = EnumResultCode.ApiError };
+                    var d2 = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<FeaturedResultV3>(d2);
                 }
             }
@@ -666,7 +668,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                         MultiFeaturedMetadata obj = null;
                         if(ex.Response != null) 
                         {
-                            // A gzip error body falls through to ApiError without being decoded.
+                            // A gzip error body falls through to UnknownError without being decoded.
                             if(ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
                             {
                                 throw new NotSupportedException("Gzip is not supported in minimal api");
@@ -683,27 +685,27 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             {
                                 var httpWebResponse = ex.Response as HttpWebResponse;
                                 // A 404 with an unreadable body maps to Unknown; anything else
-                                // maps to ApiError and keeps the body text.
+                                // maps to UnknownError and keeps the body text.
                                 if(httpWebResponse != null && httpWebResponse.StatusCode == HttpStatusCode.NotFound) 
                                 {
-                                    obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.Unknown };
+                                    obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.NetworkError };
                                 }
                                 else
                                 {
-                                    obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                                    obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                                 }
                             }
                         }
                         else 
                         {
-                            obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.Unknown };
+                            obj = new MultiFeaturedMetadata { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<MultiFeaturedMetadata>(obj, ex.Status);
                     }
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        var obj2 = new MultiFeaturedMetadata { ResultCode = EnumResultCode.ApiError, DebugInfo = text };
+                        var obj2 = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
                         throw new APIException<MultiFeaturedMetadata>(obj2, ex.Status);
                     }
                 }
@@ -717,13 +719,13 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch(APIException) { throw ;}
                     catch(Exception)
                     {
-                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.ApiError, DebugInfo = mar };
+                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
                         throw new APIException<ErrorResultV3>(p3);
                     }
                 }
             }
             // Null if the download failed without a WebException; the catch-all then ends in
-            // ApiError.
+            // UnknownError.
             byte[] dr = null;
             try 
             {
@@ -749,7 +751,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception) 
                 {
-                    var d = new MultiFeaturedMetadata { ResultCode = EnumResultCode.ApiError };
+                    var d = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<MultiFeaturedMetadata>(d);
                 }
             }
@@ -763,7 +765,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 catch(APIException) { throw; }
                 catch(Exception)
                 {
-                    var d2 = new MultiFeaturedMetadata { ResultCode = EnumResultCode.ApiError };
+                    var d2 = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
                     throw new APIException<MultiFeaturedMetadata>(d2);
                 }
             }

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Threading;
 using com.tortatra.app;
 using com.tortatra.basis;
-using com.tortatra.service.phone;
 using com.tortatra.service.devices;
 using com.tortatra.utils;
 using IApplicationLifetimeAware = System.Windows.IApplicationLifetimeAware;
@@ -649,7 +648,7 @@ namespace com.tortatra.service
                 return;
             }
 
-            using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create((String)a_RessourceName))
+            using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create((String)a_RessourceName, new System.Xml.XmlReaderSettings { XmlResolver = new System.Xml.XmlXapResolver() }))
             {
                 bool bIsService = false;
                 String name = null;

@@ -1,4 +1,5 @@
-// Stands in for the phone's System.Windows.Navigation.NavigatedEventHandler (Silverlight): the type of Frame.Navigated.
+// Stands in for the phone's System.Windows.Navigation.NavigatedEventHandler (Silverlight): the type of the
+// Navigated events of Frame and NavigationService.
 namespace System.Windows.Navigation
 {
     public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);

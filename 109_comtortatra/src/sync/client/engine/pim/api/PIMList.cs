@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SyncEngine;
 using System.IO;
 using com.tortatra.util;
 using com.tortatra.sync.client.engine.engineclient;
