@@ -2,7 +2,7 @@
 // a plain frame, navigates to the start page and runs the user's commands on it, printing what the phone
 // would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords and
 // WindowsRecords get it. Closing the app (back from the first page, or Terminate) ends the run.
-// Commands: show, tap NAME, doubletap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the
+// Commands: show, tap NAME, doubletap NAME, hold NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the
 // open message box), back, go URI, pin URI (a secondary tile, as the user pins it), agent CLASS [MESSAGE-FILE], quit.
 using System;
 using System.Collections;
@@ -105,6 +105,7 @@ namespace PhoneHost
                     case "show": Show(); break;
                     case "tap": Tap(arg); break;
                     case "doubletap": Named(words, 2).RaiseDoubleTap(); break;
+                    case "hold": Named(arg != null ? new[] { command, arg } : words, 2).RaiseHold(); break;
                     case "text": TypeText(Named(words, 3), words[2]); break;
                     case "select": SetProperty(Named(words, 3), int.Parse(words[2]), "SelectedIndex"); break;
                     case "appbar": AppBar(arg); break;

@@ -162,26 +162,10 @@ namespace Tests.ZensaVex
 
             ListBox stations = (ListBox)app.Named("StationListBox");
             app.Until(() => stations.Items.Count == 1);
-            FrameworkElement row = (FrameworkElement)VisualTreeHelperFirst(stations.ItemContainerGenerator.ContainerFromIndex(0));
-            row.RaiseHold();
-            MenuItem delete = ContextMenuService.GetContextMenu(row).Items.Cast<MenuItem>().First(i => (string)i.Header == "delete");
-            app.Tap(delete);
+            Assert.Contains("[contextmenu] delete | delete all", app.Host.Execute("hold Null Set Radio"));
+            app.Host.Execute("tap delete");
             app.Until(() => stations.Items.Count == 0);
             PC.Stop();
-        }
-
-        /// <summary>The element under the row's container that holds the row's context menu.</summary>
-        private static DependencyObject VisualTreeHelperFirst(DependencyObject root)
-        {
-            if (ContextMenuService.GetContextMenu(root) != null)
-                return root;
-            for (int i = 0; i < System.Windows.Media.VisualTreeHelper.GetChildrenCount(root); i++)
-            {
-                DependencyObject found = VisualTreeHelperFirst(System.Windows.Media.VisualTreeHelper.GetChild(root, i));
-                if (found != null)
-                    return found;
-            }
-            return null;
         }
 
         [Fact]

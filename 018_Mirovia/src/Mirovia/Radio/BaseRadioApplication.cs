@@ -190,7 +190,9 @@ namespace Mirovia.Radio
         public enum StreamQualityType
         {
             HIGH,
-            LOW
+            LOW,
+            AUTO,
+            WIFI
         }
 
         public virtual void setCobrandURL(string Cobrand)

@@ -133,7 +133,9 @@ namespace Media.Playlist
             STOPPED,
             PLAYING,
             START,
-            ERROR
+            ERROR,
+            FAILED,
+            GET_SONG_LINKS
         }
     }
 }

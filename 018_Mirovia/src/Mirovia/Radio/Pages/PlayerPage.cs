@@ -180,8 +180,8 @@ namespace Mirovia.Radio.Pages
                     // Play is offered only for a live playlist that has not failed and is not
                     // still fetching song links.
                     AppBarPlay.IsEnabled = (mPC.bCurrentPlaylistIsAlive()
-                                            && mPC.PlaylistState != Playlist.PlaylistState.ERROR
-                                            && mPC.PlaylistState != Playlist.PlaylistState.STOPPED);
+                                            && mPC.PlaylistState != Playlist.PlaylistState.FAILED
+                                            && mPC.PlaylistState != Playlist.PlaylistState.GET_SONG_LINKS);
                 }
 
 
@@ -232,11 +232,11 @@ namespace Mirovia.Radio.Pages
         void inDebugMode_HomeKeyTogglesStreamQuality()
         {
             BaseRadioApplication.debugStreamQuality =
-                BaseRadioApplication.debugStreamQuality == BaseRadioApplication.StreamQualityType.LOW
-                ? BaseRadioApplication.StreamQualityType.HIGH
-                : BaseRadioApplication.StreamQualityType.LOW;
+                BaseRadioApplication.debugStreamQuality == BaseRadioApplication.StreamQualityType.AUTO
+                ? BaseRadioApplication.StreamQualityType.WIFI
+                : BaseRadioApplication.StreamQualityType.AUTO;
             //vibrate controller should work even when sound is off
-            if (BaseRadioApplication.debugStreamQuality == BaseRadioApplication.StreamQualityType.LOW)
+            if (BaseRadioApplication.debugStreamQuality == BaseRadioApplication.StreamQualityType.AUTO)
             {
                 // Trigger the vibration device on.
                 VibrateController controller = VibrateController.Default;

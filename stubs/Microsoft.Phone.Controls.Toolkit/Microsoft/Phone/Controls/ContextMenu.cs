@@ -1,10 +1,12 @@
 // Replaces the phone toolkit's Microsoft.Phone.Controls.ContextMenu: a menu of MenuItems attached to an element (its
 // Owner) through ContextMenuService. A touch and hold on the owner (the host's hold) opens it; IsOpen opens and closes
-// it, and opening is recorded for the host with the items' headers.
+// it, and opening is recorded for the host with the items' headers. Open, it is shown in a popup (as the toolkit's is),
+// where the host's tap finds its items by their headers.
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace Microsoft.Phone.Controls
 {
@@ -14,6 +16,7 @@ namespace Microsoft.Phone.Controls
             DependencyProperty.Register("IsOpen", typeof(bool), typeof(ContextMenu), new PropertyMetadata(false, OnIsOpenChanged));
 
         private FrameworkElement owner;
+        private Popup popup;
 
         public bool IsOpen { get { return (bool)GetValue(IsOpenProperty); } set { SetValue(IsOpenProperty, value); } }
 
@@ -63,6 +66,10 @@ namespace Microsoft.Phone.Controls
             ContextMenu menu = (ContextMenu)d;
             if (!(bool)e.NewValue)
             {
+                if (menu.popup != null)
+                {
+                    menu.popup.IsOpen = false;
+                }
                 return;
             }
             // As the toolkit's menu does, it shows its owner's data.
@@ -77,6 +84,11 @@ namespace Microsoft.Phone.Controls
                 headers.Add(menuItem != null ? string.Concat(menuItem.Header) : string.Concat(item));
             }
             PhoneHostRuntime.HostRecords.Add("contextmenu", string.Join(" | ", headers));
+            if (menu.popup == null)
+            {
+                menu.popup = new Popup { Child = menu };
+            }
+            menu.popup.IsOpen = true;
             if (menu.Opened != null) menu.Opened(menu, new RoutedEventArgs());
         }
     }

@@ -1,5 +1,5 @@
 // Replaces the phone toolkit's Microsoft.Phone.Controls.MenuItem: an entry of a ContextMenu. A tap (the host's tap)
-// raises Click and closes the menu that holds it.
+// raises Click and closes the menu that holds it. It shows its header.
 using System.Windows;
 using System.Windows.Controls;
 
@@ -7,7 +7,7 @@ namespace Microsoft.Phone.Controls
 {
     public class MenuItem : ContentControl
     {
-        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(MenuItem), null);
+        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(MenuItem), new PropertyMetadata(null, (d, e) => ((MenuItem)d).Content = e.NewValue));
 
         public MenuItem()
         {
