@@ -126,7 +126,7 @@ namespace ZensaVex
 
         public override void OpenStationListPage(MiroviaAction action, string title, string url)
         {
-            DisplayPage(new Uri(PAGES + "StationListPage.xaml?url=" + HttpUtility.UrlEncode(url) + "&title=" + HttpUtility.UrlEncode(title) + "&action=" + action, UriKind.Relative));
+            DisplayPage(new Uri(PAGES + "StationListPage.xaml?url=" + HttpUtility.UrlEncode(url) + "&title=" + Uri.EscapeDataString(title) + "&action=" + action, UriKind.Relative));
         }
 
         /// <summary>Stations in a list opened for a play action take that action; a plain menu's rows keep their own.</summary>
