@@ -12,6 +12,7 @@ using Xunit;
 
 namespace Tests.ReportingReport
 {
+    [Collection("PhoneHost")]
     public class ReporterTests : IDisposable
     {
         private readonly IsolatedStorageSettings prefs = IsolatedStorageSettings.ApplicationSettings;
