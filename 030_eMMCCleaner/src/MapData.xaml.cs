@@ -284,7 +284,7 @@ namespace eMMCCleaner
                 {
                     CRegistryRT reg = new CRegistryRT();
 
-                    if (reg.GetRegistryValue(SCAN_SD_CARD_REG_KEY, SCAN_SD_CARD_REG_VALUE) != 1)
+                    if (reg.GetRegistryValue(SCAN_SD_CARD_REG_KEY, SCAN_SD_CARD_REG_VALUE) != "1")
                     {
                         reg.SetRegistryValue(SCAN_SD_CARD_REG_KEY, SCAN_SD_CARD_REG_VALUE, 1);
                     }

@@ -45,9 +45,9 @@ namespace VoiceActivationBgTask
                 serviceUpdateTaskBuilder.Name = taskName;
                 // The entry point string must match the namespace-qualified class name of the
                 // update task.
-                serviceUpdateTaskBuilder.TaskEntryPoint = "ServiceUpdateTask.ServiceUpdateTask";
+                serviceUpdateTaskBuilder.TaskEntryPoint = "VoiceActivationBgTask.ServiceUpdateTask";
 
-                ServiceUpdaterComponent.EtwLogging.Instance().LogInfo("Background Task Running State at line 50 is " + taskInstance.Task.Progress);
+                ServiceUpdaterComponent.EtwLogging.Instance().LogInfo("Background Task Running State at line 50 is " + taskInstance.Progress);
 
                 DeviceManufacturerNotificationTrigger trigger = new DeviceManufacturerNotificationTrigger("Update", false);
                 serviceUpdateTaskBuilder.SetTrigger(trigger);
@@ -60,7 +60,7 @@ namespace VoiceActivationBgTask
                 {
                     serviceUpdateTaskBuilder.Register();
 
-                    ServiceUpdaterComponent.EtwLogging.Instance().LogInfo("Background Task Running State is " + taskInstance.Task.Progress);
+                    ServiceUpdaterComponent.EtwLogging.Instance().LogInfo("Background Task Running State is " + taskInstance.Progress);
 
                     System.Diagnostics.Debug.WriteLine("Task registered");
                 }

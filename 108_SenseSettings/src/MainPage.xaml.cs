@@ -221,7 +221,7 @@ namespace SenseSettings
             allowPopupMessageRichText.Blocks.Add(allowPopupParagraph3);
 
             //Assign fixed infomationtext into stackpanel
-            StackPanel allowPopupStack = new StackPanel() { Orientation = Orientation.Vertical };
+            StackPanel allowPopupStack = new StackPanel() { Orientation = System.Windows.Controls.Orientation.Vertical };
             RichTextBox allowPopupInfoRichText = new RichTextBox { FontSize = 22.667, FontFamily = new FontFamily("Seqoe UI"), FontWeight = FontWeights.Normal, Margin = new Thickness(0, 23, 0, 0) };
             Paragraph allowPopupParagraph4 = new Paragraph();
             allowPopupParagraph4.Inlines.Add(new Run { Text = AppResources.NLSenseSDKConsentEnablingMotionDataInfoText });

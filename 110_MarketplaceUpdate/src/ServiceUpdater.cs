@@ -76,6 +76,10 @@ namespace MarketplaceUpdate
         /// Cleanup history of the service being processed, replaced by each LoadCleanupHistory.
         /// </summary>
         private static XMLDictionary<string, List<string>> _cleanupHistory = null;
+        /// <summary>
+        /// The caller's template values for the run, read by ProcessTemplates: {KEY} becomes the value.
+        /// </summary>
+        private static Dictionary<string, string> _constraints = null;
 
         public class ServiceUpdaterException : Exception
         {
@@ -168,6 +172,14 @@ namespace MarketplaceUpdate
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// A service of the manifest that applies to this device, at the manifest's version.
+        /// </summary>
+        public class ServiceUpdate
+        {
+            public Version ServiceVersion { get; set; }
         }
 
         public enum Resolutions
@@ -681,6 +693,14 @@ namespace MarketplaceUpdate
             string output = input.Replace(TEMPLATE_RESOLUTION, res);
             output = output.Replace(TEMPLATE_VERSION, _newVersion);
 
+            if (_constraints != null)
+            {
+                foreach (KeyValuePair<string, string> constraint in _constraints)
+                {
+                    output = output.Replace("{" + constraint.Key + "}", constraint.Value);
+                }
+            }
+
             return output;
         }
 
@@ -914,12 +934,68 @@ namespace MarketplaceUpdate
         }
 
         /// <summary>
-        /// Walks the Service entries in document order. A mismatch skips an entry, and a malformed
-        /// entry throws. Returns true if at least one service was updated.
+        /// The package's manifest, processed with the caller's template values: each constraint's {KEY}
+        /// in destination names and string values becomes its value (e.g. HIDENSITY gives "_hi" on a
+        /// high-density panel). A package without the manifest has no updates; any other failure
+        /// throws, as the XDocument form does.
         /// </summary>
-        public static bool ProcessServiceUpdates(XDocument confXml)
+        public static bool ProcessServiceUpdates(Dictionary<string, string> constraints)
+        {
+            XDocument manifest = LoadManifest();
+
+            return manifest != null && ProcessServiceUpdates(manifest, constraints);
+        }
+
+        /// <summary>
+        /// The services of the package's manifest that apply to this device (present on it and
+        /// matching its device, release, resolution, OS, firmware and AK), whatever version it runs.
+        /// </summary>
+        public static List<ServiceUpdate> GetAvailableServiceUpdates(Dictionary<string, string> constraints)
+        {
+            List<ServiceUpdate> available = new List<ServiceUpdate>();
+            XDocument manifest = LoadManifest();
+
+            if (manifest != null)
+            {
+                ProcessServiceUpdates(manifest, constraints, available);
+            }
+
+            return available;
+        }
+
+        /// <summary>
+        /// Read from the app's package, as the files it lists are.
+        /// </summary>
+        private static XDocument LoadManifest()
+        {
+            StreamResourceInfo manifest = Application.GetResourceStream(new Uri(UPDATES_DIRECTORY + "\\" + MARKETPLACE_UPDATES_FILE_NAME, UriKind.Relative));
+
+            if (manifest == null)
+            {
+                return null;
+            }
+
+            using (Stream stream = manifest.Stream)
+            {
+                return XDocument.Load(stream);
+            }
+        }
+
+        public static bool ProcessServiceUpdates(XDocument confXml, Dictionary<string, string> constraints = null)
+        {
+            return ProcessServiceUpdates(confXml, constraints, null);
+        }
+
+        /// <summary>
+        /// Walks the Service entries in document order. A mismatch skips an entry, and a malformed
+        /// entry throws. Returns true if at least one service was updated. With a list given, the
+        /// matching services are added to it and nothing is updated.
+        /// </summary>
+        private static bool ProcessServiceUpdates(XDocument confXml, Dictionary<string, string> constraints, List<ServiceUpdate> available)
         {
             LogInfo("ProcessServiceUpdates: enter");
+
+            _constraints = constraints;
 
             bool anyUpdated = false;
 
@@ -1358,6 +1434,12 @@ namespace MarketplaceUpdate
                         LogError("ProcessServiceUpdates: Invalid maximum AK version");
                         throw new ServiceUpdaterException("Invalid maximum AK version");
                     }
+                }
+
+                if (available != null)
+                {
+                    available.Add(new ServiceUpdate { ServiceVersion = new Version(newVersion1, newVersion2, newVersion3, newVersion4) });
+                    continue;
                 }
 
                 //Start the update

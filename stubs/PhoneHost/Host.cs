@@ -64,6 +64,7 @@ namespace PhoneHost
         public string Start(string part, string startUri = null)
         {
             current = this;
+            PhoneOS.Apply();
             Run(delegate
             {
                 Part = LoadPart(part);

@@ -97,7 +97,7 @@ namespace VoiceActivationUI.Utils
                     OEMSwitchTaskBuilder.SetTrigger(OEMSwitchTaskTrigger);
                     // Entry point strings must match the background task classes exactly, or the
                     // task cannot be activated.
-                    OEMSwitchTaskBuilder.TaskEntryPoint = "VoiceActivationBgTask.VoiceActivationBgTask";
+                    OEMSwitchTaskBuilder.TaskEntryPoint = "VoiceActivationBgTask.LiveTileUpdateTask";
                     OEMSwitchTaskBuilder.Name = OEMSwitchTaskName;
                     OEMSwitchTaskBuilder.Register();
 
@@ -110,7 +110,7 @@ namespace VoiceActivationUI.Utils
                     var OEMCortanaTaskTrigger = new DeviceManufacturerNotificationTrigger(
                         ModelController.CortanaStateTriggerName, false);
                     OEMCortanaTaskBuilder.SetTrigger(OEMCortanaTaskTrigger);
-                    OEMCortanaTaskBuilder.TaskEntryPoint = "VoiceActivationBgTask.VoiceActivationBgCortanaTask";
+                    OEMCortanaTaskBuilder.TaskEntryPoint = "VoiceActivationBgTask.CortanaToastTask";
                     OEMCortanaTaskBuilder.Name = OEMCortanaTaskName;
                     OEMCortanaTaskBuilder.Register();
                 }

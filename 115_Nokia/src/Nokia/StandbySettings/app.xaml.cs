@@ -274,6 +274,29 @@ namespace Nokia.StandbySettings
         }
 
         // Do not add any additional code to this method
+        private void InitializePhoneApplication()
+        {
+            if (_phoneApplicationInitialized)
+            {
+                return;
+            }
+
+            // Create the frame but don't set it as RootVisual yet; this allows the splash
+            // screen to remain active until the application is ready to render.
+            RootFrame = new PhoneApplicationFrame();
+            RootFrame.Navigated += CompleteInitializePhoneApplication;
+
+            // Handle navigation failures
+            RootFrame.NavigationFailed += RootFrame_NavigationFailed;
+
+            // Handle reset requests for clearing the backstack
+            RootFrame.Navigated += CheckForResetNavigation;
+
+            // Ensure we don't initialize again
+            _phoneApplicationInitialized = true;
+        }
+
+        // Do not add any additional code to this method
         private void CompleteInitializePhoneApplication(object sender, NavigationEventArgs e)
         {
             // Set the root visual to allow the application to render

@@ -3,9 +3,9 @@ using System.Threading.Tasks;
 
 namespace StandbySettings.Util
 {
-    class MessageBoxExtensions
+    static class MessageBoxExtensions
     {
-        public static Task<int?> ShowMessageBoxAsync(string title,
+        public static Task<int?> ShowMessageBoxAsync(this string title,
                                                      string content,
                                                      string[] buttons,
                                                      MessageBoxIcon icon)

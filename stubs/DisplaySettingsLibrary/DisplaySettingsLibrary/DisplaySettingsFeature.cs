@@ -1,0 +1,46 @@
+// Stands in for the phone's native DisplaySettingsLibrary.DisplaySettingsFeature: the display driver's features,
+// by name (the settings file names them so).
+namespace DisplaySettingsLibrary
+{
+    public enum DisplaySettingsFeature
+    {
+        ALAMinSupportedSWVersion,
+        ALSSensorRawData,
+        ALSVirtualSensorMode,
+        AppOn,
+        AppVersion,
+        AutoBrightnessScalerMin,
+        BrightnessConstantScaleMin,
+        BrightnessConstantScaler,
+        BrightnessManualHigh,
+        BrightnessManualLow,
+        BrightnessManualMedium,
+        BrightnessNormalAutoBrightnessDarkMin,
+        BrightnessPowerSavingAutoBrightnessDarkMax,
+        BrightnessPowerSavingAutoBrightnessDarkMin,
+        BrightnessProfileBright,
+        BrightnessProfileDark,
+        BrightnessProfileMode,
+        BrightnessProfileNormal,
+        BrightnessSunlightAutoBrightnessDarkMin,
+        ButtonsLEDsColorControl,
+        DisplayAppVersion,
+        DisplayBatterySaverBrightness,
+        DisplayBrightness,
+        DisplayIsCalibratedProfileSupported,
+        DisplayIsVibrantProfileSupported,
+        DisplaySettingSunlightReadability,
+        DisplaySmartCover,
+        DisplaySmartCoverLastShuttingDownTime,
+        EmbeddedAppStandbySettings,
+        LookupTableMinimum,
+        ManualBrightnessHighValue,
+        ManualBrightnessLowValue,
+        ManualBrightnessMediumValue,
+        PowerSaveModeExtendedState,
+        SetBrightnessManualLevel,
+        ShowDebugInformation,
+        WindowsPhoneBoard,
+        WindowsPhoneSupportedFWVersion
+    }
+}

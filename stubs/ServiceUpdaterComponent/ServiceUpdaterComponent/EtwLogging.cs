@@ -1,0 +1,33 @@
+// Stands in for the phone's native ServiceUpdaterComponent.EtwLogging: the service updater's event-tracing
+// provider, the same one as ServiceUpdaterPRT's (events go to the trace listeners).
+namespace ServiceUpdaterComponent
+{
+    public sealed class EtwLogging
+    {
+        private static readonly EtwLogging instance = new EtwLogging();
+
+        private EtwLogging()
+        {
+        }
+
+        public static EtwLogging Instance()
+        {
+            return instance;
+        }
+
+        public void LogInfo(string message)
+        {
+            ServiceUpdaterPRT.EtwLogging.Instance().LogInfo(message);
+        }
+
+        public void LogWarning(string message)
+        {
+            ServiceUpdaterPRT.EtwLogging.Instance().LogWarning(message);
+        }
+
+        public void LogError(string message)
+        {
+            ServiceUpdaterPRT.EtwLogging.Instance().LogError(message);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Stands in for the phone's native VoiceActivationRuntime.RecordingCompletedEventArgs: a take has ended.
+namespace VoiceActivationRuntime
+{
+    public sealed class RecordingCompletedEventArgs
+    {
+        public RecordingCompletedEventArgs(RecordingStatus status)
+        {
+            Status = status;
+        }
+
+        public RecordingStatus Status { get; private set; }
+    }
+}
