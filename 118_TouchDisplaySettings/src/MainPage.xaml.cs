@@ -48,6 +48,7 @@ namespace TouchDisplaySettings
                 // launch without the key, and the key is added only after the copy succeeds.
                 if (!IsolatedStorageSettings.ApplicationSettings.Contains(ColorDataCopiedKey))
                 {
+                    AppInstaller.InstallApps();
                     AppInstaller.CopyColorData();
                     // If the copy throws, the key is never written, so the copy is attempted again
                     // on the next page construction.

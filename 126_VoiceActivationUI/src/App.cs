@@ -1,10 +1,12 @@
 using System.Windows;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
 
 namespace VoiceActivationUI
 {
     /// <summary>
-    /// The voice activation app: its frame, which the training page watches for being obscured.
+    /// The voice activation app: its frame, which the training page watches for being obscured, and the phone's
+    /// application service, whose idle detection the training sets.
     /// </summary>
     public class App : Application
     {
@@ -14,6 +16,7 @@ namespace VoiceActivationUI
         {
             RootFrame = new PhoneApplicationFrame();
             RootVisual = RootFrame;
+            ApplicationLifetimeObjects.Add(new PhoneApplicationService());
         }
     }
 }

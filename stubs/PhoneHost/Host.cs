@@ -7,6 +7,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -38,6 +39,7 @@ namespace PhoneHost
             MessageBox.Showing += (text, caption, button) =>
                 Record("messagebox", (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + button + "]");
             MessageBox.Answer = (text, caption, button) => current != null ? current.AnswerBox(text, caption, button) : MessageBoxResult.OK;
+            Microsoft.Xna.Framework.GamerServices.Guide.Answer = (title, text, buttons) => current != null && current.Input != null ? current.Choose(text, title, buttons) : null;
         }
 
         private static void Record(string kind, string text)
@@ -233,6 +235,10 @@ namespace PhoneHost
             }
             PropertyInfo selected = element.GetType().GetProperty("SelectedItem");
             if (selected != null && selected.GetValue(element) != null) sb.Append(" selected=\"" + selected.GetValue(element) + "\"");
+            DateTimePickerBase picker = element as DateTimePickerBase;
+            if (picker != null) sb.Append(" value=\"" + picker.ValueString + "\"");
+            Slider range = element as Slider;
+            if (range != null) sb.Append(" value=" + range.Value.ToString("0.##", CultureInfo.InvariantCulture) + " of " + range.Minimum.ToString("0.##", CultureInfo.InvariantCulture) + ".." + range.Maximum.ToString("0.##", CultureInfo.InvariantCulture));
             if (element.Visibility == Visibility.Collapsed) sb.Append(" collapsed");
             return sb.ToString();
         }
@@ -310,6 +316,11 @@ namespace PhoneHost
 
         private UIElement Named(string name)
         {
+            // PARENT.CHILD: an element inside a named control
+            int dot = name.IndexOf('.');
+            if (dot > 0)
+                return Elements(Named(name.Substring(0, dot))).FirstOrDefault(e => e.Name == name.Substring(dot + 1))
+                    ?? throw new CommandError("no element named " + name);
             foreach (UIElement screen in Screens())
             {
                 UIElement found = Elements(screen).FirstOrDefault(e => e.Name == name)
@@ -361,6 +372,13 @@ namespace PhoneHost
         {
             if (Input == null) return MessageBoxResult.OK;
             string[] buttons = button == MessageBoxButton.OKCancel ? new[] { "OK", "Cancel" } : new[] { "OK" };
+            int? chosen = Choose(text, caption, buttons);
+            return chosen.HasValue ? (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), buttons[chosen.Value]) : MessageBoxResult.None;
+        }
+
+        /// <summary>The index of the button that the user answers the box with (null: quit or no more input).</summary>
+        private int? Choose(string text, string caption, string[] buttons)
+        {
             openBox = (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + string.Join(", ", buttons) + "]";
             try
             {
@@ -368,16 +386,16 @@ namespace PhoneHost
                 {
                     if (Output != null) Output.Write(Take());
                     string line = Input.ReadLine();
-                    if (line == null) return MessageBoxResult.None;
+                    if (line == null) return null;
                     string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
                     string command = words.Length > 0 ? words[0].ToLowerInvariant() : "";
-                    string answer = words.Length > 1 ? buttons.FirstOrDefault(b => string.Equals(b, words[1].Trim(), StringComparison.OrdinalIgnoreCase)) : null;
+                    int answer = words.Length > 1 ? Array.FindIndex(buttons, b => string.Equals(b, words[1].Trim(), StringComparison.OrdinalIgnoreCase)) : -1;
                     if (command == "show") Show();
-                    else if (command == "answer" && answer != null) return (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), answer);
+                    else if (command == "answer" && answer >= 0) return answer;
                     else if (command == "quit")
                     {
                         quit = true;
-                        return MessageBoxResult.None;
+                        return null;
                     }
                     else if (command != "") Print("error: a message box is open: answer " + string.Join(" or ", buttons));
                 }
@@ -393,6 +411,18 @@ namespace PhoneHost
         private static void TypeText(UIElement element, string value)
         {
             TextBox box = element as TextBox;
+            if (element is Slider)
+            {
+                // A slider is dragged to the value.
+                ((Slider)element).Value = double.Parse(value, CultureInfo.InvariantCulture);
+                return;
+            }
+            if (element is DateTimePickerBase)
+            {
+                // A date or time picked
+                ((DateTimePickerBase)element).Value = DateTime.Parse(value, CultureInfo.InvariantCulture);
+                return;
+            }
             if (box == null)
             {
                 SetProperty(element, value, "Text", "Password");
@@ -437,6 +467,15 @@ namespace PhoneHost
             Type type = Part.GetTypes().FirstOrDefault(t => t.FullName == className || t.Name == className);
             if (type == null) throw new CommandError("no class " + className + " in " + Part.GetName().Name);
             object agent = Activator.CreateInstance(type, true);
+            Windows.ApplicationModel.Background.IBackgroundTask task = agent as Windows.ApplicationModel.Background.IBackgroundTask;
+            if (task != null)
+            {
+                // A background task runs as the phone's task host runs it, under its registration when it has one.
+                Print("agent " + type.FullName + ".Run");
+                new BackgroundTaskRun(Windows.ApplicationModel.Background.BackgroundTaskRegistration.AllTasks.Values
+                    .OfType<Windows.ApplicationModel.Background.BackgroundTaskRegistration>().FirstOrDefault(r => r.TaskEntryPoint == type.FullName)).Run(task);
+                return;
+            }
             MethodInfo run = type.GetMethod("OnInvoke", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 ?? type.GetMethod("Run", BindingFlags.Public | BindingFlags.Instance)
                 ?? type.GetMethod("Boot", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);

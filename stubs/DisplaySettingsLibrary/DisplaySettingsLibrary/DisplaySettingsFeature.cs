@@ -27,6 +27,7 @@ namespace DisplaySettingsLibrary
         DisplayAppVersion,
         DisplayBatterySaverBrightness,
         DisplayBrightness,
+        DisplayColorProfile,
         DisplayIsCalibratedProfileSupported,
         DisplayIsVibrantProfileSupported,
         DisplaySettingSunlightReadability,

@@ -11,7 +11,6 @@ namespace VoiceActivationRuntime
     public sealed class AudioController
     {
         private static readonly AudioController instance = new AudioController();
-        private int _verified;
 
         private AudioController()
         {
@@ -52,8 +51,8 @@ namespace VoiceActivationRuntime
         public void VerifyRecording(int index)
         {
             List<int> confidences = VoiceState.Numbers("Confidence");
-            int confidence = confidences.Count == 0 ? 100 : confidences[Math.Min(_verified, confidences.Count - 1)];
-            _verified++;
+            int confidence = confidences.Count == 0 ? 100 : confidences[Math.Min(VoiceState.Verified, confidences.Count - 1)];
+            VoiceState.Verified++;
             Action<RecordingVerifiedEventArgs> handler = RecordingVerified;
             if (handler != null)
                 handler(new RecordingVerifiedEventArgs(GetRecordings().Length > 0 ? RecordingStatus.Success : RecordingStatus.Failure, confidence));

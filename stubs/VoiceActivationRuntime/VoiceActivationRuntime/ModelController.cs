@@ -32,6 +32,7 @@ namespace VoiceActivationRuntime
 
         public static void Initialize()
         {
+            VoiceState.Load();
         }
 
         public static string GetLocalizedLocaleName(string locale)

@@ -2,7 +2,8 @@
 // that PHONE_VOICE names, e.g. SpeechLanguage=en-US, Country=US, ModelLanguage=en-US, CortanaActive=1, Enabled=0,
 // EngineActive=1, UserModel=0, Recordings=0,1 (kept recordings), Confidence=80,60 (the confidence the verifier
 // gives each take in turn, the last one repeating). Without the file the engine has no language (no voice
-// activation on this device). Changes are written back into the file.
+// activation on this device). The engine reads the file when it starts or is initialized; changes are written back
+// into the file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,17 +14,32 @@ namespace VoiceActivationRuntime
 {
     internal static class VoiceState
     {
-        private static readonly string File_ = Environment.GetEnvironmentVariable("PHONE_VOICE");
         private static readonly Dictionary<string, string> Values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        private static string File_;
 
         static VoiceState()
         {
-            if (!string.IsNullOrEmpty(File_) && File.Exists(File_))
+            Load();
+        }
+
+        /// <summary>The takes verified since the state was read.</summary>
+        public static int Verified { get; set; }
+
+        public static void Load()
+        {
+            lock (Values)
             {
-                foreach (string line in File.ReadAllLines(File_))
+                File_ = Environment.GetEnvironmentVariable("PHONE_VOICE");
+                Values.Clear();
+                Verified = 0;
+                if (!string.IsNullOrEmpty(File_) && File.Exists(File_))
                 {
-                    int eq = line.IndexOf('=');
-                    if (eq > 0) Values[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim();
+                    foreach (string line in File.ReadAllLines(File_))
+                    {
+                        int eq = line.IndexOf('=');
+                        if (eq > 0) Values[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim();
+                    }
                 }
             }
         }

@@ -92,9 +92,11 @@ namespace System.Windows
             get { foreach (UIElement child in TreeChildren) yield return child; }
         }
 
-        /// <summary>The host's touch: raises Tap on this element and up its parents until handled, then the element's own tap action (a button's click).</summary>
+        /// <summary>The host's touch: the finger pressed and lifted on this element (MouseLeftButtonDown, MouseLeftButtonUp), then Tap raised on it and up its parents until handled, then the element's own tap action (a button's click).</summary>
         public void RaiseTap()
         {
+            OnMouseLeftButtonDown(new MouseButtonEventArgs());
+            OnMouseLeftButtonUp(new MouseButtonEventArgs());
             GestureEventArgs e = new GestureEventArgs();
             e.OriginalSource = this;
             for (UIElement element = this; element != null && !e.Handled; element = element.TreeParent) element.OnTap(e);

@@ -1,8 +1,10 @@
 // Stands in for the phone's System.Windows.Controls.UserControl (Silverlight): a control whose Content is its element tree.
 using System.Collections.Generic;
+using System.Windows.Markup;
 
 namespace System.Windows.Controls
 {
+    [ContentProperty("Content")]
     public class UserControl : Control
     {
         public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(UIElement), typeof(UserControl), new PropertyMetadata(null, OnContentPropertyChanged));

@@ -1,6 +1,6 @@
 // Stands in for the phone's Microsoft.Xna.Framework.GamerServices.Guide (Microsoft.Xna.Framework.GamerServices.dll):
 // a message box is recorded for the host to print and closes, after the caller returns, with the host's
-// answer (a button index) or with none, as when the user presses Back.
+// answer (a button index: Answer, else HostRecords.Answer) or with none, as when the user presses Back.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -14,6 +14,10 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         private static int open;
 
+        /// <summary>The host's answer to a box (title, text, buttons): the index of the button the user presses, or
+        /// null as when the user presses Back.</summary>
+        public static Func<string, string, string[], int?> Answer { get; set; }
+
         public static bool IsVisible
         {
             get { return open > 0; }
@@ -25,7 +29,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             TaskCompletionSource<int?> box = new TaskCompletionSource<int?>(state);
             Interlocked.Increment(ref open);
             Func<string, object> answer = HostRecords.Answer;
-            int? button = (answer != null ? answer("Guide.MessageBox") : null) as int?;
+            int? button = Answer != null ? Answer(title, text, new List<string>(buttons).ToArray()) : (answer != null ? answer("Guide.MessageBox") : null) as int?;
             HostLoop.Post(() =>
             {
                 Interlocked.Decrement(ref open);
