@@ -2,8 +2,8 @@
 // a plain frame, navigates to the start page and runs the user's commands on it, printing what the phone
 // would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords and
 // WindowsRecords get it. Closing the app (back from the first page, or Terminate) ends the run.
-// Commands: show, tap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the open message
-// box), back, go URI, pin URI (a secondary tile, as the user pins it), agent CLASS, quit.
+// Commands: show, tap NAME, doubletap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the
+// open message box), back, go URI, pin URI (a secondary tile, as the user pins it), agent CLASS [MESSAGE-FILE], quit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -107,6 +107,7 @@ namespace PhoneHost
                 {
                     case "show": Show(); break;
                     case "tap": Tap(arg); break;
+                    case "doubletap": Named(words, 2).RaiseDoubleTap(); break;
                     case "text": TypeText(Named(words, 3), words[2]); break;
                     case "select": SetProperty(Named(words, 3), int.Parse(words[2]), "SelectedIndex"); break;
                     case "appbar": AppBar(arg); break;
@@ -220,6 +221,9 @@ namespace PhoneHost
             StringBuilder sb = new StringBuilder();
             PropertyInfo text = element.GetType().GetProperty("Text", typeof(string));
             if (text != null) sb.Append(" text=\"" + text.GetValue(element) + "\"");
+            // a web browser's page (one given as text, as the app wrote it)
+            MethodInfo page = element.GetType().GetMethod("SaveToString", Type.EmptyTypes);
+            if (page != null) sb.Append(" page=\"" + page.Invoke(element, null) + "\"");
             ContentControl content = element as ContentControl;
             if (content != null && content.Content != null)
                 sb.Append(" content=\"" + (content.Content is UIElement ? content.Content.GetType().Name : content.Content.ToString()) + "\"");
@@ -325,7 +329,9 @@ namespace PhoneHost
             {
                 UIElement found = Elements(screen).FirstOrDefault(e => e.Name == name)
                     // a button the code made without a name is tapped by what it shows
-                    ?? Elements(screen).OfType<ButtonBase>().FirstOrDefault(b => string.IsNullOrEmpty(b.Name) && b.Content != null && b.Content.ToString() == name);
+                    ?? Elements(screen).OfType<ButtonBase>().FirstOrDefault(b => string.IsNullOrEmpty(b.Name) && b.Content != null && b.Content.ToString() == name)
+                    // else an element without a name by the text it shows (a list's row) or by its type (a box the code made)
+                    ?? Elements(screen).FirstOrDefault(e => string.IsNullOrEmpty(e.Name) && (ShownText(e) == name || e.GetType().Name == name));
                 if (found != null) return found;
             }
             FrameworkElement page = Page as FrameworkElement;
@@ -462,8 +468,11 @@ namespace PhoneHost
             tap.Invoke(item, null);
         }
 
-        private void Agent(string className)
+        private void Agent(string arg)
         {
+            // CLASS [MESSAGE-FILE]: a network message (three lines of hex: digest, header, body) invokes the agent with it.
+            string[] parts = arg.Split(' ');
+            string className = parts[0];
             Type type = Part.GetTypes().FirstOrDefault(t => t.FullName == className || t.Name == className);
             if (type == null) throw new CommandError("no class " + className + " in " + Part.GetName().Name);
             object agent = Activator.CreateInstance(type, true);
@@ -480,9 +489,17 @@ namespace PhoneHost
                 ?? type.GetMethod("Run", BindingFlags.Public | BindingFlags.Instance)
                 ?? type.GetMethod("Boot", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
             if (run == null) throw new CommandError(className + " has no OnInvoke, Run or Boot");
-            object[] args = run.GetParameters().Select(p => ArgumentFor(p.ParameterType, className)).ToArray();
+            object[] args = run.GetParameters().Select(p => parts.Length > 1 && p.ParameterType.IsAssignableFrom(typeof(Microsoft.Phone.NetworkOperators.IncomingMobileNetworkMessageTask))
+                ? NetworkMessage(className, parts[1]) : ArgumentFor(p.ParameterType, className)).ToArray();
             Print("agent " + type.FullName + "." + run.Name);
             run.Invoke(agent, args);
+        }
+
+        private static object NetworkMessage(string name, string file)
+        {
+            byte[][] hex = File.ReadAllLines(file).Where(l => l.Trim().Length > 0).Select(l => Convert.FromHexString(l.Trim())).ToArray();
+            if (hex.Length != 3) throw new CommandError(file + " holds no digest, header and body lines");
+            return new Microsoft.Phone.NetworkOperators.IncomingMobileNetworkMessageTask(name, hex[0], hex[1], hex[2]);
         }
 
         /// <summary>A task object for an agent's entry: the parameter's type or a concrete one deriving from it.</summary>
