@@ -39,7 +39,8 @@ namespace PhoneHost
             MessageBox.Showing += (text, caption, button) =>
                 Record("messagebox", (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + button + "]");
             MessageBox.Answer = (text, caption, button) => current != null ? current.AnswerBox(text, caption, button) : MessageBoxResult.OK;
-            Microsoft.Xna.Framework.GamerServices.Guide.Answer = (title, text, buttons) => current != null && current.Input != null ? current.Choose(text, title, buttons) : null;
+            Microsoft.Xna.Framework.GamerServices.Guide.Answer = (title, text, buttons) => current != null && current.Input != null ? current.Choose(text, title, buttons)
+                : (HostRecords.Answer != null ? HostRecords.Answer("Guide.MessageBox") : null) as int?;
         }
 
         private static void Record(string kind, string text)

@@ -108,6 +108,8 @@ namespace Tests.MarketplaceUpdate
             Assert.False(ServiceUpdater.ProcessServiceUpdates(Manifest(name, "1.0.0.0", sha1)));
             Assert.False(ServiceUpdater.ProcessServiceUpdates(Manifest(name, "2.0.0.0", sha1, "", "Device=\"OtherPhone;Lumia\"")));
             Assert.False(ServiceUpdater.ProcessServiceUpdates(Manifest(name, "2.0.0.0", sha1, "", "Resolution=\"wxga;720p\"")));
+            Assert.False(ServiceUpdater.ProcessServiceUpdates(Manifest(name, "2.0.0.0", sha1, "", "MinBSP=\"99.0\"")));
+            Assert.False(ServiceUpdater.ProcessServiceUpdates(Manifest(name, "2.0.0.0", sha1, "", "MaxBSP=\"0.9\"")));
             Assert.False(ServiceUpdaterUtils.CheckIfFileExists("G_" + name + "_2.0.0.0.dll"));
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.IO.IsolatedStorage;
 using PhoneHost;
 using Xunit;
 
@@ -20,7 +19,7 @@ namespace Tests.TouchDisplaySettings
             Directory.SetCurrentDirectory(folder);
             display = Path.Combine(folder, "display.txt");
             Environment.SetEnvironmentVariable("PHONE_DISPLAY", display);
-            Environment.SetEnvironmentVariable("PHONE_APP_DIR", folder);
+            Environment.SetEnvironmentVariable("PHONE_APPDATA", folder);
             Environment.SetEnvironmentVariable("PHONE_OS_VERSION", "8.10.14219.0");
         }
 
@@ -28,7 +27,7 @@ namespace Tests.TouchDisplaySettings
         {
             Directory.SetCurrentDirectory(cwd);
             Environment.SetEnvironmentVariable("PHONE_DISPLAY", null);
-            Environment.SetEnvironmentVariable("PHONE_APP_DIR", null);
+            Environment.SetEnvironmentVariable("PHONE_APPDATA", null);
             Environment.SetEnvironmentVariable("PHONE_OS_VERSION", null);
             Directory.Delete(folder, true);
         }
@@ -111,16 +110,17 @@ namespace Tests.TouchDisplaySettings
         [Fact]
         public void FirstStart_InstallsTheEmbeddedApps()
         {
-            string apps = Path.Combine(folder, "Assets\\EmbeddedApps\\Touch");
+            string apps = Path.Combine(global::Windows.ApplicationModel.Package.Current.InstalledLocation.Path, "Assets\\EmbeddedApps\\Touch");
             Directory.CreateDirectory(apps);
             File.WriteAllText(Path.Combine(apps, "TouchApp.ta1"), "xap");
             File.WriteAllText(Path.Combine(apps, "TouchApp.ta3"), "<wap-provisioningdoc><characteristic type=\"AppInstall\"><parm name=\"InstallInfo\" " +
                 "value=\"TouchApp.xap;TouchApp.xml;TouchApp.Settings;{11111111-2222-3333-4444-555555555555};x\"/></characteristic></wap-provisioningdoc>");
-            IsolatedStorageSettings.ApplicationSettings.Remove("ColorDataCopied_v9_1");
 
             Host host = new Host();
             File.WriteAllText(display, "WindowsPhoneSupportedFWVersion=1.5");
-            Assert.Contains("[Install] TouchApp from ", host.Start("TouchDisplaySettings"));
+            string started = host.Start("TouchDisplaySettings");
+            Directory.Delete(apps, true);
+            Assert.Contains("[Install] TouchApp from ", started);
             Assert.True(File.Exists(Path.Combine(folder, "C:\\\\Data\\\\SharedData\\\\Oem\\\\Public\\\\Nokia\\EmbeddedApps\\TouchSettings", "TouchApp.provxml")));
         }
     }
