@@ -543,6 +543,8 @@ namespace SenseSettings
         {
             base.OnNavigatedTo(e);
 
+            await HandleServiceMarketplaceUpdate();
+
             try
             {
                 bool apiState = false;

@@ -925,7 +925,7 @@ namespace MarketplaceUpdate
         {
             try
             {
-                return ProcessServiceUpdates(XDocument.Load(UPDATES_DIRECTORY + "\\" + MARKETPLACE_UPDATES_FILE_NAME));
+                return ProcessServiceUpdates((Dictionary<string, string>)null);
             }
             catch (Exception)
             {
