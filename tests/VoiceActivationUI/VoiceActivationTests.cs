@@ -35,10 +35,10 @@ namespace Tests.VoiceActivationUI
             File.Delete(voice);
         }
 
-        private Host Start(string userModel, string part = "VoiceActivationUI")
+        private Host Start(string userModel, string part = "VoiceActivationUI", string confidence = "80")
         {
             File.WriteAllLines(voice, new[] { "SpeechLanguage=en-US", "Country=US", "ModelLanguage=en-US", "CortanaActive=1", "Enabled=0",
-                "EngineActive=1", "UserModel=" + userModel, "Recordings=", "Confidence=80" });
+                "EngineActive=1", "UserModel=" + userModel, "Recordings=", "Confidence=" + confidence });
             ModelController.Initialize();
             Host host = new Host();
             started = host.Start(part);
@@ -69,6 +69,21 @@ namespace Tests.VoiceActivationUI
             Assert.Contains("[voice] recording 4 taken", trained);
             Assert.Contains("[voice] user model 0 created", trained);
             Assert.Contains("[voice] voice activation enabled", trained);
+        }
+
+        [Fact]
+        public void Training_ATakeHeardWithTooLittleConfidenceIsTakenAgain()
+        {
+            Host host = Start("", confidence: "40,90");
+            host.Execute("tap TrainingBtn");
+            Assert.Contains("[voice] recording 0 taken", host.Execute("tap StartButton"));
+            string problem = host.Execute("show");
+            Assert.Contains("ProblemsPanel (Grid)\n", problem);
+            Assert.Contains("TryAgainCancelGrid (Grid)\n", problem);
+
+            host.Execute("tap TryAgainButton");
+            Assert.Contains("[voice] recording 0 taken", host.Execute("tap ContinueButton"));
+            Assert.Contains("[voice] recording 1 taken", host.Execute("tap ContinueButton"));
         }
 
         [Fact]
