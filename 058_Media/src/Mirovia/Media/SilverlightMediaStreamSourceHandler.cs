@@ -8,14 +8,8 @@ using System.Windows.Media ;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Threading;
-using Mp3MediaStreamSource.Events;
-using UriHelper;
-using WebBrowserHelper;
 using System.Threading;
-using Mp3MediaStreamSourceDemo.UI;
 using MediaParsers;
-using InitiateMediaStreamSource.Utils;
-using AudioLib;
 using Logger.Log;
 using Platform;
 
@@ -194,6 +188,8 @@ public class SilverlightMediaStreamSourceHandler : IMediaHandler
         }
           //trigger async codec parser
       }else {
+        // The metadata was asked for whatever the codec, so its interval is read here too.
+        mMetaintValue = Convert.ToInt32(wc.ResponseHeaders["icy-metaint"]);
         SetSourceCodecAndReportBufferingFinished(e.Result, mMetaintValue) ;
       }
     }else {
