@@ -182,7 +182,7 @@ namespace telneLia.ViewModel
             // so in case of delete the last account, you need to clear the text box
             if (clearCurrent)
             {
-                ((Controller.App)App.Current).currentLogin = null;
+                ((App)App.Current).currentLogin = null;
             }
 
             lanmeVoDebug.WriteLine("LoginsViewModel -> DeleteLogin : delete login " + loginForDelete.UserName);

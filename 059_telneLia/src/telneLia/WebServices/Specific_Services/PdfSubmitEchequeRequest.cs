@@ -8,6 +8,7 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using telneLia;
+using lanmeVo;
 using lanmeVo.WebServices;
 using lanmeVo.WebServices.Common_Response;
 using Windows.Storage;

@@ -74,6 +74,17 @@ namespace Microsoft.Phone.Controls
             return page;
         }
 
+        // The stand-in runs no script and keeps no cookies.
+        public object InvokeScript(string scriptName, params string[] args)
+        {
+            throw new NotSupportedException("The stand-in's browser runs no script.");
+        }
+
+        public System.Net.CookieCollection GetCookies()
+        {
+            return new System.Net.CookieCollection();
+        }
+
         private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             WebBrowser browser = (WebBrowser)d;
