@@ -103,7 +103,8 @@ namespace telneLia
 
         public void HideEULA() { HideOver<EndUserLicenseAgreementControl>(); }
 
-        public void ShowSetup() { ShowOver(new SetupControl()); }
+        // The hidden tier switch: an invisible button in the header.
+        private void SetupBtn_Click(object sender, RoutedEventArgs e) { ShowOver(new SetupControl()); }
 
         public void HideSetup() { HideOver<SetupControl>(); }
 

@@ -1,0 +1,155 @@
+// Replaces the carrier's account service for 059 (telneLia), answering HTTP on 127.0.0.1 from its own data, a JSON
+// object: { "accounts": [ { "user", "password", "type" (MOBILE, UVERSE, TELCO, SLID), "account",
+//   "bills": [ { "date", "amount" } ] } ], "upgrade": "" | "RESLGN0107" (soft) | "RESLGN0108" (hard),
+//   "menu": { the mobile navigation menu }, "apps": [ the companion apps ] }.
+// POST best/resources/unauth/common/concurrent/resource/invoke: the login (its second resource's UserId with
+//   Password, or with the AuthenticationToken that an earlier login gave); a wrong one is a FAILURE.
+// POST best/resources/auth/billing/bill/getPDFBill: the bill of the logged-in account ("BillDate", else the
+//   latest) as a one-page PDF that the server writes, Base64 in BinaryDocumentType.PDFData.
+// GET shopmobile/[es/]globalnav/index.json: the menu, wrapped in the callback it names;
+// GET media/cms/mobile/scripts/fusionApp/data/app.json: the apps. Anything else is 404.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace AccountServer
+{
+    public sealed class AccountService : IDisposable
+    {
+        private readonly JObject data;
+        private readonly HttpListener listener = new HttpListener();
+        private readonly Dictionary<string, JObject> tokens = new Dictionary<string, JObject>();
+
+        public AccountService(string json, int port)
+        {
+            data = JObject.Parse(json);
+            if (port == 0)
+            {
+                var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            Address = "http://127.0.0.1:" + port;
+            listener.Prefixes.Add(Address + "/");
+            listener.Start();
+            Task.Run(Serve);
+        }
+
+        /// <summary>The server's address without a closing slash, e.g. http://127.0.0.1:5710.</summary>
+        public string Address { get; private set; }
+
+        private async Task Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = await listener.GetContextAsync(); } catch { return; }
+                string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                KeyValuePair<int, string> answer;
+                lock (tokens) answer = Answer(ctx.Request.Url.AbsolutePath, body, ctx.Request.Cookies["lanmeVo"]?.Value);
+                byte[] bytes = Encoding.UTF8.GetBytes(answer.Value);
+                ctx.Response.StatusCode = answer.Key;
+                ctx.Response.ContentType = "application/json";
+                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                ctx.Response.Close();
+            }
+        }
+
+        /// <summary>The status and body for a path and a request body; session is the session cookie, if any.</summary>
+        public KeyValuePair<int, string> Answer(string path, string body, string session)
+        {
+            path = path.Trim('/');
+            if (path == "best/resources/unauth/common/concurrent/resource/invoke")
+                return new KeyValuePair<int, string>(200, Login(JObject.Parse(body)));
+            if (path == "best/resources/auth/billing/bill/getPDFBill")
+                return new KeyValuePair<int, string>(200, Bill(JObject.Parse(body), session));
+            if (path == "shopmobile/globalnav/index.json" || path == "shopmobile/es/globalnav/index.json")
+                return new KeyValuePair<int, string>(200, "IXNOTIAMobileMenuShunt.menuBuilder(" + data["menu"].ToString(Formatting.None) + ");");
+            if (path == "media/cms/mobile/scripts/fusionApp/data/app.json")
+                return new KeyValuePair<int, string>(200, (data["apps"] ?? new JArray()).ToString(Formatting.None));
+            return new KeyValuePair<int, string>(404, "{}");
+        }
+
+        private string Login(JObject request)
+        {
+            JObject input = (JObject)request["ResourceRequestDetails"].Last["ResourceInput"];
+            string user = (string)input["UserId"];
+            JObject account = data["accounts"].Children<JObject>().FirstOrDefault(a => (string)a["user"] == user);
+            string token = (string)input["AuthenticationToken"];
+            bool ok = account != null && (token != null
+                ? tokens.TryGetValue(token, out JObject owner) && owner == account
+                : (string)input["Password"] == (string)account["password"]);
+            JObject common = new JObject { ["ServerId"] = "s1", ["TimeStamp"] = DateTime.UtcNow.ToString("o") };
+            if (!ok)
+            {
+                return new JObject { ["AuthenticationResponse"] = new JObject {
+                    ["Result"] = new JObject { ["Status"] = "FAILURE", ["Code"] = "LGN0001", ["Description"] = "Login failed",
+                        ["Messages"] = new JObject { ["DisplayCode"] = "RESLGN0001",
+                            ["EnglishShortMessage"] = "The user ID or password is not correct." } },
+                    ["CommonData"] = common, ["AuthenticatedSuccessfully"] = false } }.ToString(Formatting.None);
+            }
+            string newToken = Guid.NewGuid().ToString("N");
+            tokens[newToken] = account;
+            JArray messages = new JArray();
+            string upgrade = (string)data["upgrade"];
+            if (!string.IsNullOrEmpty(upgrade))
+                messages.Add(new JObject { ["DisplayCode"] = upgrade, ["EnglishShortMessage"] = "A new version of the app is available." });
+            return new JObject { ["AuthenticationResponse"] = new JObject {
+                ["Result"] = new JObject { ["Status"] = "SUCCESS", ["Code"] = "0", ["Description"] = "Success", ["Messages"] = messages },
+                ["CommonData"] = common, ["AuthenticatedSuccessfully"] = true, ["AuthenticationToken"] = newToken,
+                ["WebToken"] = "w" + newToken, ["LoginID"] = user, ["LoginType"] = account["type"] } }.ToString(Formatting.None);
+        }
+
+        private string Bill(JObject request, string session)
+        {
+            string number = (string)request.SelectTokens("$..AccountNumber").FirstOrDefault();
+            JObject account = data["accounts"].Children<JObject>().FirstOrDefault(a => (string)a["account"] == number);
+            string date = (string)request["BillDate"];
+            JObject bill = account == null ? null : account["bills"].Children<JObject>()
+                .Where(b => string.IsNullOrEmpty(date) || (string)b["date"] == date).OrderByDescending(b => (string)b["date"]).FirstOrDefault();
+            JObject common = new JObject { ["ServerId"] = "s1", ["TimeStamp"] = DateTime.UtcNow.ToString("o") };
+            if (bill == null)
+                return new JObject { ["Result"] = new JObject { ["Status"] = "FAILURE", ["Code"] = "BIL0001", ["Description"] = "No such bill" },
+                    ["CommonData"] = common }.ToString(Formatting.None);
+            byte[] pdf = Pdf("Bill of account " + number + " dated " + bill["date"] + ": " + bill["amount"]);
+            return new JObject { ["Result"] = new JObject { ["Status"] = "SUCCESS", ["Code"] = "0", ["Description"] = "Success" },
+                ["CommonData"] = common,
+                ["BinaryDocumentType"] = new JObject { ["PDFData"] = Convert.ToBase64String(pdf), ["ContentType"] = "application/pdf", ["PdfReturned"] = "true" }
+            }.ToString(Formatting.None);
+        }
+
+        /// <summary>A one-page PDF showing one line of text.</summary>
+        public static byte[] Pdf(string line)
+        {
+            string text = line.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)");
+            string content = "BT /F1 12 Tf 50 750 Td (" + text + ") Tj ET";
+            string[] objects = {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
+                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>" };
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            List<int> offsets = new List<int>();
+            for (int i = 0; i < objects.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+            }
+            int xref = pdf.Length;
+            pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
+            foreach (int offset in offsets) pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
+            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            return Encoding.ASCII.GetBytes(pdf.ToString());
+        }
+
+        public void Dispose() { listener.Close(); }
+    }
+}

@@ -1,0 +1,26 @@
+// Replaces the carrier's account service: `dotnet run --project stubs/AccountServer -- <account.json> [port]` (default
+// 5710) serves the data file on 127.0.0.1 until stopped (Ctrl+C); the app's tier switch points it there.
+using System;
+using System.IO;
+using System.Threading;
+
+namespace AccountServer
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length < 1)
+            {
+                Console.Error.WriteLine("usage: AccountServer <account.json> [port]");
+                return 2;
+            }
+            using (AccountService server = new AccountService(File.ReadAllText(args[0]), args.Length > 1 ? int.Parse(args[1]) : 5710))
+            {
+                Console.WriteLine("Account service on " + server.Address + " (Ctrl+C stops it)");
+                Thread.Sleep(Timeout.Infinite);
+            }
+            return 0;
+        }
+    }
+}
