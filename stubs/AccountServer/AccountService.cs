@@ -3,10 +3,10 @@
 //   "bills": [ { "date", "amount" } ] } ], "upgrade": "" | "RESLGN0107" (soft) | "RESLGN0108" (hard),
 //   "menu": { the mobile navigation menu }, "apps": [ the companion apps ] }.
 // POST best/resources/unauth/common/concurrent/resource/invoke: the login (its second resource's UserId with
-//   Password, or with the AuthenticationToken that an earlier login gave); a wrong one is a FAILURE.
+//   Password, or with the AuthenticationToken that a login gave); a wrong one is a FAILURE.
 // POST best/resources/auth/billing/bill/getPDFBill: the bill of the logged-in account ("BillDate", else the
 //   latest) as a one-page PDF that the server writes, Base64 in BinaryDocumentType.PDFData.
-// GET shopmobile/[es/]globalnav/index.json: the menu, wrapped in the callback it names;
+// GET shopmobile/[es/]globalnav/index.json: the menu as JSONP, menuBuilder({...});
 // GET media/cms/mobile/scripts/fusionApp/data/app.json: the apps. Anything else is 404.
 using System;
 using System.Collections.Generic;
@@ -24,7 +24,6 @@ namespace AccountServer
     {
         private readonly JObject data;
         private readonly HttpListener listener = new HttpListener();
-        private readonly Dictionary<string, JObject> tokens = new Dictionary<string, JObject>();
 
         public AccountService(string json, int port)
         {
@@ -53,7 +52,8 @@ namespace AccountServer
                 try { ctx = await listener.GetContextAsync(); } catch { return; }
                 string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
                 KeyValuePair<int, string> answer;
-                lock (tokens) answer = Answer(ctx.Request.Url.AbsolutePath, body, ctx.Request.Cookies["lanmeVo"]?.Value);
+                lock (data) answer = Answer(ctx.Request.Url.AbsolutePath, body);
+                Console.WriteLine(ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath + " " + answer.Key);
                 byte[] bytes = Encoding.UTF8.GetBytes(answer.Value);
                 ctx.Response.StatusCode = answer.Key;
                 ctx.Response.ContentType = "application/json";
@@ -62,16 +62,16 @@ namespace AccountServer
             }
         }
 
-        /// <summary>The status and body for a path and a request body; session is the session cookie, if any.</summary>
-        public KeyValuePair<int, string> Answer(string path, string body, string session)
+        /// <summary>The status and body for a path and a request body.</summary>
+        public KeyValuePair<int, string> Answer(string path, string body)
         {
             path = path.Trim('/');
             if (path == "best/resources/unauth/common/concurrent/resource/invoke")
                 return new KeyValuePair<int, string>(200, Login(JObject.Parse(body)));
             if (path == "best/resources/auth/billing/bill/getPDFBill")
-                return new KeyValuePair<int, string>(200, Bill(JObject.Parse(body), session));
+                return new KeyValuePair<int, string>(200, Bill(JObject.Parse(body)));
             if (path == "shopmobile/globalnav/index.json" || path == "shopmobile/es/globalnav/index.json")
-                return new KeyValuePair<int, string>(200, "IXNOTIAMobileMenuShunt.menuBuilder(" + data["menu"].ToString(Formatting.None) + ");");
+                return new KeyValuePair<int, string>(200, "menuBuilder(" + data["menu"].ToString(Formatting.None) + ");");
             if (path == "media/cms/mobile/scripts/fusionApp/data/app.json")
                 return new KeyValuePair<int, string>(200, (data["apps"] ?? new JArray()).ToString(Formatting.None));
             return new KeyValuePair<int, string>(404, "{}");
@@ -83,9 +83,7 @@ namespace AccountServer
             string user = (string)input["UserId"];
             JObject account = data["accounts"].Children<JObject>().FirstOrDefault(a => (string)a["user"] == user);
             string token = (string)input["AuthenticationToken"];
-            bool ok = account != null && (token != null
-                ? tokens.TryGetValue(token, out JObject owner) && owner == account
-                : (string)input["Password"] == (string)account["password"]);
+            bool ok = account != null && (token != null ? token == Token(account) : (string)input["Password"] == (string)account["password"]);
             JObject common = new JObject { ["ServerId"] = "s1", ["TimeStamp"] = DateTime.UtcNow.ToString("o") };
             if (!ok)
             {
@@ -95,8 +93,7 @@ namespace AccountServer
                             ["EnglishShortMessage"] = "The user ID or password is not correct." } },
                     ["CommonData"] = common, ["AuthenticatedSuccessfully"] = false } }.ToString(Formatting.None);
             }
-            string newToken = Guid.NewGuid().ToString("N");
-            tokens[newToken] = account;
+            string newToken = Token(account);
             JArray messages = new JArray();
             string upgrade = (string)data["upgrade"];
             if (!string.IsNullOrEmpty(upgrade))
@@ -107,7 +104,14 @@ namespace AccountServer
                 ["WebToken"] = "w" + newToken, ["LoginID"] = user, ["LoginType"] = account["type"] } }.ToString(Formatting.None);
         }
 
-        private string Bill(JObject request, string session)
+        /// <summary>The login token of an account: it stays good until the account's password changes.</summary>
+        private static string Token(JObject account)
+        {
+            byte[] hash = System.Security.Cryptography.SHA256.HashData(Encoding.UTF8.GetBytes(account["user"] + "\n" + account["password"]));
+            return Convert.ToHexString(hash).ToLowerInvariant();
+        }
+
+        private string Bill(JObject request)
         {
             string number = (string)request.SelectTokens("$..AccountNumber").FirstOrDefault();
             JObject account = data["accounts"].Children<JObject>().FirstOrDefault(a => (string)a["account"] == number);

@@ -46,6 +46,12 @@ namespace Microsoft.Phone.Controls
 
         public void Navigate(Uri uri)
         {
+            // Uris that differ only in their fragment are equal, so Source would not change: navigate anyway.
+            if (uri != null && uri.Equals(Source))
+            {
+                Go(uri);
+                return;
+            }
             Source = uri;
         }
 
