@@ -7,7 +7,8 @@
 // POST best/resources/auth/billing/bill/getPDFBill: the bill of the logged-in account ("BillDate", else the
 //   latest) as a one-page PDF that the server writes, Base64 in BinaryDocumentType.PDFData.
 // GET shopmobile/[es/]globalnav/index.json: the menu as JSONP, menuBuilder({...});
-// GET media/cms/mobile/scripts/fusionApp/data/app.json: the apps. Anything else is 404.
+// GET media/cms/mobile/scripts/fusionApp/data/app.json: the apps; POST dcs<id>: an analytics event (130's data
+// collector), kept and printed. Anything else is 404.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -74,8 +75,17 @@ namespace AccountServer
                 return new KeyValuePair<int, string>(200, "menuBuilder(" + data["menu"].ToString(Formatting.None) + ");");
             if (path == "media/cms/mobile/scripts/fusionApp/data/app.json")
                 return new KeyValuePair<int, string>(200, (data["apps"] ?? new JArray()).ToString(Formatting.None));
+            if (path.StartsWith("dcs"))
+            {
+                Analytics.Add(body);
+                Console.WriteLine("analytics " + body);
+                return new KeyValuePair<int, string>(200, "{}");
+            }
             return new KeyValuePair<int, string>(404, "{}");
         }
+
+        /// <summary>The analytics events received, as their bodies.</summary>
+        public readonly List<string> Analytics = new List<string>();
 
         private string Login(JObject request)
         {
