@@ -24,6 +24,9 @@ namespace AccountServer
     public sealed class AccountService : IDisposable
     {
         private readonly JObject data;
+
+        /// <summary>The service's data, as the file gave it.</summary>
+        public JObject Data { get { return data; } }
         private readonly HttpListener listener = new HttpListener();
 
         public AccountService(string json, int port)
