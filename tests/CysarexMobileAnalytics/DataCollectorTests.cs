@@ -53,6 +53,9 @@ namespace Tests.CysarexMobileAnalytics
             DispatcherLoop.Current.AttachToCurrentThread();
             if (PhoneApplicationService.Current == null)
                 new PhoneApplicationService();
+            // Another app's test (059's) may have made the process's collector first, from that app's settings.
+            WTDataCollector.Instance.set_wt_dc_url("http://127.0.0.1:" + port + "/", false);
+            WTDataCollector.Instance.set_wt_dc_dcsid("dcs42", false);
             return WTDataCollector.Instance;
         }
 
