@@ -46,6 +46,12 @@ namespace Microsoft.Phone.Controls
 
         public void Navigate(Uri uri)
         {
+            // Uris that differ only in their fragment are equal, so Source would not change: navigate anyway.
+            if (uri != null && uri.Equals(Source))
+            {
+                Go(uri);
+                return;
+            }
             Source = uri;
         }
 
@@ -78,6 +84,17 @@ namespace Microsoft.Phone.Controls
         public string SaveToString()
         {
             return page;
+        }
+
+        // The stand-in runs no script and keeps no cookies.
+        public object InvokeScript(string scriptName, params string[] args)
+        {
+            throw new NotSupportedException("The stand-in's browser runs no script.");
+        }
+
+        public System.Net.CookieCollection GetCookies()
+        {
+            return new System.Net.CookieCollection();
         }
 
         private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
