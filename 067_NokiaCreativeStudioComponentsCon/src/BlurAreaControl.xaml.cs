@@ -33,7 +33,7 @@ namespace Nokia.CreativeStudio.Components.Controls
         /// <summary>
         /// The current blur tool, so far radial or tilt.
         /// </summary>
-        ToolId _currentBlurTool = ToolId.BlurRadial;
+        ToolId _currentBlurTool = ToolId.BlurCircularTool;
 
         /// <summary>
         /// Single-shot timer: OnTimerTick stops it, so each Start gives exactly one fade-out. Every
@@ -163,7 +163,7 @@ namespace Nokia.CreativeStudio.Components.Controls
         /// </summary>
         public void OnBlurStateChanged(object sender, EventArgs e)
         {
-            if (BlurViewModel.BlurState != BlurToggle.BlurOff)
+            if (BlurViewModel.BlurState != BlurToggle.Off)
             {
                 RectangularAnimation.Stop();
                 CircularAnimation.Stop();
@@ -301,12 +301,12 @@ namespace Nokia.CreativeStudio.Components.Controls
         private void ShowBlurArea()
         {
             // Tools other than radial and tilt show nothing.
-            if (BlurViewModel.SelectedSliderItem.Id == ToolId.BlurRadial)
+            if (BlurViewModel.SelectedSliderItem.Id == ToolId.BlurCircularTool)
             {
                 CircularBlurArea.Visibility = Visibility.Visible;
                 CircularBlurArea.Opacity = 1;
             }
-            else if (BlurViewModel.SelectedSliderItem.Id == ToolId.BlurTilt)
+            else if (BlurViewModel.SelectedSliderItem.Id == ToolId.BlurTiltTool)
             {
                 RectangularBlurArea.Visibility = Visibility.Visible;
                 RectangularBlurArea.Opacity = 1;

@@ -266,7 +266,7 @@ namespace Nokia.CreativeStudio.Components.Controls
             BlurToggle state = BlurViewModel.BlurState;
             switch (state)
             {
-                case BlurToggle.BlurIntensity:
+                case BlurToggle.Manual:
                 {
                     EnableSlider();
                     break;
@@ -291,7 +291,7 @@ namespace Nokia.CreativeStudio.Components.Controls
         {
             // Shows only the slider that matches the current orientation: vertical in any
             // landscape, horizontal otherwise.
-            if (BlurViewModel.BlurState == BlurToggle.BlurIntensity)
+            if (BlurViewModel.BlurState == BlurToggle.Manual)
             {
                 switch (CurrentOrientation)
                 {

@@ -23,7 +23,7 @@ namespace Nokia.CreativeStudio.Components.Controls
 
         public void ActivateMaskEditing(WriteableBitmap opacityMask)
         {
-            this.Mode = MaskEditMode.Edit;
+            this.Mode = MaskEditMode.None;
             this.Mask = opacityMask;
 
             this.OpacityMask.ImageSource = this.Mask;
@@ -144,10 +144,10 @@ namespace Nokia.CreativeStudio.Components.Controls
 
         public void SetEditingMode(MaskEditMode mode)
         {
-            // Remove writes alpha 0 (0x00FFFFFF), so the grey MaskImage turns transparent there
+            // Erasing writes alpha 0 (0x00FFFFFF), so the grey MaskImage turns transparent there
             // and the colour BackgroundImage beneath shows through. Every other mode writes -1
             // (0xFFFFFFFF), which is opaque and shows grey again.
-            this.EditColor = mode == MaskEditMode.Remove ? 0xFFFFFF : -1;
+            this.EditColor = mode == MaskEditMode.Erasing ? 0xFFFFFF : -1;
             this.Mode = mode;
         }
 

@@ -8,7 +8,7 @@ using Microsoft.Phone.Controls;
 using Nokia.CreativeStudio.Model;
 using Nokia.CreativeStudio.ViewModel;
 using System.Threading.Tasks;
-using Nokia.CreativeStudio.L10n.Resources;
+using Nokia.CreativeStudio.L10n.Resx;
 using System.Threading;
 
 namespace Nokia.CreativeStudio.Components.Controls
@@ -178,7 +178,7 @@ namespace Nokia.CreativeStudio.Components.Controls
             this.Loaded += this.OnLoaded;
             this.InitializeStoryBoards();
 
-            UiControlId = ToolGroupId.ColorPopTools;
+            UiControlId = ToolGroupId.ColorPop;
         }
 
         /// <summary>
@@ -344,7 +344,7 @@ namespace Nokia.CreativeStudio.Components.Controls
             SetEditToolBtnIsEnabled(ColorPopViewModel.ColorPopEffectHasMask);
             FloodBtn.IsChecked = false;
             _editingControl.Deactivate();
-            _editingState = ColorPopEditingState.None;
+            _editingState = ColorPopEditingState.Idle;
             LayoutRoot.Visibility = Visibility.Visible;
         }
 
@@ -550,11 +550,11 @@ namespace Nokia.CreativeStudio.Components.Controls
             if (EraseColorBtn.IsChecked.HasValue && EraseColorBtn.IsChecked.Value)
             {
                 DrawColorBtn.IsChecked = false;
-                _editingControl.SetEditingMode(MaskEditMode.erase);
+                _editingControl.SetEditingMode(MaskEditMode.Erasing);
             }
             else
             {
-                _editingControl.SetEditingMode(MaskEditMode.none);
+                _editingControl.SetEditingMode(MaskEditMode.None);
             }
         }
 
@@ -563,11 +563,11 @@ namespace Nokia.CreativeStudio.Components.Controls
             if (DrawColorBtn.IsChecked.HasValue && DrawColorBtn.IsChecked.Value)
             {
                 EraseColorBtn.IsChecked = false;
-                _editingControl.SetEditingMode(MaskEditMode.draw);
+                _editingControl.SetEditingMode(MaskEditMode.Drawing);
             }
             else
             {
-                _editingControl.SetEditingMode(MaskEditMode.none);
+                _editingControl.SetEditingMode(MaskEditMode.None);
             }
         }
 
@@ -583,9 +583,9 @@ namespace Nokia.CreativeStudio.Components.Controls
             EraseColorBtn.IsChecked = false;
             DrawColorBtn.IsChecked = false;
 
-            ColorPopViewModel.ShowHintText(ColorPopHintText.EditToolsHint);
+            ColorPopViewModel.ShowHintText(ColorPopHintText.EditMask);
 
-            _editingState = ColorPopEditingState.MaskEdit;
+            _editingState = ColorPopEditingState.ManualEdit;
             if (_onColorPopConfirmToolStateChanged != null)
                 _onColorPopConfirmToolStateChanged(this
                     , new ColorPopConfirmToolStateChangedArgs
@@ -616,7 +616,7 @@ namespace Nokia.CreativeStudio.Components.Controls
 
             SetEditButtonsVisibility(Visibility.Collapsed);
             EditBtn.IsChecked = false;
-            _editingState = ColorPopEditingState.None;
+            _editingState = ColorPopEditingState.Idle;
             ShowButtons();
         }
 
@@ -636,14 +636,14 @@ namespace Nokia.CreativeStudio.Components.Controls
 
             _editingControl.BrushSize = ColorPopViewModel.BrushSize;
 
-            _editingState = ColorPopEditingState.None;
+            _editingState = ColorPopEditingState.Idle;
             InitializeTools();
             ShowButtons();
             
             RegisterEvents();
         
             IsBusyViewModel.IsBusy = false;
-            ColorPopViewModel.ShowHintText(ColorPopHintText.ColorPopHint);
+            ColorPopViewModel.ShowHintText(ColorPopHintText.First);
         }       
 
         /// <summary>
@@ -652,7 +652,7 @@ namespace Nokia.CreativeStudio.Components.Controls
         /// </summary>
         public void Deactivate()
         {
-            if (EditingState != ColorPopEditingState.None)
+            if (EditingState != ColorPopEditingState.Idle)
                 CloseColorPopTool(false);
             UnregisterEvents();
             ColorPopViewModel.Deactivate();
@@ -694,7 +694,7 @@ namespace Nokia.CreativeStudio.Components.Controls
         /// </summary>
         private void OnDrawingStarted(object sender, System.Windows.Input.ManipulationStartedEventArgs e)
         {
-            if (_editingState == ColorPopEditingState.MaskEdit)
+            if (_editingState == ColorPopEditingState.ManualEdit)
                 LayoutRoot.Visibility = Visibility.Collapsed;
 
             if (_onColorpopManipulationStarted != null)
@@ -719,7 +719,7 @@ namespace Nokia.CreativeStudio.Components.Controls
                 return;
             }
 
-            if (_editingState == ColorPopEditingState.MaskEdit && _editingControl.Mode != MaskEditMode.none)
+            if (_editingState == ColorPopEditingState.ManualEdit && _editingControl.Mode != MaskEditMode.None)
             {
                 _editingControl.EditMask(e.ManipulationOrigin, _previousPoint);
                 _previousPoint = e.ManipulationOrigin;
@@ -747,7 +747,7 @@ namespace Nokia.CreativeStudio.Components.Controls
 
 
                     break;
-                case ColorPopEditingState.MaskEdit:
+                case ColorPopEditingState.ManualEdit:
                     LayoutRoot.Visibility = Visibility.Visible;
                     if (!_editDrawingTap)
                     {

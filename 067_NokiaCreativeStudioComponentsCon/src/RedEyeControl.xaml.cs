@@ -28,7 +28,7 @@ namespace Nokia.CreativeStudio.Components.Controls
             StoryboardHideRedEyeToolsOnPortrait.Begin();
 
             // Tags this control with the red-eye tool group id.
-            UiControlId = ToolGroupId.RedEyeTool;
+            UiControlId = ToolGroupId.RedEye;
         }
 
         private void SetRotationElementsAndContainers()

@@ -58,7 +58,7 @@ namespace Nokia.CreativeStudio.Components.Controls
             // storyboard runs.
             StoryboardHideReframeToolsOnPortrait.Begin();
 
-            UiControlId = ToolGroupId.ReframeEffect;
+            UiControlId = ToolGroupId.Reframe;
         }
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
@@ -197,12 +197,12 @@ namespace Nokia.CreativeStudio.Components.Controls
 
             // Rotation is recorded in the view model only when the viewer reports that the quarter
             // turn was applied.
-            if (senderPickerItem.Id == ToolId.Rotate90)
+            if (senderPickerItem.Id == ToolId.RotateTool)
             {
                 if (m_spvControl.RotateNext90())
                     ReframeViewModel.OnRotate90(senderPickerItem.ItemName);
             }
-            else if (senderPickerItem.Id == ToolId.AspectRatio)
+            else if (senderPickerItem.Id == ToolId.RatioTool)
             {
                 // GetNextAspectRatio advances the cycle; if the viewer rejects the ratio,
                 // RevertAspectRatio steps back so the view model and viewer stay in step.

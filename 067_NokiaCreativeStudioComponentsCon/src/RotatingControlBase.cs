@@ -283,7 +283,7 @@ namespace Nokia.CreativeStudio.Components.Controls
         /// <param name="mode"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public virtual async Task<bool> HidePanelAsync(HidingMode mode, CancellationToken cancellationToken)
+        public virtual async Task<bool> HidePanelAsync(HidingMode mode, CancellationToken cancellationToken = default(CancellationToken))
         {
             IsInTransition = true;
 

@@ -18,6 +18,14 @@ namespace Nokia.CreativeStudio.FiltersPipeline
 		NoBlur, Circular, TiltShift
 	}
 
+	/// <summary>
+	/// The shape of the sharp area that a blur leaves: a circle (ellipse) or a band.
+	/// </summary>
+	public enum BlurRegionShape
+	{
+		Circular, Linear
+	}
+
 	public enum DofBlurMode
 	{
 		Off, Default, Manual

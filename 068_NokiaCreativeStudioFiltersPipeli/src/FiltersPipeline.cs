@@ -272,7 +272,7 @@ namespace Nokia.CreativeStudio.FiltersPipeline
                 case BlurEffectType.NoBlur:
                     return imageProvider;
                 case BlurEffectType.Circular:
-                    return EffectsManager.GetBlurEffectUsingLens(imageProvider, BlurRegionShape.Ellipse,
+                    return EffectsManager.GetBlurEffectUsingLens(imageProvider, BlurRegionShape.Circular,
                                                       _blurEffect.BlurLevel, _blurEffect.BlurArea, _trimmedImageSize);
                 case BlurEffectType.TiltShift:
                     return EffectsManager.GetBlurEffectUsingLens(imageProvider, BlurRegionShape.Linear,

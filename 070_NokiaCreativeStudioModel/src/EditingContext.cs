@@ -240,15 +240,15 @@ namespace Nokia.CreativeStudio.Model
                 case MasterFileType.Highress:
                     if (IsOnlyReframed)
                     {
-                        return GenerateEditDetectionMode.PreserveOriginalOverwriteNonModifiedRect;
+                        return GenerateEditDetectionMode.Reframed;
                     }
 
                     if (IsOriginal)
                     {
-                        return GenerateEditDetectionMode.PreserveOriginalOverwriteDirtyRect;
+                        return GenerateEditDetectionMode.Original;
                     }
 
-                    return GenerateEditDetectionMode.Merge;
+                    return GenerateEditDetectionMode.Edited;
 
             }
 

@@ -140,7 +140,7 @@ namespace Nokia.CreativeStudio.Model
                 }
                 //dof can't coexist with blurs
                 if (_blurEffect != null
-                    && _blurEffect.BlurType != BlurEffectType.None
+                    && _blurEffect.BlurType != BlurEffectType.NoBlur
                     && _dofEffect != null
                     && _dofEffect.IsActive)
                 {
@@ -162,7 +162,7 @@ namespace Nokia.CreativeStudio.Model
                     OnPropertyChanged();
                 }
                 //blurs can't coexist with dof
-                if (_dofEffect != null && _dofEffect.IsActive && _blurEffect != null && _blurEffect.BlurType != BlurEffectType.None)
+                if (_dofEffect != null && _dofEffect.IsActive && _blurEffect != null && _blurEffect.BlurType != BlurEffectType.NoBlur)
                 {
                     ResetBlur();
                 }
@@ -252,7 +252,7 @@ namespace Nokia.CreativeStudio.Model
             ResetBlur();
             ResetDofEffect();
             ResetColorPop();
-            Effect = EffectType.None;
+            Effect = EffectType.NoEffect;
             AutoFix = false;
         }
 

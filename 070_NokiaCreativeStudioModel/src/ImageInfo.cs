@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading.Tasks;
 using Nokia.CreativeStudio.FiltersPipeline;
-using Nokia.CreativeStudio.Model.Effects;
 using Nokia.Metadata;
 using Nokia.Metadata.Interface;
 using Nokia.Metadata.Jpeg;

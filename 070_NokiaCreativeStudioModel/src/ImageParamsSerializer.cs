@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using Nokia.CreativeStudio.FiltersPipeline;
 using Nokia.Metadata.Interface;
-using SinglePhotoViewerPage;
 using Windows.Foundation;
 
 namespace Nokia.CreativeStudio.Model

@@ -131,7 +131,7 @@ namespace Nokia.CreativeStudio.Model
 
             // The blur level is sent only together with a blur type, and the depth-of-field level
             // only when a mask exists.
-            if (imageConf.BlurEffect.BlurType != BlurEffectType.None)
+            if (imageConf.BlurEffect.BlurType != BlurEffectType.NoBlur)
             {
                 customParams.Add("BlurType", imageConf.BlurEffect.BlurType.ToString());
                 customParams.Add("BlurLevel",

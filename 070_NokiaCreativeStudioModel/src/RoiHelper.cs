@@ -34,7 +34,7 @@ namespace Nokia.CreativeStudio.Model
             return null;
         }
 
-        public static RegionOfInterest StoredROIToROI(StoredROI sroi)
+        public static RegionOfInterest StoredROIToROI(this StoredROI sroi)
         {
             if (sroi == null)
             {

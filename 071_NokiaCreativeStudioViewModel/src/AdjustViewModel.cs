@@ -194,21 +194,21 @@ namespace Nokia.CreativeStudio.ViewModel
         {
             // These ids must exist in the AdjustGroup tool set, because the dictionary lookups
             // below throw if a key is missing.
-            var adjustTools = ItemsViewModelsFactory.CreateToolItemsDictionary<ISliderToolItem>(ItemsConfiguration.ToolsSet[ToolGroupId.AdjustGroup]);
+            var adjustTools = ItemsViewModelsFactory.CreateToolItemsDictionary<ISliderToolItem>(ItemsConfiguration.ToolsSet[ToolGroupId.Adjust]);
 
-            BrightnessAdjuster = adjustTools[ToolId.LevelsBrightness];
+            BrightnessAdjuster = adjustTools[ToolId.BrightnessAdjuster];
 
-            ShadowsAdjuster = adjustTools[ToolId.LevelsShadows];
+            ShadowsAdjuster = adjustTools[ToolId.ShadowsAdjuster];
 
-            ColorToneAdjuster = adjustTools[ToolId.LevelsHue];
+            ColorToneAdjuster = adjustTools[ToolId.ColorToneAdjuster];
 
-            ClarityAdjuster = adjustTools[ToolId.LevelsClarity];
+            ClarityAdjuster = adjustTools[ToolId.ClarityAdjuster];
 
-            VibranceAndDesaturationAdjuster = adjustTools[ToolId.LevelsSaturation];
+            VibranceAndDesaturationAdjuster = adjustTools[ToolId.VibranceAndDesaturationAdjuster];
 
             AutofixToolItem = new ToolPickerItem
             {
-                Id = ToolId.LevelsAutofix,
+                Id = ToolId.AutofixToolConfirm,
                 IsEnabled = true,
                 ItemName = AppResources.NLNokiaCreativeStudioAutofixText
             };
@@ -365,23 +365,23 @@ namespace Nokia.CreativeStudio.ViewModel
             // with the current values.
             switch (_selectedSliderItem.Id)
             {
-                case ToolId.LevelsBrightness:
+                case ToolId.BrightnessAdjuster:
                     Ctx.ImageAdjust.Brightness = newValue;
                     break;
 
-                case ToolId.LevelsShadows:
+                case ToolId.ShadowsAdjuster:
                     Ctx.ImageAdjust.Shadows = newValue;
                     break;
 
-                case ToolId.LevelsHue:
+                case ToolId.ColorToneAdjuster:
                     Ctx.ImageAdjust.ColorTone = newValue;
                     break;
 
-                case ToolId.LevelsClarity:
+                case ToolId.ClarityAdjuster:
                     Ctx.ImageAdjust.Clarity = newValue;
                     break;
 
-                case ToolId.LevelsSaturation:
+                case ToolId.VibranceAndDesaturationAdjuster:
                     Ctx.ImageAdjust.VibranceAndDesaturation = newValue;
                     break;
             }

@@ -393,8 +393,8 @@ namespace Nokia.CreativeStudio.ViewModel
             // Must run before Activate, ResetSliderToolSelections and the enable methods, which
             // dereference both tools; a missing id throws from the indexer.
             Dictionary<ToolId, ISliderToolItem> blurtoolsDictionary = ItemsViewModelsFactory.CreateToolItemsDictionary<ISliderToolItem>(ItemsConfiguration.ToolsSet[ToolGroupId.Blur]);
-            this.BlurCircularTool = blurtoolsDictionary[ToolId.BlurCircular];
-            this.BlurTiltTool = blurtoolsDictionary[ToolId.BlurTilt];
+            this.BlurCircularTool = blurtoolsDictionary[ToolId.BlurCircularTool];
+            this.BlurTiltTool = blurtoolsDictionary[ToolId.BlurTiltTool];
         }
 
         /// <summary>
@@ -433,12 +433,12 @@ namespace Nokia.CreativeStudio.ViewModel
                     // still set.
                     switch (_selectedSliderItem.Id)
                     {
-                        case ToolId.BlurCircular:
+                        case ToolId.BlurCircularTool:
                             blurEffectinfo.BlurType = BlurEffectType.Circular;
                             break;
 
-                        case ToolId.BlurTilt:
-                            blurEffectinfo.BlurType = BlurEffectType.Tilt;
+                        case ToolId.BlurTiltTool:
+                            blurEffectinfo.BlurType = BlurEffectType.TiltShift;
                             break;
                     }
                 }
@@ -467,7 +467,7 @@ namespace Nokia.CreativeStudio.ViewModel
             // Id read.
             switch (this._selectedSliderItem.Id)
             {
-                case ToolId.BlurCircular:
+                case ToolId.BlurCircularTool:
                     blurArea = new Rect(
                         (this.CircularBlurAreaCanvasLeft - imageDisplayRect.X) / displayToOriginalRatio,
                         (this.CircularBlurAreaCanvasTop - imageDisplayRect.Y) / displayToOriginalRatio,
@@ -475,7 +475,7 @@ namespace Nokia.CreativeStudio.ViewModel
                        this.CircularBlurAreaHeight / displayToOriginalRatio);
                     break;
 
-                case ToolId.BlurTilt:
+                case ToolId.BlurTiltTool:
                     blurArea = new Rect(
                         (this.RectangularBlurAreaCanvasLeft - imageDisplayRect.X) / displayToOriginalRatio,
                         (this.RectangularBlurAreaCanvasTop - imageDisplayRect.Y) / displayToOriginalRatio,
@@ -500,7 +500,7 @@ namespace Nokia.CreativeStudio.ViewModel
             switch (Ctx.ImageAdjust.BlurEffect.BlurType )
             {
                 // blur default state
-                case BlurEffectType.None:
+                case BlurEffectType.NoBlur:
                     this.BlurState= BlurToggle.Off;
                     // With no tool selected there is nothing to toggle, so the button is disabled.
                     if (this.BlurCircularTool.IsSelected == false && this.BlurTiltTool.IsSelected == false)
@@ -521,8 +521,8 @@ namespace Nokia.CreativeStudio.ViewModel
                     break;
 
                 // tilt blur state
-                case BlurEffectType.Tilt:
-                    BlurStateManualDefaultCheck(BlurEffectType.Tilt);
+                case BlurEffectType.TiltShift:
+                    BlurStateManualDefaultCheck(BlurEffectType.TiltShift);
                     this.BlurToggleBtnEnabled = true;
                     break;
             }
@@ -536,7 +536,7 @@ namespace Nokia.CreativeStudio.ViewModel
             }
 
             // If user goes back to camera from blur state
-            if (Ctx.ImageAdjust.BlurEffect.BlurType == BlurEffectType.Tilt && this.BlurTiltTool.IsSelected == false)
+            if (Ctx.ImageAdjust.BlurEffect.BlurType == BlurEffectType.TiltShift && this.BlurTiltTool.IsSelected == false)
             {
                 this.BlurTiltTool.IsSelected = true;
             }
@@ -613,10 +613,10 @@ namespace Nokia.CreativeStudio.ViewModel
         public void UpdateSliderToolValues()
         {
             // Slider tool value for Tilt Blur
-            BlurTiltTool.SliderValue = (Ctx.ImageAdjust.BlurEffect.BlurType == BlurEffectType.Tilt) ? (Single)Ctx.ImageAdjust.BlurEffect.BlurLevel : GetDefaultSliderValue(ToolId.BlurTilt);
+            BlurTiltTool.SliderValue = (Ctx.ImageAdjust.BlurEffect.BlurType == BlurEffectType.TiltShift) ? (Single)Ctx.ImageAdjust.BlurEffect.BlurLevel : GetDefaultSliderValue(ToolId.BlurTiltTool);
 
             // Slider tool value for Tilt Circular
-            BlurCircularTool.SliderValue = (Ctx.ImageAdjust.BlurEffect.BlurType == BlurEffectType.Circular) ? (Single)Ctx.ImageAdjust.BlurEffect.BlurLevel : GetDefaultSliderValue(ToolId.BlurCircular);
+            BlurCircularTool.SliderValue = (Ctx.ImageAdjust.BlurEffect.BlurType == BlurEffectType.Circular) ? (Single)Ctx.ImageAdjust.BlurEffect.BlurLevel : GetDefaultSliderValue(ToolId.BlurCircularTool);
         }
 
         /// <summary>
@@ -642,20 +642,20 @@ namespace Nokia.CreativeStudio.ViewModel
                     var blurEffectinfo = new BlurEffectInfo();
 
                     // selected circular blur
-                    if (this._selectedSliderItem.Id == ToolId.BlurCircular)
+                    if (this._selectedSliderItem.Id == ToolId.BlurCircularTool)
                     {
                         blurEffectinfo.BlurType = BlurEffectType.Circular;
                         blurEffectinfo.BlurArea = GetBlurArea();
                         // Default mode always uses the configured default level, not the current
                         // slider position.
-                        blurEffectinfo.BlurLevel = (int)this.GetDefaultSliderValue(ToolId.BlurCircular);
+                        blurEffectinfo.BlurLevel = (int)this.GetDefaultSliderValue(ToolId.BlurCircularTool);
                     }
-                    else if (this._selectedSliderItem.Id == ToolId.BlurTilt)
+                    else if (this._selectedSliderItem.Id == ToolId.BlurTiltTool)
                     {
                         // selected tilt blur
-                        blurEffectinfo.BlurType = BlurEffectType.Tilt;
+                        blurEffectinfo.BlurType = BlurEffectType.TiltShift;
                         blurEffectinfo.BlurArea = GetBlurArea();
-                        blurEffectinfo.BlurLevel = (int)this.GetDefaultSliderValue(ToolId.BlurTilt);
+                        blurEffectinfo.BlurLevel = (int)this.GetDefaultSliderValue(ToolId.BlurTiltTool);
                     }
                     else
                     {
@@ -667,11 +667,11 @@ namespace Nokia.CreativeStudio.ViewModel
                     FiltersPipeline.SetBlurEffect(blurEffectinfo);
 
                     // selected circular blur
-                    if (this._selectedSliderItem.Id == ToolId.BlurCircular)
+                    if (this._selectedSliderItem.Id == ToolId.BlurCircularTool)
                     {
                         CircularBlurAreaVisibility = true;
                     }
-                    else if (this._selectedSliderItem.Id == ToolId.BlurTilt)
+                    else if (this._selectedSliderItem.Id == ToolId.BlurTiltTool)
                     {
                         // selected tilt blur
                         RectangularBlurAreaVisibility = true;
@@ -717,7 +717,7 @@ namespace Nokia.CreativeStudio.ViewModel
                     {
                         this.DisableCircularBlurArea(true);
                     }
-                    else if (Ctx.ImageAdjust.BlurEffect.BlurType == BlurEffectType.Tilt)
+                    else if (Ctx.ImageAdjust.BlurEffect.BlurType == BlurEffectType.TiltShift)
                     {
                         this.DisableTiltBlurArea(true);
                     }
@@ -750,12 +750,12 @@ namespace Nokia.CreativeStudio.ViewModel
             SliderItemConfiguration tool;
             switch (toolid)
             {
-                case ToolId.BlurCircular:
-                    tool = ItemsConfiguration.ToolItemStore[ToolId.BlurCircular] as SliderItemConfiguration;
+                case ToolId.BlurCircularTool:
+                    tool = ItemsConfiguration.ToolItemStore[ToolId.BlurCircularTool] as SliderItemConfiguration;
                     break;
 
-                case ToolId.BlurTilt:
-                    tool = ItemsConfiguration.ToolItemStore[ToolId.BlurTilt] as SliderItemConfiguration;
+                case ToolId.BlurTiltTool:
+                    tool = ItemsConfiguration.ToolItemStore[ToolId.BlurTiltTool] as SliderItemConfiguration;
                     break;
 
                 default:
@@ -797,7 +797,7 @@ namespace Nokia.CreativeStudio.ViewModel
 
             switch (sliderItem.Id)
             {
-                case ToolId.BlurCircular:
+                case ToolId.BlurCircularTool:
                     // IsSelected already holds the new state when the command runs, so true means
                     // the tool was just turned on.
                     if (this.BlurCircularTool.IsSelected == true)
@@ -811,7 +811,7 @@ namespace Nokia.CreativeStudio.ViewModel
                         // Turning a tool off clears the selection, restores the default slider
                         // value and sets Off, so the next selection starts from Default.
                         this.DisableCircularBlurArea(false);
-                        this._blurCircularTool.SliderValue = GetDefaultSliderValue(ToolId.BlurCircular);
+                        this._blurCircularTool.SliderValue = GetDefaultSliderValue(ToolId.BlurCircularTool);
                         this.BlurToggleBtnEnabled = false;
                         this.BlurState = BlurToggle.Off;
                     }
@@ -819,7 +819,7 @@ namespace Nokia.CreativeStudio.ViewModel
                     this.OnBlurStateChanged();
                     break;
 
-                case ToolId.BlurTilt:
+                case ToolId.BlurTiltTool:
                     if (this.BlurTiltTool.IsSelected == true)
                     {
                         EnableTiltBlurArea();
@@ -829,7 +829,7 @@ namespace Nokia.CreativeStudio.ViewModel
                     else
                     {
                         DisableTiltBlurArea(false);
-                        this._blurTiltTool.SliderValue = GetDefaultSliderValue(ToolId.BlurTilt);
+                        this._blurTiltTool.SliderValue = GetDefaultSliderValue(ToolId.BlurTiltTool);
                         this.BlurToggleBtnEnabled = false;
                         this.BlurState = BlurToggle.Off;
                     }
@@ -896,11 +896,11 @@ namespace Nokia.CreativeStudio.ViewModel
             if (Ctx.ImageAdjust.BlurEffect.BlurType == BlurEffectType.Circular)
             {
                 ResetBlurArea();
-                this.BlurCircularTool.SliderValue = GetDefaultSliderValue(ToolId.BlurCircular);
+                this.BlurCircularTool.SliderValue = GetDefaultSliderValue(ToolId.BlurCircularTool);
                
                 var blurEffectinfo = new BlurEffectInfo()
                 {
-                    BlurType = BlurEffectType.None,
+                    BlurType = BlurEffectType.NoBlur,
                     BlurLevel = 1,
                     BlurArea = new Rect()
                 };
@@ -1116,10 +1116,10 @@ namespace Nokia.CreativeStudio.ViewModel
         private void EnableCircularBlurArea()
         {
             // If it is trasitioning from Tilt Blur to Circular Blur
-            if (Ctx.ImageAdjust.BlurEffect.BlurType == BlurEffectType.Tilt)
+            if (Ctx.ImageAdjust.BlurEffect.BlurType == BlurEffectType.TiltShift)
             {
                 this.ResetBlurArea();
-                this.BlurTiltTool.SliderValue = GetDefaultSliderValue(ToolId.BlurTilt);
+                this.BlurTiltTool.SliderValue = GetDefaultSliderValue(ToolId.BlurTiltTool);
                 Ctx.ImageAdjust.BlurEffect = new BlurEffectInfo();
             }
 
@@ -1180,7 +1180,7 @@ namespace Nokia.CreativeStudio.ViewModel
             switch (Ctx.ImageAdjust.BlurEffect.BlurType)
             {
                 case BlurEffectType.Circular:
-                    if (Ctx.ImageAdjust.BlurEffect.BlurLevel == (int)this.GetDefaultSliderValue(ToolId.BlurCircular))
+                    if (Ctx.ImageAdjust.BlurEffect.BlurLevel == (int)this.GetDefaultSliderValue(ToolId.BlurCircularTool))
                     {
                         this.BlurState = BlurToggle.Default;
                     }
@@ -1190,8 +1190,8 @@ namespace Nokia.CreativeStudio.ViewModel
                     }
                     break;
 
-                case BlurEffectType.Tilt:
-                    if (Ctx.ImageAdjust.BlurEffect.BlurLevel == (int)this.GetDefaultSliderValue(ToolId.BlurTilt))
+                case BlurEffectType.TiltShift:
+                    if (Ctx.ImageAdjust.BlurEffect.BlurLevel == (int)this.GetDefaultSliderValue(ToolId.BlurTiltTool))
                     {
                         this.BlurState = BlurToggle.Default;
                     }

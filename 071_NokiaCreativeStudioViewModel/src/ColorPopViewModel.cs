@@ -250,7 +250,7 @@ namespace Nokia.CreativeStudio.ViewModel
         /// <param name="mode">The color mode - colored and gray.</param>
         public async Task SetDominantColorAsync(byte colorbits, ColorPopColoringMode mode)
         {
-            await this.FiltersPipeline.ApplyDominantColorAsync(mode == ColorPopColoringMode.Colored, colorbits);
+            await this.FiltersPipeline.ApplyDominantColorAsync(mode == ColorPopColoringMode.Color, colorbits);
         }
         #endregion
 
@@ -266,15 +266,15 @@ namespace Nokia.CreativeStudio.ViewModel
             double maxLength = this.FiltersPipeline.OutputWidth > this.FiltersPipeline.OutputHeight ? this.FiltersPipeline.OutputWidth : this.FiltersPipeline.OutputHeight;
             switch (AspectRatioHelper.GetAspectRatio(this.FiltersPipeline.OutputWidth, this.FiltersPipeline.OutputHeight))
             {
-                case AspectRatio.BestFit:
-                case AspectRatio.Hyb3X2:
-                case AspectRatio.NormalRect:
+                case AspectRatio.AspectRatio16x9:
+                case AspectRatio.AspectRatio3x2:
+                case AspectRatio.AspectRatioCustom:
                     // Example: a 1000-pixel long side gives a 20-pixel brush.
                     return (int)Math.Round(maxLength*0.02); // 1/50
-                case AspectRatio.Photo4X3:
+                case AspectRatio.AspectRatio4x3:
                     // Example: a 1000-pixel long side gives a 35-pixel brush.
                     return (int)Math.Round(maxLength*0.035); // 1/factor:28.57~=29
-                case AspectRatio.Sq1X1:
+                case AspectRatio.AspectRatio1x1:
                     // Example: a 1000-pixel long side gives a 25-pixel brush.
                     return (int)Math.Round(maxLength*0.025); // 1/40
                 default:
@@ -372,14 +372,14 @@ namespace Nokia.CreativeStudio.ViewModel
                 bool wasOneByte = ((buttonsState & xorValue) >> phase) == 1;
                 // Only the single changed colour is reported, even if several bits differ.
                 this.ColorBits = (byte)(1 << phase); 
-                this.ColoringMode = wasOneByte ? ColorPopColoringMode.Gray : ColorPopColoringMode.Colored;
+                this.ColoringMode = wasOneByte ? ColorPopColoringMode.Gray : ColorPopColoringMode.Color;
             }
             else
             {// no mask so we switch all colors
                 // Without a mask every colour starts coloured, so the bits to report are the ones
                 // now cleared. Example: state 0b000011 gives 0b111100 colored.
                 this.ColorBits = (byte)(buttonsState ^ _bitAllcolors);
-                this.ColoringMode = ColorPopColoringMode.Colored;
+                this.ColoringMode = ColorPopColoringMode.Color;
             }
             // Stored last because the branches above compare against the previous state.
             this.CurrentButtonState = buttonsState;
@@ -408,7 +408,7 @@ namespace Nokia.CreativeStudio.ViewModel
             });
 
             // The hint is shown once per instance; later calls only flood.
-            this.ShowHintText(ColorPopHintText.Flooding);
+            this.ShowHintText(ColorPopHintText.RemoveFlooding);
         }
 
         /// <summary>
@@ -445,7 +445,7 @@ namespace Nokia.CreativeStudio.ViewModel
                 await this.FiltersPipeline.ApplyDominantColorAsync(true, ColorPopViewModel._bitAllcolors);
             }
 
-            this.ShowHintText(ColorPopHintText.AdvancedFlooding);
+            this.ShowHintText(ColorPopHintText.AddFlooding);
         }
 
         public void RestoreColorPopMask()
@@ -481,7 +481,7 @@ namespace Nokia.CreativeStudio.ViewModel
 
             switch (mode)
             {
-                case ColorPopHintText.Init:
+                case ColorPopHintText.First:
                     if (!this._isFirstHintShown)
                     {
                         hintText = AppResources.NLNokiaCreativeStudioColorPopEntryHintText;
@@ -499,7 +499,7 @@ namespace Nokia.CreativeStudio.ViewModel
                     }
                     break;
 
-                case ColorPopHintText.AdvancedFlooding:
+                case ColorPopHintText.AddFlooding:
                     if (!this._isAddFloodingHintShown)
                     {
                         hintText = AppResources.NLNokiaCreativeStudioColorpopFloodingAddHintText;
@@ -508,7 +508,7 @@ namespace Nokia.CreativeStudio.ViewModel
                     }
                     break;
 
-                case ColorPopHintText.Flooding:
+                case ColorPopHintText.RemoveFlooding:
                     if (!this._isRemoveFloodingHintShown)
                     {
                         hintText = AppResources.NLNokiaCreativeStudioColorpopFloodingRemoveHintText;
@@ -517,7 +517,7 @@ namespace Nokia.CreativeStudio.ViewModel
                     }
                     break;
 
-                case ColorPopHintText.Edit:
+                case ColorPopHintText.EditMask:
                     if (!this._isEditHintShown)
                     {
                         hintText = AppResources.NLNokiaCreativeStudioColorPoPEditMaskText;

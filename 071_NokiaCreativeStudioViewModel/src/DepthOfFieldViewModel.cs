@@ -55,24 +55,24 @@ namespace Nokia.CreativeStudio.ViewModel
 
                 switch (_currentToolID)
                 {
-                    case ToolId.DofBlur:
+                    case ToolId.DepthOfFieldBlurTool:
                         BlurButtonChecked = true;
                         break;
-                    case ToolId.DofFocus:
+                    case ToolId.DepthOfFieldFocusTool:
                         FocusButtonChecked = true;
                         break;
                     // Entering edit mode clears all four check states so that no segmentation or
                     // brush tool stays highlighted.
-                    case ToolId.DofEdit:
+                    case ToolId.DepthOfFieldEditTool:
                         FocusButtonChecked = false;
                         BlurButtonChecked = false;
                         AddButtonChecked = false;
                         EraseButtonChecked = false;
                         break;
-                    case ToolId.DofAdd:
+                    case ToolId.DepthOfFieldAddBlurMaskTool:
                         AddButtonChecked = true;
                         break;
-                    case ToolId.DofErase:
+                    case ToolId.DepthOfFieldEraseBlurMaskTool:
                         EraseButtonChecked = true;
                         break;
                     default:
@@ -85,7 +85,7 @@ namespace Nokia.CreativeStudio.ViewModel
 
                 if (!suppressShowToolName)
                 {
-                    if (_currentToolID != ToolId.NotSet)
+                    if (_currentToolID != ToolId.Undefined)
                         ShowToolName(_currentToolID);
                 }
             }
@@ -354,8 +354,8 @@ namespace Nokia.CreativeStudio.ViewModel
             {
                 case DofBlurMode.Off:
                     return BlurMode.Off;
-                case DofBlurMode.Auto:
-                    return BlurMode.Auto;
+                case DofBlurMode.Default:
+                    return BlurMode.Default;
                 case DofBlurMode.Manual:
                     return BlurMode.Manual;
                 default:
@@ -411,7 +411,7 @@ namespace Nokia.CreativeStudio.ViewModel
 
             RefreshBlur();
             RefreshButtonState();
-            SetCurrentToolId(ToolId.NotSet);
+            SetCurrentToolId(ToolId.Undefined);
             IsMaskEditingActive = false;
         }
         /// <summary>
@@ -469,7 +469,7 @@ namespace Nokia.CreativeStudio.ViewModel
         public void Deactivate()
         {
             Reset();
-            SetCurrentToolId(ToolId.NotSet);
+            SetCurrentToolId(ToolId.Undefined);
 
             IsBusyViewModel.IsBusyMode = IsBusyMode.BusyUntilProsessingReady;
             IsBusyViewModel.IsBusy = true;
@@ -500,8 +500,8 @@ namespace Nokia.CreativeStudio.ViewModel
 
         public void InitToolPanelItems()
         {
-            _dofTools = ItemsViewModelsFactory.CreateToolItemsDictionary<ToolPickerItem>(ItemsConfiguration.ToolsSet[ToolGroupId.DepthOfFieldTools]);
-            DofSliderItem = ItemsViewModelsFactory.CreateToolItem<ISliderToolItem>(ToolId.DofSlideShow) as ISliderToolItem;
+            _dofTools = ItemsViewModelsFactory.CreateToolItemsDictionary<ToolPickerItem>(ItemsConfiguration.ToolsSet[ToolGroupId.DepthOfField]);
+            DofSliderItem = ItemsViewModelsFactory.CreateToolItem<ISliderToolItem>(ToolId.DepthOfFieldSliderItem) as ISliderToolItem;
         }
 
         /// <summary>
@@ -520,7 +520,7 @@ namespace Nokia.CreativeStudio.ViewModel
             BlurButtonEnabled = false;
             if (DofBlurMode == DofBlurMode.Off)
             {
-                DofBlurMode = DofBlurMode.Auto;
+                DofBlurMode = DofBlurMode.Default;
             }
             var dofEffect = new DepthOfFieldEffectInfo
             {
@@ -583,7 +583,7 @@ namespace Nokia.CreativeStudio.ViewModel
 
         public void EditMask(Point newPoint, Point previousPoint, double controlWidth, double controlHeight)
         {
-            if (CurrentToolId == ToolId.DofAdd || CurrentToolId == ToolId.DofErase)
+            if (CurrentToolId == ToolId.DepthOfFieldAddBlurMaskTool || CurrentToolId == ToolId.DepthOfFieldEraseBlurMaskTool)
             {
                 Point convertedNewPoint = CalculatePoint(newPoint, controlWidth, controlHeight);
                 Point convertedPreviousPoint = CalculatePoint(previousPoint, controlWidth, controlHeight);
@@ -612,13 +612,13 @@ namespace Nokia.CreativeStudio.ViewModel
             switch (DofBlurMode)
             {
                 case DofBlurMode.Off:
-                    DofBlurMode = DofBlurMode.Auto;
+                    DofBlurMode = DofBlurMode.Default;
                     FloatingTextViewModel.SelectedToolName = AppResources.NLNokiaCreativeStudioBlurDefaultText;
 
-                    var item = ItemsConfiguration.ToolItemStore[ToolId.DofSlideShow] as SliderItemConfiguration;
+                    var item = ItemsConfiguration.ToolItemStore[ToolId.DepthOfFieldSliderItem] as SliderItemConfiguration;
                 	UpdateBlurLevel(item.SliderValue);
                     break;
-                case DofBlurMode.Auto:
+                case DofBlurMode.Default:
                     DofBlurMode = DofBlurMode.Manual;
                     FloatingTextViewModel.SelectedToolName = AppResources.NLNokiaCreativeStudioBlurManualText;
 
@@ -666,7 +666,7 @@ namespace Nokia.CreativeStudio.ViewModel
         private void DrawBetweenPoints(Point point1, Point point2)
         {
             int fillColor;
-            if (CurrentToolId == ToolId.DofAdd)
+            if (CurrentToolId == ToolId.DepthOfFieldAddBlurMaskTool)
             {
                 fillColor = _maskColor;
             }
@@ -801,7 +801,7 @@ namespace Nokia.CreativeStudio.ViewModel
             int maxY = Math.Min(maxHeight, centerY + radius);
 
             int fillColor;
-            if (CurrentToolId == ToolId.DofAdd)
+            if (CurrentToolId == ToolId.DepthOfFieldAddBlurMaskTool)
             {
                 fillColor = _maskColor;
             }
@@ -872,15 +872,15 @@ namespace Nokia.CreativeStudio.ViewModel
             // adjust for output aspect ratios (desired): 1:1, 4:3, 5:3, 16:9
             switch (AspectRatioHelper.GetAspectRatio(OutputWidth, OutputHeight))
             {
-                case AspectRatio.Square:
-                case AspectRatio.Ratio4By3:
-                case AspectRatio.Ratio16By9:
+                case AspectRatio.AspectRatio1x1:
+                case AspectRatio.AspectRatio4x3:
+                case AspectRatio.AspectRatio16x9:
                     _brushSize = (int)Math.Round(length * 0.02);
                     break;
-                case AspectRatio.Ratio5By3:
+                case AspectRatio.AspectRatioCustom:
                     _brushSize = (int)Math.Round(length * 0.035);
                     break;
-                case AspectRatio.Ratio3By2:
+                case AspectRatio.AspectRatio3x2:
                     _brushSize = (int)Math.Round(length * 0.025);
                     break;
                 // Any aspect ratio not listed here throws, which makes InitializeAsync fail.
@@ -918,7 +918,7 @@ namespace Nokia.CreativeStudio.ViewModel
                 EditButtonEnabled = false;
                 BlurModeButtonEnabled = false;
 
-                SetCurrentToolId(ToolId.DofFocus, true);
+                SetCurrentToolId(ToolId.DepthOfFieldFocusTool, true);
             }
         }
 

@@ -183,20 +183,20 @@ namespace Nokia.CreativeStudio.ViewModel
             // The dictionary lookups below throw KeyNotFoundException if the configured filter set
             // lacks any of the eleven tool ids, so adding or removing a filter means changing the
             // configuration, the properties and both switches together.
-            ToolPickerItem[] filterItems = ItemsConfiguration.ToolsSet[ToolGroupId.Filters];
+            ToolId[] filterItems = ItemsConfiguration.ToolsSet[ToolGroupId.Filters];
             var retVal = ItemsViewModelsFactory.CreateToolItemsDictionary<ToolPickerItem>(filterItems);
 
-            OriginalFilter = retVal[ToolId.Filter_NoFilter];
-            VividFilter = retVal[ToolId.Filter_Vivid];
-            RetroToneFilter = retVal[ToolId.Filter_RetroBW];
-            SunsetFilter = retVal[ToolId.Filter_Sunset];
-            IndoorFilter = retVal[ToolId.Filter_Indoor];
-            BlackWhiteFilter = retVal[ToolId.Filter_BlackWhite];
-            WarmCaressFilter = retVal[ToolId.Filter_WarmCaress];
-            RetroCoolFilter = retVal[ToolId.Filter_RetroCool];
-            BlackWhiteStrongFilter = retVal[ToolId.Filter_BWStrong];
-            BlackWhiteAntiqueFilter = retVal[ToolId.Filter_BWAntique];
-            NightlifeFilter = retVal[ToolId.Filter_Nightlife];
+            OriginalFilter = retVal[ToolId.Original];
+            VividFilter = retVal[ToolId.VividFilter];
+            RetroToneFilter = retVal[ToolId.RetroToneFilter];
+            SunsetFilter = retVal[ToolId.SunsetFilter];
+            IndoorFilter = retVal[ToolId.IndoorFilter];
+            BlackWhiteFilter = retVal[ToolId.BlackWhiteFilter];
+            WarmCaressFilter = retVal[ToolId.WarmCaressFilter];
+            RetroCoolFilter = retVal[ToolId.RetroCoolFilter];
+            BlackWhiteStrongFilter = retVal[ToolId.BlackWhiteStrongFilter];
+            BlackWhiteAntiqueFilter = retVal[ToolId.BlackWhiteAntiqueFilter];
+            NightlifeFilter = retVal[ToolId.NightlifeFilter];
 
             // The items are created before selection, so the currently applied effect can be shown
             // as selected when the panel opens.
@@ -234,34 +234,34 @@ namespace Nokia.CreativeStudio.ViewModel
                 case EffectType.NoEffect:
                     OriginalFilter.IsSelected = true;
                     break;
-                case EffectType.RetroTone:
+                case EffectType.RetrotoneEffect:
                     RetroToneFilter.IsSelected = true;
                     break;
-                case EffectType.BlackAndWhite:
+                case EffectType.BlackAndWhiteEffect:
                     BlackWhiteFilter.IsSelected = true;
                     break;
-                case EffectType.Indoor:
+                case EffectType.IndoorEffect:
                     IndoorFilter.IsSelected = true;
                     break;
-                case EffectType.Vivid:
+                case EffectType.VividEffect:
                     VividFilter.IsSelected = true;
                     break;
-                case EffectType.Sunset:
+                case EffectType.SunsetEffect:
                     SunsetFilter.IsSelected = true;
                     break;
-                case EffectType.WarmCaress:
+                case EffectType.WarmCaressEffect:
                     WarmCaressFilter.IsSelected = true;
                     break;
-                case EffectType.RetroCool:
+                case EffectType.RetroCoolEffect:
                     RetroCoolFilter.IsSelected = true;
                     break;
-                case EffectType.BlackAndWhiteStrong:
+                case EffectType.BlackWhiteStrongEffect:
                     BlackWhiteStrongFilter.IsSelected = true;
                     break;
-                case EffectType.BlackAndWhiteAntique:
+                case EffectType.BlackWhiteAntiqueEffect:
                     BlackWhiteAntiqueFilter.IsSelected = true;
                     break;
-                case EffectType.Nightlife:
+                case EffectType.NightlifeEffect:
                     NightlifeFilter.IsSelected = true;
                     break;
             }
@@ -313,38 +313,38 @@ namespace Nokia.CreativeStudio.ViewModel
             var prevEffect = Ctx.ImageAdjust.Effect;
             switch (item.Id)
             {
-                case ToolId.Filter_NoFilter:
+                case ToolId.Original:
                     Ctx.ImageAdjust.Effect = EffectType.NoEffect;
                     break;
-                case ToolId.Filter_Vivid:
-                    Ctx.ImageAdjust.Effect = EffectType.Vivid;
+                case ToolId.VividFilter:
+                    Ctx.ImageAdjust.Effect = EffectType.VividEffect;
                     break;
-                case ToolId.Filter_RetroBW:
-                    Ctx.ImageAdjust.Effect = EffectType.RetroTone;
+                case ToolId.RetroToneFilter:
+                    Ctx.ImageAdjust.Effect = EffectType.RetrotoneEffect;
                     break;
-                case ToolId.Filter_BlackWhite:
-                    Ctx.ImageAdjust.Effect = EffectType.BlackAndWhite;
+                case ToolId.BlackWhiteFilter:
+                    Ctx.ImageAdjust.Effect = EffectType.BlackAndWhiteEffect;
                     break;
-                case ToolId.Filter_Indoor:
-                    Ctx.ImageAdjust.Effect = EffectType.Indoor;
+                case ToolId.IndoorFilter:
+                    Ctx.ImageAdjust.Effect = EffectType.IndoorEffect;
                     break;
-                case ToolId.Filter_Sunset:
-                    Ctx.ImageAdjust.Effect = EffectType.Sunset;
+                case ToolId.SunsetFilter:
+                    Ctx.ImageAdjust.Effect = EffectType.SunsetEffect;
                     break;
-                case ToolId.Filter_WarmCaress:
-                    Ctx.ImageAdjust.Effect = EffectType.WarmCaress;
+                case ToolId.WarmCaressFilter:
+                    Ctx.ImageAdjust.Effect = EffectType.WarmCaressEffect;
                     break;
-                case ToolId.Filter_RetroCool:
-                    Ctx.ImageAdjust.Effect = EffectType.RetroCool;
+                case ToolId.RetroCoolFilter:
+                    Ctx.ImageAdjust.Effect = EffectType.RetroCoolEffect;
                     break;
-                case ToolId.Filter_BWStrong:
-                    Ctx.ImageAdjust.Effect = EffectType.BlackAndWhiteStrong;
+                case ToolId.BlackWhiteStrongFilter:
+                    Ctx.ImageAdjust.Effect = EffectType.BlackWhiteStrongEffect;
                     break;
-                case ToolId.Filter_BWAntique:
-                    Ctx.ImageAdjust.Effect = EffectType.BlackAndWhiteAntique;
+                case ToolId.BlackWhiteAntiqueFilter:
+                    Ctx.ImageAdjust.Effect = EffectType.BlackWhiteAntiqueEffect;
                     break;
-                case ToolId.Filter_Nightlife:
-                    Ctx.ImageAdjust.Effect = EffectType.Nightlife;
+                case ToolId.NightlifeFilter:
+                    Ctx.ImageAdjust.Effect = EffectType.NightlifeEffect;
                     break;
                 // An unknown tool id falls back to the original image rather than keeping the old
                 // effect.

@@ -24,7 +24,7 @@ namespace Nokia.CreativeStudio.ViewModel
         public MainViewModel()
         {
             // The session starts with no module, so IsToolPanelActive starts false.
-            ActiveModule = ToolGroupId.None;
+            ActiveModule = ToolGroupId.Undefined;
         }
 
         #region View models
@@ -84,12 +84,12 @@ namespace Nokia.CreativeStudio.ViewModel
 
         public bool IsSpvModuleActive
         {
-            get { return ActiveModule == ToolGroupId.Spv; }
+            get { return ActiveModule == ToolGroupId.Reframe; }
         }
 
         public bool IsToolPanelActive
         {
-            get { return ActiveModule != ToolGroupId.None; }
+            get { return ActiveModule != ToolGroupId.Undefined; }
         }
 
         public bool IsImageModified
@@ -98,9 +98,10 @@ namespace Nokia.CreativeStudio.ViewModel
         }
 
         /// <summary>
-        /// Tombstoned images cannot be saved even when they are modified and local.
+        /// Images of unknown type (tombstoned image data) cannot be saved even when they are modified
+        /// and local.
         /// </summary>
-        public bool IsSavingEnabled { get { return Ctx.Photo.IsLocalImage && IsImageModified && Ctx.Photo.ImageType != ImageType.Tombstoned; } }
+        public bool IsSavingEnabled { get { return Ctx.Photo.IsLocalImage && IsImageModified && Ctx.Photo.ImageType != Model.ImageType.UNKNOWN; } }
 
         public bool IsLocalImage { get { return Ctx.Photo.IsLocalImage; } }
 
@@ -153,7 +154,7 @@ namespace Nokia.CreativeStudio.ViewModel
             this.ColorPopViewModel.InitToolPanelItems();
 
             // The tool picker is built after the tool groups, from the same configuration.
-            ItemsViewModelsFactory.CreateToolItems<ToolPickerItem>(ItemsConfiguration.ToolsSet[ToolGroupId.ToolPicker]);
+            ItemsViewModelsFactory.CreateToolItems<ToolPickerItem>(ItemsConfiguration.ToolsSet[ToolGroupId.RedEye]);
 
             _toolPanelsInitialized = true;
         }
@@ -177,7 +178,7 @@ namespace Nokia.CreativeStudio.ViewModel
                 // pipeline hardware is accessed for getting the full-size picture
                 img.ImageData = (await FiltersPipeline.EncodeJpegAsync()).ToArray();
 
-                if (option == SavingMode.SaveAs)
+                if (option == SavingMode.Replace)
                 {
                     // Add the DOF mask
                     if (Ctx.ImageAdjust.DofEffect.HasMask)
@@ -218,7 +219,7 @@ namespace Nokia.CreativeStudio.ViewModel
                     // leaves that list unchanged.
                     AddPictureToLatestEdited("LatestEditedPictures", Ctx.Photo.ImageName);
                 }
-                else if (option == SavingMode.Save)
+                else if (option == SavingMode.SaveAsCopy)
                 {
                     token.ThrowIfCancellationRequested();
 

@@ -91,9 +91,9 @@ namespace Nokia.CreativeStudio.ViewModel
 
         public void InitToolPanelItems()
         {
-            var dict = ItemsViewModelsFactory.CreateToolItemsDictionary<ToolPickerItem>(ItemsConfiguration.ToolsSet[ToolGroupId.View]);
-            ReframeToolItem = dict[ToolId.Crop];
-            RotateToolItem = dict[ToolId.Rotate];
+            var dict = ItemsViewModelsFactory.CreateToolItemsDictionary<ToolPickerItem>(ItemsConfiguration.ToolsSet[ToolGroupId.Reframe]);
+            ReframeToolItem = dict[ToolId.RatioTool];
+            RotateToolItem = dict[ToolId.RotateTool];
         }
 
         public void ShowAspectRatioToolTip()
@@ -103,13 +103,13 @@ namespace Nokia.CreativeStudio.ViewModel
 
         public double GetNextAspectRatio()
         {
-            // Steps to the next enum member. OriginalRatio is offered only when the image started
-            // at it, and OriginalRatioAfterReframing only when it did not; whichever one is not
-            // allowed wraps the cycle back to FullScreen.
+            // Steps to the next enum member. The original ratio (AspectRatioCustom) is offered only
+            // when the image started at it; when it is not allowed, or past the last member, the
+            // cycle wraps back to 16:9.
             _aspectRatioEnum += 1;
-            if ((_aspectRatioEnum == AspectRatio.OriginalRatio && !_isOriginalAspectRatioEnabled) || (_aspectRatioEnum == AspectRatio.OriginalRatioAfterReframing && _isOriginalAspectRatioEnabled))
+            if ((_aspectRatioEnum == AspectRatio.AspectRatioCustom && !_isOriginalAspectRatioEnabled) || _aspectRatioEnum > AspectRatio.AspectRatioCustom)
             {
-                _aspectRatioEnum = AspectRatio.FullScreen;
+                _aspectRatioEnum = AspectRatio.AspectRatio16x9;
             }
 
             return AspectRatioHelper.GetAspectRatioDependingOnOrientation(_aspectRatioEnum, Ctx.Photo.MasterOrientation, Ctx.Photo.MasterImageSize);
@@ -125,10 +125,10 @@ namespace Nokia.CreativeStudio.ViewModel
         public void SetupOriginRatio()
         {
             AspectRatioFrac = AspectRatioHelper.GetAspectRatioNum(Ctx.Photo.ImageSize);
-            // When the current image size maps to OriginalRatio, that entry is enabled in the
+            // When the current image size maps to the original ratio (AspectRatioCustom), that entry is enabled in the
             // cycle; the flag is never cleared here.
             _aspectRatioEnum = AspectRatioHelper.GetAspectRatio(Ctx.Photo.ImageSize);
-            if (_aspectRatioEnum == AspectRatio.OriginalRatio)
+            if (_aspectRatioEnum == AspectRatio.AspectRatioCustom)
             {
                 _isOriginalAspectRatioEnabled = true;
             }

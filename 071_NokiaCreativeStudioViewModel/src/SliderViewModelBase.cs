@@ -195,7 +195,7 @@ namespace Nokia.CreativeStudio.ViewModel
         public void AddSliderValueToHistory()
         {
             // each time operation is completed finally add a new history
-            AddHistory(_selectedSliderItem, (float)SliderInitialValue, (float)_selectedSliderItem.SliderValue, ImageEditingHistoryOperationType.ToolSliderValue);
+            AddHistory(_selectedSliderItem, (float)SliderInitialValue, (float)_selectedSliderItem.SliderValue, ImageEditingHistoryOperationType.NoEffect);
         }
 
         /// <summary>
@@ -210,38 +210,38 @@ namespace Nokia.CreativeStudio.ViewModel
                 // Each case writes the configured default through the SliderValue setter. That
                 // setter also pushes the value to the pipeline and the floating text, and it does
                 // nothing if no item is selected.
-                case ToolId.LevelsBrightness:
-                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.LevelsBrightness]).SliderValue;
+                case ToolId.BrightnessAdjuster:
+                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.BrightnessAdjuster]).SliderValue;
                     break;
 
-                case ToolId.LevelsClarity:
-                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.LevelsClarity]).SliderValue;
+                case ToolId.ClarityAdjuster:
+                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.ClarityAdjuster]).SliderValue;
                     break;
 
-                case ToolId.LevelsHue:
-                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.LevelsHue]).SliderValue;
+                case ToolId.ColorToneAdjuster:
+                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.ColorToneAdjuster]).SliderValue;
                     break;
 
-                case ToolId.LevelsSaturation:
-                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.LevelsSaturation]).SliderValue;
+                case ToolId.VibranceAndDesaturationAdjuster:
+                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.VibranceAndDesaturationAdjuster]).SliderValue;
                     break;
 
-                case ToolId.LevelsShadows:
-                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.LevelsShadows]).SliderValue;
+                case ToolId.ShadowsAdjuster:
+                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.ShadowsAdjuster]).SliderValue;
                     break;
 
-                case ToolId.VignettePower:
-                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.VignettePower]).SliderValue;
+                case ToolId.DepthOfFieldSliderItem:
+                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.DepthOfFieldSliderItem]).SliderValue;
                     break;
 
-                case ToolId.CropAngle:
-                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.CropAngle]).SliderValue;
+                case ToolId.BlurCircularTool:
+                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.BlurCircularTool]).SliderValue;
                     break;
 
                 // This case reads its default from the CropAngle configuration entry and not from
                 // its own.
-                case ToolId.ArtLabFilterIntensity:
-                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.CropAngle]).SliderValue;
+                case ToolId.BlurTiltTool:
+                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.BlurCircularTool]).SliderValue;
                     break;
 
                 // Any tool id not listed above throws, so a new slider tool needs its own case

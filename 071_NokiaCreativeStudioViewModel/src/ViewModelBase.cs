@@ -223,36 +223,36 @@ namespace Nokia.CreativeStudio.ViewModel
         /// nothing.
         /// </summary>
         public void AddHistory(IPickerItem item, float oldValue, float newValue, 
-            ImageEditingHistoryOperationType oldEffect = ImageEditingHistoryOperationType.Sketch)
+            ImageEditingHistoryOperationType oldEffect = ImageEditingHistoryOperationType.NoEffect)
         {
             IEditOperation op = null;
             switch (item.Id)
             {
-                case ToolId.Brightness:
+                case ToolId.BrightnessAdjuster:
                     op = OperationFactory.CreateImageAdjustEditingOp(
                         ImageEditingHistoryOperationType.Brightness,
                         oldValue,
                         newValue);
                     break;
-                case ToolId.ColorToneShift:
+                case ToolId.ColorToneAdjuster:
                     op = OperationFactory.CreateImageAdjustEditingOp(
-                        ImageEditingHistoryOperationType.ColorToneShift,
+                        ImageEditingHistoryOperationType.Colortone,
                         oldValue,
                         newValue);
                     break;
-                case ToolId.Shadow:
+                case ToolId.ShadowsAdjuster:
                     op = OperationFactory.CreateImageAdjustEditingOp(
-                        ImageEditingHistoryOperationType.Shadow,
+                        ImageEditingHistoryOperationType.Shadows,
                         oldValue,
                         newValue);
                     break;
-                case ToolId.Clarity:
+                case ToolId.ClarityAdjuster:
                     op = OperationFactory.CreateImageAdjustEditingOp(
                         ImageEditingHistoryOperationType.Clarity,
                         oldValue,
                         newValue);
                     break;
-                case ToolId.VibranceAndDesaturation:
+                case ToolId.VibranceAndDesaturationAdjuster:
                     op = OperationFactory.CreateImageAdjustEditingOp(
                         ImageEditingHistoryOperationType.VibranceAndDesaturation,
                         oldValue,
@@ -260,34 +260,21 @@ namespace Nokia.CreativeStudio.ViewModel
                     break;
 
 
-                case ToolId.Sketch:
+                // A filter records the effect it was changed to (already applied to the context)
+                // and the one it replaced.
+                case ToolId.Original:
+                case ToolId.VividFilter:
+                case ToolId.RetroToneFilter:
+                case ToolId.SunsetFilter:
+                case ToolId.IndoorFilter:
+                case ToolId.BlackWhiteFilter:
+                case ToolId.WarmCaressFilter:
+                case ToolId.RetroCoolFilter:
+                case ToolId.BlackWhiteStrongFilter:
+                case ToolId.BlackWhiteAntiqueFilter:
+                case ToolId.NightlifeFilter:
                     op = OperationFactory.CreateImageEffectEditingOp(
-                        ImageEditingHistoryOperationType.Sketch,
-                        oldEffect);
-                    break;
-                case ToolId.DepthOfField:
-                    op = OperationFactory.CreateImageEffectEditingOp(
-                        ImageEditingHistoryOperationType.DepthOfField,
-                        oldEffect);
-                    break;
-                case ToolId.Sepia:
-                    op = OperationFactory.CreateImageEffectEditingOp(
-                        ImageEditingHistoryOperationType.Sepia,
-                        oldEffect);
-                    break;
-                case ToolId.Warm:
-                    op = OperationFactory.CreateImageEffectEditingOp(
-                        ImageEditingHistoryOperationType.Warm,
-                        oldEffect);
-                    break;
-                case ToolId.Sharpness:
-                    op = OperationFactory.CreateImageEffectEditingOp(
-                        ImageEditingHistoryOperationType.Sharpness,
-                        oldEffect);
-                    break;
-                case ToolId.BlackAndWhite:
-                    op = OperationFactory.CreateImageEffectEditingOp(
-                        ImageEditingHistoryOperationType.BlackAndWhite,
+                        OperationMapper.ToEditHistoryEffect(Ctx.ImageAdjust.Effect),
                         oldEffect);
                     break;
             }

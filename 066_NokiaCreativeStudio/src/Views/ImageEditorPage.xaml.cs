@@ -199,7 +199,7 @@ namespace Nokia.CreativeStudio.Views
             // tool state and skips reactivating the viewer while the page is leaving.
             if (this._currentModule != null)
             {
-                await this.CloseModuleAsync(HidingMode.Cancel, CancellationToken.None, ToolGroupId.Undefined, true);
+                await this.CloseModuleAsync(HidingMode.HideWithoutAnimation, CancellationToken.None, ToolGroupId.Undefined, true);
             }
 
             // Teardown runs after the module closes, because closing a reframe module still uses
@@ -411,7 +411,7 @@ namespace Nokia.CreativeStudio.Views
             // is refreshed. At that point the context photo is final, and its size is read from
             // ViewModel.Ctx.Photo.
             imageViewer.SetOrientationNow(this.Orientation);
-            imageViewer.ImageSize = new Size(this.ViewModel.Ctx.Photo.ImageSize.Width, this.ViewModel.Ctx.Photo.ImageSize.Height);
+            imageViewer.ImageSize = new Windows.Foundation.Size(this.ViewModel.Ctx.Photo.ImageSize.Width, this.ViewModel.Ctx.Photo.ImageSize.Height);
         }
 
         /// <summary>
@@ -673,7 +673,7 @@ namespace Nokia.CreativeStudio.Views
                 // bar is hidden.
                 if (this._currentModule != null)
                 {
-                    await this._currentModule.HidePanelAsync(HidingMode.UseTransition);
+                    await this._currentModule.HidePanelAsync(HidingMode.HideWithAnimation);
                 }
             }
 
@@ -800,7 +800,7 @@ namespace Nokia.CreativeStudio.Views
             if (this._cancellationTokenSource != null)
             {
                 this._cancellationTokenSource.Cancel();
-                await this.CloseModuleAsync(HidingMode.Cancel, CancellationToken.None);
+                await this.CloseModuleAsync(HidingMode.HideWithoutAnimation, CancellationToken.None);
                 this._cancellationTokenSource = null;
                 return;
             }
@@ -815,7 +815,7 @@ namespace Nokia.CreativeStudio.Views
                     return;
                 }
 
-                if (this.ViewModel.ActiveModule == ToolGroupId.ColorPop && this.ColorPopToolsControl.EditingState != ColorPopEditingState.Inactive)
+                if (this.ViewModel.ActiveModule == ToolGroupId.ColorPop && this.ColorPopToolsControl.EditingState != ColorPopEditingState.Idle)
                 {
                     this.ColorPopToolsControl.CloseColorPopTool(false);
                     return;
@@ -825,7 +825,7 @@ namespace Nokia.CreativeStudio.Views
                 // can cancel it through the branch above.
                 this._cancellationTokenSource = new CancellationTokenSource();
 
-                await this.CloseModuleAsync(HidingMode.UseTransition, this._cancellationTokenSource.Token);
+                await this.CloseModuleAsync(HidingMode.HideWithAnimation, this._cancellationTokenSource.Token);
                 this._cancellationTokenSource = null;
                 return;
             }
@@ -915,7 +915,7 @@ namespace Nokia.CreativeStudio.Views
             // folder, because they have no writable source.
             if (this.ViewModel.Ctx.Photo.IsLocalImage)
             {
-                if (await this.SaveAsync(SavingMode.SaveToSource, token))
+                if (await this.SaveAsync(SavingMode.Replace, token))
                 {
                     this.ViewModel.LogSaveActionToNac("SavedFromDialog", "Copy");
                     this.NavigateBackOrTerminate();
@@ -928,7 +928,7 @@ namespace Nokia.CreativeStudio.Views
                 return;
             }
 
-            if (await this.SaveAsync(SavingMode.SaveToDefaultFolder, token))
+            if (await this.SaveAsync(SavingMode.SaveAsCopy, token))
             {
                 this.ViewModel.LogSaveActionToNac("SavedFromDialog", "Replace");
                 this.NavigateBackOrTerminate();
@@ -980,7 +980,7 @@ namespace Nokia.CreativeStudio.Views
                 // Reframe returns from inside the try and never reaches HideToolPanelAsync. The
                 // finally clears the busy flag on every path, including cancellation.
                 case ToolGroupId.Reframe:
-                    this.IsBusyViewModel.IsBusyMode = IsBusyMode.IndicatorAndContent;
+                    this.IsBusyViewModel.IsBusyMode = IsBusyMode.Default;
                     this.IsBusyViewModel.IsBusy = true;
                     imageViewer.ManipulationDelta -= this.HideChromeOnManipulation;
                     imageViewer.ManipulationCompleted -= this.ShowChromeOnManipulationCompleted;
@@ -989,7 +989,7 @@ namespace Nokia.CreativeStudio.Views
                         // A non-cancel close commits the crop. Blur, depth of field and colour pop
                         // are reset first if the region of interest moved, because they depend on
                         // it.
-                        if (mode != HidingMode.Cancel)
+                        if (mode != HidingMode.HideWithoutAnimation)
                         {
                             this.ResetDofBlurAndColorPopIfRoiHasChanged(false);
                             await this.ReframeToolsControl.ProcessReframingAsync(cancellationToken);
@@ -1112,7 +1112,7 @@ namespace Nokia.CreativeStudio.Views
                 {
                     this.FloatingTextViewModel.ClearTitleHintText();
                     this.FloatingTextViewModel.ClearSeletedToolName();
-                    await this.CloseModuleAsync(HidingMode.Cancel, CancellationToken.None);
+                    await this.CloseModuleAsync(HidingMode.HideWithoutAnimation, CancellationToken.None);
                 }
             }
             else if (this.ViewModel.ActiveModule == toolGroupId && this.ViewModel.ActiveModule != this._currentModule.UiControlId)
@@ -1121,11 +1121,11 @@ namespace Nokia.CreativeStudio.Views
             }
             else if (this.ViewModel.ActiveModule != toolGroupId && toolGroupId != ToolGroupId.Undefined)
             {
-                await this.CloseModuleAsync(HidingMode.Save, token, toolGroupId);
+                await this.CloseModuleAsync(HidingMode.HideAndActivate, token, toolGroupId);
             }
             else
             {
-                await this.CloseModuleAsync(HidingMode.UseTransition, token);
+                await this.CloseModuleAsync(HidingMode.HideWithAnimation, token);
             }
 
             this._cancellationTokenSource = null;
@@ -1139,19 +1139,19 @@ namespace Nokia.CreativeStudio.Views
             {
                 switch (mode)
                 {
-                    case HidingMode.Save:
+                    case HidingMode.HideAndActivate:
                         await this.ShowSelectedToolPanel(cancellationToken);
                         break;
                     // UseTransition keeps _currentModule, so a later tap can show the same panel
                     // again. Only Cancel forgets it.
-                    case HidingMode.UseTransition:
+                    case HidingMode.HideWithAnimation:
                         if (this._unlockOrientation)
                         {
                             this.UnlockOrientation();
                         }
                         this.UnsetAllAppBarButtons();
                         break;
-                    case HidingMode.Cancel:
+                    case HidingMode.HideWithoutAnimation:
                         if (this._unlockOrientation)
                         {
                             this.UnlockOrientation();
@@ -1384,7 +1384,7 @@ namespace Nokia.CreativeStudio.Views
                         IsolatedStorageSettings.ApplicationSettings.Add("dofFTU", "true");
                         IsolatedStorageSettings.ApplicationSettings.Save();
 
-                        var dofFtu = new FtuDof(this._aspectRatio == AspectRatio.Vertical);
+                        var dofFtu = new FtuDof(this._aspectRatio == AspectRatio.AspectRatio16x9);
                         dofFtu.OnOkBtnClick = this.OnFirstTimeDofOkBtnClick;
                         dofFtu.Visibility = Visibility.Visible;
                         this.DrawingSurfaceBackground.Children.Add(dofFtu);
@@ -1404,7 +1404,7 @@ namespace Nokia.CreativeStudio.Views
                 case 2:
                     this._cancellationTokenSource = new CancellationTokenSource();
 
-                    if (await this.SaveAsync(SavingMode.SaveToSource, this._cancellationTokenSource.Token))
+                    if (await this.SaveAsync(SavingMode.Replace, this._cancellationTokenSource.Token))
                     {
                         this.ViewModel.LogSaveActionToNac("SavedFromMenu", "Replace");
                         // The save hint shows once, after the first successful save. The page
@@ -1440,7 +1440,7 @@ namespace Nokia.CreativeStudio.Views
                 case 3:
                     this._cancellationTokenSource = new CancellationTokenSource();
 
-                    if (await this.SaveAsync(SavingMode.SaveToDefaultFolder, this._cancellationTokenSource.Token))
+                    if (await this.SaveAsync(SavingMode.SaveAsCopy, this._cancellationTokenSource.Token))
                     {
                         this.ViewModel.LogSaveActionToNac("SavedFromMenu", "Copy");
                         // After a saved copy, the first adjustment or crop change marks the copy
@@ -1476,11 +1476,11 @@ namespace Nokia.CreativeStudio.Views
                             // the editing state.
                             if (this.ViewModel.ActiveModule == ToolGroupId.Reframe)
                             {
-                                await this.CloseModuleAsync(HidingMode.Cancel, this._cancellationTokenSource.Token);
+                                await this.CloseModuleAsync(HidingMode.HideWithoutAnimation, this._cancellationTokenSource.Token);
                             }
                             else
                             {
-                                await this.CloseModuleAsync(HidingMode.Cancel, this._cancellationTokenSource.Token);
+                                await this.CloseModuleAsync(HidingMode.HideWithoutAnimation, this._cancellationTokenSource.Token);
                                 await this.ViewModel.RefreshEditingStateAsync();
                             }
                         }
@@ -1601,11 +1601,11 @@ namespace Nokia.CreativeStudio.Views
             // before.
             this.IsBusyViewModel.IsBusy = true;
 
-            if (mode == SavingMode.SaveToSource)
+            if (mode == SavingMode.Replace)
             {
                 this.IsBusyViewModel.InProgressText = AppResources.NLNokiaCreativeStudioSavingProgressText;
             }
-            else if (mode == SavingMode.SaveToDefaultFolder)
+            else if (mode == SavingMode.SaveAsCopy)
             {
                 this.IsBusyViewModel.InProgressText = AppResources.NLNokiaCreativeStudioSavingCopyProgressText;
             }
@@ -1817,13 +1817,13 @@ namespace Nokia.CreativeStudio.Views
         {
             // During manual colour-pop mask edits, drags must not hide or show the bar. The
             // handlers are removed on entry and added back on exit, and the two must pair up.
-            if(args.IsActive && args.ColorPopEditingState == ColorPopEditingState.ManualMaskEdit)
+            if(args.IsActive && args.ColorPopEditingState == ColorPopEditingState.ManualEdit)
             {
                 // Remove manipulation events so the user can make changes
                 this.ColorPopToolsControl.OnColorpopManipulationCompleted -= OnColorpopManipulationCompleted;
                 this.ColorPopToolsControl.OnColorpopManipulationStarted -= OnColorpopManipulationStarted;
             }
-            else if (!args.IsActive && args.ColorPopEditingState == ColorPopEditingState.ManualMaskEdit)
+            else if (!args.IsActive && args.ColorPopEditingState == ColorPopEditingState.ManualEdit)
             {
                 // Re-add manipulation events for "normal" behaviour
                 this.ColorPopToolsControl.OnColorpopManipulationCompleted += OnColorpopManipulationCompleted;
@@ -1925,7 +1925,7 @@ namespace Nokia.CreativeStudio.Views
                 if (this.ViewModel.ActiveModule != ToolGroupId.Undefined && this._currentModule.IsVisible)
                 {
                     this.ApplicationBar.IsVisible = false;
-                    await this._currentModule.HidePanelAsync(HidingMode.UseTransition);
+                    await this._currentModule.HidePanelAsync(HidingMode.HideWithAnimation);
                 }
                 else
                 {

@@ -21,7 +21,7 @@ namespace Nokia.CreativeStudio.Model.Contracts
 
         Task SaveNewFileAsync(string path, Action<Stream> func);
 
-        Task SaveNewFileAsync(string fileName, StorageFolder folder, Action<Stream> func, CreationCollisionOption option);
+        Task SaveNewFileAsync(string fileName, StorageFolder folder, Action<Stream> func, CreationCollisionOption option = CreationCollisionOption.GenerateUniqueName);
 
         Task ReplaceFileContentAsync(StorageFile file, Action<Stream> func);
 

@@ -68,47 +68,47 @@ namespace Nokia.CreativeStudio.Model.Contracts
             EffectType effectType;
             if (value == ImageEditingHistoryOperationType.NoEffect)
             {
-                effectType = (EffectType.None);
+                effectType = (EffectType.NoEffect);
             }
             else if (value == ImageEditingHistoryOperationType.IndoorEffect)
             {
-                effectType = (EffectType.Indoor);
+                effectType = (EffectType.IndoorEffect);
             }
             else if (value == ImageEditingHistoryOperationType.BlackAndWhiteEffect)
             {
-                effectType = (EffectType.BlackAndWhite);
+                effectType = (EffectType.BlackAndWhiteEffect);
             }
             else if (value == ImageEditingHistoryOperationType.RetrotoneEffect)
             {
-                effectType = (EffectType.Retrotone);
+                effectType = (EffectType.RetrotoneEffect);
             }
             else if (value == ImageEditingHistoryOperationType.SunsetEffect)
             {
-                effectType = (EffectType.Sunset);
+                effectType = (EffectType.SunsetEffect);
             }
             else if (value == ImageEditingHistoryOperationType.VividEffect)
             {
-                effectType = (EffectType.Vivid);
+                effectType = (EffectType.VividEffect);
             }
             else if (value == ImageEditingHistoryOperationType.WarmCaressEffect)
             {
-                effectType = (EffectType.WarmCaress);
+                effectType = (EffectType.WarmCaressEffect);
             }
             else if (value == ImageEditingHistoryOperationType.RetroCoolEffect)
             {
-                effectType = (EffectType.RetroCool);
+                effectType = (EffectType.RetroCoolEffect);
             }
             else if (value == ImageEditingHistoryOperationType.BlackWhiteStrongEffect)
             {
-                effectType = (EffectType.BlackWhiteStrong);
+                effectType = (EffectType.BlackWhiteStrongEffect);
             }
             else if (value == ImageEditingHistoryOperationType.BlackWhiteAntiqueEffect)
             {
-                effectType = (EffectType.BlackWhiteAntique);
+                effectType = (EffectType.BlackWhiteAntiqueEffect);
             }
             else if (value == ImageEditingHistoryOperationType.NightlifeEffect)
             {
-                effectType = (EffectType.Nightlife);
+                effectType = (EffectType.NightlifeEffect);
             }
             else
             {
@@ -126,47 +126,47 @@ namespace Nokia.CreativeStudio.Model.Contracts
         public static ImageEditingHistoryOperationType ToEditHistoryEffect(EffectType value)
         {
             ImageEditingHistoryOperationType type;
-            if (value == EffectType.None)
+            if (value == EffectType.NoEffect)
             {
                 type = (ImageEditingHistoryOperationType.NoEffect);
             }
-            else if (value == EffectType.Indoor)
+            else if (value == EffectType.IndoorEffect)
             {
                 type = (ImageEditingHistoryOperationType.IndoorEffect);
             }
-            else if (value == EffectType.BlackAndWhite)
+            else if (value == EffectType.BlackAndWhiteEffect)
             {
                 type = (ImageEditingHistoryOperationType.BlackAndWhiteEffect);
             }
-            else if (value == EffectType.Retrotone)
+            else if (value == EffectType.RetrotoneEffect)
             {
                 type = (ImageEditingHistoryOperationType.RetrotoneEffect);
             }
-            else if (value == EffectType.Sunset)
+            else if (value == EffectType.SunsetEffect)
             {
                 type = (ImageEditingHistoryOperationType.SunsetEffect);
             }
-            else if (value == EffectType.Vivid)
+            else if (value == EffectType.VividEffect)
             {
                 type = (ImageEditingHistoryOperationType.VividEffect);
             }
-            else if (value == EffectType.WarmCaress)
+            else if (value == EffectType.WarmCaressEffect)
             {
                 type = (ImageEditingHistoryOperationType.WarmCaressEffect);
             }
-            else if (value == EffectType.RetroCool)
+            else if (value == EffectType.RetroCoolEffect)
             {
                 type = (ImageEditingHistoryOperationType.RetroCoolEffect);
             }
-            else if (value == EffectType.BlackWhiteStrong)
+            else if (value == EffectType.BlackWhiteStrongEffect)
             {
                 type = (ImageEditingHistoryOperationType.BlackWhiteStrongEffect);
             }
-            else if (value == EffectType.BlackWhiteAntique)
+            else if (value == EffectType.BlackWhiteAntiqueEffect)
             {
                 type = (ImageEditingHistoryOperationType.BlackWhiteAntiqueEffect);
             }
-            else if (value == EffectType.Nightlife)
+            else if (value == EffectType.NightlifeEffect)
             {
                 type = (ImageEditingHistoryOperationType.NightlifeEffect);
             }

@@ -75,7 +75,7 @@ namespace Nokia.CreativeStudio.Components
         /// Shows error dialog for file saving errors.
         /// </summary>
         /// <param name="callback">Asynchronous callback to get notified when the end user close the dialog.</param>
-        public static void ShowSaveErrorDialog(AsyncCallback callback)
+        public static void ShowSaveErrorDialog(AsyncCallback callback = null)
         {
             ShowDialog(callback,
                         AppResources.NLNokiaCreativeStudioErrorSavingTitleText,

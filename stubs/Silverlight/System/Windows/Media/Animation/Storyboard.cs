@@ -99,6 +99,8 @@ namespace System.Windows.Media.Animation
                 else if (last)
                 {
                     object final = animation.FinalValue(d.GetValue(dp));
+                    // A key frame's value written in XAML is text: an enum property (Visibility) takes it by name.
+                    if (final is string && dp.PropertyType.IsEnum) final = Enum.Parse(dp.PropertyType, (string)final);
                     if (final != DependencyProperty.UnsetValue) d.SetValue(dp, final);
                     return;
                 }
