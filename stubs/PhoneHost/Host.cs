@@ -103,7 +103,7 @@ namespace PhoneHost
                 {
                     case "show": Show(); break;
                     case "tap": Tap(arg); break;
-                    case "text": SetProperty(Named(words, 3), words[2], "Text", "Password"); break;
+                    case "text": Text(Named(words, 3), words[2]); break;
                     case "select": SetProperty(Named(words, 3), int.Parse(words[2]), "SelectedIndex"); break;
                     case "appbar": AppBar(arg); break;
                     case "answer": Answer(arg); break;
@@ -384,6 +384,20 @@ namespace PhoneHost
             {
                 openBox = null;
             }
+        }
+
+        /// <summary>Types the value into a text box, or drags a slider to it (its manipulation starts and completes).</summary>
+        private static void Text(UIElement element, string value)
+        {
+            RangeBase range = element as RangeBase;
+            if (range == null)
+            {
+                SetProperty(element, value, "Text", "Password");
+                return;
+            }
+            range.RaiseManipulation(new System.Windows.Input.ManipulationStartedEventArgs(), null, null);
+            range.Value = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+            range.RaiseManipulation(null, null, new System.Windows.Input.ManipulationCompletedEventArgs());
         }
 
         private static void SetProperty(UIElement element, object value, params string[] names)

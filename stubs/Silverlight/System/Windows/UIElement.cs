@@ -92,13 +92,14 @@ namespace System.Windows
             get { foreach (UIElement child in TreeChildren) yield return child; }
         }
 
-        /// <summary>The host's touch: raises Tap on this element and up its parents until handled, then the element's own tap action (a button's click).</summary>
+        /// <summary>The host's touch: the element's own tap action (a button's click, on the finger's release), then the
+        /// Tap gesture on this element and up its parents until handled, as the phone raises it after the release.</summary>
         public void RaiseTap()
         {
+            OnTapAction();
             GestureEventArgs e = new GestureEventArgs();
             e.OriginalSource = this;
             for (UIElement element = this; element != null && !e.Handled; element = element.TreeParent) element.OnTap(e);
-            OnTapAction();
         }
 
         /// <summary>The host's double tap, raised on this element and up its parents until handled.</summary>
