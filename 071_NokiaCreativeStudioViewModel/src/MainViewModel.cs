@@ -348,7 +348,7 @@ namespace Nokia.CreativeStudio.ViewModel
             // data. Without them nothing is restored and the current context is left untouched.
             if (appSettings.Contains("imageName") &&
                 appSettings.Contains("ImageAdjust") &&
-                (appSettings.Contains("imagePath") || appSettings.Contains("imageData")))
+                (appSettings.Contains("imagePath") || IsolatedStorageFile.GetUserStoreForApplication().FileExists("imageData")))
             {
                 // A file path takes precedence over the image data stored in isolated storage.
                 if (appSettings.Contains("imagePath"))

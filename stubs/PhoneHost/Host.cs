@@ -111,6 +111,7 @@ namespace PhoneHost
                     case "answer": Answer(arg); break;
                     case "back": Frame.PressBack(); break;
                     case "go": Frame.Navigate(new Uri(arg, UriKind.RelativeOrAbsolute)); break;
+                    case "tombstone": Tombstone(); break;
                     case "pin": ShellTile.Create(new Uri(arg, UriKind.Relative), new StandardTileData()); break;
                     case "agent": Agent(arg); break;
                     case "quit": quit = true; break;
@@ -391,6 +392,24 @@ namespace PhoneHost
             {
                 openBox = null;
             }
+        }
+
+        /// <summary>The user leaves the app (the Start key) and the phone ends its process, keeping the app's stores; on the
+        /// user's return it starts the app again, raises Activated (instance not preserved) and goes back to the page left.</summary>
+        private void Tombstone()
+        {
+            Uri uri = Frame.CurrentSource;
+            Page page = Frame.Content as Page;
+            if (page != null) page.NavigatedFrom(new System.Windows.Navigation.NavigationEventArgs(null, new Uri("app://external/"), System.Windows.Navigation.NavigationMode.New, false));
+            foreach (PhoneApplicationService service in App.ApplicationLifetimeObjects.OfType<PhoneApplicationService>()) service.Deactivate(DeactivationReason.ApplicationAction);
+            HostRecords.Add("app", "tombstoned");
+            App = (Application)Activator.CreateInstance(App.GetType());
+            App.Exit += delegate { closed = true; };
+            foreach (PhoneApplicationService service in App.ApplicationLifetimeObjects.OfType<PhoneApplicationService>()) service.Activate(false);
+            App.RaiseStartup();
+            Frame = App.RootVisual as PhoneApplicationFrame ?? App.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                .Where(p => typeof(PhoneApplicationFrame).IsAssignableFrom(p.PropertyType)).Select(p => p.GetValue(App) as PhoneApplicationFrame).First(f => f != null);
+            Frame.NavigationService.Resume(uri);
         }
 
         /// <summary>Puts the text in the element; into a text box the phone's keyboard types it, a key press a character

@@ -67,6 +67,13 @@ namespace System.Windows.Navigation
             });
         }
 
+        /// <summary>The host's return to a tombstoned app: its page is made again and entered as by the back key.</summary>
+        internal void Resume(Uri source)
+        {
+            Uri request = Begin(source);
+            DispatcherLoop.Current.Enqueue(delegate { if (End(request)) NavigateNow(source, NavigationMode.Back, null); });
+        }
+
         public void GoForward()
         {
             throw new InvalidOperationException("There is no forward entry.");
