@@ -11,7 +11,7 @@ namespace Nokia.CreativeStudio.Model
             {ImageEditingHistoryOperationType.Brightness, "Brightness"},
             {ImageEditingHistoryOperationType.Shadows, "Shadows"},
             {ImageEditingHistoryOperationType.Clarity, "Clarity"},
-            {ImageEditingHistoryOperationType.Colortone, "Colortone"},
+            {ImageEditingHistoryOperationType.Colortone, "ColorTone"},
             {ImageEditingHistoryOperationType.VibranceAndDesaturation, "VibranceAndDesaturation"}
         };
 

@@ -1,0 +1,200 @@
+using System;
+using System.IO;
+using System.Linq;
+using Nokia.CreativeStudio.Model;
+using Nokia.CreativeStudio.ViewModel.AutofacIntegration;
+using PhoneHost;
+using StbImageSharp;
+using StbImageWriteSharp;
+using Xunit;
+
+namespace Tests.NokiaCreativeStudio
+{
+    /// <summary>The photo editor's jobs through PhoneHost: opened by the Photos hub's edit token on a JPEG of the
+    /// stand-in's media library (red left half, blue right half, a yellow disc in the middle); the results are read
+    /// from the copies that "Save copy" writes.</summary>
+    [Collection("PhoneHost")]
+    public class ImageEditorTests : IDisposable
+    {
+        private const int Width = 64, Height = 48;
+        private readonly string library = Path.Combine(Path.GetTempPath(), "cs-library-" + Guid.NewGuid().ToString("N"));
+        private readonly Host host = new Host();
+
+        public ImageEditorTests()
+        {
+            Directory.CreateDirectory(library);
+            WritePhoto(Path.Combine(library, "photo.jpg"));
+            Environment.SetEnvironmentVariable("PHONE_MEDIALIBRARY", library);
+            host.Start("Nokia.CreativeStudio", "/MainPage.xaml?token=photo.jpg");
+            string saved = global::Windows.Storage.KnownFolders.SavedPictures.Path;
+            foreach (string old in Directory.GetFiles(saved)) File.Delete(old);
+        }
+
+        /// <summary>The test photo: red left half, blue right half, a yellow disc in the middle.</summary>
+        internal static void WritePhoto(string path)
+        {
+            byte[] rgb = new byte[Width * Height * 3];
+            for (int y = 0; y < Height; y++)
+                for (int x = 0; x < Width; x++)
+                {
+                    bool disc = (x - 32) * (x - 32) + (y - 24) * (y - 24) < 144;
+                    byte[] c = disc ? new byte[] { 230, 220, 40 } : x < 32 ? new byte[] { 200, 30, 30 } : new byte[] { 30, 30, 200 };
+                    Array.Copy(c, 0, rgb, (y * Width + x) * 3, 3);
+                }
+            using (FileStream file = File.Create(path))
+                new ImageWriter().WriteJpg(rgb, Width, Height, StbImageWriteSharp.ColorComponents.RedGreenBlue, file, 95);
+        }
+
+        public void Dispose()
+        {
+            // The page's leaving releases the one pipeline of the process; the next test's page makes its own.
+            FiltersPipelineFactory.Release();
+            Environment.SetEnvironmentVariable("PHONE_MEDIALIBRARY", null);
+            Directory.Delete(library, true);
+        }
+
+        private ImageResult Original()
+        {
+            return ImageResult.FromMemory(File.ReadAllBytes(Path.Combine(library, "photo.jpg")), StbImageSharp.ColorComponents.RedGreenBlue);
+        }
+
+        private ImageResult SaveCopy()
+        {
+            Assert.Equal("", host.Execute("appbar Save copy"));
+            string copy = Path.Combine(global::Windows.Storage.KnownFolders.SavedPictures.Path, "photo.jpg");
+            return ImageResult.FromMemory(File.ReadAllBytes(copy), StbImageSharp.ColorComponents.RedGreenBlue);
+        }
+
+        private static double MeanDifference(ImageResult a, ImageResult b)
+        {
+            return a.Data.Zip(b.Data, (p, q) => Math.Abs(p - q)).Average();
+        }
+
+        internal static int[] Pixel(ImageResult image, int x, int y)
+        {
+            int i = (y * image.Width + x) * 3;
+            return new int[] { image.Data[i], image.Data[i + 1], image.Data[i + 2] };
+        }
+
+        [Fact]
+        public void Open_ByEditToken_ShowsTheEditorWithItsTools()
+        {
+            string page = host.Execute("show");
+            Assert.Contains("page: Nokia.CreativeStudio.Views.ImageEditorPage", page);
+            Assert.Contains("appbar menu: Save copy", page);
+            Assert.True(MeanDifference(Original(), SaveCopy()) < 8);
+        }
+
+        [Fact]
+        public void Filter_Vivid_IsAppliedToTheSavedCopy()
+        {
+            host.Execute("appbar Filters module button icon");
+            host.Execute("tap VividBtn");
+            Assert.Contains("SelectedToolNameTextBlock (TextBlock) text=\"Filter vivid\"", host.Execute("show"));
+            Assert.True(MeanDifference(Original(), SaveCopy()) > 3);
+        }
+
+        [Fact]
+        public void Adjust_BrightnessAndVibrance_ShowTheirValuesAndChangeTheCopy_AndUndoRestoresTheValue()
+        {
+            host.Execute("appbar Adjust module button icon");
+            host.Execute("tap AdjustmentOneBtn");
+            host.Execute("text AdjustValueSliderHorizontal 0.4");
+            host.Execute("tap AdjustmentFiveBtn");
+            host.Execute("text AdjustValueSliderHorizontal -0.3");
+            string page = host.Execute("show");
+            Assert.Contains("AdjustmentOneValue (TextBlock) text=\"\u200E+40\"", page);
+            Assert.Contains("AdjustmentFiveValue (TextBlock) text=\"\u200E-30\"", page);
+            Assert.Contains("SelectedToolNameTextBlock (TextBlock) text=\"Vibrance\"", page);
+            Assert.Contains("SliderValueTextBlock (TextBlock) text=\"\u200E-30\"", page);
+
+            ImageResult original = Original(), copy = SaveCopy();
+            Assert.True(copy.Data.Average(b => b) > original.Data.Average(b => b) + 5);
+            int[] red = Pixel(original, 4, 4), redNow = Pixel(copy, 4, 4);
+            Assert.True(redNow[0] - redNow[2] < red[0] - red[2]);
+
+            AutofacContainer container = ((IAutofacContainerProvider)host.App).AutofacContainer;
+            var context = container.Resolve<EditingContextFactory>().CurrentContext;
+            Assert.Equal(-0.3, context.ImageAdjust.VibranceAndDesaturation, 3);
+            Assert.True(container.Resolve<EditHistoryManager>().Undo());
+            Assert.Equal(0, context.ImageAdjust.VibranceAndDesaturation, 3);
+            Assert.Equal(0.4, context.ImageAdjust.Brightness, 3);
+        }
+
+        [Fact]
+        public void Reframe_SquareAspectAndAQuarterTurn_CropAndTurnTheCopy()
+        {
+            host.Execute("appbar Reframe module button icon");
+            host.Execute("tap ReframeBtn");
+            Assert.Contains("text=\"Aspect ratio 1 to 1\"", host.Execute("show"));
+            host.Execute("tap RotateBtn");
+            ImageResult turned = SaveCopy();
+            Assert.Equal(new[] { 48, 48 }, new[] { turned.Width, turned.Height });
+            // A quarter turn: the right half's blue is now at the top, the left half's red at the bottom.
+            int[] top = Pixel(turned, 24, 2), bottom = Pixel(turned, 24, 45);
+            Assert.True(top[2] > 150 && top[0] < 80, string.Join(",", top));
+            Assert.True(bottom[0] > 150 && bottom[2] < 80, string.Join(",", bottom));
+        }
+
+        [Fact]
+        public void Blur_RadialArea_BlursOutsideTheFocusAndKeepsTheCentre()
+        {
+            host.Execute("appbar Blur module button icon");
+            host.Execute("tap RadialBtn");
+            Assert.Contains("CircularBlurArea (Ellipse)\n", host.Execute("show").Replace("\r", ""));
+            ImageResult original = Original(), copy = SaveCopy();
+            Assert.True(MeanDifference(original, copy) > 15);
+            int[] centre = Pixel(copy, 32, 24), was = Pixel(original, 32, 24);
+            Assert.True(Math.Abs(centre[0] - was[0]) + Math.Abs(centre[2] - was[2]) < 20);
+        }
+
+        [Fact]
+        public void ColorPop_FirstDominantColour_KeepsOneRegionAndGreysTheRest()
+        {
+            host.Execute("appbar Color pop module");
+            host.Execute("tap ColorBox1Btn");
+            Assert.Contains("ColorBox1Btn (IconToggleButton) checked=True", host.Execute("show"));
+            ImageResult copy = SaveCopy();
+            int[][] pixels = { Pixel(copy, 4, 4), Pixel(copy, 60, 44), Pixel(copy, 32, 24) };
+            int grey = pixels.Count(p => p.Max() - p.Min() < 20), coloured = pixels.Count(p => p.Max() - p.Min() > 100);
+            Assert.Equal(2, grey);
+            Assert.Equal(1, coloured);
+        }
+
+        [Fact]
+        public void Revert_AfterAFilter_SavesTheOriginalAgain()
+        {
+            host.Execute("appbar Filters module button icon");
+            host.Execute("tap VividBtn");
+            host.Execute("back");
+            host.Execute("appbar Revert");
+            Assert.True(MeanDifference(Original(), SaveCopy()) < 8);
+        }
+
+        [Fact]
+        public void Tombstone_AndResume_KeepTheEditsAndTheHistory()
+        {
+            host.Execute("appbar Filters module button icon");
+            host.Execute("tap VividBtn");
+            host.Execute("back");
+            host.Execute("appbar Adjust module button icon");
+            host.Execute("tap AdjustmentOneBtn");
+            host.Execute("text AdjustValueSliderHorizontal 0.4");
+            host.Execute("back");
+            string history = ((IAutofacContainerProvider)host.App).AutofacContainer.Resolve<EditHistoryManager>().Serialize();
+            try
+            {
+                Assert.Contains("[app] tombstoned", host.Execute("tombstone"));
+                EditHistoryManager resumed = ((IAutofacContainerProvider)host.App).AutofacContainer.Resolve<EditHistoryManager>();
+                Assert.Equal(history, resumed.Serialize());
+                Assert.Contains("page: Nokia.CreativeStudio.Views.ImageEditorPage", host.Execute("show"));
+                SaveCopy();
+            }
+            finally
+            {
+                System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings.Clear();
+                System.IO.IsolatedStorage.IsolatedStorageSettings.ApplicationSettings.Save();
+            }
+        }
+    }
+}
