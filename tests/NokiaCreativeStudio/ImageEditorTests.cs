@@ -25,6 +25,8 @@ namespace Tests.NokiaCreativeStudio
             Directory.CreateDirectory(library);
             WritePhoto(Path.Combine(library, "photo.jpg"));
             Environment.SetEnvironmentVariable("PHONE_MEDIALIBRARY", library);
+            // The package's manifest, whose version the app reads where it runs; another part's test may have taken it away.
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "066_NokiaCreativeStudio", "WMAppManifest.xml"), "WMAppManifest.xml", true);
             host.Start("Nokia.CreativeStudio", "/MainPage.xaml?token=photo.jpg");
             string saved = global::Windows.Storage.KnownFolders.SavedPictures.Path;
             foreach (string old in Directory.GetFiles(saved)) File.Delete(old);
