@@ -8,8 +8,6 @@ using Ixnotia.Locker.Api.Errors;
 using Ixnotia.Locker.Interfaces;
 using Ixnotia.Locker.WP8.Common.Utility;
 using Ixnotia.Locker.WP8.Common.EasyUpload;
-using Ixnotia.Locker.WP8.Common.Device;
-using Ixnotia.Locker.WP8.Common.BusinessLogic;
 using System.Collections.Generic;
 using Windows.Storage;
 using System.Linq;
@@ -36,7 +34,7 @@ namespace Ixnotia.Locker.WP8.Common
                     if (apiOp.Succeeded != true)
                     {
                         // If no token can be had, the partial upload is dropped. Clearing the
-                        // content fields, the upload id and Received makes the next attempt start
+                        // content fields, the upload id and Transferred makes the next attempt start
                         // again from byte zero.
                         TransfersDataContext.Using(
                                                AcquisitionTimeoutMilliseconds,
@@ -45,9 +43,10 @@ namespace Ixnotia.Locker.WP8.Common
                                                    item.ContentId = null;
                                                    item.ContentUrl = null;
 
-                                                   item.Received = 0;
+                                                   item.Transferred = 0;
 
                                                    item.UcmId = null;
+                                                   Persist(item, context);
                                                },
 
                                                string.Format("{0}TransferAgent.InitUpload-GetUploadToken-Retrying", AgentType));
@@ -73,7 +72,7 @@ namespace Ixnotia.Locker.WP8.Common
                     // method then leaves the token in place for the next call to reuse.
                     TransfersDataContext.Using(
                                                AcquisitionTimeoutMilliseconds,
-                                               context => item.UcmToken = ucmToken,
+                                               context => { item.UcmToken = ucmToken; Persist(item, context); },
 
                                                string.Format("{0}TransferAgent.InitUpload-UcmToken", AgentType));
 
@@ -83,7 +82,7 @@ namespace Ixnotia.Locker.WP8.Common
 
             if (string.IsNullOrEmpty(item.UcmId))
             {
-                using (var apiOp = new GetUploadId(item.UcmToken, item.GetName(), item.Total, Session))
+                using (var apiOp = new GetUploadId(item.UcmToken, item.GetName(), (long)item.Total, Session))
                 {
                     await apiOp.Execute(cancellationToken).ConfigureAwait(false);
 
@@ -109,11 +108,9 @@ namespace Ixnotia.Locker.WP8.Common
                                 // These cases only replace the error text and then break, so they
                                 // end up in the shared save after the switch, which also resets
                                 // the retry state.
-                                case PartialUploadErrorCodes.None:
-                                case PartialUploadErrorCodes.UploadTokenNotFound:
-                                case PartialUploadErrorCodes.UploadIdNotFound:
-                                case PartialUploadErrorCodes.SessionNotFound:
-                                case PartialUploadErrorCodes.FolderNotFound:
+                                case PartialUploadErrorCodes.Unkown:
+                                case PartialUploadErrorCodes.UploadTokenMissing:
+                                case PartialUploadErrorCodes.ObjectCouldNotBeFound:
 
                                     errorDetail = GetTransferItemErrorString(apiError);
 
@@ -124,8 +121,6 @@ namespace Ixnotia.Locker.WP8.Common
                                 // NextRetryDateTime are left unchanged, and Error keeps the
                                 // "Retrying" text.
                                 case PartialUploadErrorCodes.UploadTokenExpired:
-                                case PartialUploadErrorCodes.SessionExpired:
-                                case PartialUploadErrorCodes.UploadIdExpired:
 
                                     TransfersDataContext.Using(
                                                     AcquisitionTimeoutMilliseconds,
@@ -137,6 +132,7 @@ namespace Ixnotia.Locker.WP8.Common
                                                         item.UcmId = null;
 
                                                         item.Error = errorDetail;
+                                                        Persist(item, context);
                                                     },
 
                                                     string.Format("{0}TransferAgent.InitUpload-UploadTokenExpired", AgentType));
@@ -145,7 +141,7 @@ namespace Ixnotia.Locker.WP8.Common
 
                                 // The server already has this object. Content, token, id and retry
                                 // fields are all cleared and only the error text is kept.
-                                case PartialUploadErrorCodes.UploadObjectAlreadyExists:
+                                case PartialUploadErrorCodes.UploadObjectTooLarge:
 
                                     errorDetail = GetTransferItemErrorString(apiError);
 
@@ -166,6 +162,7 @@ namespace Ixnotia.Locker.WP8.Common
                                                                    item.NextRetryDateTime = null;
 
                                                                    item.Error = errorDetail;
+                                                                   Persist(item, context);
                                                                },
 
                                                                string.Format("{0}TransferAgent.InitUpload-UploadObjectTooLarge", AgentType));
@@ -175,7 +172,7 @@ namespace Ixnotia.Locker.WP8.Common
                                 // The upload token is kept. UploadQuotaExceeded is raised so other
                                 // code can react to the full quota; a later successful GetUploadId
                                 // clears it again.
-                                case PartialUploadErrorCodes.QuotaExceeded:
+                                case PartialUploadErrorCodes.UploadQuotaExceeded:
 
                                     errorDetail = GetTransferItemErrorString(apiError);
 
@@ -188,6 +185,7 @@ namespace Ixnotia.Locker.WP8.Common
                                                                    item.NextRetryDateTime = null;
 
                                                                    item.Error = errorDetail;
+                                                                   Persist(item, context);
                                                                },
 
                                                                string.Format("{0}TransferAgent.InitUpload-UploadObjectTooLarge", AgentType));
@@ -207,6 +205,7 @@ namespace Ixnotia.Locker.WP8.Common
                                                        item.NextRetryDateTime = null;
 
                                                        item.Error = errorDetail;
+                                                       Persist(item, context);
                                                    },
 
                                                    string.Format("{0}TransferAgent.InitUpload-GetUploadId-Retrying", AgentType));
@@ -223,7 +222,7 @@ namespace Ixnotia.Locker.WP8.Common
 
                     TransfersDataContext.Using(
                                                AcquisitionTimeoutMilliseconds,
-                                               context => item.UcmId = uploadId,
+                                               context => { item.UcmId = uploadId; Persist(item, context); },
 
                                                string.Format("{0}TransferAgent.InitUpload-GetUploadId", AgentType));
 
@@ -387,7 +386,7 @@ namespace Ixnotia.Locker.WP8.Common
 
                 try
                 {
-                    await ProcessDeviceMediaItem(item, transfersDataContext, queuedAndIncompleteUploadFiles).ConfigureAwait(false);
+                    await HandleDeviceMediaItem(item, transfersDataContext, queuedAndIncompleteUploadFiles).ConfigureAwait(false);
                 }
                 catch (NullReferenceException)
                 {
