@@ -2,8 +2,8 @@
 // a plain frame, navigates to the start page and runs the user's commands on it, printing what the phone
 // would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords and
 // WindowsRecords get it. Closing the app (back from the first page, or Terminate) ends the run.
-// Commands: show, tap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the open message
-// box), back, go URI, pin URI (a secondary tile, as the user pins it), agent CLASS, quit.
+// Commands: show, tap NAME, doubletap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the
+// open message box), back, go URI, pin URI (a secondary tile, as the user pins it), agent CLASS [MESSAGE-FILE], quit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,6 +16,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
+using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Xml.Linq;
@@ -103,7 +104,8 @@ namespace PhoneHost
                 {
                     case "show": Show(); break;
                     case "tap": Tap(arg); break;
-                    case "text": SetProperty(Named(words, 3), words[2], "Text", "Password"); break;
+                    case "doubletap": Named(words, 2).RaiseDoubleTap(); break;
+                    case "text": TypeText(Named(words, 3), words[2]); break;
                     case "select": SetProperty(Named(words, 3), int.Parse(words[2]), "SelectedIndex"); break;
                     case "appbar": AppBar(arg); break;
                     case "answer": Answer(arg); break;
@@ -386,6 +388,24 @@ namespace PhoneHost
             }
         }
 
+        /// <summary>Puts the text in the element; into a text box the phone's keyboard types it, a key press a character
+        /// (KeyDown and KeyUp, the character in the box between them).</summary>
+        private static void TypeText(UIElement element, string value)
+        {
+            TextBox box = element as TextBox;
+            if (box == null)
+            {
+                SetProperty(element, value, "Text", "Password");
+                return;
+            }
+            box.Text = "";
+            foreach (char c in value)
+            {
+                Key key = c >= '0' && c <= '9' ? Key.D0 + (c - '0') : char.IsLetter(c) && c < 128 ? Key.A + (char.ToUpperInvariant(c) - 'A') : Key.Unknown;
+                box.RaiseKey(key, char.ToUpperInvariant(c), () => box.Text += c);
+            }
+        }
+
         private static void SetProperty(UIElement element, object value, params string[] names)
         {
             foreach (string name in names)
@@ -412,8 +432,11 @@ namespace PhoneHost
             tap.Invoke(item, null);
         }
 
-        private void Agent(string className)
+        private void Agent(string arg)
         {
+            // CLASS [MESSAGE-FILE]: a network message (three lines of hex: digest, header, body) invokes the agent with it.
+            string[] parts = arg.Split(' ');
+            string className = parts[0];
             Type type = Part.GetTypes().FirstOrDefault(t => t.FullName == className || t.Name == className);
             if (type == null) throw new CommandError("no class " + className + " in " + Part.GetName().Name);
             object agent = Activator.CreateInstance(type, true);
@@ -421,9 +444,17 @@ namespace PhoneHost
                 ?? type.GetMethod("Run", BindingFlags.Public | BindingFlags.Instance)
                 ?? type.GetMethod("Boot", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
             if (run == null) throw new CommandError(className + " has no OnInvoke, Run or Boot");
-            object[] args = run.GetParameters().Select(p => ArgumentFor(p.ParameterType, className)).ToArray();
+            object[] args = run.GetParameters().Select(p => parts.Length > 1 && p.ParameterType.IsAssignableFrom(typeof(Microsoft.Phone.NetworkOperators.IncomingMobileNetworkMessageTask))
+                ? NetworkMessage(className, parts[1]) : ArgumentFor(p.ParameterType, className)).ToArray();
             Print("agent " + type.FullName + "." + run.Name);
             run.Invoke(agent, args);
+        }
+
+        private static object NetworkMessage(string name, string file)
+        {
+            byte[][] hex = File.ReadAllLines(file).Where(l => l.Trim().Length > 0).Select(l => Convert.FromHexString(l.Trim())).ToArray();
+            if (hex.Length != 3) throw new CommandError(file + " holds no digest, header and body lines");
+            return new Microsoft.Phone.NetworkOperators.IncomingMobileNetworkMessageTask(name, hex[0], hex[1], hex[2]);
         }
 
         /// <summary>A task object for an agent's entry: the parameter's type or a concrete one deriving from it.</summary>
