@@ -93,6 +93,14 @@ namespace velneNex.Umbrella
 			return DeferredStart(taskFactory, scheduler).SelectMany(task => task).AsAsyncValue();
 		}
 
+		/// <summary>
+		/// Starts the task on the first scheduler when subscribed and yields its result on the second.
+		/// </summary>
+		public static IAsyncValue<T> FromTask<T>(Func<Task<T>> taskFactory, IScheduler scheduler, IScheduler resultScheduler)
+		{
+			return FromTask(taskFactory, scheduler).ObserveOn(resultScheduler).AsAsyncValue();
+		}
+
 		public static IAsyncValue<Unit> FromTask(Func<Task> taskFactory, IScheduler scheduler)
 		{
 			return FromTask(async () => { await taskFactory(); return Unit.Default; }, scheduler);

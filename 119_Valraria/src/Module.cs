@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using Microsoft.Phone.Tasks;
 using Microsoft.Practices.ServiceLocation;
 using Newtonsoft.Json;
+using velneNex.Umbrella;
 using velneNex.Umbrella.Concurrency;
 using velneNex.Umbrella.Logging;
 using velneNex.Umbrella.Logging.Default;

@@ -12,6 +12,11 @@ namespace velneNex.Umbrella.Extensions
 			return source == null ? defaultValue : selector(source);
 		}
 
+		public static TResult SelectOrDefault<T, TResult>(this T source, Func<T, TResult> selector) where T : struct
+		{
+			return selector(source);
+		}
+
 		public static TResult SelectOrDefault<T, TResult>(this T? source, Func<T?, TResult> selector, TResult defaultValue = default(TResult)) where T : struct
 		{
 			return source.HasValue ? selector(source) : defaultValue;

@@ -77,6 +77,14 @@ namespace velneNex.Umbrella.Extensions
 		}
 
 		/// <summary>
+		/// One Unit when the source completes; its values are ignored.
+		/// </summary>
+		public static IObservable<Unit> SelectCompletedAsUnit<T>(this IObservable<T> source)
+		{
+			return source.IgnoreElements().Select(_ => Unit.Default).Concat(Observable.Return(Unit.Default));
+		}
+
+		/// <summary>
 		/// The source, with each exception that a subscriber throws while receiving a notification
 		/// caught and handed to the handler instead of reaching the source.
 		/// </summary>

@@ -9,6 +9,7 @@ namespace velneNex.Umbrella.Logging
 	public interface ILog
 	{
 		bool IsDebugEnabled { get; }
+		bool IsErrorEnabled { get; }
 
 		void Debug(object message);
 		void Debug(object message, Exception exception);

@@ -75,6 +75,11 @@ namespace velneNex.Umbrella.Logging
 				get { return IsEnabled(LogLevel.Debug); }
 			}
 
+			public bool IsErrorEnabled
+			{
+				get { return IsEnabled(LogLevel.Error); }
+			}
+
 			public void Debug(object message) { Write(_source, LogLevel.Debug, message, null, null); }
 			public void Debug(object message, Exception exception) { Write(_source, LogLevel.Debug, message, exception, null); }
 			public void DebugFormat(object format, params object[] args) { Write(_source, LogLevel.Debug, format, null, args); }

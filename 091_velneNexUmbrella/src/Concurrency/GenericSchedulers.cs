@@ -10,7 +10,7 @@ namespace velneNex.Umbrella.Concurrency
 	{
 		private Action<Exception> _onUnhandledException;
 
-		public GenericSchedulers(Action<Exception> onUnhandledException, Func<IScheduler, IScheduler> threadPoolDecorator = null, Func<IScheduler, IScheduler> dispatcherDecorator = null, bool requireDispatcher = false)
+		public GenericSchedulers(Action<Exception> onUnhandledException, Func<IScheduler, IScheduler> threadPoolDecorator = null, Func<IScheduler, IScheduler> dispatcherDecorator = null, bool requireDispatcher = false, bool defaultIsOnRuntimeThread = false)
 		{
 			// Schedulers.Default is read below, so the provider must be set before construction.
 			if ( Schedulers.Provider == null )
@@ -25,6 +25,8 @@ namespace velneNex.Umbrella.Concurrency
 			this.ThreadPool = threadPoolDecorator.SelectOrDefault( a => a( ThreadPool ), ThreadPool );
 			// The dispatcher decorator receives the already safe-wrapped scheduler.
 			this.Dispatcher = dispatcherDecorator.SelectOrDefault( a => a( Dispatcher ), Dispatcher );
+			if ( defaultIsOnRuntimeThread )
+				this.ThreadPool = Dispatcher;
 			this.CurrentThread = Scheduler.CurrentThread.AsSafe();
 			this.Immediate = Scheduler.Immediate.AsSafe();
 		}

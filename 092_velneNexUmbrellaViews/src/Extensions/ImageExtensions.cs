@@ -23,7 +23,7 @@ namespace velneNex.Umbrella.Views.Extensions
         /// <param name="createOptions">The bitmap create options.</param>
         /// <returns>The awaitable value to handle both success and error during the loading.</returns>
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "We want to trigger an exception immediately when the argument is null (i.e. when extensions is called on a null reference).")]
-        public static IAsyncValue<Unit> ObserveImageLoaded(this Image image, Uri imageUri, BitmapCreateOptions createOptions)
+        public static IAsyncValue<Unit> ObserveImageLoaded(this Image image, Uri imageUri, BitmapCreateOptions createOptions = BitmapCreateOptions.None)
         {
             // Deferred so that each subscription builds its own BitmapImage and any constructor
             // failure reaches the async value instead of the caller.

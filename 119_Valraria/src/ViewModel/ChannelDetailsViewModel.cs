@@ -8,6 +8,7 @@ using Valraria.InfraStructure.Utilities;
 using Valraria.Model.DataContracts;
 using Valraria.Model.DataContracts.Channel;
 
+using ValrariaApi = Valraria.InfraStructure.ValrariaApi;
 namespace Valraria.ViewModel
 {
     /// <summary>

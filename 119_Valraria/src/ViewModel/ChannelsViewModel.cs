@@ -8,6 +8,7 @@ using Valraria.Model.DataContracts;
 using Valraria.Model.DataContracts.Channel;
 using Valraria.Model.DataContracts.Channels;
 
+using ValrariaApi = Valraria.InfraStructure.ValrariaApi;
 namespace Valraria.ViewModel
 {
     /// <summary>

@@ -23,6 +23,7 @@ using Valraria.Constants;
 using Valraria.Resources.Localization;
 
 
+using Settings = Valraria.InfraStructure.Utilities.Settings;
 namespace Valraria.ViewModel
 {
     /// <summary>

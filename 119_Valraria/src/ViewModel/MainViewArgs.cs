@@ -53,6 +53,7 @@ namespace Valraria.ViewModel
             All,            // 1
             Like,           // 2
             Collections,    // 3
+            None,           // 4
         }
     }
 }

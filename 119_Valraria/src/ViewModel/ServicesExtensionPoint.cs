@@ -4,6 +4,7 @@ using GalaSoft.MvvmLight;
 using velneNex.Umbrella.Concurrency;
 using velneNex.Umbrella.Extensions;
 using Valraria.Business.Contracts;
+using IExtensionPoint = velneNex.Umbrella.Presentation.Light.IExtensionPoint;
 
 namespace Valraria.ViewModel
 {
@@ -12,7 +13,7 @@ namespace Valraria.ViewModel
         "CA1063:ImplementIDisposableCorrectly",
         Justification = "Completely inappropriate use of IDisposable."
         )]
-    public sealed class ServicesExtensionPoint : IExtensionPoint<ViewModelBase>
+    public sealed class ServicesExtensionPoint : velneNex.Umbrella.Presentation.Light.IExtensionPoint<ViewModelBase>
     {
         #region Valraria
 

@@ -30,6 +30,9 @@ using Valraria.InfraStructure.Utilities.Settings;
 using Valraria.Model.DataContracts.Upload;
 using Valraria.Resources.Localization;
 
+using NetworkInterfaceType = Microsoft.Phone.Net.NetworkInformation.NetworkInterfaceType;
+
+using ValrariaApi = Valraria.InfraStructure.ValrariaApi;
 namespace Valraria.ViewModel
 {
     /// <summary>

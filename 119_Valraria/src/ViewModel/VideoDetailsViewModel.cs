@@ -14,7 +14,7 @@ using Valraria.Constants;
 using Valraria.Converters;
 using Valraria.InfraStructure.Utilities;
 using Valraria.InfraStructure.Utilities.Settings;
-using Valraria.InfraStructure.Utilities.ViewHandler;
+using static Valraria.InfraStructure.Utilities.ViewHandler;
 using Valraria.InfraStructure.ValrariaApi.Activities;
 using Valraria.Model.DataContracts;
 using Valraria.Model.DataContracts.Collection.Album;

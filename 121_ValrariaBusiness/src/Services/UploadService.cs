@@ -12,6 +12,7 @@ using velneNex.Umbrella.Services.BackgroundTransfer;
 using System.Linq.Expressions;
 using System.Reactive.Linq;
 using velneNex.Umbrella;
+using Valraria.Business.Contracts;
 
 namespace Valraria.Business.Services
 {
@@ -74,7 +75,7 @@ namespace Valraria.Business.Services
                         _backgroundTransferService
                         .GetQueue(
                             BackgroundServiceScope,
-                            new Expression<Func<IBackgroundTransferItem, bool>>[] { i => i.Id == item.Id },
+                            (Expression<Func<IBackgroundTransferItem, bool>>)(i => i.Id == item.Id),
                             0, 1, _scheduler)
                         .AsAsyncValue()
                         .Select(x => x.SingleOrDefault()));
@@ -87,7 +88,7 @@ namespace Valraria.Business.Services
             return _backgroundTransferService
                         .GetQueue(
                             BackgroundServiceScope,
-                            new Expression<Func<IBackgroundTransferItem, bool>>[] { (x => true) },
+                            (Expression<Func<IBackgroundTransferItem, bool>>)(x => true),
                             0, 100, _scheduler)
                         .Select(x => x.ToArray());
         }

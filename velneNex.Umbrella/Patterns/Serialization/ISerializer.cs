@@ -3,10 +3,12 @@ using System.IO;
 namespace velneNex.Umbrella.Patterns.Serialization
 {
 	/// <summary>
-	/// Reads an object of the asked type from a stream.
+	/// Reads an object of the asked type from a stream, and writes one to a stream.
 	/// </summary>
 	public interface ISerializer
 	{
 		T Deserialize<T>(Stream stream);
+
+		Stream Serialize<T>(T instance);
 	}
 }

@@ -78,7 +78,7 @@ namespace velneNex.Umbrella.Utilities.Tiles
             return builder;
         }
         
-        public static IFlipTileBuilder SupportsWide(this IFlipTileBuilder builder, bool supportsWideTiles)
+        public static IFlipTileBuilder SupportsWide(this IFlipTileBuilder builder, bool supportsWideTiles = true)
         {
             builder.Parent.AddProperty("Tile.SupportsWideTile", supportsWideTiles);
             return builder;

@@ -254,8 +254,9 @@ namespace Valraria.InfraStructure.Utilities
         /// <param name="parameters">Dictionary of parameters to pass as a Querystring</param>
         /// <param name="strategy">Strategy to use when navigating</param>
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Dispatcher method")]
-        public static void ChangeView(Views view, Dictionary<string, string> parameters = null, NavigationStrategy strategy = NavigationStrategy.ForwardNormal)
+        public static void ChangeView(Views view, Dictionary<string, string> parameters = null, NavigationStrategy navigationStrategy = NavigationStrategy.ForwardNormal)
         {
+            var strategy = navigationStrategy;
             // A value with no case here does nothing.
             switch (view)
             {
@@ -613,7 +614,7 @@ namespace Valraria.InfraStructure.Utilities
                 // must have a case in both switches. An unmapped value maps to an empty string,
                 // which string.Contains matches against any URI, so IsCurrentView would return
                 // false for every view declared after it.
-                return _allViews ?? (_allViews = Enum.GetValues(typeof (Views)).Cast<Views>().Select(GetViewSource).ToArray());
+                return _allViews ?? (_allViews = System.Enum.GetValues(typeof (Views)).Cast<Views>().Select(GetViewSource).ToArray());
             }
         }
 

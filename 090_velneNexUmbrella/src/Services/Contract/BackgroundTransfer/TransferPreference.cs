@@ -8,6 +8,8 @@ namespace velneNex.Umbrella.Services.Contract.BackgroundTransfer
 		AllowCellularAndBattery,
 		AllowBattery,
 		AllowCellular,
-		None
+		None,
+		// Waits for a network only, neither Wi-Fi nor power: the video app checks Wi-Fi itself before uploading.
+		WaitForNetwork = AllowCellularAndBattery
 	}
 }

@@ -29,7 +29,11 @@ namespace velneNex.Umbrella.Services.Contract.BackgroundTransfer
 		None = Unknown,
 		NetworkConnectSuggested = WaitingForWifi,
 		RetryableNetworkingError = WaitingForPower,
-		SufficientStorageRequired = WaitingForNetwork
+		SufficientStorageRequired = WaitingForNetwork,
+		// The reasons under the names that the video app's upload list reads.
+		Network = WaitingForNetwork,
+		USB = WaitingForPower,
+		WiFi = WaitingForWifi
 	}
 
 }

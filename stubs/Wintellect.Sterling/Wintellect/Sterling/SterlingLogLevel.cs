@@ -1,0 +1,11 @@
+// Replaces Sterling's SterlingLogLevel.
+namespace Wintellect.Sterling
+{
+    public enum SterlingLogLevel
+    {
+        Verbose,
+        Information,
+        Warning,
+        Error
+    }
+}
