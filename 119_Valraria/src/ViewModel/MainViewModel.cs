@@ -148,6 +148,7 @@ namespace Valraria.ViewModel
             }
 
             getFeaturedChannels();
+            getCategories();
         }
 
         public bool ShowDevicePromotionalOffer
@@ -703,6 +704,15 @@ namespace Valraria.ViewModel
             }
         }
 
+        private void getCategories()
+        {
+            string categoriesUrl = Valraria.InfraStructure.ValrariaApi.Activities.Categories.GetAllUrl();
+            if (!string.IsNullOrEmpty(categoriesUrl))
+            {
+                SendRequest(new RequestInfo(RequestInfo.RequestType.CategoriesAll, categoriesUrl, "GET"));
+            }
+        }
+
         private void getChannelInfo(string channelId)
         {
             bool hasError;
@@ -755,6 +765,8 @@ namespace Valraria.ViewModel
                         HandleThumbnailResponse(strResponse); break;
                     case RequestInfo.RequestType.FeaturedChannels:
                         HandleFeaturedChannelsResponse(strResponse); break;
+                    case RequestInfo.RequestType.CategoriesAll:
+                        HandleCategoriesResponse(strResponse); break;
                     case RequestInfo.RequestType.ChannelInfo:
                         HandleChannelInfoResponse(strResponse, info); break;
                     case RequestInfo.RequestType.Login:
@@ -907,6 +919,15 @@ namespace Valraria.ViewModel
                 {
                     getChannelInfo(item.Id);
                 }
+            }
+        }
+
+        private void HandleCategoriesResponse(string strResponse)
+        {
+            var data = ValrariaJsonConverter.Deserialize<AllCategories>(strResponse);
+            if (data.Status == "ok" && data.CategoriesInfo != null && data.CategoriesInfo.Category != null)
+            {
+                CategoriesList = new ObservableCollection<CategoryItem>(data.CategoriesInfo.Category);
             }
         }
 

@@ -106,6 +106,8 @@ namespace Valraria.InfraStructure.Utilities
                     httpWebStreamReader.Close();
                 }
 
+                // Read before the response is disposed, which .NET's response does not allow after.
+                var contentType = webResponse.ContentType;
                 webResponse.Dispose();
                 webResponse.Close();
 
@@ -115,7 +117,7 @@ namespace Valraria.InfraStructure.Utilities
                 }
 
                 // Check for "Response is not JSON"
-                if (string.IsNullOrEmpty(webResponse.ContentType) || !webResponse.ContentType.StartsWith("application/", StringComparison.OrdinalIgnoreCase))
+                if (string.IsNullOrEmpty(contentType) || !contentType.StartsWith("application/", StringComparison.OrdinalIgnoreCase))
                 {
                     // The user registration response is accepted whatever its content type.
                     if (!request.RequestUri.PathAndQuery.Contains("valraria.auth.registerNewUser"))

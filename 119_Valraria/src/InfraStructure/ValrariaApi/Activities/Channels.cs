@@ -64,7 +64,7 @@ namespace Valraria.InfraStructure.ValrariaApi.Activities
         /// </summary>
         public static string GetFeaturedChannelsUrl()
         {
-            return featuredUrl;
+            return Valraria.Client.Helpers.ServiceAddress.Map(featuredUrl);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using Valraria.Client.Helpers;
 
 namespace Valraria.InfraStructure.ValrariaApi.Common
 {
@@ -16,9 +17,10 @@ namespace Valraria.InfraStructure.ValrariaApi.Common
         /// </summary>
         protected const string OauthSignatureType = "HMAC-SHA1";
         protected const string Version = "1.0";
-        protected const string OauthAccessTokenUrl = "https://valraria.com/oauth/access_token";
-        protected const string OauthBaseUrl = "http://valraria.com/api/rest/v2/";
-        protected const string OauthStatUrl = "http://valraria.com/stats/mobile";
+        // The service's addresses; the setting VALRARIA_SERVER stands for the service's host (ServiceAddress).
+        protected static string OauthAccessTokenUrl { get { return ServiceAddress.Map("https://valraria.com/oauth/access_token"); } }
+        protected static string OauthBaseUrl { get { return ServiceAddress.Map("http://valraria.com/api/rest/v2/"); } }
+        protected static string OauthStatUrl { get { return ServiceAddress.Map("http://valraria.com/stats/mobile"); } }
 
         /// <summary>
         /// Keys ending in ={0} are format templates for name=value pairs; OAuthCallbackKey is the
