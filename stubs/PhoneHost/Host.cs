@@ -394,7 +394,7 @@ namespace PhoneHost
         }
 
         /// <summary>Puts the text in the element; into a text box the phone's keyboard types it, a key press a character
-        /// (KeyDown and KeyUp, the character in the box between them).</summary>
+        /// (KeyDown and KeyUp, the character in the box between them); "\n" is the Enter key.</summary>
         private static void TypeText(UIElement element, string value)
         {
             TextBox box = element as TextBox;
@@ -404,10 +404,10 @@ namespace PhoneHost
                 return;
             }
             box.Text = "";
-            foreach (char c in value)
+            foreach (char c in value.Replace("\\n", "\n"))
             {
-                Key key = c >= '0' && c <= '9' ? Key.D0 + (c - '0') : char.IsLetter(c) && c < 128 ? Key.A + (char.ToUpperInvariant(c) - 'A') : Key.Unknown;
-                box.RaiseKey(key, char.ToUpperInvariant(c), () => box.Text += c);
+                Key key = c == '\n' ? Key.Enter : c >= '0' && c <= '9' ? Key.D0 + (c - '0') : char.IsLetter(c) && c < 128 ? Key.A + (char.ToUpperInvariant(c) - 'A') : Key.Unknown;
+                box.RaiseKey(key, char.ToUpperInvariant(c), () => { if (c != '\n' || box.AcceptsReturn) box.Text += c; });
             }
         }
 

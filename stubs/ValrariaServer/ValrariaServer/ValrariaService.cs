@@ -294,7 +294,7 @@ namespace ValrariaServer
                 case "valraria.videos.getThumbnailUrls":
                     {
                         JObject video = Find("videos", Get(q, "video_id"));
-                        return video == null ? Fail(1, "Video not found") : Ok(new JObject { ["thumbnails"] = Thumbnails("thumbnails", (string)video["id"], host, new[] { 100, 200, 640 }, 0.75) });
+                        return video == null ? Fail(1, "Video not found") : Ok(new JObject { ["thumbnails"] = Thumbnails("thumbnail", (string)video["id"], host, new[] { 100, 200, 640 }, 0.75) });
                     }
                 case "valraria.videos.getSourceFileUrls":
                     {
@@ -506,7 +506,7 @@ namespace ValrariaServer
                 ["number_of_comments"] = Count(Arr("comments").Where(c => (string)c["video"] == id)),
                 ["owner"] = full ? (JToken)Person(owner, host, false) : (string)v["owner"],
                 ["user_name"] = owner != null ? owner["display_name"] : null,
-                ["thumbnails"] = Thumbnails("thumbnails", id, host, new[] { 100, 200, 640 }, 0.75),
+                ["thumbnails"] = Thumbnails("thumbnail", id, host, new[] { 100, 200, 640 }, 0.75),
                 ["urls"] = new JObject { ["url"] = new JArray(new JObject { ["type"] = "video", ["_content"] = host + "/" + id }) },
                 ["tags"] = new JObject { ["tag"] = new JArray(Ids(v["tags"]).Select((t, i) => new JObject { ["id"] = id + "-" + i, ["author"] = v["owner"], ["normalized"] = t.ToLowerInvariant(), ["url"] = host + "/tag:" + t, ["_content"] = t })) },
             };
@@ -568,7 +568,7 @@ namespace ValrariaServer
             {
                 ["id"] = a["id"], ["title"] = a["title"], ["description"] = a["description"], ["created_on"] = a["created_on"],
                 ["total_videos"] = Count(Ids(a["videos"])),
-                ["thumbnail_video"] = first == null ? null : new JObject { ["id"] = first["id"], ["owner"] = first["owner"], ["title"] = first["title"], ["thumbnails"] = Thumbnails("thumbnails", (string)first["id"], host, new[] { 100, 200, 640 }, 0.75) },
+                ["thumbnail_video"] = first == null ? null : new JObject { ["id"] = first["id"], ["owner"] = first["owner"], ["title"] = first["title"], ["thumbnails"] = Thumbnails("thumbnail", (string)first["id"], host, new[] { 100, 200, 640 }, 0.75) },
             };
         }
 
@@ -615,9 +615,11 @@ namespace ValrariaServer
             return (JObject)Arr("channels").FirstOrDefault(c => id != null && ((string)c["id"] == id || (string)c["alias"] == id));
         }
 
-        /// <summary>A user by id or username.</summary>
+        /// <summary>A user by id, username, or an access token of theirs (as user_id may be given).</summary>
         private JObject User(string id)
         {
+            JObject session;
+            if (id != null && tokens.TryGetValue(id, out session)) id = (string)session["user"];
             return (JObject)Arr("users").FirstOrDefault(u => id != null && ((string)u["id"] == id || (string)u["username"] == id));
         }
 
