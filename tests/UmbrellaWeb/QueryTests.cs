@@ -45,6 +45,7 @@ namespace Tests.UmbrellaWeb
         private sealed class Serializer : ISerializer
         {
             public T Deserialize<T>(Stream stream) { return (T)(object)new VideoDeserializer().Read(stream); }
+            public Stream Serialize<T>(T instance) { throw new NotSupportedException(); }
         }
 
         [Fact]

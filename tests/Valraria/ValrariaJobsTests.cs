@@ -1,0 +1,168 @@
+using System;
+using System.IO;
+using PhoneHost;
+using Xunit;
+using static Tests.Valraria.ValrariaApp;
+
+namespace Tests.Valraria
+{
+    /// <summary>The video app's jobs from its start on the host, against the replacement video service.</summary>
+    [Collection("PhoneHost")]
+    public class ValrariaJobsTests
+    {
+        [Fact]
+        public void SignIn_RefusesAWrongPassword_ThenShowsTheUsersHub()
+        {
+            Host host = SignIn();
+            host.Execute("appbar account");
+            Until(host, "If you log out pinned tiles with private content will be deleted.", "tap LogoutButton");
+            Until(host, "page: Valraria.MainPage", "answer OK");
+
+            host.Execute("tap SignInButton");
+            host.Execute("text EmailTextBox anna@example.com");
+            host.Execute("text PasswordBox wrongpw");
+            Until(host, "Error login caption: Error login message", "appbar Appbar check");
+            host.Execute("answer OK");
+
+            host.Execute("text PasswordBox secret");
+            string hub = Until(host, "\"Snow Camp\"", "appbar Appbar check");
+            Assert.Contains("Mainpage welcome user Anna Berg", hub);
+            Assert.Contains("StaffPickButton (Button) content=\"Harbour at Dawn\"", hub);
+            Assert.Contains("\"Mountain Films | Peaks, trails and snow\"", hub);
+            Assert.Contains("\"Outdoors\"", hub);
+        }
+
+        [Fact]
+        public void Channel_ListsItsVideos()
+        {
+            Host host = SignIn();
+            Assert.Contains("ChannelTitle (TextBlock) text=\"Mountain Films\"", Until(host, "\"Ridge Walk\"", "tap Mountain Films"));
+        }
+
+        [Fact]
+        public void Category_ListsItsVideosAndChannels()
+        {
+            Host host = SignIn();
+            string page = Until(host, "\"Music Nights\"", "tap Music");
+            Assert.Contains("\"Jazz Quartet Live\"", page);
+            Assert.Contains("\"Street Drummers\"", page);
+        }
+
+        [Fact]
+        public void Group_ListsItsVideos()
+        {
+            Host host = SignIn();
+            Until(host, "\"Skaters\"", "tap MyGroupsButton");
+            Assert.Contains("GroupTitle (TextBlock) text=\"Skaters\"", Until(host, "\"Bowl Session\"", "tap Skaters"));
+        }
+
+        [Fact]
+        public void Album_ListsItsVideos()
+        {
+            Host host = SignIn();
+            Until(host, "\"Holidays\"", "tap MyAlbumsButton");
+            string album = Until(host, "\"Bowl Session\"", "tap Holidays");
+            Assert.Contains("\"Snow Camp\"", album);
+        }
+
+        [Fact]
+        public void VideoDetails_ShowsTheComments_AddsOne_AndLikes()
+        {
+            Host host = SignIn();
+            string details = Until(host, "\"Ben Ode | Thanks!\"", "tap StaffPickButton");
+            Assert.Contains("VideoTitle (TextBlock) text=\"Harbour at Dawn\"", details);
+
+            Until(host, "commentField (TextBox)", "tap AddCommentButton");
+            host.Execute("text commentField Gorgeous");
+            host.Execute("appbar Appbar check");
+            Assert.Contains("valraria.videos.comments.addComment", Server.Requests);
+            host.Execute("back");
+            Until(host, "\"Ben Ode | Thanks!\"", "tap StaffPickButton");
+
+            bool liked = details.Contains("content=\"Videoplayer unlike\"");
+            Until(host, liked ? "content=\"Videoplayer like\"" : "content=\"Videoplayer unlike\"", "tap LikeButton");
+        }
+
+        [Fact]
+        public void Play_StreamsTheVideosFile()
+        {
+            Host host = SignIn();
+            Until(host, "\"Ben Ode | Thanks!\"", "tap StaffPickButton");
+            Until(host, "Address (TextBlock) text=\"" + Server.Address + "files/2001.mp4\"", "tap PlayButton");
+        }
+
+        [Fact]
+        public void MyVideos_ListsUploadsLikesAndWatchLater()
+        {
+            Host host = SignIn();
+            string page = Until(host, "\"Jazz Quartet Live\"", "tap MyVideosButton");
+            page = Until(host, "\"Street Drummers\"");
+            Assert.Contains("\"Snow Camp\"", page);
+            Assert.Contains("\"Ridge Walk\"", page);
+        }
+
+        [Fact]
+        public void Upload_SendsTheCapturedVideoThroughTheTransferQueue()
+        {
+            string clip = Path.GetTempFileName();
+            File.WriteAllText(clip, "a recorded clip");
+            Environment.SetEnvironmentVariable("PHONE_CAMERA_VIDEO", clip);
+            try
+            {
+                Host host = SignIn();
+                host.Execute("appbar record");
+                Until(host, "Status (TextBlock) text=\"recording video_", "tap RecordButton");
+                Until(host, "SendButton (Button)", "tap StopButton");
+                host.Execute("text TitleTextBox Harbour walk");
+                string queue = Until(host, "\"Harbour walk | Upload complete", "tap SendButton");
+                Assert.Contains("[transfer] Add POST " + Server.Address + "upload", queue);
+                Assert.Contains("valraria.videos.upload.complete", Server.Requests);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_CAMERA_VIDEO", null);
+                File.Delete(clip);
+            }
+        }
+
+        [Fact]
+        public void Search_FindsTheVideosOfAWord()
+        {
+            Host host = SignIn();
+            host.Execute("appbar search");
+            string found = Until(host, "\"Ridge Walk\"", "text searchTextBox mountain\\n");
+            Assert.Contains("\"Snow Camp\"", found);
+            Assert.DoesNotContain("\"Harbour at Dawn\"", found);
+        }
+
+        [Fact]
+        public void Share_ByEmailAndSms_StartsTheComposeTasks()
+        {
+            Host host = SignIn();
+            Until(host, "\"Ben Ode | Thanks!\"", "tap StaffPickButton");
+            host.Execute("tap ShareButton");
+            Assert.Contains("[launcher] EmailComposeTask", Until(host, "Harbour at Dawn " + Server.Address + "2001", "tap EmailButton"));
+            Assert.Contains("[launcher] SmsComposeTask To= Body=Share sms body Harbour at Dawn", host.Execute("tap SmsButton"));
+        }
+
+        [Fact]
+        public void DeepLink_OpensTheVideo()
+        {
+            Host host = Start("/Protocol?encodedLaunchUri=valraria%3A%2F%2Fv%2F2002");
+            Assert.Contains("page: Valraria.View.Video.VideoDetailsView", Until(host, "VideoTitle (TextBlock) text=\"Ridge Walk\""));
+        }
+
+        [Fact]
+        public void Agent_RefreshesTheMainAndPinnedTiles()
+        {
+            Assert.NotNull(Server);
+            Host host = new Host();
+            host.Start("Valraria.Agent");
+            host.Execute("pin /Channel/6002");
+            string tiles = Until(host, "[tile] Update /Channel/6002 FlipTileData Title=Mountain Films", "agent ScheduledAgent");
+            if (!tiles.Contains("[tile] Update / FlipTileData"))
+                tiles = Until(host, "[tile] Update / FlipTileData");
+            Assert.Contains("BackTitle=Harbour at Dawn", tiles);
+        }
+    }
+}
