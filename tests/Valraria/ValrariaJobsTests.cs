@@ -84,11 +84,12 @@ namespace Tests.Valraria
         }
 
         [Fact]
-        public void Play_StreamsTheVideosFile()
+        public void Play_StreamsTheVideosFile_AndTheMediaHistoryGrows()
         {
             Host host = SignIn();
             Until(host, "\"Ben Ode | Thanks!\"", "tap StaffPickButton");
-            Until(host, "Address (TextBlock) text=\"" + Server.Address + "files/2001.mp4\"", "tap PlayButton");
+            Until(host, "[media] RecentPlay Harbour at Dawn", "tap PlayButton");
+            Until(host, "Address (TextBlock) text=\"" + Server.Address + "files/2001.mp4\"");
         }
 
         [Fact]
