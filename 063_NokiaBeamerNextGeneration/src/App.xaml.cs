@@ -201,9 +201,9 @@ namespace Nokia.Beamer.NextGeneration
         /* SERVER COMMUNICATION RESPONSE HANDLERS */
         private void HandleVersionInfo(Nokia.Beamer.Server.ApplicationVersionEventArgs e)
         {
-            // Only the Outdated status acts. Settings are reset before the prompt so that the user
+            // Only the EXPIRED status acts. Settings are reset before the prompt so that the user
             // goes through welcome again.
-            if (e.CurrentStatus == Nokia.Beamer.Server.Status.Outdated)
+            if (e.CurrentStatus == Nokia.Beamer.Server.Status.EXPIRED)
             {
                 AppSettings.Reset();
                 // Marshals to the UI thread, which MessageBox and navigation require.

@@ -12,6 +12,7 @@ namespace Nokia.Beamer.NextGeneration.Views.Help
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Threading;
+    using FlickOrientation = System.Windows.Controls.Orientation;
 
     public partial class Help : PhoneApplicationPage
     {
@@ -103,7 +104,7 @@ namespace Nokia.Beamer.NextGeneration.Views.Help
 
             // The page width depends on the screen aspect ratio: 780 for 15:9 and 833 otherwise.
             // The same width is used for both grids so the text and the images stay aligned.
-            if (Screen.AspectRatio == Screen.AspectRatioEnum.Ratio15_9)
+            if (Screen.AspectRatio == Screen.AspectRatioEnum.AR_15_9)
             {
                 ImageWidth = 780.0;
             }
@@ -235,7 +236,7 @@ namespace Nokia.Beamer.NextGeneration.Views.Help
 
         private void OnFlick(object sender, Components.Touch.FlickGestureEventArgs args)
         {
-            if (args.Orientation == Orientation.Horizontal)
+            if (args.Orientation == FlickOrientation.Horizontal)
             {
                 double position = ContentScrollViewer.HorizontalOffset;
                 // A flick at offset 0, on the first page, is ignored here. The page then settles
