@@ -15,10 +15,10 @@ namespace Nokia.Beamer.Server
     {
         /// <summary>
         /// Version checks and session create and delete go to this host, while granting goes to
-        /// SESSION_URL.
+        /// SESSION_URL. The setting BEAMER_SERVER_URL points both at another server.
         /// </summary>
-        private static string ROOT_URL = "https://sb.beam.example/";
-        private static string SESSION_URL = "https://beam.example/";
+        private static string ROOT_URL { get { return Environment.GetEnvironmentVariable("BEAMER_SERVER_URL") ?? "https://sb.beam.example/"; } }
+        private static string SESSION_URL { get { return Environment.GetEnvironmentVariable("BEAMER_SERVER_URL") ?? "https://beam.example/"; } }
         
         // HTTP connection management
         private HttpClientHandler m_handler;

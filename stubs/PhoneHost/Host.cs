@@ -77,7 +77,7 @@ namespace PhoneHost
                 App.RaiseStartup();
 
                 Frame = App.RootVisual as PhoneApplicationFrame
-                    ?? appType?.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                    ?? appType?.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
                         .Where(p => typeof(PhoneApplicationFrame).IsAssignableFrom(p.PropertyType))
                         .Select(p => p.GetValue(App) as PhoneApplicationFrame).FirstOrDefault(f => f != null);
                 if (Frame == null)

@@ -11,6 +11,16 @@ namespace System.Windows.Controls
     {
         private readonly NavigationService navigationService;
 
+        static Frame()
+        {
+            // A HyperlinkButton with a NavigateUri navigates the frame it is in.
+            HyperlinkButton.Navigator = delegate(HyperlinkButton button, Uri uri)
+            {
+                for (UIElement element = button; element != null; element = element.TreeParent)
+                    if (element is Frame) { ((Frame)element).Navigate(uri); return; }
+            };
+        }
+
         public Frame()
         {
             navigationService = new NavigationService(this);

@@ -1,7 +1,9 @@
 // Stands in for the phone's cameras (Windows Runtime): there is no camera here, so no sensor location is
-// offered, no resolution is listed, and opening one fails as on a phone without that camera.
+// offered, no resolution is listed, and opening one fails as on a phone without that camera; unless
+// PHONE_CAMERA names a picture (PNG, JPEG or BMP): then the back camera sees that picture, in grey, at 640x480.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading.Tasks;
 using Windows.Foundation;
 
@@ -11,8 +13,36 @@ namespace Windows.Phone.Media.Capture
     {
         private readonly Dictionary<Guid, object> properties = new Dictionary<Guid, object>();
 
+        private readonly byte[] picture;
+        private readonly int pictureWidth, pictureHeight;
+
         internal CameraCaptureDevice()
         {
+        }
+
+        internal CameraCaptureDevice(CameraSensorLocation sensor, Size resolution)
+        {
+            SensorLocation = sensor;
+            CaptureResolution = PreviewResolution = resolution;
+            StbImageSharp.ImageResult image = StbImageSharp.ImageResult.FromMemory(File.ReadAllBytes(Picture), StbImageSharp.ColorComponents.Grey);
+            picture = image.Data;
+            pictureWidth = image.Width;
+            pictureHeight = image.Height;
+        }
+
+        /// <summary>The picture that the back camera sees (PHONE_CAMERA), or null.</summary>
+        internal static string Picture
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("PHONE_CAMERA");
+                return !string.IsNullOrEmpty(path) && File.Exists(path) ? path : null;
+            }
+        }
+
+        internal static bool Sees(CameraSensorLocation sensor)
+        {
+            return sensor == CameraSensorLocation.Back && Picture != null;
         }
 
         public CameraSensorLocation SensorLocation { get; protected set; }
@@ -50,9 +80,15 @@ namespace Windows.Phone.Media.Capture
             Array.Clear(pixels, 0, pixels.Length);
         }
 
+        /// <summary>The preview's luminance, a byte a pixel: the picture stretched over the preview.</summary>
         public void GetPreviewBufferY(byte[] pixels)
         {
             Array.Clear(pixels, 0, pixels.Length);
+            if (picture == null) return;
+            int width = (int)PreviewResolution.Width, height = (int)PreviewResolution.Height;
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width && y * width + x < pixels.Length; x++)
+                    pixels[y * width + x] = picture[y * pictureHeight / height * pictureWidth + x * pictureWidth / width];
         }
 
         public void GetPreviewBufferYCbCr(byte[] pixels)

@@ -1,5 +1,5 @@
 // Stand-in for the phone's Windows.Phone.Media.Capture.PhotoCaptureDevice (Windows Runtime): the still camera.
-// There is none here (see CameraCaptureDevice).
+// There is none here, unless PHONE_CAMERA names the picture that the back camera sees (see CameraCaptureDevice).
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -9,23 +9,26 @@ namespace Windows.Phone.Media.Capture
 {
     public sealed class PhotoCaptureDevice : CameraCaptureDevice
     {
-        private PhotoCaptureDevice()
+        private static readonly Size[] PictureResolutions = { new Size(640, 480) };
+
+        private PhotoCaptureDevice(CameraSensorLocation sensor, Size resolution)
+            : base(sensor, resolution)
         {
         }
 
         public static IReadOnlyList<CameraSensorLocation> AvailableSensorLocations
         {
-            get { return NoSensors(); }
+            get { return Picture != null ? new[] { CameraSensorLocation.Back } : NoSensors(); }
         }
 
         public static IReadOnlyList<Size> GetAvailableCaptureResolutions(CameraSensorLocation sensor)
         {
-            return NoResolutions();
+            return Sees(sensor) ? PictureResolutions : NoResolutions();
         }
 
         public static IReadOnlyList<Size> GetAvailablePreviewResolutions(CameraSensorLocation sensor)
         {
-            return NoResolutions();
+            return Sees(sensor) ? PictureResolutions : NoResolutions();
         }
 
         public static IReadOnlyList<object> GetSupportedPropertyValues(CameraSensorLocation sensor, Guid propertyId)
@@ -40,6 +43,7 @@ namespace Windows.Phone.Media.Capture
 
         public static IAsyncOperation<PhotoCaptureDevice> OpenAsync(CameraSensorLocation sensor, Size initialResolution)
         {
+            if (Sees(sensor)) return Task.FromResult(new PhotoCaptureDevice(sensor, PictureResolutions[0])).AsAsyncOperation();
             return Task.FromException<PhotoCaptureDevice>(NoCamera(sensor)).AsAsyncOperation();
         }
     }
