@@ -2,11 +2,12 @@
 // a plain frame, navigates to the start page and runs the user's commands on it, printing what the phone
 // would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords and
 // WindowsRecords get it. Closing the app (back from the first page, or Terminate) ends the run.
-// Commands: show, tap NAME, doubletap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the
+// Commands: show, tap NAME, doubletap NAME, hold NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the
 // open message box), back, go URI, pin URI (a secondary tile, as the user pins it), agent CLASS [MESSAGE-FILE], quit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -38,6 +39,8 @@ namespace PhoneHost
             MessageBox.Showing += (text, caption, button) =>
                 Record("messagebox", (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + button + "]");
             MessageBox.Answer = (text, caption, button) => current != null ? current.AnswerBox(text, caption, button) : MessageBoxResult.OK;
+            Microsoft.Xna.Framework.GamerServices.Guide.Answer = (title, text, buttons) => current != null && current.Input != null ? current.Choose(text, title, buttons)
+                : (HostRecords.Answer != null ? HostRecords.Answer("Guide.MessageBox") : null) as int?;
         }
 
         private static void Record(string kind, string text)
@@ -64,6 +67,7 @@ namespace PhoneHost
         public string Start(string part, string startUri = null)
         {
             current = this;
+            PhoneOS.Apply();
             Run(delegate
             {
                 Part = LoadPart(part);
@@ -105,6 +109,7 @@ namespace PhoneHost
                     case "show": Show(); break;
                     case "tap": Tap(arg); break;
                     case "doubletap": Named(words, 2).RaiseDoubleTap(); break;
+                    case "hold": Named(arg != null ? new[] { command, arg } : words, 2).RaiseHold(); break;
                     case "text": TypeText(Named(words, 3), words[2]); break;
                     case "select": SetProperty(Named(words, 3), int.Parse(words[2]), "SelectedIndex"); break;
                     case "appbar": AppBar(arg); break;
@@ -236,6 +241,10 @@ namespace PhoneHost
             }
             PropertyInfo selected = element.GetType().GetProperty("SelectedItem");
             if (selected != null && selected.GetValue(element) != null) sb.Append(" selected=\"" + selected.GetValue(element) + "\"");
+            DateTimePickerBase picker = element as DateTimePickerBase;
+            if (picker != null) sb.Append(" value=\"" + picker.ValueString + "\"");
+            Slider range = element as Slider;
+            if (range != null) sb.Append(" value=" + range.Value.ToString("0.##", CultureInfo.InvariantCulture) + " of " + range.Minimum.ToString("0.##", CultureInfo.InvariantCulture) + ".." + range.Maximum.ToString("0.##", CultureInfo.InvariantCulture));
             if (element.Visibility == Visibility.Collapsed) sb.Append(" collapsed");
             return sb.ToString();
         }
@@ -313,6 +322,11 @@ namespace PhoneHost
 
         private UIElement Named(string name)
         {
+            // PARENT.CHILD: an element inside a named control
+            int dot = name.IndexOf('.');
+            if (dot > 0)
+                return Elements(Named(name.Substring(0, dot))).FirstOrDefault(e => e.Name == name.Substring(dot + 1))
+                    ?? throw new CommandError("no element named " + name);
             foreach (UIElement screen in Screens())
             {
                 UIElement found = Elements(screen).FirstOrDefault(e => e.Name == name)
@@ -366,6 +380,13 @@ namespace PhoneHost
         {
             if (Input == null) return MessageBoxResult.OK;
             string[] buttons = button == MessageBoxButton.OKCancel ? new[] { "OK", "Cancel" } : new[] { "OK" };
+            int? chosen = Choose(text, caption, buttons);
+            return chosen.HasValue ? (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), buttons[chosen.Value]) : MessageBoxResult.None;
+        }
+
+        /// <summary>The index of the button that the user answers the box with (null: quit or no more input).</summary>
+        private int? Choose(string text, string caption, string[] buttons)
+        {
             openBox = (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + string.Join(", ", buttons) + "]";
             try
             {
@@ -373,16 +394,16 @@ namespace PhoneHost
                 {
                     if (Output != null) Output.Write(Take());
                     string line = Input.ReadLine();
-                    if (line == null) return MessageBoxResult.None;
+                    if (line == null) return null;
                     string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
                     string command = words.Length > 0 ? words[0].ToLowerInvariant() : "";
-                    string answer = words.Length > 1 ? buttons.FirstOrDefault(b => string.Equals(b, words[1].Trim(), StringComparison.OrdinalIgnoreCase)) : null;
+                    int answer = words.Length > 1 ? Array.FindIndex(buttons, b => string.Equals(b, words[1].Trim(), StringComparison.OrdinalIgnoreCase)) : -1;
                     if (command == "show") Show();
-                    else if (command == "answer" && answer != null) return (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), answer);
+                    else if (command == "answer" && answer >= 0) return answer;
                     else if (command == "quit")
                     {
                         quit = true;
-                        return MessageBoxResult.None;
+                        return null;
                     }
                     else if (command != "") Print("error: a message box is open: answer " + string.Join(" or ", buttons));
                 }
@@ -398,6 +419,18 @@ namespace PhoneHost
         private static void TypeText(UIElement element, string value)
         {
             TextBox box = element as TextBox;
+            if (element is Slider)
+            {
+                // A slider is dragged to the value.
+                ((Slider)element).Value = double.Parse(value, CultureInfo.InvariantCulture);
+                return;
+            }
+            if (element is DateTimePickerBase)
+            {
+                // A date or time picked
+                ((DateTimePickerBase)element).Value = DateTime.Parse(value, CultureInfo.InvariantCulture);
+                return;
+            }
             if (box == null)
             {
                 SetProperty(element, value, "Text", "Password");
@@ -445,6 +478,15 @@ namespace PhoneHost
             Type type = Part.GetTypes().FirstOrDefault(t => t.FullName == className || t.Name == className);
             if (type == null) throw new CommandError("no class " + className + " in " + Part.GetName().Name);
             object agent = Activator.CreateInstance(type, true);
+            Windows.ApplicationModel.Background.IBackgroundTask task = agent as Windows.ApplicationModel.Background.IBackgroundTask;
+            if (task != null)
+            {
+                // A background task runs as the phone's task host runs it, under its registration when it has one.
+                Print("agent " + type.FullName + ".Run");
+                new BackgroundTaskRun(Windows.ApplicationModel.Background.BackgroundTaskRegistration.AllTasks.Values
+                    .OfType<Windows.ApplicationModel.Background.BackgroundTaskRegistration>().FirstOrDefault(r => r.TaskEntryPoint == type.FullName)).Run(task);
+                return;
+            }
             MethodInfo run = type.GetMethod("OnInvoke", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 ?? type.GetMethod("Run", BindingFlags.Public | BindingFlags.Instance)
                 ?? type.GetMethod("Boot", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);

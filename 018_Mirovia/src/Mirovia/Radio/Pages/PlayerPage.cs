@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using BaseRadioControllers.Controller;
-using Logger;
+using Log = Logger.Log;
 using Media.Playlist;
 using Microsoft.Devices;
 using Microsoft.Phone.Controls;
