@@ -1,0 +1,9 @@
+namespace FenmeZa
+{
+    /// <summary>
+    /// A record's custom fields.
+    /// </summary>
+    public class CustomFields
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace FenmeZa
+{
+    /// <summary>
+    /// Where one file of an upload goes, as the server's reply gives it.
+    /// </summary>
+    public class FileUpload
+    {
+    }
+}

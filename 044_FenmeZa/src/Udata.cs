@@ -1,0 +1,9 @@
+namespace FenmeZa
+{
+    /// <summary>
+    /// The unencrypted data that travels beside a record.
+    /// </summary>
+    public class Udata
+    {
+    }
+}
