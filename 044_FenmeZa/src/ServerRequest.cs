@@ -442,7 +442,7 @@ namespace FenmeZa
                 string requestString = KeeperUtil.Serialize(this);
 
                 StringBuilder sb = new StringBuilder();
-                sb.Append("https://server.example/v2/");
+                sb.Append(KeeperGlobal.ServerUrl);
 
                 Uri uri = new Uri(sb.ToString());
 
@@ -637,7 +637,7 @@ namespace FenmeZa
                 string requestString = KeeperUtil.Serialize(this);
 
                 StringBuilder sb = new StringBuilder();
-                sb.Append("https://server.example/v2/");
+                sb.Append(KeeperGlobal.ServerUrl);
 
                 Uri uri = new Uri(sb.ToString());
 

@@ -5,6 +5,7 @@
 //   accessory TYPE NAME ADDRESS COUNT   033: the toast for a connected accessory and the app tile for COUNT connected
 //   account NAME [TEXT]                 034 with 072: the account's shared storage (TEXT written, then read) and the device facts
 //   nca USER PASSWORD DEVICE            060: the local agent's status and notifications for a few seconds
+//   vault EMAIL PASSWORD [get ID | new TITLE SECRET | edit ID TITLE SECRET]  044: login, then a record read, created or edited
 using System;
 
 namespace LibrariesExample
@@ -23,9 +24,11 @@ namespace LibrariesExample
                 case "accessory": return Accessory.Run(rest);
                 case "account": return Account.Run(rest);
                 case "nca": return Nca.Run(rest);
+                case "vault": return Vault.Run(rest);
                 default:
                     Console.Error.WriteLine("usage: jpeg FILE [reframed|edited] | metadata FILE [LAT LON] | care feed URL | care social SERVER"
-                        + " | accessory TYPE NAME ADDRESS COUNT | account NAME [TEXT] | nca USER PASSWORD DEVICE");
+                        + " | accessory TYPE NAME ADDRESS COUNT | account NAME [TEXT] | nca USER PASSWORD DEVICE"
+                        + " | vault EMAIL PASSWORD [get ID | new TITLE SECRET | edit ID TITLE SECRET]");
                     return 2;
             }
         }
