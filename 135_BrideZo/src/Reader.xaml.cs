@@ -35,6 +35,7 @@ using FenreVo.Util;
 using FenreVo.ViewModels;
 using Microsoft.Phone.Tasks;
 using Page = FenreVo.Model.Library.Page;
+using Publication = FenreVo.Model.Shop.Publication;
 
 namespace BrideZo
 {

@@ -30,7 +30,7 @@ namespace FenreVo.Services
             }
         }
 
-        public static Category ParseCategory(XElement xmlTree, Category existingCategory)
+        public static Category ParseCategory(XElement xmlTree, Category existingCategory = null)
         {
             try
             {

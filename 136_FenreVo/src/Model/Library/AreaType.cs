@@ -9,7 +9,10 @@ namespace FenreVo.Model.Library
           Html,
           Video,
           Audio,
-          Unknown
+          Link,
+          Unknown,
+          // an area that opens another page of the issue (a folio link)
+          Page = Folio
     }
 
 }

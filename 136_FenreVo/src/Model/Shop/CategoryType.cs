@@ -8,7 +8,8 @@ namespace FenreVo.Model.Shop
         Parent,
         Sub,
         Promo,
-        MainCategoryList
+        MainCategoryList,
+        INTERMEDIATE
     }
 
 }

@@ -34,7 +34,10 @@ namespace System.IO.IsolatedStorage
         /// <summary>The machine's path of a path in the store.</summary>
         internal string FullPath(string path)
         {
-            return Path.Combine(root, (path ?? "").Replace('\\', '/').TrimStart('/'));
+            string relative = (path ?? "").Replace('\\', '/');
+            // the store's own folder, as LocalFolder's Path gives it, names the same files
+            if (relative.StartsWith(root + "/")) return relative;
+            return Path.Combine(root, relative.TrimStart('/'));
         }
 
         public bool IncreaseQuotaTo(long newQuotaSize) { return true; }
