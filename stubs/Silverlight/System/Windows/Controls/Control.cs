@@ -1,5 +1,6 @@
 // Stands in for the phone's System.Windows.Controls.Control (Silverlight): the control's look properties, and its
 // Template: when applied, the template's content becomes the control's one child and OnApplyTemplate is called.
+// On load, a control with no style or template takes the default style of its DefaultStyleKey (ThemeStyles).
 using System.Collections.Generic;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -49,27 +50,6 @@ namespace System.Windows.Controls
 
         protected object DefaultStyleKey { get; set; }
 
-        private static readonly Dictionary<Reflection.Assembly, ResourceDictionary> themes = new Dictionary<Reflection.Assembly, ResourceDictionary>();
-
-        /// <summary>The default style of the control's DefaultStyleKey type: the one keyed by that type in Themes/generic.xaml of its assembly.</summary>
-        internal Style ThemeStyle()
-        {
-            Type key = DefaultStyleKey as Type;
-            if (key == null) return null;
-            ResourceDictionary theme;
-            lock (themes)
-            {
-                if (!themes.TryGetValue(key.Assembly, out theme))
-                {
-                    Xml.Linq.XElement root = Markup.XamlResources.LoadXaml(key.Assembly, "Themes/generic.xaml");
-                    if (root != null) Markup.XamlLoader.Load(root, theme = new ResourceDictionary(), key.Assembly);
-                    themes[key.Assembly] = theme;
-                }
-            }
-            object found;
-            return theme != null && theme.TryGetValue(key, out found) ? found as Style : null;
-        }
-
         public event DependencyPropertyChangedEventHandler IsEnabledChanged;
 
         /// <summary>Builds the template's content (once per template) and calls OnApplyTemplate; true when it was built now.</summary>
@@ -96,6 +76,9 @@ namespace System.Windows.Controls
 
         internal override void OnLoadedCore()
         {
+            // A control with neither style nor template takes its default style from its theme.
+            Type key = DefaultStyleKey as Type;
+            if (Style == null && Template == null && key != null) Style = ThemeStyles.Find(key);
             ApplyTemplate();
         }
 
