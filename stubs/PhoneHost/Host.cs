@@ -2,7 +2,7 @@
 // a plain frame, navigates to the start page and runs the user's commands on it, printing what the phone
 // would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords and
 // WindowsRecords get it. Closing the app (back from the first page, or Terminate) ends the run.
-// Commands: show, tap NAME, doubletap NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the
+// Commands: show, tap NAME, doubletap NAME, hold NAME (a context menu's entry is tapped by its header), text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the
 // open message box), back, go URI, pin URI (a secondary tile, as the user pins it), agent CLASS [MESSAGE-FILE], quit.
 using System;
 using System.Collections;
@@ -105,6 +105,7 @@ namespace PhoneHost
                     case "show": Show(); break;
                     case "tap": Tap(arg); break;
                     case "doubletap": Named(words, 2).RaiseDoubleTap(); break;
+                    case "hold": if (arg == null) throw new CommandError("usage: hold NAME"); Named(arg).RaiseHold(); break;
                     case "text": TypeText(Named(words, 3), words[2]); break;
                     case "select": SetProperty(Named(words, 3), int.Parse(words[2]), "SelectedIndex"); break;
                     case "appbar": AppBar(arg); break;
@@ -259,7 +260,8 @@ namespace PhoneHost
                 RichTextBox rich = child as RichTextBox;
                 if (rich != null && visible)
                     foreach (string text in rich.Blocks.Select(b => Quote(b.PlainText)).Where(t => t != null)) Print(inner + text);
-                ShowTree(child, inner, visible, inRow || row);
+                // a named row (a pivot's page) prints its own elements, not one line of texts
+                ShowTree(child, inner, visible, inRow || (row && (element == null || string.IsNullOrEmpty(element.Name))));
             }
         }
 
@@ -336,7 +338,11 @@ namespace PhoneHost
             if (string.IsNullOrEmpty(name)) throw new CommandError("usage: tap NAME");
             Hyperlink link = Screens().SelectMany(s => Elements(s)).OfType<RichTextBox>().SelectMany(r => r.Blocks.OfType<Paragraph>())
                 .SelectMany(p => Links(p.Inlines)).FirstOrDefault(l => l.Name == name || l.PlainText == name);
+            // an entry of an open context menu by its header
+            Microsoft.Phone.Controls.MenuItem entry = Screens().SelectMany(s => Elements(s)).Select(e => ContextMenuService.GetContextMenu(e))
+                .Where(m => m != null && m.IsOpen).SelectMany(m => m.Items.OfType<Microsoft.Phone.Controls.MenuItem>()).FirstOrDefault(i => string.Concat(i.Header) == name);
             if (link != null) link.RaiseClick();
+            else if (entry != null) entry.RaiseTap();
             else Named(name).RaiseTap();
         }
 
