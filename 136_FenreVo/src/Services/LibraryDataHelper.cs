@@ -35,18 +35,19 @@ namespace FenreVo.Services
             {
                 using (var iStore = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    // The stream and reader are not disposed here; only the store is released by
-                    // the using block.
+                    // The reader closes the stream, so the library file can be written again.
                     IsolatedStorageFileStream stream = new IsolatedStorageFileStream(
                         filePath,
                         System.IO.FileMode.Open,
                         iStore
                         );
-                    System.IO.StreamReader sr = new System.IO.StreamReader(stream);
+                    using (System.IO.StreamReader sr = new System.IO.StreamReader(stream))
+                    {
                     XElement xElement = XElement.Parse(sr.ReadToEnd());
 
                     Library library = Parse(xElement);
                     return library;
+                    }
                 }
             }
             catch (Exception)

@@ -1,5 +1,5 @@
 // Replaces Telerik's Telerik.Windows.Controls.RadSlideView: a list shown one item at a time; SelectedItem is the item
-// shown, and changing it raises SelectionChanged.
+// shown (SelectedIndex its position), and changing it raises SelectionChanged.
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
@@ -17,6 +17,18 @@ namespace Telerik.Windows.Controls
         {
             get { return GetValue(SelectedItemProperty); }
             set { SetValue(SelectedItemProperty, value); }
+        }
+
+        /// <summary>The position of the item shown; setting it slides to that item (the host's select).</summary>
+        public int SelectedIndex
+        {
+            get { return Shown().IndexOf(SelectedItem); }
+            set { SelectedItem = Shown()[value]; }
+        }
+
+        private IList Shown()
+        {
+            return ItemsSource != null ? new System.Collections.Generic.List<object>(System.Linq.Enumerable.Cast<object>(ItemsSource)) : (IList)Items;
         }
 
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
