@@ -2,7 +2,7 @@
 // a plain frame, navigates to the start page and runs the user's commands on it, printing what the phone
 // would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords and
 // WindowsRecords get it. Closing the app (back from the first page, or Terminate) ends the run.
-// Commands: show, tap NAME, doubletap NAME, hold NAME (a context menu's entry is tapped by its header), text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the
+// Commands: show, tap NAME, doubletap NAME, hold NAME (a context menu's entry is tapped by its header; a search box's tap touches its icon), text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the
 // open message box), back, go URI, pin URI (a secondary tile, as the user pins it), agent CLASS [MESSAGE-FILE], quit.
 using System;
 using System.Collections;
@@ -77,7 +77,7 @@ namespace PhoneHost
                 App.RaiseStartup();
 
                 Frame = App.RootVisual as PhoneApplicationFrame
-                    ?? appType?.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                    ?? appType?.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
                         .Where(p => typeof(PhoneApplicationFrame).IsAssignableFrom(p.PropertyType))
                         .Select(p => p.GetValue(App) as PhoneApplicationFrame).FirstOrDefault(f => f != null);
                 if (Frame == null)
@@ -343,6 +343,8 @@ namespace PhoneHost
                 .Where(m => m != null && m.IsOpen).SelectMany(m => m.Items.OfType<Microsoft.Phone.Controls.MenuItem>()).FirstOrDefault(i => string.Concat(i.Header) == name);
             if (link != null) link.RaiseClick();
             else if (entry != null) entry.RaiseTap();
+            // a text box with an action icon (a search box) is tapped on its icon
+            else if (Named(name) is PhoneTextBox) ((PhoneTextBox)Named(name)).RaiseActionIconTapped();
             else Named(name).RaiseTap();
         }
 
