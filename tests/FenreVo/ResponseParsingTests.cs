@@ -1,0 +1,54 @@
+using System.IO;
+using System.Linq;
+using global::FenreVo.Model.Library;
+using global::FenreVo.Model.Reader;
+using global::FenreVo.Model.Shared;
+using global::FenreVo.Services;
+using Xunit;
+
+namespace Tests.FenreVo
+{
+    /// <summary>The service library's reading of the newsstand's XML answers.</summary>
+    public class ResponseParsingTests
+    {
+        private const string Atom = "xmlns:atom=\"http://www.w3.org/2005/Atom\"";
+
+        [Fact]
+        public void Login_GivesTheProfileOrTheServicesError()
+        {
+            TalnonoWSResponse ok = GenericDataHelper.ParseLoginResponse("<r><status>1</status><profileId>7</profileId><keywords>"
+                + "<entry key=\"email\" value=\"a@b.c\"/><entry key=\"userDeviceId\" value=\"7-d\"/></keywords></r>");
+            Profile profile = (Profile)ok.model;
+            Assert.True(ok.Succeeded);
+            Assert.Equal(new[] { "7", "a@b.c", "7-d" }, new[] { profile.ProfileId, profile.Email, profile.UserDeviceId });
+
+            TalnonoWSResponse refused = GenericDataHelper.ParseLoginResponse("<r><status>0</status><error><code>INVALID_CREDENTIALS</code><message>No.</message></error></r>");
+            Assert.False(refused.Succeeded);
+            Assert.Equal(new[] { "INVALID_CREDENTIALS", "No." }, new[] { refused.ErrorCode, refused.ErrorMessage });
+        }
+
+        [Fact]
+        public void IssueData_PairsTheFoliosCoverFirstAndMapsArticlesToPages()
+        {
+            Issue issue = new IssueDataHelper().Parse("<r><status>1</status><issueData><pubId>501</pubId><pubName>W</pubName><issueId>2001</issueId>"
+                + "<title>March</title><pages>" + string.Concat(Enumerable.Range(1, 6).Select(n => "<page number=\"" + n + "\" folio=\"" + n + "\"/>"))
+                + "</pages><folios><folio>6</folio><folio>1</folio><folio>2</folio><folio>3</folio><folio>4</folio><folio>5</folio></folios>"
+                + "<assetUri>http://a/</assetUri><toc><section title=\"S\"><article title=\"T\" folio=\"2\" page=\"2\" file=\"a.html\"/></section></toc>"
+                + "</issueData></r>", false, "dir", "2001");
+            Assert.Equal(new[] { "-1", "2-3", "4-5", "6-" }, issue.FolioPairs.Select(fp => (fp.LeftPage != null ? fp.LeftPage.Number.ToString() : "") + "-" + (fp.RightPage != null ? fp.RightPage.Number.ToString() : "")));
+            Assert.Equal("a.html", issue.PageNumberToArticlesMapping[2].Single().FileName);
+            Assert.Equal(string.Empty, issue.PdfPassword);
+            Assert.Null(new IssueDataHelper().Parse("<r><status>0</status></r>", false, "dir", "2001"));
+        }
+
+        [Fact]
+        public void Search_ReadsTheFirstListsPublicationsAndLinks()
+        {
+            var result = SearchDataHelper.ParseSearchContent("<s " + Atom + "><lists><publicationList total=\"1\" type=\"title\" index=\"0\">"
+                + "<publication index=\"0\" id=\"501\"><displayName>Wander</displayName><atom:link rel=\"self\" type=\"x\" href=\"http://p/501\"/>"
+                + "<media><thumbnail><atom:link rel=\"t\" type=\"x\" href=\"http://i/501\"/></thumbnail></media></publication></publicationList></lists></s>");
+            var found = result.PublicationLists[0].PublicationInfos.Single();
+            Assert.Equal(new[] { "501", "Wander", "http://p/501", "http://i/501" }, new[] { found.PublicationId, found.DisplayName, found.AtomLink.Href, found.ThumbnailAtomLink.Href });
+        }
+    }
+}
