@@ -2,7 +2,7 @@
 // a plain frame, navigates to the start page and runs the user's commands on it, printing what the phone
 // would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords and
 // WindowsRecords get it. Closing the app (back from the first page, or Terminate) ends the run.
-// Commands: show, tap NAME, doubletap NAME, hold NAME, text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the
+// Commands: show, tap NAME, doubletap NAME, hold NAME (a context menu's entry is tapped by its header; a search box's tap touches its icon), text NAME VALUE, select NAME INDEX, appbar TEXT, answer BUTTON (the
 // open message box), back, go URI, pin URI (a secondary tile, as the user pins it), agent CLASS [MESSAGE-FILE], quit.
 using System;
 using System.Collections;
@@ -269,7 +269,8 @@ namespace PhoneHost
                 RichTextBox rich = child as RichTextBox;
                 if (rich != null && visible)
                     foreach (string text in rich.Blocks.Select(b => Quote(b.PlainText)).Where(t => t != null)) Print(inner + text);
-                ShowTree(child, inner, visible, inRow || row);
+                // a named row (a pivot's page) prints its own elements, not one line of texts
+                ShowTree(child, inner, visible, inRow || (row && (element == null || string.IsNullOrEmpty(element.Name))));
             }
         }
 
@@ -351,7 +352,13 @@ namespace PhoneHost
             if (string.IsNullOrEmpty(name)) throw new CommandError("usage: tap NAME");
             Hyperlink link = Screens().SelectMany(s => Elements(s)).OfType<RichTextBox>().SelectMany(r => r.Blocks.OfType<Paragraph>())
                 .SelectMany(p => Links(p.Inlines)).FirstOrDefault(l => l.Name == name || l.PlainText == name);
+            // an entry of an open context menu by its header
+            Microsoft.Phone.Controls.MenuItem entry = Screens().SelectMany(s => Elements(s)).Select(e => ContextMenuService.GetContextMenu(e))
+                .Where(m => m != null && m.IsOpen).SelectMany(m => m.Items.OfType<Microsoft.Phone.Controls.MenuItem>()).FirstOrDefault(i => string.Concat(i.Header) == name);
             if (link != null) link.RaiseClick();
+            else if (entry != null) entry.RaiseTap();
+            // a text box with an action icon (a search box) is tapped on its icon
+            else if (Named(name) is PhoneTextBox) ((PhoneTextBox)Named(name)).RaiseActionIconTapped();
             else Named(name).RaiseTap();
         }
 

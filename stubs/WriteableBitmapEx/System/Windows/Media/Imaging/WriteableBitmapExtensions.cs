@@ -1,40 +1,41 @@
-// Replaces WriteableBitmapEx's WriteableBitmapExtensions: a new bitmap cropped from a rectangle, or resized (each pixel
-// taken from its nearest source pixel).
+// Replaces the WriteableBitmapEx library's extensions that 136 calls (Resize, Crop, ToByteArray) on the Silverlight
+// stand-in's WriteableBitmap: plain pixel copies; Resize samples the nearest pixel whatever the interpolation.
+using System;
+
 namespace System.Windows.Media.Imaging
 {
     public static class WriteableBitmapExtensions
     {
         public enum Interpolation
         {
-            NearestNeighbor,
-            Bilinear,
-        }
-
-        public static WriteableBitmap Crop(this WriteableBitmap bmp, int x, int y, int width, int height)
-        {
-            x = Math.Max(0, x);
-            y = Math.Max(0, y);
-            width = Math.Max(0, Math.Min(width, bmp.PixelWidth - x));
-            height = Math.Max(0, Math.Min(height, bmp.PixelHeight - y));
-            var result = new WriteableBitmap(width, height);
-            for (int row = 0; row < height; row++)
-            {
-                Array.Copy(bmp.Pixels, (y + row) * bmp.PixelWidth + x, result.Pixels, row * width, width);
-            }
-            return result;
+            NearestNeighbor = 0,
+            Bilinear
         }
 
         public static WriteableBitmap Resize(this WriteableBitmap bmp, int width, int height, Interpolation interpolation)
         {
-            var result = new WriteableBitmap(width, height);
-            for (int row = 0; row < height; row++)
-            {
-                for (int column = 0; column < width; column++)
-                {
-                    result.Pixels[row * width + column] = bmp.Pixels[row * bmp.PixelHeight / height * bmp.PixelWidth + column * bmp.PixelWidth / width];
-                }
-            }
+            WriteableBitmap result = new WriteableBitmap(width, height);
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                    result.Pixels[y * width + x] = bmp.Pixels[(y * bmp.PixelHeight / height) * bmp.PixelWidth + x * bmp.PixelWidth / width];
             return result;
+        }
+
+        public static WriteableBitmap Crop(this WriteableBitmap bmp, int x, int y, int width, int height)
+        {
+            width = Math.Max(0, Math.Min(width, bmp.PixelWidth - x));
+            height = Math.Max(0, Math.Min(height, bmp.PixelHeight - y));
+            WriteableBitmap result = new WriteableBitmap(width, height);
+            for (int row = 0; row < height; row++)
+                Array.Copy(bmp.Pixels, (y + row) * bmp.PixelWidth + x, result.Pixels, row * width, width);
+            return result;
+        }
+
+        public static byte[] ToByteArray(this WriteableBitmap bmp)
+        {
+            byte[] bytes = new byte[bmp.Pixels.Length * 4];
+            Buffer.BlockCopy(bmp.Pixels, 0, bytes, 0, bytes.Length);
+            return bytes;
         }
     }
 }
