@@ -1,0 +1,26 @@
+// Stands in for the native ContactsInitializerConfiguration.CEtwLogging: the component's event-tracing provider.
+// Each event is written as one line, with its level, to the process's trace listeners.
+using System.Diagnostics;
+
+namespace ContactsInitializerConfiguration
+{
+    public sealed class CEtwLogging
+    {
+        private static readonly CEtwLogging instance = new CEtwLogging();
+
+        public static CEtwLogging Instance()
+        {
+            return instance;
+        }
+
+        public void ObaInfo(string message)
+        {
+            Trace.WriteLine("[Info] " + message);
+        }
+
+        public void ObaError(string message)
+        {
+            Trace.WriteLine("[Error] " + message);
+        }
+    }
+}
