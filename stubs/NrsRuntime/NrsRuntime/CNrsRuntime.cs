@@ -104,6 +104,13 @@ namespace NrsRuntime
             return names;
         }
 
+        /// <summary>The names of the values that the key itself holds.</summary>
+        public IList<string> GetValueNames(string key)
+        {
+            return values.Keys.Where(path => path.StartsWith(key + "\\", StringComparison.OrdinalIgnoreCase) && path.IndexOf('\\', key.Length + 1) < 0)
+                .Select(path => path.Substring(key.Length + 1)).ToList();
+        }
+
         /// <summary>The reset is the device's: it is recorded for the host to print.</summary>
         public void SpecialPhoneReset()
         {

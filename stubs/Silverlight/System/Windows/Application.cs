@@ -15,6 +15,7 @@ using PhoneHostRuntime;
 
 [assembly: InternalsVisibleTo("PhoneHost")]
 [assembly: InternalsVisibleTo("Microsoft.Phone")]
+[assembly: InternalsVisibleTo("NokiaStandbyScreen")]
 
 namespace System.Windows
 {
