@@ -25,6 +25,7 @@ namespace RcseHub
         VSSession = 5,
         GroupChatSession = 6,
         ActivationEvent = 7,
-        GroupChatFTSession = 8
+        GroupChatFTSession = 8,
+        GroupChatFile = GroupChatFTSession
     }
 }

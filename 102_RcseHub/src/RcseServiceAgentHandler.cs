@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using Microsoft.Phone.UserData;
 using RcseObaEngineWrapper;
-using RcseObaEngineWrapper.RcseServicesAPI;
+using RcseServicesAPI;
 using RcseHub.Localization;
 using RcseObaEngineWrapper.Utils;
 using System.Windows.Threading;
@@ -429,6 +429,11 @@ namespace RcseHub
             // Only take the first contact that matches this number
             Contact match = results.FirstOrDefault();
             return match.DisplayName;
+        }
+
+        void IServiceAgentHandler.ShowToast(string title, string content, string navigationUri)
+        {
+            ShowToast(navigationUri, title, content);
         }
 
         public void ShowToast(string navigationUri = null, string title = "", string content = "")

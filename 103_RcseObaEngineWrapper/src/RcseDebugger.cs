@@ -43,6 +43,8 @@ namespace RcseObaEngineWrapper
         {
             Enter,
             Exit,
+            LogWhenEnter = Enter,
+            LogWhenExit = Exit,
         };
 
 

@@ -43,7 +43,9 @@ namespace RcseObaEngineWrapper
         Call,
         GroupChat,
         IS,
-        VS
+        VS,
+        CHAT = Chat,
+        GROUPCHAT = GroupChat
     };
 
     public enum MsgDirection

@@ -1,0 +1,37 @@
+// Stands in for the native RcseObaEnginePRT.CEtwLogging: the component's event-tracing provider. Each event is
+// written as one line, with its level, to the process's trace listeners.
+using System;
+using System.Diagnostics;
+
+namespace RcseObaEnginePRT
+{
+    public sealed class CEtwLogging
+    {
+        private static readonly CEtwLogging instance = new CEtwLogging();
+
+        public static CEtwLogging GetInstance()
+        {
+            return instance;
+        }
+
+        public void ObaInfo(string message)
+        {
+            Trace.WriteLine("[Info] " + message);
+        }
+
+        public void ObaError(string message)
+        {
+            Trace.WriteLine("[Error] " + message);
+        }
+
+        public bool ObaInfoEnabled()
+        {
+            return true;
+        }
+
+        public void MemStats()
+        {
+            Trace.WriteLine("[Info] memory " + GC.GetTotalMemory(false) + " bytes");
+        }
+    }
+}
