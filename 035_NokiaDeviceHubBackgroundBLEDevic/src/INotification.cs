@@ -30,6 +30,8 @@ namespace Nokia.DeviceHub.BackgroundBLEDevices
     {
         BatteryLowNotification = 0,
         ApplicationNotification = 1,
+        BatteryLow = BatteryLowNotification,
+        DoubleBlink = ApplicationNotification,
     };
 
 }

@@ -11,13 +11,13 @@ namespace Nokia.DeviceHub.BackgroundBLEDevices
     [MarshalingBehaviorAttribute(MarshalingType.Agile)]
     sealed public class LoggerBase : ILoggerBaseClass
     {
-        public extern LoggerBase();
+        public LoggerBase() { }
 
         /// <summary>
         /// Sets the sink that log output is written to.
         /// </summary>
-        public extern void SetLogger(Ilog log);
+        public void SetLogger(Ilog log) { Logger.LoggerInstance = log; }
 
-        public extern override string ToString();
+        public override string ToString() { return GetType().FullName; }
     }
 }

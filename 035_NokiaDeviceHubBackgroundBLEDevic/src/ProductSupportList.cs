@@ -14,11 +14,19 @@ namespace Nokia.DeviceHub.BackgroundBLEDevices {
     [MarshalingBehaviorAttribute(Windows.Foundation.Metadata.MarshalingType.Agile)]
     [VersionAttribute(0x1000000)]
     sealed public class ProductSupportList : IProductSupportListClass {
-        public extern override string ToString();
+        public override string ToString() { return GetType().FullName; }
+
+        public bool IsMyrskySupported { get; private set; }
+        public bool IsPreciousSupported { get; private set; }
+        public bool IsPreciousMiniSupported { get; private set; }
 
         /// <summary>
         /// Each flag states whether one product family is supported.
         /// </summary>
-        public extern ProductSupportList([In] bool myrsky, [In] bool precious, [In] bool preciousMini);
+        public ProductSupportList([In] bool myrsky, [In] bool precious, [In] bool preciousMini) {
+            IsMyrskySupported = myrsky;
+            IsPreciousSupported = precious;
+            IsPreciousMiniSupported = preciousMini;
+        }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the phone's Windows.Devices.Bluetooth.BluetoothLEDevice (Windows Runtime): a paired Bluetooth
 // LE accessory. No accessory is paired here, so a lookup by address finds nothing (null), as on a phone
-// without that accessory.
+// without that accessory, unless a caller (an example or a test) pairs one that it supplies: connected, with
+// the services and characteristics it is given.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -20,13 +21,33 @@ namespace Windows.Devices.Bluetooth
             ConnectionStatus = BluetoothConnectionStatus.Disconnected;
         }
 
+        private static readonly List<BluetoothLEDevice> paired = new List<BluetoothLEDevice>();
+
+        /// <summary>An accessory that a caller supplies: connected, with these services.</summary>
+        public BluetoothLEDevice(ulong bluetoothAddress, params GattDeviceService[] services) : this(bluetoothAddress)
+        {
+            this.services.AddRange(services);
+            ConnectionStatus = BluetoothConnectionStatus.Connected;
+        }
+
+        /// <summary>Pairs a supplied accessory with the phone, in place of one of the same address.</summary>
+        public static void Pair(BluetoothLEDevice device)
+        {
+            lock (paired)
+            {
+                paired.RemoveAll(d => d.BluetoothAddress == device.BluetoothAddress);
+                paired.Add(device);
+            }
+        }
+
         public ulong BluetoothAddress { get; private set; }
         public string DeviceId { get; private set; }
         public BluetoothConnectionStatus ConnectionStatus { get; private set; }
 
         public static IAsyncOperation<BluetoothLEDevice> FromBluetoothAddressAsync(ulong bluetoothAddress)
         {
-            return Task.FromResult<BluetoothLEDevice>(null).AsAsyncOperation();
+            lock (paired)
+                return Task.FromResult(paired.Find(d => d.BluetoothAddress == bluetoothAddress)).AsAsyncOperation();
         }
 
         public GattDeviceService GetGattService(Guid serviceUuid)

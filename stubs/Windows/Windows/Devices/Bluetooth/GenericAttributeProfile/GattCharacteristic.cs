@@ -1,6 +1,9 @@
 // Stand-in for the phone's Windows.Devices.Bluetooth.GenericAttributeProfile.GattCharacteristic (Windows Runtime):
-// one value of an accessory. No accessory is in reach here, so reads and writes answer Unreachable.
+// one value of an accessory. No accessory is in reach here, so reads and writes answer Unreachable, except for a
+// characteristic of an accessory that a caller supplies: it keeps its value, and each write is recorded (WindowsRecords)
+// to print.
 using System;
+using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading.Tasks;
 using Windows.Foundation;
 using Windows.Storage.Streams;
@@ -14,23 +17,41 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
             Uuid = uuid;
         }
 
+        private readonly bool inReach;
+
+        /// <summary>A characteristic of an accessory that a caller supplies, with its value.</summary>
+        public GattCharacteristic(Guid uuid, byte[] value) : this(uuid)
+        {
+            inReach = true;
+            Value = value ?? new byte[0];
+        }
+
         public Guid Uuid { get; private set; }
+
+        /// <summary>The value of a supplied characteristic.</summary>
+        public byte[] Value { get; private set; }
 
         public GattProtectionLevel ProtectionLevel { get; set; }
 
         public IAsyncOperation<GattReadResult> ReadValueAsync()
         {
-            return Task.FromResult(new GattReadResult(GattCommunicationStatus.Unreachable, null)).AsAsyncOperation();
+            GattReadResult result = inReach ? new GattReadResult(GattCommunicationStatus.Success, Value.AsBuffer()) : new GattReadResult(GattCommunicationStatus.Unreachable, null);
+            return Task.FromResult(result).AsAsyncOperation();
         }
 
         public IAsyncOperation<GattCommunicationStatus> WriteValueAsync(IBuffer value, GattWriteOption writeOption)
         {
-            return Task.FromResult(GattCommunicationStatus.Unreachable).AsAsyncOperation();
+            if (inReach)
+            {
+                Value = value.ToArray();
+                PhoneHostRuntime.WindowsRecords.Add("ble", Uuid + " = " + BitConverter.ToString(Value));
+            }
+            return Task.FromResult(inReach ? GattCommunicationStatus.Success : GattCommunicationStatus.Unreachable).AsAsyncOperation();
         }
 
         public IAsyncOperation<GattCommunicationStatus> WriteClientCharacteristicConfigurationDescriptorAsync(GattClientCharacteristicConfigurationDescriptorValue clientCharacteristicConfigurationDescriptorValue)
         {
-            return Task.FromResult(GattCommunicationStatus.Unreachable).AsAsyncOperation();
+            return Task.FromResult(inReach ? GattCommunicationStatus.Success : GattCommunicationStatus.Unreachable).AsAsyncOperation();
         }
     }
 }

@@ -14,6 +14,12 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
             Uuid = uuid;
         }
 
+        /// <summary>A service of an accessory that a caller supplies.</summary>
+        public GattDeviceService(Guid uuid, params GattCharacteristic[] characteristics) : this(uuid)
+        {
+            this.characteristics.AddRange(characteristics);
+        }
+
         public Guid Uuid { get; private set; }
 
         public IReadOnlyList<GattCharacteristic> GetCharacteristics(Guid characteristicUuid)
