@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Nokia.Application.InitializeContacts;
 using Xunit;
 
@@ -17,7 +18,9 @@ namespace Tests.NokiaApplicationInitializeContac
             Environment.SetEnvironmentVariable("PHONE_CONTACTS", Path.Combine(folder, "contacts.txt"));
             try
             {
-                return new TestPhoneBook().getPhonebookEntries();
+                // The entries wait for the phone's contact searches, which answer on the caller's loop if it has one:
+                // read them, as the phone does, off the UI thread.
+                return Task.Run(() => new TestPhoneBook().getPhonebookEntries()).Result;
             }
             finally
             {
