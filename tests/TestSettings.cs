@@ -18,6 +18,9 @@ namespace Tests
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
             AppDomain.CurrentDomain.ProcessExit += delegate { try { Directory.Delete(folder, true); } catch (IOException) { } };
+            // Many tests hold pool threads in waits (their servers' handlers, streams kept open); enough threads at hand
+            // keep the work that other tests schedule on the pool (Rx's default scheduler) from queuing behind them.
+            System.Threading.ThreadPool.SetMinThreads(64, 64);
         }
     }
 }
