@@ -189,6 +189,14 @@ namespace SelreNo
             return selectedLocation.Name;
         }
 
+        /// <summary>
+        /// True once a query has answered: one match, several or none; a failed download leaves the state at 0.
+        /// </summary>
+        public bool isValid()
+        {
+            return m_state != 0;
+        }
+
         public bool isNoMatch()
         {
             return ((m_state & CLocationBase.LOCATION_STATE_NOMATCH) != 0);

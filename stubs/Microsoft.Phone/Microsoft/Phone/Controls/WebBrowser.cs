@@ -55,6 +55,12 @@ namespace Microsoft.Phone.Controls
             Source = uri;
         }
 
+        /// <summary>The post data and extra headers are not sent anywhere here: the browser shows no pages.</summary>
+        public void Navigate(Uri uri, byte[] postData, string additionalHeaders)
+        {
+            Navigate(uri);
+        }
+
         /// <summary>The browser keeps no cookies here, so there are none to clear.</summary>
         public System.Threading.Tasks.Task ClearCookiesAsync()
         {
