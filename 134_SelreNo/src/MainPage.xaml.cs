@@ -336,7 +336,7 @@ namespace SelreNo
             {
                 strURL += "&searchCategory=" + Uri.EscapeDataString(strSearchCategory);
             }
-            NavigationService.Navigate(new Uri("/BrowserSERPPage.xaml" + strURL, UriKind.Relative));
+            NavigationService.Navigate(new Uri("/SERPPage.xaml" + strURL, UriKind.Relative));
 
         }
 
@@ -775,7 +775,7 @@ namespace SelreNo
                 strUrl +="&partnerid=" +App.m_syndication.getPartnerId();
                 strUrl +="&link_type=srp_coupon&link_type_id=4";
                 string strUrlPage = string.Format("?dealUri={0}", Uri.EscapeDataString(strUrl));
-                NavigationService.Navigate(new Uri("/BrowserSERPPage.xaml" + strUrlPage, UriKind.Relative));
+                NavigationService.Navigate(new Uri("/SERPPage.xaml" + strUrlPage, UriKind.Relative));
                 
                 App.m_syndication.submitRequestLog(122, -1, -1, "");
             }
