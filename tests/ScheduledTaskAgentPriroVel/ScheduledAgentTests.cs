@@ -38,6 +38,7 @@ namespace Tests.ScheduledTaskAgentPriroVel
                 {
                     File.WriteAllText(manifest, "<Deployment><App ProductID=\"{0}\" Title=\"TV\" Author=\"a\" Publisher=\"Carrier A\"/></Deployment>");
                     WebRequest.DefaultWebProxy = new WebProxy(server.Address);
+                    UnpinAll();
                     ShellTile.Create(new Uri(Pinned, UriKind.Relative), new StandardTileData { Title = "News" });
 
                     Host host = new Host();
@@ -79,6 +80,7 @@ namespace Tests.ScheduledTaskAgentPriroVel
                 {
                     File.WriteAllText(manifest, "<Deployment><App Publisher=\"" + publisher + "\"/></Deployment>");
                     WebRequest.DefaultWebProxy = new WebProxy(server.Address);
+                    UnpinAll();
                     ShellTile.Create(new Uri(film, UriKind.Relative), new StandardTileData { Title = "Film" });
 
                     Host host = new Host();
@@ -96,6 +98,12 @@ namespace Tests.ScheduledTaskAgentPriroVel
                     Unpin(film);
                 }
             }
+        }
+
+        /// <summary>The phone with only the app's main tile: other tests' secondary tiles are unpinned.</summary>
+        private static void UnpinAll()
+        {
+            foreach (ShellTile tile in ShellTile.ActiveTiles.Skip(1).ToList()) tile.Delete();
         }
 
         private static void Unpin(string uri)
