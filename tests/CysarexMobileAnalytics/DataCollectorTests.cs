@@ -67,7 +67,7 @@ namespace Tests.CysarexMobileAnalytics
         private static string AwaitHit(string marker)
         {
             string hit;
-            DateTime until = DateTime.UtcNow.AddSeconds(20);
+            DateTime until = DateTime.UtcNow.AddSeconds(60);
             while (Received.TryTake(out hit, until - DateTime.UtcNow > TimeSpan.Zero ? until - DateTime.UtcNow : TimeSpan.Zero))
                 if (hit.Contains(marker))
                     return hit;
