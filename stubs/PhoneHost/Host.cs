@@ -80,10 +80,7 @@ namespace PhoneHost
                 foreach (PhoneApplicationService service in App.ApplicationLifetimeObjects.OfType<PhoneApplicationService>()) service.Launch();
                 App.RaiseStartup();
 
-                Frame = App.RootVisual as PhoneApplicationFrame
-                    ?? appType?.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-                        .Where(p => typeof(PhoneApplicationFrame).IsAssignableFrom(p.PropertyType))
-                        .Select(p => p.GetValue(App) as PhoneApplicationFrame).FirstOrDefault(f => f != null);
+                Frame = AppFrame();
                 if (Frame == null)
                 {
                     Frame = new PhoneApplicationFrame();
@@ -435,9 +432,16 @@ namespace PhoneHost
             App.Exit += delegate { closed = true; };
             foreach (PhoneApplicationService service in App.ApplicationLifetimeObjects.OfType<PhoneApplicationService>()) service.Activate(false);
             App.RaiseStartup();
-            Frame = App.RootVisual as PhoneApplicationFrame ?? App.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-                .Where(p => typeof(PhoneApplicationFrame).IsAssignableFrom(p.PropertyType)).Select(p => p.GetValue(App) as PhoneApplicationFrame).First(f => f != null);
+            Frame = AppFrame() ?? throw new InvalidOperationException("The app has no frame.");
             Frame.NavigationService.Resume(uri);
+        }
+
+        /// <summary>The app's frame: its root visual, else a frame property of the App (the template's static RootFrame).</summary>
+        private PhoneApplicationFrame AppFrame()
+        {
+            return App.RootVisual as PhoneApplicationFrame ?? App.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                .Where(p => typeof(PhoneApplicationFrame).IsAssignableFrom(p.PropertyType))
+                .Select(p => p.GetValue(App) as PhoneApplicationFrame).FirstOrDefault(f => f != null);
         }
 
         /// <summary>Puts the text in the element; into a text box the phone's keyboard types it, a key press a character
