@@ -89,6 +89,30 @@ namespace Tests.BrideZo
         }
 
         [Fact]
+        public void Join_ANewEmailSignsInToItsEmptyLibrary()
+        {
+            host.Execute("go /Views/Settings/JoinPage.xaml");
+            host.Execute("text txtUser newreader@example.com");
+            host.Execute("text txtPassword secret3");
+            host.Execute("text txtPassword1 secret3");
+            host.Execute("appbar reset");
+            try
+            {
+                app.Until("LibraryPage", "There are no issues in your library.");
+            }
+            finally
+            {
+                host.Execute("answer no");
+                host.Execute("go /Views/Settings/AccountPage.xaml");
+                host.Execute("text txtUser reader@example.com");
+                host.Execute("text txtPassword secret1");
+                host.Execute("tap btnSignIn");
+                app.Until("MARCH 2014");
+                host.Execute("answer no");
+            }
+        }
+
+        [Fact]
         public void Library_ListsTheOwnedIssues()
         {
             string shown = app.Until("Kitchen Table", "MAY 2014", "APRIL 2014");

@@ -104,7 +104,8 @@ namespace FenreVo.Util
                 return;
             }
             StorageFile file = await SettingManager.Instance.CurrentUserDirectory.CreateFileAsync(LibraryFileName, CreationCollisionOption.OpenIfExists);
-            Library merged = await LibraryDataHelper.MergeLibrary(downloaded, file);
+            // With no saved copy and nothing new (a new account's empty library) the merge gives no library.
+            Library merged = await LibraryDataHelper.MergeLibrary(downloaded, file) ?? downloaded;
             await LibraryDataHelper.UpdateIssueAssetStatus(merged.IssueInfos);
             Library = merged;
             OnPropertyChanged("GetLibrary");
