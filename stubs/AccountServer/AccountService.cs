@@ -6,6 +6,9 @@
 //   Password, or with the AuthenticationToken that a login gave); a wrong one is a FAILURE.
 // POST best/resources/auth/billing/bill/getPDFBill: the bill of the logged-in account ("BillDate", else the
 //   latest) as a one-page PDF that the server writes, Base64 in BinaryDocumentType.PDFData.
+// GET lanmevo/<route>: the account site's pages, for the account whose web token the site was given (nativeLogin?token=,
+//   then kept in its cookie); the bills page (passthrough/BillPayment/) has the script that asks the app for the latest
+//   bill's PDF (window.external.notify('PDFBILL|AccountNumber::...|AccountType::...|BillDate::...|Region::')).
 // GET shopmobile/[es/]globalnav/index.json: the menu as JSONP, menuBuilder({...});
 // GET media/cms/mobile/scripts/fusionApp/data/app.json: the apps; POST dcs<id>: an analytics event (130's data
 // collector), kept and printed. Anything else is 404.
@@ -55,21 +58,25 @@ namespace AccountServer
                 HttpListenerContext ctx;
                 try { ctx = await listener.GetContextAsync(); } catch { return; }
                 string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                string site = ctx.Request.QueryString["token"] ?? (ctx.Request.Cookies["site"] != null ? ctx.Request.Cookies["site"].Value : null);
                 KeyValuePair<int, string> answer;
-                lock (data) answer = Answer(ctx.Request.Url.AbsolutePath, body);
+                lock (data) answer = Answer(ctx.Request.Url.AbsolutePath, body, site);
                 Console.WriteLine(ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath + " " + answer.Key);
                 byte[] bytes = Encoding.UTF8.GetBytes(answer.Value);
                 ctx.Response.StatusCode = answer.Key;
-                ctx.Response.ContentType = "application/json";
+                ctx.Response.ContentType = answer.Value.StartsWith("<") ? "text/html" : "application/json";
+                if (site != null) ctx.Response.SetCookie(new Cookie("site", site) { Path = "/" });
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.Close();
             }
         }
 
         /// <summary>The status and body for a path and a request body.</summary>
-        public KeyValuePair<int, string> Answer(string path, string body)
+        public KeyValuePair<int, string> Answer(string path, string body, string site = null)
         {
             path = path.Trim('/');
+            if (path.StartsWith("lanmevo/"))
+                return Site(path.Substring("lanmevo/".Length), site);
             if (path == "best/resources/unauth/common/concurrent/resource/invoke")
                 return new KeyValuePair<int, string>(200, Login(JObject.Parse(body)));
             if (path == "best/resources/auth/billing/bill/getPDFBill")
@@ -122,6 +129,21 @@ namespace AccountServer
         {
             byte[] hash = System.Security.Cryptography.SHA256.HashData(Encoding.UTF8.GetBytes(account["user"] + "\n" + account["password"]));
             return Convert.ToHexString(hash).ToLowerInvariant();
+        }
+
+        private KeyValuePair<int, string> Site(string route, string token)
+        {
+            JObject account = data["accounts"].Children<JObject>().FirstOrDefault(a => "w" + Token(a) == token);
+            if (account == null) return new KeyValuePair<int, string>(403, "<html><body>Please log in.</body></html>");
+            string page = "<p>Account " + account["account"] + "</p>";
+            JObject bill = account["bills"].Children<JObject>().OrderByDescending(b => (string)b["date"]).FirstOrDefault();
+            if (route.StartsWith("passthrough/BillPayment") && bill != null)
+            {
+                string type = (string)account["type"] == "UVERSE" ? "Uverse" : (string)account["type"] == "TELCO" ? "Wireline" : "Wireless";
+                page += "<p>Bill of " + bill["date"] + ": " + bill["amount"] + "</p><script>window.external.notify('PDFBILL|AccountNumber::"
+                    + account["account"] + "|AccountType::" + type + "|BillDate::" + bill["date"] + "|Region::')</script>";
+            }
+            return new KeyValuePair<int, string>(200, "<html><body>" + page + "</body></html>");
         }
 
         private string Bill(JObject request)

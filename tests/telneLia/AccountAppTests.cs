@@ -98,6 +98,32 @@ namespace Tests.telneLia
         }
 
         [Fact]
+        public void PdfBill_AskedForByTheBillsPage_IsFetchedAndLaunched()
+        {
+            var host = Start();
+            NewLogin(host, "secret1", false, "nativeLogin?token=");
+            string output = Run(host, "bill.pdf", "tap MenuBtn", "select rightNavListBox 0");
+            string path = output.Split('\n').First(l => l.Contains("bill.pdf")).Split(new[] { "file " }, 2, StringSplitOptions.None)[1].Trim();
+            Assert.Contains("Bill of account 287301234567 dated 2026-11-15: 84.20", File.ReadAllText(path));
+        }
+
+        [Fact]
+        public void TierSwitch_PointsTheAppAtTheServer()
+        {
+            var host = Start();
+            webServiceURL.WEB_SERVICE_URL = webServiceURL.DSS_PREFIX = "http://127.0.0.1:9";
+            Run(host, "dssqa1-m", "tap SetupBtn", "select TierSelectorPicker 3");
+            host.Execute("text WebServiceUrlTxt " + Server.Address);
+            host.Execute("tap SaveBtn");
+            try { NewLogin(host, "secret1", false, "nativeLogin?token="); }
+            finally
+            {
+                IsolatedStorageSettings.ApplicationSettings.Clear();
+                IsolatedStorageSettings.ApplicationSettings.Save();
+            }
+        }
+
+        [Fact]
         public void HardUpgradeBlock_KeepsTheUserOut()
         {
             var host = Start();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone.Controls;
@@ -13,7 +14,7 @@ namespace telneLia
     /// The wrapper of the main page: the account site's web view, the login view, and the pages and
     /// alerts that open over them (EULA, privacy, forgot password, registration status, upgrade block).
     /// </summary>
-    public partial class MainControl : UserControl
+    public partial class MainControl : UserControl, IResponseHandler
     {
         // What the PDF requests ask for; an empty bill end date is the current bill.
         public string pdfAccountId = "";
@@ -150,6 +151,29 @@ namespace telneLia
             LoginView.initOrResetLoginScreen();
             setTitle();
         }
+
+        /// <summary>
+        /// The account site asks for a bill's PDF: "PDFBILL|AccountNumber::287301234567|AccountType::Wireless|BillDate::2026-11-15|Region::"
+        /// (an empty BillDate is the current bill, which is kept for later).
+        /// </summary>
+        private void MainWebView_ScriptNotify(object sender, NotifyEventArgs e)
+        {
+            const string PDF_BILL = "PDFBILL|";
+            if (!e.Value.StartsWith(PDF_BILL) || !MainWebView.Source.AbsoluteUri.StartsWith(webServiceURL.DSS_PREFIX)) return;
+            var values = e.Value.Substring(PDF_BILL.Length).Split('|').Select(p => p.Split(new[] { "::" }, StringSplitOptions.None))
+                .ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "");
+            pdfAccountId = values["AccountNumber"];
+            Enum.TryParse(values["AccountType"], out pdfAccountType);
+            pdfBillEndDate = values["BillDate"];
+            pdfBillRegionCode = values["Region"];
+            ((App)Application.Current).webServClient.StartPDFBillService(this);
+        }
+
+        public void responseCall(CommonResponse commonResponseObj) { }
+
+        public void responseError(CommonResponse commonResponseObj) { LoginError(100, commonResponseObj, null, false); }
+
+        public void NetworkError(ResponseDetail errorResposneDetail) { LoginError(3, null, errorResposneDetail, false); }
 
         public void loadURLFromMobileNav(string url)
         {

@@ -1,6 +1,7 @@
 // Replaces the phone toolkit's Microsoft.Phone.Controls.ListPicker: picks one of its items (or, in Multiple mode,
 // several). In Single mode an item is always selected once there are items: the first, unless another is chosen.
-// SelectedIndex and SelectedItem are kept in step, and each change of selection raises SelectionChanged. Nothing is
+// SelectedIndex and SelectedItem are kept in step, and each change of selection raises SelectionChanged, but for the
+// first of the items given in markup, which the picker holds selected from the start. Nothing is
 // drawn: the host picks an item by setting SelectedIndex (in Multiple mode, checks or unchecks it). A change of
 // SelectedItems in Multiple mode makes the summary again with SummaryForSelectedItemsDelegate.
 using System;
@@ -74,7 +75,7 @@ namespace Microsoft.Phone.Controls
             int index = selected != null ? Items.IndexOf(selected) : -1;
             if (index < 0 && SelectionMode == SelectionMode.Single && Items.Count > 0)
             {
-                Select(0);
+                Select(0, selected == null && ItemsSource == null);
             }
             else if (index < 0)
             {
@@ -87,7 +88,7 @@ namespace Microsoft.Phone.Controls
             }
         }
 
-        private void Select(int index)
+        private void Select(int index, bool initial = false)
         {
             object oldItem = SelectedItem;
             object newItem = index >= 0 ? Items[index] : null;
@@ -102,7 +103,7 @@ namespace Microsoft.Phone.Controls
                 updating = false;
             }
             IsOpen = false;
-            if (Equals(oldItem, newItem))
+            if (Equals(oldItem, newItem) || initial)
             {
                 return;
             }

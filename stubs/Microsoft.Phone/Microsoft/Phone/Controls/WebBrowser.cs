@@ -1,6 +1,9 @@
 // Stands in for the phone's Microsoft.Phone.Controls.WebBrowser (Microsoft.Phone.dll): nothing is fetched or
 // drawn; a navigation is recorded for the host to print and raises Navigating (which may cancel it), then,
 // after the caller returns, Navigated and LoadCompleted. A page given as a string is kept as the page's text.
+// No script runs: with scripts on and a ScriptNotify handler, a web page is fetched (a hash route, #/route, as the
+// route's own path, which the page's script would ask for; the site's cookies kept), kept as the page's text, and each
+// window.external.notify('...') in it raises ScriptNotify, as if its script had run.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -18,6 +21,7 @@ namespace Microsoft.Phone.Controls
         private readonly List<Uri> history = new List<Uri>();
         private string page = string.Empty;
         private bool navigating;
+        private System.Net.Http.HttpClient client;
 
         public event EventHandler<NavigatingEventArgs> Navigating;
 
@@ -61,9 +65,10 @@ namespace Microsoft.Phone.Controls
             Navigate(uri);
         }
 
-        /// <summary>The browser keeps no cookies here, so there are none to clear.</summary>
+        /// <summary>Drops the cookies that the fetched pages' sites set.</summary>
         public System.Threading.Tasks.Task ClearCookiesAsync()
         {
+            client = null;
             return System.Threading.Tasks.Task.CompletedTask;
         }
 
@@ -120,6 +125,19 @@ namespace Microsoft.Phone.Controls
             }
         }
 
+        private async void Fetch(Uri uri)
+        {
+            string text;
+            try { text = await (client = client ?? new System.Net.Http.HttpClient()).GetStringAsync(uri.AbsoluteUri.Replace("#/", "")); }
+            catch (Exception) { return; }
+            if (!uri.Equals(Source)) return;
+            page = text;
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(text, @"window\.external\.notify\('([^']*)'\)"))
+            {
+                ScriptNotify?.Invoke(this, new NotifyEventArgs(m.Groups[1].Value));
+            }
+        }
+
         // Raises Navigating; unless cancelled, records the page and completes the navigation later.
         private bool Go(Uri uri)
         {
@@ -138,6 +156,10 @@ namespace Microsoft.Phone.Controls
             {
                 history.Add(uri);
                 page = string.Empty;
+            }
+            if (uri != null && uri.IsAbsoluteUri && uri.Scheme.StartsWith("http") && IsScriptEnabled && ScriptNotify != null)
+            {
+                Fetch(uri);
             }
             HostLoop.Post(() =>
             {
