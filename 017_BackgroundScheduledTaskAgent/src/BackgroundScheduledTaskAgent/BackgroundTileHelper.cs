@@ -59,9 +59,9 @@ namespace BackgroundScheduledTaskAgent
 
         /// <summary>
         /// Resets the tile faces and clears the count, but only when a user profile could be
-        /// loaded; otherwise the tile is left unchanged.
+        /// loaded; otherwise the tile is left unchanged. Returns whether it was reset.
         /// </summary>
-        public static void UpdateApplicationTile()
+        public static bool UpdateApplicationTile()
         {
             ShellTile appTile = ShellTile.ActiveTiles.First();
 
@@ -86,7 +86,7 @@ namespace BackgroundScheduledTaskAgent
 
                 appTile.Update(tileData);
             }
-            
+            return program != null;
         }
 
         #endregion
