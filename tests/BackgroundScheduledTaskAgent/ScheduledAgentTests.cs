@@ -111,7 +111,9 @@ namespace Tests.BackgroundScheduledTaskAgent
         [Fact]
         public void ProtoBufUtility_ReadsTheBlocksItWrites_AndNoPayloadPastTheEnd()
         {
-            byte[] block = ProtoBufUtility.Serialize("GET_ETA", new MemoryStream(new byte[] { 1, 2, 3 }));
+            MemoryStream payload = new MemoryStream();
+            payload.Write(new byte[] { 1, 2, 3 });
+            byte[] block = ProtoBufUtility.Serialize("GET_ETA", payload);
             int offset = 0;
             Assert.Equal("GET_ETA", ProtoBufUtility.GetActionId(block, ref offset));
             Assert.Equal(new byte[] { 1, 2, 3 }, ProtoBufUtility.GetProtoData(block, ref offset));
