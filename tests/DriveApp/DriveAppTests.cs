@@ -8,6 +8,9 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using Drive;
 using Drive.Entities;
+using Drive.Model;
+using Drive.Pages.FTU;
+using Drive.Pages.Interfaces.FTU;
 using Drive.ProtocolHandlers;
 using Drive.Services;
 using Drive.Services.Settings;
@@ -50,7 +53,9 @@ namespace Tests.DriveApp
         public void Start_EndsAtTheRegionalLicenceGate()
         {
             var host = Start();
-            Assert.Contains("page: Drive.Pages.DeviceAccessDeniedPage /_default", host.Execute("show"));
+            string shown = host.Execute("show");
+            Assert.Contains("page: Drive.Pages.DeviceAccessDeniedPage /_default", shown);
+            Assert.Contains("MessageText (TextBlock) text=\"Licence error 3\"", shown);
             Assert.False(ApplicationContext.Services.LicenseService.DeviceLicensed);
         }
 
@@ -207,6 +212,106 @@ namespace Tests.DriveApp
             Assert.Single(storage.GetCommutesAround(new GeoCoordinate(60.171 + shift, 24.941)));
             Assert.True(storage.DeleteCommute(commutes[0]));
             Assert.Single(storage.GetAllCommutes());
+        }
+
+        [Fact]
+        public void FirstRun_EachStepIsRecordedAndLeadsBackToTheGate()
+        {
+            var host = Start();
+            var settings = ApplicationContext.Services.AppSettings;
+            try
+            {
+                host.Execute("go /Pages/FTU/WelcomePage.xaml");
+                Assert.Contains("Terms acceptance: Service terms link and Privacy policy link", host.Execute("show"));
+                host.Execute("tap StartButton");
+                Assert.True(settings.TermsAndConditionsAccepted);
+                Assert.Contains("page: Drive.Pages.DeviceAccessDeniedPage", host.Execute("show"));
+
+                host.Execute("go /Pages/FTU/LicensePage.xaml");
+                host.Execute("tap ContinueButton");
+                Assert.True(settings.FTUNavigationLicenseShown);
+                host.Execute("go /Pages/FTU/SignInPage.xaml");
+                host.Execute("tap NextButton");
+                Assert.True(settings.FTUSignInPageShown);
+
+                host.Execute("go /Pages/FTU/VoiceInstallationPage.xaml");
+                host.Execute("tap SelectVoiceButton");
+                host.Execute("tap Deutsch");
+                Assert.Contains("SelectedVoiceTitle (TextBlock) text=\"Deutsch\"", host.Execute("show"));
+                host.Execute("tap RightButton");
+                host.Execute("show");
+                Assert.Equal(VoiceInstallationPageState.Completed, ((VoiceInstallationPage)host.Page).CurrentState);
+                Assert.Equal(1010, ApplicationContext.Services.GuidanceSettings.NavigationVoice);
+                host.Execute("tap LeftButton");
+                Assert.True(settings.FTUVoiceDownloadDone);
+                Assert.Contains("page: Drive.Pages.DeviceAccessDeniedPage", host.Execute("show"));
+            }
+            finally
+            {
+                settings.TermsAndConditionsAccepted = settings.FTUNavigationLicenseShown = settings.FTUSignInPageShown = settings.FTUVoiceDownloadDone = false;
+                ApplicationModel.Instance.FTUSelectedVoice = ApplicationModel.NO_FTU_VOICE;
+            }
+        }
+
+        [Fact]
+        public void RoutePlanning_AStraightLegIsListedAndDrivenToItsEnd()
+        {
+            GeoCoordinateWatcher.DevicePosition = new GeoCoordinate(60.17, 24.94);
+            var host = Start();
+            var guidance = ApplicationContext.Services.Guidance;
+            try
+            {
+                host.Execute("go /Pages/RoutePlannerPage.xaml?destination.latitude=60.20&destination.longitude=24.66");
+                Assert.Contains("route 15835 m", host.Execute("show"));
+                host.Execute("tap DirectionsButton");
+                string directions = host.Execute("show");
+                Assert.Contains("content=\"Depart 0", directions);
+                Assert.Contains("content=\"Arrive 15.8", directions);
+
+                host.Execute("back");
+                ApplicationModel.Instance.SimulateGuidance = true;
+                host.Execute("tap StartButton");
+                Assert.True(guidance.IsNavigating);
+                int start = guidance.DestinationDistance;
+                DispatcherLoop.Current.Advance(TimeSpan.FromMinutes(5));
+                Assert.InRange(start - guidance.DestinationDistance, 4000, 4300);
+                Assert.Contains("ManeuverText (TextBlock) text=\"Arrive\"", host.Execute("show"));
+                DispatcherLoop.Current.Advance(TimeSpan.FromMinutes(20));
+                Assert.False(guidance.IsNavigating);
+            }
+            finally
+            {
+                ApplicationModel.Instance.SimulateGuidance = false;
+                guidance.Stop();
+                GeoCoordinateWatcher.DevicePosition = null;
+            }
+        }
+
+        [Fact]
+        public void CarLocation_TheDriveEndsWhereTheCarIsShown()
+        {
+            GeoCoordinateWatcher.DevicePosition = new GeoCoordinate(60.17, 24.94);
+            var host = Start();
+            var store = new MyCarLocationStore();
+            try
+            {
+                store.SaveCarDetails(null);
+                host.Execute("go /Pages/NavigationPage.xaml");
+                host.Execute("tap MyCarLocationTile");
+                host.Execute("tap OkButton");
+                string shown = host.Execute("show");
+                Assert.Contains("page: Drive.Pages.MyCarLocationPage", shown);
+                Assert.Contains("DistanceText (TextBlock) text=\"0 ", shown);
+                var saved = store.GetCarLocationModel();
+                Assert.Equal(60.17, saved.CarLocation.Latitude, 4);
+                Assert.NotNull(saved.Address);
+                Assert.Equal(saved.CarLocation, ApplicationContext.Services.CarLocationAutoSaver.CarLocation);
+            }
+            finally
+            {
+                store.SaveCarDetails(null);
+                GeoCoordinateWatcher.DevicePosition = null;
+            }
         }
     }
 }

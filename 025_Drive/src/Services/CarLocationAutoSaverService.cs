@@ -23,11 +23,8 @@ namespace Drive.Services
             this.positioning = positioning;
             this.store = store;
             var saved = store.GetCarLocationModel();
-            if (saved != null)
-            {
-                CarLocation = saved.CarLocation;
-                LastSaved = saved.LastUpdate;
-            }
+            CarLocation = saved.CarLocation;
+            LastSaved = saved.LastUpdate;
         }
 
         public GeoCoordinate CarLocation { get; private set; }
@@ -47,7 +44,10 @@ namespace Drive.Services
             inSession = false;
             positioning.PositionChanged -= OnPositionChanged;
             if (lastPosition == null || lastPosition.IsUnknown) return;
-            var model = store.GetCarLocationModel() ?? new MyCarLocationModel();
+            var model = store.GetCarLocationModel();
+            // A new place: its address is found again when the car's location is shown.
+            if (!lastPosition.Equals(model.CarLocation))
+                model.Address = null;
             model.CarLocation = lastPosition;
             model.LastUpdate = DateTime.Now;
             store.SaveCarDetails(model);

@@ -22,12 +22,12 @@ namespace Drive.Services
 
         private static IsolatedStorageSettings Settings { get { return IsolatedStorageSettings.ApplicationSettings; } }
 
-        /// <summary>The saved car location, or null when none was saved.</summary>
+        /// <summary>The saved car location; its CarLocation is null when none was saved.</summary>
         public MyCarLocationModel GetCarLocationModel()
         {
             double latitude, longitude;
             if (!Settings.TryGetValue(LatitudeKey, out latitude) || !Settings.TryGetValue(LongitudeKey, out longitude))
-                return null;
+                return new MyCarLocationModel { HasImage = HasImage() };
             string address, note;
             DateTime time;
             Settings.TryGetValue(AddressKey, out address);

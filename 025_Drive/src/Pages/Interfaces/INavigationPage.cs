@@ -20,5 +20,7 @@ namespace Drive.Pages.Interfaces
         NavigationDrawerMenu DrawerMenu { get; }
         bool IsSignedIn { get; set; }
         void ShowGoOnlineDialog(string message, Action action);
+        /// <summary>Shows the next maneuver, the distance to it and the time to arrival (empty texts: not driving a route).</summary>
+        void ShowGuidance(string maneuver, string maneuverDistance, string arrival);
     }
 }

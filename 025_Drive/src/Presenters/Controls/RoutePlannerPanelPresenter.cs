@@ -170,7 +170,11 @@ namespace Drive.Presenters.Controls
                 CustomNavigationPageLaunch(new MapRoute(routing.Route));
                 return;
             }
-            ApplicationContext.Services.Guidance.StartGuidance(routing.Route);
+            // A simulated drive moves the position along the route itself.
+            if (ApplicationModel.Instance.SimulateGuidance)
+                ApplicationContext.Services.Guidance.StartGuidanceSimulation(routing.Route);
+            else
+                ApplicationContext.Services.Guidance.StartGuidance(routing.Route);
             NavigationHelper.Navigate("/Pages/NavigationPage.xaml");
         }
 
