@@ -92,13 +92,16 @@ namespace System.Windows
             get { foreach (UIElement child in TreeChildren) yield return child; }
         }
 
-        /// <summary>The host's touch: the finger pressed and lifted on this element (MouseLeftButtonDown, MouseLeftButtonUp),
-        /// the element's own tap action on the release (a button's click), then the Tap gesture on this element and up its
-        /// parents until handled, as the phone raises it after the release.</summary>
+        /// <summary>The host's touch: the finger pressed and lifted on this element (MouseLeftButtonDown, MouseLeftButtonUp,
+        /// each raised on this element and up its parents until handled), the element's own tap action on the release (a
+        /// button's click), then the Tap gesture on this element and up its parents until handled, as the phone raises it
+        /// after the release.</summary>
         public void RaiseTap()
         {
-            OnMouseLeftButtonDown(new MouseButtonEventArgs());
-            OnMouseLeftButtonUp(new MouseButtonEventArgs());
+            MouseButtonEventArgs down = new MouseButtonEventArgs { OriginalSource = this };
+            for (UIElement element = this; element != null && !down.Handled; element = element.TreeParent) element.OnMouseLeftButtonDown(down);
+            MouseButtonEventArgs up = new MouseButtonEventArgs { OriginalSource = this };
+            for (UIElement element = this; element != null && !up.Handled; element = element.TreeParent) element.OnMouseLeftButtonUp(up);
             OnTapAction();
             GestureEventArgs e = new GestureEventArgs();
             e.OriginalSource = this;
