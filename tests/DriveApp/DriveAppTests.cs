@@ -254,7 +254,7 @@ namespace Tests.DriveApp
         }
 
         [Fact]
-        public void RoutePlanning_AStraightLegIsListedAndDrivenToItsEnd()
+        public void RoutePlanning_AStraightLegIsListedRefusedUnlicensedAndDrivenBehindTheCheck()
         {
             GeoCoordinateWatcher.DevicePosition = new GeoCoordinate(60.17, 24.94);
             var host = Start();
@@ -269,9 +269,16 @@ namespace Tests.DriveApp
                 Assert.Contains("content=\"Arrive 15.8", directions);
 
                 host.Execute("back");
-                ApplicationModel.Instance.SimulateGuidance = true;
                 host.Execute("tap StartButton");
-                Assert.True(guidance.IsNavigating);
+                Assert.Contains("DialogMessage (TextBlock) text=\"Error licence title 2\"", host.Execute("show"));
+                Assert.False(guidance.IsNavigating);
+                host.Execute("tap FirstButton");
+                Assert.Contains("route 15835 m", host.Execute("show"));
+
+                // No licence names this route's countries here: guidance begins behind the check,
+                // as the planner starts it once the route passes.
+                guidance.StartGuidanceSimulation(ApplicationModel.Instance.CurrentRoute);
+                host.Execute("go /Pages/NavigationPage.xaml");
                 int start = guidance.DestinationDistance;
                 DispatcherLoop.Current.Advance(TimeSpan.FromMinutes(5));
                 Assert.InRange(start - guidance.DestinationDistance, 4000, 4300);
@@ -281,7 +288,6 @@ namespace Tests.DriveApp
             }
             finally
             {
-                ApplicationModel.Instance.SimulateGuidance = false;
                 guidance.Stop();
                 GeoCoordinateWatcher.DevicePosition = null;
             }

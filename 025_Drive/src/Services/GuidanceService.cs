@@ -80,7 +80,7 @@ namespace Drive.Services
         {
             var start = positioning.Position ?? defaultStartPosition;
             var args = await routing().CalculateRoute(start, endPosition);
-            if (args.Route != null)
+            if (args.Route != null && args.IsRouteLicensed)
                 StartGuidance(args.Route);
             else if (NavigationFailed != null)
                 NavigationFailed(this, EventArgs.Empty);

@@ -31,7 +31,7 @@ namespace Drive.Presenters.Controls
         private readonly Stack<RoutePlannerPlanningState> history = new Stack<RoutePlannerPlanningState>();
         private Destination[] destinations = new Destination[0];
         private int selected;
-        private RoutingArgs routing;
+        private static RoutingArgs routing;
 
         public event EventHandler RoutePanelMaximized;
         public event EventHandler RoutePanelMinimized;
@@ -54,7 +54,7 @@ namespace Drive.Presenters.Controls
         public Action PreRouteCalculation { get; set; }
 
         /// <summary>The route last planned, or null.</summary>
-        public RoutingArgs Routing { get { return routing; } }
+        public static RoutingArgs Routing { get { return routing; } }
 
         public async void LoadDestination(Destination[] destinations, int selectedIndex, bool showLoadingAnimation)
         {
@@ -164,6 +164,12 @@ namespace Drive.Presenters.Controls
         {
             if (routing == null || routing.Route == null)
                 return;
+            // An unlicensed route is not driven: its dialog closes back to the route shown.
+            if (!routing.IsRouteLicensed)
+            {
+                RoutingErrorDialogPresenter.ShowLicenseErrorDialog(() => { }, CommonDialogHelper.CurrentPage());
+                return;
+            }
             new RecentDestinationsDB().Add(destinations[selected]);
             if (CustomNavigationPageLaunch != null)
             {

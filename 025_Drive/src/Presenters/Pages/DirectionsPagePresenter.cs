@@ -3,6 +3,7 @@ using Drive.Controls;
 using Drive.FrameworkExtensions;
 using Drive.Model;
 using Drive.Pages;
+using Drive.Presenters.Controls;
 using Drive.Utils;
 
 namespace Drive.Presenters.Pages
@@ -38,6 +39,12 @@ namespace Drive.Presenters.Pages
             }
             directionsPage.StartNavigationButtonClick += (s, e) =>
             {
+                var routing = RoutePlannerPanelPresenter.Routing;
+                if (routing == null || routing.Route != route || !routing.IsRouteLicensed)
+                {
+                    RoutingErrorDialogPresenter.ShowLicenseErrorDialog(() => { }, directionsPage);
+                    return;
+                }
                 ApplicationContext.Services.Guidance.StartGuidance(route);
                 NavigationHelper.Navigate("/Pages/NavigationPage.xaml");
             };
