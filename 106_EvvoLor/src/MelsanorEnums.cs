@@ -24,7 +24,13 @@ namespace EvvoLor
         Completed,
         Error,
         TimedOut,
-        Aborted
+        Aborted,
+        // The names the maps app (075) reads: the same statuses, and the account's refusals.
+        Ok = Completed,
+        Timeout = TimedOut,
+        UserNotActivated,
+        UserNotFound,
+        UserTokenInvalid
     }
 
     /// <summary>

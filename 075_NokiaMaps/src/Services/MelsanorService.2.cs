@@ -324,7 +324,7 @@ namespace Nokia.Maps.Services
                     }
 
                     this.CollectionsFetched = true;
-                    args = new MelsanorResultArgs(CommunicationRequestType.CollectionsUpdated, false, await this.GetAllCollectionsAsync(), MelsanorError.UnknownError);
+                    args = new MelsanorResultArgs(CommunicationRequestType.CollectionsUpdated, false, this.GetAllCollections(), MelsanorError.UnknownError);
                 }
                 else
                 {

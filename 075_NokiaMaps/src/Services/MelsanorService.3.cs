@@ -139,7 +139,7 @@ namespace Nokia.Maps.Services
                 {
                     // Not awaited; the full list reload runs alongside the rest of the sync and
                     // the result is returned before it finishes.
-                    this.UpdateFavoritesDictAsync();
+                    this.RetrieveAllFavorites();
                 }
 
                 result = new MelsanorResultArgs(CommunicationRequestType.FavoritesSynchronized, false, new MelsanorSyncedInfo<SearchResult>(itemsAdded, itemsRemoved, itemsUpdated), MelsanorError.UnknownError);
@@ -173,7 +173,7 @@ namespace Nokia.Maps.Services
 
             if (!FavoritesFetched)
             {
-                await this.UpdateFavoritesDictAsync();
+                await this.RetrieveAllFavorites();
             }
 
             return await this.Sync(forceListUpdate);
@@ -260,7 +260,7 @@ namespace Nokia.Maps.Services
                 // Both dictionaries are reloaded even if only one was missing, and collections
                 // come first for the same reason as in a sync.
                 await this.UpdateCollectionsDictAsync();
-                await this.UpdateFavoritesDictAsync();
+                await this.RetrieveAllFavorites();
             }
         }
 

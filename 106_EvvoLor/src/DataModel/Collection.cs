@@ -6,6 +6,9 @@ namespace EvvoLor.DataModel
     {
         public string name { get; set; }
 
+        /// <summary>When the collection was last changed, as the service's timestamp (milliseconds since 1970).</summary>
+        public long updatedTime { get; set; }
+
         /// <summary>The id members record: the service's id, else the local one.</summary>
         public string formatId()
         {

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Interop;
@@ -77,14 +78,18 @@ namespace System.Windows
             HostRecords.Add("app", "Terminate");
         }
 
+        /// <summary>Starts the application's services (its lifetime objects that are services, in order), then raises Startup.</summary>
         internal void RaiseStartup()
         {
+            foreach (IApplicationService service in new ArrayList(lifetimeObjects).OfType<IApplicationService>()) service.StartService(new ApplicationServiceContext());
             if (Startup != null) Startup(this, new StartupEventArgs());
         }
 
+        /// <summary>Raises Exit, then stops the application's services.</summary>
         internal void RaiseExit()
         {
             if (Exit != null) Exit(this, EventArgs.Empty);
+            foreach (IApplicationService service in new ArrayList(lifetimeObjects).OfType<IApplicationService>()) service.StopService();
         }
 
         /// <summary>Tells the application of an exception nobody caught; true when a handler marked it handled.</summary>

@@ -52,9 +52,9 @@ namespace Nokia.Maps.Navigation.Mapper.Protocol
                 var outputQuery = new Dictionary<string, string>();
                 var queryParams = protocolUri.ParseQueryString();
 
-                if (Uri.IsWellFormedUriString(queryParams["uriFragment"], UriKind.Absolute))
+                if (Uri.IsWellFormedUriString(queryParams["encodedLaunchUri"], UriKind.Absolute))
                 {
-                    Uri uri = new Uri(queryParams["uriFragment"], UriKind.Absolute);
+                    Uri uri = new Uri(queryParams["encodedLaunchUri"], UriKind.Absolute);
                     if (uri.Scheme.StartsWith("ms-", StringComparison.InvariantCultureIgnoreCase))
                     {
                         return new MsProtocolProcessor().Handle(uri);

@@ -12,6 +12,9 @@ namespace Nokia.Maps.OneWorld
     public class LiveSightIsVisibleEventArgs : CancelEventArgs
     {
         public LiveSightChangeReason? Reason { get; set; }
+
+        /// <summary>The visibility asked for.</summary>
+        public bool IsVisible { get; set; }
     }
 
     public class LiveSight
@@ -29,7 +32,7 @@ namespace Nokia.Maps.OneWorld
             get { return isVisible; }
             set
             {
-                var args = new LiveSightIsVisibleEventArgs { Reason = LiveSightChangeReason.Application };
+                var args = new LiveSightIsVisibleEventArgs { Reason = LiveSightChangeReason.Application, IsVisible = value };
                 if (IsVisibleChanging != null) IsVisibleChanging(this, args);
                 if (!args.Cancel) isVisible = value;
             }

@@ -86,7 +86,6 @@ namespace System.Windows.Controls
         {
             arriving = content;
             Content = content;
-            arriving = null;
         }
 
         private object arriving;
@@ -97,6 +96,7 @@ namespace System.Windows.Controls
         /// <summary>Called once the new page's OnNavigatedTo has run: it is loaded now.</summary>
         internal void PageShown(object content)
         {
+            arriving = null;
             FrameworkElement element = content as FrameworkElement;
             if (element != null) element.RaiseLoaded();
         }
