@@ -1,4 +1,5 @@
-// Stands in for the maps SDK's Nokia.Maps.OneWorld map control: its centre, layers and LiveSight view; nothing is drawn.
+// Stands in for the maps SDK's Nokia.Maps.OneWorld map control: its centre, layers and LiveSight view; nothing is drawn, but the
+// view it is set to and the markers added to its layers are printed ([map] view ..., [map] pin ...).
 using System;
 using System.Collections.Generic;
 using System.Device.Location;
