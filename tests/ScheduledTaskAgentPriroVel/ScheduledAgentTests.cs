@@ -88,7 +88,8 @@ namespace Tests.ScheduledTaskAgentPriroVel
                     string output = host.Execute("agent ScheduledAgent");
                     for (int i = 0; i < 10; i++) output += host.Execute("show");
 
-                    Assert.Equal(new[] { lineup }, server.Requests);
+                    // The proxy is the process's: other tests' apps still reporting pass through it too.
+                    Assert.Equal(new[] { lineup }, server.Requests.Where(r => r.StartsWith("/guide/")));
                     Assert.DoesNotContain("[tile] Update", output);
                 }
                 finally
