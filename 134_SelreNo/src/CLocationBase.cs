@@ -39,7 +39,8 @@ namespace SelreNo
 		protected bool m_bConfidenceHigh;
 
 		// shared static variables
-		protected static string m_strHost = "http://dev.virtualearth.net/REST/v1/Locations/";
+		// The setting SELRENO_SERVER (host:port) points the geocoding at its replacement on this machine.
+		protected static string m_strHost = "http://" + (Environment.GetEnvironmentVariable("SELRENO_SERVER") ?? "dev.virtualearth.net") + "/REST/v1/Locations/";
 		protected static string m_strBingLocationKey = "YOUR_BING_MAPS_KEY";
 
 		// state bit positions

@@ -12,9 +12,10 @@ namespace SelreNo
 {
     public class CSyndication
     {
-        private const string m_strYPHost = "m.directory.example";
+        // The setting SELRENO_SERVER (host:port) points both at the directory's replacement on this machine.
+        private static readonly string m_strYPHost = Environment.GetEnvironmentVariable("SELRENO_SERVER") ?? "m.directory.example";
 
-        private const string m_strSyndicationHost = "http://syndication.directory.example";
+        private static readonly string m_strSyndicationHost = "http://" + (Environment.GetEnvironmentVariable("SELRENO_SERVER") ?? "syndication.directory.example");
 
         private const string m_strAPIKey = "YOUR_API_KEY";
         private const string m_strPartnerId = "YOUR_PARTNER_ID";

@@ -142,7 +142,7 @@ namespace System.Windows
             foreach (UIElement child in new List<UIElement>(TreeChildren))
             {
                 FrameworkElement fe = child as FrameworkElement;
-                if (fe != null) fe.RaiseLoaded();
+                if (fe != null && !DefersLoadOf(fe)) fe.RaiseLoaded();
             }
             EventHandler layout = LayoutUpdated;
             if (layout != null) layout(this, EventArgs.Empty);

@@ -161,7 +161,8 @@ namespace System.Windows
         protected virtual void OnManipulationDelta(ManipulationDeltaEventArgs e) { EventHandler<ManipulationDeltaEventArgs> h = ManipulationDelta; if (h != null) h(this, e); }
         protected virtual void OnManipulationCompleted(ManipulationCompletedEventArgs e) { EventHandler<ManipulationCompletedEventArgs> h = ManipulationCompleted; if (h != null) h(this, e); }
 
-        internal void RaiseGotFocus() { RoutedEventArgs e = new RoutedEventArgs(); e.OriginalSource = this; OnGotFocus(e); }
+        /// <summary>GotFocus is raised on the focused element and up its parents, as the phone bubbles it.</summary>
+        internal void RaiseGotFocus() { RoutedEventArgs e = new RoutedEventArgs(); e.OriginalSource = this; for (UIElement element = this; element != null; element = element.TreeParent) element.OnGotFocus(e); }
         internal void RaiseLostFocus() { RoutedEventArgs e = new RoutedEventArgs(); e.OriginalSource = this; OnLostFocus(e); }
 
         public bool CaptureMouse() { return true; }

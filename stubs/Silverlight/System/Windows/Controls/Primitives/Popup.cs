@@ -32,6 +32,9 @@ namespace System.Windows.Controls.Primitives
             get { UIElement child = Child; if (child != null) yield return child; }
         }
 
+        /// <summary>The child is loaded when the popup opens, not with the page.</summary>
+        internal override bool DefersLoadOf(FrameworkElement child) { return !IsOpen; }
+
         private static void OnChildPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             Popup popup = (Popup)d;
@@ -52,7 +55,8 @@ namespace System.Windows.Controls.Primitives
             else
             {
                 lock (open) open.Remove(popup);
-                if (child != null && !popup.IsLoaded) child.RaiseUnloaded();
+                // the closed popup's child leaves the live tree, so it is loaded again when the popup opens again
+                if (child != null) child.RaiseUnloaded();
                 if (popup.Closed != null) popup.Closed(popup, EventArgs.Empty);
             }
         }
