@@ -85,6 +85,7 @@ namespace Tests.SelreNo
             host.Execute("text searchTermView.inputText pi");
             app.Until("lb (ListBox) items=1", "\"Pizza\"");
             host.Execute("select inputAssistView.lb 0");
+            host.Execute("text locationView.inputText San Francisco, CA");
             host.Execute("tap searchButton");
             string results = app.Until("SERPPage.xaml?searchTerm=Pizza", "lbSERPListing (ListBox) items=2");
             Assert.Contains("\"North Beach Pizza | 1462 Grant Ave | San Francisco | 1.6\"", results);
@@ -96,6 +97,7 @@ namespace Tests.SelreNo
         {
             host.Execute("go /MainPage.xaml");
             host.Execute("tap searchTermTap");
+            host.Execute("text locationView.inputText San Francisco, CA");
             Assert.Contains("Please enter a search query.", host.Execute("tap searchButton"));
             host.Execute("answer OK");
         }
