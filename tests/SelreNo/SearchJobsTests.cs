@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Windows.Controls.Primitives;
 using PhoneHost;
 using SelreNoServer;
 using Xunit;
@@ -42,6 +43,8 @@ namespace Tests.SelreNo
 
         public void Dispose()
         {
+            // the app's popups left open would be looked in first by later tests' commands
+            foreach (Popup popup in Popup.OpenPopups) popup.IsOpen = false;
             Environment.SetEnvironmentVariable("SELRENO_SERVER", null);
             Server.Dispose();
         }
@@ -100,6 +103,7 @@ namespace Tests.SelreNo
             host.Execute("text locationView.inputText San Francisco, CA");
             Assert.Contains("Please enter a search query.", host.Execute("tap searchButton"));
             host.Execute("answer OK");
+            host.Execute("tap cancel");
         }
 
         [Fact]
@@ -108,6 +112,7 @@ namespace Tests.SelreNo
             host.Execute("go /SERPPage.xaml?searchTerm=coffee");
             app.Until("lbSERPListing (ListBox) items=1", "Ferry Coffee Bar");
             app.After("select lbSERPListing 0", "[browser] Navigate http://" + app.Server.Address + "/get_business?business_id=1003");
+            host.Execute("back");
         }
 
         [Fact]
