@@ -83,9 +83,9 @@ namespace BackgroundScheduledTaskAgent
             // NotifyComplete.
             if (task is PeriodicTask)
             {
-                // This only subscribes to position changes and does not wait, so _geoCoord may
-                // still be null when the ETA checks below run, and then no request is sent.
-                GetCurrentlocation();
+                // The first position is waited for; with location turned off _geoCoord stays null
+                // and no request is sent.
+                await GetCurrentlocation();
                 StringResource.LoadIsolatedStorageResource(string.Empty);
                 BackgroundETAParameters etaData = BackgroundETAParameters.ReadFile();
                 this._backContent = string.Empty;
@@ -189,13 +189,20 @@ namespace BackgroundScheduledTaskAgent
             }
         }
 
-        private void GetCurrentlocation()
+        private async System.Threading.Tasks.Task GetCurrentlocation()
         {
             Geolocator geolocator = new Geolocator();
             geolocator.DesiredAccuracy = PositionAccuracy.High;
             // A threshold of 1 makes position events fire for movement of about a metre.
             geolocator.MovementThreshold = 1;
             geolocator.PositionChanged += geolocator_PositionChanged;            
+            try
+            {
+                _geoCoord = (await geolocator.GetGeopositionAsync()).Coordinate;
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private void geolocator_PositionChanged(Geolocator sender, PositionChangedEventArgs args)
