@@ -5,6 +5,8 @@ using Nokia.SpamFilter.FilterEnginePrt;
 
 namespace Nokia.SpamFilter.Agent
 {
+    using FilterEngine = Nokia.SpamFilter.FilterEnginePrt.FilterEngine;
+
     /// <summary>
     /// Resolves a readable origin for the number. It returns an empty string when the engine cannot
     /// be initialised or the lookup throws. mobilePhoneNumber is assigned only when a non-empty

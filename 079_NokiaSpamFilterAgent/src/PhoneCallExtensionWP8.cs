@@ -319,10 +319,10 @@ namespace Nokia.SpamFilter.Agent
             // or any store step throws. Only a non-empty id is recorded.
             AgentLog.WriteLogQuickInfo(string.Format("PhoneCallExtension: Creating custom contact for {0}", phoneNumber), true);
 
-            // Overwritten by the out parameter below. The initial value is never used.
+            // Overwritten by the ref parameter below when an origin is found; otherwise no contact is made, so the initial value is never used.
             bool isMobileNumber = true;
 
-            string displayName = PhoneCallExtensionCommon.PhoneNumberOrigin(this.EnsureIntializingFilterEngine, phoneNumber, out isMobileNumber);
+            string displayName = PhoneCallExtensionCommon.PhoneNumberOrigin(this.EnsureIntializingFilterEngine, phoneNumber, ref isMobileNumber);
 
             string tempContactId = string.Empty;
             // No origin text means no contact is created.

@@ -20,6 +20,15 @@ namespace Nokia.SpamFilter
         public const int MDTM_ALLOWLIST = 4;
 
         /// <summary>
+        /// The match lengths by list: a user's block list, a message allow list.
+        /// </summary>
+        public enum CompareType
+        {
+            USER_MDTM = MDTM_BLACKLIST,
+            SMS_MDTM = MDTM_ALLOWLIST
+        }
+
+        /// <summary>
         /// private number string
         /// </summary>
         private const string privateNumberString = "private";
