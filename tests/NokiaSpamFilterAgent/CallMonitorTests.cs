@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests.NokiaSpamFilterAgent
 {
-    /// <summary>The spam filter's call monitor (8.0) as its agent runs it, over the block list of 080.</summary>
+    /// <summary>The spam filter's call monitor as its agent runs it: 8.0's temporary contacts, 8.1's call annotation.</summary>
     [Collection("PhoneHost")]
     public class CallMonitorTests : IDisposable
     {
@@ -36,7 +36,7 @@ namespace Tests.NokiaSpamFilterAgent
 
         public void Dispose()
         {
-            foreach (string name in new[] { "PHONE_CALLS", "PHONE_NUMBER_ORIGINS", "PHONE_SIM", "PHONE_OS_VERSION", "PHONE_FIRMWARE" }) Set(name, null);
+            foreach (string name in new[] { "PHONE_CALLS", "PHONE_NUMBER_ORIGINS", "PHONE_SIM", "PHONE_OS_VERSION", "PHONE_FIRMWARE", "PHONE_CALL_LOOKUP" }) Set(name, null);
             Directory.SetCurrentDirectory(cwd);
             Directory.Delete(data, true);
         }
@@ -81,6 +81,33 @@ namespace Tests.NokiaSpamFilterAgent
             }
             finally
             {
+                extension.Dispose();
+            }
+        }
+
+        [Fact]
+        public void OnWp81OutsideChina_TheCallLookupAnnotatesAnAllowedNumber_AndNotABlockedOne()
+        {
+            Set("PHONE_OS_VERSION", "8.10.14219.0");
+            PhoneOS.Apply();
+            Set("PHONE_SIM", null);
+            File.WriteAllText("lookup.txt", "+8613812345678|Contoso Pizza\n13912345678|Spam Caller\n");
+            Set("PHONE_CALL_LOOKUP", Path.Combine(data, "lookup.txt"));
+            IPhoneCallExtension extension = PhoneCallExtensionCreator.CreatePhoneCallExtensionInstance();
+            extension.IsChinaVariant = false;
+            extension.IsPhoneNumberBlocked += number => number == "13912345678";
+            Assert.True(extension.CheckIfMonitorNeeded());
+            extension.Initialize();
+            try
+            {
+                Assert.True(Until(() => HostRecords.All.Contains("call: 2 disconnected 13912345678")), string.Join("\n", HostRecords.All));
+                Assert.Contains("call: 1 incoming +8613812345678 shows \"+8613812345678 Contoso Pizza\"", HostRecords.All);
+                Assert.Contains("call: 2 incoming 13912345678 shows \"13912345678\"", HostRecords.All);
+            }
+            finally
+            {
+                // Disposing stops the monitor; the annotation is stopped by the class's own StopMonitor.
+                extension.GetType().GetMethod("StopMonitor").Invoke(extension, null);
                 extension.Dispose();
             }
         }
