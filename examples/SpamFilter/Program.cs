@@ -6,7 +6,8 @@
 //   log                                   080: the log of blocked calls and messages
 //   monitor [SECONDS]                     079: the call monitor runs for SECONDS (default 6) on the calls that
 //                                         PHONE_CALLS gives; a number of the block list is blocked (and logged), the
-//                                         call screen shows another's origin (PHONE_NUMBER_ORIGINS)
+//                                         call screen shows another's origin (PHONE_NUMBER_ORIGINS), or on 8.1
+//                                         outside China its call lookup (PHONE_CALL_LOOKUP)
 using System;
 using System.Collections;
 using System.Collections.Generic;
