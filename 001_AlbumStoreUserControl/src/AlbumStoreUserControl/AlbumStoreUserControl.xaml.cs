@@ -28,6 +28,7 @@ using Extensions = AlbumUserControlInterface.Extensions;
 using Windows.Foundation.Diagnostics;
 using Windows.UI;
 using System.Globalization;
+using System.Runtime.InteropServices.WindowsRuntime;
 namespace AlbumStoreUserControl
 {
 public partial class AlbumStoreUserControl : Windows.UI.Xaml.Controls.UserControl
@@ -167,6 +168,8 @@ public AlbumStoreUserControl(bool useSemanticZoom, bool optimizeForLowMem, bool 
 	// The value is in 100 ns ticks, so 10000000 is one second.
 	m_blockHideUITimer.Interval = new System.TimeSpan(m_blockHideUITime);
 	m_blockHideUITimer.Tick += BlockHideUITimer_Tick;
+	m_blockOrientationChangeTimer.Interval = new System.TimeSpan(m_blockOrientationChangeTime);
+	m_blockOrientationChangeTimer.Tick += BlockOrientationChangeTimer_Tick;
 
 	m_orientationChangedHandler = OrientationChanged;
 	m_orientationSensor = SimpleOrientationSensor.GetDefault();
@@ -822,8 +825,6 @@ public async Task SetContentAsync(IMediaContentList contentList, int startIndex,
 	// 100 ns ticks. Any orientation arriving in that window is kept and applied once by
 	// BlockOrientationChangeTimer_Tick.
 	m_blockOrientationChange = true;
-	// m_blockOrientationChangeTimer is started here, but the constructor never sets its Interval
-	// or subscribes its Tick.
 	m_blockOrientationChangeTimer.Start();
 
 	InternalViewSystem.SetContent(m_contentList, startIndex, rightToLeft, savedState as IDictionary<string, string>);
@@ -1272,6 +1273,35 @@ void setBackButtonMode(Boolean videoMode)
 #endregion
 
 #region Renderer Update/Process Loop
+
+// Once the first content is set: the surface the renderer draws on (unless the app gave one), the renderer's
+// events and frames, and the input and overlays that this control handles.
+void InitDrawingSurface()
+{
+	if (m_drawingSurfaceInitialized)
+		return;
+	if (Panel == null && BackgroundPanel == null)
+	{
+		Panel = new SwapChainPanel();
+		RootLayout.Children.Insert(0, Panel);
+	}
+	InternalViewSystem.RequestAdditionalFrame += InternalViewSystem_RequestAdditionalFrame;
+	InternalViewSystem.OnIndexChanged += InternalViewSystem_OnIndexChanged;
+	InternalViewSystem.OnIndexSelected += InternalViewSystem_OnIndexSelected;
+	InternalViewSystem.OnFlickStarted += InternalViewSystem_OnFlickStarted;
+	InternalViewSystem.OnContentRemoved += InternalViewSystem_OnContentRemoved;
+	CompositionTarget.Rendering += CompositionTarget_Rendering;
+	CoreWindow.GetForCurrentThread().Activated += CoreWindow_Activated;
+	CoreApplication.Suspending += CoreApplication_Suspending;
+	SizeChanged += AlbumStoreUserControl_SizeChanged;
+	m_tapRecognizer.OnSingleTapConfirmed += m_tapRecognizer_OnSingleTapConfirmed;
+	m_mouseOverlayView.PrevButton.Click += FlickToPrevious;
+	m_mouseOverlayView.NextButton.Click += FlickToNext;
+	if (m_captionView != null)
+		m_captionView.OnBackPressed += m_captionView_OnBackPressed;
+	m_videoUI.Init();
+	m_drawingSurfaceInitialized = true;
+}
 
 void InternalViewSystem_RequestAdditionalFrame()
 {

@@ -1,5 +1,6 @@
 // Stand-in for the phone's Windows.UI.Xaml.FrameworkElement (Windows Runtime XAML): size, margin, alignment,
-// name and parent. Setting Width or Height raises SizeChanged (there is no layout pass to do it).
+// name and parent (FindName also finds what its XAML names). Setting Width or Height raises SizeChanged (there
+// is no layout pass to do it).
 using System;
 using System.Collections.Generic;
 using Windows.Foundation;
@@ -10,6 +11,7 @@ namespace Windows.UI.Xaml
     {
         private double width = double.NaN;
         private double height = double.NaN;
+        private Dictionary<string, object> names;
 
         public FrameworkElement()
         {
@@ -51,7 +53,16 @@ namespace Windows.UI.Xaml
 
         public object FindName(string name)
         {
+            object named;
+            if (names != null && names.TryGetValue(name, out named)) return named;
             return Find(this, name);
+        }
+
+        // The XAML loader registers each x:Name of a component's markup here, elements or not.
+        internal void RegisterName(string name, object scopedElement)
+        {
+            if (names == null) names = new Dictionary<string, object>();
+            names[name] = scopedElement;
         }
 
         private static UIElement Find(UIElement element, string name)

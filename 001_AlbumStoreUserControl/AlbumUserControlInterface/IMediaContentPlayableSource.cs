@@ -1,0 +1,9 @@
+namespace AlbumUserControlInterface
+{
+    /// <summary>
+    /// A video item's playable source.
+    /// </summary>
+    public interface IMediaContentPlayableSource
+    {
+    }
+}

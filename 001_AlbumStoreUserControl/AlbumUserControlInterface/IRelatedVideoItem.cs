@@ -1,0 +1,9 @@
+namespace AlbumUserControlInterface
+{
+    /// <summary>
+    /// The video that belongs to a photo (such as a cinemagraph's).
+    /// </summary>
+    public interface IRelatedVideoItem
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace AlbumUserControlInterface
+{
+    public struct RGBColor
+    {
+        public byte R;
+        public byte G;
+        public byte B;
+    }
+}
