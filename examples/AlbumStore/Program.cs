@@ -50,7 +50,7 @@ namespace AlbumStore.Example
         }
 
         // The page's frames and the dispatcher's work until the control is idle (a tap is confirmed after 0.3 s).
-        private static void Pump()
+        public static void Pump()
         {
             for (int i = 0; i < 8; i++)
             {
@@ -60,16 +60,21 @@ namespace AlbumStore.Example
             }
         }
 
-        private static void Tap(UIElement panel)
+        public static void Tap(UIElement panel)
         {
-            foreach (RoutedEvent routedEvent in new[] { UIElement.PointerPressedEvent, UIElement.PointerReleasedEvent })
-            {
-                var point = new PointerPoint(1, new Point(240, 300), (ulong)Environment.TickCount64 * 1000, routedEvent == UIElement.PointerPressedEvent, null);
-                panel.RaisePointerEvent(routedEvent, new PointerRoutedEventArgs(new Pointer(1, PointerDeviceType.Touch, point.IsInContact), point, null));
-            }
+            Touch(panel, UIElement.PointerPressedEvent, 240);
+            Touch(panel, UIElement.PointerReleasedEvent, 240);
         }
 
-        private static bool IsShown(FrameworkElement element)
+        // A finger on the view at (x, 300), pressed or lifted.
+        public static void Touch(UIElement panel, RoutedEvent routedEvent, double x)
+        {
+            bool pressed = routedEvent == UIElement.PointerPressedEvent;
+            var point = new PointerPoint(1, new Point(x, 300), (ulong)Environment.TickCount64 * 1000, pressed, null);
+            panel.RaisePointerEvent(routedEvent, new PointerRoutedEventArgs(new Pointer(1, PointerDeviceType.Touch, pressed), point, null));
+        }
+
+        public static bool IsShown(FrameworkElement element)
         {
             for (; element != null; element = element.Parent as FrameworkElement)
                 if (element.Visibility != Visibility.Visible || element.Opacity == 0)
@@ -78,7 +83,7 @@ namespace AlbumStore.Example
         }
     }
 
-    internal sealed class MediaList : IMediaContentList
+    public sealed class MediaList : IMediaContentList
     {
         private readonly List<IMediaContentItem> items;
 
@@ -104,7 +109,7 @@ namespace AlbumStore.Example
     }
 
     // URI=caption; a .mp4 is a video, which plays.
-    internal sealed class MediaItem : IMediaContentItem, IMediaContentSource, IMediaContentPlayableSource
+    public sealed class MediaItem : IMediaContentItem, IMediaContentSource, IMediaContentPlayableSource
     {
         public MediaItem(string text)
         {

@@ -2,21 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading;
-using System.Threading.Tasks;
+using AlbumStore.Example;
 using AlbumUserControlInterface;
 using ManagedUtils;
-using Windows.Devices.Input;
-using Windows.Foundation;
 using Windows.Graphics.Display;
 using Windows.System;
-using Windows.UI.Core;
-using Windows.UI.Input;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
-using Windows.UI.Xaml.Input;
-using Windows.UI.Xaml.Media;
 using Xunit;
 using Control = global::AlbumStoreUserControl.AlbumStoreUserControl;
 
@@ -33,24 +26,24 @@ namespace Tests.AlbumStoreUserControl
                 var control = new Control(false, false, true, FlowDirection.LeftToRight);
                 var shown = new List<string>();
                 control.OnIndexChanged += (sender, e) => shown.Add(e.Index + " " + e.Uri);
-                control.SetContentAsync(new Items("beach.jpg=Sunset", "clip.mp4", "cat.png=Tom"), 0).Wait();
-                Pump();
+                control.SetContentAsync(Items("beach.jpg=Sunset", "clip.mp4", "cat.png=Tom"), 0).Wait();
+                Program.Pump();
                 Assert.Equal(new[] { "0 beach.jpg" }, shown);
                 Assert.False(IsShown(control, "OverlayPlayButton"));
 
-                Tap(control.Panel, 100);
-                Pump();
+                Program.Tap(control.Panel);
+                Program.Pump();
                 Assert.True(IsShown(control, "CaptionText"));
                 Assert.Equal("Sunset", ((TextBlock)control.FindName("CaptionText")).Text);
 
                 control.HandleKeyCommand(null, new KeyCommandEventArgs(VirtualKey.Right));
-                Pump();
+                Program.Pump();
                 Assert.Equal("1 clip.mp4", shown.Last());
                 Assert.True(IsShown(control, "OverlayPlayButton"));
                 Assert.False(IsShown(control, "CaptionText"));
 
                 control.RemoveContentItemAtAsync(1).Wait();
-                Pump();
+                Program.Pump();
                 Assert.Equal("1 cat.png", shown.Last());
                 Assert.Equal(2, control.ListCountAsync().Result);
             });
@@ -63,11 +56,11 @@ namespace Tests.AlbumStoreUserControl
             {
                 var control = new Control(false, false, false, FlowDirection.LeftToRight);
                 Assert.Throws<ArgumentNullException>(() => control.SetContentAsync(null, 0).GetAwaiter().GetResult());
-                Assert.Throws<ArgumentOutOfRangeException>(() => control.SetContentAsync(new Items("a.jpg", "b.jpg"), 2).GetAwaiter().GetResult());
-                Assert.Throws<ArgumentOutOfRangeException>(() => control.SetContentAsync(new Items("a.jpg"), -1).GetAwaiter().GetResult());
-                control.SetContentAsync(new Items(), 0).Wait();
+                Assert.Throws<ArgumentOutOfRangeException>(() => control.SetContentAsync(Items("a.jpg", "b.jpg"), 2).GetAwaiter().GetResult());
+                Assert.Throws<ArgumentOutOfRangeException>(() => control.SetContentAsync(Items("a.jpg"), -1).GetAwaiter().GetResult());
+                control.SetContentAsync(Items(), 0).Wait();
                 Assert.Equal(0, control.ListCountAsync().Result);
-                control.SetContentAsync(new Items("a.jpg", "b.jpg"), 1).Wait();
+                control.SetContentAsync(Items("a.jpg", "b.jpg"), 1).Wait();
                 Assert.Throws<ArgumentOutOfRangeException>(() => control.RemoveContentItemAtAsync(2).GetAwaiter().GetResult());
             });
         }
@@ -97,15 +90,15 @@ namespace Tests.AlbumStoreUserControl
             OnUiThread(() =>
             {
                 var control = new Control(false, false, false, FlowDirection.LeftToRight);
-                control.SetContentAsync(new Items("a.jpg", "b.jpg", "c.jpg"), 0).Wait();
-                Pump();
+                control.SetContentAsync(Items("a.jpg", "b.jpg", "c.jpg"), 0).Wait();
+                Program.Pump();
                 control.SetInteractionEnabled(false);
                 Swipe(control.Panel);
-                Pump();
+                Program.Pump();
                 Assert.Equal(0, control.CurrentIndex);
                 control.SetInteractionEnabled(true);
                 Swipe(control.Panel);
-                Pump();
+                Program.Pump();
                 Assert.Equal(1, control.CurrentIndex);
             });
         }
@@ -116,13 +109,13 @@ namespace Tests.AlbumStoreUserControl
             OnUiThread(() =>
             {
                 var control = new Control(false, false, false, FlowDirection.LeftToRight);
-                control.SetContentAsync(new Items("a.jpg"), 0).Wait();
+                control.SetContentAsync(Items("a.jpg"), 0).Wait();
                 control.SetOrientation(DisplayOrientations.Landscape);
-                Pump();
+                Program.Pump();
                 var landscape = (UIElement)control.FindName("LandscapeLayout");
                 Assert.Equal(Visibility.Collapsed, landscape.Visibility);
                 Thread.Sleep(1500);
-                Pump();
+                Program.Pump();
                 Assert.Equal(Visibility.Visible, landscape.Visibility);
             });
         }
@@ -137,7 +130,7 @@ namespace Tests.AlbumStoreUserControl
                 recognizer.OnSingleTapConfirmed += (sender, e) => taps++;
                 recognizer.OnPress(10, 10, 1, 0);
                 recognizer.OnRelease(12, 11, 1, 100);
-                Pump();
+                Program.Pump();
                 Assert.Equal(1, taps);
                 recognizer.OnPress(10, 10, 1, 1000);
                 recognizer.OnRelease(10, 10, 1, 1050);
@@ -147,7 +140,7 @@ namespace Tests.AlbumStoreUserControl
                 recognizer.OnRelease(10, 10, 1, 2600);
                 recognizer.OnPress(10, 10, 1, 3000);
                 recognizer.OnRelease(60, 10, 1, 3100);
-                Pump();
+                Program.Pump();
                 Assert.Equal(1, taps);
             });
         }
@@ -155,8 +148,7 @@ namespace Tests.AlbumStoreUserControl
         [Fact]
         public void TheContentCacheKeepsTheLastThreeItemsUntilARemoval()
         {
-            var items = new Items("a.jpg", "b.jpg", "c.jpg", "d.jpg");
-            var list = new CachingContentList(items);
+            var list = new CachingContentList(Items("a.jpg", "b.jpg", "c.jpg", "d.jpg"));
             IMediaContentItem first = list.GetAtAsync(0).AsTask().Result;
             Assert.Same(first, list.GetAtAsync(0).AsTask().Result);
             Assert.Equal("a.jpg", first.GetSource().Uri);
@@ -172,7 +164,7 @@ namespace Tests.AlbumStoreUserControl
             Assert.Equal(3, list.CountAsync().AsTask().Result);
         }
 
-        // The control lives on a UI thread of its own, whose dispatcher work and frames run in Pump.
+        // The control lives on a UI thread of its own, whose dispatcher work and frames run in the example's Pump.
         private static void OnUiThread(Action body)
         {
             Exception error = null;
@@ -186,92 +178,20 @@ namespace Tests.AlbumStoreUserControl
             if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
-        private static void Pump()
-        {
-            for (int i = 0; i < 8; i++)
-            {
-                CompositionTarget.RaiseRendering();
-                CoreWindow.GetForCurrentThread().Dispatcher.ProcessEvents(CoreProcessEventsOption.ProcessAllIfPresent);
-                Thread.Sleep(60);
-            }
-        }
-
-        private static void Tap(UIElement panel, double x)
-        {
-            Pointer(panel, UIElement.PointerPressedEvent, x, true);
-            Pointer(panel, UIElement.PointerReleasedEvent, x, false);
-        }
-
         private static void Swipe(UIElement panel)
         {
-            Pointer(panel, UIElement.PointerPressedEvent, 400, true);
-            Pointer(panel, UIElement.PointerReleasedEvent, 100, false);
-        }
-
-        private static void Pointer(UIElement panel, RoutedEvent routedEvent, double x, bool inContact)
-        {
-            var point = new PointerPoint(1, new Point(x, 300), (ulong)Environment.TickCount64 * 1000, inContact, null);
-            panel.RaisePointerEvent(routedEvent, new PointerRoutedEventArgs(new Pointer(1, PointerDeviceType.Touch, inContact), point, null));
+            Program.Touch(panel, UIElement.PointerPressedEvent, 400);
+            Program.Touch(panel, UIElement.PointerReleasedEvent, 100);
         }
 
         private static bool IsShown(Control control, string name)
         {
-            for (var element = (FrameworkElement)control.FindName(name); element != null; element = element.Parent as FrameworkElement)
-                if (element.Visibility != Visibility.Visible)
-                    return false;
-            return true;
+            return Program.IsShown((FrameworkElement)control.FindName(name));
         }
 
-        // URI=caption; a .mp4 is a video.
-        private sealed class Items : IMediaContentList
+        private static MediaList Items(params string[] items)
         {
-            private readonly List<IMediaContentItem> items;
-
-            public Items(params string[] uris)
-            {
-                items = uris.Select(u => (IMediaContentItem)new Item(u)).ToList();
-            }
-
-            public IAsyncOperation<int> CountAsync()
-            {
-                return Task.FromResult(items.Count).AsAsyncOperation();
-            }
-
-            public IAsyncOperation<IMediaContentItem> GetAtAsync(int index)
-            {
-                return Task.FromResult(index < items.Count ? items[index] : null).AsAsyncOperation();
-            }
-
-            public void RemoveAt(int index)
-            {
-                items.RemoveAt(index);
-            }
-        }
-
-        private sealed class Item : IMediaContentItem, IMediaContentSource, IMediaContentPlayableSource
-        {
-            public Item(string text)
-            {
-                Uri = text.Split('=')[0];
-                CaptionText = text.Contains('=') ? text.Split('=')[1] : null;
-                MimeType = Uri.EndsWith(".mp4") ? "video/mp4" : "image/jpeg";
-            }
-
-            public string Uri { get; private set; }
-            public string MimeType { get; private set; }
-            public string CaptionText { get; private set; }
-            public bool CaptionEditingAllowed { get { return false; } }
-            public DateTimeOffset CaptureTime { get { return default(DateTimeOffset); } }
-            public DominantColorData DominantColor { get; set; }
-            public bool LoopVideoPlayback { get { return false; } }
-            public bool ShowPlayButton { get { return MimeType == "video/mp4"; } }
-            public bool IsProcessing { get { return false; } }
-            public void DisposeSources() { }
-            public IMediaContentSource GetSource() { return this; }
-            public IMediaContentSource GetRichContentSource() { return this; }
-            public IMediaContentSource GetPreviewSource() { return this; }
-            public IMediaContentPlayableSource GetMediaContentPlayableSource() { return ShowPlayButton ? this : null; }
-            public IRelatedVideoItem GetRelatedVideoItem() { return null; }
+            return new MediaList(items);
         }
     }
 }
