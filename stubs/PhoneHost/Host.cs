@@ -458,12 +458,6 @@ namespace PhoneHost
                 return;
             }
             TextBox box = element as TextBox;
-            if (element is Slider)
-            {
-                // A slider is dragged to the value.
-                ((Slider)element).Value = double.Parse(value, CultureInfo.InvariantCulture);
-                return;
-            }
             if (element is DateTimePickerBase)
             {
                 // A date or time picked
