@@ -122,7 +122,7 @@ namespace Telnezo.ViewModels
             if (response.IsSuccess && response.Value != null)
             {
                 VideoInfo = new VideoInfoViewModel(navService, transientService, resourcesService, response.Value, mixService);
-                await Refresh();
+                await RefreshLists();
             }
             else
             {
@@ -138,6 +138,12 @@ namespace Telnezo.ViewModels
             {
                 VideoInfo.Cut = movie.Value;
             }
+            await RefreshLists();
+        }
+
+        /// <summary>The movie's comments, likers and related movies, read again.</summary>
+        private async Task RefreshLists()
+        {
             comments.Clear();
             foreach (var comment in (await VideoInfo.GetComments()).Item1)
             {
