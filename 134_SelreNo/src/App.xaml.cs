@@ -69,8 +69,6 @@ namespace SelreNo
 
             InitializeComponent();
             InitializePhoneApplication();
-            // the current location is watched from the start (its no-location prompt counts from here)
-            m_currentLocation.StartLocationServiceDefault();
         }
 
         // Code to execute when the application is launching (eg, from Start)
