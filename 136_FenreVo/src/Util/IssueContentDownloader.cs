@@ -129,13 +129,17 @@ namespace FenreVo.Util
                 page.Height = pdf.PageHeight;
                 page.PageSource = await pdf.render(480, (int)(page.Height * 480.0 / page.Width));
 
-                WriteableBitmap thumb = await pdf.render((int)(page.Width * 0.3), (int)(page.Height * 0.3));
-                string thumbPath = Path.Combine(LocalFolder.Path, "pthumb_" + page.Number + ".jpg");
-                using (Stream stream = File.Create(thumbPath))
+                // The thumbnail is made once: a page shown again keeps it.
+                if (page.RenderedThumbnail == null)
                 {
-                    thumb.SaveJpeg(stream, thumb.PixelWidth, thumb.PixelHeight, 0, 100);
+                    WriteableBitmap thumb = await pdf.render((int)(page.Width * 0.3), (int)(page.Height * 0.3));
+                    string thumbPath = Path.Combine(LocalFolder.Path, "pthumb_" + page.Number + ".jpg");
+                    using (Stream stream = File.Create(thumbPath))
+                    {
+                        thumb.SaveJpeg(stream, thumb.PixelWidth, thumb.PixelHeight, 0, 100);
+                    }
+                    page.RenderedThumbnail = new BitmapImage(new Uri(thumbPath));
                 }
-                page.RenderedThumbnail = new BitmapImage(new Uri(thumbPath));
                 page.IsDownloaded = true;
                 return true;
             }

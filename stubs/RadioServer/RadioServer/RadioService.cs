@@ -132,10 +132,11 @@ namespace RadioServer
                     case "/personal/station": Playlist(ctx, host, User(mid), q("playlist")); return;
                 }
             }
+            XElement song = path.StartsWith("/song/") ? Song(path.Substring("/song/".Length)) : null;
             if (path.StartsWith("/stream/"))
                 Station(ctx, host, path.Substring("/stream/".Length));
-            else if (path.StartsWith("/song/") && Song(path.Substring("/song/".Length)) != null)
-                Stream(ctx, "mp3", new[] { Song(path.Substring("/song/".Length)) }, Seconds(Song(path.Substring("/song/".Length)), 20), 0);
+            else if (song != null)
+                Stream(ctx, "mp3", new[] { song }, Seconds(song, 20), 0);
             else
                 ctx.Response.StatusCode = 404;
         }
