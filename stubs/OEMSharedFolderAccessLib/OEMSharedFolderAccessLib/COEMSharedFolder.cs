@@ -20,7 +20,7 @@ namespace OEMSharedFolderAccessLib
         {
             string root = Environment.GetEnvironmentVariable("PHONE_SHAREDFOLDER");
             if (string.IsNullOrEmpty(root))
-                root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PhoneApps", "SharedFolder");
+                root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "PhoneApps", "SharedFolder");
             folder = Path.Combine(root, appName);
             Directory.CreateDirectory(folder);
         }

@@ -24,7 +24,7 @@ namespace ServiceUpdaterPRT
         {
             string root = Environment.GetEnvironmentVariable("PHONE_OEMFOLDER");
             if (string.IsNullOrEmpty(root))
-                root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PhoneApps", "OEM");
+                root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "PhoneApps", "OEM");
             return Path.Combine(root, name.Replace('\\', Path.DirectorySeparatorChar).Trim(Path.DirectorySeparatorChar));
         }
 

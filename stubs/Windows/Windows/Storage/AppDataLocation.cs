@@ -16,7 +16,7 @@ namespace Windows.Storage
                 string root = Environment.GetEnvironmentVariable("PHONE_APPDATA");
                 if (string.IsNullOrEmpty(root))
                 {
-                    root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PhoneApps", Package.Current.Id.Name);
+                    root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "PhoneApps", Package.Current.Id.Name);
                 }
                 return root;
             }

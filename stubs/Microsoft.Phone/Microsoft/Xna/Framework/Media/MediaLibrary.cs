@@ -18,7 +18,7 @@ namespace Microsoft.Xna.Framework.Media
                 string folder = Environment.GetEnvironmentVariable("PHONE_MEDIALIBRARY");
                 if (string.IsNullOrEmpty(folder))
                 {
-                    folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PhoneApps", "MediaLibrary", "Pictures");
+                    folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "PhoneApps", "MediaLibrary", "Pictures");
                 }
                 Directory.CreateDirectory(folder);
                 return folder;
