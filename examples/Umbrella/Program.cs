@@ -1,5 +1,6 @@
 // The ads service (084) over the AdMarvel network: shows the next ads of a site as the phone's ad control
-// would, one every refresh. Start the network, then point the example at it:
+// would, one every refresh; "no ad" when none comes for 10 s (an unknown site or partner gets only error ads, which
+// the service leaves out). Start the network, then point the example at it:
 //   dotnet run --project stubs/AdMarvelServer -- examples/Umbrella/ads.xml 5400
 //   HTTP_PROXY=http://127.0.0.1:5400 dotnet run --project examples/Umbrella -- videos p-1 3
 using System;
@@ -35,9 +36,16 @@ namespace Umbrella.Example
             var provider = new AdMarvelProvider(new AdMarvelRepository(container), args[0], args[1], "1.0");
             using (var ads = new AdsService(provider, container.Resolve<ISchedulers>(), TimeSpan.FromSeconds(2)))
             {
-                foreach (var ad in ads.GetAds().Take(args.Length > 2 ? int.Parse(args[2]) : 3).ToEnumerable())
+                try
                 {
-                    Console.WriteLine("{0}: {1} -> {2}", ad.Type, ad.Type == AdType.Image ? ad.Image.AlternateText : ad.LiteralContent, ad.ClickUrl);
+                    foreach (var ad in ads.GetAds().Take(args.Length > 2 ? int.Parse(args[2]) : 3).Timeout(TimeSpan.FromSeconds(10)).ToEnumerable())
+                    {
+                        Console.WriteLine("{0}: {1} -> {2}", ad.Type, ad.Type == AdType.Image ? ad.Image.AlternateText : ad.LiteralContent, ad.ClickUrl);
+                    }
+                }
+                catch (TimeoutException)
+                {
+                    Console.WriteLine("no ad");
                 }
             }
             return 0;
