@@ -6,6 +6,8 @@
 //   account NAME [TEXT]                 034 with 072: the account's shared storage (TEXT written, then read) and the device facts
 //   nca USER PASSWORD DEVICE            060: the local agent's status and notifications for a few seconds
 //   vault EMAIL PASSWORD [get ID | new TITLE SECRET | edit ID TITLE SECRET]  044: login, then a record read, created or edited
+//   animate PROPERTY TO [SECONDS]       021 with 022: a loaded page's element animated until it completes; its state before and after
+//   counter PART [START-URI]            024: the memory counter turned on for the part's app; what it shows
 using System;
 
 namespace LibrariesExample
@@ -25,10 +27,13 @@ namespace LibrariesExample
                 case "account": return Account.Run(rest);
                 case "nca": return Nca.Run(rest);
                 case "vault": return Vault.Run(rest);
+                case "animate": return Animate.Run(rest);
+                case "counter": return MemoryCounter.Run(rest);
                 default:
                     Console.Error.WriteLine("usage: jpeg FILE [reframed|edited] | metadata FILE [LAT LON] | care feed URL | care social SERVER"
                         + " | accessory TYPE NAME ADDRESS COUNT | account NAME [TEXT] | nca USER PASSWORD DEVICE"
-                        + " | vault EMAIL PASSWORD [get ID | new TITLE SECRET | edit ID TITLE SECRET]");
+                        + " | vault EMAIL PASSWORD [get ID | new TITLE SECRET | edit ID TITLE SECRET]"
+                        + " | animate PROPERTY TO [SECONDS] | counter PART [START-URI]");
                     return 2;
             }
         }
