@@ -24,7 +24,7 @@ namespace Tests.LorsaRex
                 "group|20|Data profile", "item|1|NAI|0|1|user@example.net", "item|3|Mobile IP|2|1|Simple IP|Simple IP;Mobile IP;Hybrid",
                 "item|4|Roaming|3|1|Enable|Enable;Disable", "item|5|Home address|0|1|N/A", "item|6|Profile|0|0|1",
                 "group|22|APN", "item|122|APN settings|4|1|name:internet,pdn:IPv4,rat:lte,timer:30,user:u,pass:p,auth:none",
-                "group|24|LTE", "item|7|LTE mode|2|1|Automatic|Automatic;LTE only", "item|118|Band priority|4|1|B25,B41",
+                "group|24|LTE", "item|118|Band priority|4|1|B25,B41",
                 "group|30|MEID", "item|1|MEID|0|0|A0000012345678",
                 "group|40|User authentication|code=123456", "item|1|Lock code|1|1|",
                 "group|50|USB mode|reboot", "item|1|USB configuration|0|1|RetailConfig",
@@ -141,6 +141,7 @@ namespace Tests.LorsaRex
         [Fact]
         public void BandPriority_TheBandsTappedAfterClearingAreTheNewOrder()
         {
+            // The band priority is its group's only item: no list selection comes before the bands' taps.
             Host host = EditGroup(2);
             host.Execute("tap BtnClear");
             host.Execute("tap B41");

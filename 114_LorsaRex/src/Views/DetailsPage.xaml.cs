@@ -37,7 +37,7 @@ namespace LorsaRex.Views
         Popup popup;
         private bool saving = false;
         private bool popupUp = false;
-        public List<string> gModifiedBands = null;
+        public List<string> gModifiedBands = new List<string>();
         // Constructor
         public DetailsPage()
         {
@@ -299,8 +299,7 @@ namespace LorsaRex.Views
 
         private void ListValue_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Any list selection starts a fresh band list, discarding bands collected before it;
-            // BtnBand_Click adds to this list and relies on it having been created here first.
+            // Any list selection starts a fresh band list, discarding bands collected before it.
             gModifiedBands = new List<string>();
         }
 
