@@ -16,7 +16,9 @@ namespace Tests.Valraria
             Host host = SignIn();
             host.Execute("appbar account");
             Until(host, "If you log out pinned tiles with private content will be deleted.", "tap LogoutButton");
-            Until(host, "page: Valraria.MainPage", "answer OK");
+            string hub = Until(host, "page: Valraria.MainPage", "answer OK");
+            Assert.Contains("WelcomeText (TextBlock) text=\"Mainpage welcome user Anna Berg\" collapsed", hub);
+            Assert.Contains("MyFeed (MyFeedControl) collapsed", hub);
 
             host.Execute("tap SignInButton");
             host.Execute("text EmailTextBox anna@example.com");
@@ -25,7 +27,7 @@ namespace Tests.Valraria
             host.Execute("answer OK");
 
             host.Execute("text PasswordBox secret");
-            string hub = Until(host, "\"Snow Camp\"", "appbar Appbar check");
+            hub = Until(host, "\"Snow Camp\"", "appbar Appbar check");
             Assert.Contains("Mainpage welcome user Anna Berg", hub);
             Assert.Contains("StaffPickButton (Button) content=\"Harbour at Dawn\"", hub);
             Assert.Contains("\"Mountain Films | Peaks, trails and snow\"", hub);
@@ -74,13 +76,12 @@ namespace Tests.Valraria
 
             Until(host, "commentField (TextBox)", "tap AddCommentButton");
             host.Execute("text commentField Gorgeous");
-            host.Execute("appbar Appbar check");
-            Assert.Contains("valraria.videos.comments.addComment", Server.Requests);
-            host.Execute("back");
-            Until(host, "\"Ben Ode | Thanks!\"", "tap StaffPickButton");
+            // Back on the details, the comments and the like count are read again.
+            Until(host, "\"Anna Berg | Gorgeous\"", "appbar Appbar check");
 
             bool liked = details.Contains("content=\"Videoplayer unlike\"");
             Until(host, liked ? "content=\"Videoplayer like\"" : "content=\"Videoplayer unlike\"", "tap LikeButton");
+            Until(host, "Likes (TextBlock) text=\"" + (liked ? 0 : 1) + "\"");
         }
 
         [Fact]

@@ -393,7 +393,8 @@ namespace Valraria.ViewModel
                 // direction.
                 Messenger.Default.Send<MyVideosArgs>(new MyVideosArgs(ViewHandler.Views.MyVideosView, MyVideosArgs.MyVideosViewIds.Likes, true));
                 Messenger.Default.Send<MainViewArgs>(new MainViewArgs(ViewHandler.Views.MainView, MainViewArgs.MainViewUpdateIds.Like));
-
+                // The details are read again for the new like count, as the player's like has them read.
+                this.getVideoDetails();
             }
         }
 

@@ -383,7 +383,7 @@ namespace ValrariaServer
                         if (string.IsNullOrEmpty(Get(q, "comment_text"))) return Fail(2, "Missing comment_text");
                         string id = (nextId++).ToString(CultureInfo.InvariantCulture);
                         Arr("comments").Add(new JObject { ["id"] = id, ["video"] = video["id"], ["author"] = userId, ["text"] = Get(q, "comment_text"), ["datecreate"] = Now(), ["reply_to"] = Get(q, "reply_to_comment_id") });
-                        return Ok(new JObject { ["comment"] = new JObject { ["id"] = id } });
+                        return Ok(new JObject { ["comment"] = new JArray { new JObject { ["id"] = id } } });
                     }
                 case "valraria.videos.comments.deleteComment":
                 case "valraria.videos.comments.editComment":
