@@ -117,6 +117,30 @@ namespace Tests.ZensaVex
         }
 
         [Fact]
+        public void StationList_EveryStationOfAFolderPlays()
+        {
+            OpenFolder(1);
+            List<string> stations = Titles(app.Named("StationListBox"));
+            for (int i = 0; i < stations.Count; i++)
+            {
+                if (i > 0)
+                    app.Host.Execute("back");
+                app.Until(() => app.Host.Page is StationListPage);
+                app.Host.Execute("select StationListBox " + i);
+                app.Until(() => app.Host.Page is PlayerPage);
+                if (!PC.IsActive)
+                    app.Host.Execute("appbar Play");
+                app.Until(() => PC.IsPlaying && PC.CurrentStation == stations[i] && RadioApp.Text(app.Named("TitleName")) != string.Empty);
+                // Played a while, it is still playing, and no error was shown.
+                for (DateTime end = DateTime.UtcNow.AddSeconds(2); DateTime.UtcNow < end; System.Threading.Thread.Sleep(20))
+                    app.Host.Execute("pump");
+                Assert.True(PC.IsPlaying);
+                Assert.Null(app.Alert("MessageBox"));
+            }
+            PC.Stop();
+        }
+
+        [Fact]
         public void PlayingAStation_BuffersThenShowsTheSongTheStreamNames_AndStops()
         {
             List<BasePlayerController.PlayerStates> states = new List<BasePlayerController.PlayerStates>();

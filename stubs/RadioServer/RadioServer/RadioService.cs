@@ -4,11 +4,12 @@
 //     <song disc="1001" cut="1" artist="..." album="..." title="..." seconds="20" writer="..." copyright="...">lyrics</song>
 //     <artist name="..." similar="name;name"/>
 //     <menu id="genre|newstalk|local"> <folder id="..." title="..."> ... </folder>
-//       <station id="..." title="..." songs="1001_1 1002_3" [codec="aac"] [playlist="pls|m3u"] [seconds="300"] [metaint="1024"]/> </menu>
+//       <station id="..." title="..." songs="1001_1 1002_3" [playlist="pls|m3u"] [seconds="300"] [metaint="1024"]/> </menu>
 //   </radio>
 // Replies are computed from the requests and from what each listener (by X_MIROVIA_ID) did before: personal stations,
-// loves and bans, number, PIN and subscription. Streams are silent MP3 or ADTS AAC frames, sent at playing speed, with
-// ICY metadata naming each song in turn. Billing answers unpaid: only SetPaid, called in process, makes a number paid.
+// loves and bans, number, PIN and subscription. Streams are silent MP3 frames (the app plays every station as MP3),
+// sent at playing speed, with ICY metadata naming each song in turn. Billing answers unpaid: only SetPaid, called in
+// process, makes a number paid.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -136,7 +137,7 @@ namespace RadioServer
             if (path.StartsWith("/stream/"))
                 Station(ctx, host, path.Substring("/stream/".Length));
             else if (song != null)
-                Stream(ctx, "mp3", new[] { song }, Seconds(song, 20), 0);
+                Stream(ctx, new[] { song }, Seconds(song, 20), 0);
             else
                 ctx.Response.StatusCode = 404;
         }
@@ -359,27 +360,24 @@ namespace RadioServer
             {
                 XElement[] songs = ((string)station.Attribute("songs") ?? string.Empty).Split(' ').Select(Song).Where(s => s != null).ToArray();
                 bool icy = ctx.Request.Headers["Icy-MetaData"] == "1";
-                Stream(ctx, (string)station.Attribute("codec") ?? "mp3", songs, Seconds(station, 300), icy ? (int?)station.Attribute("metaint") ?? 1024 : 0);
+                Stream(ctx, songs, Seconds(station, 300), icy ? (int?)station.Attribute("metaint") ?? 1024 : 0);
             }
         }
 
         /// <summary>
         /// Silent frames at playing speed for the given seconds: MPEG-1 layer III (128 kbit/s, 44.1 kHz, 417 bytes a
-        /// frame) or ADTS AAC LC (44.1 kHz stereo, 372 bytes a frame). With a metaint, each metaint bytes of audio are
-        /// followed by an ICY metadata block naming the song playing then (empty while it has not changed); each such
-        /// interval is written whole, as a server's burst.
+        /// frame). With a metaint, each metaint bytes of audio are followed by an ICY metadata block naming the song
+        /// playing then (empty while it has not changed); each such interval is written whole, as a server's burst.
         /// </summary>
-        private void Stream(HttpListenerContext ctx, string codec, XElement[] songs, int seconds, int metaint)
+        private void Stream(HttpListenerContext ctx, XElement[] songs, int seconds, int metaint)
         {
-            bool aac = codec == "aac";
-            int frameLength = aac ? 372 : 417;
-            double bytesPerSecond = frameLength * 44100.0 / (aac ? 1024 : 1152);
+            int frameLength = 417;
+            double bytesPerSecond = frameLength * 44100.0 / 1152;
             byte[] frame = new byte[frameLength];
-            byte[] header = aac ? new byte[] { 0xFF, 0xF1, 0x50, (byte)(0x80 | (frameLength >> 11)), (byte)(frameLength >> 3), (byte)(((frameLength & 7) << 5) | 0x1F), 0xFC }
-                                : new byte[] { 0xFF, 0xFB, 0x90, 0xC0 };
+            byte[] header = new byte[] { 0xFF, 0xFB, 0x90, 0xC0 };
             header.CopyTo(frame, 0);
             HttpListenerResponse response = ctx.Response;
-            response.ContentType = aac ? "audio/aacp" : "audio/mpeg";
+            response.ContentType = "audio/mpeg";
             response.SendChunked = true;
             if (metaint > 0)
                 response.Headers["icy-metaint"] = metaint.ToString();
