@@ -117,7 +117,7 @@ namespace Tests.Telnezo
             Until(liker, "appbar button: unlike", "appbar like");
             Host host = LogIn("ben", "ben2026");
             host.Execute("tap notificationsButton");
-            Assert.Contains("\"anna\"", Until(host, "\"MOVIEWASLIKED\"", "appbar You"));
+            Assert.Contains("\"anna\"", Until(host, "\"Activity movie was liked text\"", "appbar You"));
         }
 
         [Fact]
@@ -170,6 +170,9 @@ namespace Tests.Telnezo
                 var pins = Microsoft.Phone.Maps.Toolkit.MapExtensions.GetChildren(map).OfType<Microsoft.Phone.Maps.Toolkit.MapItemsControl>().First();
                 for (DateTime end = DateTime.UtcNow.AddSeconds(20); pins.Items.Count == 0 && DateTime.UtcNow < end; System.Threading.Thread.Sleep(50)) host.Execute("show");
                 Assert.Equal(new[] { "c1" }, pins.Items.Cast<global::Telnezo.Model.MoviePushpin>().Select(p => p.CutId));
+                // The host's maps name no place for a position, so the city is given to the page's view model here.
+                ((global::Telnezo.ViewModels.NearbyPageViewModel)((System.Windows.FrameworkElement)host.Page).DataContext).CurrentCity = "Amsterdam";
+                Assert.Contains("city (TextBlock) text=\"Amsterdam\"", host.Execute("show"));
             }
             finally
             {
