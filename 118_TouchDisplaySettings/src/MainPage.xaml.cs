@@ -41,6 +41,14 @@ namespace TouchDisplaySettings
             BatterySaverBrightness.StateLabelUnchecked = RESX.AppResources.NwwpDisplaytouchsettingsBatterySaverBrightnessOffText;
             BatterySaverBrightness.Feature = DisplaySettingsFeature.DisplayBatterySaverBrightness;
 
+            // Brightness and colour profile entries.
+            BrightnessHeader.Text = RESX.AppResources.NwwpDisplaytouchsettingsBrigtnessHeaderText;
+            BrightnessButtonHeader.Text = RESX.AppResources.NwwpDisplaytouchsettingsBrightnessDescriptionText;
+            BrightnessButton.Content = RESX.AppResources.NwwpDisplaytouchsettingsAdjustButtonText;
+            ColorProfileHeader.Text = RESX.AppResources.NwwpDisplaytouchsettingsColourProfileHeaderText;
+            AdjustButtonHeader.Text = RESX.AppResources.NwwpDisplaytouchsettingsAdjustColoursFurtherText;
+            AdjustButton.Content = RESX.AppResources.NwwpDisplaytouchsettingsColorProfileAdjustButtonText;
+
             // Establish first time launch        
             try
             {

@@ -129,10 +129,12 @@ namespace Tests.NokiaFUE
             Host host = new Host();
             host.Start("FUELib", "/Pages/NotePage.xaml");
             host.Execute("go /Pages/ToUPPPage.xaml");
+            Assert.Contains("\"Respects your privacy: Service terms link textblock and Privacy policy link textblock\"", host.Execute("show"));
             host.Execute("tap CloseButton");
             Assert.Equal("Nokia.FUE.Pages.NotePage", host.Page.GetType().FullName);
             Assert.Contains("[browser] Navigate http://www.vendor.example/mmo-serviceterms",
                 host.Execute("go /FUELib;component/Pages/TouPPDetailPage.xaml?ToU"));
+            Assert.Contains("CloseButton (Button) content=\"Close button\"", host.Execute("show"));
         }
 
         [Fact]

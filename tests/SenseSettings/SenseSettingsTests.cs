@@ -54,7 +54,9 @@ namespace Tests.SenseSettings
         public void MotionData_IsSwitchedOffAndClearedAfterConfirming()
         {
             Host host = Start("1");
-            Assert.Contains("checked=True", host.Execute("show"));
+            string page = host.Execute("show");
+            Assert.Contains("checked=True", page);
+            Assert.Contains("ClearBtn (Button) content=\"Sense sdk clear motion data button\"", page);
             host.Execute("tap SenseSwitch");
             Assert.Contains("[sense] motion data collection off", host.Execute("answer Sense sdk ok button"));
 

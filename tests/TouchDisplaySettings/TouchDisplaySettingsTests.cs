@@ -55,6 +55,9 @@ namespace Tests.TouchDisplaySettings
         public void ColourProfile_IsPickedAndWrittenToTheDisplay()
         {
             Host host = Start("DisplayIsVibrantProfileSupported=1");
+            string main = host.Execute("show");
+            Assert.Contains("ColorProfileHeader (TextBlock) text=\"Displaytouchsettings colour profile header\"", main);
+            Assert.Contains("AdjustButton (Button) content=\"Displaytouchsettings color profile adjust button\"", main);
             host.Execute("tap AdjustButton");
             Assert.Contains("ProfilePicker (ListPicker) items=4 selected=\"Displaytouchsetting color profile standard\"", host.Execute("show"));
 
@@ -78,6 +81,9 @@ namespace Tests.TouchDisplaySettings
         public void BrightnessLevels_TheSliderSetsItsLevelThroughTheEasingCurve()
         {
             Host host = Start();
+            string main = host.Execute("show");
+            Assert.Contains("BrightnessHeader (TextBlock) text=\"Displaytouchsettings brigtness header\"", main);
+            Assert.Contains("BrightnessButton (Button) content=\"Displaytouchsettings adjust button\"", main);
             host.Execute("tap BrightnessButton");
             Assert.Contains("ManualHighSlider (SliderControl) value=88.34 of 60..100", host.Execute("show"));
 
