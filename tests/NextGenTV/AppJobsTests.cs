@@ -74,9 +74,9 @@ namespace Tests.NextGenTV
         }
 
         [Fact]
-        public void Home_ShowsTheCatalogueTiles()
+        public void Home_ShowsTheCatalogueTiles_EachByItsRowTemplate()
         {
-            Assert.Contains("GalraZo_jalnoTra.HomePage", Until("home_tiles (VerticalListBox)", "items=2"));
+            Assert.Contains("GalraZo_jalnoTra.HomePage", Until("home_tiles (VerticalListBox)", "items=2", "\"The Long Road | Drama\"", "\"Night Sky | Documentary\""));
             Assert.Contains("/guide/v3/vod/nextgentv/phone/1.0/catalog.json", server.Requests);
         }
 
