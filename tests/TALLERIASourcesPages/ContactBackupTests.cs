@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Text.Json.Nodes;
 using com.quavizo.MelvoBex;
@@ -23,13 +25,15 @@ namespace Tests.TALLERIASourcesPages
         }
 
         [Fact]
-        public void FirstUse_ValidatesTheNewSubscriberAndActivatesItWithTheTerms()
+        public void FirstUse_ShowsTheTerms_ValidatesTheNewSubscriberAndActivatesItWithThem()
         {
             using (BackupPhone phone = new BackupPhone(BackupPhone.ValidSim, false, "Ann Lee"))
             {
                 phone.PointAtServers(phone.Start());
                 Host host = phone.Start();
                 BackupPhone.Until(host, "FirstUseWelcome");
+                Assert.Contains("TC_TextMsg1 (TextBlock) text=\"Contacts are kept on the server.\"", BackupPhone.Until(host, "Contacts are kept", "tap HplFirstUseTC"));
+                BackupPhone.Until(host, "FirstUseWelcome", "back");
                 string output = BackupPhone.Until(host, "RemoveExistingContacts", "tap FirstUseButtonStart");
                 Assert.Contains("page: TALLERIA.Sources.Pages.RemoveExistingContacts", output);
                 JsonObject subscriber = phone.Data["subscribers"][BackupPhone.ValidImsi].AsObject();
@@ -100,12 +104,15 @@ namespace Tests.TALLERIASourcesPages
         }
 
         [Fact]
-        public void Help_OpensTheHelpPage()
+        public void Help_OpensTheHelpPage_WrittenFromTheStringTable()
         {
             using (BackupPhone phone = new BackupPhone(BackupPhone.ValidSim, true, "Ann Lee"))
             {
                 Host host = phone.Provisioned();
                 Assert.Contains("[browser] Navigate help.html", BackupPhone.Until(host, "Help", "go /Sources/Pages/MainMenu.xaml", "select lstMainMenu 3"));
+                using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                using (StreamReader page = new StreamReader(store.OpenFile("help.html", FileMode.Open), System.Text.Encoding.Unicode))
+                    Assert.Equal(IXNOTIAAppResources.TextResources.Help_page_html, page.ReadToEnd());
             }
         }
     }
