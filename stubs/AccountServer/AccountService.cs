@@ -1,7 +1,11 @@
 // Replaces the carrier's account service for 059 (telneLia), answering HTTP on 127.0.0.1 from its own data, a JSON
 // object: { "accounts": [ { "user", "password", "type" (MOBILE, UVERSE, TELCO, SLID), "account",
 //   "bills": [ { "date", "amount" } ] } ], "upgrade": "" | "RESLGN0107" (soft) | "RESLGN0108" (hard),
-//   "menu": { the mobile navigation menu }, "apps": [ the companion apps ] }.
+//   "menu": { the mobile navigation menu }, "apps": [ the companion apps ],
+//   "pages": { "<path>" or "<host>/<path>": the body of a page that needs no login } }.
+// GET <path> of "pages": that page, with or without a login (the site's forgot-password and registration pages). As the
+//   phone's HTTP proxy (ProxyAddress, the value for HTTP_PROXY) the server is asked for a page by its whole address,
+//   http or https: GET https://<host>/<path> gives "<host>/<path>" of "pages" (the carrier's privacy and terms pages).
 // POST best/resources/unauth/common/concurrent/resource/invoke: the login (its second resource's UserId with
 //   Password, or with the AuthenticationToken that a login gave); a wrong one is a FAILURE.
 // POST best/resources/auth/billing/bill/getPDFBill: the bill of the logged-in account ("BillDate", else the
@@ -17,6 +21,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -31,8 +36,9 @@ namespace AccountServer
         /// <summary>The service's data, as the file gave it.</summary>
         public JObject Data { get { return data; } }
         private readonly HttpListener listener = new HttpListener();
+        private readonly TcpListener proxy;
 
-        public AccountService(string json, int port)
+        public AccountService(string json, int port, int proxyPort = 0)
         {
             data = JObject.Parse(json);
             if (port == 0)
@@ -46,6 +52,40 @@ namespace AccountServer
             listener.Prefixes.Add(Address + "/");
             listener.Start();
             Task.Run(Serve);
+            proxy = new TcpListener(IPAddress.Loopback, proxyPort);
+            proxy.Start();
+            ProxyAddress = "http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port;
+            Task.Run(ServeProxy);
+        }
+
+        /// <summary>The server's address as the phone's HTTP proxy, e.g. http://127.0.0.1:5711.</summary>
+        public string ProxyAddress { get; private set; }
+
+        /// <summary>Answers a request that names a whole address (as proxies are asked) from the pages of its host.</summary>
+        private async Task ServeProxy()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try { client = await proxy.AcceptTcpClientAsync(); } catch { return; }
+                using (client)
+                using (NetworkStream stream = client.GetStream())
+                {
+                    StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+                    string[] line = (reader.ReadLine() ?? "").Split(' ');
+                    while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                    Uri target;
+                    KeyValuePair<int, string> answer = new KeyValuePair<int, string>(404, "{}");
+                    if (line.Length > 1 && line[0] == "GET" && Uri.TryCreate(line[1], UriKind.Absolute, out target))
+                        lock (data) answer = Answer(target.Host + target.AbsolutePath, "");
+                    Console.WriteLine("proxy " + string.Join(" ", line.Take(2)) + " " + answer.Key);
+                    byte[] body = Encoding.UTF8.GetBytes(answer.Value);
+                    byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + answer.Key + (answer.Key == 200 ? " OK" : " Not Found") + "\r\nContent-Type: "
+                        + (answer.Value.StartsWith("<") ? "text/html" : "application/json") + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                    stream.Write(head, 0, head.Length);
+                    stream.Write(body, 0, body.Length);
+                }
+            }
         }
 
         /// <summary>The server's address without a closing slash, e.g. http://127.0.0.1:5710.</summary>
@@ -75,6 +115,8 @@ namespace AccountServer
         public KeyValuePair<int, string> Answer(string path, string body, string site = null)
         {
             path = path.Trim('/');
+            if (data["pages"] != null && data["pages"][path] != null)
+                return new KeyValuePair<int, string>(200, "<html><body>" + data["pages"][path] + "</body></html>");
             if (path.StartsWith("lanmevo/"))
                 return Site(path.Substring("lanmevo/".Length), site);
             if (path == "best/resources/unauth/common/concurrent/resource/invoke")
@@ -189,6 +231,6 @@ namespace AccountServer
             return Encoding.ASCII.GetBytes(pdf.ToString());
         }
 
-        public void Dispose() { listener.Close(); }
+        public void Dispose() { listener.Close(); proxy.Stop(); }
     }
 }

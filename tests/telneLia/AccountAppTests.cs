@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Threading;
 using AccountServer;
 using lanmeVo;
@@ -52,7 +54,7 @@ namespace Tests.telneLia
         {
             host.Execute("text userIDTxtBx 4255550100");
             host.Execute("text passwordPassBx " + password);
-            if (save) Run(host, "YesBtn", "tap savePassSwitch");
+            if (save) Run(host, "YesBtn (Button) content=\"Save Password Button\"", "tap savePassSwitch");
             Run(host, until, save ? "tap YesBtn" : "show", "tap loginBtn");
         }
 
@@ -86,14 +88,23 @@ namespace Tests.telneLia
             Run(host, "\"Store locations\"", "tap MenuBtn");
             Assert.Contains("Navigate " + Server.Address + "/lanmevo/#/passthrough/Usage/", Run(host, "passthrough", "select rightNavListBox 1"));
             Assert.Contains("End User License Agreement", Run(host, "End User License Agreement", "tap MenuBtn", "tap licenseIXNOTIABtn"));
-            Run(host, "privacy", "tap MenuBtn", "tap privacyIXNOTIABtn");
+            // The carrier's privacy page, at its outside address, comes through the phone's HTTP proxy.
+            GC.KeepAlive(WebRequest.DefaultWebProxy);
+            IWebProxy previous = HttpClient.DefaultProxy;
+            HttpClient.DefaultProxy = new WebProxy(Server.ProxyAddress, true);
+            try { Run(host, "<h1>Privacy policy</h1>", "tap MenuBtn", "tap privacyIXNOTIABtn"); }
+            finally { HttpClient.DefaultProxy = previous; }
         }
 
         [Fact]
-        public void ForgotPasswordAndRegistrationStatus_Open()
+        public void ForgotPasswordAndRegistrationStatus_OpenTheSitesPagesWithoutALogin()
         {
             var host = Start();
             Run(host, "/lanmevo/#/forgotPassword", "tap forgotPassBtn");
+            var overlay = (System.Windows.Controls.Grid)((MainControl)((App)App.Current).theMainPage.FindName("mainWrapperControl")).FindName("OverlayGrid");
+            var forgot = overlay.Children.OfType<global::telneLia.Views.ForgotUserPasswordControl>().Single().ForgotWebView;
+            for (var end = DateTime.UtcNow.AddSeconds(10); !forgot.SaveToString().Contains("<h1>") && DateTime.UtcNow < end; host.Execute("show")) { }
+            Assert.Contains("<h1>Forgot password</h1>", forgot.SaveToString());
             Run(host, "/lanmevo/un/mobileRegistration", "tap registrationBtn");
         }
 

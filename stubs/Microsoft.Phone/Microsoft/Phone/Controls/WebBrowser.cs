@@ -3,7 +3,8 @@
 // after the caller returns, Navigated and LoadCompleted. A page given as a string is kept as the page's text.
 // No script runs: with scripts on and a ScriptNotify handler, a web page is fetched (a hash route, #/route, as the
 // route's own path, which the page's script would ask for; the site's cookies kept), kept as the page's text, and each
-// window.external.notify('...') in it raises ScriptNotify, as if its script had run.
+// window.external.notify('...') in it raises ScriptNotify, as if its script had run. Through the phone's HTTP proxy
+// (HTTP_PROXY, unless NO_PROXY passes the address by) every page is fetched, an https one asked by its whole address.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -128,13 +129,37 @@ namespace Microsoft.Phone.Controls
         private async void Fetch(Uri uri)
         {
             string text;
-            try { text = await (client = client ?? new System.Net.Http.HttpClient()).GetStringAsync(uri.AbsoluteUri.Replace("#/", "")); }
+            string address = uri.AbsoluteUri.Replace("#/", "");
+            Uri proxy = ProxyFor(uri);
+            try { text = uri.Scheme == "https" && proxy != null ? await GetThroughProxy(proxy, address) : await (client = client ?? new System.Net.Http.HttpClient()).GetStringAsync(address); }
             catch (Exception) { return; }
             if (!uri.Equals(Source)) return;
             page = text;
             foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(text, @"window\.external\.notify\('([^']*)'\)"))
             {
                 ScriptNotify?.Invoke(this, new NotifyEventArgs(m.Groups[1].Value));
+            }
+        }
+
+        /// <summary>The phone's HTTP proxy for the address, or null when there is none or it passes the address by.</summary>
+        private static Uri ProxyFor(Uri uri)
+        {
+            Uri plain = new UriBuilder(uri) { Scheme = "http" }.Uri;
+            System.Net.IWebProxy proxy = System.Net.Http.HttpClient.DefaultProxy;
+            return proxy.IsBypassed(plain) ? null : proxy.GetProxy(plain);
+        }
+
+        private static async System.Threading.Tasks.Task<string> GetThroughProxy(Uri proxy, string address)
+        {
+            using (System.Net.Sockets.TcpClient tcp = new System.Net.Sockets.TcpClient())
+            {
+                await tcp.ConnectAsync(proxy.Host, proxy.Port);
+                System.IO.Stream stream = tcp.GetStream();
+                byte[] request = System.Text.Encoding.ASCII.GetBytes("GET " + address + " HTTP/1.0\r\nHost: " + new Uri(address).Authority + "\r\n\r\n");
+                await stream.WriteAsync(request, 0, request.Length);
+                string answer = await new System.IO.StreamReader(stream).ReadToEndAsync();
+                if (!System.Text.RegularExpressions.Regex.IsMatch(answer, @"^HTTP/1\.\d 200 ")) throw new System.Net.WebException(answer.Split('\r')[0]);
+                return answer.Substring(answer.IndexOf("\r\n\r\n") + 4);
             }
         }
 
@@ -157,7 +182,7 @@ namespace Microsoft.Phone.Controls
                 history.Add(uri);
                 page = string.Empty;
             }
-            if (uri != null && uri.IsAbsoluteUri && uri.Scheme.StartsWith("http") && IsScriptEnabled && ScriptNotify != null)
+            if (uri != null && uri.IsAbsoluteUri && uri.Scheme.StartsWith("http") && (IsScriptEnabled && ScriptNotify != null || ProxyFor(uri) != null))
             {
                 Fetch(uri);
             }
