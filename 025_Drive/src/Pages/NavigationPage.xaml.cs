@@ -45,6 +45,7 @@ namespace Drive.Pages
         private void OnTileClick(object sender, RoutedEventArgs e)
         {
             EventHandler handler = sender == MyRouteTile ? MyRouteTileClick : sender == MyCarLocationTile ? MyCarLocationTileClick
+                : sender == SaveLocationTile ? SaveLocationTileClick
                 : sender == SignInTile ? SignInTileClick : sender == UpgradeTile ? UpgradeTileClick : FeedbackTileClick;
             if (handler != null)
                 handler(this, EventArgs.Empty);

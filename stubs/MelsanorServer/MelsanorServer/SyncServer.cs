@@ -1,7 +1,9 @@
 // Replaces the cloud sync service that the sync client (106, EvvoLor) calls. It answers HTTP on
 // 127.0.0.1 and keeps each user's objects in its own data file, a JSON object
 //   { "<user id>": { "<model>": [ {object}, ... ] } }
-// written back after every change. The user is the X-MELSANOR-User-ID header; a request without it,
+// each object with its "id" and "lastModified" (the service's time in ms of its last change: the
+// service sets it on every change, and the client's objects always carry one), written back after
+// every change. The user is the X-MELSANOR-User-ID header; a request without it,
 // or without a bearer token, is 401. Paths below the root:
 //   POST <model> (one object) and POST <model>/batch (a list): stores them with their id (a new one when
 //     they have none or it is taken), the user as
