@@ -1528,7 +1528,9 @@ namespace EvvoLor {
 							// Object is not in new or existing objects, add to new objects list
 							newObjects.Add(remoteObject);
 						}
-						if(prevRegistered != null) {
+						// A locally modified one (also one deleted here, which RetrieveById does not
+						// see) is left for DeviceToCloud as well.
+						if(prevRegistered != null && !prevRegistered.locallyModified) {
 							SyncLocalObjectFromRemoteObject(prevRegistered, remoteObject);
 							cache.Update(melsanorReqHandle, prevRegistered);
 							response.Updated.Add((T) prevRegistered);

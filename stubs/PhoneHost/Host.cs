@@ -321,10 +321,13 @@ namespace PhoneHost
 
         private UIElement Named(string name)
         {
-            // PARENT.CHILD: an element inside a named control
+            // PARENT.CHILD: an element inside a named control (else a name or text with a dot, looked up whole)
             int dot = name.IndexOf('.');
+            UIElement parent = null;
             if (dot > 0)
-                return Elements(Named(name.Substring(0, dot))).FirstOrDefault(e => e.Name == name.Substring(dot + 1))
+                try { parent = Named(name.Substring(0, dot)); } catch (CommandError) { }
+            if (parent != null)
+                return Elements(parent).FirstOrDefault(e => e.Name == name.Substring(dot + 1))
                     ?? throw new CommandError("no element named " + name);
             foreach (UIElement screen in Screens())
             {

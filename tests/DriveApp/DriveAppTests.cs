@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Device.Location;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
@@ -147,48 +148,97 @@ namespace Tests.DriveApp
         }
 
         [Fact]
-        public void Favorites_AreAddedRenamedRemovedAndSyncedWithTheAccount()
+        public void Favorites_AreSavedRenamedPinnedAndRemovedOnThePagesAndSyncedWithTheAccount()
         {
             string data = Path.GetTempFileName();
+            // The app's data stays between runs, so the place is a new one each time.
+            var position = new GeoCoordinate(60.16 + new Random().NextDouble() / 100, 24.93);
+            GeoCoordinateWatcher.DevicePosition = position;
             using (var server = new SyncServer(data))
             {
                 Environment.SetEnvironmentVariable("EVVOLOR_SERVICE_URL", server.Address.ToString());
                 try
                 {
-                    Start();
-                    var favorites = ApplicationContext.Services.FavoritesService;
-                    double shift = new Random().NextDouble() / 100;
-                    var cafe = new Destination { CustomTitle = "Cafe", Position = new GeoCoordinate(60.16 + shift, 24.93), Address = new Address { City = "Helsinki" } };
-                    var shop = new Destination { CustomTitle = "Shop", Position = new GeoCoordinate(60.18 + shift, 24.95), Address = new Address { City = "Helsinki" } };
-                    favorites.Add(cafe);
-                    favorites.Add(shop);
-                    Assert.Contains(cafe, favorites.Favorites);
-
-                    cafe.CustomTitle = "Coffee";
-                    favorites.Update(cafe);
-                    favorites.Remove(shop);
-                    Assert.DoesNotContain(favorites.Favorites, f => f.Equals(shop));
-
-                    var synced = Wait(favorites.Syncronize());
-                    Assert.True(synced.Succeeded, synced.ErrorMessage);
+                    var host = Start();
                     string account = ApplicationContext.Services.NoAService.AccountId;
-                    var stored = server.Objects(account, "favoritePlace").Select(o => (string)o["name"]).ToList();
-                    Assert.Contains("Coffee", stored);
-                    Assert.DoesNotContain("Shop", stored);
-                    // The sync then records its time at the service (an update, else a register);
-                    // the test waits for it so that no request outlives the service.
-                    Assert.Equal(1, Wait(Task.Run(() =>
+                    Func<string, JsonObject> stored = name => server.Objects(account, "favoritePlace").OfType<JsonObject>().FirstOrDefault(o => (string)o["name"] == name);
+                    // The sync button's sync ends (the test waits for it, so that no request outlives the service).
+                    Action<Func<bool>> sync = done =>
                     {
-                        for (var end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end && server.Objects(account, "favoritesUser").Count == 0;) Thread.Sleep(20);
-                        return server.Objects(account, "favoritesUser").Count;
-                    })));
+                        host.Execute("tap SyncButton");
+                        for (var end = DateTime.UtcNow.AddSeconds(10); (!done() || ApplicationContext.Services.FavoritesService.IsSynchronizing) && DateTime.UtcNow < end; Thread.Sleep(20))
+                            host.Execute("show");
+                    };
+
+                    host.Execute("go /Pages/NavigationPage.xaml");
+                    host.Execute("tap SaveLocationTile");
+                    string place = ApplicationContext.Services.FavoritesService.Favorites.Single(f => f.Position.GetDistanceTo(position) < 1).AddressTitle;
+                    Assert.Contains("DialogMessage (TextBlock) text=\"" + place + "\"", host.Execute("show"));
+                    host.Execute("tap FirstButton");
+                    host.Execute("go /Pages/FavoritesPage.xaml");
+                    sync(() => stored(place) != null);
+                    Assert.NotNull(stored(place));
+
+                    host.Execute("hold " + place);
+                    host.Execute("tap Rename");
+                    host.Execute("text NameTextBox Harbour " + place);
+                    host.Execute("appbar Save app bar");
+                    Assert.Contains("\"Harbour " + place + "\"", host.Execute("show"));
+                    sync(() => stored("Harbour " + place) != null);
+                    Assert.NotNull(stored("Harbour " + place));
+
+                    host.Execute("hold Harbour " + place);
+                    Assert.Contains("[tile] Create /_default%3Fdestination.name%3DHarbour", host.Execute("tap Pin To Start"));
+
+                    // The service's answer to the last sync holds the phone's own rename: the
+                    // deletion is still what goes to it.
+                    host.Execute("hold Harbour " + place);
+                    host.Execute("tap Delete");
+                    host.Execute("tap FirstButton");
+                    sync(() => (bool)stored("Harbour " + place)["deleted"]);
+                    Assert.True((bool)stored("Harbour " + place)["deleted"]);
+                    Assert.DoesNotContain(ApplicationContext.Services.FavoritesService.Favorites, f => f.AddressTitle.EndsWith(place));
                 }
                 finally
                 {
                     Environment.SetEnvironmentVariable("EVVOLOR_SERVICE_URL", null);
+                    GeoCoordinateWatcher.DevicePosition = null;
                     File.Delete(data);
                 }
             }
+        }
+
+        [Fact]
+        public void Settings_OpenWithEachItemsState()
+        {
+            var host = Start();
+            Assert.DoesNotContain("[exception]", host.Execute("go /Pages/SettingsPage.xaml"));
+            var page = (System.Windows.FrameworkElement)host.Page;
+            Assert.Equal("Units metric subitem", ((Drive.Controls.ListItem)page.FindName("UnitsItem")).SubTitle);
+            // The last item's state is loaded after the units' and the online item's.
+            Assert.NotNull(((Drive.Controls.ListItem)page.FindName("LocationItem")).SubTitle);
+        }
+
+        [Fact]
+        public void LegalPages_ShowTheirTextsAndTheOpenSourceNotices()
+        {
+            var host = Start();
+            host.Execute("go /Pages/AboutPage.xaml");
+            string about = host.Execute("show");
+            Assert.Contains("TitleBar (TextBlock) text=\"DRIVE\"", about);
+            Assert.Contains("CreditsListItem (ListItem) content=\"About credits item\"", about);
+            host.Execute("go /Pages/PrivacyPage.xaml");
+            Assert.Contains("PrivacyPolicyHyperlink (HyperlinkButton) content=\"Privacy policy link\"", host.Execute("show"));
+            host.Execute("go /Pages/CreditsPage.xaml");
+            Assert.Contains("DriveTeamHeader (TextBlock) text=\"Credits drive team\"", host.Execute("show"));
+            host.Execute("go /Pages/CopyrightsPage.xaml");
+            Assert.Contains("NavTeqLink (HyperlinkButton) content=\"Copyrights navteq link\"", host.Execute("show"));
+            host.Execute("go /Pages/NoticesPage.xaml");
+            Assert.Contains("NoticesTitleTextBlock (TextBlock) text=\"About notices\"", host.Execute("show"));
+            host.Execute("tap OpenSourceNoticesHyperlink");
+            string notices = host.Execute("show");
+            Assert.Contains("ContentContainer (ListBox) items=4", notices);
+            Assert.Contains("\"SQLite: public domain\"", notices);
         }
 
         [Fact]

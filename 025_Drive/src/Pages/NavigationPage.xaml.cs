@@ -28,6 +28,8 @@ namespace Drive.Pages
 
         public NavigationDrawerMenu DrawerMenu { get { return Menu; } }
 
+        public Drive.Controls.Interfaces.IRichMap MapControl { get { return Map; } }
+
         public bool IsSignedIn { get; set; }
 
         public void ShowGoOnlineDialog(string message, Action action)

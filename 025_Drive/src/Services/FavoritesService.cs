@@ -167,7 +167,9 @@ namespace Drive.Services
                                                       {
                                                           if (response.Status == MelsanorResponseStatus.Completed)
                                                           {
-                                                             // Places with no location, no position or an
+                                                             // Deleted places (the store keeps and lists them,
+                                                             // so that the deletion goes to the service),
+                                                             // places with no location, no position or an
                                                              // out-of-range coordinate pair are skipped before
                                                              // conversion, and the remaining list is ordered by
                                                              // AddressTitle to match the insert order used when
@@ -175,7 +177,7 @@ namespace Drive.Services
                                                              var addedPlaces =
                                                                   from x in
                                                                       response.Data.Where(
-                                                                          x => (x.location != null) && (x.location.position != null)
+                                                                          x => !x.deleted && (x.location != null) && (x.location.position != null)
                                                                                && GeoHelper.IsValidCoordinatePair(x.location.position.latitude, x.location.position.longitude))
                                                                       .Select(x => FavoritePlaceToDestination(x))
                                                                       .Where(x => x.Position != null)

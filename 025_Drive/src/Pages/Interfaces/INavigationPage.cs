@@ -18,6 +18,7 @@ namespace Drive.Pages.Interfaces
         event EventHandler MyCarLocationTileClick;
         event EventHandler OutdoorAdsTileClick;
         NavigationDrawerMenu DrawerMenu { get; }
+        Drive.Controls.Interfaces.IRichMap MapControl { get; }
         bool IsSignedIn { get; set; }
         void ShowGoOnlineDialog(string message, Action action);
         /// <summary>Shows the next maneuver, the distance to it and the time to arrival (empty texts: not driving a route).</summary>
