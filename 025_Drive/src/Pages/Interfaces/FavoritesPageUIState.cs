@@ -5,7 +5,8 @@ namespace Drive.Pages.Interfaces
         LoadingService,
         NoFavorites,
         Favorites,
-        FavoritesShown,
+        // The page's name for the same state: the favourites are shown.
+        FavoritesShown = Favorites,
         Sync,
         SyncEmpty
     }
