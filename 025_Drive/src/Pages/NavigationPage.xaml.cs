@@ -28,6 +28,8 @@ namespace Drive.Pages
 
         public NavigationDrawerMenu DrawerMenu { get { return Menu; } }
 
+        public Drive.Controls.Interfaces.IRichMap MapControl { get { return Map; } }
+
         public bool IsSignedIn { get; set; }
 
         public void ShowGoOnlineDialog(string message, Action action)
@@ -45,6 +47,7 @@ namespace Drive.Pages
         private void OnTileClick(object sender, RoutedEventArgs e)
         {
             EventHandler handler = sender == MyRouteTile ? MyRouteTileClick : sender == MyCarLocationTile ? MyCarLocationTileClick
+                : sender == SaveLocationTile ? SaveLocationTileClick
                 : sender == SignInTile ? SignInTileClick : sender == UpgradeTile ? UpgradeTileClick : FeedbackTileClick;
             if (handler != null)
                 handler(this, EventArgs.Empty);
