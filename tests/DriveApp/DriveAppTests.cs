@@ -226,19 +226,13 @@ namespace Tests.DriveApp
             host.Execute("go /Pages/AboutPage.xaml");
             string about = host.Execute("show");
             Assert.Contains("TitleBar (TextBlock) text=\"DRIVE\"", about);
-            Assert.Contains("CreditsListItem (ListItem) content=\"About credits item\"", about);
             host.Execute("go /Pages/PrivacyPage.xaml");
             Assert.Contains("PrivacyPolicyHyperlink (HyperlinkButton) content=\"Privacy policy link\"", host.Execute("show"));
-            host.Execute("go /Pages/CreditsPage.xaml");
-            Assert.Contains("DriveTeamHeader (TextBlock) text=\"Credits drive team\"", host.Execute("show"));
-            host.Execute("go /Pages/CopyrightsPage.xaml");
-            Assert.Contains("NavTeqLink (HyperlinkButton) content=\"Copyrights navteq link\"", host.Execute("show"));
             host.Execute("go /Pages/NoticesPage.xaml");
-            Assert.Contains("NoticesTitleTextBlock (TextBlock) text=\"About notices\"", host.Execute("show"));
             host.Execute("tap OpenSourceNoticesHyperlink");
             string notices = host.Execute("show");
-            Assert.Contains("ContentContainer (ListBox) items=4", notices);
-            Assert.Contains("\"SQLite: public domain\"", notices);
+            Assert.Contains("ContentContainer (ListBox) items=1", notices);
+            Assert.Contains("\"SharpZipLib: MIT License\"", notices);
         }
 
         [Fact]

@@ -206,43 +206,6 @@ namespace Drive.Common.Assets.i18n
         public static string wp7_drive_no_position { get { return ResourceManager.GetString("wp7_drive_no_position", Culture); } }
         public static string wp7_drive_app_name { get { return ResourceManager.GetString("wp7_drive_app_name", Culture); } }
         public static string wp7_drive_app_name_capital { get { return ResourceManager.GetString("wp7_drive_app_name_capital", Culture); } }
-        public static string wp7_drive_rename { get { return ResourceManager.GetString("wp7_drive_rename", Culture); } }
-        public static string wp7_drive_delete { get { return ResourceManager.GetString("wp7_drive_delete", Culture); } }
-        public static string wp_drive_about_title { get { return ResourceManager.GetString("wp_drive_about_title", Culture); } }
-        public static string wp_drive_about_map_version { get { return ResourceManager.GetString("wp_drive_about_map_version", Culture); } }
-        public static string wp_drive_about_support_item { get { return ResourceManager.GetString("wp_drive_about_support_item", Culture); } }
-        public static string wp_drive_about_improvement_item { get { return ResourceManager.GetString("wp_drive_about_improvement_item", Culture); } }
-        public static string wp_drive_about_terms_item { get { return ResourceManager.GetString("wp_drive_about_terms_item", Culture); } }
-        public static string wp_drive_about_credits_item { get { return ResourceManager.GetString("wp_drive_about_credits_item", Culture); } }
-        public static string wplegal_about_privacy { get { return ResourceManager.GetString("wplegal_about_privacy", Culture); } }
-        public static string wplegal_about_notices { get { return ResourceManager.GetString("wplegal_about_notices", Culture); } }
-        public static string wplegal_about_notices_suppliers { get { return ResourceManager.GetString("wplegal_about_notices_suppliers", Culture); } }
-        public static string wplegal_about_notices_open_source { get { return ResourceManager.GetString("wplegal_about_notices_open_source", Culture); } }
-        public static string wp_drive_credits_drive_team { get { return ResourceManager.GetString("wp_drive_credits_drive_team", Culture); } }
-        public static string wp_drive_credits_drive_team_list { get { return ResourceManager.GetString("wp_drive_credits_drive_team_list", Culture); } }
-        public static string wp_drive_credits_mycommute_team { get { return ResourceManager.GetString("wp_drive_credits_mycommute_team", Culture); } }
-        public static string wp_drive_credits_mycommute_team_list { get { return ResourceManager.GetString("wp_drive_credits_mycommute_team_list", Culture); } }
-        public static string wp_drive_credits_nmaa_team { get { return ResourceManager.GetString("wp_drive_credits_nmaa_team", Culture); } }
-        public static string wp_drive_credits_nmaa_team_list { get { return ResourceManager.GetString("wp_drive_credits_nmaa_team_list", Culture); } }
-        public static string wp_drive_credits_msft_team { get { return ResourceManager.GetString("wp_drive_credits_msft_team", Culture); } }
-        public static string wp_drive_credits_msft_team_list { get { return ResourceManager.GetString("wp_drive_credits_msft_team_list", Culture); } }
-        public static string wp_drive_credits_mos_team { get { return ResourceManager.GetString("wp_drive_credits_mos_team", Culture); } }
-        public static string wp_drive_credits_mos_team_list { get { return ResourceManager.GetString("wp_drive_credits_mos_team_list", Culture); } }
-        public static string wp_drive_credits_loc_team { get { return ResourceManager.GetString("wp_drive_credits_loc_team", Culture); } }
-        public static string wp_drive_credits_loc_team_list { get { return ResourceManager.GetString("wp_drive_credits_loc_team_list", Culture); } }
-        public static string wp_drive_copyrights_navteq { get { return ResourceManager.GetString("wp_drive_copyrights_navteq", Culture); } }
-        public static string wp_drive_copyrights_navteq_link { get { return ResourceManager.GetString("wp_drive_copyrights_navteq_link", Culture); } }
-        public static string wp_drive_copyrights_navinfo { get { return ResourceManager.GetString("wp_drive_copyrights_navinfo", Culture); } }
-        public static string wp_drive_copyrights_navinfo_link { get { return ResourceManager.GetString("wp_drive_copyrights_navinfo_link", Culture); } }
-        public static string wp_drive_copyrights_planetary { get { return ResourceManager.GetString("wp_drive_copyrights_planetary", Culture); } }
-        public static string wp_drive_copyrights_planetary_link { get { return ResourceManager.GetString("wp_drive_copyrights_planetary_link", Culture); } }
-        public static string wp_drive_copyrights_digitalglobe { get { return ResourceManager.GetString("wp_drive_copyrights_digitalglobe", Culture); } }
-        public static string wp_drive_copyrights_geografico { get { return ResourceManager.GetString("wp_drive_copyrights_geografico", Culture); } }
-        public static string wp_drive_copyrights_srtm { get { return ResourceManager.GetString("wp_drive_copyrights_srtm", Culture); } }
-        public static string wp_drive_copyrights_srtm_link { get { return ResourceManager.GetString("wp_drive_copyrights_srtm_link", Culture); } }
-        public static string wp_drive_copyrights_royal { get { return ResourceManager.GetString("wp_drive_copyrights_royal", Culture); } }
-        public static string wp_drive_copyrights_open_source { get { return ResourceManager.GetString("wp_drive_copyrights_open_source", Culture); } }
-        public static string wp_drive_copyrights_open_source_link { get { return ResourceManager.GetString("wp_drive_copyrights_open_source_link", Culture); } }
         public static string wplegal_open_source_software_notices { get { return ResourceManager.GetString("wplegal_open_source_software_notices", Culture); } }
     }
 }
