@@ -162,6 +162,9 @@ namespace Tests.Telnezo
         public void Nearby_PutsTheMoviesNearThePhoneOnTheMap()
         {
             Host host = LogIn("anna", "anna2026");
+            string places = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllLines(places, new[] { "52.0907,5.1214|||Utrecht||Netherlands", "52.3731,4.8922|||Amsterdam|North Holland|Netherlands" });
+            Environment.SetEnvironmentVariable("PHONE_MAP_PLACES", places);
             Environment.SetEnvironmentVariable("PHONE_LOCATION", "52.37,4.89");
             try
             {
@@ -170,13 +173,13 @@ namespace Tests.Telnezo
                 var pins = Microsoft.Phone.Maps.Toolkit.MapExtensions.GetChildren(map).OfType<Microsoft.Phone.Maps.Toolkit.MapItemsControl>().First();
                 for (DateTime end = DateTime.UtcNow.AddSeconds(20); pins.Items.Count == 0 && DateTime.UtcNow < end; System.Threading.Thread.Sleep(50)) host.Execute("show");
                 Assert.Equal(new[] { "c1" }, pins.Items.Cast<global::Telnezo.Model.MoviePushpin>().Select(p => p.CutId));
-                // The host's maps name no place for a position, so the city is given to the page's view model here.
-                ((global::Telnezo.ViewModels.NearbyPageViewModel)((System.Windows.FrameworkElement)host.Page).DataContext).CurrentCity = "Amsterdam";
                 Assert.Contains("city (TextBlock) text=\"Amsterdam\"", host.Execute("show"));
             }
             finally
             {
                 Environment.SetEnvironmentVariable("PHONE_LOCATION", null);
+                Environment.SetEnvironmentVariable("PHONE_MAP_PLACES", null);
+                System.IO.File.Delete(places);
             }
         }
     }

@@ -1,6 +1,6 @@
-// Stands in for the phone's Microsoft.Phone.Maps.Services.Query<T> (Microsoft.Phone.Maps.dll): the host has
-// no map service, so a query is recorded for the host to print and completes, after the caller returns,
-// with no results.
+// Stands in for the phone's Microsoft.Phone.Maps.Services.Query<T> (Microsoft.Phone.Maps.dll): a query is
+// recorded for the host to print and completes, after the caller returns, with what the query answers from
+// the host's data (ReverseGeocodeQuery: the places file that PHONE_MAP_PLACES names), else with no results.
 using System;
 using PhoneHostRuntime;
 
@@ -25,7 +25,7 @@ namespace Microsoft.Phone.Maps.Services
             }
             IsBusy = true;
             HostRecords.Add("maps", GetType().Name + Describe());
-            QueryCompletedEventArgs<T> e = new QueryCompletedEventArgs<T>(EmptyResult(), null, false, userState);
+            QueryCompletedEventArgs<T> e = new QueryCompletedEventArgs<T>(Answer(), null, false, userState);
             HostLoop.Post(() =>
             {
                 IsBusy = false;
@@ -40,5 +40,10 @@ namespace Microsoft.Phone.Maps.Services
         internal abstract string Describe();
 
         internal abstract T EmptyResult();
+
+        internal virtual T Answer()
+        {
+            return EmptyResult();
+        }
     }
 }
