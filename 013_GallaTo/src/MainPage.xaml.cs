@@ -27,6 +27,8 @@ namespace GallaTo
             // analytics and location setup so they run once per launch.
             if (e.NavigationMode == NavigationMode.New)
             {
+                // The analytics session starts with the launch, so the launch events below reach it.
+                Renvario.StartSession(AlroviaApplication.AnalyticsApiKey);
                 AlroviaApplication.Current.EntryPath = AppEntryPathCreator.Create(NavigationContext, NavigationService);
                 // A People Hub launch is logged as Connect and every other entry path as Global.
                 if (AlroviaApplication.Current.EntryPath.Invoker == AppEntryPath.AppInvoker.PeopleHub)

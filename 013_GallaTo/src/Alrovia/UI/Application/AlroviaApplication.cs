@@ -13,6 +13,9 @@ namespace Alrovia.UI.Application
     {
         public const string PreloadStaticAudioFolder = "Audio";
 
+        /// <summary>The application's key at the analytics service (045's Renvario), whose session the launch starts.</summary>
+        public const string AnalyticsApiKey = "GallaTo";
+
         private static readonly AlroviaApplication current = new AlroviaApplication();
 
         public static AlroviaApplication Current { get { return current; } }
