@@ -1,9 +1,11 @@
 // Stand-in for the phone's Windows.ApplicationModel.Store.CurrentApp (Windows Runtime): the app's store identity.
-// The app id is the package's product id. There is no store here: nothing is listed, nothing is
-// bought, and a purchase request is recorded and answered unpaid (only a test's own call,
+// The app id is the package's product id. The store lists the app's in-app products from the file that
+// PHONE_STORE_PRODUCTS names, one a line: "ProductId|Name|Description|FormattedPrice|ImageUri" (none without
+// it). Nothing is bought: a purchase request is recorded and answered unpaid (only a test's own call,
 // SetProductLicense, makes a product active).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using PhoneHostRuntime;
 using Windows.Foundation;
@@ -30,7 +32,12 @@ namespace Windows.ApplicationModel.Store
 
         public static IAsyncOperation<ListingInformation> LoadListingInformationAsync()
         {
-            return new global::System.Runtime.InteropServices.WindowsRuntime.TaskAsyncOperation<ListingInformation>(Task.FromResult(new ListingInformation()));
+            ListingInformation information = new ListingInformation();
+            string file = Environment.GetEnvironmentVariable("PHONE_STORE_PRODUCTS");
+            if (!string.IsNullOrEmpty(file) && global::System.IO.File.Exists(file))
+                foreach (string[] f in global::System.IO.File.ReadAllLines(file).Select(l => l.Split('|')).Where(f => f.Length == 5 && f[0].Trim().Length > 0))
+                    information.Listings[f[0].Trim()] = new ProductListing(f[0].Trim(), f[1].Trim(), f[2].Trim(), f[3].Trim(), new Uri(f[4].Trim(), UriKind.RelativeOrAbsolute));
+            return new global::System.Runtime.InteropServices.WindowsRuntime.TaskAsyncOperation<ListingInformation>(Task.FromResult(information));
         }
 
         /// <summary>Recorded for the host; the store does not take payment here, so the product stays unpaid (the receipt is empty).</summary>
@@ -71,6 +78,8 @@ namespace Windows.ApplicationModel.Store
 
     public sealed class ListingInformation
     {
-        public IReadOnlyDictionary<string, ProductListing> ProductListings { get; } = new Dictionary<string, ProductListing>();
+        internal readonly Dictionary<string, ProductListing> Listings = new Dictionary<string, ProductListing>();
+
+        public IReadOnlyDictionary<string, ProductListing> ProductListings { get { return Listings; } }
     }
 }

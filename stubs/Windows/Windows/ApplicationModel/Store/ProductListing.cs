@@ -1,5 +1,5 @@
 // Stand-in for the phone's Windows.ApplicationModel.Store.ProductListing (Windows Runtime): an in-app product as the store lists it.
-// Only the store makes these; there is no store here, so none is listed.
+// Only the store makes these (CurrentApp lists them from its PHONE_STORE_PRODUCTS file).
 using System;
 
 namespace Windows.ApplicationModel.Store
