@@ -108,7 +108,15 @@ namespace System.Windows.Data
                 }
                 if (binding.RelativeSource.Mode == RelativeSourceMode.TemplatedParent && element != null)
                 {
-                    source = element.TemplatedParent;
+                    // Every element that a template built has the control as its templated parent: the template's
+                    // root holds it, once the control has applied the template (at the latest when it is loaded).
+                    for (UIElement up = element; up != null && source == null; up = up.TreeParent)
+                        source = up is FrameworkElement ? ((FrameworkElement)up).TemplatedParent : null;
+                    if (source == null && !waitingForLoad)
+                    {
+                        waitingForLoad = true;
+                        element.Loaded += OnTargetLoaded;
+                    }
                     return source != null;
                 }
                 return false;
