@@ -210,8 +210,8 @@ namespace Drive.Services
         /// </summary>
         public void AssociateFavourites(ICommute commute, Destination startPoint, Destination endPoint)
         {
-            SetPlaceFavourite(commute.Start, startPoint.RemoteId);
-            SetPlaceFavourite(commute.End, endPoint.RemoteId);
+            SetPlaceFavourite(commute.Start, FavouriteIdOf(startPoint));
+            SetPlaceFavourite(commute.End, FavouriteIdOf(endPoint));
             RenamePlace(commute.Start, startPoint.AddressTitle);
             RenamePlace(commute.End, endPoint.AddressTitle);
         }
@@ -292,7 +292,7 @@ namespace Drive.Services
 
         public Destination GetDestinationForPlace(IMyPlace place)
         {
-            var destination = favorites.Favorites.FirstOrDefault(x => x.RemoteId == place.FavouriteId);
+            var destination = favorites.Favorites.FirstOrDefault(x => FavouriteIdOf(x) == place.FavouriteId);
             return destination;
         }
 
@@ -318,7 +318,7 @@ namespace Drive.Services
         private void RemoveOrphanCommutes()
         {
             // get places in 'My route' whose favorites no longer exist
-            var placesWithFavorites = myRoute.GetPlaces().Where(place => !string.IsNullOrEmpty(place.FavouriteId) && !favorites.Favorites.Any(favorite => favorite.RemoteId == place.FavouriteId));
+            var placesWithFavorites = myRoute.GetPlaces().Where(place => !string.IsNullOrEmpty(place.FavouriteId) && !favorites.Favorites.Any(favorite => FavouriteIdOf(favorite) == place.FavouriteId));
 
             // delete places which were removed from favorites
             foreach (var place in placesWithFavorites)
@@ -403,9 +403,19 @@ namespace Drive.Services
         private IMyPlace FindPlace(Destination destination)
         {
             IMyPlace place = myRoute.GetPlaces()
-                .FirstOrDefault(x => x.FavouriteId == destination.RemoteId);
+                .FirstOrDefault(x => x.FavouriteId == FavouriteIdOf(destination));
 
             return place;
+        }
+
+        /// <summary>
+        /// The id that a place keeps of its favourite: the account's id, else (a favourite not yet
+        /// synced has none) its local id, which OnFavoritesChanged moves to the account's id once
+        /// the sync gives it one.
+        /// </summary>
+        private static string FavouriteIdOf(Destination destination)
+        {
+            return destination.RemoteId ?? destination.FavoriteId.ToString();
         }
 
         private IMyPlace CreatePlace(Destination destination)
@@ -414,7 +424,7 @@ namespace Drive.Services
 
             // Created new myroute place
             IMyPlace myRoutePlace;
-            myRoute.CreatePlace(coordinates, destination.AddressTitle, destination.RemoteId, out myRoutePlace);
+            myRoute.CreatePlace(coordinates, destination.AddressTitle, FavouriteIdOf(destination), out myRoutePlace);
             return myRoutePlace;
         }
 
@@ -433,7 +443,7 @@ namespace Drive.Services
                         // remote one.
                         var localId = destination.FavoriteId.ToString();
                         // Rename favourite to updated remote for myRoute places
-                        if (localId != destination.RemoteId)
+                        if (destination.RemoteId != null && localId != destination.RemoteId)
                         {
                             // Places are read once per event, so a place moved to the new id in
                             // this loop is then matched by the rename loop below.
@@ -447,7 +457,7 @@ namespace Drive.Services
                         }
 
                         // Change addresses
-                        foreach (var place in places.Where(x => x.FavouriteId == destination.RemoteId))
+                        foreach (var place in places.Where(x => x.FavouriteId == FavouriteIdOf(destination)))
                         {
                             RenamePlace(place, destination.AddressTitle);
                         }
@@ -466,7 +476,7 @@ namespace Drive.Services
                     foreach (var destination in e.OldItems.Cast<Destination>())
                     {
                         var routePlace =
-                            myRoute.GetPlaces().FirstOrDefault(place => place.FavouriteId == destination.RemoteId);
+                            myRoute.GetPlaces().FirstOrDefault(place => place.FavouriteId == FavouriteIdOf(destination));
                         if (routePlace != null)
                         {
                             DeletePlace(routePlace);

@@ -1,0 +1,70 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Navigation;
+using Drive.Entities;
+using Drive.FrameworkExtensions;
+using Drive.Model;
+using Drive.Pages.Interfaces;
+using Drive.Services.Interfaces;
+using Drive.Utils;
+
+namespace Drive.Presenters.Pages
+{
+    /// <summary>
+    /// The phone's place, picked as the commute's start or end, and the favourites: a tapped favourite
+    /// is taken instead of the place; "no thanks" goes on to name the place itself.
+    /// </summary>
+    public class CommuteEditMatchLocationToFavoritePagePresenter : ApplicationPagePresenter
+    {
+        private ICommuteEditMatchLocationToFavoritePage matchPage;
+        private CommuteEditInfo commuteEditInfo;
+
+        public override void Setup(IPage page)
+        {
+            matchPage = (ICommuteEditMatchLocationToFavoritePage)page;
+            matchPage.NavigatedTo += OnNavigatedTo;
+            matchPage.FavoriteIconTap += OnFavoriteTapped;
+            matchPage.FavoriteDescriptionTap += OnFavoriteTapped;
+            matchPage.NoThanksButtonClick += OnNoThanksButtonClicked;
+        }
+
+        private async void OnNavigatedTo(object sender, NavigationEventArgs e)
+        {
+            commuteEditInfo = ApplicationModel.Instance.CommuteEditInfo;
+            bool isStartPoint = commuteEditInfo.CurrentEditState == CommuteEditInfo.EditState.StartPoint;
+            matchPage.ItemsSource = ApplicationContext.Services.FavoritesService.Favorites;
+            matchPage.UpdateItems(null, isStartPoint);
+
+            var position = ApplicationContext.Services.Positioning.Position;
+            if (position == null || position.IsUnknown)
+                return;
+            var found = await ApplicationContext.Services.CreateReverseGeoCoder().ReverseGeoCode(position, ReverseGeocodingMode.OfflineOnline);
+            var location = found != null && found.Destination != null ? found.Destination : ApplicationContext.Services.FavoritesService.GetUndefinedLocation(position);
+            location.Position = position;
+            matchPage.UpdateItems(location, isStartPoint, true);
+        }
+
+        private void OnFavoriteTapped(object sender, GestureEventArgs e)
+        {
+            var favorite = ((FrameworkElement)sender).DataContext as Destination;
+            if (favorite == null)
+                return;
+            if (commuteEditInfo.CurrentEditState == CommuteEditInfo.EditState.StartPoint)
+            {
+                commuteEditInfo.StartPoint = favorite;
+                commuteEditInfo.IsStartPointCurrentPosition = false;
+            }
+            else
+            {
+                commuteEditInfo.EndPoint = favorite;
+            }
+            NavigationHelper.PopToPage("/Pages/CommuteEditPage.xaml");
+        }
+
+        private void OnNoThanksButtonClicked(object sender, EventArgs e)
+        {
+            NavigationHelper.Navigate("/Pages/CommuteEditLocationPage.xaml");
+        }
+    }
+}
