@@ -132,18 +132,37 @@ namespace Tests.DriveApp
         }
 
         [Fact]
-        public void InAppPurchase_TheStoreAnswersUnpaid()
+        public void Upgrade_TheStoreListsTheProducts_AndAPurchaseAnswersUnpaid()
         {
-            var host = Start();
-            var purchaser = ApplicationContext.Services.InAppPurchaser;
-            purchaser.PurchaseProductAsync("MyCarLocation");
-            string output = host.Execute("show");
-            Assert.Contains("[store] purchase MyCarLocation (unpaid)", output);
-            Assert.False(purchaser.HasBeenBought("MyCarLocation"));
+            string products = Path.GetTempFileName();
+            File.WriteAllText(products, "MyCarLocation|My Car Location|Finds the way back to the car.|EUR 1.99|/Assets/Products/MyCarLocation.png\n");
+            Environment.SetEnvironmentVariable("PHONE_STORE_PRODUCTS", products);
+            try
+            {
+                var host = Start();
+                host.Execute("go /Pages/InAppPurchasePage.xaml");
+                string listed = "";
+                for (var end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end && !listed.Contains("(ListItem)");)
+                {
+                    Thread.Sleep(20);
+                    listed = host.Execute("show");
+                }
+                Assert.Contains("(ListItem) content=\"My Car Location\"", listed);
+                host.Execute("tap My Car Location");
+                Assert.Contains("ProductPrice (TextBlock) text=\"EUR 1.99\"", host.Execute("show"));
+                Assert.Contains("[store] purchase MyCarLocation (unpaid)", host.Execute("tap BuyButton"));
+                var purchaser = ApplicationContext.Services.InAppPurchaser;
+                Assert.False(purchaser.HasBeenBought("MyCarLocation"));
 
-            CurrentApp.SetProductLicense("MyCarLocation", true);
-            try { Assert.True(purchaser.HasBeenBought("MyCarLocation")); }
-            finally { CurrentApp.SetProductLicense("MyCarLocation", false); }
+                CurrentApp.SetProductLicense("MyCarLocation", true);
+                try { Assert.True(purchaser.HasBeenBought("MyCarLocation")); }
+                finally { CurrentApp.SetProductLicense("MyCarLocation", false); }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_STORE_PRODUCTS", null);
+                File.Delete(products);
+            }
         }
 
         [Fact]
@@ -212,6 +231,35 @@ namespace Tests.DriveApp
             Assert.Single(storage.GetCommutesAround(new GeoCoordinate(60.171 + shift, 24.941)));
             Assert.True(storage.DeleteCommute(commutes[0]));
             Assert.Single(storage.GetAllCommutes());
+        }
+
+        [Fact]
+        public void Commutes_AreListedShownOnTheMapAndEditedUntilDeleted()
+        {
+            var host = Start();
+            var storage = ApplicationContext.Services.MyRouteStorage;
+            foreach (var commute in storage.GetAllCommutes()) storage.DeleteCommute(commute);
+            double shift = new Random().NextDouble() / 100;
+            var home = new Destination { RemoteId = "fav-home-" + shift, CustomTitle = "Home", Position = new GeoCoordinate(60.17 + shift, 24.94), Address = new Address { City = "Helsinki" } };
+            var work = new Destination { RemoteId = "fav-work-" + shift, CustomTitle = "Work", Position = new GeoCoordinate(60.20 + shift, 24.66), Address = new Address { City = "Espoo" } };
+            Assert.Equal(MyRouteError.None, Wait(storage.CreateCommuteAsync(home, work, DateTime.Today.AddHours(8), null)).Error);
+
+            host.Execute("go /Pages/CommuteListPage.xaml");
+            Assert.Contains("\"My Commute to Work | Home - Work 08:00\"", host.Execute("show"));
+            host.Execute("tap My Commute to Work");
+            string overview = host.Execute("show");
+            Assert.Contains("Track1 (TrackBrowserItem)", overview);
+            Assert.Contains("\"19\"", overview);
+
+            host.Execute("back");
+            host.Execute("hold My Commute to Work");
+            host.Execute("tap edit");
+            string edit = host.Execute("show");
+            Assert.Contains("CommuteToButtonTitle (TextBlock) text=\"Work\"", edit);
+            Assert.Contains("TimeToValueItem (TextBlock) text=\"08:00\"", edit);
+            host.Execute("tap DeleteButton");
+            Assert.Contains("\"Recent None\"", host.Execute("show"));
+            Assert.Empty(storage.GetAllCommutes());
         }
 
         [Fact]

@@ -1,9 +1,12 @@
 using System;
 using System.Device.Location;
+using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Threading;
+using Drive.Entities;
+using Drive.Model;
 using Microsoft.Phone.Shell;
 using Nokia.NMAA;
 using PhoneHost;
@@ -51,12 +54,26 @@ namespace Tests.DriveBackgroundAgent
         }
 
         [Fact]
-        public void Agent_DrawsTheSuggestedCommuteOnTheCommuteTile()
+        public void ACommuteSetUpInTheApp_IsDrawnOnTheCommuteTile()
         {
-            IMyPlace home, work;
-            myRoute.CreatePlace(new GeoCoordinates(60.1700, 24.9380), "Home", null, out home);
-            myRoute.CreatePlace(new GeoCoordinates(60.2055, 24.6559), "Work", null, out work);
-            myRoute.CreateCommute(home, work, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            Host app = new Host();
+            app.Start("Drive", "/_default");
+            Drive.ApplicationContext.Services.MyRouteStorage.IsSyncAllowed = false;
+            app.Execute("go /Pages/CommuteListPage.xaml");
+            app.Execute("tap My Commute button 1");
+            // The commute starts where the phone is; its end is the Work favourite, as the favourites page picks it.
+            ApplicationModel.Instance.CommuteEditInfo.EndPoint = new Destination { CustomTitle = "Work", Position = new GeoCoordinate(60.2055, 24.6559), Address = new Address { City = "Espoo" } };
+            app.Execute("tap WhenButton");
+            app.Execute("text TimeToPicker " + DateTime.Now.ToString("HH:mm", CultureInfo.InvariantCulture));
+            app.Execute("back");
+            app.Execute("tap SaveButton");
+            string list = "";
+            for (DateTime end = DateTime.UtcNow.AddSeconds(10); DateTime.UtcNow < end && !list.Contains("page: Drive.Pages.CommuteListPage");)
+            {
+                Thread.Sleep(50);
+                list = app.Execute("show");
+            }
+            Assert.Contains("\"My Commute to Work | ", list);
 
             string output = RunAgent();
 

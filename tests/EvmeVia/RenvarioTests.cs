@@ -16,7 +16,7 @@ namespace Tests.EvmeVia
     public class RenvarioTests
     {
         /// <summary>The test's own collector on 127.0.0.1, reached as the web proxy: it keeps each requested URL and answers 200.</summary>
-        private sealed class Collector : IDisposable
+        internal sealed class Collector : IDisposable
         {
             private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             private readonly List<string> urls = new List<string>();

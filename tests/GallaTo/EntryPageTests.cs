@@ -1,5 +1,6 @@
 using Alrovia.Service.User;
 using PhoneHost;
+using Tests.EvmeVia;
 using Xunit;
 
 namespace Tests.GallaTo
@@ -8,13 +9,30 @@ namespace Tests.GallaTo
     public class EntryPageTests
     {
         [Fact]
-        public void AFreshLogin_IsRoutedToTheLandingPage()
+        public void AFreshLogin_IsRoutedToTheLandingPage_AndTheNextStartIsNotFresh()
         {
-            Host host = new Host();
-            string printed = host.Start("GallaTo");
-            Assert.IsType<global::GallaTo.Pages.LandingPage>(host.Page);
-            Assert.Contains("[tile] Update / FlipTileData BackTitle= BackContent=", printed);
-            Assert.NotNull(Microsoft.Phone.Scheduler.ScheduledActionService.Find("AlroviaETATileAgent"));
+            User.Current.IsFreshLogin = true;
+            try
+            {
+                using (RenvarioTests.Collector collector = new RenvarioTests.Collector())
+                {
+                    Host host = new Host();
+                    string printed = host.Start("GallaTo");
+                    Assert.IsType<global::GallaTo.Pages.LandingPage>(host.Page);
+                    Assert.Contains("[tile] Update / FlipTileData BackTitle= BackContent=", printed);
+                    Assert.NotNull(Microsoft.Phone.Scheduler.ScheduledActionService.Find("AlroviaETATileAgent"));
+
+                    // The landing page stored that the fresh login was seen: a People Hub start runs the entry command.
+                    host = new Host();
+                    host.Start("GallaTo", "/MainPage.xaml?contact_ids=7");
+                    Assert.IsType<global::GallaTo.MainPage>(host.Page);
+                    Assert.EndsWith("&n=Application_Launch&st1=Connect&l=1", collector.WaitFor("st1=Connect"));
+                }
+            }
+            finally
+            {
+                User.Current.IsFreshLogin = true;
+            }
         }
 
         [Fact]
@@ -23,15 +41,18 @@ namespace Tests.GallaTo
             User.Current.IsFreshLogin = false;
             try
             {
-                Host host = new Host();
-                host.Start("GallaTo", "/MainPage.xaml?contact_ids=7&page=%2FPages%2FLandingPage.xaml");
-                Assert.IsType<global::GallaTo.Pages.LandingPage>(host.Page);
-                Assert.Equal(Alrovia.UI.Application.AppEntryPath.AppInvoker.PeopleHub, Alrovia.UI.Application.AlroviaApplication.Current.EntryPath.Invoker);
+                using (new RenvarioTests.Collector())
+                {
+                    Host host = new Host();
+                    host.Start("GallaTo", "/MainPage.xaml?contact_ids=7&page=%2FPages%2FLandingPage.xaml");
+                    Assert.IsType<global::GallaTo.Pages.LandingPage>(host.Page);
+                    Assert.Equal(Alrovia.UI.Application.AppEntryPath.AppInvoker.PeopleHub, Alrovia.UI.Application.AlroviaApplication.Current.EntryPath.Invoker);
 
-                host = new Host();
-                host.Start("GallaTo");
-                Assert.IsType<global::GallaTo.MainPage>(host.Page);
-                Assert.Equal(Alrovia.UI.Application.AppEntryPath.AppInvoker.Start, Alrovia.UI.Application.AlroviaApplication.Current.EntryPath.Invoker);
+                    host = new Host();
+                    host.Start("GallaTo");
+                    Assert.IsType<global::GallaTo.MainPage>(host.Page);
+                    Assert.Equal(Alrovia.UI.Application.AppEntryPath.AppInvoker.Start, Alrovia.UI.Application.AlroviaApplication.Current.EntryPath.Invoker);
+                }
             }
             finally
             {
