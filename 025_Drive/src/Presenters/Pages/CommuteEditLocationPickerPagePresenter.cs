@@ -45,14 +45,17 @@ namespace Drive.Presenters.Pages
         }
 
         /// <summary>
-        /// The phone's place may be one of the favourites: that page offers them first; without
-        /// favourites the place is named at once.
+        /// The phone's place may be one of the favourites: with a favourite near it, that page offers
+        /// them first; else the place is named at once.
         /// </summary>
         private void OnMyPositionItemTapped(object sender, GestureEventArgs e)
         {
-            NavigationHelper.Navigate(ApplicationContext.Services.FavoritesService.Favorites.Any()
-                ? "/Pages/CommuteEditMatchLocationToFavoritePage.xaml"
-                : "/Pages/CommuteEditLocationPage.xaml");
+            var position = ApplicationContext.Services.Positioning.Position;
+            if (position == null || position.IsUnknown)
+                return;
+            bool nearFavorite = ApplicationContext.Services.FavoritesService.Favorites
+                .Any(f => f.Position != null && f.Position.GetDistanceTo(position) <= CommuteEditMatchLocationToFavoritePagePresenter.MatchDistanceMetres);
+            NavigationHelper.Navigate(nearFavorite ? "/Pages/CommuteEditMatchLocationToFavoritePage.xaml" : "/Pages/CommuteEditLocationPage.xaml");
         }
 
         private void OnSearchItemTapped(object sender, GestureEventArgs e)

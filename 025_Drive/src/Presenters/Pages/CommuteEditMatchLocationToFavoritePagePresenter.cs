@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Navigation;
@@ -12,11 +13,16 @@ using Drive.Utils;
 namespace Drive.Presenters.Pages
 {
     /// <summary>
-    /// The phone's place, picked as the commute's start or end, and the favourites: a tapped favourite
-    /// is taken instead of the place; "no thanks" goes on to name the place itself.
+    /// The phone's place, picked as the commute's start or end, and the favourites near it: a tapped
+    /// favourite is taken instead of the place; "no thanks" goes on to name the place itself.
     /// </summary>
     public class CommuteEditMatchLocationToFavoritePagePresenter : ApplicationPagePresenter
     {
+        /// <summary>
+        /// How near the phone's place a favourite is offered as that place.
+        /// </summary>
+        public const double MatchDistanceMetres = 100;
+
         private ICommuteEditMatchLocationToFavoritePage matchPage;
         private CommuteEditInfo commuteEditInfo;
 
@@ -33,12 +39,13 @@ namespace Drive.Presenters.Pages
         {
             commuteEditInfo = ApplicationModel.Instance.CommuteEditInfo;
             bool isStartPoint = commuteEditInfo.CurrentEditState == CommuteEditInfo.EditState.StartPoint;
-            matchPage.ItemsSource = ApplicationContext.Services.FavoritesService.Favorites;
             matchPage.UpdateItems(null, isStartPoint);
 
             var position = ApplicationContext.Services.Positioning.Position;
             if (position == null || position.IsUnknown)
                 return;
+            matchPage.ItemsSource = ApplicationContext.Services.FavoritesService.Favorites
+                .Where(f => f.Position != null && f.Position.GetDistanceTo(position) <= MatchDistanceMetres).ToList();
             var found = await ApplicationContext.Services.CreateReverseGeoCoder().ReverseGeoCode(position, ReverseGeocodingMode.OfflineOnline);
             var location = found != null && found.Destination != null ? found.Destination : ApplicationContext.Services.FavoritesService.GetUndefinedLocation(position);
             location.Position = position;
