@@ -78,8 +78,7 @@ namespace Drive.Presenters.Pages
             {
                 CommuteId = commute.Id,
                 CommuteTitle = string.Format("{0} {1}", StringResources.WP_Drive_MyCommute_to, commute.DestinationName),
-                CommuteSubtitle = GetCommuteDescription(commute),
-                StartsFromCurrentPositionVisibility = Visibility.Collapsed
+                CommuteSubtitle = GetCommuteDescription(commute)
             };
             item.Tap += (sender, e) => OpenOverview(commute);
             item.EditClick += (sender, e) => NavigationHelper.Navigate("/Pages/CommuteEditPage.xaml?commuteId=" + commute.Id);
