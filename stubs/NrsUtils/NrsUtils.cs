@@ -1,6 +1,7 @@
 // Stands in for the phone's native NrsUtils helper: DWORD values of the machine registry by their native paths
 // (\Registry\Machine\System\...), read from the registry file that the NrsRuntime stand-in reads (the key without
-// \Registry\Machine\). Writes are kept for the run and recorded for the host as [registry] KEY\NAME = VALUE.
+// \Registry\Machine\). Writes go back into that file (see CNrsRuntime) and are recorded for the host as
+// [registry] KEY\NAME = VALUE.
 using System;
 using System.Collections.Generic;
 using NrsRuntime;
@@ -32,6 +33,7 @@ public static class NrsUtils
     public static uint SetRegValue(string path, string valueName, uint value)
     {
         lock (written) written[Key(path) + "\\" + valueName] = value;
+        new CNrsRuntime().SetRegDwordValue(Key(path), valueName, value);
         HostRecords.Add("registry", Key(path) + "\\" + valueName + " = " + value);
         return 0;
     }

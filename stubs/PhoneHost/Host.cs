@@ -166,6 +166,10 @@ namespace PhoneHost
             // The phone makes every app's isolated store with the Shared/ShellContent folder (for tile images).
             using (System.IO.IsolatedStorage.IsolatedStorageFile store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
                 store.CreateDirectory("Shared/ShellContent");
+            // The package's manifest, which apps also open by a relative path, is where the host runs: the app's data folder.
+            System.Windows.Resources.StreamResourceInfo manifest = Application.GetResourceStream(new Uri("WMAppManifest.xml", UriKind.Relative));
+            if (manifest != null)
+                using (Stream from = manifest.Stream, to = File.Create(Path.Combine(Path.GetDirectoryName(Windows.Storage.ApplicationData.Current.LocalFolder.Path), "WMAppManifest.xml"))) from.CopyTo(to);
         }
 
         private static string FindUp(string folder)
@@ -520,6 +524,8 @@ namespace PhoneHost
                     .OfType<Windows.ApplicationModel.Background.BackgroundTaskRegistration>().FirstOrDefault(r => r.TaskEntryPoint == type.FullName)).Run(task);
                 return;
             }
+            if (agent is Microsoft.Phone.Scheduler.ScheduledTaskAgent && Microsoft.Phone.Scheduler.ScheduledActionService.AgentIsOff)
+                throw new CommandError("the task of " + type.FullName + " is off: the agent aborted, and its app has not scheduled it again");
             MethodInfo run = type.GetMethod("OnInvoke", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 ?? type.GetMethod("Run", BindingFlags.Public | BindingFlags.Instance)
                 ?? type.GetMethod("Boot", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);

@@ -20,8 +20,9 @@ namespace PhoneHost
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PHONE_APP_NAME")))
                 Environment.SetEnvironmentVariable("PHONE_APP_NAME", part);
             // The phone's absolute paths (C:\Data\...) land in the app's data folder: the host runs there. The files
-            // that the settings name (and ./phone.reg) are the same files from there.
-            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PHONE_REGISTRY")) && File.Exists("phone.reg"))
+            // that the settings name (and ./phone.reg) are the same files from there; without either, the registry
+            // (which keeps what the app writes) is phone.reg in the app's data folder.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PHONE_REGISTRY")))
                 Environment.SetEnvironmentVariable("PHONE_REGISTRY", "phone.reg");
             foreach (DictionaryEntry setting in Environment.GetEnvironmentVariables())
             {

@@ -28,9 +28,6 @@ namespace Tests.DriveApp
     {
         private static Host Start()
         {
-            // Another part's test may have taken away the app's manifest beside the tests.
-            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml"),
-                "<Deployment><App ProductID=\"{7C4D1E2A-0B6E-4C43-9A51-3E5F0D2B8A10}\" Version=\"1.0.0.0\"/></Deployment>");
             var host = new Host();
             host.Start("Drive", "/_default");
             // The app syncs the account's commutes two minutes after its start; other tests that

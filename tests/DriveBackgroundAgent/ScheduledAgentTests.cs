@@ -15,14 +15,13 @@ namespace Tests.DriveBackgroundAgent
     public class ScheduledAgentTests : IDisposable
     {
         private const string CommuteTile = "/_default?view=myroute";
-        // The app's id in its WMAppManifest.xml, which the agent reads.
+        // The app's id in its WMAppManifest.xml (025's), which the agent reads: it runs in the app's package.
         private const string ProductId = "{7C4D1E2A-0B6E-4C43-9A51-3E5F0D2B8A10}";
         private readonly IMyRoute myRoute = MyRoute.Instance();
 
         public ScheduledAgentTests()
         {
-            // Another part's test may have replaced the app's manifest beside the tests.
-            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml"), "<Deployment><App ProductID=\"" + ProductId + "\" Version=\"1.0.0.0\"/></Deployment>");
+            Environment.SetEnvironmentVariable("PHONE_APP_NAME", "Drive");
             myRoute.Initialize(@"C:\Data\Users\DefApps\AppData\" + ProductId + @"\Local\MyRoute\");
             myRoute.DeleteLocalData();
             GeoCoordinateWatcher.DevicePosition = new GeoCoordinate(60.1699, 24.9384);
@@ -31,6 +30,7 @@ namespace Tests.DriveBackgroundAgent
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("PHONE_APP_NAME", null);
             IsolatedStorageSettings.ApplicationSettings.Remove("online");
             ShellTile.ActiveTiles.First(t => t.NavigationUri.OriginalString == CommuteTile).Delete();
             GeoCoordinateWatcher.DevicePosition = null;

@@ -112,6 +112,11 @@ namespace Tests.IxnotiaLockerWP8UploadAgent
                 Assert.Contains("GET /app/properties 200", server.Requests);
                 Assert.DoesNotContain(server.Requests, r => r.Contains("upload"));
                 Assert.Single(server.Files("agent2"));
+
+                // The agent that aborted is off until its app schedules it again: the next run of the day does not start.
+                Host host = new Host();
+                host.Start("Ixnotia.Locker.WP8.UploadAgent");
+                Assert.Contains("is off", host.Execute("agent ScheduledAgent"));
             }
         }
 

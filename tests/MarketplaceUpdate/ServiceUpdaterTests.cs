@@ -38,7 +38,7 @@ namespace Tests.MarketplaceUpdate
             string key = (string)copy.GetField("ENCRYPTION_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
             byte[] bytes = Encoding.ASCII.GetBytes(plugin);
             for (int i = 0; i < bytes.Length; i++) bytes[i] ^= (byte)key[i % key.Length];
-            string file = Path.Combine(AppContext.BaseDirectory, "Updates\\" + name + ".bin");
+            string file = Path.Combine(AppContext.BaseDirectory, "Updates", name + ".bin");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllBytes(file, bytes);
             return name;

@@ -11,25 +11,24 @@ using Xunit;
 namespace Tests.NokiaCreativeStudio
 {
     /// <summary>The photo editor's jobs through PhoneHost: opened by the Photos hub's edit token on a JPEG of the
-    /// stand-in's media library (red left half, blue right half, a yellow disc in the middle); the results are read
-    /// from the copies that "Save copy" writes.</summary>
+    /// stand-in's media library (red left half, blue right half, a yellow disc in the middle), which the app opens by its
+    /// path in the phone's pictures folder; the results are read from the copies that "Save copy" writes beside it.</summary>
     [Collection("PhoneHost")]
     public class ImageEditorTests : IDisposable
     {
         private const int Width = 64, Height = 48;
         private readonly string library = Path.Combine(Path.GetTempPath(), "cs-library-" + Guid.NewGuid().ToString("N"));
         private readonly Host host = new Host();
+        private readonly string cwd = Directory.GetCurrentDirectory();
 
         public ImageEditorTests()
         {
             Directory.CreateDirectory(library);
             WritePhoto(Path.Combine(library, "photo.jpg"));
             Environment.SetEnvironmentVariable("PHONE_MEDIALIBRARY", library);
-            // The package's manifest, whose version the app reads where it runs; another part's test may have taken it away.
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "066_NokiaCreativeStudio", "WMAppManifest.xml"), "WMAppManifest.xml", true);
+            // Where the host runs (the app's data folder): the phone's paths and the app's relative ones land there.
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(global::Windows.Storage.ApplicationData.Current.LocalFolder.Path));
             host.Start("Nokia.CreativeStudio", "/MainPage.xaml?token=photo.jpg");
-            string saved = global::Windows.Storage.KnownFolders.SavedPictures.Path;
-            foreach (string old in Directory.GetFiles(saved)) File.Delete(old);
         }
 
         /// <summary>The test photo: red left half, blue right half, a yellow disc in the middle.</summary>
@@ -52,6 +51,7 @@ namespace Tests.NokiaCreativeStudio
             // The page's leaving releases the one pipeline of the process; the next test's page makes its own.
             FiltersPipelineFactory.Release();
             Environment.SetEnvironmentVariable("PHONE_MEDIALIBRARY", null);
+            Directory.SetCurrentDirectory(cwd);
             Directory.Delete(library, true);
         }
 
@@ -63,7 +63,7 @@ namespace Tests.NokiaCreativeStudio
         private ImageResult SaveCopy()
         {
             Assert.Equal("", host.Execute("appbar Save copy"));
-            string copy = Path.Combine(global::Windows.Storage.KnownFolders.SavedPictures.Path, "photo.jpg");
+            string copy = Path.Combine(library, "photo (2).jpg");
             return ImageResult.FromMemory(File.ReadAllBytes(copy), StbImageSharp.ColorComponents.RedGreenBlue);
         }
 
@@ -94,6 +94,24 @@ namespace Tests.NokiaCreativeStudio
             host.Execute("tap VividBtn");
             Assert.Contains("SelectedToolNameTextBlock (TextBlock) text=\"Filter vivid\"", host.Execute("show"));
             Assert.True(MeanDifference(Original(), SaveCopy()) > 3);
+        }
+
+        [Fact]
+        public void Save_OverwritesThePhotoKeepingTheOriginal_AndReopeningItShowsTheEdit()
+        {
+            host.Execute("appbar Filters module button icon");
+            host.Execute("tap VividBtn");
+            host.Execute("back");
+            ImageResult original = Original();
+            Assert.Equal("", host.Execute("appbar Save"));
+            Assert.True(MeanDifference(original, Original()) > 3);
+            Assert.True(File.Exists(Path.Combine(library, "photo.jpg.orig")));
+
+            FiltersPipelineFactory.Release();
+            Host reopened = new Host();
+            reopened.Start("Nokia.CreativeStudio", "/MainPage.xaml?token=photo.jpg");
+            reopened.Execute("appbar Filters module button icon");
+            Assert.Contains("VividBtn (IconToggleButton) checked=True", reopened.Execute("show"));
         }
 
         [Fact]

@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Tests.ScheduledTaskAgentPriroVel
 {
+    [Collection("PhoneHost")]
     public class ScheduledAgentTests
     {
         private const string Pinned = "/PlayVideo.xaml?Title=News&Id=100&Live=true&BackgroundColor=255,232,22,139";
@@ -30,13 +31,13 @@ namespace Tests.ScheduledTaskAgentPriroVel
         [Fact]
         public void Agent_DrawsTheGuideOnTheMainAndPinnedTiles()
         {
-            string manifest = Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml");
             IWebProxy proxy = WebRequest.DefaultWebProxy;
             using (GuideServer server = new GuideServer(Guide()))
             {
                 try
                 {
-                    File.WriteAllText(manifest, "<Deployment><App ProductID=\"{0}\" Title=\"TV\" Author=\"a\" Publisher=\"Carrier A\"/></Deployment>");
+                    // The agent runs in its app's package (010's, whose manifest's publisher is not Ixnotia).
+                    Environment.SetEnvironmentVariable("PHONE_APP_NAME", "GalraZo-jalnoTra");
                     WebRequest.DefaultWebProxy = new WebProxy(server.Address);
                     UnpinAll();
                     ShellTile.Create(new Uri(Pinned, UriKind.Relative), new StandardTileData { Title = "News" });
@@ -60,7 +61,7 @@ namespace Tests.ScheduledTaskAgentPriroVel
                 finally
                 {
                     WebRequest.DefaultWebProxy = proxy;
-                    File.Delete(manifest);
+                    Environment.SetEnvironmentVariable("PHONE_APP_NAME", null);
                     Unpin(Pinned);
                 }
             }
@@ -72,13 +73,16 @@ namespace Tests.ScheduledTaskAgentPriroVel
         public void Agent_AsksThePublishersLineup_SkipsTilesThatAreNotLive_AndAFailedLineupLeavesTheMainTile(string publisher, string lineup)
         {
             const string film = "/PlayVideo.xaml?Title=Film&Id=300&Live=false";
-            string manifest = Path.Combine(AppContext.BaseDirectory, "WMAppManifest.xml");
+            // A package of the agent's own (PHONE_APP_DIR) whose manifest names the publisher.
+            string package = Path.Combine(Path.GetTempPath(), "tv-package-" + Guid.NewGuid().ToString("N"));
             IWebProxy proxy = WebRequest.DefaultWebProxy;
             using (GuideServer server = new GuideServer("{}"))
             {
                 try
                 {
-                    File.WriteAllText(manifest, "<Deployment><App Publisher=\"" + publisher + "\"/></Deployment>");
+                    Directory.CreateDirectory(package);
+                    File.WriteAllText(Path.Combine(package, "WMAppManifest.xml"), "<Deployment><App Publisher=\"" + publisher + "\"/></Deployment>");
+                    Environment.SetEnvironmentVariable("PHONE_APP_DIR", package);
                     WebRequest.DefaultWebProxy = new WebProxy(server.Address);
                     UnpinAll();
                     ShellTile.Create(new Uri(film, UriKind.Relative), new StandardTileData { Title = "Film" });
@@ -95,7 +99,8 @@ namespace Tests.ScheduledTaskAgentPriroVel
                 finally
                 {
                     WebRequest.DefaultWebProxy = proxy;
-                    File.Delete(manifest);
+                    Environment.SetEnvironmentVariable("PHONE_APP_DIR", null);
+                    Directory.Delete(package, true);
                     Unpin(film);
                 }
             }

@@ -14,7 +14,7 @@ namespace Tests.StandbySettings
     {
         public const string Plugins = "Software\\OEM\\Nokia\\NokiaSvcHost\\Plugins\\G\\";
         public readonly string Name = "S" + Guid.NewGuid().ToString("N");
-        private readonly string manifest = Path.Combine(AppContext.BaseDirectory, "Updates\\MarketplaceUpdates.xml");
+        private readonly string manifest = Path.Combine(AppContext.BaseDirectory, "Updates", "MarketplaceUpdates.xml");
         private readonly string plugin;
 
         public UpdatePackage(string version, bool goodHash, string extra = "")
@@ -27,7 +27,8 @@ namespace Tests.StandbySettings
             byte[] bytes = Encoding.ASCII.GetBytes("PLUGIN " + version);
             string sha1 = goodHash ? Convert.ToHexString(SHA1.HashData(bytes)) : new string('0', 40);
             for (int i = 0; i < bytes.Length; i++) bytes[i] ^= (byte)key[i % key.Length];
-            plugin = Path.Combine(AppContext.BaseDirectory, "Updates\\" + Name + ".bin");
+            plugin = Path.Combine(AppContext.BaseDirectory, "Updates", Name + ".bin");
+            Directory.CreateDirectory(Path.GetDirectoryName(plugin));
             File.WriteAllBytes(plugin, bytes);
             File.WriteAllText(manifest, "<MarketplaceUpdates><Service Name=\"" + Name + "\" Group=\"G\" Version=\"" + version + "\" SrcName=\"" + Name
                 + ".bin\" SHA1=\"" + sha1 + "\">" + extra + "</Service></MarketplaceUpdates>");

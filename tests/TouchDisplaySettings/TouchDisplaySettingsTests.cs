@@ -110,7 +110,7 @@ namespace Tests.TouchDisplaySettings
         [Fact]
         public void FirstStart_InstallsTheEmbeddedApps()
         {
-            string apps = Path.Combine(global::Windows.ApplicationModel.Package.Current.InstalledLocation.Path, "Assets\\EmbeddedApps\\Touch");
+            string apps = Path.Combine(global::Windows.ApplicationModel.Package.Current.InstalledLocation.Path, "Assets", "EmbeddedApps", "Touch");
             Directory.CreateDirectory(apps);
             File.WriteAllText(Path.Combine(apps, "TouchApp.ta1"), "xap");
             File.WriteAllText(Path.Combine(apps, "TouchApp.ta3"), "<wap-provisioningdoc><characteristic type=\"AppInstall\"><parm name=\"InstallInfo\" " +

@@ -1,11 +1,9 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using PhoneHost;
 using Tests.StandbySettings;
 using VoiceActivationRuntime;
-using Windows.ApplicationModel.Background;
 using Xunit;
 
 namespace Tests.VoiceActivationUI
@@ -110,15 +108,19 @@ namespace Tests.VoiceActivationUI
         [Fact]
         public void BackgroundTasks_ToastTheStateAndRegisterTheUpdateTask()
         {
+            // The promotion is toasted only while the app has never been opened: once opened, its data folder holds its
+            // tasks' registrations, which its tasks see (an app never opened elsewhere has none).
+            Start("0");
+            Assert.DoesNotContain("[toast]", Start("0", "VoiceActivationBgTask").Execute("agent AdvertisementTask"));
+            Environment.SetEnvironmentVariable("PHONE_APPDATA", Path.Combine(Path.GetTempPath(), "voice-app-" + Guid.NewGuid().ToString("N")));
             Host host = Start("0", "VoiceActivationBgTask");
             Assert.DoesNotContain("[toast]", host.Execute("agent CortanaToastTask"));
             File.WriteAllText(voice, File.ReadAllText(voice).Replace("Enabled=0", "Enabled=1"));
             Assert.Contains("[toast] Cortana voice activation on toast", host.Execute("agent CortanaToastTask"));
-            // The promotion is toasted only while the app has never been opened (its tasks are not registered).
-            foreach (IBackgroundTaskRegistration task in BackgroundTaskRegistration.AllTasks.Values.ToList()) task.Unregister(true);
             Assert.Contains("[toast] Cortana voice activation promo toast", host.Execute("agent AdvertisementTask"));
             Assert.Contains("title: App tile string", host.Execute("agent LiveTileUpdateTask"));
             Assert.Contains("registered NLO Service Update Task -> VoiceActivationBgTask.ServiceUpdateTask", host.Execute("agent OemTriggerRegistrationTask"));
+            Assert.Contains("[trace] Info Background Task Running State set to COMPLETED", host.Execute("agent ServiceUpdateTask"));
         }
     }
 }

@@ -21,6 +21,7 @@ namespace Tests.eMMCCleaner
             Environment.SetEnvironmentVariable("PHONE_APPDATA", data);
             Directory.SetCurrentDirectory(data);
             Environment.SetEnvironmentVariable("PHONE_EMMC", Path.Combine(data, "drives.txt"));
+            Environment.SetEnvironmentVariable("PHONE_REGISTRY", Path.Combine(data, "phone.reg"));
         }
 
         public void Dispose()
@@ -29,6 +30,7 @@ namespace Tests.eMMCCleaner
             Directory.SetCurrentDirectory(cwd);
             Directory.Delete(data, true);
             Environment.SetEnvironmentVariable("PHONE_EMMC", null);
+            Environment.SetEnvironmentVariable("PHONE_REGISTRY", null);
         }
 
         [Fact]
@@ -49,6 +51,8 @@ namespace Tests.eMMCCleaner
             string moved = host.Execute("select TargetStorageListPicker 1");
             Assert.Contains("[registry] System\\Maps\\Storage\\UseExternalStorage = 1", moved);
             Assert.Contains("[registry] Software\\OEM\\Nokia\\eMMCCleaner\\2.0\\uSD = 1", moved);
+            // The choice is written into the registry file, which the next start reads.
+            Assert.Contains("[System\\Maps\\Storage]\n\"UseExternalStorage\"=dword:00000001", File.ReadAllText(Path.Combine(data, "phone.reg")).Replace("\r", ""));
             Assert.Contains("[registry] System\\Maps\\Storage\\UseExternalStorage = 0", host.Execute("select TargetStorageListPicker 0"));
         }
     }

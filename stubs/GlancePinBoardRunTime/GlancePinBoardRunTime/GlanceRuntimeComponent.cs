@@ -1,6 +1,6 @@
 // Stands in for the native GlancePinBoardRunTime.GlanceRuntimeComponent: reads and writes the phone's registry and
 // observes its keys. The registry is the file that the NrsRuntime stand-in reads (PHONE_REGISTRY, else phone.reg),
-// shared by every component of the process; writes are kept for this run, and printed by the host. An observer raises RegistryChanged when a
+// shared by every component of the process; writes go back into the file (see CNrsRuntime), and are printed by the host. An observer raises RegistryChanged when a
 // value of its key changes, by a write here or by a change of the registry file while the program runs.
 using System;
 using System.Collections.Generic;

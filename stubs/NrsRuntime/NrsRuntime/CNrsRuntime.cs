@@ -6,7 +6,8 @@
 //   [SYSTEM\Platform\DeviceTargetingInfo]
 //   "PhoneMobileOperatorName"="SPT-US"
 // A key may also be written with its root, [HKEY_LOCAL_MACHINE\Software\...], as regedit exports it.
-// Key and value names are matched without regard to case, as the registry does.
+// Key and value names are matched without regard to case, as the registry does. Values written go back into the
+// file that PHONE_REGISTRY names, so the next start reads them; with no file named they are kept for the run.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -77,15 +78,64 @@ namespace NrsRuntime
             throw new KeyNotFoundException(key + "\\" + valueName);
         }
 
-        /// <summary>Writes are kept for this run only; the registry file is not changed.</summary>
         public void SetRegDwordValue(string key, string valueName, uint value)
         {
-            values[key + "\\" + valueName] = value;
+            Set(key, valueName, value, "dword:" + value.ToString("x8", CultureInfo.InvariantCulture));
         }
 
         public void SetRegStringValue(string key, string valueName, string value)
         {
+            Set(key, valueName, value, "\"" + value.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
+        }
+
+        public void DeleteValue(string key, string valueName)
+        {
+            if (values.Remove(key + "\\" + valueName)) Store(key, valueName, null);
+        }
+
+        private void Set(string key, string valueName, object value, string data)
+        {
             values[key + "\\" + valueName] = value;
+            Store(key, valueName, data);
+        }
+
+        /// <summary>Writes the value's line (data null: removes it) into the last section of its key in the named file;
+        /// a file that this does not change is not written.</summary>
+        private static void Store(string key, string valueName, string data)
+        {
+            string path = Environment.GetEnvironmentVariable("PHONE_REGISTRY");
+            if (string.IsNullOrEmpty(path))
+                return;
+            string[] old = File.Exists(path) ? File.ReadAllLines(path) : new string[0];
+            List<string> lines = old.ToList();
+            bool inKey = false;
+            int end = -1;
+            for (int i = 0; i < lines.Count; i++)
+            {
+                string line = lines[i].Trim();
+                if (line.StartsWith("[") && line.EndsWith("]"))
+                {
+                    string section = line.Substring(1, line.Length - 2).Trim();
+                    if (section.StartsWith("HKEY_LOCAL_MACHINE\\", StringComparison.OrdinalIgnoreCase)) section = section.Substring(19);
+                    inKey = string.Equals(section, key, StringComparison.OrdinalIgnoreCase);
+                    if (inKey) end = i + 1;
+                }
+                else if (inKey && line.StartsWith("\"" + valueName + "\"=", StringComparison.OrdinalIgnoreCase))
+                    lines.RemoveAt(i--);
+                else if (inKey && line.Length > 0)
+                    end = i + 1;
+            }
+            if (data != null)
+            {
+                if (end < 0)
+                {
+                    lines.Add("[" + key + "]");
+                    end = lines.Count;
+                }
+                lines.Insert(end, "\"" + valueName + "\"=" + data);
+            }
+            if (!lines.SequenceEqual(old))
+                File.WriteAllLines(path, lines);
         }
 
         /// <summary>The names of the keys directly below the given key that hold values.</summary>

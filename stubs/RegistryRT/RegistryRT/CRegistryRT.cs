@@ -1,6 +1,6 @@
 // Stands in for the phone's native RegistryRT.CRegistryRT component: registry values come from the
 // registry file that the NrsRuntime stand-in reads (PHONE_REGISTRY, else phone.reg, in .reg form). Values written
-// are kept for the run and recorded for the host as [registry] KEY\NAME = VALUE.
+// go back into that file (see CNrsRuntime) and are recorded for the host as [registry] KEY\NAME = VALUE.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,6 +33,7 @@ namespace RegistryRT
         public void SetRegistryValue(string key, string valueName, int value)
         {
             lock (written) written[key + "\\" + valueName] = value.ToString(CultureInfo.InvariantCulture);
+            registry.SetRegDwordValue(key, valueName, unchecked((uint)value));
             HostRecords.Add("registry", key + "\\" + valueName + " = " + value);
         }
     }

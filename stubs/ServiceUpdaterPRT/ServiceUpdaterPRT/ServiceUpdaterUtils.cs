@@ -1,6 +1,6 @@
 // Stands in for the phone's native ServiceUpdaterPRT.ServiceUpdaterUtils component: the maker's public data
 // folder is a real folder under PHONE_OEMFOLDER, else <LocalApplicationData>/PhoneApps/OEM (names use '\');
-// registry writes are kept for the process, over the registry file that the NrsRuntime stand-in reads.
+// registry writes are kept for the process and go back into the registry file that the NrsRuntime stand-in reads.
 // File calls return 0 on success, else the Win32 error (2: not found, 5: access failed, 145: directory
 // not empty, 183: already exists).
 using System;
@@ -133,12 +133,14 @@ namespace ServiceUpdaterPRT
         public static bool SetRegistryString(string key, string valueName, string value)
         {
             lock (written) written[key + "\\" + valueName] = value;
+            if (value != null) new CNrsRuntime().SetRegStringValue(key, valueName, value);
             return value != null;
         }
 
         public static bool SetRegistryValue(string key, string valueName, int value)
         {
             lock (written) written[key + "\\" + valueName] = value;
+            new CNrsRuntime().SetRegDwordValue(key, valueName, unchecked((uint)value));
             return true;
         }
 
@@ -147,6 +149,7 @@ namespace ServiceUpdaterPRT
             if (!CheckIfRegistryKeyExists(key, valueName))
                 return false;
             lock (written) written[key + "\\" + valueName] = null;
+            new CNrsRuntime().DeleteValue(key, valueName);
             return true;
         }
     }

@@ -1,5 +1,6 @@
 // Stands in for the phone's Microsoft.Phone.BackgroundAgent (Microsoft.Phone.dll): an agent's run ends
-// with NotifyComplete or Abort; Completion lets the host wait for it.
+// with NotifyComplete or Abort (which turns a scheduled agent off until its app schedules it again); Completion
+// lets the host wait for it.
 using System.Threading.Tasks;
 
 namespace Microsoft.Phone
@@ -21,6 +22,7 @@ namespace Microsoft.Phone
 
         protected void Abort()
         {
+            if (this is Scheduler.ScheduledTaskAgent) Scheduler.ScheduledActionService.AgentAborted();
             completion.TrySetResult(false);
         }
     }

@@ -123,12 +123,18 @@ namespace System.Windows
             string resourcePath;
             XamlResources.Split(path, StartAssembly, out assembly, out resourcePath);
             Stream stream = XamlResources.Open(assembly, resourcePath);
+            // An agent runs in its app's package (PHONE_APP_NAME names the app): the app's resources are the package's.
+            string app = Environment.GetEnvironmentVariable("PHONE_APP_NAME");
+            if (stream == null && assembly == StartAssembly && !string.IsNullOrEmpty(app) && XamlResources.LoadAssembly(app) != null)
+                stream = XamlResources.Open(XamlResources.LoadAssembly(app), resourcePath);
             if (stream == null)
             {
-                // The app package's content files: beside the assembly, else in the program's folder.
-                string file = Path.Combine(string.IsNullOrEmpty(assembly.Location) ? AppContext.BaseDirectory : Path.GetDirectoryName(assembly.Location), resourcePath);
-                if (!File.Exists(file)) file = Path.Combine(AppContext.BaseDirectory, resourcePath);
-                if (!File.Exists(file)) return null;
+                // The app package's content files: in its folder (PHONE_APP_DIR), beside the assembly, else in the program's
+                // folder (the phone's '\' separates folders).
+                resourcePath = resourcePath.Replace('\\', Path.DirectorySeparatorChar);
+                string file = new[] { Environment.GetEnvironmentVariable("PHONE_APP_DIR"), Path.GetDirectoryName(assembly.Location), AppContext.BaseDirectory }
+                    .Where(folder => !string.IsNullOrEmpty(folder)).Select(folder => Path.Combine(folder, resourcePath)).FirstOrDefault(File.Exists);
+                if (file == null) return null;
                 stream = File.OpenRead(file);
             }
             return new StreamResourceInfo(stream, null);

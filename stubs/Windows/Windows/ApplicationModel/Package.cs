@@ -2,6 +2,7 @@
 // Its name is the PHONE_APP_NAME environment variable when set, else the entry assembly's name;
 // its installed location is PHONE_APP_DIR when set, else the program's base directory.
 using System;
+using System.IO;
 using System.Reflection;
 using Windows.Storage;
 
@@ -47,7 +48,17 @@ namespace Windows.ApplicationModel
 
         public StorageFolder InstalledLocation
         {
-            get { return new StorageFolder(InstalledPath); }
+            get
+            {
+                // The phone's paths into the package separate folders by '\': each nested folder is also found by that name.
+                EnumerationOptions nested = new EnumerationOptions { RecurseSubdirectories = true, AttributesToSkip = FileAttributes.ReparsePoint };
+                foreach (string folder in Directory.EnumerateDirectories(InstalledPath, "*", nested))
+                {
+                    string link = Path.Combine(InstalledPath, Path.GetRelativePath(InstalledPath, folder).Replace(Path.DirectorySeparatorChar, '\\'));
+                    if (link != folder && !Directory.Exists(link) && new FileInfo(link).LinkTarget == null) Directory.CreateSymbolicLink(link, folder);
+                }
+                return new StorageFolder(InstalledPath);
+            }
         }
 
         // The phone would start the package's app with these arguments; here the launch is recorded.

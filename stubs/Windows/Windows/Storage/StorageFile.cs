@@ -68,7 +68,8 @@ namespace Windows.Storage
         {
             return StorageItem.Run(() =>
             {
-                string full = AppDataLocation.Normalize(path);
+                // A path that is there as given (the phone's pictures folder, see MediaLibraryExtensions) stays as it is.
+                string full = File.Exists(path) ? path : AppDataLocation.Normalize(path);
                 if (!File.Exists(full))
                 {
                     throw new FileNotFoundException("The file does not exist.", path);

@@ -36,7 +36,8 @@ namespace Windows.Storage
         {
             return StorageItem.Run(() =>
             {
-                string full = AppDataLocation.Normalize(path);
+                // A path that is there as given (the phone's pictures folder, see MediaLibraryExtensions) stays as it is.
+                string full = Directory.Exists(path) ? path : AppDataLocation.Normalize(path);
                 if (!Directory.Exists(full))
                 {
                     throw new FileNotFoundException("The folder does not exist.", path);

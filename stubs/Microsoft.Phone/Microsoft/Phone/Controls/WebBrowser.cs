@@ -1,6 +1,7 @@
 // Stands in for the phone's Microsoft.Phone.Controls.WebBrowser (Microsoft.Phone.dll): nothing is fetched or
 // drawn; a navigation is recorded for the host to print and raises Navigating (which may cancel it), then,
-// after the caller returns, Navigated and LoadCompleted. A page given as a string is kept as the page's text.
+// after the caller returns, Navigated and LoadCompleted. A page given as a string is kept as the page's text, as is
+// the page of the app's isolated store that a relative address names (UTF-16 without a byte order mark is seen as such).
 // No script runs: with scripts on and a ScriptNotify handler, a web page is fetched (a hash route, #/route, as the
 // route's own path, which the page's script would ask for; the site's cookies kept), kept as the page's text, and each
 // window.external.notify('...') in it raises ScriptNotify, as if its script had run.
@@ -157,6 +158,13 @@ namespace Microsoft.Phone.Controls
                 history.Add(uri);
                 page = string.Empty;
             }
+            if (uri != null && !uri.IsAbsoluteUri)
+                using (System.IO.IsolatedStorage.IsolatedStorageFile store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+                    if (store.FileExists(uri.OriginalString))
+                    {
+                        byte[] bytes = System.IO.File.ReadAllBytes(store.FullPath(uri.OriginalString));
+                        page = (bytes.Length > 1 && bytes[1] == 0 ? System.Text.Encoding.Unicode : System.Text.Encoding.UTF8).GetString(bytes);
+                    }
             if (uri != null && uri.IsAbsoluteUri && uri.Scheme.StartsWith("http") && IsScriptEnabled && ScriptNotify != null)
             {
                 Fetch(uri);

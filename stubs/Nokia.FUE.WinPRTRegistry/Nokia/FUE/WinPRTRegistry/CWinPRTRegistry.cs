@@ -4,7 +4,7 @@
 //   [Software\OEM\Nokia\MultiVariant]
 //   "PendingTiles"=dword:00000002
 //   "PendingApps"=dword:00000001
-// Marking the SIM note shown is a registry write of the device: it is recorded for the host to print.
+// Marking the SIM note shown is a registry write of the device: it is written there and recorded for the host to print.
 using NrsRuntime;
 using PhoneHostRuntime;
 
@@ -28,6 +28,7 @@ namespace Nokia.FUE.WinPRTRegistry
 
         public void SetSimNoteShown()
         {
+            registry.SetRegDwordValue(VariantKey, "SimNoteShown", 1);
             HostRecords.Add("registry", VariantKey + "\\SimNoteShown=1");
         }
 

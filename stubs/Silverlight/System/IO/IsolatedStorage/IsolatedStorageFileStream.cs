@@ -19,6 +19,14 @@ namespace System.IO.IsolatedStorage
         public IsolatedStorageFileStream(string path, FileMode mode, FileAccess access, FileShare share, IsolatedStorageFile isf)
             : base(InStore(path, isf), mode, access, share) { }
 
+        /// <summary>A PNG that the app encoded from a bitmap's pixels into the file reports the bitmap's text (see WriteableBitmap).</summary>
+        protected override void Dispose(bool disposing)
+        {
+            string written = disposing && CanWrite ? Name : null;
+            base.Dispose(disposing);
+            if (written != null) System.Windows.Media.Imaging.WriteableBitmap.ReportEncoded(written);
+        }
+
         /// <summary>The file's path on this machine; a folder that is not in the store is an error of the store.</summary>
         private static string InStore(string path, IsolatedStorageFile isf)
         {

@@ -1,7 +1,11 @@
-// Stand-in for the phone's Windows.ApplicationModel.Background.BackgroundTaskRegistration (Windows Runtime): the app's registered tasks, kept for the run of the program.
+// Stand-in for the phone's Windows.ApplicationModel.Background.BackgroundTaskRegistration (Windows Runtime): the app's registered tasks,
+// kept in the app's data folder (BackgroundTasks.txt, a line "id|name|entry point" each), so its tasks and its later runs see them.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using PhoneHostRuntime;
+using Windows.Storage;
 
 namespace Windows.ApplicationModel.Background
 {
@@ -23,7 +27,17 @@ namespace Windows.ApplicationModel.Background
             {
                 lock (Registered)
                 {
-                    return new Dictionary<Guid, IBackgroundTaskRegistration>(Registered);
+                    // The same registration object as long as the task stays registered, so its events reach the app.
+                    Dictionary<Guid, IBackgroundTaskRegistration> all = new Dictionary<Guid, IBackgroundTaskRegistration>();
+                    foreach (string[] fields in Stored().Select(line => line.Split('|')))
+                    {
+                        IBackgroundTaskRegistration known;
+                        Guid id = Guid.Parse(fields[0]);
+                        all[id] = Registered.TryGetValue(id, out known) ? known : new BackgroundTaskRegistration(fields[1], fields[2], null) { TaskId = id };
+                    }
+                    Registered.Clear();
+                    foreach (KeyValuePair<Guid, IBackgroundTaskRegistration> task in all) Registered.Add(task.Key, task.Value);
+                    return all;
                 }
             }
         }
@@ -46,6 +60,7 @@ namespace Windows.ApplicationModel.Background
             lock (Registered)
             {
                 Registered.Remove(TaskId);
+                File.WriteAllLines(StoreFile, Stored().Where(line => !line.StartsWith(TaskId + "|")));
             }
             WindowsRecords.Add("BackgroundTask", "unregistered " + Name);
         }
@@ -55,8 +70,20 @@ namespace Windows.ApplicationModel.Background
             lock (Registered)
             {
                 Registered.Add(registration.TaskId, registration);
+                Directory.CreateDirectory(AppDataLocation.Root);
+                File.AppendAllLines(StoreFile, new[] { registration.TaskId + "|" + registration.Name + "|" + registration.TaskEntryPoint });
             }
             WindowsRecords.Add("BackgroundTask", "registered " + registration.Name + " -> " + registration.TaskEntryPoint + " on " + registration.Trigger);
+        }
+
+        private static string StoreFile
+        {
+            get { return Path.Combine(AppDataLocation.Root, "BackgroundTasks.txt"); }
+        }
+
+        private static string[] Stored()
+        {
+            return File.Exists(StoreFile) ? File.ReadAllLines(StoreFile) : new string[0];
         }
 
         internal void RaiseProgress(uint progress)

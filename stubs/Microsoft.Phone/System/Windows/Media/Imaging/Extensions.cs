@@ -3,7 +3,6 @@
 // is recorded with the file's name for the host to print (isostore:/... for a file of the isolated store).
 using System;
 using System.IO;
-using System.IO.IsolatedStorage;
 using StbImageWriteSharp;
 
 namespace System.Windows.Media.Imaging
@@ -39,12 +38,7 @@ namespace System.Windows.Media.Imaging
             }
             new ImageWriter().WriteJpg(rgb, targetWidth, targetHeight, ColorComponents.RedGreenBlue, targetStream, Math.Max(1, quality));
             FileStream file = targetStream as FileStream;
-            if (bitmap.RenderedText != null && file != null)
-            {
-                string store = IsolatedStorageFile.Root + Path.DirectorySeparatorChar;
-                string name = file.Name.StartsWith(store) ? "isostore:/" + file.Name.Substring(store.Length).Replace('\\', '/') : file.Name;
-                PhoneHostRuntime.HostRecords.Add("image", name + " shows \"" + bitmap.RenderedText + "\"");
-            }
+            if (bitmap.RenderedText != null && file != null) bitmap.ReportText(file.Name);
         }
 
         private static byte Unpremultiply(int channel, int alpha)

@@ -1,8 +1,13 @@
 // Stands in for the phone's System.Windows.Media.Imaging.WriteableBitmap (Silverlight): a bitmap of premultiplied
 // ARGB ints in Pixels. Rendering an element draws nothing here: only the size is taken, and the text that the
-// element's tree shows, which goes with the bitmap when it is saved (RenderedText).
+// element's tree shows, which goes with the bitmap when it is saved (RenderedText): by SaveJpeg, or as a PNG that the
+// app's own encoder writes from the bitmap's pixels into the isolated store.
 using System;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Linq;
 using System.Windows.Media;
+using PhoneHostRuntime;
 
 namespace System.Windows.Media.Imaging
 {
@@ -39,7 +44,27 @@ namespace System.Windows.Media.Imaging
         /// <summary>The texts of the elements rendered into the bitmap, joined by " | "; null when none.</summary>
         internal string RenderedText { get; private set; }
 
-        public int[] Pixels { get { return pixels; } }
+        // The bitmap whose pixels this thread read last, when text was rendered into it.
+        [ThreadStatic] private static WriteableBitmap pixelsRead;
+
+        public int[] Pixels { get { pixelsRead = RenderedText != null ? this : null; return pixels; } }
+
+        /// <summary>Records the rendered text with the image file written from the bitmap (isostore:/... for a file of the isolated store).</summary>
+        internal void ReportText(string file)
+        {
+            string store = IsolatedStorageFile.Root + Path.DirectorySeparatorChar;
+            string name = file.StartsWith(store) ? "isostore:/" + file.Substring(store.Length).Replace('\\', '/') : file;
+            HostRecords.Add("image", name + " shows \"" + RenderedText + "\"");
+        }
+
+        /// <summary>A PNG file written after this thread read a bitmap's pixels was encoded from them: it shows the bitmap's text.</summary>
+        internal static void ReportEncoded(string file)
+        {
+            WriteableBitmap source = pixelsRead;
+            if (source == null || !File.ReadAllBytes(file).Take(4).SequenceEqual(new byte[] { 137, 80, 78, 71 })) return;
+            pixelsRead = null;
+            source.ReportText(file);
+        }
 
         public override void SetSource(System.IO.Stream streamSource)
         {
