@@ -62,6 +62,7 @@ namespace Tests.DriveBackgroundAgent
 
             Assert.Contains("[tile] Update " + CommuteTile + " FlipTileData", output);
             Assert.Contains(@"WideBackgroundImage=isostore:\Shared\ShellContent\WideTile.png", output);
+            Assert.Matches("\\[image\\] isostore:/Shared/ShellContent/WideTile.png shows \".* \\| My Commute to Work \\| ", output);
             Assert.Contains("SmallBackgroundImage=Assets/Images/commute_empty_tile_small.png", output);
         }
 

@@ -15,7 +15,8 @@ namespace GlancePinBoardRunTime
     {
         private static readonly object sync = new object();
         private static CNrsRuntime registry = new CNrsRuntime();
-        private static readonly List<Action<CNrsRuntime>> writes = new List<Action<CNrsRuntime>>();
+        // Held from a change to its notice, so a write's own change of the file, read back, is not told again.
+        private static readonly object notifying = new object();
         private static readonly List<GlanceRuntimeComponent> observers = new List<GlanceRuntimeComponent>();
         private static FileSystemWatcher watcher;
 
@@ -83,12 +84,11 @@ namespace GlancePinBoardRunTime
 
         private static bool Write(Action<CNrsRuntime> write)
         {
-            lock (sync)
+            lock (notifying)
             {
-                writes.Add(write);
-                write(registry);
+                lock (sync) write(registry);
+                Notify();
             }
-            Notify();
             return true;
         }
 
@@ -126,19 +126,21 @@ namespace GlancePinBoardRunTime
             watcher = new FileSystemWatcher(Path.GetDirectoryName(Path.GetFullPath(path)), Path.GetFileName(path));
             FileSystemEventHandler reload = (sender, e) =>
             {
-                lock (sync)
+                lock (notifying)
                 {
-                    try
+                    lock (sync)
                     {
-                        registry = new CNrsRuntime();
+                        try
+                        {
+                            registry = new CNrsRuntime();
+                        }
+                        catch (IOException)
+                        {
+                            return;
+                        }
                     }
-                    catch (IOException)
-                    {
-                        return;
-                    }
-                    foreach (Action<CNrsRuntime> write in writes) write(registry);
+                    Notify();
                 }
-                Notify();
             };
             watcher.Changed += reload;
             watcher.Created += reload;

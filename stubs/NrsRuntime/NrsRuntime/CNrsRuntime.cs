@@ -7,7 +7,8 @@
 //   "PhoneMobileOperatorName"="SPT-US"
 // A key may also be written with its root, [HKEY_LOCAL_MACHINE\Software\...], as regedit exports it.
 // Key and value names are matched without regard to case, as the registry does. Values written go back into the
-// file that PHONE_REGISTRY names, so the next start reads them; with no file named they are kept for the run.
+// registry file (the one named, made if it is not there yet, or ./phone.reg when there is one), so the next start
+// reads them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -104,7 +105,7 @@ namespace NrsRuntime
         private static void Store(string key, string valueName, string data)
         {
             string path = Environment.GetEnvironmentVariable("PHONE_REGISTRY");
-            if (string.IsNullOrEmpty(path))
+            if (string.IsNullOrEmpty(path) && !File.Exists(path = "phone.reg"))
                 return;
             string[] old = File.Exists(path) ? File.ReadAllLines(path) : new string[0];
             List<string> lines = old.ToList();
