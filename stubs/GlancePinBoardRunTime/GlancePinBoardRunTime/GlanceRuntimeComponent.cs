@@ -1,6 +1,6 @@
 // Stands in for the native GlancePinBoardRunTime.GlanceRuntimeComponent: reads and writes the phone's registry and
 // observes its keys. The registry is the file that the NrsRuntime stand-in reads (PHONE_REGISTRY, else phone.reg),
-// shared by every component of the process; writes are kept for this run, and printed by the host. An observer raises RegistryChanged when a
+// shared by every component of the process; writes go back into the file (see CNrsRuntime), and are printed by the host. An observer raises RegistryChanged when a
 // value of its key changes, by a write here or by a change of the registry file while the program runs.
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,8 @@ namespace GlancePinBoardRunTime
     {
         private static readonly object sync = new object();
         private static CNrsRuntime registry = new CNrsRuntime();
-        private static readonly List<Action<CNrsRuntime>> writes = new List<Action<CNrsRuntime>>();
+        // Held from a change to its notice, so a write's own change of the file, read back, is not told again.
+        private static readonly object notifying = new object();
         private static readonly List<GlanceRuntimeComponent> observers = new List<GlanceRuntimeComponent>();
         private static FileSystemWatcher watcher;
 
@@ -83,12 +84,11 @@ namespace GlancePinBoardRunTime
 
         private static bool Write(Action<CNrsRuntime> write)
         {
-            lock (sync)
+            lock (notifying)
             {
-                writes.Add(write);
-                write(registry);
+                lock (sync) write(registry);
+                Notify();
             }
-            Notify();
             return true;
         }
 
@@ -126,19 +126,21 @@ namespace GlancePinBoardRunTime
             watcher = new FileSystemWatcher(Path.GetDirectoryName(Path.GetFullPath(path)), Path.GetFileName(path));
             FileSystemEventHandler reload = (sender, e) =>
             {
-                lock (sync)
+                lock (notifying)
                 {
-                    try
+                    lock (sync)
                     {
-                        registry = new CNrsRuntime();
+                        try
+                        {
+                            registry = new CNrsRuntime();
+                        }
+                        catch (IOException)
+                        {
+                            return;
+                        }
                     }
-                    catch (IOException)
-                    {
-                        return;
-                    }
-                    foreach (Action<CNrsRuntime> write in writes) write(registry);
+                    Notify();
                 }
-                Notify();
             };
             watcher.Changed += reload;
             watcher.Created += reload;
