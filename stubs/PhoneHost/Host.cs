@@ -62,6 +62,7 @@ namespace PhoneHost
 
         private bool quit, closed;
         private string openBox;
+        private System.Threading.Tasks.Task<string> typed;
 
         /// <summary>Loads the part, starts its app and navigates to the start page (default /MainPage.xaml).</summary>
         public string Start(string part, string startUri = null)
@@ -107,8 +108,8 @@ namespace PhoneHost
                     case "tap": Tap(arg); break;
                     case "doubletap": Named(words, 2).RaiseDoubleTap(); break;
                     case "hold": Named(arg != null ? new[] { command, arg } : words, 2).RaiseHold(); break;
-                    case "text": TypeText(Named(words, 3), words[2]); break;
-                    case "select": SetProperty(Named(words, 3), int.Parse(words[2]), "SelectedIndex"); break;
+                    case "text": TypeText(Named(words, 2), words.Length > 2 ? words[2] : ""); break;
+                    case "select": SetProperty(Enabled(Named(words, 3)), int.Parse(words[2]), "SelectedIndex"); break;
                     case "appbar": AppBar(arg); break;
                     case "answer": Answer(arg); break;
                     case "back": Frame.PressBack(); break;
@@ -121,6 +122,24 @@ namespace PhoneHost
                 }
             });
             return Take();
+        }
+
+        /// <summary>The user's next line from Input (null at its end). Until it is typed the phone's loop runs on, as the
+        /// phone's does while the user looks at the screen, and what the app prints meanwhile goes to Output; an open
+        /// message box holds the loop (modal).</summary>
+        public string ReadLine(bool modal = false)
+        {
+            while (true)
+            {
+                if (typed == null) typed = Input.ReadLineAsync();
+                if (modal || typed.Wait(50)) break;
+                if (Quit) return null;
+                Run(delegate { });
+                if (Output != null) Output.Write(Take());
+            }
+            string line = typed.Result;
+            typed = null;
+            return line;
         }
 
         public static Assembly LoadPart(string part)
@@ -198,8 +217,8 @@ namespace PhoneHost
                 PhoneApplicationPage phonePage = page as PhoneApplicationPage;
                 if (phonePage != null && phonePage.ApplicationBar != null)
                 {
-                    foreach (object item in phonePage.ApplicationBar.Buttons) Print("  appbar button: " + ((IApplicationBarMenuItem)item).Text);
-                    foreach (object item in phonePage.ApplicationBar.MenuItems) Print("  appbar menu: " + ((IApplicationBarMenuItem)item).Text);
+                    foreach (IApplicationBarMenuItem item in phonePage.ApplicationBar.Buttons) Print("  appbar button: " + item.Text + (item.IsEnabled ? "" : " (disabled)"));
+                    foreach (IApplicationBarMenuItem item in phonePage.ApplicationBar.MenuItems) Print("  appbar menu: " + item.Text + (item.IsEnabled ? "" : " (disabled)"));
                 }
             }
             foreach (Popup popup in Popup.OpenPopups)
@@ -244,6 +263,7 @@ namespace PhoneHost
             Slider range = element as Slider;
             if (range != null) sb.Append(" value=" + range.Value.ToString("0.##", CultureInfo.InvariantCulture) + " of " + range.Minimum.ToString("0.##", CultureInfo.InvariantCulture) + ".." + range.Maximum.ToString("0.##", CultureInfo.InvariantCulture));
             if (element.Visibility == Visibility.Collapsed) sb.Append(" collapsed");
+            if (element is Control && !((Control)element).IsEnabled) sb.Append(" disabled");
             return sb.ToString();
         }
 
@@ -321,9 +341,9 @@ namespace PhoneHost
 
         private UIElement Named(string name)
         {
-            // PARENT.CHILD: an element inside a named control
+            // PARENT.CHILD: an element inside a named control (names hold no spaces; a text may end in a dot)
             int dot = name.IndexOf('.');
-            if (dot > 0)
+            if (dot > 0 && dot < name.Length - 1 && name.IndexOf(' ') < 0)
                 return Elements(Named(name.Substring(0, dot))).FirstOrDefault(e => e.Name == name.Substring(dot + 1))
                     ?? throw new CommandError("no element named " + name);
             foreach (UIElement screen in Screens())
@@ -398,7 +418,7 @@ namespace PhoneHost
                 while (true)
                 {
                     if (Output != null) Output.Write(Take());
-                    string line = Input.ReadLine();
+                    string line = ReadLine(true);
                     if (line == null) return null;
                     string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
                     string command = words.Length > 0 ? words[0].ToLowerInvariant() : "";
@@ -469,7 +489,9 @@ namespace PhoneHost
                 SetProperty(element, value, "Text", "Password");
                 return;
             }
-            box.Text = "";
+            // what the box holds is erased as the user does it, by the Back key
+            for (int n = box.Text.Length; n > 0 && box.Text.Length > 0; n--)
+                box.RaiseKey(Key.Back, 8, () => box.Text = box.Text.Substring(0, box.Text.Length - 1));
             foreach (char c in value.Replace("\\n", "\n"))
             {
                 Key key = c == '\n' ? Key.Enter : c >= '0' && c <= '9' ? Key.D0 + (c - '0') : char.IsLetter(c) && c < 128 ? Key.A + (char.ToUpperInvariant(c) - 'A') : Key.Unknown;
@@ -491,6 +513,13 @@ namespace PhoneHost
             throw new CommandError(element.GetType().Name + " has no " + string.Join(" or ", names));
         }
 
+        /// <summary>The touch screen reaches a control only while it is enabled.</summary>
+        private static UIElement Enabled(UIElement element)
+        {
+            if (element is Control && !((Control)element).IsEnabled) throw new CommandError(((Control)element).Name + " is disabled");
+            return element;
+        }
+
         private void AppBar(string text)
         {
             PhoneApplicationPage page = Page as PhoneApplicationPage;
@@ -499,6 +528,7 @@ namespace PhoneHost
             object item = bar.Buttons.Cast<object>().Concat(bar.MenuItems.Cast<object>())
                 .FirstOrDefault(i => string.Equals(((IApplicationBarMenuItem)i).Text, text, StringComparison.OrdinalIgnoreCase));
             if (item == null) throw new CommandError("no application bar item " + text);
+            if (!((IApplicationBarMenuItem)item).IsEnabled) throw new CommandError("the application bar item " + text + " is disabled");
             MethodInfo tap = item.GetType().GetMethod("Tap", Type.EmptyTypes);
             tap.Invoke(item, null);
         }

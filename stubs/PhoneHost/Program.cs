@@ -30,10 +30,11 @@ namespace PhoneHost
                     Environment.SetEnvironmentVariable(name, Path.GetFullPath(value));
             }
             Directory.SetCurrentDirectory(Path.GetDirectoryName(Windows.Storage.ApplicationData.Current.LocalFolder.Path));
-            Host host = new Host { Input = Console.In, Output = Console.Out };
+            // The user's lines are read as they come (the phone's loop runs meanwhile).
+            Host host = new Host { Input = new StreamReader(Console.OpenStandardInput()), Output = Console.Out };
             Console.Write(host.Start(part, args.Length > 1 ? args[1] : null));
             string line;
-            while (!host.Quit && (line = Console.ReadLine()) != null)
+            while (!host.Quit && (line = host.ReadLine()) != null)
             {
                 Console.Write(host.Execute(line));
             }

@@ -1,5 +1,6 @@
 // Replaces the phone toolkit's Microsoft.Phone.Controls.ListPicker: picks one of its items (or, in Multiple mode,
-// several). In Single mode an item is always selected once there are items: the first, unless another is chosen.
+// several). In Single mode an item is always selected once there are items: the first, unless another is chosen or a
+// binding of SelectedItem or SelectedIndex is to choose it.
 // SelectedIndex and SelectedItem are kept in step, and each change of selection raises SelectionChanged, but for the
 // first of the items given in markup, which the picker holds selected from the start. Nothing is
 // drawn: the host picks an item by setting SelectedIndex (in Multiple mode, checks or unchecks it). A change of
@@ -68,6 +69,19 @@ namespace Microsoft.Phone.Controls
             return true;
         }
 
+        /// <summary>The rows are those of the list that the picker opens: the full-screen list's (Multiple mode, or more
+        /// items than ItemCountThreshold) show through FullModeItemTemplate when there is one.</summary>
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        {
+            base.PrepareContainerForItemOverride(element, item);
+            ContentPresenter row = element as ContentPresenter;
+            if (row != null && FullModeItemTemplate != null && (SelectionMode == SelectionMode.Multiple || Items.Count > ItemCountThreshold))
+            {
+                row.ContentTemplate = FullModeItemTemplate;
+                row.Content = item;
+            }
+        }
+
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
             base.OnItemsChanged(e);
@@ -75,6 +89,7 @@ namespace Microsoft.Phone.Controls
             int index = selected != null ? Items.IndexOf(selected) : -1;
             if (index < 0 && SelectionMode == SelectionMode.Single && Items.Count > 0)
             {
+                if (selected == null && (GetBindingExpression(SelectedItemProperty) != null || GetBindingExpression(SelectedIndexProperty) != null)) return;
                 Select(0, selected == null && ItemsSource == null);
             }
             else if (index < 0)

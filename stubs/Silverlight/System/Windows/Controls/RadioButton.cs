@@ -1,5 +1,5 @@
 // Stands in for the phone's System.Windows.Controls.RadioButton (Silverlight): checking one unchecks the others of
-// its GroupName (or, without a group, those under the same parent).
+// its GroupName (or, without a group, those under the same parent); a tap writes the button's binding back first.
 using System.Collections.Generic;
 
 namespace System.Windows.Controls
@@ -8,18 +8,28 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty GroupNameProperty = DependencyProperty.Register("GroupName", typeof(string), typeof(RadioButton), new PropertyMetadata(null));
 
+        private bool writingBack;
+
         public RadioButton() { }
 
         public string GroupName { get { return (string)GetValue(GroupNameProperty); } set { SetValue(GroupNameProperty, value); } }
 
         protected internal override void OnToggle()
         {
+            if (IsChecked == true) return;
+            // The tapped button's two-way binding writes its value back first (the others of its group follow the
+            // source), then the rest of its group is unchecked.
+            System.Windows.Data.BindingExpression binding = GetBindingExpressionCore(IsCheckedProperty);
+            writingBack = true;
+            try { if (binding != null) binding.OnTargetChanged(true); }
+            finally { writingBack = false; }
             if (IsChecked != true) IsChecked = true;
+            else UncheckOthers();
         }
 
         protected override void OnChecked(RoutedEventArgs e)
         {
-            UncheckOthers();
+            if (!writingBack) UncheckOthers();
             base.OnChecked(e);
         }
 
