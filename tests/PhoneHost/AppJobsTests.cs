@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using PhoneHost;
 using Xunit;
@@ -116,6 +117,58 @@ namespace Tests.PhoneHost
 
             Host unknown = new Host();
             Assert.Contains("[app] Terminate", unknown.Start("Launcher", "/MainPage.xaml?DialString=999"));
+        }
+
+        [Fact]
+        public void FieldTestSettings_OpenedAgain_SendTheModemNoMode_AndListTheLteBandsByName()
+        {
+            string modem = Path.GetTempFileName();
+            File.WriteAllLines(modem, new[] { "modes|14", "mode|14", "lteavailable|0x5", "ltelocked|0x1" });
+            Environment.SetEnvironmentVariable("PHONE_FTD", modem);
+            Type settings = typeof(Nokia.FTD.Views.MainPage).Assembly.GetType("Nokia.FTD.ViewModels.SettingsModel");
+            settings.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Activator.CreateInstance(settings, true));
+            try
+            {
+                Host host = new Host();
+                host.Start("Launcher", "/MainPage.xaml?DialString=*%233282");
+                host.Execute("tap continue");
+                host.Execute("appbar settings");
+                Assert.Contains("[modem] mode = 0x8", host.Execute("select networkTypePicker 5"));
+                Assert.Contains("\"LTE Band 3\"", host.Execute("show"));
+                host.Execute("back");
+                Assert.DoesNotContain("[modem] mode", host.Execute("appbar settings"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_FTD", null);
+                File.Delete(modem);
+            }
+        }
+
+        [Fact]
+        public void BeamerSettings_KeepTheQualityTapped()
+        {
+            using (BeamerServer.BeamerService server = new BeamerServer.BeamerService("{\"latest\":\"1.0.0.0\",\"minimum\":\"0.0.0.0\"}"))
+            {
+                Environment.SetEnvironmentVariable("BEAMER_SERVER_URL", server.Address.ToString());
+                Nokia.Beamer.NextGeneration.AppSettings.AcceptedWelcomeComplete = Nokia.Beamer.NextGeneration.AppSettings.HelpSequenceCompleted = true;
+                try
+                {
+                    Host host = new Host();
+                    host.Start("Nokia.Beamer.NextGeneration", "/Views/Menu/Settings.xaml");
+                    host.Execute("tap SpeedButton");
+                    Assert.Contains("BalancedButton (RadioButton) content=\"balanced\" checked=True", host.Execute("tap BalancedButton") + host.Execute("show"));
+                    Assert.Equal(Nokia.Beamer.NextGeneration.AppSettings.QualitySettings.Balanced, Nokia.Beamer.NextGeneration.AppSettings.Quality);
+                }
+                finally
+                {
+                    // The app's process ends: its sharing service stops.
+                    Nokia.Beamer.NextGeneration.App.ServiceCommunication.Dispose();
+                    typeof(Nokia.Beamer.NextGeneration.App).GetProperty("ServiceCommunication").SetValue(null, null);
+                    typeof(Nokia.Beamer.NextGeneration.App).GetProperty("ServerCommunication").SetValue(null, null);
+                    Environment.SetEnvironmentVariable("BEAMER_SERVER_URL", null);
+                }
+            }
         }
 
         [Fact]

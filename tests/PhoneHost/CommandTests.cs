@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.IO.Pipes;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
+using System.Windows;
+using PhoneHost;
+using Telnezo.Api.Cache;
+using Telnezo.Common.Controllers;
+using Tests.Telnezo;
+using Xunit;
+
+namespace Tests.PhoneHost
+{
+    /// <summary>The host's commands as the user gives them: typing into a box, tapping by text, what is disabled, and the
+    /// phone's loop running while the user has not typed the next line. The carrier's pages (114) are on a phone with the
+    /// carrier set and without an SD card.</summary>
+    [Collection("PhoneHost")]
+    public class CommandTests : IDisposable
+    {
+        private readonly string deviceFile = Path.GetTempFileName();
+        private readonly string registryFile = Path.GetTempFileName();
+        private readonly string drivesFile = Path.GetTempFileName();
+
+        public CommandTests()
+        {
+            File.WriteAllLines(deviceFile, new[] { "group|20|Data prof.", "item|1|NAI|0|1|user@example.net", "group|40|User authentication|code=123456", "item|1|Lock code|1|1|" });
+            File.WriteAllText(registryFile, "[Software\\Qualcomm\\RIL\\Common]\n\"SprintEnabled\"=dword:00000001\n");
+            File.WriteAllText(drivesFile, "c:/data|32000000000|12884901888\n");
+            Environment.SetEnvironmentVariable("PHONE_LORSAREX", deviceFile);
+            Environment.SetEnvironmentVariable("PHONE_REGISTRY", registryFile);
+            Environment.SetEnvironmentVariable("PHONE_EMMC", drivesFile);
+            // The lock code's tries last as long as the app, which a test starts afresh.
+            typeof(global::LorsaRex.Views.UserAuthenticationPage).GetField("gAttemptCnt", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+        }
+
+        public void Dispose()
+        {
+            foreach (string setting in new[] { "PHONE_LORSAREX", "PHONE_REGISTRY", "PHONE_EMMC" }) Environment.SetEnvironmentVariable(setting, null);
+            File.Delete(deviceFile);
+            File.Delete(registryFile);
+            File.Delete(drivesFile);
+        }
+
+        private static Host Dial()
+        {
+            Host host = new Host();
+            host.Start("Launcher", "/MainPage.xaml?DialString=*%233282");
+            return host;
+        }
+
+        [Fact]
+        public void Text_ErasesWhatTheBoxHoldsByBackPresses_AndMayTypeNothing()
+        {
+            Host host = Dial();
+            host.Execute("tap BtnEdit");
+            host.Execute("text TxtBlockPwdBox 12");
+            Assert.DoesNotContain("error", host.Execute("text TxtBlockPwdBox"));
+            host.Execute("tap BtnPwdOk");
+            Assert.Contains("Lock code should be 6 digits.", host.Execute("show"));
+            host.Execute("text TxtBlockPwdBox 123456");
+            host.Execute("tap BtnPwdOk");
+            Assert.Equal("LorsaRex.Views.ReadPage", host.Page.GetType().FullName);
+        }
+
+        [Fact]
+        public void Tap_FindsARowByItsText_EndingInADot()
+        {
+            Host host = Dial();
+            host.Execute("tap BtnView");
+            host.Execute("tap Data prof.");
+            Assert.Contains("\"NAI | user@example.net\"", host.Execute("show"));
+        }
+
+        [Fact]
+        public void Disabled_IsShown_AndThePickerOrAppBarItemRefused()
+        {
+            // The map data page (030) in a data folder of its own.
+            string data = Directory.CreateTempSubdirectory("emmc-").FullName, cwd = Directory.GetCurrentDirectory();
+            Environment.SetEnvironmentVariable("PHONE_APPDATA", data);
+            Directory.SetCurrentDirectory(data);
+            try
+            {
+                Host maps = new Host();
+                maps.Start("eMMCCleaner", "/MapData.xaml");
+                Assert.Matches("TargetStorageListPicker \\(ListPicker\\) .* disabled", maps.Execute("show"));
+                Assert.Contains("error: TargetStorageListPicker is disabled", maps.Execute("select TargetStorageListPicker 1"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_APPDATA", null);
+                Directory.SetCurrentDirectory(cwd);
+                Directory.Delete(data, true);
+            }
+
+            Host video = TelnezoApp.Start();
+            TelnezoApp.Until(video, "appbar button: log in (disabled)", "tap loginButton");
+            Assert.Contains("error: the application bar item log in is disabled", video.Execute("appbar log in"));
+        }
+
+        [Fact]
+        public void WhileTheUserHasNotTypedTheNextLine_TheAppRunsOn()
+        {
+            // The splash gives way to the first screen after two seconds, which asks a question: the user answers it.
+            Assert.NotNull(TelnezoApp.Server);
+            CredentialsProvider.Instance.StoreProtectedCredentials(null, null);
+            TelnezoClientFactory.Reset();
+            using (AnonymousPipeServerStream keys = new AnonymousPipeServerStream(PipeDirection.Out))
+            using (StreamReader typed = new StreamReader(new AnonymousPipeClientStream(PipeDirection.In, keys.ClientSafePipeHandle)))
+            {
+                StringWriter screen = new StringWriter();
+                Host host = new Host { Input = typed, Output = screen };
+                host.Start("Telnezo", "/Pages/ExtendedSplashScreen.xaml");
+                Action<string, string, MessageBoxButton> answer = (text, caption, button) => { keys.Write(Encoding.ASCII.GetBytes("answer OK\n")); keys.Dispose(); };
+                MessageBox.Showing += answer;
+                Task.Delay(20000).ContinueWith(t => keys.Dispose());
+                try
+                {
+                    Assert.Null(host.ReadLine());
+                }
+                finally
+                {
+                    MessageBox.Showing -= answer;
+                }
+                Assert.Contains("[messagebox] Run under the lock screen", screen.ToString());
+                Assert.Equal("Telnezo.Pages.InitPage", host.Page.GetType().FullName);
+            }
+        }
+    }
+}
