@@ -76,7 +76,8 @@ namespace Tests.PhoneHost
         [Fact]
         public void Disabled_IsShown_AndThePickerOrAppBarItemRefused()
         {
-            // The map data page (030) in a data folder of its own.
+            // The map data page (030) in a data folder of its own; the app, started afresh, looks for the SD card again.
+            typeof(global::eMMCCleaner.MapData).Assembly.GetType("eMMCCleaner.Utils").GetField("_isSDCardAvailable", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             string data = Directory.CreateTempSubdirectory("emmc-").FullName, cwd = Directory.GetCurrentDirectory();
             Environment.SetEnvironmentVariable("PHONE_APPDATA", data);
             Directory.SetCurrentDirectory(data);
