@@ -154,6 +154,10 @@ namespace Microsoft.Phone.Controls
                 List<object> chosen = picker.SelectedItems != null ? new List<object>(picker.SelectedItems.Cast<object>()) : new List<object>();
                 if (!chosen.Remove(picker.Items[index])) chosen.Add(picker.Items[index]);
                 picker.SelectedItems = chosen;
+                // The pick leaves no index behind, so the same item picked again unchecks it.
+                picker.updating = true;
+                try { picker.SelectedIndex = (int)e.OldValue; } finally { picker.updating = false; }
+                return;
             }
             picker.Select(index);
         }
