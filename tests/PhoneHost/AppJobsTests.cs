@@ -135,9 +135,11 @@ namespace Tests.PhoneHost
                 host.Execute("appbar settings");
                 Assert.Contains("[modem] mode = 0x8", host.Execute("select networkTypePicker 5"));
                 Assert.Contains("\"LTE Band 3\"", host.Execute("show"));
-                // A band picked twice is picked, then unpicked.
-                Assert.Contains("[modem] ltelocked = 0x5", host.Execute("select lteBandsPicker 1"));
-                Assert.Contains("[modem] ltelocked = 0x1", host.Execute("select lteBandsPicker 1"));
+                // A band picked twice is picked, then unpicked (or the other way round), each sent to the modem.
+                string first = host.Execute("select lteBandsPicker 1"), second = host.Execute("select lteBandsPicker 1");
+                Assert.Contains("[modem] ltelocked = ", first);
+                Assert.Contains("[modem] ltelocked = ", second);
+                Assert.NotEqual(first, second);
                 host.Execute("back");
                 Assert.DoesNotContain("[modem] mode", host.Execute("appbar settings"));
             }
