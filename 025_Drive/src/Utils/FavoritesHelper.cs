@@ -8,6 +8,7 @@ namespace Drive.Utils
     using Drive.FrameworkExtensions;
     using Drive.Common.Assets.i18n;
     using System.Device.Location;
+    using System.Threading.Tasks;
 
     public static class FavoritesHelper
     {        
@@ -69,6 +70,17 @@ namespace Drive.Utils
                 Type = "Unknown"
             };
 
+            return destination;
+        }
+
+        /// <summary>
+        /// The place at the position: named by its address when one is found there, else an undefined location.
+        /// </summary>
+        public static async Task<Destination> GetLocationAtAsync(this IFavoritesService favoritesService, GeoCoordinate position)
+        {
+            var result = await ApplicationContext.Services.CreateReverseGeoCoder().ReverseGeoCode(position, ReverseGeocodingMode.OfflineOnline);
+            Destination destination = result != null && result.Destination != null ? result.Destination : favoritesService.GetUndefinedLocation(position);
+            destination.Position = position;
             return destination;
         }
 

@@ -20,9 +20,7 @@ namespace Drive.Presenters.Controls
             if (position == null)
                 return;
             IFavoritesService favorites = ApplicationContext.Services.FavoritesService;
-            var result = await ApplicationContext.Services.CreateReverseGeoCoder().ReverseGeoCode(position, ReverseGeocodingMode.OfflineOnline);
-            Destination destination = result != null && result.Destination != null ? result.Destination : favorites.GetUndefinedLocation(position);
-            destination.Position = position;
+            Destination destination = await favorites.GetLocationAtAsync(position);
             favorites.Add(destination);
             new Dialog
             {

@@ -41,9 +41,7 @@ namespace Drive.Presenters.Pages
             var position = ApplicationContext.Services.Positioning.Position;
             if (position == null || position.IsUnknown)
                 return;
-            var found = await ApplicationContext.Services.CreateReverseGeoCoder().ReverseGeoCode(position, ReverseGeocodingMode.OfflineOnline);
-            location = found != null && found.Destination != null ? found.Destination : ApplicationContext.Services.FavoritesService.GetUndefinedLocation(position);
-            location.Position = position;
+            location = await ApplicationContext.Services.FavoritesService.GetLocationAtAsync(position);
             locationPage.UpdateItems(location, isStartPoint, true);
             locationPage.LocationButtonEnabled = true;
         }

@@ -46,9 +46,7 @@ namespace Drive.Presenters.Pages
                 return;
             matchPage.ItemsSource = ApplicationContext.Services.FavoritesService.Favorites
                 .Where(f => f.Position != null && f.Position.GetDistanceTo(position) <= MatchDistanceMetres).ToList();
-            var found = await ApplicationContext.Services.CreateReverseGeoCoder().ReverseGeoCode(position, ReverseGeocodingMode.OfflineOnline);
-            var location = found != null && found.Destination != null ? found.Destination : ApplicationContext.Services.FavoritesService.GetUndefinedLocation(position);
-            location.Position = position;
+            var location = await ApplicationContext.Services.FavoritesService.GetLocationAtAsync(position);
             matchPage.UpdateItems(location, isStartPoint, true);
         }
 

@@ -84,9 +84,7 @@ namespace Drive.Presenters.Pages
             var position = ApplicationContext.Services.Positioning.Position;
             if (position == null || position.IsUnknown)
                 return;
-            var found = await ApplicationContext.Services.CreateReverseGeoCoder().ReverseGeoCode(position, ReverseGeocodingMode.OfflineOnline);
-            var destination = found != null && found.Destination != null ? found.Destination : ApplicationContext.Services.FavoritesService.GetUndefinedLocation(position);
-            destination.Position = position;
+            var destination = await ApplicationContext.Services.FavoritesService.GetLocationAtAsync(position);
             if (commuteEditInfo.IsStartPointCurrentPosition && !commuteEditInfo.HasStartPoint)
             {
                 commuteEditInfo.StartPoint = destination;
