@@ -31,5 +31,21 @@ namespace Drive.Entities
         {
             CurrentEditState = state;
         }
+
+        /// <summary>
+        /// The picked place becomes the point being picked now; a start also says whether it is the phone's own place.
+        /// </summary>
+        public void SetEditedPoint(Destination point, bool isCurrentPosition)
+        {
+            if (CurrentEditState == EditState.StartPoint)
+            {
+                StartPoint = point;
+                IsStartPointCurrentPosition = isCurrentPosition;
+            }
+            else
+            {
+                EndPoint = point;
+            }
+        }
     }
 }

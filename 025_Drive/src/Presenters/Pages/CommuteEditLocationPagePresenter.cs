@@ -56,15 +56,7 @@ namespace Drive.Presenters.Pages
         {
             if (!string.IsNullOrWhiteSpace(locationPage.NameText))
                 location.CustomTitle = locationPage.NameText.Trim();
-            if (commuteEditInfo.CurrentEditState == CommuteEditInfo.EditState.StartPoint)
-            {
-                commuteEditInfo.StartPoint = location;
-                commuteEditInfo.IsStartPointCurrentPosition = true;
-            }
-            else
-            {
-                commuteEditInfo.EndPoint = location;
-            }
+            commuteEditInfo.SetEditedPoint(location, true);
             NavigationHelper.PopToPage("/Pages/CommuteEditPage.xaml");
         }
 

@@ -55,15 +55,7 @@ namespace Drive.Presenters.Pages
             var favorite = ((FrameworkElement)sender).DataContext as Destination;
             if (favorite == null)
                 return;
-            if (commuteEditInfo.CurrentEditState == CommuteEditInfo.EditState.StartPoint)
-            {
-                commuteEditInfo.StartPoint = favorite;
-                commuteEditInfo.IsStartPointCurrentPosition = false;
-            }
-            else
-            {
-                commuteEditInfo.EndPoint = favorite;
-            }
+            commuteEditInfo.SetEditedPoint(favorite, false);
             NavigationHelper.PopToPage("/Pages/CommuteEditPage.xaml");
         }
 

@@ -282,16 +282,8 @@ namespace Drive.Presenters.Pages
             {
                 // In commute edit mode the tapped favourite becomes the start or end point, and
                 // the user pops back to the commute editor instead of opening it.
-                if (commuteEditInfo.CurrentEditState == CommuteEditInfo.EditState.StartPoint)
-                {
-                    commuteEditInfo.StartPoint = destination;
-                    // A favourite chosen as start point replaces the current-position start.
-                    commuteEditInfo.IsStartPointCurrentPosition = false;
-                }
-                else
-                {
-                    commuteEditInfo.EndPoint = destination;
-                }
+                // A favourite chosen as start point replaces the current-position start.
+                commuteEditInfo.SetEditedPoint(destination, false);
 
                 NavigationHelper.PopToPage("/Pages/CommuteEditPage.xaml");
             }
