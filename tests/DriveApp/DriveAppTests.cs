@@ -236,6 +236,62 @@ namespace Tests.DriveApp
         }
 
         [Fact]
+        public void SpeedLimitSettings_TheWarningAndItsMarginAreKept()
+        {
+            var host = Start();
+            host.Execute("go /Pages/SettingsPage.xaml");
+            host.Execute("tap SpeedLimitItem");
+            var page = (System.Windows.FrameworkElement)host.Page;
+            bool enabled = ((System.Windows.Controls.CheckBox)page.FindName("EnabledItem")).IsChecked == true;
+            // The app's data stays between runs, so the margin is another one each time.
+            int low = ((System.Windows.Controls.Slider)page.FindName("LowSpeedSlider")).Value == 5 ? 6 : 5;
+            host.Execute("tap EnabledItem");
+            host.Execute("text LowSpeedSlider " + low);
+            host.Execute("back");
+            host.Execute("tap SpeedLimitItem");
+            string shown = host.Execute("show");
+            Assert.Contains("EnabledItem (CheckBoxListItem) checked=" + !enabled, shown);
+            Assert.Contains("LowSpeedSlider (Slider) value=" + low + " of", shown);
+        }
+
+        [Fact]
+        public void ClearHistory_ClearedDestinationsStayCleared()
+        {
+            var host = Start();
+            new RecentDestinationsDB().Add(new Destination { CustomTitle = "Harbour", Position = new GeoCoordinate(60.17, 24.94) });
+            host.Execute("go /Pages/SettingsPage.xaml");
+            host.Execute("tap ClearHistoryItem");
+            Assert.DoesNotContain("RecentDestinationsItem (ListItem) disabled", host.Execute("show"));
+            host.Execute("tap RecentDestinationsItem");
+            host.Execute("back");
+            host.Execute("tap ClearHistoryItem");
+            Assert.Contains("RecentDestinationsItem (ListItem) disabled", host.Execute("show"));
+            Assert.True(new RecentDestinationsDB().IsEmpty());
+        }
+
+        [Fact]
+        public void LocationSettings_TheLocationSwitchIsKept()
+        {
+            var host = Start();
+            try
+            {
+                ApplicationContext.Services.AppSettings.LocationEnabled = true;
+                host.Execute("go /Pages/SettingsPage.xaml");
+                host.Execute("tap LocationItem");
+                host.Execute("tap LocationItem");
+                host.Execute("back");
+                var page = (System.Windows.FrameworkElement)host.Page;
+                Assert.Equal("Location turned off subitem", ((Drive.Controls.ListItem)page.FindName("LocationItem")).SubTitle);
+                host.Execute("tap LocationItem");
+                Assert.Contains("LocationItem (ToggleSwitch) checked=False", host.Execute("show"));
+            }
+            finally
+            {
+                ApplicationContext.Services.AppSettings.LocationEnabled = true;
+            }
+        }
+
+        [Fact]
         public void LegalPages_ShowTheirTextsAndTheOpenSourceNotices()
         {
             var host = Start();
