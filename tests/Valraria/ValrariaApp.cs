@@ -43,7 +43,7 @@ namespace Tests.Valraria
             host.Execute("tap SignInButton");
             host.Execute("text EmailTextBox anna@example.com");
             host.Execute("text PasswordBox secret");
-            Until(host, "WelcomeText (TextBlock) text=\"Mainpage welcome user Anna Berg\"", "appbar Appbar check");
+            Until(host, "WelcomeText (TextBlock) text=\"Welcome, Anna Berg\"", "appbar done");
             return host;
         }
 

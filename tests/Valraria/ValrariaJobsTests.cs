@@ -17,18 +17,18 @@ namespace Tests.Valraria
             host.Execute("appbar account");
             Until(host, "If you log out pinned tiles with private content will be deleted.", "tap LogoutButton");
             string hub = Until(host, "page: Valraria.MainPage", "answer OK");
-            Assert.Contains("WelcomeText (TextBlock) text=\"Mainpage welcome user Anna Berg\" collapsed", hub);
+            Assert.Contains("WelcomeText (TextBlock) text=\"Welcome, Anna Berg\" collapsed", hub);
             Assert.Contains("MyFeed (MyFeedControl) collapsed", hub);
 
             host.Execute("tap SignInButton");
             host.Execute("text EmailTextBox anna@example.com");
             host.Execute("text PasswordBox wrongpw");
-            Until(host, "Error login caption: Error login message", "appbar Appbar check");
+            Until(host, "Log in: Couldn't log you in. Check your email address and password.", "appbar done");
             host.Execute("answer OK");
 
             host.Execute("text PasswordBox secret");
-            hub = Until(host, "\"Snow Camp\"", "appbar Appbar check");
-            Assert.Contains("Mainpage welcome user Anna Berg", hub);
+            hub = Until(host, "\"Snow Camp\"", "appbar done");
+            Assert.Contains("Welcome, Anna Berg", hub);
             Assert.Contains("StaffPickButton (Button) content=\"Harbour at Dawn\"", hub);
             Assert.Contains("\"Mountain Films | Peaks, trails and snow\"", hub);
             Assert.Contains("\"Outdoors\"", hub);
@@ -77,10 +77,10 @@ namespace Tests.Valraria
             Until(host, "commentField (TextBox)", "tap AddCommentButton");
             host.Execute("text commentField Gorgeous");
             // Back on the details, the comments and the like count are read again.
-            Until(host, "\"Anna Berg | Gorgeous\"", "appbar Appbar check");
+            Until(host, "\"Anna Berg | Gorgeous\"", "appbar done");
 
-            bool liked = details.Contains("content=\"Videoplayer unlike\"");
-            Until(host, liked ? "content=\"Videoplayer like\"" : "content=\"Videoplayer unlike\"", "tap LikeButton");
+            bool liked = details.Contains("content=\"unlike\"");
+            Until(host, liked ? "content=\"like\"" : "content=\"unlike\"", "tap LikeButton");
             Until(host, "Likes (TextBlock) text=\"" + (liked ? 0 : 1) + "\"");
         }
 
@@ -144,7 +144,7 @@ namespace Tests.Valraria
             Until(host, "\"Ben Ode | Thanks!\"", "tap StaffPickButton");
             host.Execute("tap ShareButton");
             Assert.Contains("[launcher] EmailComposeTask", Until(host, "Harbour at Dawn " + Server.Address + "2001", "tap EmailButton"));
-            Assert.Contains("[launcher] SmsComposeTask To= Body=Share sms body Harbour at Dawn", host.Execute("tap SmsButton"));
+            Assert.Contains("[launcher] SmsComposeTask To= Body=Watch this video: Harbour at Dawn", host.Execute("tap SmsButton"));
         }
 
         [Fact]
