@@ -62,7 +62,7 @@ namespace Tests.Telnezo
             host.Execute("tap loginButton");
             Until(host, "page: Telnezo.Pages.ResetPasswordPage", "tap forgotPasswordButton");
             host.Execute("text usernameTextBox ben");
-            Until(host, "[messagebox] Reset password ok caption: Reset password ok dialog", "appbar reset");
+            Until(host, "[messagebox] password reset: Check your email for a link to choose a new password.", "appbar reset");
         }
 
         [Fact]
@@ -117,7 +117,7 @@ namespace Tests.Telnezo
             Until(liker, "appbar button: unlike", "appbar like");
             Host host = LogIn("ben", "ben2026");
             host.Execute("tap notificationsButton");
-            Assert.Contains("\"anna\"", Until(host, "\"Activity movie was liked text\"", "appbar You"));
+            Assert.Contains("\"anna\"", Until(host, "\"liked your movie\"", "appbar You"));
         }
 
         [Fact]
@@ -139,8 +139,8 @@ namespace Tests.Telnezo
             string folder = System.IO.Path.Combine(global::Windows.Storage.ApplicationData.Current.LocalFolder.Path, "u4");
             System.IO.Directory.CreateDirectory(folder);
             System.IO.File.WriteAllBytes(System.IO.Path.Combine(folder, "clip.mp4"), movie);
-            Until(host, "clip.mp4 | Video state pending upload", "tap uploadsButton");
-            Until(host, "clip.mp4 | Video state published", "tap upload");
+            Until(host, "clip.mp4 | Waiting to upload", "tap uploadsButton");
+            Until(host, "clip.mp4 | Published", "tap upload");
             JObject cut = (JObject)Server.Data["cuts"].Last(c => (string)c["owner"] == "u4");
             Assert.Equal("AUTO", (string)cut["kind"]);
             using (var http = new System.Net.Http.HttpClient())
