@@ -54,7 +54,7 @@ namespace Tests.telneLia
         {
             host.Execute("text userIDTxtBx 4255550100");
             host.Execute("text passwordPassBx " + password);
-            if (save) Run(host, "YesBtn (Button) content=\"Save Password Button\"", "tap savePassSwitch");
+            if (save) Run(host, "YesBtn (Button) content=\"Save\"", "tap savePassSwitch");
             Run(host, until, save ? "tap YesBtn" : "show", "tap loginBtn");
         }
 
