@@ -98,9 +98,9 @@ namespace Tests.VoiceActivationUI
             using (UpdatePackage update = new UpdatePackage("2.0.0.0", true))
             {
                 Host host = Start("0");
-                Assert.Contains("[messagebox] Cortana voice activation restart title", started);
+                Assert.Contains("[messagebox] Restart needed", started);
                 Assert.Equal("2.0.0.0", update.Registered("Version"));
-                Assert.Contains("[device] reboot", host.Execute("answer Cortana voice activation restart button"));
+                Assert.Contains("[device] reboot", host.Execute("answer restart"));
                 Assert.Contains("page: VoiceActivationUI.Pages.RebootPage", host.Execute("show"));
             }
         }
@@ -116,9 +116,9 @@ namespace Tests.VoiceActivationUI
             Host host = Start("0", "VoiceActivationBgTask");
             Assert.DoesNotContain("[toast]", host.Execute("agent CortanaToastTask"));
             File.WriteAllText(voice, File.ReadAllText(voice).Replace("Enabled=0", "Enabled=1"));
-            Assert.Contains("[toast] Cortana voice activation on toast", host.Execute("agent CortanaToastTask"));
-            Assert.Contains("[toast] Cortana voice activation promo toast", host.Execute("agent AdvertisementTask"));
-            Assert.Contains("title: App tile string", host.Execute("agent LiveTileUpdateTask"));
+            Assert.Contains("[toast] Voice activation is on. Say Hey Assistant to start.", host.Execute("agent CortanaToastTask"));
+            Assert.Contains("[toast] Start Assistant with your voice: tap to set up voice activation.", host.Execute("agent AdvertisementTask"));
+            Assert.Contains("title: Voice activation", host.Execute("agent LiveTileUpdateTask"));
             Assert.Contains("registered NLO Service Update Task -> VoiceActivationBgTask.ServiceUpdateTask", host.Execute("agent OemTriggerRegistrationTask"));
             Assert.Contains("[trace] Info Background Task Running State set to COMPLETED", host.Execute("agent ServiceUpdateTask"));
         }
