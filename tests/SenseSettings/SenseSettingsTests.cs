@@ -41,12 +41,12 @@ namespace Tests.SenseSettings
         public void MotionData_IsSwitchedOnOnlyWithConsent()
         {
             Host host = Start("0");
-            Assert.Contains("[messagebox] Sense sdk consent title", host.Execute("tap SenseSwitch"));
-            host.Execute("answer Sense sdk decline button");
-            Assert.Contains("SenseSwitch (ToggleSwitch) content=\"Sense sdk toggle button off\" checked=False", host.Execute("show"));
+            Assert.Contains("[messagebox] Turn on motion data?", host.Execute("tap SenseSwitch"));
+            host.Execute("answer decline");
+            Assert.Contains("SenseSwitch (ToggleSwitch) content=\"Off\" checked=False", host.Execute("show"));
 
             host.Execute("tap SenseSwitch");
-            Assert.Contains("[sense] motion data collection on", host.Execute("answer Sense sdk accept button"));
+            Assert.Contains("[sense] motion data collection on", host.Execute("answer accept"));
             Assert.Contains("Enabled=1", File.ReadAllText(sense));
         }
 
@@ -56,12 +56,12 @@ namespace Tests.SenseSettings
             Host host = Start("1");
             string page = host.Execute("show");
             Assert.Contains("checked=True", page);
-            Assert.Contains("ClearBtn (Button) content=\"Sense sdk clear motion data button\"", page);
+            Assert.Contains("ClearBtn (Button) content=\"clear motion data\"", page);
             host.Execute("tap SenseSwitch");
-            Assert.Contains("[sense] motion data collection off", host.Execute("answer Sense sdk ok button"));
+            Assert.Contains("[sense] motion data collection off", host.Execute("answer ok"));
 
             host.Execute("tap ClearBtn");
-            Assert.Contains("[sense] motion data cleared", host.Execute("answer Sense sdk ok button"));
+            Assert.Contains("[sense] motion data cleared", host.Execute("answer ok"));
         }
 
         [Fact]
@@ -72,7 +72,7 @@ namespace Tests.SenseSettings
             using (UpdatePackage update = new UpdatePackage("2.0.0.0", true))
             {
                 Host host = Start("0");
-                Assert.Contains("[messagebox] Displaytouchsettings restart title", started);
+                Assert.Contains("[messagebox] Restart needed", started);
                 Assert.Equal("2.0.0.0", update.Registered("Version"));
                 Assert.Contains("RebootPage", host.Execute("show"));
             }
