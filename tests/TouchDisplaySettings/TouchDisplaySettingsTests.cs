@@ -56,10 +56,10 @@ namespace Tests.TouchDisplaySettings
         {
             Host host = Start("DisplayIsVibrantProfileSupported=1");
             string main = host.Execute("show");
-            Assert.Contains("ColorProfileHeader (TextBlock) text=\"Displaytouchsettings colour profile header\"", main);
-            Assert.Contains("AdjustButton (Button) content=\"Displaytouchsettings color profile adjust button\"", main);
+            Assert.Contains("ColorProfileHeader (TextBlock) text=\"Color profile\"", main);
+            Assert.Contains("AdjustButton (Button) content=\"adjust\"", main);
             host.Execute("tap AdjustButton");
-            Assert.Contains("ProfilePicker (ListPicker) items=4 selected=\"Displaytouchsetting color profile standard\"", host.Execute("show"));
+            Assert.Contains("ProfilePicker (ListPicker) items=4 selected=\"Standard\"", host.Execute("show"));
 
             Assert.Contains("[display] DisplayColorProfile = 1", host.Execute("select ProfilePicker 1"));
             Assert.Equal("1", Setting("DisplayColorProfile"));
@@ -71,8 +71,8 @@ namespace Tests.TouchDisplaySettings
             Host host = Start("WindowsPhoneSupportedFWVersion=1.5", "DisplayColorProfile=3");
             host.Execute("tap AdjustButton");
             string page = host.Execute("show");
-            Assert.Contains("ProfilePicker (ListPicker) items=3 selected=\"Displaytouchsetting color profile advanced\"", page);
-            Assert.DoesNotContain("vivid", page);
+            Assert.Contains("ProfilePicker (ListPicker) items=3 selected=\"Advanced\"", page);
+            Assert.DoesNotContain("Vivid", page);
 
             Assert.Contains("[display] DisplayColorProfile = 2", host.Execute("select ProfilePicker 1"));
         }
@@ -82,8 +82,8 @@ namespace Tests.TouchDisplaySettings
         {
             Host host = Start();
             string main = host.Execute("show");
-            Assert.Contains("BrightnessHeader (TextBlock) text=\"Displaytouchsettings brigtness header\"", main);
-            Assert.Contains("BrightnessButton (Button) content=\"Displaytouchsettings adjust button\"", main);
+            Assert.Contains("BrightnessHeader (TextBlock) text=\"Brightness\"", main);
+            Assert.Contains("BrightnessButton (Button) content=\"adjust\"", main);
             host.Execute("tap BrightnessButton");
             Assert.Contains("ManualHighSlider (SliderControl) value=88.34 of 60..100", host.Execute("show"));
 
@@ -96,10 +96,10 @@ namespace Tests.TouchDisplaySettings
         public void SunlightReadability_TheSwitchWritesTheFeature()
         {
             Host host = Start();
-            Assert.Contains("SunlightReadability (RegistrySwitchValueControl) content=\"Displaytouchsettings sunlight readability off\" checked=False", host.Execute("show"));
+            Assert.Contains("SunlightReadability (RegistrySwitchValueControl) content=\"Off\" checked=False", host.Execute("show"));
 
             Assert.Contains("[display] DisplaySettingSunlightReadability = 1", host.Execute("tap SunlightReadability"));
-            Assert.Contains("content=\"Displaytouchsettings sunlight readability on\" checked=True", host.Execute("show"));
+            Assert.Contains("SunlightReadability (RegistrySwitchValueControl) content=\"On\" checked=True", host.Execute("show"));
         }
 
         [Fact]
