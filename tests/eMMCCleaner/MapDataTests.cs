@@ -47,8 +47,8 @@ namespace Tests.eMMCCleaner
             Assert.Contains("MapsPhoneValue (TextBlock) text=\"3 MB\"", page);
             Assert.Contains("FreeSpaceValue (TextBlock) text=\"12 GB\"", page);
             Assert.Contains("FreeSpaceSDCardValue (TextBlock) text=\"56 GB\"", page);
-            Assert.Contains("MapsPhone (TextBlock) text=\"Storage check maps on phone field label\"", page);
-            Assert.Contains("MapDownloaderButton (Button) content=\"Storage check maps button\"", page);
+            Assert.Contains("MapsPhone (TextBlock) text=\"Maps on Phone:\"", page);
+            Assert.Contains("MapDownloaderButton (Button) content=\"Maps\"", page);
 
             string moved = host.Execute("select TargetStorageListPicker 1");
             Assert.Contains("[registry] System\\Maps\\Storage\\UseExternalStorage = 1", moved);
