@@ -39,9 +39,9 @@ namespace Tests.LordaDex
 
                 // The maker's accessory is identified by the services it answers, welcomed by a toast, and connected.
                 Assert.Contains("[accessory] A1B2C3D4E5F6 DeviceType = Angel", output);
-                Assert.Contains("[toast] Connected -> ", output);
+                Assert.Contains("[toast] Nokia BH-505 connected -> ", output);
                 Assert.Contains("[accessory] A1B2C3D4E5F6 IsConnected = 1", output);
-                output += Until(host, "BackContent=\"Connected\"");
+                output += Until(host, "BackContent=\"Nokia BH-505 is connected\"");
                 Assert.Contains("Title=\"Nokia BH-505\", Count=\"60\"", output);
                 // Another maker's device is only marked, with no type and no welcome.
                 Assert.DoesNotContain("0011223344AA DeviceType", output);
