@@ -22,7 +22,7 @@ namespace Tests.SelfProvision
                 Host host = new Host();
                 host.Start("SelfProvision");
                 string page = host.Execute("show");
-                Assert.Contains("InfoText (TextBlock) text=\"Dalradex dialog\"", page);
+                Assert.Contains("InfoText (TextBlock) text=\"This service isn't active on your phone yet. Call us to subscribe.\"", page);
                 Assert.Contains("Button1 (Button) content=\"Call to subscribe\"", page);
                 Assert.Contains("[launcher] PhoneCallTask PhoneNumber=+35840111 DisplayName=Subscriptions", host.Execute("tap Button1"));
             }
@@ -43,7 +43,7 @@ namespace Tests.SelfProvision
             model.Button1Content = "Call";
             model.InfoTextTB = "other";
             Assert.Equal(2, raised);
-            Assert.Equal("Dalradex dialog", model.InfoTextTB);
+            Assert.Equal("This service isn't active on your phone yet. Call us to subscribe.", model.InfoTextTB);
 
             MainViewModel.VisibilityConverter converter = new MainViewModel.VisibilityConverter();
             Assert.Equal(Visibility.Collapsed, converter.Convert(false, typeof(Visibility), null, CultureInfo.InvariantCulture));
