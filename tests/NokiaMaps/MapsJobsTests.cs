@@ -70,7 +70,9 @@ namespace Tests.NokiaMaps
         public void Favorites_AreSyncedFromTheAccount_OntoTheMap()
         {
             string data = Path.GetTempFileName();
-            File.WriteAllText(data, "{ \"" + Environment.UserName + "\": { \"favoritePlace\": [ { \"id\": \"fav-1\", \"name\": \"Harbour Cafe\", \"placesId\": \"p-1\", \"lastModified\": 1000,"
+            // The service also answers the favourite deleted on it (the first fetch asks for deleted ones too); it is no place to pin.
+            File.WriteAllText(data, "{ \"" + Environment.UserName + "\": { \"favoritePlace\": [ { \"id\": \"fav-0\", \"name\": \"Old Bakery\", \"placesId\": \"p-0\", \"lastModified\": 500, \"deleted\": true,"
+                + " \"location\": { \"position\": { \"latitude\": 60.17, \"longitude\": 24.95 } } }, { \"id\": \"fav-1\", \"name\": \"Harbour Cafe\", \"placesId\": \"p-1\", \"lastModified\": 1000,"
                 + " \"location\": { \"position\": { \"latitude\": 60.1699, \"longitude\": 24.9384 } } } ] } }");
             string phone = Directory.CreateTempSubdirectory("maps075-").FullName;
             using (var server = new SyncServer(data))

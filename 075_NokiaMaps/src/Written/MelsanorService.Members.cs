@@ -146,10 +146,10 @@ namespace Nokia.Maps.Services
             return MelsanorClient.LocalMelsanorObject<EvvoLor.DataModel.Collection>(collection.Id);
         }
 
-        /// <summary>A stored favourite as a place; null when it has no position.</summary>
+        /// <summary>A stored favourite as a place; null when it is deleted or has no position.</summary>
         private SearchResult ToSearchResult(FavoritePlace favorite)
         {
-            if (favorite == null || favorite.location == null || favorite.location.position == null)
+            if (favorite == null || favorite.deleted || favorite.location == null || favorite.location.position == null)
             {
                 return null;
             }
