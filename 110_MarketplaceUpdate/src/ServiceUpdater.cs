@@ -948,7 +948,8 @@ namespace MarketplaceUpdate
 
         /// <summary>
         /// The services of the package's manifest that apply to this device (present on it and
-        /// matching its device, release, resolution, OS, firmware and AK), whatever version it runs.
+        /// matching its device, release, resolution, OS, firmware and AK) and registered at the
+        /// manifest's version: installed, though an older version may run until a restart.
         /// </summary>
         public static List<ServiceUpdate> GetAvailableServiceUpdates(Dictionary<string, string> constraints)
         {
@@ -989,7 +990,7 @@ namespace MarketplaceUpdate
         /// <summary>
         /// Walks the Service entries in document order. A mismatch skips an entry, and a malformed
         /// entry throws. Returns true if at least one service was updated. With a list given, the
-        /// matching services are added to it and nothing is updated.
+        /// matching services registered at their manifest version are added to it and nothing is updated.
         /// </summary>
         private static bool ProcessServiceUpdates(XDocument confXml, Dictionary<string, string> constraints, List<ServiceUpdate> available)
         {
@@ -1438,7 +1439,10 @@ namespace MarketplaceUpdate
 
                 if (available != null)
                 {
-                    available.Add(new ServiceUpdate { ServiceVersion = new Version(newVersion1, newVersion2, newVersion3, newVersion4) });
+                    if (newVersion1 == oldVersion1 && newVersion2 == oldVersion2 && newVersion3 == oldVersion3 && newVersion4 == oldVersion4)
+                    {
+                        available.Add(new ServiceUpdate { ServiceVersion = new Version(newVersion1, newVersion2, newVersion3, newVersion4) });
+                    }
                     continue;
                 }
 

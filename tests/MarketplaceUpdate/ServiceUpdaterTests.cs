@@ -114,6 +114,17 @@ namespace Tests.MarketplaceUpdate
         }
 
         [Fact]
+        public void GetAvailableServiceUpdates_ListsAServiceOnlyWhenItIsRegisteredAtThePackagesVersion()
+        {
+            using (var package = new Tests.StandbySettings.UpdatePackage("2.0.0.0", true))
+            {
+                Assert.Empty(ServiceUpdater.GetAvailableServiceUpdates(null));
+                Assert.True(ServiceUpdater.ProcessServiceUpdates());
+                Assert.Equal(new Version(2, 0, 0, 0), Assert.Single(ServiceUpdater.GetAvailableServiceUpdates(null)).ServiceVersion);
+            }
+        }
+
+        [Fact]
         public void ProcessServiceUpdates_RejectsMalformedManifests()
         {
             string name = Register("PLUGIN");
