@@ -148,7 +148,7 @@ namespace Tests.LorsaRex
             host.Execute("tap B25");
             Assert.Contains("BandPriorityList (TextBlock) text=\"B41\nB25\"", host.Execute("show"));
             host.Execute("tap BtnSave");
-            Assert.Contains("|Band priority|4|1|,B41,B25", Device());
+            Assert.Contains("|Band priority|4|1|B41,B25", Device());
         }
 
         [Fact]

@@ -80,7 +80,7 @@ namespace LorsaRex.ViewModels
             gUpdatedBands = gUpdatedBands + sBand;
             // The display text uses newlines and the stored Value uses commas. The same band can
             // be added twice.
-            gFtdItem.Value = gFtdItem.Value + TOKEN_SEPARATOR + band;
+            gFtdItem.Value = string.IsNullOrEmpty(gFtdItem.Value) ? band : gFtdItem.Value + TOKEN_SEPARATOR + band;
             NotifyPropertyChanged("UpdatedBandList");
         }
 
