@@ -1,5 +1,6 @@
 // Replaces the phone toolkit's Microsoft.Phone.Controls.ToggleSwitch: an on/off switch with a header. A tap (the host's
-// tap) flips IsChecked; a change of IsChecked raises Checked or Unchecked, and the tap raises Click.
+// tap) flips IsChecked; a change of IsChecked raises Checked or Unchecked, and the tap raises Click. Until the app sets
+// Content, the content is "On" or "Off" after IsChecked.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,8 +14,12 @@ namespace Microsoft.Phone.Controls
         public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(ToggleSwitch), null);
         public static readonly DependencyProperty HeaderTemplateProperty = DependencyProperty.Register("HeaderTemplate", typeof(DataTemplate), typeof(ToggleSwitch), null);
 
+        private bool contentSet;
+
         public ToggleSwitch()
         {
+            Content = "Off";
+            contentSet = false;
             Tap += delegate
             {
                 if (!IsEnabled)
@@ -40,9 +45,19 @@ namespace Microsoft.Phone.Controls
         public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
         public DataTemplate HeaderTemplate { get { return (DataTemplate)GetValue(HeaderTemplateProperty); } set { SetValue(HeaderTemplateProperty, value); } }
 
+        protected override void OnContentChanged(object oldContent, object newContent)
+        {
+            contentSet = true;
+        }
+
         private static void OnIsCheckedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ToggleSwitch toggle = (ToggleSwitch)d;
+            if (!toggle.contentSet)
+            {
+                toggle.Content = (bool?)e.NewValue == true ? "On" : "Off";
+                toggle.contentSet = false;
+            }
             EventHandler<RoutedEventArgs> handler = (bool?)e.NewValue == true ? toggle.Checked : toggle.Unchecked;
             if (handler != null)
             {
