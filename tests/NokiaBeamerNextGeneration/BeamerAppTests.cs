@@ -140,6 +140,17 @@ namespace Tests.NokiaBeamerNextGeneration
         }
 
         [Fact]
+        public void BackFromSettingsReturnsHome_WithoutSharing()
+        {
+            Host host = Start(server.Address);
+            string session = Connect(host);
+            host.Execute("appbar settings");
+            string output = Until(host, o => server.Sessions.Length == 2 || o.Contains("Views.Connected"), "back");
+            Assert.DoesNotContain("Views.Connected", output);
+            Assert.Equal(0, server.FramesOf(session));
+        }
+
+        [Fact]
         public void HelpAboutAndTheLicencesOpen()
         {
             Host host = Start(server.Address);

@@ -4,6 +4,7 @@
 // encoding settings' size and quality and POSTed to RequestUrl. Remote (live) sharing uploads a frame at once and then
 // every second; local sharing (the recent image) uploads one when it starts and at BeamCurrentScreen. Stopping
 // deletes the session at DeleteSessionUrl. Uploads, the delete and the toasts asked for are printed by the host.
+// Set to a mode that shares nothing (neither remote nor local), it reports STOP.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,7 +61,7 @@ namespace Nokia.Beamer.Native.RT
             lock (sync)
             {
                 previous = mode;
-                mode = value;
+                mode = IsSharing(value) ? value : BeamerServiceMode.BEAMER_SERVICE_MODE_STOP;
                 if (liveTimer != null) liveTimer.Dispose();
                 liveTimer = null;
                 if (value == BeamerServiceMode.BEAMER_SERVICE_MODE_REMOTE || value == BeamerServiceMode.Live)
