@@ -5,6 +5,7 @@
 // server answers with what it added and updated and the items the phone lacks ({"added","updated","items"}),
 // which are saved to the contact store. States and the result go to the observers as INativeToManagedEngine
 // events. Exit statuses: 0 done, 104 nothing changed, 100 stopped, -50 no answer, else the server's HTTP status.
+// A sync's size in the history is the bytes of the requests and answers it exchanged.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -135,7 +136,7 @@ namespace SyncEngineWrapper
             }
             stopRequested = false;
             DateTimeOffset start = DateTimeOffset.UtcNow;
-            long[] counts = new long[6];
+            long[] counts = new long[7];
             long status;
             try
             {
@@ -204,9 +205,12 @@ namespace SyncEngineWrapper
             JsonObject answer;
             using (HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
             {
-                HttpResponseMessage response = client.PostAsync(ServerUrl(), new StringContent(request.ToJsonString(), Encoding.UTF8, "application/json")).Result;
+                string body = request.ToJsonString();
+                HttpResponseMessage response = client.PostAsync(ServerUrl(), new StringContent(body, Encoding.UTF8, "application/json")).Result;
+                byte[] reply = response.Content.ReadAsByteArrayAsync().Result;
+                counts[6] += Encoding.UTF8.GetByteCount(body) + reply.Length;
                 if (!response.IsSuccessStatusCode) return (long)response.StatusCode;
-                answer = JsonNode.Parse(response.Content.ReadAsStringAsync().Result).AsObject();
+                answer = JsonNode.Parse(reply).AsObject();
             }
             counts[3] += (long?)answer["added"] ?? 0;
             counts[4] += (long?)answer["updated"] ?? 0;
@@ -259,16 +263,16 @@ namespace SyncEngineWrapper
             dates = Histories().Select(h => new DateTimeOffset(h[0], TimeSpan.Zero)).ToArray();
         }
 
-        /// <summary>One entry's result and counts: client added, updated, deleted, then server added, updated, deleted.</summary>
+        /// <summary>One entry's result, size in bytes and counts: client added, updated, deleted, then server added, updated, deleted.</summary>
         public void getHistoryDetails(DateTimeOffset date, out int nbDatabases, out int historyError, out int historySize, out long syncDuration,
             out string[] scopesUsed, out int[] errorCode, out long[] clientAdded, out long[] clientUpdated, out long[] clientDeleted,
             out long[] serverAdded, out long[] serverUpdated, out long[] serverDeleted)
         {
-            long[] h = Histories().FirstOrDefault(e => e[0] == date.UtcTicks) ?? new long[9];
+            long[] h = Histories().FirstOrDefault(e => e[0] == date.UtcTicks) ?? new long[10];
             nbDatabases = 1;
             historyError = (int)h[1];
             syncDuration = h[2];
-            historySize = (int)(h[3] + h[4] + h[5] + h[6] + h[7] + h[8]);
+            historySize = (int)h[9];
             scopesUsed = new[] { ConfigurationParameter.GetDatabasesConf()[0].GetDatabaseName() };
             errorCode = new[] { (int)h[1] };
             clientAdded = new[] { h[3] };
