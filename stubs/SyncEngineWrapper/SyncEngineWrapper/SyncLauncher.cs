@@ -243,7 +243,7 @@ namespace SyncEngineWrapper
 
         private static void AddHistory(DateTimeOffset start, long status, long[] counts)
         {
-            long duration = (long)(DateTimeOffset.UtcNow - start).TotalMilliseconds;
+            long duration = (DateTimeOffset.UtcNow - start).Ticks; // the history page reads the duration as ticks
             lock (sync)
             {
                 List<string> lines = ReadLines(HistoryFile).ToList();
