@@ -40,7 +40,7 @@ namespace Umbrella.Example
                 {
                     foreach (var ad in ads.GetAds().Take(args.Length > 2 ? int.Parse(args[2]) : 3).Timeout(TimeSpan.FromSeconds(10)).ToEnumerable())
                     {
-                        Console.WriteLine("{0}: {1} -> {2}", ad.Type, ad.Type == AdType.Image ? ad.Image.AlternateText : ad.LiteralContent, ad.ClickUrl);
+                        Console.WriteLine("{0}: {1} -> {2}", ad.Type, ad.Type == AdType.Image ? ad.Image.AlternateText : ad.Type == AdType.Xhtml ? ad.Content : ad.LiteralContent, ad.ClickUrl);
                     }
                 }
                 catch (TimeoutException)
