@@ -35,7 +35,15 @@ namespace LibrariesExample
                 DispatcherLoop.Current.Pump();
                 Thread.Sleep(10);
             }
-            shown.GetAwaiter().GetResult();
+            try
+            {
+                shown.GetAwaiter().GetResult();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+                return 1;
+            }
             return 0;
         }
 

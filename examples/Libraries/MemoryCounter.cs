@@ -10,7 +10,12 @@ namespace LibrariesExample
         public static int Run(string[] args)
         {
             Host host = new Host();
-            host.Start(args[0], args.Length > 1 ? args[1] : null);
+            string started = host.Start(args[0], args.Length > 1 ? args[1] : null);
+            if (host.Part == null)
+            {
+                Console.Write(started);
+                return 1;
+            }
             ixvono.Counter.EnableMemoryCounter = true;
             string shown = host.Execute("show");
             Console.Write(shown.Substring(shown.IndexOf("popup: ixvono.CounterDisplay")));
