@@ -100,6 +100,21 @@ namespace Tests.Telnezo
         }
 
         [Fact]
+        public void Profile_ListsTheUsersMoviesLikesAndFollows()
+        {
+            Host host = LogIn("anna", "anna2026");
+            Until(host, "(Button) content=\"Ben\"");
+            host.Execute("tap Ben");
+            Until(host, "appbar button: unlike", "appbar like");
+            host.Execute("back");
+            Until(host, "MyLikesList (InfiniteLongListSelector)\n          movieDirector (TextBlock) text=\"Ben\"", "tap profileButton");
+            Until(host, "FollowingList (InfiniteLongListSelector)\n          userName (TextBlock) text=\"Ben\"");
+            host.Execute("tap userName");
+            Until(host, "MyVideos (InfiniteLongListSelector)\n          movieDirector (TextBlock) text=\"Ben\"");
+            Until(host, "FollowersList (InfiniteLongListSelector)\n          userName (TextBlock) text=\"anna\"");
+        }
+
+        [Fact]
         public void Search_FindsMoviesByTag()
         {
             Host host = LogIn("anna", "anna2026");

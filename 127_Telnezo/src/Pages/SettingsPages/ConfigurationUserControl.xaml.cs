@@ -19,6 +19,7 @@ namespace Telnezo.Pages.SettingsPages
             // Cached once at construction. If DataContext is not a ConfigurationViewModel, the key
             // handlers below, which don't check for null, will throw.
             viewModel = DataContext as ConfigurationViewModel;
+            profileNameField.Text = viewModel.ProfileName;
         }
 
         private void ClearProfileNameTapped(object sender, EventArgs e)
