@@ -160,7 +160,7 @@ namespace Tests.BrideZo
             host.Execute("tap PhoneTextBox");
             app.Until("SearchList (LongListSelector)", "\"Kitchen Table\"");
             host.Execute("tap Kitchen Table");
-            app.Until("BrideZo.ProductPage", "SingleIssuesList");
+            app.Until("BrideZo.ProductPage", "txtTagline (TextBlock) text=\"Cook at home\"", "text=\"Recipes for every week of the year.\"", "SingleIssuesList (LongListSelector)\n      \"MAY 2014\"");
             string bought = "";
             for (DateTime end = DateTime.UtcNow.AddSeconds(20); !bought.Contains("[Launcher]") && DateTime.UtcNow < end; Thread.Sleep(50))
                 bought += bought.Length == 0 ? host.Execute("tap Buy issue") : host.Execute("show");
