@@ -53,7 +53,7 @@ namespace Tests.DriveApp
             var host = Start();
             string shown = host.Execute("show");
             Assert.Contains("page: Drive.Pages.DeviceAccessDeniedPage /_default", shown);
-            Assert.Contains("MessageText (TextBlock) text=\"Licence error 3\"", shown);
+            Assert.Contains("MessageText (TextBlock) text=\"Navigation isn't licensed for this phone in this country.\"", shown);
             Assert.False(ApplicationContext.Services.LicenseService.DeviceLicensed);
         }
 
@@ -198,7 +198,7 @@ namespace Tests.DriveApp
                     host.Execute("hold " + place);
                     host.Execute("tap Rename");
                     host.Execute("text NameTextBox Harbour " + place);
-                    host.Execute("appbar Save app bar");
+                    host.Execute("appbar save");
                     Assert.Contains("\"Harbour " + place + "\"", host.Execute("show"));
                     sync(() => stored("Harbour " + place) != null);
                     Assert.NotNull(stored("Harbour " + place));
@@ -230,7 +230,7 @@ namespace Tests.DriveApp
             var host = Start();
             Assert.DoesNotContain("[exception]", host.Execute("go /Pages/SettingsPage.xaml"));
             var page = (System.Windows.FrameworkElement)host.Page;
-            Assert.Equal("Units metric subitem", ((Drive.Controls.ListItem)page.FindName("UnitsItem")).SubTitle);
+            Assert.Equal("Metric (kilometres, metres)", ((Drive.Controls.ListItem)page.FindName("UnitsItem")).SubTitle);
             // The last item's state is loaded after the units' and the online item's.
             Assert.NotNull(((Drive.Controls.ListItem)page.FindName("LocationItem")).SubTitle);
         }
@@ -243,7 +243,7 @@ namespace Tests.DriveApp
             string about = host.Execute("show");
             Assert.Contains("TitleBar (TextBlock) text=\"DRIVE\"", about);
             host.Execute("go /Pages/PrivacyPage.xaml");
-            Assert.Contains("PrivacyPolicyHyperlink (HyperlinkButton) content=\"Privacy policy link\"", host.Execute("show"));
+            Assert.Contains("PrivacyPolicyHyperlink (HyperlinkButton) content=\"Privacy Policy\"", host.Execute("show"));
             host.Execute("go /Pages/NoticesPage.xaml");
             host.Execute("tap OpenSourceNoticesHyperlink");
             string notices = host.Execute("show");
@@ -286,20 +286,20 @@ namespace Tests.DriveApp
             Assert.Equal(MyRouteError.None, Wait(storage.CreateCommuteAsync(home, work, DateTime.Today.AddHours(8), null)).Error);
 
             host.Execute("go /Pages/CommuteListPage.xaml");
-            Assert.Contains("\"My Commute to Work | Home - Work 08:00\"", host.Execute("show"));
-            host.Execute("tap My Commute to Work");
+            Assert.Contains("\"To Work | Home - Work 08:00\"", host.Execute("show"));
+            host.Execute("tap To Work");
             string overview = host.Execute("show");
             Assert.Contains("Track1 (TrackBrowserItem)", overview);
             Assert.Contains("\"19\"", overview);
 
             host.Execute("back");
-            host.Execute("hold My Commute to Work");
+            host.Execute("hold To Work");
             host.Execute("tap edit");
             string edit = host.Execute("show");
             Assert.Contains("CommuteToButtonTitle (TextBlock) text=\"Work\"", edit);
             Assert.Contains("TimeToValueItem (TextBlock) text=\"08:00\"", edit);
             host.Execute("tap DeleteButton");
-            Assert.Contains("\"Recent None\"", host.Execute("show"));
+            Assert.Contains("\"No commutes yet.\"", host.Execute("show"));
             Assert.Empty(storage.GetAllCommutes());
         }
 
@@ -311,7 +311,7 @@ namespace Tests.DriveApp
             try
             {
                 host.Execute("go /Pages/FTU/WelcomePage.xaml");
-                Assert.Contains("Terms acceptance: Service terms link and Privacy policy link", host.Execute("show"));
+                Assert.Contains("By using Drive you accept the Service Terms and the Privacy Policy.", host.Execute("show"));
                 host.Execute("tap StartButton");
                 Assert.True(settings.TermsAndConditionsAccepted);
                 Assert.Contains("page: Drive.Pages.DeviceAccessDeniedPage", host.Execute("show"));
@@ -359,7 +359,7 @@ namespace Tests.DriveApp
 
                 host.Execute("back");
                 host.Execute("tap StartButton");
-                Assert.Contains("DialogMessage (TextBlock) text=\"Error licence title 2\"", host.Execute("show"));
+                Assert.Contains("DialogMessage (TextBlock) text=\"No navigation licence\"", host.Execute("show"));
                 Assert.False(guidance.IsNavigating);
                 host.Execute("tap FirstButton");
                 Assert.Contains("route 15835 m", host.Execute("show"));

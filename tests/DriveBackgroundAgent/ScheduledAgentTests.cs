@@ -60,7 +60,7 @@ namespace Tests.DriveBackgroundAgent
             app.Start("Drive", "/_default");
             Drive.ApplicationContext.Services.MyRouteStorage.IsSyncAllowed = false;
             app.Execute("go /Pages/CommuteListPage.xaml");
-            app.Execute("tap My Commute button 1");
+            app.Execute("tap New commute");
             // The commute starts where the phone is; its end is the Work favourite, as the favourites page picks it.
             ApplicationModel.Instance.CommuteEditInfo.EndPoint = new Destination { CustomTitle = "Work", Position = new GeoCoordinate(60.2055, 24.6559), Address = new Address { City = "Espoo" } };
             app.Execute("tap WhenButton");
@@ -73,13 +73,13 @@ namespace Tests.DriveBackgroundAgent
                 Thread.Sleep(50);
                 list = app.Execute("show");
             }
-            Assert.Contains("\"My Commute to Work | ", list);
+            Assert.Contains("\"To Work | ", list);
 
             string output = RunAgent();
 
             Assert.Contains("[tile] Update " + CommuteTile + " FlipTileData", output);
             Assert.Contains(@"WideBackgroundImage=isostore:\Shared\ShellContent\WideTile.png", output);
-            Assert.Matches("\\[image\\] isostore:/Shared/ShellContent/WideTile.png shows \".* \\| My Commute to Work \\| ", output);
+            Assert.Matches("\\[image\\] isostore:/Shared/ShellContent/WideTile.png shows \".* \\| To Work \\| ", output);
             Assert.Contains("SmallBackgroundImage=Assets/Images/commute_empty_tile_small.png", output);
         }
 
