@@ -39,8 +39,8 @@ namespace Tests.MelreVel
                 phone.Provisioned();
                 AddContact("Dan Moe");
                 string output = RunAgent(phone);
-                Assert.Contains("[tile] Update / FlipTileData Title=Tile default title", output);
-                Assert.Contains("[toast] Toast bgsync success title", output);
+                Assert.Contains("[tile] Update / FlipTileData Title=Contact backup", output);
+                Assert.Contains("[toast] Backup done", output);
                 Assert.Equal(new[] { "Ann Lee", "Dan Moe" }, phone.Backup(phone.Start("MelreVel"), 2));
             }
         }
@@ -66,7 +66,7 @@ namespace Tests.MelreVel
                 phone.Provisioned();
                 AddContact("Dan Moe");
                 Assert.DoesNotContain("[toast]", RunAgent(phone, Alert.Replace("\n0300", "\n0400")));
-                Assert.Contains("[toast] Toast bgsync success title", RunAgent(phone, Alert));
+                Assert.Contains("[toast] Backup done", RunAgent(phone, Alert));
                 Assert.Equal(new[] { "Ann Lee", "Dan Moe" }, phone.Backup(phone.Start("MelreVel"), 2));
             }
         }

@@ -70,7 +70,7 @@ namespace Tests.TALLERIASourcesPages
 
                 Assert.Contains("listBox1 (ListBox) items=2", BackupPhone.Until(host, "listBox1", "select lstMainMenu 1"));
                 string output = BackupPhone.Until(host, "HistoryDetailsPage", "select listBox1 0");
-                Assert.Contains("ValueStatus1 (TextBlock) text=\"History details page status succed\"", output);
+                Assert.Contains("ValueStatus1 (TextBlock) text=\"Backup complete\"", output);
             }
         }
 
@@ -81,8 +81,8 @@ namespace Tests.TALLERIASourcesPages
             {
                 Host host = phone.Provisioned();
                 phone.Server.Dispose();
-                string output = BackupPhone.Until(host, "Net error txt", "go /Sources/Pages/Sync.xaml?initiated=FromMenu");
-                Assert.Contains("[messagebox] Popup connection errors title | Net error txt", output);
+                string output = BackupPhone.Until(host, "The server couldn't be reached.", "go /Sources/Pages/Sync.xaml?initiated=FromMenu");
+                Assert.Contains("[messagebox] Connection problem | The server couldn't be reached. Check your connection and try again.", output);
                 Assert.Equal(8233, PhoneBackupPrefDatabase.FlagStateManager.getSyncStatus());
                 Assert.Equal(1, RetrySettingsManager.getCurrentCheck());
             }
