@@ -90,16 +90,16 @@ namespace Tests.NokiaCreativeStudio
         [Fact]
         public void Filter_Vivid_IsAppliedToTheSavedCopy()
         {
-            host.Execute("appbar Filters module button icon");
+            host.Execute("appbar filters");
             host.Execute("tap VividBtn");
-            Assert.Contains("SelectedToolNameTextBlock (TextBlock) text=\"Filter vivid\"", host.Execute("show"));
+            Assert.Contains("SelectedToolNameTextBlock (TextBlock) text=\"Vivid\"", host.Execute("show"));
             Assert.True(MeanDifference(Original(), SaveCopy()) > 3);
         }
 
         [Fact]
         public void Save_OverwritesThePhotoKeepingTheOriginal_AndReopeningItShowsTheEdit()
         {
-            host.Execute("appbar Filters module button icon");
+            host.Execute("appbar filters");
             host.Execute("tap VividBtn");
             host.Execute("back");
             ImageResult original = Original();
@@ -110,14 +110,14 @@ namespace Tests.NokiaCreativeStudio
             FiltersPipelineFactory.Release();
             Host reopened = new Host();
             reopened.Start("Nokia.CreativeStudio", "/MainPage.xaml?token=photo.jpg");
-            reopened.Execute("appbar Filters module button icon");
+            reopened.Execute("appbar filters");
             Assert.Contains("VividBtn (IconToggleButton) checked=True", reopened.Execute("show"));
         }
 
         [Fact]
         public void Adjust_BrightnessAndVibrance_ShowTheirValuesAndChangeTheCopy_AndUndoRestoresTheValue()
         {
-            host.Execute("appbar Adjust module button icon");
+            host.Execute("appbar adjust");
             host.Execute("tap AdjustmentOneBtn");
             host.Execute("text AdjustValueSliderHorizontal 0.4");
             host.Execute("tap AdjustmentFiveBtn");
@@ -144,9 +144,9 @@ namespace Tests.NokiaCreativeStudio
         [Fact]
         public void Reframe_SquareAspectAndAQuarterTurn_CropAndTurnTheCopy()
         {
-            host.Execute("appbar Reframe module button icon");
+            host.Execute("appbar reframe");
             host.Execute("tap ReframeBtn");
-            Assert.Contains("text=\"Aspect ratio 1 to 1\"", host.Execute("show"));
+            Assert.Contains("text=\"1:1\"", host.Execute("show"));
             host.Execute("tap RotateBtn");
             ImageResult turned = SaveCopy();
             Assert.Equal(new[] { 48, 48 }, new[] { turned.Width, turned.Height });
@@ -159,7 +159,7 @@ namespace Tests.NokiaCreativeStudio
         [Fact]
         public void Blur_RadialArea_BlursOutsideTheFocusAndKeepsTheCentre()
         {
-            host.Execute("appbar Blur module button icon");
+            host.Execute("appbar blur");
             host.Execute("tap RadialBtn");
             Assert.Contains("CircularBlurArea (Ellipse)\n", host.Execute("show").Replace("\r", ""));
             ImageResult original = Original(), copy = SaveCopy();
@@ -171,7 +171,7 @@ namespace Tests.NokiaCreativeStudio
         [Fact]
         public void ColorPop_FirstDominantColour_KeepsOneRegionAndGreysTheRest()
         {
-            host.Execute("appbar Color pop module");
+            host.Execute("appbar Color pop");
             host.Execute("tap ColorBox1Btn");
             Assert.Contains("ColorBox1Btn (IconToggleButton) checked=True", host.Execute("show"));
             ImageResult copy = SaveCopy();
@@ -184,7 +184,7 @@ namespace Tests.NokiaCreativeStudio
         [Fact]
         public void Revert_AfterAFilter_SavesTheOriginalAgain()
         {
-            host.Execute("appbar Filters module button icon");
+            host.Execute("appbar filters");
             host.Execute("tap VividBtn");
             host.Execute("back");
             host.Execute("appbar Revert");
@@ -194,10 +194,10 @@ namespace Tests.NokiaCreativeStudio
         [Fact]
         public void Tombstone_AndResume_KeepTheEditsAndTheHistory()
         {
-            host.Execute("appbar Filters module button icon");
+            host.Execute("appbar filters");
             host.Execute("tap VividBtn");
             host.Execute("back");
-            host.Execute("appbar Adjust module button icon");
+            host.Execute("appbar adjust");
             host.Execute("tap AdjustmentOneBtn");
             host.Execute("text AdjustValueSliderHorizontal 0.4");
             host.Execute("back");
