@@ -37,9 +37,9 @@ namespace Tests.NokiaFUE
                 Host host = new Host();
                 host.Start("FUELib", "/Pages/SetupPage.xaml");
                 string page = host.Execute("show");
-                Assert.Contains("PageTitle (TextBlock) text=\"Update settings dialog title\"", page);
-                Assert.Contains("NextButton (Button) content=\"Ok button\"", page);
-                Assert.Contains("ResetLink (TextBlock) text=\"Skip reset link\" collapsed", page);
+                Assert.Contains("PageTitle (TextBlock) text=\"Updating settings\"", page);
+                Assert.Contains("NextButton (Button) content=\"ok\"", page);
+                Assert.Contains("ResetLink (TextBlock) text=\"skip this step\" collapsed", page);
                 Assert.Contains("[device] InitiateVariant", host.Execute("tap NextButton"));
                 Assert.Contains("app: terminated", host.Execute("show"));
             });
@@ -53,8 +53,8 @@ namespace Tests.NokiaFUE
                 Host host = new Host();
                 Assert.Contains("[rpc] SilentInstaller.RequestBeginInstall", host.Start("FUELib", "/Pages/SetupPage.xaml"));
                 string page = host.Execute("show");
-                Assert.Contains("ContentTextOne (TextBlock) text=\"Operator wants to install dialog\"", page);
-                Assert.Contains("NextButton (Button) content=\"Continue button\"", page);
+                Assert.Contains("ContentTextOne (TextBlock) text=\"Your mobile operator wants to install some apps on your phone.\"", page);
+                Assert.Contains("NextButton (Button) content=\"continue\"", page);
                 Assert.Contains("[device] InitiateVariant", host.Execute("tap NextButton"));
             });
         }
@@ -67,20 +67,20 @@ namespace Tests.NokiaFUE
                 Host host = new Host();
                 host.Start("FUELib", "/Pages/SetupPage.xaml");
                 string page = host.Execute("show");
-                Assert.Contains("PageTitle (TextBlock) text=\"Apps to install dialog title\"", page);
-                Assert.Contains("ResetLink (TextBlock) text=\"Skip reset link\"\n", page.Replace("\r", ""));
-                Assert.Contains("NextButton (Button) content=\"Next button\"", page);
+                Assert.Contains("PageTitle (TextBlock) text=\"Apps to install\"", page);
+                Assert.Contains("ResetLink (TextBlock) text=\"skip this step\"\n", page.Replace("\r", ""));
+                Assert.Contains("NextButton (Button) content=\"next\"", page);
 
                 string shown = host.Execute("tap NextButton");
                 Assert.DoesNotContain("InitiateVariant", shown);
                 string box = host.Execute("show").Replace("\r", "");
                 Assert.Contains("RestartMessageBox (MessageBoxControl)\n", box);
-                Assert.Contains("MessageBoxBodyText (TextBlock) text=\"Want to erase dialog\"", box);
-                Assert.Contains("MessageBoxButton1 (Button) content=\"Yes button\"", box);
+                Assert.Contains("MessageBoxBodyText (TextBlock) text=\"This erases everything on your phone. Do you want to continue?\"", box);
+                Assert.Contains("MessageBoxButton1 (Button) content=\"yes\"", box);
 
                 // Cancelling at the second box brings the page back, nothing is reset.
                 host.Execute("tap MessageBoxButton1");
-                Assert.Contains("MessageBoxBodyText (TextBlock) text=\"Resetting your phone dialog\"", host.Execute("show"));
+                Assert.Contains("MessageBoxBodyText (TextBlock) text=\"Your phone will be reset and everything on it erased. Reset now?\"", host.Execute("show"));
                 string cancelled = host.Execute("tap MessageBoxButton2") + host.Execute("show");
                 Assert.DoesNotContain("InitiateReset", cancelled);
                 Assert.Contains("RestartMessageBox2 (MessageBoxControl) collapsed", cancelled);
@@ -102,14 +102,14 @@ namespace Tests.NokiaFUE
             {
                 Host host = new Host();
                 Assert.Contains("[registry] Software\\OEM\\Nokia\\MultiVariant\\SimNoteShown=1", host.Start("FUELib", "/Pages/NotePage.xaml?NoSim"));
-                Assert.Contains("PageTitle (TextBlock) text=\"No sim card dialog title\"", host.Execute("show"));
+                Assert.Contains("PageTitle (TextBlock) text=\"No SIM card\"", host.Execute("show"));
                 string ok = host.Execute("tap OkButton");
                 Assert.DoesNotContain("InitiateReboot", ok);
                 Assert.Contains("[app] Terminate", ok);
 
                 host = new Host();
                 host.Start("FUELib", "/Pages/NotePage.xaml?Reboot");
-                Assert.Contains("OkButton (Button) content=\"Restart now button\"", host.Execute("show"));
+                Assert.Contains("OkButton (Button) content=\"restart now\"", host.Execute("show"));
                 Assert.Contains("[device] InitiateReboot", host.Execute("tap OkButton"));
             });
         }
@@ -129,12 +129,12 @@ namespace Tests.NokiaFUE
             Host host = new Host();
             host.Start("FUELib", "/Pages/NotePage.xaml");
             host.Execute("go /Pages/ToUPPPage.xaml");
-            Assert.Contains("\"Respects your privacy: Service terms link textblock and Privacy policy link textblock\"", host.Execute("show"));
+            Assert.Contains("\"We respect your privacy. Read the Service Terms and the Privacy Policy.\"", host.Execute("show"));
             host.Execute("tap CloseButton");
             Assert.Equal("Nokia.FUE.Pages.NotePage", host.Page.GetType().FullName);
             Assert.Contains("[browser] Navigate http://www.vendor.example/mmo-serviceterms",
                 host.Execute("go /FUELib;component/Pages/TouPPDetailPage.xaml?ToU"));
-            Assert.Contains("CloseButton (Button) content=\"Close button\"", host.Execute("show"));
+            Assert.Contains("CloseButton (Button) content=\"close\"", host.Execute("show"));
         }
 
         [Fact]
