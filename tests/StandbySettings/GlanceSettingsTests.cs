@@ -47,7 +47,7 @@ namespace Tests.StandbySettings
         {
             string changed = Start().Execute("select StandbyScreenModeList.MultiValue 3");
             Assert.Contains("[glance] Mode = AlwaysOn", changed);
-            Assert.Contains("Title=Glance 30 settings alwayson", changed);
+            Assert.Contains("Title=Always on", changed);
             Assert.Contains("Mode=AlwaysOn", File.ReadAllText(glance));
         }
 
@@ -84,11 +84,11 @@ namespace Tests.StandbySettings
         public void GlanceApps_TheAppsThatDrawOnTheScreenAreListed()
         {
             Host host = Start();
-            host.Execute("tap Glance 30 seewhichapps");
+            host.Execute("tap See which apps");
             string page = host.Execute("show");
             Assert.Contains("GlanceAppsPage", page);
             Assert.Contains("\"Weather\"", page);
-            Assert.Contains("[Launcher] uri ms-settings-lock:", host.Execute("tap Glance 30 lock screenlink"));
+            Assert.Contains("[Launcher] uri ms-settings-lock:", host.Execute("tap lock screen settings"));
         }
 
         [Fact]
@@ -98,7 +98,7 @@ namespace Tests.StandbySettings
             using (UpdatePackage update = new UpdatePackage("2.0.0.0", true, "<RegString Path=\"Software\\Glance\" KeyName=\"Density\" KeyValue=\"x{HIDENSITY}\"/>"))
             {
                 Host host = Start();
-                Assert.Contains("[messagebox] Displaytouchsettings restart title", started);
+                Assert.Contains("[messagebox] Restart needed", started);
                 Assert.Equal("2.0.0.0", update.Registered("Version"));
                 Assert.Equal("x_hi", ServiceUpdaterPRT.ServiceUpdaterUtils.GetRegistryString("Software\\Glance", "Density"));
                 Assert.Contains("RebootPage", host.Execute("show"));
@@ -111,7 +111,7 @@ namespace Tests.StandbySettings
             using (UpdatePackage update = new UpdatePackage("1.1.0.0", false))
             {
                 Host host = Start();
-                Assert.Contains("[messagebox] Displaytouchsettings service install failed title", started);
+                Assert.Contains("[messagebox] Update failed", started);
                 Assert.Equal("1.0.0.0", update.Registered("Version"));
                 Assert.Contains("MainPageBlue", host.Execute("show"));
             }
