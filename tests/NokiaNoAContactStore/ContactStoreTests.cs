@@ -21,7 +21,7 @@ namespace Tests.NokiaNoAContactStore
             Host host = new Host();
             host.Start("Nokia.NoA.ContactStore");
             Assert.True(new NoaInterface().IsSignedIn());
-            Assert.Contains("Header (TextBlock) text=\"Header account\"", host.Execute("show"));
+            Assert.Contains("Header (TextBlock) text=\"account\"", host.Execute("show"));
             Assert.True(host.App.Resources.Contains("FromSettingsApp"), "the settings flow mark");
             Assert.False(host.Quit);
         }
@@ -33,7 +33,7 @@ namespace Tests.NokiaNoAContactStore
             string started = host.Start("Nokia.NoA.ContactStore", "/MainPage.xaml?accountaction=delete");
             Assert.False(new NoaInterface().IsSignedIn());
             Assert.Contains("Terminate", started);
-            Assert.Contains("Connecting (TextBlock) text=\"Message deleting\"", host.Execute("show"));
+            Assert.Contains("Connecting (TextBlock) text=\"Removing the account...\"", host.Execute("show"));
         }
 
         [Fact]
