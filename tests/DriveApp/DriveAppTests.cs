@@ -281,9 +281,9 @@ namespace Tests.DriveApp
                 host.Execute("tap LocationItem");
                 host.Execute("back");
                 var page = (System.Windows.FrameworkElement)host.Page;
-                Assert.Equal("Location turned off subitem", ((Drive.Controls.ListItem)page.FindName("LocationItem")).SubTitle);
+                Assert.Equal("Off", ((Drive.Controls.ListItem)page.FindName("LocationItem")).SubTitle);
                 host.Execute("tap LocationItem");
-                Assert.Contains("LocationItem (ToggleSwitch) checked=False", host.Execute("show"));
+                Assert.Contains("LocationItem (ToggleSwitch) content=\"Off\" checked=False", host.Execute("show"));
             }
             finally
             {
