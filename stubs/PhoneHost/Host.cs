@@ -19,6 +19,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Markup;
+using System.Windows.Navigation;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
@@ -59,6 +60,9 @@ namespace PhoneHost
         /// goes meanwhile; without Input a plain message box answers OK.</summary>
         public TextReader Input { get; set; }
         public TextWriter Output { get; set; }
+
+        /// <summary>Where the command was run: a file that a command names is taken from there, as the settings' files are.</summary>
+        public string Folder { get; set; }
 
         private bool quit, closed;
         private string openBox;
@@ -108,8 +112,8 @@ namespace PhoneHost
                     case "tap": Tap(arg); break;
                     case "doubletap": Named(words, 2).RaiseDoubleTap(); break;
                     case "hold": Named(arg != null ? new[] { command, arg } : words, 2).RaiseHold(); break;
-                    case "text": TypeText(Named(words, 2), words.Length > 2 ? words[2] : ""); break;
-                    case "select": SetProperty(Enabled(Named(words, 3)), int.Parse(words[2]), "SelectedIndex"); break;
+                    case "text": TypeText(Enabled(Named(words, 2)), words.Length > 2 ? words[2] : ""); break;
+                    case "select": SetProperty(Row(Enabled(Named(words, 3)), int.Parse(words[2])), int.Parse(words[2]), "SelectedIndex"); break;
                     case "appbar": AppBar(arg); break;
                     case "answer": Answer(arg); break;
                     case "back": Frame.PressBack(); break;
@@ -255,13 +259,11 @@ namespace PhoneHost
             PropertyInfo isChecked = toggle == null ? element.GetType().GetProperty("IsChecked") : null;
             if (isChecked != null) sb.Append(" checked=" + isChecked.GetValue(element));
             ItemsControl items = element as ItemsControl;
-            if (items != null)
-            {
-                int count = items.ItemsSource != null ? items.ItemsSource.Cast<object>().Count() : items.Items.Count;
-                sb.Append(" items=" + count);
-            }
+            if (items != null) sb.Append(" items=" + Count(items));
             PropertyInfo selected = element.GetType().GetProperty("SelectedItem");
-            if (selected != null && selected.GetValue(element) != null) sb.Append(" selected=\"" + selected.GetValue(element) + "\"");
+            // a picker's item of its own shows its content
+            object item = selected != null ? selected.GetValue(element) : null;
+            if (item != null) sb.Append(" selected=\"" + (item is ListPickerItem ? ((ListPickerItem)item).Content : item) + "\"");
             DateTimePickerBase picker = element as DateTimePickerBase;
             if (picker != null) sb.Append(" value=\"" + picker.ValueString + "\"");
             Slider range = element as Slider;
@@ -282,7 +284,7 @@ namespace PhoneHost
                 bool visible = shown && child.Visibility != Visibility.Collapsed;
                 bool row = list != null && list.Containers.Contains(child);
                 string line = element == null ? null
-                    : !string.IsNullOrEmpty(element.Name) || element is ButtonBase ? element.Name + " (" + element.GetType().Name + ")" + Describe(element)
+                    : !string.IsNullOrEmpty(element.Name) || element is ButtonBase || element is WebBrowser ? element.Name + " (" + element.GetType().Name + ")" + Describe(element)
                     : !visible || (inRow && !row) ? null
                     : Quote(row ? string.Join(" | ", Texts(element)) : ShownText(element) ?? "");
                 if (line != null) Print(indent + line);
@@ -448,6 +450,7 @@ namespace PhoneHost
         private void Tombstone()
         {
             Uri uri = Frame.CurrentSource;
+            Uri[] back = Frame.BackStack.Select(e => e.Source).Reverse().ToArray();
             Page page = Frame.Content as Page;
             if (page != null) page.NavigatedFrom(new System.Windows.Navigation.NavigationEventArgs(null, new Uri("app://external/"), System.Windows.Navigation.NavigationMode.New, false));
             foreach (PhoneApplicationService service in App.ApplicationLifetimeObjects.OfType<PhoneApplicationService>()) service.Deactivate(DeactivationReason.ApplicationAction);
@@ -456,7 +459,17 @@ namespace PhoneHost
             App.Exit += delegate { closed = true; };
             foreach (PhoneApplicationService service in App.ApplicationLifetimeObjects.OfType<PhoneApplicationService>()) service.Activate(false);
             App.RaiseStartup();
-            Frame = AppFrame() ?? throw new InvalidOperationException("The app has no frame.");
+            PhoneApplicationFrame frame = Frame = AppFrame() ?? throw new InvalidOperationException("The app has no frame.");
+            // the back stack comes back with the pages' addresses; a page is made again when the user goes back to it
+            ((List<JournalEntry>)typeof(NavigationService).GetField("backStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(frame.NavigationService))
+                .AddRange(back.Select(u => new JournalEntry(u, null)));
+            frame.Navigating += (sender, e) =>
+            {
+                JournalEntry entry = frame.BackStack.FirstOrDefault();
+                if (!e.Cancel && e.NavigationMode == NavigationMode.Back && entry != null && entry.Content == null && entry.Source == e.Uri)
+                    entry.Content = typeof(NavigationService).GetMethod("CreatePage", BindingFlags.NonPublic | BindingFlags.Static)
+                        .Invoke(null, new object[] { frame.UriMapper != null ? frame.UriMapper.MapUri(e.Uri) ?? e.Uri : e.Uri, null });
+            };
             Frame.NavigationService.Resume(uri);
         }
 
@@ -517,6 +530,18 @@ namespace PhoneHost
             throw new CommandError(element.GetType().Name + " has no " + string.Join(" or ", names));
         }
 
+        private static int Count(ItemsControl items)
+        {
+            return items.ItemsSource != null ? items.ItemsSource.Cast<object>().Count() : items.Items.Count;
+        }
+
+        /// <summary>The touch screen selects only a row that the list has.</summary>
+        private static UIElement Row(UIElement element, int index)
+        {
+            if (element is ItemsControl && (index < 0 || index >= Count((ItemsControl)element))) throw new CommandError(((FrameworkElement)element).Name + " has no row " + index);
+            return element;
+        }
+
         /// <summary>The touch screen reaches a control only while it is enabled.</summary>
         private static UIElement Enabled(UIElement element)
         {
@@ -532,9 +557,19 @@ namespace PhoneHost
             object item = bar.Buttons.Cast<object>().Concat(bar.MenuItems.Cast<object>())
                 .FirstOrDefault(i => string.Equals(((IApplicationBarMenuItem)i).Text, text, StringComparison.OrdinalIgnoreCase));
             if (item == null) throw new CommandError("no application bar item " + text);
-            if (!((IApplicationBarMenuItem)item).IsEnabled) throw new CommandError("the application bar item " + text + " is disabled");
-            MethodInfo tap = item.GetType().GetMethod("Tap", Type.EmptyTypes);
-            tap.Invoke(item, null);
+            // a menu item is reached by opening the menu (the app's handler may update the items), which closes after the tap
+            ApplicationBar menu = bar.MenuItems.Contains(item) ? bar as ApplicationBar : null;
+            if (menu != null) menu.SetMenuVisible(true);
+            try
+            {
+                if (!((IApplicationBarMenuItem)item).IsEnabled) throw new CommandError("the application bar item " + text + " is disabled");
+                MethodInfo tap = item.GetType().GetMethod("Tap", Type.EmptyTypes);
+                tap.Invoke(item, null);
+            }
+            finally
+            {
+                if (menu != null) menu.SetMenuVisible(false);
+            }
         }
 
         private void Agent(string arg)
@@ -561,7 +596,7 @@ namespace PhoneHost
                 ?? type.GetMethod("Boot", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
             if (run == null) throw new CommandError(className + " has no OnInvoke, Run or Boot");
             object[] args = run.GetParameters().Select(p => parts.Length > 1 && p.ParameterType.IsAssignableFrom(typeof(Microsoft.Phone.NetworkOperators.IncomingMobileNetworkMessageTask))
-                ? NetworkMessage(className, parts[1]) : ArgumentFor(p.ParameterType, className)).ToArray();
+                ? NetworkMessage(className, Path.Combine(Folder ?? "", parts[1])) : ArgumentFor(p.ParameterType, className)).ToArray();
             Print("agent " + type.FullName + "." + run.Name);
             run.Invoke(agent, args);
         }

@@ -30,9 +30,10 @@ namespace PhoneHost
                 if (name.StartsWith("PHONE_") && value.Length > 0 && (File.Exists(value) || Directory.Exists(value) || name == "PHONE_APPDATA"))
                     Environment.SetEnvironmentVariable(name, Path.GetFullPath(value));
             }
+            string folder = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(Path.GetDirectoryName(Windows.Storage.ApplicationData.Current.LocalFolder.Path));
             // The user's lines are read as they come (the phone's loop runs meanwhile).
-            Host host = new Host { Input = new StreamReader(Console.OpenStandardInput()), Output = Console.Out };
+            Host host = new Host { Input = new StreamReader(Console.OpenStandardInput()), Output = Console.Out, Folder = folder };
             Console.Write(host.Start(part, args.Length > 1 ? args[1] : null));
             string line;
             while (!host.Quit && (line = host.ReadLine()) != null)
