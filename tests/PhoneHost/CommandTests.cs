@@ -13,9 +13,9 @@ using Xunit;
 
 namespace Tests.PhoneHost
 {
-    /// <summary>The host's commands as the user gives them: typing into a box, tapping by text, what is disabled, and the
-    /// phone's loop running while the user has not typed the next line. The carrier's pages (114) are on a phone with the
-    /// carrier set and without an SD card.</summary>
+    /// <summary>The host's commands as the user gives them: typing into a box, tapping by text, what is disabled or not
+    /// there, the application bar's menu, the back stack after a tombstone, and the phone's loop running while the user
+    /// has not typed the next line. The carrier's pages (114) are on a phone with the carrier set and without an SD card.</summary>
     [Collection("PhoneHost")]
     public class CommandTests : IDisposable
     {
@@ -25,7 +25,8 @@ namespace Tests.PhoneHost
 
         public CommandTests()
         {
-            File.WriteAllLines(deviceFile, new[] { "group|20|Data prof.", "item|1|NAI|0|1|user@example.net", "group|40|User authentication|code=123456", "item|1|Lock code|1|1|" });
+            File.WriteAllLines(deviceFile, new[] { "group|20|Data prof.", "item|1|NAI|0|1|user@example.net", "group|21|LTE",
+                "item|122|APN|4|1|name:internet,pdn:IPv4,rat:LTE,timer:30,user:u,pass:p,auth:0", "item|2|Profile|0|0|3", "group|40|User authentication|code=123456", "item|1|Lock code|1|1|" });
             File.WriteAllText(registryFile, "[Software\\Qualcomm\\RIL\\Common]\n\"SprintEnabled\"=dword:00000001\n");
             File.WriteAllText(drivesFile, "c:/data|32000000000|12884901888\n");
             Environment.SetEnvironmentVariable("PHONE_LORSAREX", deviceFile);
@@ -98,6 +99,61 @@ namespace Tests.PhoneHost
             Host video = TelnezoApp.Start();
             TelnezoApp.Until(video, "appbar button: log in (disabled)", "tap loginButton");
             Assert.Contains("error: the application bar item log in is disabled", video.Execute("appbar log in"));
+        }
+
+        [Fact]
+        public void ARowTheListHasNot_AndADisabledBox_AreRefused_AndAPickerShowsItsItemsContent()
+        {
+            Host host = Dial();
+            host.Execute("tap BtnEdit");
+            host.Execute("text TxtBlockPwdBox 123456");
+            host.Execute("tap BtnPwdOk");
+            host.Execute("select GroupListBox 1");
+            Assert.Contains("error: ApnPdnType has no row 3", host.Execute("select ApnPdnType 3"));
+            Assert.Contains("error: ItemText is disabled", host.Execute("text ItemText 4"));
+            string page = host.Execute("show");
+            Assert.Contains("ApnPdnType (ListPicker) items=3 selected=\"IPv4\"", page);
+            Assert.Contains("ItemText (TextBox) text=\"3\" disabled", page);
+        }
+
+        [Fact]
+        public void AppBar_AMenuItemIsTappedInTheOpenedMenu()
+        {
+            // 066 reads Save's state only as its menu opens: after a colour pop Save overwrites the photo.
+            string library = Directory.CreateTempSubdirectory("cs-library-").FullName, cwd = Directory.GetCurrentDirectory();
+            Tests.NokiaCreativeStudio.ImageEditorTests.WritePhoto(Path.Combine(library, "photo.jpg"));
+            Environment.SetEnvironmentVariable("PHONE_MEDIALIBRARY", library);
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(global::Windows.Storage.ApplicationData.Current.LocalFolder.Path));
+            try
+            {
+                Host host = new Host();
+                host.Start("Nokia.CreativeStudio", "/MainPage.xaml?token=photo.jpg");
+                host.Execute("appbar Color pop module");
+                host.Execute("tap ColorBox1Btn");
+                host.Execute("back");
+                Assert.DoesNotContain("error", host.Execute("appbar Save"));
+                Assert.True(File.Exists(Path.Combine(library, "photo.jpg.orig")));
+            }
+            finally
+            {
+                Nokia.CreativeStudio.Model.FiltersPipelineFactory.Release();
+                Environment.SetEnvironmentVariable("PHONE_MEDIALIBRARY", null);
+                Directory.SetCurrentDirectory(cwd);
+                Directory.Delete(library, true);
+            }
+        }
+
+        [Fact]
+        public void Tombstone_KeepsTheBackStack_AndBackMakesThePageAgain()
+        {
+            Host host = new Host();
+            host.Start("DalreZa");
+            object first = host.Page;
+            host.Execute("go /ChangeLanguage.xaml");
+            host.Execute("tombstone");
+            host.Execute("back");
+            Assert.Equal("DalreZa.MainPage", host.Page.GetType().FullName);
+            Assert.NotSame(first, host.Page);
         }
 
         [Fact]
