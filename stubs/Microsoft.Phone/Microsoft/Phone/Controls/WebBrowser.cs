@@ -6,6 +6,7 @@
 // route's own path, which the page's script would ask for; the site's cookies kept), kept as the page's text, and each
 // window.external.notify('...') in it raises ScriptNotify, as if its script had run. Through the phone's HTTP proxy
 // (HTTP_PROXY, unless NO_PROXY passes the address by) every page is fetched, an https one asked by its whole address.
+// A fetched page completes once it has arrived; one that can't be fetched raises NavigationFailed instead.
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -133,9 +134,10 @@ namespace Microsoft.Phone.Controls
             string address = uri.AbsoluteUri.Replace("#/", "");
             Uri proxy = ProxyFor(uri);
             try { text = uri.Scheme == "https" && proxy != null ? await GetThroughProxy(proxy, address) : await (client = client ?? new System.Net.Http.HttpClient()).GetStringAsync(address); }
-            catch (Exception) { return; }
+            catch (Exception e) { if (uri.Equals(Source)) NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(uri, e)); return; }
             if (!uri.Equals(Source)) return;
             page = text;
+            Complete(uri);
             foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(text, @"window\.external\.notify\('([^']*)'\)"))
             {
                 ScriptNotify?.Invoke(this, new NotifyEventArgs(m.Groups[1].Value));
@@ -193,22 +195,25 @@ namespace Microsoft.Phone.Controls
             if (uri != null && uri.IsAbsoluteUri && uri.Scheme.StartsWith("http") && (IsScriptEnabled && ScriptNotify != null || ProxyFor(uri) != null))
             {
                 Fetch(uri);
+                return true;
             }
-            HostLoop.Post(() =>
-            {
-                NavigationEventArgs done = new NavigationEventArgs(null, uri);
-                EventHandler<NavigationEventArgs> navigated = Navigated;
-                if (navigated != null)
-                {
-                    navigated(this, done);
-                }
-                LoadCompletedEventHandler loaded = LoadCompleted;
-                if (loaded != null)
-                {
-                    loaded(this, done);
-                }
-            });
+            HostLoop.Post(() => Complete(uri));
             return true;
+        }
+
+        private void Complete(Uri uri)
+        {
+            NavigationEventArgs done = new NavigationEventArgs(null, uri);
+            EventHandler<NavigationEventArgs> navigated = Navigated;
+            if (navigated != null)
+            {
+                navigated(this, done);
+            }
+            LoadCompletedEventHandler loaded = LoadCompleted;
+            if (loaded != null)
+            {
+                loaded(this, done);
+            }
         }
     }
 }
