@@ -6,5 +6,8 @@ namespace System.Windows.Documents
         protected Inline() { }
 
         public TextDecorationCollection TextDecorations { get; set; }
+
+        /// <summary>The collection the inline was put in last, told when the inline's text changes.</summary>
+        internal InlineCollection Owner { get; set; }
     }
 }

@@ -10,11 +10,11 @@ namespace System.Windows.Documents
         /// <summary>Adds the text as a Run.</summary>
         public void Add(string text) { Add(new Run { Text = text }); }
 
-        protected override void InsertItem(int index, Inline item) { base.InsertItem(index, item); OnChanged(); }
+        protected override void InsertItem(int index, Inline item) { base.InsertItem(index, item); item.Owner = this; OnChanged(); }
         protected override void RemoveItem(int index) { base.RemoveItem(index); OnChanged(); }
-        protected override void SetItem(int index, Inline item) { base.SetItem(index, item); OnChanged(); }
+        protected override void SetItem(int index, Inline item) { base.SetItem(index, item); item.Owner = this; OnChanged(); }
         protected override void ClearItems() { base.ClearItems(); OnChanged(); }
 
-        private void OnChanged() { if (Changed != null) Changed(); }
+        internal void OnChanged() { if (Changed != null) Changed(); }
     }
 }

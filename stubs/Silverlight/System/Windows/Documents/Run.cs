@@ -3,7 +3,7 @@ namespace System.Windows.Documents
 {
     public sealed class Run : Inline
     {
-        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(Run), new PropertyMetadata(string.Empty));
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(Run), new PropertyMetadata(string.Empty, (d, e) => { if (((Run)d).Owner != null) ((Run)d).Owner.OnChanged(); }));
 
         public Run() { }
 
