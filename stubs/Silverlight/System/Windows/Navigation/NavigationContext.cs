@@ -13,7 +13,7 @@ namespace System.Windows.Navigation
 
         public IDictionary<string, string> QueryString { get; private set; }
 
-        /// <summary>Splits "a=1&amp;b=x%20y" into its Uri-decoded pairs.</summary>
+        /// <summary>Splits "a=1&amp;b=x%20y" into its Uri-decoded pairs; a + in a value is a space.</summary>
         internal static IDictionary<string, string> Parse(string query)
         {
             Dictionary<string, string> result = new Dictionary<string, string>();
@@ -25,7 +25,7 @@ namespace System.Windows.Navigation
                     continue;
                 int eq = pair.IndexOf('=');
                 string key = Uri.UnescapeDataString(eq < 0 ? pair : pair.Substring(0, eq));
-                string value = eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1));
+                string value = eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1).Replace('+', ' '));
                 result[key] = value;
             }
             return result;
