@@ -1,5 +1,5 @@
 // Stands in for the phone's System.Windows.Controls.Primitives.RangeBase (Silverlight): Value kept between
-// Minimum and Maximum, with ValueChanged.
+// Minimum and Maximum, with ValueChanged. The value asked for is kept: once the range admits it, Value takes it.
 namespace System.Windows.Controls.Primitives
 {
     public abstract class RangeBase : Control
@@ -11,6 +11,7 @@ namespace System.Windows.Controls.Primitives
         public static readonly DependencyProperty LargeChangeProperty = DependencyProperty.Register("LargeChange", typeof(double), typeof(RangeBase), new PropertyMetadata(1.0));
 
         private bool coercing;
+        private double requested;
 
         protected RangeBase() { }
 
@@ -39,7 +40,8 @@ namespace System.Windows.Controls.Primitives
             {
                 double value = Value;
                 if (Maximum < Minimum) Maximum = Minimum;
-                if (value < Minimum) Value = Minimum;
+                if (requested != value && requested >= Minimum && requested <= Maximum) Value = requested;
+                else if (value < Minimum) Value = Minimum;
                 else if (value > Maximum) Value = Maximum;
             }
             finally { coercing = false; }
@@ -56,6 +58,7 @@ namespace System.Windows.Controls.Primitives
         private static void OnValuePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             RangeBase range = (RangeBase)d;
+            if (!range.coercing) range.requested = (double)e.NewValue;
             range.Coerce();
             double newValue = range.Value;
             if (newValue == (double)e.NewValue) range.OnValueChanged((double)e.OldValue, newValue);
