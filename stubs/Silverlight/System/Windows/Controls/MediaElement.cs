@@ -1,6 +1,7 @@
 // Stands in for the phone's System.Windows.Controls.MediaElement (Silverlight): plays nothing out, but keeps the
 // player's states. A MediaStreamSource is really pulled: opened, then on Play asked for samples of each stream until
-// a stream's end sample, then MediaEnded. A URI source opens at once with an unknown duration.
+// a stream's end sample, then MediaEnded. A URI source opens at once with an unknown duration. An element taken out
+// of the visual tree closes its source.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,7 +25,7 @@ namespace System.Windows.Controls
         private TimeSpan position;
         private bool seekForPlay;
 
-        public MediaElement() { NaturalDuration = Duration.Automatic; }
+        public MediaElement() { NaturalDuration = Duration.Automatic; Unloaded += (sender, e) => CloseCurrent(); }
 
         public Uri Source { get { return (Uri)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
         public double Volume { get { return (double)GetValue(VolumeProperty); } set { SetValue(VolumeProperty, value); } }
