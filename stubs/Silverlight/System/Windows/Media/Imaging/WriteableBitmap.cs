@@ -1,7 +1,8 @@
 // Stands in for the phone's System.Windows.Media.Imaging.WriteableBitmap (Silverlight): a bitmap of premultiplied
 // ARGB ints in Pixels. Rendering an element draws nothing here: only the size is taken, and the text that the
 // element's tree shows, which goes with the bitmap when it is saved (RenderedText): by SaveJpeg, or as a PNG that the
-// app's own encoder writes from the bitmap's pixels into the isolated store.
+// app's own encoder writes from the bitmap's pixels into the isolated store. A render into pixels that the app took and
+// cleared (all of them 0) starts the text afresh.
 using System;
 using System.IO;
 using System.IO.IsolatedStorage;
@@ -46,8 +47,9 @@ namespace System.Windows.Media.Imaging
 
         // The bitmap whose pixels this thread read last, when text was rendered into it.
         [ThreadStatic] private static WriteableBitmap pixelsRead;
+        private bool pixelsTaken;
 
-        public int[] Pixels { get { pixelsRead = RenderedText != null ? this : null; return pixels; } }
+        public int[] Pixels { get { pixelsRead = RenderedText != null ? this : null; pixelsTaken = true; return pixels; } }
 
         /// <summary>Records the rendered text with the image file written from the bitmap (isostore:/... for a file of the isolated store).</summary>
         internal void ReportText(string file)
@@ -86,6 +88,8 @@ namespace System.Windows.Media.Imaging
         public void Render(UIElement element, Transform transform)
         {
             string text = string.Join(" | ", Texts(element));
+            if (pixelsTaken && Array.TrueForAll(pixels, p => p == 0)) RenderedText = null;
+            pixelsTaken = false;
             if (text.Length > 0) RenderedText = RenderedText == null ? text : RenderedText + " | " + text;
         }
 
