@@ -1,7 +1,11 @@
 using System;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
+using System.Windows.Threading;
 using Microsoft.Phone.Controls;
 using Xunit;
 
@@ -24,6 +28,27 @@ namespace Tests.MicrosoftPhone
                 store.DeleteFile(name);
                 Assert.Equal("<html>Help</html>", browser.SaveToString());
             }
+        }
+
+        [Fact]
+        public void APageThatCantBeFetched_FailsTheNavigationInsteadOfLoading()
+        {
+            // A port that nothing listens on, as 040's terms page is with no network.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            string events = "";
+            WebBrowser browser = new WebBrowser { IsScriptEnabled = true };
+            browser.ScriptNotify += (s, e) => events += "notify ";
+            browser.LoadCompleted += (s, e) => events += "loaded ";
+            browser.NavigationFailed += (s, e) => events += "failed ";
+
+            browser.Navigate(new Uri("http://127.0.0.1:" + port + "/terms"));
+            for (DateTime end = DateTime.UtcNow.AddSeconds(10); events.Length == 0 && DateTime.UtcNow < end; Thread.Sleep(10))
+                DispatcherLoop.Current.Pump();
+
+            Assert.Equal("failed ", events);
         }
     }
 }
