@@ -132,9 +132,11 @@ namespace Tests.NokiaFUE
             Assert.Contains("\"We respect your privacy. Read the Service Terms and the Privacy Policy.\"", host.Execute("show"));
             host.Execute("tap CloseButton");
             Assert.Equal("Nokia.FUE.Pages.NotePage", host.Page.GetType().FullName);
-            Assert.Contains("[browser] Navigate http://www.vendor.example/mmo-serviceterms",
-                host.Execute("go /FUELib;component/Pages/TouPPDetailPage.xaml?ToU"));
-            Assert.Contains("CloseButton (Button) content=\"close\"", host.Execute("show"));
+            string shown = host.Execute("go /FUELib;component/Pages/TouPPDetailPage.xaml?ToU") + host.Execute("show");
+            Assert.Contains("[browser] Navigate http://www.vendor.example/mmo-serviceterms", shown);
+            // The address can't be fetched here: the page tells of the connection error and goes back.
+            Assert.Contains("[messagebox] Connection error: No connection. Check your network and try again. [OK]", shown);
+            Assert.Equal("Nokia.FUE.Pages.NotePage", host.Page.GetType().FullName);
         }
 
         [Fact]
