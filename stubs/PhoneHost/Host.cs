@@ -19,7 +19,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Markup;
-using System.Windows.Navigation;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
@@ -459,18 +458,8 @@ namespace PhoneHost
             App.Exit += delegate { closed = true; };
             foreach (PhoneApplicationService service in App.ApplicationLifetimeObjects.OfType<PhoneApplicationService>()) service.Activate(false);
             App.RaiseStartup();
-            PhoneApplicationFrame frame = Frame = AppFrame() ?? throw new InvalidOperationException("The app has no frame.");
-            // the back stack comes back with the pages' addresses; a page is made again when the user goes back to it
-            ((List<JournalEntry>)typeof(NavigationService).GetField("backStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(frame.NavigationService))
-                .AddRange(back.Select(u => new JournalEntry(u, null)));
-            frame.Navigating += (sender, e) =>
-            {
-                JournalEntry entry = frame.BackStack.FirstOrDefault();
-                if (!e.Cancel && e.NavigationMode == NavigationMode.Back && entry != null && entry.Content == null && entry.Source == e.Uri)
-                    entry.Content = typeof(NavigationService).GetMethod("CreatePage", BindingFlags.NonPublic | BindingFlags.Static)
-                        .Invoke(null, new object[] { frame.UriMapper != null ? frame.UriMapper.MapUri(e.Uri) ?? e.Uri : e.Uri, null });
-            };
-            Frame.NavigationService.Resume(uri);
+            Frame = AppFrame() ?? throw new InvalidOperationException("The app has no frame.");
+            Frame.NavigationService.Resume(uri, back);
         }
 
         /// <summary>The app's frame: its root visual, else a frame property of the App (the template's static RootFrame).</summary>

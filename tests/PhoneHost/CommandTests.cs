@@ -128,7 +128,7 @@ namespace Tests.PhoneHost
             {
                 Host host = new Host();
                 host.Start("Nokia.CreativeStudio", "/MainPage.xaml?token=photo.jpg");
-                host.Execute("appbar Color pop module");
+                host.Execute("appbar Color pop");
                 host.Execute("tap ColorBox1Btn");
                 host.Execute("back");
                 Assert.DoesNotContain("error", host.Execute("appbar Save"));

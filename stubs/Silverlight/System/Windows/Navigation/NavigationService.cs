@@ -67,9 +67,11 @@ namespace System.Windows.Navigation
             });
         }
 
-        /// <summary>The host's return to a tombstoned app: its page is made again and entered as by the back key.</summary>
-        internal void Resume(Uri source)
+        /// <summary>The host's return to a tombstoned app: its page is made again and entered as by the back key;
+        /// the back stack comes back with the pages' addresses (oldest first), each page made again when gone back to.</summary>
+        internal void Resume(Uri source, IEnumerable<Uri> back)
         {
+            foreach (Uri entry in back) backStack.Add(new JournalEntry(entry, null));
             Uri request = Begin(source);
             DispatcherLoop.Current.Enqueue(delegate { if (End(request)) NavigateNow(source, NavigationMode.Back, null); });
         }
@@ -124,7 +126,7 @@ namespace System.Windows.Navigation
 
             object content;
             string query;
-            if (backEntry != null)
+            if (backEntry != null && backEntry.Content != null)
             {
                 content = backEntry.Content;
                 query = QueryOf(mapped);
