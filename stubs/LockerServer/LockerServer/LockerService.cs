@@ -3,7 +3,7 @@
 // operations parse, from its own data, a JSON object:
 //   { "properties": { "<name>": "<value>", ... },            served by GET /app/properties
 //     "accounts": [ { "user": "anna", "token": "<ATS token>", "quota": <bytes>,
-//                     "subscription": { "offerId", "offerName", "quota", "price", "status", "changePlan" },
+//                     "subscription": { "offerId", "offerName", "quota": <bytes>, "price": <number>, "status", "changePlan" },
 //                     "folders": [ { "id": 1, "name": "...", "description": "..." } ],
 //                     "files": [ { "id": 2, "folder": 1, "name": "...", "mimeType": "...", "content": "<base64>" } ],
 //                     "shares": [ ... kept by the service ] } ] }
@@ -11,7 +11,7 @@
 // which GET app/initiateSession sets the locker session cookie that the content, share and subscription
 // calls need (else 401). Uploads carry an upload token from GET service/upload/1; the chunked upload
 // refuses a chunk that does not start where the last ended (416) and a file beyond the quota (507, 125).
-// Ids count up over all accounts. Changes are written back to the data file when one is given.
+// Quotas, prices and the folders' and files' ids are JSON numbers, the rest strings. Ids count up over all accounts. Changes are written back to the data file when one is given.
 using System;
 using System.Collections.Generic;
 using System.IO;
