@@ -243,7 +243,7 @@ namespace SyncEngineWrapper
 
         private static void AddHistory(DateTimeOffset start, long status, long[] counts)
         {
-            long duration = (DateTimeOffset.UtcNow - start).Ticks; // the history page reads the duration as ticks
+            long duration = (long)(DateTimeOffset.UtcNow - start).TotalMilliseconds;
             lock (sync)
             {
                 List<string> lines = ReadLines(HistoryFile).ToList();
