@@ -19,7 +19,7 @@ namespace Tests.UmbrellaServices
             IIsolatedStorageService store = new IsolatedStorageService();
             var order = new List<string>();
             var gate = new ManualResetEventSlim();
-            var done = new CountdownEvent(3);
+            var done = new CountdownEvent(4);
             var reporter = new CsvFileOutputProfilingReporter(Scheduler.Immediate, store, "profile.csv");
             ProfilingScheduler.IsProfilingActive = true;
             try
@@ -33,6 +33,7 @@ namespace Tests.UmbrellaServices
                     Thread.Sleep(100);
                     low.Schedule(() => { order.Add("low"); done.Signal(); });
                     high.Schedule(() => { order.Add("high"); done.Signal(); });
+                    loop.CreatePriorityScheduler(9, "Last").Schedule(() => done.Signal());
                     gate.Set();
                     Assert.True(done.Wait(5000));
                 }
