@@ -1,7 +1,8 @@
 // Stands in for the phone's native DisplaySettingsLibrary.DisplaySettingsClient: the display driver's feature
 // settings. They are the lines `Name=value` of the file that PHONE_DISPLAY names (a feature listed there is
-// supported; `Name.Max=value` gives its maximum; a text feature keeps its text); without the file no feature is
-// supported. A change is written back into the file and recorded for the host as [display] Name = value.
+// supported, a `...Supported` feature only with a value other than 0; `Name.Max=value` gives its maximum; a text
+// feature keeps its text); without the file no feature is supported. A change is written back into the file and
+// recorded for the host as [display] Name = value.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -30,7 +31,7 @@ namespace DisplaySettingsLibrary
 
         public bool IsFeatureSupported(DisplaySettingsFeature feature)
         {
-            return _values.ContainsKey(feature.ToString());
+            return _values.ContainsKey(feature.ToString()) && (!feature.ToString().EndsWith("Supported") || GetFeatureLongValue(feature) != 0);
         }
 
         public int GetFeatureValue(DisplaySettingsFeature feature)
