@@ -24,10 +24,12 @@ namespace DraneNoApiExample
             }
             var api = new DraneNoAPIV3(new WebAPI(url));
 
-            RegisterResultV3 registered = await api.User.Register(new RegisterRequest { Email = "carla@example.org", Username = "carla", PasswordHash = "c7d8e9" });
+            RegisterResultV3 registered;
+            try { registered = await api.User.Register(new RegisterRequest { Email = "carla@example.org", Username = "carla", PasswordHash = "c7d8e9" }); }
+            catch (APIException<RegisterResultV3> e) { registered = e.Error; }
             string carla = (await api.User.Login(new LoginRequest { Username = "carla", PasswordHash = "c7d8e9" })).Entity.Token;
             string anna = (await api.User.Login(new LoginRequest { Username = "anna", PasswordHash = "a1b2c3" })).Entity.Token;
-            Console.WriteLine("registered and logged in: " + registered.User.Username);
+            Console.WriteLine("register carla: " + registered.ResultCode + "; logged in");
 
             FeaturedMetadata metadata = await api.Home.FeaturedMetadata(new RequestBaseV3());
             FeaturedResultV3 featured = await api.Home.FeaturedWP8(new FeaturedRequest { EntityId = metadata.EntityId });
