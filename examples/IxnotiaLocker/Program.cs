@@ -124,7 +124,10 @@ namespace IxnotiaLocker
                 store.CreateFile(TransferAgent.LogFileName).Dispose();
             var host = new PhoneHost.Host();
             host.Start("Ixnotia.Locker.WP8.UploadAgent");
-            Console.Write(host.Execute("agent ScheduledAgent"));
+            string answer = host.Execute("agent ScheduledAgent");
+            Console.Write(answer);
+            // An agent that is off does not run and writes no log: the host's error is all there is.
+            if (answer.StartsWith("error: ")) return;
             // The run is over when its loop has ended and the log stays as it is.
             string log = "", seen = null;
             for (var end = DateTime.Now.AddMinutes(2); DateTime.Now < end && !(log == seen && Regex.IsMatch(log, "ExecuteCore - DONE|ExecuteCore: ABORT")); Thread.Sleep(500))
