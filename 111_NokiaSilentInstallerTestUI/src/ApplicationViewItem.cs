@@ -96,7 +96,7 @@ namespace Nokia.SilentInstaller.TestUI
                     // blank end time; only text that fails to parse shows "Unknown".
                     return string.IsNullOrEmpty(iet)
                         ? iet
-                        : DateTime.Parse(iet).ToString("hh:mm:ss.fff");
+                        : DateTime.Parse(iet).ToString("HH:mm:ss.fff");
                 }
                 catch (Exception)
                 {
@@ -118,7 +118,7 @@ namespace Nokia.SilentInstaller.TestUI
                 {
                     // Same rules as the end time: empty stays empty, unparsable text becomes
                     // "Unknown".
-                    return string.IsNullOrEmpty(ist) ? ist : DateTime.Parse(ist).ToString("hh:mm:ss.fff");
+                    return string.IsNullOrEmpty(ist) ? ist : DateTime.Parse(ist).ToString("HH:mm:ss.fff");
                 }
                 catch (Exception)
                 {

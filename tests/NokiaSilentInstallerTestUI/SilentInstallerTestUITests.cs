@@ -61,6 +61,14 @@ namespace Tests.NokiaSilentInstallerTestUI
         }
 
         [Fact]
+        public void ViewItem_Times_ShowAnAfternoonOnTheTwentyFourHourClock()
+        {
+            ApplicationViewItem item = new ApplicationViewItem(new AppData { Id = "a", InstallStartTime = "2014-05-01 14:05:07.250", InstallEndTime = "2014-05-01 14:05:09.750" });
+            Assert.Equal("14:05:07.250", item.InstallStartTime);
+            Assert.Equal("14:05:09.750", item.InstallEndTime);
+        }
+
+        [Fact]
         public void Converters_NameTheKnownStatuses_AndShowPercent()
         {
             InstallationStatusConverter status = new InstallationStatusConverter();
