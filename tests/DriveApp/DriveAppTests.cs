@@ -292,6 +292,29 @@ namespace Tests.DriveApp
         }
 
         [Fact]
+        public void VoiceList_TheChosenVoiceIsKeptAndNamedInTheSettings()
+        {
+            var host = Start();
+            ApplicationContext.Services.GuidanceSettings.NavigationVoice = -1;
+            host.Execute("go /Pages/SettingsPage.xaml");
+            host.Execute("tap VoiceItem");
+            host.Execute("tap DownloadNewButton");
+            // Installed voices stay in the app's data; one that is not yet installed is downloaded.
+            if (host.Execute("show").Contains("content=\"Suomi\""))
+                host.Execute("tap Suomi");
+            host.Execute("back");
+            host.Execute("tap Suomi");
+            host.Execute("back");
+            Assert.Equal("Suomi - Female", ((Drive.Controls.ListItem)((System.Windows.FrameworkElement)host.Page).FindName("VoiceItem")).SubTitle);
+
+            // The next start reads the settings again.
+            System.IO.IsolatedStorage.IsolatedStorageSettings.Reload();
+            host = Start();
+            host.Execute("go /Pages/VoiceListPage.xaml");
+            Assert.Contains("(InstalledVoiceItem) content=\"Suomi\" checked=True", host.Execute("show"));
+        }
+
+        [Fact]
         public void LegalPages_ShowTheirTextsAndTheOpenSourceNotices()
         {
             var host = Start();
