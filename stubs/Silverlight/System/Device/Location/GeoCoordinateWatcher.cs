@@ -1,5 +1,6 @@
 // Stands in for the phone's System.Device.Location.GeoCoordinateWatcher (System.Device.dll). There is no location
-// device: the host sets the phone's position (DevicePosition); without one a started watcher has no data. Status and
+// device: the host sets the phone's position (DevicePosition); without one a started watcher has no data. PHONE_LOCATION=off
+// is a phone with location turned off: permission denied, and a started watcher ends Disabled. Status and
 // position changes are raised on the host loop, as the phone raises them on the thread that made the watcher.
 using System;
 using System.Windows.Threading;
@@ -30,7 +31,7 @@ namespace System.Device.Location
 
         public GeoPositionAccuracy DesiredAccuracy { get; private set; }
         public double MovementThreshold { get; set; }
-        public GeoPositionPermission Permission { get { return GeoPositionPermission.Granted; } }
+        public GeoPositionPermission Permission { get { return Environment.GetEnvironmentVariable("PHONE_LOCATION") == "off" ? GeoPositionPermission.Denied : GeoPositionPermission.Granted; } }
         public GeoPositionStatus Status { get { return status; } }
         public GeoPosition<GeoCoordinate> Position { get { return position; } }
 
@@ -70,6 +71,11 @@ namespace System.Device.Location
 
         private void Fix()
         {
+            if (Permission == GeoPositionPermission.Denied)
+            {
+                SetStatus(GeoPositionStatus.Disabled);
+                return;
+            }
             GeoCoordinate fix = DevicePosition;
             if (fix == null || fix.IsUnknown)
             {

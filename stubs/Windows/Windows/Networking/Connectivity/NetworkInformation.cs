@@ -52,9 +52,14 @@ namespace Windows.Networking.Connectivity
             return names;
         }
 
-        // The interface that is up and has a gateway (the way out to the internet), else null.
+        // The interface that is up and has a gateway (the way out to the internet), else null (also when
+        // PHONE_NETWORK=none: the phone has no network).
         public static ConnectionProfile GetInternetConnectionProfile()
         {
+            if (global::System.Environment.GetEnvironmentVariable("PHONE_NETWORK") == "none")
+            {
+                return null;
+            }
             foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces())
             {
                 if (adapter.OperationalStatus != OperationalStatus.Up || adapter.NetworkInterfaceType == NetworkInterfaceType.Loopback)

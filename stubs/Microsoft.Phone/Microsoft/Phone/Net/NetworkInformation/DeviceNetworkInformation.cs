@@ -1,6 +1,6 @@
 // Stands in for the phone's Microsoft.Phone.Net.NetworkInformation.DeviceNetworkInformation (Microsoft.Phone.dll):
 // fixed plain facts, the host being on Wi-Fi with cellular data off (on mobile data with Wi-Fi off when
-// PHONE_NETWORK=cellular).
+// PHONE_NETWORK=cellular; with no network at all when PHONE_NETWORK=none).
 using System;
 using System.Net;
 using System.Threading;
@@ -13,7 +13,7 @@ namespace Microsoft.Phone.Net.NetworkInformation
 
         public static bool IsNetworkAvailable
         {
-            get { return true; }
+            get { return NetworkInterfaceInfo.Host != null; }
         }
 
         public static bool IsWiFiEnabled

@@ -5,7 +5,7 @@ namespace Microsoft.Phone.Net.NetworkInformation
     {
         public static NetworkInterfaceType NetworkInterfaceType
         {
-            get { return NetworkInterfaceInfo.Host.InterfaceType; }
+            get { return NetworkInterfaceInfo.Host == null ? NetworkInterfaceType.None : NetworkInterfaceInfo.Host.InterfaceType; }
         }
 
         public static bool GetIsNetworkAvailable()

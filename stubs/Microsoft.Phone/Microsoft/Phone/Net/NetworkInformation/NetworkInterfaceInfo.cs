@@ -20,9 +20,18 @@ namespace Microsoft.Phone.Net.NetworkInformation
         internal static readonly NetworkInterfaceInfo HostCellular =
             new NetworkInterfaceInfo("rmnet0", NetworkInterfaceType.MobileBroadbandGsm, NetworkInterfaceSubType.Cellular_3G);
 
+        // The Wi-Fi interface switched off, when PHONE_NETWORK=none.
+        internal static readonly NetworkInterfaceInfo HostOff =
+            new NetworkInterfaceInfo("wlan0", NetworkInterfaceType.Wireless80211, NetworkInterfaceSubType.WiFi) { InterfaceState = ConnectState.Disconnected };
+
+        // The network the phone is on; null when PHONE_NETWORK=none (no network: Wi-Fi and mobile data both off).
         internal static NetworkInterfaceInfo Host
         {
-            get { return System.Environment.GetEnvironmentVariable("PHONE_NETWORK") == "cellular" ? HostCellular : HostWiFi; }
+            get
+            {
+                string network = System.Environment.GetEnvironmentVariable("PHONE_NETWORK");
+                return network == "cellular" ? HostCellular : network == "none" ? null : HostWiFi;
+            }
         }
 
         public string InterfaceName { get; private set; }

@@ -7,7 +7,7 @@ namespace Microsoft.Phone.Net.NetworkInformation
 {
     public class NetworkInterfaceList : IEnumerable<NetworkInterfaceInfo>, IEnumerator<NetworkInterfaceInfo>
     {
-        private readonly List<NetworkInterfaceInfo> interfaces = new List<NetworkInterfaceInfo> { NetworkInterfaceInfo.HostWiFi };
+        private readonly List<NetworkInterfaceInfo> interfaces = new List<NetworkInterfaceInfo> { NetworkInterfaceInfo.Host ?? NetworkInterfaceInfo.HostOff };
         private int position;
 
         public NetworkInterfaceInfo Current
