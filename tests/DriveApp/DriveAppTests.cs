@@ -292,6 +292,32 @@ namespace Tests.DriveApp
         }
 
         [Fact]
+        public void LocationSettings_TurningLocationOnStartsPositioningInTheSameRun()
+        {
+            GeoCoordinateWatcher.DevicePosition = new GeoCoordinate(60.17, 24.94);
+            var host = Start();
+            var positioning = ApplicationContext.Services.Positioning;
+            try
+            {
+                // Location turned off at the start: positioning stays stopped.
+                ApplicationContext.Services.AppSettings.LocationEnabled = false;
+                positioning.Stop();
+                host.Execute("go /Pages/LocationSettingsPage.xaml");
+                host.Execute("tap LocationItem");
+                host.Execute("show");
+                Assert.True(positioning.GpsReady);
+                host.Execute("tap LocationItem");
+                host.Execute("show");
+                Assert.False(positioning.GpsReady);
+            }
+            finally
+            {
+                ApplicationContext.Services.AppSettings.LocationEnabled = true;
+                GeoCoordinateWatcher.DevicePosition = null;
+            }
+        }
+
+        [Fact]
         public void LegalPages_ShowTheirTextsAndTheOpenSourceNotices()
         {
             var host = Start();

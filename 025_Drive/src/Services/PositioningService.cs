@@ -29,6 +29,7 @@ namespace Drive.Services
             this.appSettings = appSettings;
             device.PositionChanged += (s, e) => { if (!simulating) SetPosition(e.Value); };
             device.StatusChanged += (s, e) => { if (!simulating) SetStatus(e.Value); };
+            appSettings.LocationEnabledChanged += (s, e) => { if (Enabled) Start(); else Stop(); };
             GpsLostTime = DateTime.Now;
         }
 
@@ -36,7 +37,7 @@ namespace Drive.Services
         public PositioningStatus Status { get; private set; }
         public DateTime GpsLostTime { get; private set; }
         public bool GpsReady { get { return Status == PositioningStatus.Ready; } }
-        public bool DeviceLocationSettingEnabled { get { return true; } }
+        public bool DeviceLocationSettingEnabled { get { return ((SimplePositioningService)device).Permission != GeoPositionPermission.Denied; } }
         public bool Enabled { get { return appSettings.LocationEnabled; } }
         public bool IsOnMotorway { get; set; }
         public bool PositionWithinTunnel { get; set; }

@@ -59,7 +59,7 @@ namespace Drive.Services
         public IMccStorage MccStorage { get { return Get<IMccStorage>("MccStorage", () => new MccStorage(Storage)); } }
         public IMyRouteService MyRoute { get { return Get<IMyRouteService>("MyRoute", () => new MyRouteService(ApplicationContext.Nmaa.GetMyRoute(), Positioning)); } }
         public IMyRouteStorageService MyRouteStorage { get { return Get<IMyRouteStorageService>("MyRouteStorage", () => new MyRouteStorageService()); } }
-        public IMyRouteAvailabilityService MyRouteAvailability { get { return Get<IMyRouteAvailabilityService>("MyRouteAvailability", () => new MyRouteAvailabilityService(AppSettings, NetworkInfo)); } }
+        public IMyRouteAvailabilityService MyRouteAvailability { get { return Get<IMyRouteAvailabilityService>("MyRouteAvailability", () => new MyRouteAvailabilityService(AppSettings, NetworkInfo, Positioning)); } }
         public IDateTimeService DateTimeService { get { return Get<IDateTimeService>("DateTimeService", () => new DateTimeService()); } }
         public IGpsSimulationService GpsSimulation { get { return Get<IGpsSimulationService>("GpsSimulation", () => new GpsSimulationService(PositioningImplementation)); } }
         public IInAppPurchaseService InAppPurchaser { get { return Get<IInAppPurchaseService>("InAppPurchaser", () => new InAppPurchaseService()); } }

@@ -34,6 +34,8 @@ namespace Drive.Services
 
         public GeoCoordinate Position { get; protected set; }
         public PositioningStatus Status { get; protected set; }
+        /// <summary>Whether the phone's location setting lets the app have its position.</summary>
+        public GeoPositionPermission Permission { get { return watcher.Permission; } }
 
         public void Start()
         {
