@@ -3,7 +3,7 @@
 // would show outside the app (launchers, message boxes, toasts, tiles, Terminate) as HostRecords and
 // WindowsRecords get it. Closing the app (back from the first page, or Terminate) ends the run.
 // Commands: show, tap NAME, doubletap NAME, hold NAME (a context menu's entry is tapped by its header; a search box's tap touches its icon), text NAME [VALUE], select NAME INDEX, appbar TEXT, answer BUTTON (the
-// open message box), back, go URI, pin URI (a secondary tile, as the user pins it), agent CLASS [MESSAGE-FILE], quit.
+// open message box), back (an open message box it closes), go URI, pin URI (a secondary tile, as the user pins it), agent CLASS [MESSAGE-FILE], quit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,7 +39,7 @@ namespace PhoneHost
             MessageBox.Showing += (text, caption, button) =>
                 Record("messagebox", (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + button + "]");
             MessageBox.Answer = (text, caption, button) => current != null ? current.AnswerBox(text, caption, button) : MessageBoxResult.OK;
-            Microsoft.Xna.Framework.GamerServices.Guide.Answer = (title, text, buttons) => current != null && current.Input != null ? current.Choose(text, title, buttons)
+            Microsoft.Xna.Framework.GamerServices.Guide.Answer = (title, text, buttons) => current != null && current.Input != null ? (current.Choose(text, title, buttons) is int chosen && chosen >= 0 ? chosen : (int?)null)
                 : (HostRecords.Answer != null ? HostRecords.Answer("Guide.MessageBox") : null) as int?;
         }
 
@@ -115,7 +115,8 @@ namespace PhoneHost
                     case "select": SetProperty(Row(Enabled(Named(words, 3)), int.Parse(words[2])), int.Parse(words[2]), "SelectedIndex"); break;
                     case "appbar": AppBar(arg); break;
                     case "answer": Answer(arg); break;
-                    case "back": Frame.PressBack(); break;
+                    // the Back key closes an open message box (as its cancel) before it reaches the page
+                    case "back": if (CustomMessageBox.OpenBoxes.Count > 0) CustomMessageBox.OpenBoxes.Last().Dismiss(); else Frame.PressBack(); break;
                     case "go": Frame.Navigate(new Uri(arg, UriKind.RelativeOrAbsolute)); break;
                     case "tombstone": Tombstone(); break;
                     case "pin": ShellTile.Create(new Uri(arg, UriKind.Relative), new StandardTileData()); break;
@@ -236,10 +237,15 @@ namespace PhoneHost
             if (openBox != null) Print("messagebox: " + openBox);
             foreach (CustomMessageBox box in CustomMessageBox.OpenBoxes)
             {
-                Print("messagebox: " + (box.Caption ?? box.Title) + ": " + box.Message + " [" + string.Join(", ", new[] { box.LeftButtonContent, box.RightButtonContent }.Where(b => b != null)) + "]");
+                Print("messagebox: " + (box.Caption ?? box.Title) + ": " + box.Message + " [" + string.Join(", ", new[] { BoxButton(box.LeftButtonContent, box.IsLeftButtonEnabled), BoxButton(box.RightButtonContent, box.IsRightButtonEnabled) }.Where(b => b != null)) + "]");
                 if (box.Content is UIElement) ShowTree(box, "  ", true);
             }
             if (App != null && App.IsTerminated) Print("app: terminated");
+        }
+
+        private static string BoxButton(object content, bool enabled)
+        {
+            return content == null ? null : content + (enabled ? "" : " (disabled)");
         }
 
         private static string Describe(FrameworkElement element)
@@ -251,7 +257,9 @@ namespace PhoneHost
             MethodInfo page = element.GetType().GetMethod("SaveToString", Type.EmptyTypes);
             if (page != null) sb.Append(" page=\"" + page.Invoke(element, null) + "\"");
             ContentControl content = element as ContentControl;
-            if (content != null && content.Content != null)
+            // a pivot's page by its header, as the pivot's header strip shows it
+            if (element is PivotItem) sb.Append(" header=\"" + ((PivotItem)element).Header + "\"");
+            else if (content != null && content.Content != null)
                 sb.Append(" content=\"" + (content.Content is UIElement ? content.Content.GetType().Name : content.Content.ToString()) + "\"");
             ToggleButton toggle = element as ToggleButton;
             if (toggle != null) sb.Append(" checked=" + (toggle.IsChecked.HasValue ? toggle.IsChecked.Value.ToString() : "null"));
@@ -260,9 +268,9 @@ namespace PhoneHost
             ItemsControl items = element as ItemsControl;
             if (items != null) sb.Append(" items=" + Count(items));
             PropertyInfo selected = element.GetType().GetProperty("SelectedItem");
-            // a picker's item of its own shows its content
+            // a picker's item of its own shows its content, a pivot's page its header
             object item = selected != null ? selected.GetValue(element) : null;
-            if (item != null) sb.Append(" selected=\"" + (item is ListPickerItem ? ((ListPickerItem)item).Content : item) + "\"");
+            if (item != null) sb.Append(" selected=\"" + (item is ListPickerItem ? ((ListPickerItem)item).Content : item is PivotItem ? ((PivotItem)item).Header : item) + "\"");
             DateTimePickerBase picker = element as DateTimePickerBase;
             if (picker != null) sb.Append(" value=\"" + picker.ValueString + "\"");
             Slider range = element as Slider;
@@ -401,20 +409,22 @@ namespace PhoneHost
             CustomMessageBoxResult result = string.Equals(button, Convert.ToString(box.LeftButtonContent), StringComparison.OrdinalIgnoreCase) ? CustomMessageBoxResult.LeftButton
                 : string.Equals(button, Convert.ToString(box.RightButtonContent), StringComparison.OrdinalIgnoreCase) ? CustomMessageBoxResult.RightButton
                 : throw new CommandError("the message box has no button " + button);
+            if (!(result == CustomMessageBoxResult.LeftButton ? box.IsLeftButtonEnabled : box.IsRightButtonEnabled)) throw new CommandError(button + " is disabled");
             box.Dismiss(result);
         }
 
         /// <summary>A plain message box holds the app until the user answers it: meanwhile the host reads the user's
-        /// commands (show, answer BUTTON, quit).</summary>
+        /// commands (show, answer BUTTON, back, quit).</summary>
         private MessageBoxResult AnswerBox(string text, string caption, MessageBoxButton button)
         {
             if (Input == null) return MessageBoxResult.OK;
             string[] buttons = button == MessageBoxButton.OKCancel ? new[] { "OK", "Cancel" } : new[] { "OK" };
             int? chosen = Choose(text, caption, buttons);
-            return chosen.HasValue ? (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), buttons[chosen.Value]) : MessageBoxResult.None;
+            return chosen < 0 ? MessageBoxResult.Cancel : chosen.HasValue ? (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), buttons[chosen.Value]) : MessageBoxResult.None;
         }
 
-        /// <summary>The index of the button that the user answers the box with (null: quit or no more input).</summary>
+        /// <summary>The index of the button that the user answers the box with (-1: the Back key; null: quit, no more input,
+        /// or an app that has terminated, which asks nothing more).</summary>
         private int? Choose(string text, string caption, string[] buttons)
         {
             openBox = (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + string.Join(", ", buttons) + "]";
@@ -423,13 +433,14 @@ namespace PhoneHost
                 while (true)
                 {
                     if (Output != null) Output.Write(Take());
-                    string line = ReadLine(true);
+                    string line = Quit ? null : ReadLine(true);
                     if (line == null) return null;
                     string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
                     string command = words.Length > 0 ? words[0].ToLowerInvariant() : "";
                     int answer = words.Length > 1 ? Array.FindIndex(buttons, b => string.Equals(b, words[1].Trim(), StringComparison.OrdinalIgnoreCase)) : -1;
                     if (command == "show") Show();
                     else if (command == "answer" && answer >= 0) return answer;
+                    else if (command == "back") return -1;
                     else if (command == "quit")
                     {
                         quit = true;

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
+using Microsoft.Phone.Controls;
 using PhoneHost;
 using Telnezo.Api.Cache;
 using Telnezo.Common.Controllers;
@@ -154,6 +155,46 @@ namespace Tests.PhoneHost
             host.Execute("back");
             Assert.Equal("DalreZa.MainPage", host.Page.GetType().FullName);
             Assert.NotSame(first, host.Page);
+        }
+
+        [Fact]
+        public void Back_ClosesAnOpenMessageBoxAsItsCancel()
+        {
+            // 104's special reset asks first; its cancel (not the back key reaching the page) ends the app.
+            Host host = new Host();
+            host.Start("Regulatory", "/MainPage.xaml?action=reset");
+            string closed = host.Execute("back");
+            Assert.Contains("[app] Terminate", closed);
+            Assert.DoesNotContain("closed by the back key", closed);
+            Assert.Empty(CustomMessageBox.OpenBoxes);
+        }
+
+        [Fact]
+        public void Terminate_EndsTheRun_AMessageBoxOpenedAfterItAsksNothing()
+        {
+            // 115 asks to restart after a service update, and again while the glance service runs the old version: later terminates.
+            string glance = Path.GetTempFileName();
+            File.WriteAllLines(glance, new[] { "Features=PanelProperties", "ServiceVersion=1.2.10491.0", "Mode=Full" });
+            Environment.SetEnvironmentVariable("PHONE_GLANCE", glance);
+            Environment.SetEnvironmentVariable("PHONE_OS_VERSION", "8.10.14219.0");
+            Nokia.StandbySettings.App.StandbyScreenApi = null;
+            StringReader typed = new StringReader("answer later\nshow\n");
+            try
+            {
+                using (new Tests.StandbySettings.UpdatePackage("2.0.0.0", true))
+                {
+                    Host host = new Host { Input = typed, Output = new StringWriter() };
+                    host.Start("StandbySettings", "/Pages/MainPageBlue.xaml");
+                    Assert.True(host.Quit);
+                    Assert.Equal("show", typed.ReadLine());
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_GLANCE", null);
+                Environment.SetEnvironmentVariable("PHONE_OS_VERSION", null);
+                File.Delete(glance);
+            }
         }
 
         [Fact]
