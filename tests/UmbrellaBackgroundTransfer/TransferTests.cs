@@ -3,7 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using velneNex.Umbrella.Phone.Utilities;
 using velneNex.Umbrella.Services.BackgroundTransfer;
 using velneNex.Umbrella.Services.Contract.BackgroundTransfer;
@@ -19,8 +22,11 @@ namespace Tests.UmbrellaBackgroundTransfer
         {
             UmbrellaApp.Start();
             string body = null, type = null;
+            // The item's states are taken before the transfer may end (the service drops an ended item's feed).
+            var subscribed = new ManualResetEventSlim();
             using (var server = new LocalServer(context =>
             {
+                subscribed.Wait(TimeSpan.FromSeconds(20));
                 type = context.Request.ContentType;
                 body = new StreamReader(context.Request.InputStream).ReadToEnd();
                 context.Response.StatusCode = 201;
@@ -32,7 +38,9 @@ namespace Tests.UmbrellaBackgroundTransfer
                 var item = service.Create("Uploads", server.Url + "upload");
                 item.UploadContent = new MemoryStreamProvider(new MemoryStream(Encoding.UTF8.GetBytes("captured video")), "video/mp4");
 
-                var last = item.Enqueue(Scheduler.Default).Wait().LastAsync().Wait();
+                Task<BackgroundTransferState> states = item.Enqueue(Scheduler.Default).Wait().LastAsync().ToTask();
+                subscribed.Set();
+                var last = states.Result;
 
                 Assert.Equal(TransferState.Complete, last.State);
                 Assert.Equal(201, last.StatusCode);
@@ -48,12 +56,16 @@ namespace Tests.UmbrellaBackgroundTransfer
         public void AFailedTransfer_EndsTheItemsStatesWithTheError_AndCountsIt()
         {
             UmbrellaApp.Start();
+            // The server takes the upload and never answers; it closes once the item's states are taken.
+            var server = new LocalServer(context => { });
             var service = new BackgroundTransferService("isostore:/Transfers" + Guid.NewGuid().ToString("N") + ".sdf", TimeSpan.FromDays(1), 10,
                 new IsolatedStorageService(), Scheduler.Default, Scheduler.Default);
-            var item = service.Create("Uploads", "http://127.0.0.1:1/upload");
+            var item = service.Create("Uploads", server.Url + "upload");
             item.UploadContent = new MemoryStreamProvider(new MemoryStream(new byte[] { 1 }));
 
-            Assert.ThrowsAny<Exception>(() => item.Enqueue(Scheduler.Default).Wait().LastAsync().Wait());
+            Task<BackgroundTransferState> states = item.Enqueue(Scheduler.Default).Wait().LastAsync().ToTask();
+            server.Dispose();
+            Assert.ThrowsAny<Exception>(() => states.Result);
             Assert.Equal(1, service.GetStats("Uploads", Scheduler.Immediate).ErrorCount);
         }
     }
