@@ -80,15 +80,20 @@ namespace Windows.Phone.Media.Capture
             Array.Clear(pixels, 0, pixels.Length);
         }
 
-        /// <summary>The preview's luminance, a byte a pixel: the picture stretched over the preview.</summary>
+        /// <summary>The preview's luminance, a byte a pixel: the picture as large as the preview holds it, in its own
+        /// shape (a camera does not stretch what it sees), centred on white.</summary>
         public void GetPreviewBufferY(byte[] pixels)
         {
             Array.Clear(pixels, 0, pixels.Length);
             if (picture == null) return;
             int width = (int)PreviewResolution.Width, height = (int)PreviewResolution.Height;
+            double scale = Math.Min((double)width / pictureWidth, (double)height / pictureHeight);
+            int shownWidth = (int)(pictureWidth * scale), shownHeight = (int)(pictureHeight * scale);
+            int left = (width - shownWidth) / 2, top = (height - shownHeight) / 2;
             for (int y = 0; y < height; y++)
                 for (int x = 0; x < width && y * width + x < pixels.Length; x++)
-                    pixels[y * width + x] = picture[y * pictureHeight / height * pictureWidth + x * pictureWidth / width];
+                    pixels[y * width + x] = x < left || x >= left + shownWidth || y < top || y >= top + shownHeight ? (byte)255
+                        : picture[(y - top) * pictureHeight / shownHeight * pictureWidth + (x - left) * pictureWidth / shownWidth];
         }
 
         public void GetPreviewBufferYCbCr(byte[] pixels)
