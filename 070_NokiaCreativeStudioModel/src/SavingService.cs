@@ -120,7 +120,7 @@ namespace Nokia.CreativeStudio.Model
             string filePath = context.Photo.ImagePath + ".orig";
             if (!File.Exists(filePath))
             {
-                _fileManager.CopyFileAsHiddenAsync(context.Photo.ImagePath);
+                _fileManager.CopyFileAsHidden(context.Photo.ImagePath);
             }
             context.Photo.MasterPath = filePath;
             context.Photo.MasterfileType = MasterFileType.DotOrig;
