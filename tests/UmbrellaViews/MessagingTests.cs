@@ -75,7 +75,8 @@ namespace Tests.UmbrellaViews
             var box = (TextBox)prompt.FindName("PART_TextBox");
             PumpUntil(() => box.Text == "Lake");
             box.Text = "Lake at dawn";
-            PumpUntil(() => ((Button)prompt.FindName("Ok")).Command != null);
+            // The user taps Ok once it is enabled: its can-execute follows the typed text asynchronously.
+            PumpUntil(() => ((Button)prompt.FindName("Ok")).Command != null && ((Button)prompt.FindName("Ok")).Command.CanExecute(null));
             ((Button)prompt.FindName("Ok")).RaiseTap();
             PumpUntil(() => done);
 
