@@ -76,8 +76,9 @@ namespace Tests.UmbrellaViews
             PumpUntil(() => box.Text == "Lake");
             box.Text = "Lake at dawn";
             // The user taps Ok once it is enabled: its can-execute follows the typed text asynchronously.
-            PumpUntil(() => ((Button)prompt.FindName("Ok")).Command != null && ((Button)prompt.FindName("Ok")).Command.CanExecute(null));
-            ((Button)prompt.FindName("Ok")).RaiseTap();
+            var ok = (Button)prompt.FindName("Ok");
+            PumpUntil(() => ok.Command != null && ok.Command.CanExecute(null));
+            ok.RaiseTap();
             PumpUntil(() => done);
 
             Assert.Equal("Lake at dawn", answer);
