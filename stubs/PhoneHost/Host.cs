@@ -66,11 +66,16 @@ namespace PhoneHost
         private bool quit, closed;
         private string openBox;
         private System.Threading.Tasks.Task<string> typed;
+        private int uiThread;
+        /// <summary>A box that the app opened off the UI thread: it waits for the user's lines that the host's loop reads.</summary>
+        private volatile System.Threading.Tasks.TaskCompletionSource<int?> waiting;
+        private string[] waitingButtons;
 
         /// <summary>Loads the part, starts its app and navigates to the start page (default /MainPage.xaml).</summary>
         public string Start(string part, string startUri = null)
         {
             current = this;
+            uiThread = Environment.CurrentManagedThreadId;
             PhoneOS.Apply();
             Run(delegate
             {
@@ -101,6 +106,18 @@ namespace PhoneHost
         {
             string[] words = (line ?? "").Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return "";
+            // while a box that the app opened off the UI thread waits, the user's line goes to it alone
+            System.Threading.Tasks.TaskCompletionSource<int?> box = waiting;
+            int? chosen;
+            if (box != null && BoxCommand(line, waitingButtons, out chosen))
+            {
+                waiting = null;
+                openBox = null;
+                box.SetResult(chosen);
+                // the app's answer to it runs on as a command's does
+                Run(delegate { });
+            }
+            if (box != null) return Take();
             string command = words[0].ToLowerInvariant();
             string arg = words.Length > 1 ? (words.Length > 2 ? words[1] + " " + words[2] : words[1]) : null;
             Run(delegate
@@ -137,9 +154,9 @@ namespace PhoneHost
             {
                 if (typed == null) typed = Input.ReadLineAsync();
                 if (modal || typed.Wait(50)) break;
-                if (Quit) return null;
-                Run(delegate { });
+                if (!Quit) Run(delegate { });
                 if (Output != null) Output.Write(Take());
+                if (Quit) return null;
             }
             string line = typed.Result;
             typed = null;
@@ -258,7 +275,7 @@ namespace PhoneHost
             if (page != null) sb.Append(" page=\"" + page.Invoke(element, null) + "\"");
             ContentControl content = element as ContentControl;
             // a pivot's page by its header, as the pivot's header strip shows it
-            if (element is PivotItem) sb.Append(" header=\"" + ((PivotItem)element).Header + "\"");
+            if (element is PivotItem) sb.Append(" header=\"" + Header((PivotItem)element) + "\"");
             else if (content != null && content.Content != null)
                 sb.Append(" content=\"" + (content.Content is UIElement ? content.Content.GetType().Name : content.Content.ToString()) + "\"");
             ToggleButton toggle = element as ToggleButton;
@@ -270,7 +287,7 @@ namespace PhoneHost
             PropertyInfo selected = element.GetType().GetProperty("SelectedItem");
             // a picker's item of its own shows its content, a pivot's page its header
             object item = selected != null ? selected.GetValue(element) : null;
-            if (item != null) sb.Append(" selected=\"" + (item is ListPickerItem ? ((ListPickerItem)item).Content : item is PivotItem ? ((PivotItem)item).Header : item) + "\"");
+            if (item != null) sb.Append(" selected=\"" + (item is ListPickerItem ? ((ListPickerItem)item).Content : item is PivotItem ? Header((PivotItem)item) : item) + "\"");
             DateTimePickerBase picker = element as DateTimePickerBase;
             if (picker != null) sb.Append(" value=\"" + picker.ValueString + "\"");
             Slider range = element as Slider;
@@ -278,6 +295,13 @@ namespace PhoneHost
             if (element.Visibility == Visibility.Collapsed) sb.Append(" collapsed");
             if (element is Control && !((Control)element).IsEnabled) sb.Append(" disabled");
             return sb.ToString();
+        }
+
+        /// <summary>A pivot page's header as the header strip shows it: its text, or the text of the element given as header.</summary>
+        private static object Header(PivotItem item)
+        {
+            FrameworkElement header = item.Header as FrameworkElement;
+            return header != null ? string.Join(" ", Texts(header)) : item.Header;
         }
 
         /// <summary>Prints the root's descendants: named elements and buttons, and the text that the page shows
@@ -427,7 +451,17 @@ namespace PhoneHost
         /// or an app that has terminated, which asks nothing more).</summary>
         private int? Choose(string text, string caption, string[] buttons)
         {
-            openBox = (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + string.Join(", ", buttons) + "]";
+            string shown = (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + string.Join(", ", buttons) + "]";
+            if (Environment.CurrentManagedThreadId != uiThread)
+            {
+                // opened off the UI thread: the host's loop reads on and hands the user's lines to the box (Execute), which closes it
+                System.Threading.Tasks.TaskCompletionSource<int?> box = new System.Threading.Tasks.TaskCompletionSource<int?>();
+                waitingButtons = buttons;
+                waiting = box;
+                openBox = shown;
+                return Quit ? null : box.Task.Result;
+            }
+            openBox = shown;
             try
             {
                 while (true)
@@ -435,24 +469,27 @@ namespace PhoneHost
                     if (Output != null) Output.Write(Take());
                     string line = Quit ? null : ReadLine(true);
                     if (line == null) return null;
-                    string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
-                    string command = words.Length > 0 ? words[0].ToLowerInvariant() : "";
-                    int answer = words.Length > 1 ? Array.FindIndex(buttons, b => string.Equals(b, words[1].Trim(), StringComparison.OrdinalIgnoreCase)) : -1;
-                    if (command == "show") Show();
-                    else if (command == "answer" && answer >= 0) return answer;
-                    else if (command == "back") return -1;
-                    else if (command == "quit")
-                    {
-                        quit = true;
-                        return null;
-                    }
-                    else if (command != "") Print("error: a message box is open: answer " + string.Join(" or ", buttons));
+                    int? chosen;
+                    if (BoxCommand(line, buttons, out chosen)) return chosen;
                 }
             }
             finally
             {
                 openBox = null;
             }
+        }
+
+        /// <summary>Runs the user's line at an open box (show, answer BUTTON, back, quit); true when it closes the box.</summary>
+        private bool BoxCommand(string line, string[] buttons, out int? chosen)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            string command = words.Length > 0 ? words[0].ToLowerInvariant() : "";
+            int answer = words.Length > 1 ? Array.FindIndex(buttons, b => string.Equals(b, words[1].Trim(), StringComparison.OrdinalIgnoreCase)) : -1;
+            chosen = command == "answer" && answer >= 0 ? answer : command == "back" ? -1 : (int?)null;
+            if (command == "show") Show();
+            else if (command == "quit") quit = true;
+            else if (chosen == null && command != "") Print("error: a message box is open: answer " + string.Join(" or ", buttons));
+            return chosen != null || command == "quit";
         }
 
         /// <summary>The user leaves the app (the Start key) and the phone ends its process, keeping the app's stores; on the

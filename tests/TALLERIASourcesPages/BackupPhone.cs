@@ -58,9 +58,9 @@ namespace Tests.TALLERIASourcesPages
             return names;
         }
 
-        public Host Start(string part = "TALLERIA")
+        public Host Start(string part = "TALLERIA", TextReader input = null)
         {
-            Host host = new Host();
+            Host host = new Host { Input = input };
             hosts.Add(host);
             host.Start(part);
             return host;

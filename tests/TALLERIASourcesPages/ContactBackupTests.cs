@@ -75,6 +75,23 @@ namespace Tests.TALLERIASourcesPages
         }
 
         [Fact]
+        public void OnWiFi_TheSplashsBoxWaitsOffTheUIThread_AndTakesTheUsersAnswerOnce()
+        {
+            using (BackupPhone phone = new BackupPhone(BackupPhone.ValidSim, false))
+            {
+                phone.PointAtServers(phone.Start());
+                Environment.SetEnvironmentVariable("PHONE_NETWORK", null);
+                // The splash opens its box on a worker thread; the user's lines, read by the host's loop, go to it.
+                Host host = phone.Start(input: new StringReader(""));
+                string shown = BackupPhone.Until(host, "messagebox: Wi-Fi is on");
+                Assert.Contains("messagebox: Wi-Fi is on: Backups go over your mobile network, not Wi-Fi. Turn off Wi-Fi and try again. [ok]", shown);
+                Assert.Equal("", host.Execute("answer ok"));
+                Assert.DoesNotContain("messagebox:", host.Execute("show"));
+                Assert.False(host.Quit);
+            }
+        }
+
+        [Fact]
         public void SyncNow_WithTheServerDown_ReportsTheNetworkAndSchedulesARetry()
         {
             using (BackupPhone phone = new BackupPhone(BackupPhone.ValidSim, true, "Ann Lee"))
