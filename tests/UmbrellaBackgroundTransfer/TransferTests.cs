@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
@@ -56,17 +58,21 @@ namespace Tests.UmbrellaBackgroundTransfer
         public void AFailedTransfer_EndsTheItemsStatesWithTheError_AndCountsIt()
         {
             UmbrellaApp.Start();
-            // The server takes the upload and never answers; it closes once the item's states are taken.
-            var server = new LocalServer(context => { });
+            // The server takes the upload and closes the connection with no answer, once the item's states are taken.
+            var subscribed = new ManualResetEventSlim();
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            Task.Run(() => { using (server.AcceptSocket()) subscribed.Wait(TimeSpan.FromSeconds(20)); });
             var service = new BackgroundTransferService("isostore:/Transfers" + Guid.NewGuid().ToString("N") + ".sdf", TimeSpan.FromDays(1), 10,
                 new IsolatedStorageService(), Scheduler.Default, Scheduler.Default);
-            var item = service.Create("Uploads", server.Url + "upload");
+            var item = service.Create("Uploads", "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/upload");
             item.UploadContent = new MemoryStreamProvider(new MemoryStream(new byte[] { 1 }));
 
             Task<BackgroundTransferState> states = item.Enqueue(Scheduler.Default).Wait().LastAsync().ToTask();
-            server.Dispose();
+            subscribed.Set();
             Assert.ThrowsAny<Exception>(() => states.Result);
             Assert.Equal(1, service.GetStats("Uploads", Scheduler.Immediate).ErrorCount);
+            server.Stop();
         }
     }
 }
