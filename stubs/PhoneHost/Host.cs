@@ -67,9 +67,8 @@ namespace PhoneHost
         private string openBox;
         private System.Threading.Tasks.Task<string> typed;
         private int uiThread;
-        /// <summary>A box that the app opened off the UI thread: it waits for the user's lines that the host's loop reads.</summary>
+        /// <summary>A box that the app opened off the UI thread (its buttons the task's state): it waits for the user's lines that the host's loop reads.</summary>
         private volatile System.Threading.Tasks.TaskCompletionSource<int?> waiting;
-        private string[] waitingButtons;
 
         /// <summary>Loads the part, starts its app and navigates to the start page (default /MainPage.xaml).</summary>
         public string Start(string part, string startUri = null)
@@ -108,16 +107,19 @@ namespace PhoneHost
             if (words.Length == 0) return "";
             // while a box that the app opened off the UI thread waits, the user's line goes to it alone
             System.Threading.Tasks.TaskCompletionSource<int?> box = waiting;
-            int? chosen;
-            if (box != null && BoxCommand(line, waitingButtons, out chosen))
+            if (box != null)
             {
-                waiting = null;
-                openBox = null;
-                box.SetResult(chosen);
-                // the app's answer to it runs on as a command's does
-                Run(delegate { });
+                int? chosen;
+                if (BoxCommand(line, (string[])box.Task.AsyncState, out chosen))
+                {
+                    waiting = null;
+                    openBox = null;
+                    box.SetResult(chosen);
+                    // the app's answer to it runs on as a command's does
+                    Run(delegate { });
+                }
+                return Take();
             }
-            if (box != null) return Take();
             string command = words[0].ToLowerInvariant();
             string arg = words.Length > 1 ? (words.Length > 2 ? words[1] + " " + words[2] : words[1]) : null;
             Run(delegate
@@ -454,12 +456,12 @@ namespace PhoneHost
             string shown = (string.IsNullOrEmpty(caption) ? "" : caption + ": ") + text + " [" + string.Join(", ", buttons) + "]";
             if (Environment.CurrentManagedThreadId != uiThread)
             {
+                if (Quit) return null;
                 // opened off the UI thread: the host's loop reads on and hands the user's lines to the box (Execute), which closes it
-                System.Threading.Tasks.TaskCompletionSource<int?> box = new System.Threading.Tasks.TaskCompletionSource<int?>();
-                waitingButtons = buttons;
+                System.Threading.Tasks.TaskCompletionSource<int?> box = new System.Threading.Tasks.TaskCompletionSource<int?>(buttons);
                 waiting = box;
                 openBox = shown;
-                return Quit ? null : box.Task.Result;
+                return box.Task.Result;
             }
             openBox = shown;
             try
