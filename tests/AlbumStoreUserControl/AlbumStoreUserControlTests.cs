@@ -146,6 +146,21 @@ namespace Tests.AlbumStoreUserControl
         }
 
         [Fact]
+        public void AutoFlickStartedOnStopsOnTheFirstTapOfItsMenuItem()
+        {
+            OnUiThread(() =>
+            {
+                var appBar = new CommandBar();
+                using (new global::AlbumStoreUserControl.AutoFlick(new Control(false, false, false, FlowDirection.LeftToRight), appBar, true))
+                {
+                    var item = appBar.SecondaryCommands.OfType<AppBarButton>().Single(b => b.Label == "AutoFlick");
+                    item.OnClick();
+                    item.OnClick();
+                }
+            });
+        }
+
+        [Fact]
         public void TheContentCacheKeepsTheLastThreeItemsUntilARemoval()
         {
             var list = new CachingContentList(Items("a.jpg", "b.jpg", "c.jpg", "d.jpg"));

@@ -100,6 +100,10 @@ namespace AlbumStoreUserControl
                 // The display request exists only when an app bar was given. The click handler
                 // that uses it can only be reached through that app bar's menu item.
                 m_displayRequest = new DisplayRequest();
+                if (m_bAutoFlickRunning)
+                {
+                    m_displayRequest.RequestActive();
+                }
             }
         }
 
