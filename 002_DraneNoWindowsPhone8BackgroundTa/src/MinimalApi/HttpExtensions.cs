@@ -13,10 +13,12 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 		public static Task<string> DownloadStringTask(this WebClient webClient, Uri uri)
 		{
 			var tcs = new TaskCompletionSource<string>();
-			// The handler is added on every call and never removed, so reusing one WebClient makes
+			// The handler removes itself when it runs, so reusing one WebClient does not make
 			// earlier handlers fire again on later completions.
-			webClient.DownloadStringCompleted += (s, e) =>
+			DownloadStringCompletedEventHandler handler = null;
+			handler = (s, e) =>
 			{
+				webClient.DownloadStringCompleted -= handler;
 				if (e.Error != null)
 				{
 					tcs.SetException(e.Error);
@@ -26,6 +28,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 					tcs.SetResult(e.Result);
 				}
 			};
+			webClient.DownloadStringCompleted += handler;
 			webClient.DownloadStringAsync(uri);
 			return tcs.Task;
 		}
