@@ -26,6 +26,17 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
             if (encoding == null)
             {
                 encoding = Encoding.UTF8;
+                var headerCharset = Regex.Match(response.ContentType ?? "", @"charset=""?(?<charset>[^;""\s]+)", RegexOptions.IgnoreCase);
+                if (headerCharset.Success)
+                {
+                    try
+                    {
+                        encoding = Encoding.GetEncoding(headerCharset.Groups["charset"].Value);
+                    }
+                    catch (ArgumentException)
+                    {
+                    }
+                }
             }
 
             // Only an exact "text/html" content type triggers the meta-charset check; a value like
@@ -52,7 +63,14 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                         if (match.Success)
                         {
                             // GetEncoding throws for a charset name the platform does not know.
-                            encoding = Encoding.GetEncoding(match.Groups["charset"].ToString());
+                            try
+                            {
+                                encoding = Encoding.GetEncoding(match.Groups["charset"].ToString());
+                            }
+                            catch (ArgumentException)
+                            {
+                                return result;
+                            }
                             using (var textReader = new StreamReader(new MemoryStream(bytes), encoding, true))
                             {
                                 return textReader.ReadToEnd();
