@@ -171,6 +171,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
             this.LogCommand(APIHelper.CreateQueryString(shortparams, true));
             var req = (HttpWebRequest)WebRequest.Create(url);
             this.SetHeaders(req);
+            // Responses to posts are read as plain text, so an uncompressed body is asked for.
+            if (this.EnableCompression) req.Headers[HttpRequestHeader.AcceptEncoding] = "identity";
             req.Method = "POST";
 
             if (httpHeaders != null) httpHeaders.ForEach(h =>
@@ -242,12 +244,12 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
             using (WebResponse resp = await req.GetResponseAsync())
             {
                 responseCts.Cancel();
-                // A gzip response is rejected even when EnableCompression asked for one, so
-                // posting with compression enabled fails on servers that honour it.
+                // A gzip response is rejected; posts ask for an uncompressed body even when
+                // EnableCompression is set.
                 if (resp.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
                     throw new NotSupportedException("Gzip is not supported in minimal api");
                 using (Stream instream = resp.GetResponseStream())
-                using (var sr = new StreamReader(instream))
+                using (var sr = new StreamReader(instream, encoding ?? this.Encoding ?? Encoding.UTF8))
                     data = sr.ReadToEnd();
             }
             return data;
