@@ -1003,7 +1003,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
                     var items = metadata.Current.Items;
                     if (items != null && items.Any())
                     {
-                        featured.AddRange(items.Select(item => BackgroundTaskManager.LoadFeaturable(item.EntityId)));
+                        featured.AddRange(items.Select(item => BackgroundTaskManager.LoadFeaturable(item.EntityId)).Where(f => f != null));
                     }
 
                     // multi and regionalized
