@@ -33,12 +33,18 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
             else if (Dispatcher != null)
             {
                 // From another thread the work is queued and the task completes only after the
-                // dispatcher runs it. If action throws, SetResult is never reached and the task
-                // never completes, so awaiting callers hang.
+                // dispatcher runs it. If action throws, the exception is passed to the task.
                 Dispatcher.BeginInvoke(() =>
                 {
-                    action();
-                    tcs.SetResult(true);
+                    try
+                    {
+                        action();
+                        tcs.SetResult(true);
+                    }
+                    catch (Exception ex)
+                    {
+                        tcs.SetException(ex);
+                    }
                 });
             }
             else
@@ -69,11 +75,16 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
             {
                 Dispatcher.BeginInvoke(() =>
                 {
-                    // On the queued path the task is forced to complete after action returns, even
-                    // if action meant to finish it later; TrySetResult avoids an exception when
-                    // action already set it.
-                    action(tcs);
-                    tcs.TrySetResult(true);
+                    // On the queued path the task completes only when action sets the result on tcs,
+                    // or with the exception that action throws.
+                    try
+                    {
+                        action(tcs);
+                    }
+                    catch (Exception ex)
+                    {
+                        tcs.TrySetException(ex);
+                    }
                 });
             }
             else
