@@ -81,9 +81,9 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
                 {
                     for (int sourceX = 0; sourceX < sourceImage.PixelWidth; sourceX++)
                     {
-                        // Skips columns past the right edge so a row does not wrap onto the start
-                        // of the next target row.
-                        if (x + sourceX < targetImage.PixelWidth)
+                        // Skips pixels left of or above the target and columns past the right edge,
+                        // so a row does not wrap onto the start of a neighbouring target row.
+                        if (x + sourceX >= 0 && y + sourceY >= 0 && x + sourceX < targetImage.PixelWidth)
                         {
                             int i = targetImage.PixelWidth * (y + sourceY) + x + sourceX;
                             int j = sourceX + sourceY * sourceImage.PixelWidth;
@@ -144,9 +144,9 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
             {
                 for (int column = 0; column < sourceWidth; column++)
                 {
-                    // Same clipping rules as the BitmapImage overload: skip columns past the right
-                    // edge and rows past the end of the pixel array.
-                    if (x + column >= targetWidth)
+                    // Same clipping rules as the BitmapImage overload: skip pixels left of or above
+                    // the target, columns past the right edge and rows past the end of the pixel array.
+                    if (x + column < 0 || y + row < 0 || x + column >= targetWidth)
                         continue;
 
                     int targetIndex = targetWidth * (y + row) + x + column;
