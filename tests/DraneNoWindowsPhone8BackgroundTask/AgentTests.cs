@@ -4,6 +4,9 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Threading;
 using AppListServer;
+using DraneNo.WindowsPhone8.BackgroundTask.Updaters;
+using DraneNo.WindowsPhone8.Model.Models;
+using DraneNo.WindowsPhone8.Model.REST;
 using PhoneHost;
 using Raldavan.Common.IO;
 using Xunit;
@@ -77,6 +80,20 @@ namespace Tests.DraneNoWindowsPhone8BackgroundTask
             Assert.Contains("WideBackgroundImage=isostore:/Shared/ShellContent/MainTile_wide_" + Featured + ".png", output);
             Assert.True(Stored("Shared/ShellContent/lockscreen_" + Featured + ".png"));
             Assert.Equal(new[] { "Home/MultiFeaturedMetadata", "Home/FeaturedWP8", "Home/FeaturedWP8" }, server.Requests.Where(r => r.StartsWith("Home/")));
+        }
+
+        [Fact]
+        public void NotificationTileData_WithFieldsLeftUnset_IsStoredAndReadBack()
+        {
+            var tile = new NotificationTileData { NotificationType = EnumNotificationType.Comment, NotificationNum = 3, BigMessage = "Nice list" };
+            var stream = new MemoryStream();
+            new BinaryWriter(stream).WriteGeneric(tile, BaseResultV3.CurrentSchemaVersion);
+            stream.Position = 0;
+
+            NotificationTileData read = new BinaryReader(stream).ReadGeneric<NotificationTileData>(BaseResultV3.CurrentSchemaVersion);
+
+            Assert.Equal(3, read.NotificationNum);
+            Assert.Equal("Nice list", read.BigMessage);
         }
 
         [Fact]

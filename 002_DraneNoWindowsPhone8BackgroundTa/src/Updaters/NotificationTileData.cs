@@ -32,12 +32,12 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.Updaters
             // Stored as the underlying int so Read can cast it back.
             writer.Write((int)NotificationType);
             writer.Write(NotificationNum);
-            writer.Write(IconUri);
-            writer.Write(BigMessage);
-            writer.Write(SmallMessage);
-            writer.Write(UserName);
-            writer.Write(TargetName);
-            writer.Write(TimeAgo);
+            writer.Write(IconUri ?? String.Empty);
+            writer.Write(BigMessage ?? String.Empty);
+            writer.Write(SmallMessage ?? String.Empty);
+            writer.Write(UserName ?? String.Empty);
+            writer.Write(TargetName ?? String.Empty);
+            writer.Write(TimeAgo ?? String.Empty);
         }
 
         /// <summary>
