@@ -245,9 +245,8 @@ namespace DraneNo.ApiV3
 
 
         /// <summary>
-        /// Edits an app list and returns the updated list wrapped in a result. Unlike
-        /// DislikeAppListItemAsync, a reply with a non-success ResultCode is returned as it is, not
-        /// thrown.
+        /// Edits an app list and returns the updated list wrapped in a result. As in
+        /// DislikeAppListItemAsync, a reply with a non-success ResultCode is thrown.
         /// </summary>
         public async Task<EntityResultV3<AppListV3>> EditListAsync(EditListRequest req)
         {
@@ -318,8 +317,10 @@ namespace DraneNo.ApiV3
                 {
                     text = await api.GetAsync("AppLists/EditList", query);
 
-                    // The ResultCode is not checked here, so callers must inspect it themselves.
+                    // As in DislikeAppListItemAsync, a code other than Success is thrown.
                     res = SerializationHelper.Deserialize<EntityResultV3<AppListV3>>(text, resultFormat);
+                    if (res.ResultCode != EnumResultCode.Success)
+                        throw new APIException<EntityResultV3<AppListV3>>(res, WebExceptionStatus.Success);
 
                 }
                 catch (WebException ex)

@@ -401,10 +401,15 @@ namespace DraneNo.ApiV3
 				{
 					rawResult = await api.GetAsync("AppLists/EditItem", q);
 
-					// This method has no ResultCode check, so a reply that arrives normally is
-					// returned to the caller even when its code is not Success.
+					// A reply that arrives normally but carries a non-success code still ends as
+					// an APIException, so callers only ever receive successful results.
 					var result = rawResult.Deserialize<BaseResultV3>(resultFormat);
 
+					if (result.ResultCode != EnumResultCode.Success)
+					{
+						BaseResultV3 errorResult = rawResult.Deserialize<BaseResultV3>(resultFormat);
+						throw new APIException<BaseResultV3>(errorResult);
+					}
 
 					return result;
 				}

@@ -178,7 +178,10 @@ namespace DraneNo.ApiV3
                         // Kept outside the return so the general catch below can try to parse the
                         // body when Deserialize throws.
                         rawResult = json;
-                        return SerializationHelper.Deserialize<EntityResultV3<AppListV3>>(rawResult, dataFormat);
+                        var textResult = SerializationHelper.Deserialize<EntityResultV3<AppListV3>>(rawResult, dataFormat);
+                        if (textResult.ResultCode != EnumResultCode.Success)
+                            throw new APIException<EntityResultV3<AppListV3>>(textResult, WebExceptionStatus.Success);
+                        return textResult;
                     }
                 }
                 catch (WebException e)
@@ -387,7 +390,10 @@ namespace DraneNo.ApiV3
                         SerializationHelper.SerializeToStream(stream, req, dataFormat, isCompressed);
                         var json = await api.PostAsync("AppLists/DeleteItems", null, null, null, requestHeaders, new MemoryStream(stream.ToArray()), notifyAfterBytes, notification, chunkTimeout).ConfigureAwait(false);
                         rawResult = json;
-                        return SerializationHelper.Deserialize<EntityResultV3<BaseResultV3>>(rawResult, dataFormat);
+                        var textResult = SerializationHelper.Deserialize<EntityResultV3<BaseResultV3>>(rawResult, dataFormat);
+                        if (textResult.ResultCode != EnumResultCode.Success)
+                            throw new APIException<EntityResultV3<BaseResultV3>>(textResult, WebExceptionStatus.Success);
+                        return textResult;
                     }
                 }
                 catch (WebException e)

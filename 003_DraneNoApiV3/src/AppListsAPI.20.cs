@@ -128,6 +128,8 @@ using DraneNo.WindowsPhone8.Model.REST;
                             notification: notification,
                             chunkTimeout: chunkTimeout);
                         result = SerializationHelper.Deserialize<EntityResultV3<BaseResultV3>>(textResponse, responseDataFormat);
+                        if (result.ResultCode != EnumResultCode.Success)
+                            throw new APIException<EntityResultV3<BaseResultV3>>(result, WebExceptionStatus.Success);
                     }
                 }
                 catch (WebException webException)
@@ -411,7 +413,10 @@ using DraneNo.WindowsPhone8.Model.REST;
                     encoding: null,
                     uploadFiles: null,
                     requestHeaders: httpHeaders);
-                return SerializationHelper.Deserialize<ActivityResultV3>(textResponse, responseDataFormat);
+                var textResult = SerializationHelper.Deserialize<ActivityResultV3>(textResponse, responseDataFormat);
+                if (textResult.ResultCode != EnumResultCode.Success)
+                    throw new APIException<ActivityResultV3>(textResult, WebExceptionStatus.Success);
+                return textResult;
             }
             else
             {

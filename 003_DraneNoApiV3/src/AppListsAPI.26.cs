@@ -114,6 +114,8 @@ namespace DraneNo.ApiV3
 						responseString = postResult;
 						EntityChangedResultV3<AppListV3> result = SerializationHelper.Deserialize<EntityChangedResultV3<AppListV3>>(responseString, requestFormat);
 						recordingStream2.Dispose();
+						if (result.ResultCode != EnumResultCode.Success)
+							throw new APIException<EntityChangedResultV3<AppListV3>>(result, WebExceptionStatus.Success);
 
 						return result;
 					}

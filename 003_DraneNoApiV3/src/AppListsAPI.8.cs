@@ -326,9 +326,10 @@ namespace DraneNo.ApiV3
                 {
                     var response = await api.GetAsync("AppLists/Delete", query);
                     resultString = response;
-                    // Unlike CreateList, deletion returns whatever result the service sent, with
-                    // no check of the result code.
+                    // As in CreateList, a code other than Success is raised as an APIException.
                     var result = SerializationHelper.Deserialize<EntityResultV3<AppListV3>>(resultString, format);
+                    if (result.ResultCode != EnumResultCode.Success)
+                        throw new APIException<EntityResultV3<AppListV3>>(result);
                     return result;
                 }
                 catch (WebException webex)

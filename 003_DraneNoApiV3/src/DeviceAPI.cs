@@ -390,10 +390,11 @@ namespace DraneNo.ApiV3
 							string _temp1;
 							_temp1 =  await api.PostAsync("Device/SetNotificationSettings", q, null, null, headers, memStream, notifyAfterBytes, notification, chunkTimeout);
 							str =  _temp1 ;
-							// Unlike the GET calls, this path returns the parsed result without
-							// checking ResultCode.
+							// As in the GET calls, a non-Ok ResultCode is thrown as an APIException.
 							BaseResultV3 _temp2 = SerializationHelper.Deserialize<BaseResultV3>( str, dataFormat);
 							memStream.Dispose();
+							if (_temp2.ResultCode != EnumResultCode.Success)
+								throw new APIException<BaseResultV3>(_temp2, WebExceptionStatus.Success);
 							return _temp2;
 						}
 						catch (WebException wex)

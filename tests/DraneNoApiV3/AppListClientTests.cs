@@ -90,6 +90,19 @@ namespace Tests.DraneNoApiV3
         }
 
         [Fact]
+        public async Task AReorderByAnotherUser_IsRefusedWithTheServiceCode()
+        {
+            string owner = await Login("ben", "d4e5f6");
+            string anna = await Login("anna", "a1b2c3");
+            AppListV3 list = await OwnersList(owner, StarMaps, StarChess);
+            var reorder = new ReorderListRequest { Token = anna, AppListId = list.AppListId, ItemIds = list.Apps.Select(i => i.AppListItemId).Reverse().ToList() };
+
+            var refused = await Assert.ThrowsAsync<APIException<EntityResultV3<AppListV3>>>(() => api.AppLists.ReorderItemsAsync(reorder));
+
+            Assert.Equal(EnumResultCode.InvalidCredentials, refused.Error.ResultCode);
+        }
+
+        [Fact]
         public async Task LikesFollowsAndComments_ReachTheOwnersNotifications()
         {
             string owner = await Login("ben", "d4e5f6");
