@@ -323,6 +323,7 @@ namespace DraneNo.ApiV3
                         throw new APIException<EntityResultV3<AppListV3>>(res, WebExceptionStatus.Success);
 
                 }
+                catch (APIException) { throw; }
                 catch (WebException ex)
                 {
                     string text2 = null;
@@ -406,6 +407,7 @@ namespace DraneNo.ApiV3
                     resBinary = await api.GetDataAsync("AppLists/EditList", query);
                     return SerializationHelper.DeserializeStream<EntityResultV3<AppListV3>>(new MemoryStream(resBinary), resultFormat, resultCompression);
                 }
+                catch (APIException) { throw; }
                 catch (WebException ex)
                 {
                     byte[] textData = null;

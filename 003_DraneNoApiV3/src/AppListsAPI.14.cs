@@ -416,6 +416,10 @@ namespace DraneNo.ApiV3
 
                 return result;
             }
+            catch (APIException)
+            {
+                throw;
+            }
             catch (WebException wex) // Read the response to get error
             {
                 string whatHappened = null;

@@ -324,6 +324,10 @@ namespace DraneNo.ApiV3
                     result = await api.GetDataAsync("AppLists/GetSingleAppList", query);
                     return SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new MemoryStream(result), dataFormat, compress);
                 }
+                catch (APIException)
+                {
+                    throw;
+                }
                 catch (WebException e)
                 {
                     byte[] stream = null;
@@ -384,6 +388,10 @@ namespace DraneNo.ApiV3
                     }
 
                     return result;
+                }
+                catch (APIException)
+                {
+                    throw;
                 }
                 catch (WebException e)
                 {
