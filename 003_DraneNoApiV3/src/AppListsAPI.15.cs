@@ -105,7 +105,12 @@ namespace DraneNo.ApiV3
                 try
                 {
                     result = await api.GetDataAsync("AppLists/GetLikesForAppListItem", query);
-                    return SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new MemoryStream(result), dataFormat, compress);
+                    var dataResult = SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new MemoryStream(result), dataFormat, compress);
+                    if (dataResult.ResultCode != EnumResultCode.Success)
+                    {
+                        throw new APIException<ListResultV3<UserV3>>(dataResult, WebExceptionStatus.Success);
+                    }
+                    return dataResult;
                 }
                 catch (WebException e)
                 {
@@ -322,7 +327,12 @@ namespace DraneNo.ApiV3
                 try
                 {
                     result = await api.GetDataAsync("AppLists/GetSingleAppList", query);
-                    return SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new MemoryStream(result), dataFormat, compress);
+                    var dataResult = SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new MemoryStream(result), dataFormat, compress);
+                    if (dataResult.ResultCode != EnumResultCode.Success)
+                    {
+                        throw new APIException<ListResultV3<UserV3>>(dataResult, WebExceptionStatus.Success);
+                    }
+                    return dataResult;
                 }
                 catch (APIException)
                 {
