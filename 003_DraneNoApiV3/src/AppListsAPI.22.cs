@@ -80,6 +80,9 @@ namespace DraneNo.ApiV3
 				try {
 					r = await api.GetDataAsync("AppLists/UndoDislikeAppListItem", q);
 					BaseResultV3 resultBase = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(r), dataFormat, compressed);
+					if (resultBase.ResultCode != EnumResultCode.Success) {
+						throw new APIException<BaseResultV3>(resultBase, WebExceptionStatus.Success);
+					}
 					return resultBase;
 				} catch (WebException e) {
 					byte[] errorData = null;
@@ -256,12 +259,20 @@ namespace DraneNo.ApiV3
 				try {
 					r = await api.GetDataAsync("AppLists/ListApps", q);
 					ActivityResultV3 resultBase = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(r), dataFormat, compressed);
+					if (resultBase.ResultCode != EnumResultCode.Success) {
+						throw new APIException<ActivityResultV3>(resultBase, WebExceptionStatus.Success);
+					}
 					return resultBase;
 				} catch (WebException e) {
+					byte[] errorData = null;
 					try {
-						// Here r is still null when GetDataAsync threw, so this parse throws and
-						// the caller receives ParseError.
-						ActivityResultV3 resultBase = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(r), dataFormat, compressed);
+						// The error body is read from the response, since r is still null when
+						// GetDataAsync threw.
+						ActivityResultV3 resultBase = null;
+						if (e.Response != null) {
+							errorData = StreamHelper.ReadToEnd(e.Response.GetResponseStream(), false);
+							resultBase = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(errorData), dataFormat, compressed);
+						}
 						throw new APIException<ActivityResultV3>(resultBase, e.Status);
 					} catch (APIException<ActivityResultV3>) {
 						throw;
