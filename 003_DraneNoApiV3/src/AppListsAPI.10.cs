@@ -214,8 +214,9 @@ namespace DraneNo.ApiV3
                         dataFormat,
                         compressed);
 
-                    // The binary path returns the parsed result whatever its ResultCode. Unlike
-                    // the text path, it does not throw for codes other than Success.
+                    // As on the text path, a code other than Success is thrown, not returned.
+                    if (moviesResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<ListResultV3<AppListV3>>(moviesResult, WebExceptionStatus.Success);
                     return moviesResult;
                 }
                 catch (WebException wex)

@@ -197,7 +197,10 @@ namespace DraneNo.ApiV3
                     resBinary = await api.GetDataAsync("AppLists/DislikeAppListItem", query);
                     // The compression flag goes to the deserializer, which decompresses the bytes
                     // itself.
-                    return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(resBinary), resultFormat, resultCompression);
+                    var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(resBinary), resultFormat, resultCompression);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException ex)
                 {
@@ -405,7 +408,10 @@ namespace DraneNo.ApiV3
                 try
                 {
                     resBinary = await api.GetDataAsync("AppLists/EditList", query);
-                    return SerializationHelper.DeserializeStream<EntityResultV3<AppListV3>>(new MemoryStream(resBinary), resultFormat, resultCompression);
+                    var binaryResult = SerializationHelper.DeserializeStream<EntityResultV3<AppListV3>>(new MemoryStream(resBinary), resultFormat, resultCompression);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<EntityResultV3<AppListV3>>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (APIException) { throw; }
                 catch (WebException ex)

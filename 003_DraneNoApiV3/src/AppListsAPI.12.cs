@@ -252,7 +252,10 @@ namespace DraneNo.ApiV3
 					rawBytes = await api.GetDataAsync("AppLists/Edit", q);
 			// The compression flag decided above is passed through, so the deserializer handles
 			// the gzip layer itself.
-			return SerializationHelper.DeserializeStream<EntityResultV3<AppListV3>>(new MemoryStream(rawBytes), resultFormat, resultCompressed);
+			var binaryResult = SerializationHelper.DeserializeStream<EntityResultV3<AppListV3>>(new MemoryStream(rawBytes), resultFormat, resultCompressed);
+			if (binaryResult.ResultCode != EnumResultCode.Success)
+				throw new APIException<EntityResultV3<AppListV3>>(binaryResult, WebExceptionStatus.Success);
+			return binaryResult;
 				}
 				catch (WebException webException)
 				{
@@ -528,7 +531,10 @@ namespace DraneNo.ApiV3
 				try
 				{
 					rawBytes = await api.GetDataAsync("AppLists/EditItem", q);
-			return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(rawBytes), resultFormat, resultCompressed);
+			var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(rawBytes), resultFormat, resultCompressed);
+			if (binaryResult.ResultCode != EnumResultCode.Success)
+				throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+			return binaryResult;
 				}
 				catch (WebException webException)
 				{

@@ -110,7 +110,10 @@ namespace DraneNo.ApiV3
 
                     responseBytes = await api.GetDataAsync("AppLists/Follow", q);
 
-                    return SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(responseBytes), dataFormat, Compressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(responseBytes), dataFormat, Compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<ActivityResultV3>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
 
                 }
                 catch (WebException weex)// Covers the www issue where GetResponseStream is not supported
@@ -345,8 +348,15 @@ namespace DraneNo.ApiV3
                     // even if the parse below fails.
                     OnResponse(responseBytes);
 
-                    return SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new MemoryStream(responseBytes), dataFormat, Compressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new MemoryStream(responseBytes), dataFormat, Compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<ListResultV3<UserV3>>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
 
+                }
+                catch (APIException)
+                {
+                    throw;
                 }
                 catch (WebException weex)// Covers the www issue where GetResponseStream is not supported
                 {

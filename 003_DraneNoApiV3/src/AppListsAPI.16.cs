@@ -257,8 +257,11 @@ namespace DraneNo.ApiV3
                 var response = await api.GetDataAsync("AppLists/GetThanks", query);
                 responseBytes = response;
 
-                return SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new MemoryStream(responseBytes),
+                var binaryResult = SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new MemoryStream(responseBytes),
                                                                                               format, compressed);
+                if (binaryResult.ResultCode != EnumResultCode.Success)
+                    throw new APIException<ListResultV3<UserV3>>(binaryResult, WebExceptionStatus.Success);
+                return binaryResult;
             }
             catch (WebException ex)
             {

@@ -234,7 +234,10 @@ namespace DraneNo.ApiV3
                 {
                     response2 = await api.GetDataAsync("AppLists/LikeAppListItem", args);
 
-                    return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(response2), dataFormat, compressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(response2), dataFormat, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException exception)
                 {
@@ -487,9 +490,12 @@ namespace DraneNo.ApiV3
                 {
                     response2 = await api.GetDataAsync("AppLists/RemoveApp", args);
 
-                    // On success the bytes are decoded directly as ActivityResultV3, with no
-                    // ResultCode check on this path.
-                    return SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(response2), dataFormat, compressed);
+                    // On success the bytes are decoded directly as ActivityResultV3. A code other
+                    // than Success is thrown, as on the text path.
+                    var binaryResult = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(response2), dataFormat, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<ActivityResultV3>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException exception)
                 {

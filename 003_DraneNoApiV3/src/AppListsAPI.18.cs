@@ -215,9 +215,11 @@ namespace DraneNo.ApiV3
                 {
                     byte[] returnval = await api.GetDataAsync("AppLists/RemoveApp", query);
                     compressedStream = returnval;
-                    // A result returned here is not checked against Success, unlike the text path.
-                    // A non-success code in a binary reply is returned to the caller as-is.
-                    return SerializationHelper.DeserializeStream<DraneNo.WindowsPhone8.Model.Models.ActivityResultV3>(new System.IO.MemoryStream(compressedStream), dataFormat, usecompression);
+                    // As on the text path, a non-success code in a binary reply is thrown.
+                    var binaryResult = SerializationHelper.DeserializeStream<DraneNo.WindowsPhone8.Model.Models.ActivityResultV3>(new System.IO.MemoryStream(compressedStream), dataFormat, usecompression);
+                    if (binaryResult.ResultCode != DraneNo.WindowsPhone8.Model.Models.EnumResultCode.Success)
+                        throw new Raldavan.Common.REST.APIException<DraneNo.WindowsPhone8.Model.Models.ActivityResultV3>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException webEx)
                 {
@@ -426,9 +428,15 @@ namespace DraneNo.ApiV3
                 {
                     byte[] returnval = await api.UploadFileDataAsync(serverUrl + "AppLists/ReorderList", query, notifyAfterBytes, notification, chunkTimeout, responseHeaders);
                     compressedStream = new System.IO.MemoryStream(returnval);
-                    // As in RemoveApp, a result from the binary path is returned without checking
-                    // its ResultCode.
-                    return SerializationHelper.DeserializeStream<DraneNo.WindowsPhone8.Model.Models.EntityResultV3<DraneNo.WindowsPhone8.Model.Models.AppListV3>>(compressedStream, dataFormat, usecompression);
+                    // As in RemoveApp, a non-success code in a binary reply is thrown.
+                    var binaryResult = SerializationHelper.DeserializeStream<DraneNo.WindowsPhone8.Model.Models.EntityResultV3<DraneNo.WindowsPhone8.Model.Models.AppListV3>>(compressedStream, dataFormat, usecompression);
+                    if (binaryResult.ResultCode != DraneNo.WindowsPhone8.Model.Models.EnumResultCode.Success)
+                        throw new Raldavan.Common.REST.APIException<DraneNo.WindowsPhone8.Model.Models.EntityResultV3<DraneNo.WindowsPhone8.Model.Models.AppListV3>>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
+                }
+                catch (Raldavan.Common.REST.APIException)
+                {
+                    throw;
                 }
                 catch (WebException webEx)
                 {

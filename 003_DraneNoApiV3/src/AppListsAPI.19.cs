@@ -110,7 +110,10 @@ namespace DraneNo.ApiV3
                     rawResult = await api.GetDataAsync("AppLists/ReorderItems", query).ConfigureAwait(false);
                     // Deserialization runs inside the try, so a malformed body lands in the
                     // general catch below and is never returned half-read.
-                    return SerializationHelper.DeserializeStream<EntityResultV3<AppListV3>>(new MemoryStream(rawResult), dataFormat, isCompressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<EntityResultV3<AppListV3>>(new MemoryStream(rawResult), dataFormat, isCompressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<EntityResultV3<AppListV3>>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException e)
                 {
@@ -337,7 +340,10 @@ namespace DraneNo.ApiV3
                 try
                 {
                     rawResult = await api.GetDataAsync("AppLists/DeleteItems", query).ConfigureAwait(false);
-                    return SerializationHelper.DeserializeStream<EntityResultV3<BaseResultV3>>(new MemoryStream(rawResult), dataFormat, isCompressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<EntityResultV3<BaseResultV3>>(new MemoryStream(rawResult), dataFormat, isCompressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<EntityResultV3<BaseResultV3>>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException e)
                 {

@@ -264,7 +264,10 @@ using DraneNo.WindowsPhone8.Model.REST;
                 try
                 {
                     binaryResponse = await this.api.GetDataAsync("AppLists/ReorderLists", q);
-                    return SerializationHelper.DeserializeStream<EntityResultV3<BaseResultV3>>(new MemoryStream(binaryResponse), responseDataFormat, useGZip);
+                    var binaryResult = SerializationHelper.DeserializeStream<EntityResultV3<BaseResultV3>>(new MemoryStream(binaryResponse), responseDataFormat, useGZip);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<EntityResultV3<BaseResultV3>>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException webException)
                 {
@@ -423,7 +426,10 @@ using DraneNo.WindowsPhone8.Model.REST;
                 // The binary path sends q without the headers built above. The reply is decoded
                 // with the same format and gzip setting.
                 byte[] binaryResponse = await this.api.GetDataAsync("AppLists/DeleteList", q);
-                return SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(binaryResponse), responseDataFormat, useGZip);
+                var binaryResult = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(binaryResponse), responseDataFormat, useGZip);
+                if (binaryResult.ResultCode != EnumResultCode.Success)
+                    throw new APIException<ActivityResultV3>(binaryResult, WebExceptionStatus.Success);
+                return binaryResult;
             }
         }
     }

@@ -191,11 +191,12 @@ namespace DraneNo.ApiV3
                 try
                 {
                     respData = await api.GetDataAsync("AppLists/Thank", query);
-                    // Decompression is left to DeserializeStream through the compressed flag. No
-                    // result-code check is made on this path.
+                    // Decompression is left to DeserializeStream through the compressed flag.
                     var retval = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(respData), outputFormat, compressed);
 
 
+                    if (retval.ResultCode != EnumResultCode.ResultCodeValid)
+                        throw new APIException<ActivityResultV3>(retval, WebExceptionStatus.Success);
                     return retval;
                 }
                 catch (WebException webex)
@@ -434,6 +435,8 @@ namespace DraneNo.ApiV3
                     var retval = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(respData), outputFormat, compressed);
 
 
+                    if (retval.ResultCode != EnumResultCode.ResultCodeValid)
+                        throw new APIException<BaseResultV3>(retval, WebExceptionStatus.Success);
                     return retval;
                 }
                 catch (WebException webex)

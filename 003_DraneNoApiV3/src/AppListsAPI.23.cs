@@ -105,7 +105,10 @@ namespace DraneNo.ApiV3
                 {
                     data = await this.api.GetDataAsync("AppLists/Unfollow", q);
 
-                    return SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(data), dataFormat, compressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(data), dataFormat, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<ActivityResultV3>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException wex)
                 {

@@ -171,7 +171,9 @@ namespace DraneNo.ApiV3
                     rawResult = await api.GetDataAsync("AppLists/UnlikeAppListItem", q);
                     // The MemoryStream wraps the downloaded bytes as they are. Any gzip decoding
                     // is left to DeserializeStream via the compress flag.
-                    return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(rawResult), dataFormat, compress);
+                    var result = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(rawResult), dataFormat, compress);
+                    if (result.ResultCode != EnumResultCode.Success) throw new APIException<BaseResultV3>(result, WebExceptionStatus.Success);
+                    return result;
                 }
                 catch (WebException ex)
                 {
@@ -356,7 +358,9 @@ namespace DraneNo.ApiV3
                 try
                 {
                     rawResult = await api.GetDataAsync("AppLists/GetActivityForAppList", q);
-                    return SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(rawResult), dataFormat, compress);
+                    var result = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(rawResult), dataFormat, compress);
+                    if (result.ResultCode != EnumResultCode.Success) throw new APIException<ActivityResultV3>(result, WebExceptionStatus.Success);
+                    return result;
                 }
                 catch (WebException ex)
                 {

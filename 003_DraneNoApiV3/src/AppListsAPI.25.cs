@@ -207,7 +207,10 @@ namespace DraneNo.ApiV3
                 actData = await api.GetDataAsync(@"AppLists/Unthank", q);
                 // On this path a null or unreadable actData makes MemoryStream throw. That lands
                 // in the generic catch below, which fails the same way and reports a plain Error.
-                return SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(actData), dataFormat, compressed);
+                var binaryResult = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(actData), dataFormat, compressed);
+                if (binaryResult.ResultCode != EnumResultCode.NoError)
+                    throw new APIException<ActivityResultV3>(binaryResult, WebExceptionStatus.Success);
+                return binaryResult;
             }
             catch (WebException wex)
             {
@@ -419,7 +422,10 @@ namespace DraneNo.ApiV3
                 // call api      
                 MemoryStream ms = new MemoryStream();
                 ecDataBytes = await  api.PostDataAsync(@"AppLists/UploadAppListImage", q, headers, ms.ToArray(), notifyAfterBytes, notification, chunkTimeout);
-                return SerializationHelper.DeserializeStream<EntityChangedResultV3<AppListV3>>(new MemoryStream(ecDataBytes), dataFormat, compressed);
+                var binaryResult = SerializationHelper.DeserializeStream<EntityChangedResultV3<AppListV3>>(new MemoryStream(ecDataBytes), dataFormat, compressed);
+                if (binaryResult.ResultCode != EnumResultCode.NoError)
+                    throw new APIException<EntityChangedResultV3<AppListV3>>(binaryResult, WebExceptionStatus.Success);
+                return binaryResult;
             }
             catch (WebException wex)
             {

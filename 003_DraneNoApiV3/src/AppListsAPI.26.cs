@@ -209,7 +209,10 @@ namespace DraneNo.ApiV3
 					recordingBufferCompressed = await this.api.GetDataAsync("AppLists/UploadListImage", q);
 					using (MemoryStream recordingStream = new MemoryStream(recordingBufferCompressed))
 					{
-						return SerializationHelper.DeserializeStream<EntityChangedResultV3<AppListV3>>(recordingStream, requestFormat, compressed);
+						var binaryResult = SerializationHelper.DeserializeStream<EntityChangedResultV3<AppListV3>>(recordingStream, requestFormat, compressed);
+						if (binaryResult.ResultCode != EnumResultCode.Success)
+							throw new APIException<EntityChangedResultV3<AppListV3>>(binaryResult, WebExceptionStatus.Success);
+						return binaryResult;
 					}
 				}
 				catch (WebException webEx)

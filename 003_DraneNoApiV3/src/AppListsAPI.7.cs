@@ -98,7 +98,10 @@ namespace DraneNo.ApiV3
                     responseBytes = response;
                     // The whole response is held in memory before it is deserialized.
                     // DeserializeStream receives the compressed flag so it can decompress.
-                    return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), format, compressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), format, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException webError)
                 {
@@ -333,7 +336,10 @@ namespace DraneNo.ApiV3
                     // query string.
                     var response = await this.api.PostDataAsync("AppLists", query, null, null);
                     responseBytes = response;
-                    return SerializationHelper.DeserializeStream<CreationResultV3<AppListV3>>(new MemoryStream(responseBytes), format, compressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<CreationResultV3<AppListV3>>(new MemoryStream(responseBytes), format, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<CreationResultV3<AppListV3>>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException webError)
                 {

@@ -208,7 +208,10 @@ namespace DraneNo.ApiV3
                 {
                     var response = await api.GetDataAsync("AppLists/Create", query);
                     stream = response;
-                    return SerializationHelper.DeserializeStream<CreationResultV3<AppListV3>>(new MemoryStream(stream), format, compressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<CreationResultV3<AppListV3>>(new MemoryStream(stream), format, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<CreationResultV3<AppListV3>>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException webex)
                 {
@@ -421,7 +424,10 @@ namespace DraneNo.ApiV3
                 {
                     var response = await api.GetDataAsync("AppLists/Delete", query);
                     stream = response;
-                    return SerializationHelper.DeserializeStream<EntityResultV3<AppListV3>>(new MemoryStream(stream), format, compressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<EntityResultV3<AppListV3>>(new MemoryStream(stream), format, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<EntityResultV3<AppListV3>>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException webex)
                 {

@@ -119,7 +119,10 @@ namespace DraneNo.ApiV3
                     response = await api.GetDataAsync("AppLists/Detail", q);
                     using (Stream stream = new MemoryStream(response))
                     {
-                        return SerializationHelper.DeserializeStream<ListResultV3<AppListV3>>(stream, format, compressed);
+                        var binaryResult = SerializationHelper.DeserializeStream<ListResultV3<AppListV3>>(stream, format, compressed);
+                        if (binaryResult.ResultCode != EnumResultCode.Success)
+                            throw new APIException<ListResultV3<AppListV3>>(binaryResult, WebExceptionStatus.Success);
+                        return binaryResult;
                     }
                 }
                 catch (WebException e)
@@ -162,6 +165,11 @@ namespace DraneNo.ApiV3
 
                         // throw exception
                         throw new APIException<ListResultV3<AppListV3>>(execption, WebExceptionStatus.Success);
+                    }
+                    catch (APIException)
+                    {
+                        //Just rethrow this exception if it is an APIException
+                        throw;
                     }
                     catch (Exception x)
                     {
@@ -381,7 +389,10 @@ namespace DraneNo.ApiV3
                 try
                 {
                     response = await api.GetDataAsync("AppLists/Delete", qList);
-                    return SerializationHelper.DeserializeStream<EntityResultV3<AppListV3>>(new MemoryStream(response), format, compressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<EntityResultV3<AppListV3>>(new MemoryStream(response), format, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<EntityResultV3<AppListV3>>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException e)
                 {

@@ -214,6 +214,8 @@ namespace DraneNo.ApiV3
                     // bytes first.
                     var result = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseAsData), dataFormat, compressed);
 
+                    if (result.ResultCode != EnumResultCode.None)
+                        throw new APIException<BaseResultV3>(result, WebExceptionStatus.Success);
                     return result;
                 }
                 catch (WebException webEx)
@@ -451,6 +453,8 @@ namespace DraneNo.ApiV3
 
                     var result = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(responseAsData), dataFormat, compressed);
 
+                    if (result.ResultCode != EnumResultCode.None)
+                        throw new APIException<ActivityResultV3>(result, WebExceptionStatus.Success);
                     return result;
                 }
                 catch (WebException webEx)

@@ -197,7 +197,10 @@ namespace DraneNo.ApiV3
 				try 
 				{
 					bytes = await api.GetDataAsync("Device/LogPush", q);
-					return SerializationHelper.DeserializeStream<BaseResultV3>( new MemoryStream(bytes), dataFormat, compressed);
+					var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>( new MemoryStream(bytes), dataFormat, compressed);
+					if (binaryResult.ResultCode != EnumResultCode.Success)
+						throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+					return binaryResult;
 				}
 				catch (WebException wex)
 				{
@@ -478,7 +481,10 @@ namespace DraneNo.ApiV3
 					// The binary branch fetches with GetDataAsync and sends neither the headers
 					// nor the body built above.
 					bytes = await api.GetDataAsync("Device/SetNotificationSettings", q);
-					return SerializationHelper.DeserializeStream<BaseResultV3>( new MemoryStream(bytes), dataFormat, compressed);
+					var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>( new MemoryStream(bytes), dataFormat, compressed);
+					if (binaryResult.ResultCode != EnumResultCode.Success)
+						throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+					return binaryResult;
 				}
 				catch (WebException wex)
 				{
@@ -731,7 +737,10 @@ namespace DraneNo.ApiV3
 				try 
 				{
 					bytes = await api.GetDataAsync("Device/SubscribePush", q);
-					return SerializationHelper.DeserializeStream<BaseResultV3>( new MemoryStream(bytes), dataFormat, compressed);
+					var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>( new MemoryStream(bytes), dataFormat, compressed);
+					if (binaryResult.ResultCode != EnumResultCode.Success)
+						throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+					return binaryResult;
 				}
 				catch (WebException wex)
 				{
@@ -980,7 +989,10 @@ namespace DraneNo.ApiV3
 				try 
 				{
 					bytes = await api.GetDataAsync("Device/UnsubscribePush", q);
-					return SerializationHelper.DeserializeStream<BaseResultV3>( new MemoryStream(bytes), dataFormat, compressed);
+					var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>( new MemoryStream(bytes), dataFormat, compressed);
+					if (binaryResult.ResultCode != EnumResultCode.Success)
+						throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+					return binaryResult;
 				}
 				catch (WebException wex)
 				{
