@@ -352,9 +352,17 @@ namespace DraneNo.ApiV3
                     EntityChangedResultV3<AppListV3>
                             ecData = SerializationHelper.Deserialize<EntityChangedResultV3<AppListV3>>(resp, dataFormat);
 
-                    // Unlike GetActivityAsync, this path does not check ResultCode, so a parsed
-                    // reply reporting an error is returned as a normal result.
+                    // As in GetActivityAsync, a parsed reply reporting a result code other than
+                    // NoError is thrown rather than returned.
+                    if (ecData != null && ecData.ResultCode != EnumResultCode.NoError)
+                    {
+                        throw new APIException<EntityChangedResultV3<AppListV3>>(ecData, WebExceptionStatus.Success);
+                    }
                     return ecData;
+                }
+                catch (APIException)
+                {
+                    throw;
                 }
                 catch (WebException wex)
                 {
@@ -426,6 +434,10 @@ namespace DraneNo.ApiV3
                 if (binaryResult.ResultCode != EnumResultCode.NoError)
                     throw new APIException<EntityChangedResultV3<AppListV3>>(binaryResult, WebExceptionStatus.Success);
                 return binaryResult;
+            }
+            catch (APIException)
+            {
+                throw;
             }
             catch (WebException wex)
             {
