@@ -142,6 +142,11 @@ namespace DraneNo.ApiV3
                         }
                         throw new APIException<ListResultV3<AppListV3>>(deserializedException, e.Status);
                     }
+                    catch (APIException)
+                    {
+                        //Just rethrow this exception if it is an APIException
+                        throw;
+                    }
                     catch (Exception del)
                     {
                         throw new APIException<ListResultV3<AppListV3>>
@@ -270,6 +275,11 @@ namespace DraneNo.ApiV3
                             e.Status
                         );
                     }
+                }
+                catch (APIException)
+                {
+                    //Just rethrow this exception if it is an APIException
+                    throw;
                 }
 
                 catch (Exception e)
