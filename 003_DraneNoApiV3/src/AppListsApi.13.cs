@@ -381,11 +381,15 @@ namespace DraneNo.ApiV3
 
                         if (webEx.Response != null)
                         {
-                            // Unlike EditComment, this path always gzip-decodes the error body
-                            // without checking Content-Encoding. It also reads the text with
+                            var isGzip = false;
+                            // As in EditComment, the error body is gzip-decoded only when the
+                            // response says gzip. It also reads the text with
                             // StreamReader's default encoding.
+                            if (webEx.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
+                                isGzip = true;
+
                             using (var s = webEx.Response.GetResponseStream())
-                            using (var stream = new Raldavan.Common.Serialization.GZipStream(s, Raldavan.Common.Serialization.CompressionMode.Decompress))
+                            using (var stream = isGzip ? new Raldavan.Common.Serialization.GZipStream(s, Raldavan.Common.Serialization.CompressionMode.Decompress) : s)
                             using (var sr = new StreamReader(stream))
                             {
                                 content = sr.ReadToEnd();
