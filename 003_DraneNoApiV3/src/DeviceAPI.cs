@@ -379,6 +379,8 @@ namespace DraneNo.ApiV3
 			};
 			if (dataFormat != DataFormat.Binary && !compressed) // Strings!
 			{
+				if (req == null)
+					throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.UnknownError }, WebExceptionStatus.Success);
 				using (MemoryStream stream = new MemoryStream())
 				{
 					// The body is serialized once into a buffer. It is then copied into a new
