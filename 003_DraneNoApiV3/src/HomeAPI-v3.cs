@@ -365,11 +365,11 @@ public partial class HomeAPI
       }
      };
    var respHeaders = headers;
-   // The routing is the reverse of Init: plain formats post the serialized request, while binary
-   // or compressed formats send a GET built from the query.
-   if (responseFormat != DataFormat.Binary && !compress)
+   // The routing matches Init: binary or compressed formats post the serialized request, while
+   // every other format sends a GET built from the query.
+   if (responseFormat == DataFormat.Binary || compress)
     {
-     // plain response: post the serialized request
+     // binary or compressed response: post the serialized request
      string sResult = string.Empty;
      BaseResultV3 result;
      try
@@ -484,7 +484,7 @@ public partial class HomeAPI
       }
      return result;
     }
-   // binary or compressed response
+   // non-binary response
    byte[] content = null;
    try
     {
