@@ -150,10 +150,13 @@ namespace DraneNo.ApiV3
 					using (var ms = new MemoryStream())
 					{
 						//must serialize current body to create required content type and content
-						req.Body.WriteToStream(ms);
-						// The body's own content type replaces the one derived from the data
-						// format, because the body decides how it was written.
-						headerDictionary["Content-Type"] = req.Body.ContentType;
+						if (req != null)
+						{
+							req.Body.WriteToStream(ms);
+							// The body's own content type replaces the one derived from the data
+							// format, because the body decides how it was written.
+							headerDictionary["Content-Type"] = req.Body.ContentType;
+						}
 						
 						// The copy starts at position 0. The original stream sits at its end after
 						// writing, so posting it directly would send nothing.
