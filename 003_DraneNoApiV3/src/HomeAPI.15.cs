@@ -148,7 +148,11 @@ namespace DraneNo.ApiV3
                 try
                 {
                     resp = await api.GetDataAsync("Home/UsersWorthFollowing", q);
-                    return SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new System.IO.MemoryStream(resp), f, compressed);
+                    ListResultV3<UserV3> res = SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new System.IO.MemoryStream(resp), f, compressed);
+                    if (res.ResultCode != EnumResultCode.Success)
+                        throw new APIException<ListResultV3<UserV3>>(res, System.Net.WebExceptionStatus.Success);
+                    else
+                        return res;
                 }
                 catch (System.Net.WebException wex)
                 {
@@ -161,9 +165,9 @@ namespace DraneNo.ApiV3
                             bResp = StreamHelper.ReadToEnd(wex.Response.GetResponseStream(), false);
                             r = SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new System.IO.MemoryStream(bResp), f, compressed);
                         }
+                        else
+                            r = new ListResultV3<UserV3>() { ResultCode = EnumResultCode.NetworkError };
 
-                        // When the error carries no response body, r stays null and the exception
-                        // holds no result object.
                         throw new APIException<ListResultV3<UserV3>>(r, wex.Status);
                     }
                     catch (APIException) { throw; }
