@@ -194,7 +194,10 @@ namespace DraneNo.ApiV3
                     buffer = await api.GetDataAsync("Home/NewAppsFeed", query);
                     // The whole reply is buffered first, then unzipped and deserialized from
                     // memory according to isCompressed.
-                    return new MemoryStream(buffer).DeserializeStream<NewAppsFeedV3>(dataFormat, isCompressed);
+                    var resultModel = new MemoryStream(buffer).DeserializeStream<NewAppsFeedV3>(dataFormat, isCompressed);
+                    if (resultModel.ResultCode != EnumResultCode.Success)
+                        throw new APIException<NewAppsFeedV3>(resultModel);
+                    return resultModel;
                 }
                 catch (WebException ex)
                 {
@@ -209,10 +212,11 @@ namespace DraneNo.ApiV3
                             errorBuffer = ex.Response.GetResponseStream().ReadToEnd(false);
                             obj = new MemoryStream(errorBuffer).DeserializeStream<NewAppsFeedV3>(dataFormat, isCompressed);
                         }
+                        else
+                        {
+                            obj = new NewAppsFeedV3() { ResultCode = EnumResultCode.NetworkError };
+                        }
 
-
-                        // obj stays null when there is no response, so this exception then has no
-                        // model and only ex.Status.
                         throw new APIException<NewAppsFeedV3>(obj, ex.Status);
                     }
                     catch (APIException)

@@ -99,7 +99,10 @@ namespace DraneNo.ApiV3
                     // query
                     data = await api.GetDataAsync("Home/NewAppsFeedGrouped", q);
                     // unwrap result, which may be compressed
-                    return SerializationHelper.DeserializeStream<NewAppsFeedV4>(new MemoryStream(data), localFormat, isCompressed);
+                    NewAppsFeedV4 feed = SerializationHelper.DeserializeStream<NewAppsFeedV4>(new MemoryStream(data), localFormat, isCompressed);
+                    if (feed.ResultCode != EnumResultCode.Success)
+                        throw new APIException<NewAppsFeedV4>(feed, WebExceptionStatus.Success);
+                    return feed;
                 }
                 catch (WebException wex)
                 {
@@ -110,6 +113,10 @@ namespace DraneNo.ApiV3
                         {
                             data = StreamHelper.ReadToEnd(wex.Response.GetResponseStream(), false);
                             res = SerializationHelper.DeserializeStream<NewAppsFeedV4>(new MemoryStream(data), localFormat, isCompressed);
+                        }
+                        else
+                        {
+                            res = new NewAppsFeedV4() { ResultCode = EnumResultCode.NetworkError };
                         }
 
                         throw new APIException<NewAppsFeedV4>(res, wex.Status);

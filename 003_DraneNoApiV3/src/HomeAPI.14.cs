@@ -279,8 +279,13 @@ namespace DraneNo.ApiV3
 							bytes = e.Response.GetResponseStream().ReadToEnd(false);
 							base1 = SerializationHelper.DeserializeStream<SpotLightResultV3>(new MemoryStream(bytes), dataFormat, compress);
 						}
-						// base1 stays null when there was no response, so the failure may carry no
-						// result.
+						else
+						{
+							base1 = new SpotLightResultV3()
+							{
+								ResultCode = EnumResultCode.NetworkError
+							};
+						}
 						throw new APIException<SpotLightResultV3>(base1, e.Status);
 					}
 					catch (APIException)

@@ -226,7 +226,14 @@ namespace DraneNo.ApiV3
                     responseData = await api.GetDataAsync("Home/FeaturedMetadata", query);
                     // The stream deserializer receives the compressed flag and does the
                     // decompression itself. The bytes are handed over as received.
-                    return SerializationHelper.DeserializeStream<FeaturedMetadata>(new System.IO.MemoryStream(responseData), responseFormat, responseCompressed);
+                    var _result = SerializationHelper.DeserializeStream<FeaturedMetadata>(new System.IO.MemoryStream(responseData), responseFormat, responseCompressed);
+
+                    if (_result.ResultCode != EnumResultCode.Success)
+                    {
+                        // Error, throw the APIException with the custom response object
+                        throw new APIException<FeaturedMetadata>(_result, System.Net.WebExceptionStatus.Success);
+                    }
+                    else return _result;
                 }
                 catch (System.Net.WebException wex)
                 {
@@ -240,6 +247,10 @@ namespace DraneNo.ApiV3
                             // The error body is decoded with the same format and compression
                             // settings as a successful reply.
                             _errresponse = SerializationHelper.DeserializeStream<FeaturedMetadata>(new System.IO.MemoryStream(responseData), responseFormat, responseCompressed);
+                        }
+                        else
+                        {
+                            _errresponse = new FeaturedMetadata() { ResultCode = EnumResultCode.NotFound_404 };
                         }
 
                         // Error, throw the APIException with the custom response object

@@ -221,6 +221,8 @@ namespace DraneNo.ApiV3
                 {
                     resultData = await api.GetDataAsync("Home/LeaderboardPaged", param);
                     LeaderBoardResultV4 ret = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(resultData), dataFormat, isCompressed);
+                    if (ret.ResultCode != EnumResultCode.Success)
+                        throw new APIException<LeaderBoardResultV4>(ret);
                     return ret;
                 }
                 catch (WebException ex)
@@ -235,9 +237,12 @@ namespace DraneNo.ApiV3
                             byte[] errorData = StreamHelper.ReadToEnd(ex.Response.GetResponseStream(), false);
                             err = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(errorData), dataFormat, isCompressed);
                         }
+                        else
+                        {
+                            // With no response at all, the caller is told NetworkError.
+                            err = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
+                        }
 
-                        // err is null when the exception carried no response, so the exception's
-                        // result may be null here.
                         throw new APIException<LeaderBoardResultV4>(err, ex.Status);
                     }
                     catch (APIException)
@@ -457,6 +462,8 @@ namespace DraneNo.ApiV3
                 {
                     resultData = await api.GetDataAsync("Home/LeaderboardMorePaged", param);
                     LeaderBoardResultV4 ret = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(resultData), dataFormat, isCompressed);
+                    if (ret.ResultCode != EnumResultCode.Success)
+                        throw new APIException<LeaderBoardResultV4>(ret);
                     return ret;
                 }
                 catch (WebException ex)
@@ -471,6 +478,10 @@ namespace DraneNo.ApiV3
                             // status.
                             resultData = StreamHelper.ReadToEnd(ex.Response.GetResponseStream(), false);
                             err = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(resultData), dataFormat, isCompressed);
+                        }
+                        else
+                        {
+                            err = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
 
                         throw new APIException<LeaderBoardResultV4>(err, ex.Status);

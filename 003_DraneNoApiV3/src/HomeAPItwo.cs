@@ -186,10 +186,12 @@ namespace DraneNo.ApiV3
                 try
                 {
                     resultData = await api.GetDataAsync("Home/Init", qry);
-                    // On this path the ResultCode is not checked, so a non-success reply is
-                    // returned to the caller and not thrown.
-                    return DraneNo.WindowsPhone8.Model.REST.SerializationHelper.DeserializeStream<InitResultV3>(
+                    // As on the text path, a non-success reply is thrown, not returned.
+                    InitResultV3 result = DraneNo.WindowsPhone8.Model.REST.SerializationHelper.DeserializeStream<InitResultV3>(
                         new System.IO.MemoryStream(resultData), dataFormat, compressed);
+                    if (result.ResultCode != EnumResultCode.Success)
+                        throw new APIException<InitResultV3>(result, WebExceptionStatus.Success);
+                    return result;
                 }
                 catch (WebException wex)
                 {
@@ -205,8 +207,10 @@ namespace DraneNo.ApiV3
                             errorData = StreamHelper.ReadToEnd(wex.Response.GetResponseStream(), false);
                             errorResult = SerializationHelper.DeserializeStream<InitResultV3>(new MemoryStream(errorData), dataFormat, compressed);
                         }
-                        // With no response, errorResult stays null and the exception carries no
-                        // result object.
+                        else
+                        {
+                            errorResult = new InitResultV3 { ResultCode = EnumResultCode.NetworkError };
+                        }
                         throw new APIException<InitResultV3>(errorResult, wex.Status);
                     }
                     catch (APIException) { throw; }
@@ -385,10 +389,12 @@ namespace DraneNo.ApiV3
                 try
                 {
                     resultData = await api.GetDataAsync("Home/LeaderBoards", qry);
-                    // The ResultCode is not checked on the binary or compressed path. A
-                    // non-success reply is returned as a result.
-                    return DraneNo.WindowsPhone8.Model.REST.SerializationHelper.DeserializeStream<LeaderBoardResultV4>(
+                    // As on the text path, a non-success reply is thrown, not returned.
+                    LeaderBoardResultV4 result = DraneNo.WindowsPhone8.Model.REST.SerializationHelper.DeserializeStream<LeaderBoardResultV4>(
                         new System.IO.MemoryStream(resultData), dataFormat, compressed);
+                    if (result.ResultCode != EnumResultCode.Success)
+                        throw new APIException<LeaderBoardResultV4>(result, WebExceptionStatus.Success);
+                    return result;
                 }
                 catch (WebException wex)
                 {
@@ -401,7 +407,10 @@ namespace DraneNo.ApiV3
                             errorData = StreamHelper.ReadToEnd(wex.Response.GetResponseStream(), false);
                             errorResult = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(errorData), dataFormat, compressed);
                         }
-                        // errorResult is null when the exception had no response.
+                        else
+                        {
+                            errorResult = new LeaderBoardResultV4 { ResultCode = EnumResultCode.NetworkError };
+                        }
                         throw new APIException<LeaderBoardResultV4>(errorResult, wex.Status);
                     }
                     catch (APIException) { throw; }
