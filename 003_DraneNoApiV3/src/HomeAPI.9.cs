@@ -227,6 +227,10 @@ namespace DraneNo.ApiV3
 					// On the byte path, decompression is left to DeserializeStream through the
 					// compressed flag.
 					MultiFeaturedMetadata result = SerializationHelper.DeserializeStream<MultiFeaturedMetadata>(new MemoryStream(response), fmt, compressed);
+					if (result.ResultCode != EnumResultCode.SUCCESS)
+					{
+						throw new APIException<MultiFeaturedMetadata>(result);
+					}
 					return result;
 				}
 				catch (WebException webException)
@@ -242,7 +246,14 @@ namespace DraneNo.ApiV3
 							r = StreamHelper.ReadToEnd(webException.Response.GetResponseStream(), false);
 							result = SerializationHelper.DeserializeStream<MultiFeaturedMetadata>(new MemoryStream(r), fmt, compressed);
 						}
-						// The result stays null when the failure carried no response object.
+						else
+						{
+							// A failure with no response object is reported as no data found.
+							result = new MultiFeaturedMetadata()
+							{
+								ResultCode = EnumResultCode.FAILURE_NO_DATA_FOUND
+							};
+						}
 						throw new APIException<MultiFeaturedMetadata>(result, webException.Status);
 					}
 					catch (APIException)
@@ -471,6 +482,10 @@ namespace DraneNo.ApiV3
 					response = await this.api.GetDataAsync("Home/GetUserFeed", parameters);
 
 					MyFeedResult result = SerializationHelper.DeserializeStream<MyFeedResult>(new MemoryStream(response), fmt, compressed);
+					if (result.ResultCode != EnumResultCode.SUCCESS)
+					{
+						throw new APIException<MyFeedResult>(result);
+					}
 					return result;
 				}
 				catch (WebException webException)
@@ -483,6 +498,13 @@ namespace DraneNo.ApiV3
 						{
 							r = StreamHelper.ReadToEnd(webException.Response.GetResponseStream(), false);
 							result = SerializationHelper.DeserializeStream<MyFeedResult>(new MemoryStream(r), fmt, compressed);
+						}
+						else
+						{
+							result = new MyFeedResult()
+							{
+								ResultCode = EnumResultCode.FAILURE_NO_DATA_FOUND
+							};
 						}
 						throw new APIException<MyFeedResult>(result, webException.Status);
 					}
