@@ -184,11 +184,40 @@ namespace DraneNo.ApiV3
 		{
 			// This is the follow-up page call; it uses its own route, distinct from the first-page
 			// leaderboard route.
+			dcrest.Query inquery = new dcrest.Query();
+			if(req != null) 
+			{
+				inquery["category"] = format(req.Category);  // The category of the current leaderboard view was coming from.
+				inquery["interval"] = format(req.Interval);  // The interval of the current leaderboard view request is.
+				inquery["pagesize"] = format(req.PageSize);  // Cardinality of items in a result page.
+				inquery["pageindex"] = format(req.PageIndex);  // Index of page of items to get, zero-based.
+				inquery["leaderboardversion"] = format(req.LeaderBoardVersion);  // The version of leaderboard
+				inquery["token"] = format(req.Token);  // Personalized Service Token
+				inquery["uniqueid"] = format(req.UniqueId);  // Unique ID of the User
+				inquery["countrycode"] = format(req.CountryCode);  // Caller's country code.
+				inquery["osversion"] = format(req.OsVersion);  // Caller's OS version.
+				inquery["clientversion"] = format(req.ClientVersion);  // Caller's DraneNo client version (versionName for DraneNo Android client).
+				inquery["currentuiculture"] = format(req.CurrentUICulture);  // Caller's UI Culture name in language-region format e.g. en-US. This is preferred over CultureCode.
+				inquery["currentculture"] = format(req.CurrentCulture);  // Caller's non-UI Culture name in language-region format e.g. en-US. This is preferred over CultureCode.
+				inquery["schemaversion"] = format(req.SchemaVersion);  // Schema version requested by client.
+				inquery["format"] = format(req.Format);  // Format override. For requests that use the GET http verb, clients may set the format with a query parameter.
+				inquery["networkinterfacetype"] = format(req.NetworkInterfaceType);  // Device NetworkInterfaceType enum
+				inquery["screenpixelheight"] = format(req.ScreenPixelHeight);  // Device display screen pixel height.
+				inquery["screenpixelwidth"] = format(req.ScreenPixelWidth);  // Device display screen pixel width.
+				inquery["statistics"] = format(req.Statistics);  // true to see verbose statistics about how the response was composed, false otherwise.
+				inquery["nocache"] = format(req.NoCache);  // Disable response caching both by the client and server entirely, when true.
+				inquery["companionapp"] = format(req.CompanionApp);  // Caller's companion app type. Must follow the rule {CLIENT_PLATFORM}_{CLIENT_APP_ID}
+				inquery["previewmode"] = format(req.PreviewMode);  // Preview mode for stage build.
+				inquery["deviceid"] = format(req.DeviceId);  //  string device Id
+				inquery["region"] = format(req.Region);  // region
+				inquery["devicetype"] = format(req.DeviceType);  // device type
+				inquery["platformfilter"] = format(req.PlatformFilter);  // platform filter
+				inquery["clientplatform"] = format(req.ClientPlatform);  // client platform
+				inquery["clientappid"] = format(req.ClientAppId);  // client application id
+			}
 			var res = await api.GetForEntityAsync<DraneNo.WindowsPhone8.Model.Models.LeaderBoardResultV4>("Home/LeaderboardPagedMore", 
 					SecurityType.Public, 
-					new dcrest.Query()
-					{
-					});
+					inquery);
 			// Failures propagate unchanged through the task; nothing here retries or substitutes a
 			// default result.
 			return res;
