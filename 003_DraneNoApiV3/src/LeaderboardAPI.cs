@@ -110,7 +110,13 @@ namespace DraneNo.ApiV3 {
                     // A deserialization failure here is not a WebException. It falls to the catch
                     // (Exception) block, which tries the same bytes once more and wraps whatever
                     // it gets.
-                    return SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(data), responseFormat, responseCompressed);
+                    LeaderBoardResultV4 result = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(data), responseFormat, responseCompressed);
+
+                    if (result.ResultCode != EnumResultCode.Success) {
+                        throw new APIException<LeaderBoardResultV4>(result, WebExceptionStatus.Success);
+                    }
+
+                    return result;
                 }
                 catch (WebException Exception) {
                     byte[] d = null;
@@ -125,9 +131,12 @@ namespace DraneNo.ApiV3 {
                             d = StreamHelper.ReadToEnd(Exception.Response.GetResponseStream(), false);
                             a = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(d), responseFormat, responseCompressed);
                         }
+                        else {
+                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
+                        }
 
                         // When the failure has no response, for example a timeout or name lookup
-                        // failure, the exception carries a null result together with the
+                        // failure, the exception carries a NetworkError result together with the
                         // WebException status.
                         throw new APIException<LeaderBoardResultV4>(
                             a,
@@ -427,7 +436,13 @@ namespace DraneNo.ApiV3 {
                 try {
                     data = await api.GetDataAsync("Leaderboard/Page", query);
 
-                    return SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(data), responseFormat, responseCompressed);
+                    LeaderBoardResultV4 result = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(data), responseFormat, responseCompressed);
+
+                    if (result.ResultCode != EnumResultCode.Success) {
+                        throw new APIException<LeaderBoardResultV4>(result, WebExceptionStatus.Success);
+                    }
+
+                    return result;
                 }
                 catch (WebException Exception) {
                     byte[] d = null;
@@ -438,6 +453,9 @@ namespace DraneNo.ApiV3 {
                         if (Exception.Response != null) {
                             d = StreamHelper.ReadToEnd(Exception.Response.GetResponseStream(), false);
                             a = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(d), responseFormat, responseCompressed);
+                        }
+                        else {
+                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
 
                         throw new APIException<LeaderBoardResultV4>(
@@ -700,7 +718,13 @@ namespace DraneNo.ApiV3 {
                 try {
                     data = await api.GetDataAsync("Leaderboard/TopChart", query);
 
-                    return SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(data), responseFormat, responseCompressed);
+                    LeaderBoardResultV4 result = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(data), responseFormat, responseCompressed);
+
+                    if (result.ResultCode != EnumResultCode.Success) {
+                        throw new APIException<LeaderBoardResultV4>(result, WebExceptionStatus.Success);
+                    }
+
+                    return result;
                 }
                 catch (WebException Exception) {
                     byte[] d = null;
@@ -711,6 +735,9 @@ namespace DraneNo.ApiV3 {
                         if (Exception.Response != null) {
                             d = StreamHelper.ReadToEnd(Exception.Response.GetResponseStream(), false);
                             a = SerializationHelper.DeserializeStream<LeaderBoardResultV4>(new MemoryStream(d), responseFormat, responseCompressed);
+                        }
+                        else {
+                            a = new LeaderBoardResultV4() { ResultCode = EnumResultCode.NetworkError };
                         }
 
                         throw new APIException<LeaderBoardResultV4>(
