@@ -299,7 +299,14 @@ namespace DraneNo.ApiV3
                 {
                     byte[] temp = await api.GetDataAsync("User/Delete", query);
                     requestResultBytes = temp;
-                    return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(requestResultBytes), type, compressed);
+                    var er = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(requestResultBytes), type, compressed);
+
+                    if (er.ResultCode != EnumResultCode.Success)
+                    {
+                        throw new APIException<BaseResultV3>(er, WebExceptionStatus.Success);
+                    }
+
+                    return er;
                 }
                 catch (WebException ex)
                 {
@@ -542,7 +549,16 @@ namespace DraneNo.ApiV3
                     // Only a success reply is read as the full entity type; the error paths below
                     // read BaseResultV3, so the caller gets the code and debug info but no user
                     // data.
-                    return SerializationHelper.DeserializeStream<EntityResultV3<UserV3>>(new MemoryStream(requestResultBytes), type, compressed);
+                    var er = SerializationHelper.DeserializeStream<EntityResultV3<UserV3>>(new MemoryStream(requestResultBytes), type, compressed);
+
+                    if (er.ResultCode != EnumResultCode.Success)
+                    {
+                        var br = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(requestResultBytes), type, compressed);
+
+                        throw new APIException<BaseResultV3>(br, WebExceptionStatus.UnknownError);
+                    }
+
+                    return er;
                 }
                 catch (WebException ex)
                 {
