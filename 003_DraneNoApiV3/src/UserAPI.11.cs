@@ -253,9 +253,13 @@ namespace DraneNo.ApiV3
 				{
 					compressedRaw = await api.GetDataAsync("User/Details", query);
 
-					// Unlike the text path, this path does not check ResultCode, so a non-success
-					// result is returned rather than thrown.
-					return SerializationHelper.DeserializeStream<EntityResultV3<UserV3>>(new MemoryStream(compressedRaw), format, compressed);
+					// As in the text path, a non-success result is thrown rather than returned.
+					EntityResultV3<UserV3> result = SerializationHelper.DeserializeStream<EntityResultV3<UserV3>>(new MemoryStream(compressedRaw), format, compressed);
+					if (result.ResultCode != EnumResultCode.Success)
+					{
+						throw new APIException<EntityResultV3<UserV3>>(result);
+					}
+					return result;
 				}
 				catch (WebException e)
 				{
