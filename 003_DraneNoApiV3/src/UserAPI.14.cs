@@ -223,6 +223,11 @@ namespace DraneNo.ApiV3
                         // The compressed flag is passed through so the serializer decompresses the
                         // bytes itself.
                         ret = SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new MemoryStream(data), format, compressed);
+
+                        if (ret.ResultCode != EnumResultCode.Success)
+                        {
+                            throw new APIException<ListResultV3<UserV3>>(ret, WebExceptionStatus.Success);
+                        }
                     }
                     catch (WebException e)
                     {
@@ -242,10 +247,12 @@ namespace DraneNo.ApiV3
                                 {
                                     error = SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(ms, format, compressed);
                                 }
-                            }                           
+                            }
+                            else
+                            {
+                                error = new ListResultV3<UserV3> { ResultCode = EnumResultCode.NetworkError };
+                            }
 
-                            // Error stays null when there was no response, so the exception can
-                            // carry a null result.
                             throw new APIException<ListResultV3<UserV3>>(error, e.Status);
                         }
                         catch (APIException)

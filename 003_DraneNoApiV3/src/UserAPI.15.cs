@@ -172,6 +172,9 @@ namespace DraneNo.ApiV3 {
                 // The compressed flag tells the deserializer whether to decompress the bytes
                 // first.
                 var result = SerializationHelper.DeserializeStream<EntityResultV3<UserV3>>(new MemoryStream(byteArray), dataFormat, compressed);
+                if (result.ResultCode != EnumResultCode.Success) {
+                    throw new APIException<EntityResultV3<UserV3>>(result);
+                }
                 return result;
             }
             catch (WebException wEx) {
@@ -182,8 +185,12 @@ namespace DraneNo.ApiV3 {
                         // than its Content-Encoding header.
                         byte[] wResp = StreamHelper.ReadToEnd(wEx.Response.GetResponseStream(), false);
                         result = SerializationHelper.DeserializeStream<EntityResultV3<UserV3>>(new MemoryStream(wResp), dataFormat, compressed);
+                    } else {
+                        result = new EntityResultV3<UserV3> {
+                            ResultCode = (EnumResultCode) (-1)
+                        };
                     }
-                    // result is null when the exception had no response.
+                    // result carries code -1 when the exception had no response.
                     throw new APIException<EntityResultV3<UserV3>>(result, wEx.Status);
                 }
                 catch (APIException) {
@@ -351,6 +358,9 @@ namespace DraneNo.ApiV3 {
             try {
                 byteArray = await api.GetDataAsync("User/LoginWithFacebook", urlParam);
                 var result = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(byteArray), dataFormat, compressed);
+                if (result.ResultCode != EnumResultCode.Success) {
+                    throw new APIException<RegisterResultV3>(result);
+                }
                 return result;
             }
             catch (WebException wEx) {
@@ -362,6 +372,11 @@ namespace DraneNo.ApiV3 {
                         byte[] wResp = StreamHelper.ReadToEnd(wEx.Response.GetResponseStream());
                         result = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(wResp), dataFormat,
                             compressed);
+                    }
+                    else {
+                        result = new RegisterResultV3 {
+                            ResultCode = (EnumResultCode) (-1)
+                        };
                     }
                     throw new APIException<RegisterResultV3>(result, wEx.Status);
                 }

@@ -209,9 +209,13 @@ namespace DraneNo.ApiV3
                 try
                 {
                     data = await this.api.GetDataAsync("User/LoginWithTwitter", query);
-                    // The binary path returns whatever deserializes and does not check ResultCode,
-                    // unlike the text path.
-                    return SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(data), dataFormat, compress);
+                    // As on the text path, a non-success result is thrown, not returned.
+                    var result = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(data), dataFormat, compress);
+                    if (result.ResultCode != EnumResultCode.Success)
+                    {
+                        throw new APIException<RegisterResultV3>(result);
+                    }
+                    return result;
                 }
                 catch (System.Net.WebException webEx)
                 {
@@ -228,10 +232,14 @@ namespace DraneNo.ApiV3
                             // flag, not the response headers.
                             errDesc = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(content), dataFormat, compress);
                         }
+                        else
+                        {
+                            errDesc = new RegisterResultV3()
+                            {
+                                ResultCode = EnumResultCode.NetworkError
+                            };
+                        }
 
-
-                        // If there was no response, errDesc is still null and the exception
-                        // carries no result, only the web status.
                         throw new APIException<RegisterResultV3>(errDesc, webEx.Status);
                     }
                     catch (APIException) { throw; }

@@ -226,9 +226,10 @@ namespace DraneNo.ApiV3
 
                     data = result;
 
-                    // Unlike the text path, no result code is checked here, so a non-OK result is
-                    // returned instead of thrown.
+                    // As on the text path, a non-success result is thrown instead of returned.
                     var result1 = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(data), format, compress);
+                    if (result1.ResultCode != EnumResultCode.Success)
+                        throw new APIException<RegisterResultV3>(result1, WebExceptionStatus.Success);
                     return result1;
                 }
                 catch (WebException ex)
@@ -239,12 +240,15 @@ namespace DraneNo.ApiV3
                     try
                     {
                         RegisterResultV3 errorResult = null;
-                        // Without a response, errorResult stays null and the APIException carries
-                        // a null result.
+                        // Without a response, the result is NetworkError, as on the text path.
                         if (ex.Response != null)
                         {
                             errorResultJson = StreamHelper.ReadToEnd(ex.Response.GetResponseStream(), false);
                             errorResult = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(errorResultJson), format, compress);
+                        }
+                        else
+                        {
+                            errorResult = new RegisterResultV3() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<RegisterResultV3>(errorResult, ex.Status);
                     }
@@ -445,8 +449,9 @@ namespace DraneNo.ApiV3
 
                     data = result;
 
-                    // On the byte path the result code is not checked before returning.
                     var result1 = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(data), format, compress);
+                    if (result1.ResultCode != EnumResultCode.Success)
+                        throw new APIException<RegisterResultV3>(result1, WebExceptionStatus.Success);
                     return result1;
                 }
                 catch (WebException ex)
@@ -461,6 +466,10 @@ namespace DraneNo.ApiV3
                         {
                             errorResultJson = StreamHelper.ReadToEnd(ex.Response.GetResponseStream(), false);
                             errorResult = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(errorResultJson), format, compress);
+                        }
+                        else
+                        {
+                            errorResult = new RegisterResultV3() { ResultCode = EnumResultCode.NetworkError };
                         }
                         throw new APIException<RegisterResultV3>(errorResult, ex.Status);
                     }

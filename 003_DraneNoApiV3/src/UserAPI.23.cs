@@ -199,7 +199,12 @@ namespace DraneNo.ApiV3
             try
             {
                 data = await api.GetDataAsync("User/SetInstalledAppsCount", values);
-                return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(data), dataFormat, flag);
+                BaseResultV3 binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(data), dataFormat, flag);
+                if (binaryResult.ResultCode != EnumResultCode.Success)
+                {
+                    throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+                }
+                return binaryResult;
             }
             catch (WebException ex)
             {
@@ -214,7 +219,13 @@ namespace DraneNo.ApiV3
                         errorData = StreamHelper.ReadToEnd(ex.Response.GetResponseStream(), false);
                         errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(errorData), dataFormat, flag);
                     }
-                    // errorResult stays null when the failure carried no response.
+                    else
+                    {
+                        errorResult = new BaseResultV3
+                        {
+                            ResultCode = EnumResultCode.NetworkError
+                        };
+                    }
                     throw new APIException<BaseResultV3>(errorResult, ex.Status);
                 }
                 catch (APIException)

@@ -232,8 +232,10 @@ namespace DraneNo.ApiV3
                             data = StreamHelper.ReadToEnd(wex.Response.GetResponseStream(), false);
                             deserialized = SerializationHelper.DeserializeStream<EntityChangedResultV3<UserV3>>(new MemoryStream(data), format, compressed);
                         }
-                        // When there is no response, deserialized stays null, and the exception
-                        // carries only the transport status.
+                        else
+                        {
+                            deserialized = new EntityChangedResultV3<UserV3>(){ ResultCode = EnumResultCode.NetworkError };
+                        }
                         throw new APIException<EntityChangedResultV3<UserV3>> (deserialized, wex.Status);
                     }
                     catch(Raldavan.Common.REST.APIException)

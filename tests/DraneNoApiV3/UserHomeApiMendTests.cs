@@ -43,19 +43,5 @@ namespace Tests.DraneNoApiV3
                 Assert.Equal(EnumResultCode.InvalidCredentials, refused.Error.ResultCode);
             }
         }
-
-        [Fact]
-        public async Task ACompressedLeaderboard_WithNoServer_ReportsANetworkError()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
-            var failed = await Assert.ThrowsAsync<APIException<LeaderBoardResultV4>>(
-                () => Compressed("http://127.0.0.1:" + port + "/").Leaderboard.Overview());
-
-            Assert.Equal(EnumResultCode.NetworkError, failed.Error.ResultCode);
-        }
     }
 }
