@@ -205,9 +205,14 @@ namespace DraneNo.ApiV3
             try
             {
                 binaryData = await api.GetDataAsync("User/RegisterAnonymous", q);
-                // The compressed flag tells the deserializer to unpack the bytes. Here, unlike the
-                // text path, a reply that parses is returned without checking its result code.
-                return SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(binaryData), df, compressed);
+                // The compressed flag tells the deserializer to unpack the bytes. As on the text
+                // path, a reply with a result code other than Success is raised as an APIException.
+                RegisterResultV3 binaryResult = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(binaryData), df, compressed);
+                if (binaryResult.ResultCode != EnumResultCode.Success)
+                {
+                    throw new APIException<RegisterResultV3>(binaryResult, WebExceptionStatus.Success);
+                }
+                return binaryResult;
             }
             catch (WebException wex)
             {
@@ -222,9 +227,15 @@ namespace DraneNo.ApiV3
                         binaryData = Raldavan.Common.StreamHelper.ReadToEnd(response2.GetResponseStream(), false);
                         error = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(binaryData), df, compressed);
                     }
+                    else
+                    {
+                        // No response is reported as NetworkError, as on the text path.
+                        error = new RegisterResultV3
+                        {
+                            ResultCode = EnumResultCode.NetworkError
+                        };
+                    }
 
-                    // If there was no response, error is still null, and the exception carries a
-                    // null result.
                     throw new APIException<RegisterResultV3>(error, wex.Status);
                 }
                 catch (APIException)
@@ -431,9 +442,14 @@ namespace DraneNo.ApiV3
             try
             {
                 binaryData = await api.GetDataAsync("User/RegisterWithFacebook", q);
-                // The compressed flag tells the deserializer to unpack the bytes. A reply that
-                // parses is returned without checking its result code.
-                return SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(binaryData), df, compressed);
+                // The compressed flag tells the deserializer to unpack the bytes. As on the text
+                // path, a reply with a result code other than Success is raised as an APIException.
+                RegisterResultV3 binaryResult = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(binaryData), df, compressed);
+                if (binaryResult.ResultCode != EnumResultCode.Success)
+                {
+                    throw new APIException<RegisterResultV3>(binaryResult, WebExceptionStatus.Success);
+                }
+                return binaryResult;
             }
             catch (WebException wex)
             {
@@ -446,9 +462,14 @@ namespace DraneNo.ApiV3
                         binaryData = Raldavan.Common.StreamHelper.ReadToEnd(response2.GetResponseStream(), false);
                         error = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(binaryData), df, compressed);
                     }
+                    else
+                    {
+                        error = new RegisterResultV3
+                        {
+                            ResultCode = EnumResultCode.NetworkError
+                        };
+                    }
 
-                    // If there was no response, error is null, and the exception carries a null
-                    // result.
                     throw new APIException<RegisterResultV3>(error, wex.Status);
                 }
                 catch (APIException)
