@@ -21,7 +21,7 @@ namespace DraneNo.ApiV3
             if (req != null)
             {
                 query["userid"] = format(req.UserId);
-                // deleterequest is sent here but is not added to the address built by
+                // deleterequest is sent here and is also added to the address built by
                 // GetUrlForDelete.
                 query["deleterequest"] = format(req.DeleteRequest);
                 query["token"] = format(req.Token);
@@ -102,11 +102,12 @@ namespace DraneNo.ApiV3
         public string GetUrlForDelete(DeleteUserRequest req = null)
         {
 
-            // The address is built from the same fields as Delete, except deleterequest.
+            // The address is built from the same fields as Delete.
             Query query = new Query();
             if (req != null)
             {
                 query["userid"] = format(req.UserId);
+                query["deleterequest"] = format(req.DeleteRequest);
                 query["token"] = format(req.Token);
                 query["uniqueid"] = format(req.UniqueId);
                 query["countrycode"] = format(req.CountryCode);
