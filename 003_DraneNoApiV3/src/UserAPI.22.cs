@@ -229,8 +229,15 @@ namespace DraneNo.ApiV3
 
                         err = Model.REST.SerializationHelper.DeserializeStream<RegisterResultV3>(new System.IO.MemoryStream(rawBinaryData), dataFormat, compressed);
                     }
-                    // err stays null when there was no response, so the exception can carry no
-                    // result object.
+                    else
+                    {
+                        // Without a response there is no body to read, so NotFound is reported,
+                        // as on the text path.
+                        err = new RegisterResultV3()
+                        {
+                            ResultCode = Model.Models.EnumResultCode.NotFound
+                        };
+                    }
                     throw new APIException<RegisterResultV3>(err, exception.Status);
                 }
                 catch (APIException)
