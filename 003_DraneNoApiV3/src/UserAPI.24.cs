@@ -124,7 +124,10 @@ namespace DraneNo.ApiV3
                         data = resultData;
                         // Returning here means the string request below is never sent for binary
                         // or compressed formats.
-                        return new MemoryStream(data).DeserializeStream<BaseResultV3>(dataFormat, compressed);
+                        var binaryResult = new MemoryStream(data).DeserializeStream<BaseResultV3>(dataFormat, compressed);
+                        if (binaryResult.ResultCode != EnumResultCode.Success)
+                            throw new APIException<DraneNo.WindowsPhone8.Model.Models.BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+                        return binaryResult;
                     }
                 catch (WebException ex)
                 {
@@ -395,7 +398,14 @@ namespace DraneNo.ApiV3
                 var bytesResponse = reqString;
                 // The final true argument to DeserializeStream is passed on every multipart read
                 // in this method and must match how the server writes multipart bodies.
-                return await MultipartExtensions.DeserializeStream<BaseResultV3>(new MemoryStream(bytesResponse), dataFormat, compressed, true);
+                var binaryResult = await MultipartExtensions.DeserializeStream<BaseResultV3>(new MemoryStream(bytesResponse), dataFormat, compressed, true);
+                if (binaryResult.ResultCode != EnumResultCode.Success)
+                    throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+                return binaryResult;
+            }
+            catch (APIException)
+            {
+                throw;
             }
             catch (WebException ex)
             {
