@@ -104,9 +104,10 @@ namespace DraneNo.ApiV3
             // req.Body; only the text branch posts the body with progress notifications.
             if (responseFormat == DataFormat.Binary || responseCompressed)
             {
-                var resultBytes = await this.api.GetDataAsync("User/UpdateInstalledApps", query);
+                byte[] resultBytes = null;
                 try
                 {
+                    resultBytes = await this.api.GetDataAsync("User/UpdateInstalledApps", query);
                     // The stream is decompressed and decoded with the same format and compression
                     // flags that chose this branch.
                     return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(resultBytes), responseFormat, responseCompressed);

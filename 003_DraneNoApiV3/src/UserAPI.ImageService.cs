@@ -98,9 +98,10 @@ namespace DraneNo.ApiV3
             // progress.
             if (responseFormat == DataFormat.Binary || responseCompressed)
             {
-                var resultBytes = await this.api.GetDataAsync("User/Image", query);
+                byte[] resultBytes = null;
                 try
                 {
+                    resultBytes = await this.api.GetDataAsync("User/Image", query);
                     return SerializationHelper.DeserializeStream<EntityChangedResultV3<UserV3>>(new MemoryStream(resultBytes), responseFormat, responseCompressed);
                 }
                 catch (WebException ex)

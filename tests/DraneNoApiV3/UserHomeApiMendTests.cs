@@ -43,5 +43,31 @@ namespace Tests.DraneNoApiV3
                 Assert.Equal(EnumResultCode.InvalidCredentials, refused.Error.ResultCode);
             }
         }
+
+        [Fact]
+        public async Task ACompressedLeaderboard_WithNoServer_ReportsANetworkError()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            var failed = await Assert.ThrowsAsync<APIException<LeaderBoardResultV4>>(
+                () => Compressed("http://127.0.0.1:" + port + "/").Leaderboard.Overview());
+
+            Assert.Equal(EnumResultCode.NetworkError, failed.Error.ResultCode);
+        }
+
+        [Fact]
+        public async Task ACompressedInstalledAppsUpdate_RefusedByTheServer_IsAnApiException()
+        {
+            using (var server = Answering(401, "{\"ResultCode\":\"InvalidCredentials\"}"))
+            {
+                var refused = await Assert.ThrowsAsync<APIException<BaseResultV3>>(
+                    () => Compressed(server.Url).User.UpdateInstalledAppsAsync(new UpdateInstalledAppsRequest { Token = "nobody" }));
+
+                Assert.Equal(EnumResultCode.InvalidCredentials, refused.Error.ResultCode);
+            }
+        }
     }
 }
