@@ -120,22 +120,26 @@ namespace DraneNo.ApiV3
         public string GetUrlForDetails(UserDetailsRequest req = null)
         {
 
-            // This address omits includefollowers, includefollowedusers, includeowned and
-            // includefeed, so it carries the paging values without the include flags.
+            // This address carries includefollowers, includefollowedusers, includeowned and
+            // includefeed, so it carries the paging values together with the include flags.
             Query query = new Query();
             if (req != null)
             {
                 query["userid"] = format(req.UserId);
                 query["followedlistpagesize"] = format(req.FollowedListPageSize);
                 query["followedlistpageindex"] = format(req.FollowedListPageIndex);
+                query["includefollowers"] = format(req.IncludeFollowers);
                 query["followerspagesize"] = format(req.FollowersPageSize);
                 query["followerspageindex"] = format(req.FollowersPageIndex);
+                query["includefollowedusers"] = format(req.IncludeFollowedUsers);
                 query["followeduserspagesize"] = format(req.FollowedUsersPageSize);
                 query["followeduserspageindex"] = format(req.FollowedUsersPageIndex);
+                query["includeowned"] = format(req.IncludeOwned);
                 query["ownedlistpagesize"] = format(req.OwnedListPageSize);
                 query["ownedlistpageindex"] = format(req.OwnedListPageIndex);
                 query["activitystreampageindex"] = format(req.ActivityStreamPageIndex);
                 query["activitystreampagesize"] = format(req.ActivityStreamPageSize);
+                query["includefeed"] = format(req.IncludeFeed);
                 query["userfeedpageindex"] = format(req.UserFeedPageIndex);
                 query["userfeedpagesize"] = format(req.UserFeedPageSize);
                 query["token"] = format(req.Token);
