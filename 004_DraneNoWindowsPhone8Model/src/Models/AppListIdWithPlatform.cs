@@ -43,7 +43,7 @@ namespace DraneNo.WindowsPhone8.Model.Models
 
         public override bool Equals(object obj)
         {
-            var other = obj as AppListIdWithPlatformAndPublisherId;
+            var other = obj as AppListIdWithPlatform;
             if (other != null)
                 return other.AppListId == AppListId;
             return base.Equals(obj);
@@ -51,8 +51,9 @@ namespace DraneNo.WindowsPhone8.Model.Models
 
         public int CompareTo(object obj)
         {
-            // The whole argument object, not its list id, is passed to string.CompareTo.
-            return AppListId.CompareTo(obj);
+            // Another instance is compared by its list id; any other argument goes to string.CompareTo.
+            var other = obj as AppListIdWithPlatform;
+            return AppListId.CompareTo(other != null ? other.AppListId : obj);
         }
     }
 
@@ -113,7 +114,8 @@ namespace DraneNo.WindowsPhone8.Model.Models
 
         public new int CompareTo(object obj)
         {
-            return AppListId.CompareTo(obj);
+            var other = obj as AppListIdWithPlatform;
+            return AppListId.CompareTo(other != null ? other.AppListId : obj);
         }
 
         #endregion
