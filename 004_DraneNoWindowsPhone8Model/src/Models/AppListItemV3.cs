@@ -105,7 +105,7 @@ namespace DraneNo.WindowsPhone8.Model.Models
                 }
                 else
                 {
-                    return string.Format("{0:0}w", span.TotalDays / 31);
+                    return string.Format("{0:0}w", span.TotalDays / 7);
                 }
             }
         }
