@@ -370,6 +370,7 @@ namespace DraneNo.WindowsPhone8.Model.Models
         /// </summary>
         [JsonIgnore]
         [IgnoreDataMember]
+        [XmlIgnore]
         public Dictionary<LeaderBoardCategory, Dictionary<Interval, int>> LeaderboardValues = new Dictionary<LeaderBoardCategory, Dictionary<Interval, int>>();
 
         [DataMember, JsonProperty]
