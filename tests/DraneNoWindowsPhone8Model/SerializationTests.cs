@@ -38,6 +38,22 @@ namespace Tests.DraneNoWindowsPhone8Model
         }
 
         [Fact]
+        public void AnApplication_ComesBackFromItsBinaryForm_WithItsImage()
+        {
+            var app = new ApplicationV3 { Title = "Maps", AppID = new Guid("3e1f4051-6273-4485-9d96-0e1f2a3b4c06"), AppImage = new ImageV3 { Url = "http://a/icon.png" }, DisplayPrice = "free" };
+            var stream = new MemoryStream();
+            new BinaryWriter(stream).WriteGeneric(app, BaseResultV3.CurrentSchemaVersion);
+            stream.Position = 0;
+
+            ApplicationV3 read = new BinaryReader(stream).ReadGeneric<ApplicationV3>(BaseResultV3.CurrentSchemaVersion);
+
+            Assert.Equal(app.AppID, read.AppID);
+            Assert.Equal("http://a/icon.png", read.AppImage.Url);
+            Assert.Equal("free", read.DisplayPrice);
+            Assert.Equal(stream.Length, stream.Position);
+        }
+
+        [Fact]
         public void Answers_AreReadFromJsonAndXml_AndAnUnknownEventTypeFallsBackToUnknown()
         {
             var json = "{\"ResultCode\":4,\"NewNotificationsCount\":2,\"Groups\":[{\"EventType\":\"BeingFeatured\",\"ItemCount\":1},"

@@ -576,17 +576,14 @@ namespace DraneNo.WindowsPhone8.Model.Models
             if (schemaVersion >= 1)
             {
                 this.Title = reader.ReadString();
-                // ReadInt32 and ReadDouble always yield a value, so after reading, UserRatingCount
-                // and AverageUserRating are never null.
-                this.UserRatingCount = reader.ReadInt32();
-                this.AverageUserRating = reader.ReadDouble();
-                
+
                 // The Guid constructor throws FormatException if the stored string is not a valid
                 // Guid.
                 this.AppID = new Guid(reader.ReadString());
                 this.IsTrial = reader.ReadNullable<bool>();
                 this.MarketPublisherId = reader.ReadString();
                 this.MarketPublisherName = reader.ReadString();
+                this.AppImage = reader.Read<ImageV3>(schemaVersion);
                 this.LongDescription = reader.ReadString();
                 this.Version = reader.ReadString();
                 this.DisplayPrice = reader.ReadString();
