@@ -218,7 +218,13 @@ namespace DraneNo.WindowsPhone8.Model.Models
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = Url != null ? Url.GetHashCode() : 0;
+                hash = hash * 31 + (MidThumbnailUrl != null ? MidThumbnailUrl.GetHashCode() : 0);
+                hash = hash * 31 + (ThumbnailUrl != null ? ThumbnailUrl.GetHashCode() : 0);
+                return hash;
+            }
         }
 
 
