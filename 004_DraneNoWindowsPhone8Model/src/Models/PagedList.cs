@@ -51,8 +51,14 @@ namespace DraneNo.WindowsPhone8.Model.Models
     public class ApplicationGroupV3 : PagedList<ApplicationV3>, IBinarySerializable
     {
         /// <summary>
-        /// There is no parameterless constructor, so any serializer must create instances through
-        /// this platform argument.
+        /// Parameterless constructor required by XmlSerializer; Platform is then set from the data.
+        /// </summary>
+        public ApplicationGroupV3()
+        {
+        }
+
+        /// <summary>
+        /// Creates a group for the given platform.
         /// </summary>
         public ApplicationGroupV3(Requests.EnumPlatform platform)
         {
