@@ -499,7 +499,7 @@ namespace DraneNo.WindowsPhone8.Model.REST
             }
             else if (typeof(T).IsGenericType && typeof(T).GetGenericTypeDefinition() == typeof(List<>))
             {
-                return (T)(object)reader.ReadList<object>(schemaVersion);
+                return (T)ReadListOfType(reader, typeof(T).GetGenericArguments()[0], schemaVersion);
             }
             else if (typeof(T).IsEnum)
             {
@@ -620,9 +620,19 @@ namespace DraneNo.WindowsPhone8.Model.REST
                 }
 
                 binarySerializable.Read(reader, ref schemaVersion);
-                return instance;
+                return (T)binarySerializable;
             }
             return default(T);
+        }
+
+        private static object ReadListOfType(BinaryReader reader, Type itemType, int schemaVersion)
+        {
+            // Strings have no parameterless constructor for ReadList<T>; they are read as WriteString wrote them.
+            if (itemType == typeof(string))
+                return reader.ReadList();
+            var method = typeof(BinarySerializerExtensions).GetMethods()
+                .First(m => m.Name == "ReadList" && m.IsGenericMethodDefinition);
+            return method.MakeGenericMethod(itemType).Invoke(null, new object[] { reader, schemaVersion });
         }
 
         public static List<string> ReadList(this BinaryReader reader)
@@ -689,7 +699,7 @@ namespace DraneNo.WindowsPhone8.Model.REST
                         var instance = default(T) != null ? default(T) : new T();
                         var iBinarySerializable = instance as IBinarySerializable;
                         iBinarySerializable.Read(reader, ref schemaVersion);
-                        list.Add(instance);
+                        list.Add((T)iBinarySerializable);
                     }
                     else
                     {
