@@ -12,9 +12,12 @@ namespace DraneNo.WindowsPhone8.Model.REST
 
         public static DataFormat? TryParseContentType(string contentType)
         {
+            if (contentType != null)
+                contentType = contentType.Split(';')[0].Trim();
             switch (contentType)
             {
                 case "application/xml":
+                case "text/xml":
                     return DataFormat.Xml;
                 case "application/json":
                     return DataFormat.Json;

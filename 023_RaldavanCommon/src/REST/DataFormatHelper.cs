@@ -21,11 +21,12 @@ namespace Raldavan.Common.REST
 
         public static DataFormat? TryParseContentType(string contentType)
         {
-            // The match is exact and case-sensitive, so a value with parameters such as a charset
-            // suffix returns null.
+            if (contentType != null)
+                contentType = contentType.Split(';')[0].Trim();
             switch (contentType)
             {
                 case "application/xml":
+                case "text/xml":
                     return DataFormat.Xml;
                 case "application/json":
                     return DataFormat.Json;
