@@ -33,7 +33,10 @@ namespace DraneNo.WindowsPhone8.Model.REST
             using (var stringReader = new StreamReader(xmlDataStream))
             {
                 obj = XmlDeserialize<T>(stringReader.ReadToEnd());
-                xmlDataStream.Seek(0, SeekOrigin.Begin);
+                if (xmlDataStream.CanSeek)
+                {
+                    xmlDataStream.Seek(0, SeekOrigin.Begin);
+                }
                 stringReader.Close();
             }
 
@@ -322,7 +325,7 @@ namespace DraneNo.WindowsPhone8.Model.REST
                 {
                     try
                     {
-                        var obj = SerializationHelper.DeserializeJsonFromStream<T>(file);
+                        var obj = SerializationHelper.DeserializeJsonFromStream<T>(file, configSettings);
                         return obj;
                     }
                     catch
@@ -371,7 +374,7 @@ namespace DraneNo.WindowsPhone8.Model.REST
             using (var isoStore = IsolatedStorageFile.GetUserStoreForApplication())
             using (var file = isoStore.OpenFile(path, FileMode.Create))
             {
-                SerializationHelper.SerializeJsonToStream<T>(file, obj);
+                SerializationHelper.SerializeJsonToStream<T>(file, obj, configSettings);
             }
         }
 
@@ -613,7 +616,7 @@ namespace DraneNo.WindowsPhone8.Model.REST
                     sr.Write((string)obj);
                 }
 
-                return mem;
+                return new MemoryStream(mem.ToArray());
 
             }
             if (obj is byte[])
