@@ -323,10 +323,10 @@ namespace Ixnotia.Locker.Models.Content
                 return;
 
             // Children sit at this depth. The root's end tag is one level up, so reaching it ends
-            // the loop and the reader is left on it.
+            // the loop, and it is then consumed after the loop.
             var from = reader.Depth;
 
-            while (reader.Depth == from)
+            while (reader.Depth == from && reader.NodeType != System.Xml.XmlNodeType.EndElement)
             {
                 if (reader.NodeType != System.Xml.XmlNodeType.Element || reader.LocalName != MetadataElementsKey)
                 {
@@ -342,6 +342,9 @@ namespace Ixnotia.Locker.Models.Content
                     _bag[item.Name] = item;
                 }
             }
+
+            if (reader.NodeType == System.Xml.XmlNodeType.EndElement)
+                reader.Read();
         }
 
         /// <summary>
