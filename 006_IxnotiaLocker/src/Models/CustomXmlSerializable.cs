@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -186,9 +187,11 @@ namespace Ixnotia.Locker.Models
 				{
 					CustomAttributeData cad;
 	
-					// Precedence: XmlIgnore, then XmlElement, then XmlArrayItem, then the default
-					// rules; only the first match decides how a property is handled.
-					if (pi.CustomAttributes.Any(x => x.AttributeType == typeof(XmlIgnoreAttribute)))
+					// Precedence: XmlIgnore (or no setter, which only an XmlArrayItem list may
+					// lack), then XmlElement, then XmlArrayItem, then the default rules; only the
+					// first match decides how a property is handled.
+					if (pi.CustomAttributes.Any(x => x.AttributeType == typeof(XmlIgnoreAttribute)) ||
+						(pi.SetMethod == null && !pi.CustomAttributes.Any(x => x.AttributeType == typeof(XmlArrayItemAttribute))))
 					{
 						// Don't add anything for this Property
 					}
@@ -388,7 +391,11 @@ namespace Ixnotia.Locker.Models
 			        }
 			    }
 
-			    return Convert.ChangeType(textValue, t);
+			    if (t.GetTypeInfo().IsEnum)
+			        return Enum.Parse(t, textValue);
+			    if (t == typeof(DateTime))
+			        return DateTime.Parse(textValue, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+			    return Convert.ChangeType(textValue, t, CultureInfo.InvariantCulture);
 			}
 
 			protected object DeserializeXml(Type t, XmlReader reader)
@@ -459,7 +466,7 @@ namespace Ixnotia.Locker.Models
 
 			protected virtual void WriteXmlNodeValue(System.Xml.XmlWriter writer, object value)
 			{
-				string f = value.ToString();
+				string f = value is DateTime ? ((DateTime)value).ToString("o", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture);
 				writer.WriteValue(f); 
 			}
 
@@ -634,6 +641,8 @@ namespace Ixnotia.Locker.Models
 			public static Type GetItemType(PropertyInfo pi)
             {
                 Type type = pi.PropertyType;
+                if (type.IsArray)
+                    return type.GetElementType();
                 Type[] args = type.GenericTypeArguments;
                 // Assumes the property is a generic collection; GenericTypeArguments is empty for
                 // other types and this index would throw.
