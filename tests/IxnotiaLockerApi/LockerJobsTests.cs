@@ -107,6 +107,20 @@ namespace Tests.IxnotiaLockerApi
         }
 
         [Fact]
+        public async Task Upload_AFileNamedWithAHash_KeepsItsWholeName()
+        {
+            using (var server = new LockerService(Locker.Data()))
+            {
+                await Locker.SignIn(server);
+                var bytes = new byte[] { 1, 2, 3 };
+                ChunkReader read = (start, length, stream, cancel) => stream.WriteAsync(bytes, (int)start, (int)length, cancel).ContinueWith(t => length);
+                var token = (await Locker.Done(new GetUploadToken())).Result.Token;
+                var upload = await Locker.Done(new SimpleUpload(token, read, "Trip #2.jpg", (uint)bytes.Length));
+                Assert.Equal("Trip #2.jpg", server.Files("anna").Single(f => f.Id == upload.ContentId).Name);
+            }
+        }
+
+        [Fact]
         public async Task Search_FindsFilesByName()
         {
             using (var server = new LockerService(Locker.Data()))

@@ -53,8 +53,8 @@ namespace Ixnotia.Locker.Api.Data
         {
             get
             {
-                // The file name goes straight into the path without escaping.
-                return string.Format("data/1_0_0/upload_partial/{0}", this.FileName);
+                // The file name is escaped and put into the path.
+                return string.Format("data/1_0_0/upload_partial/{0}", Uri.EscapeDataString(this.FileName));
             }
         }
 

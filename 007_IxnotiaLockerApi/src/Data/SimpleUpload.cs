@@ -62,8 +62,8 @@ namespace Ixnotia.Locker.Api.Data
         {
             get
             {
-                // The file name is appended to the path without escaping.
-                return "data/1_0_0/upload/" + this.FileName;
+                // The file name is escaped and appended to the path.
+                return "data/1_0_0/upload/" + Uri.EscapeDataString(this.FileName);
             }
         }
 
