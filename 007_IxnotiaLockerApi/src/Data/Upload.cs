@@ -56,7 +56,7 @@ namespace Ixnotia.Locker.Api.Data
         {
             // Converts to UTC before formatting, e.g. "Tue, 3 Mar 2015 14:05:09 GMT"; the day of
             // month has no leading zero.
-            return dateTime.ToUniversalTime().ToString("ddd, d MMM yyyy HH:mm:ss G\\MT");
+            return dateTime.ToUniversalTime().ToString("ddd, d MMM yyyy HH:mm:ss G\\MT", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
