@@ -51,8 +51,8 @@ namespace Ixnotia.Locker.WP8.Common
         public void SetDateHeader(System.Net.HttpWebRequest httpWebRequest, DateTime date)
         {
             // The backslash keeps M from being read as the month, so "GMT" goes out literally. Day
-            // and month names follow the current culture.
-            httpWebRequest.Headers["Date"] = date.ToUniversalTime().ToString("ddd, d MMM yyyy HH:mm:ss G\\MT");
+            // and month names follow the invariant culture.
+            httpWebRequest.Headers["Date"] = date.ToUniversalTime().ToString("ddd, dd MMM yyyy HH:mm:ss G\\MT", System.Globalization.CultureInfo.InvariantCulture);
         }
 
 
