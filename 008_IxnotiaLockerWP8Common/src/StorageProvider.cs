@@ -253,6 +253,9 @@ namespace Ixnotia.Locker.WP8.Common
             // 1,000,000, padding 131072 (128 KiB) and 200,000 free, req is 931,072 and the new
             // quota is the old quota plus 931,072. The cast drops any fraction.
             double req = (length + padding) - _isoFile.AvailableFreeSpace;
+            if (req <= 0) {
+                return true;
+            }
             return _isoFile.IncreaseQuotaTo(_isoFile.Quota + (long)req);
         }
 
@@ -267,7 +270,9 @@ namespace Ixnotia.Locker.WP8.Common
             // Each of SHA-1's 20 bytes becomes two uppercase hex digits, giving a 40-character
             // name that is safe in file names. UTF-8 makes the same input always give the same
             // name.
-            Array.ForEach(Sha1.ComputeHash(Encoding.UTF8.GetBytes(inputString)), b => sb.Append(b.ToString("X2")));
+            lock (Sha1) {
+                Array.ForEach(Sha1.ComputeHash(Encoding.UTF8.GetBytes(inputString)), b => sb.Append(b.ToString("X2")));
+            }
             return sb.ToString();
         }
 
