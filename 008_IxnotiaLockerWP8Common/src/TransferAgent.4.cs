@@ -510,7 +510,7 @@ namespace Ixnotia.Locker.WP8.Common
                             // server message on the item before the generic error handler runs.
                             if (repeat == false)
                             {
-                                string code = string.Format("{0}", httpError.Code);
+                                string code = httpError != null ? string.Format("{0}", httpError.Code) : null;
                                 string message = null;
                                 if (httpError != null && httpError.Summary != null)
                                 {
@@ -524,7 +524,7 @@ namespace Ixnotia.Locker.WP8.Common
                                 using (var context2 = TransfersDataContext.Acquire(AcquisitionTimeoutMilliseconds, "TransferAgent.UploadItem FileMetaLookupToken"))
                                 {
                                     var attachedFromDb = (item.GetAttached(context2) as UploadItem);
-                                    attachedFromDb.ErrorDetailHttpResponseCode = httpError.Code;
+                                    if (httpError != null) attachedFromDb.ErrorDetailHttpResponseCode = httpError.Code;
                                     attachedFromDb.ErrorDetailCode = code;
                                     attachedFromDb.ErrorDetailMessage = message;
                                     context2.SubmitChanges();
