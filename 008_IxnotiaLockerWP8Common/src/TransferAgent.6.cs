@@ -43,6 +43,8 @@ namespace Ixnotia.Locker.WP8.Common
                         Log(String.Format("Queue or Update Default File {0} DateCreated {1}", deviceMediaItemFile.Name, deviceMediaItemFile.DateCreated));
                         await ProcessDeviceMediaItemFileToQueue(deviceMediaItemFile, transfersDataContext, queuedUploadFiles).ConfigureAwait(false);
                     }
+
+                    selectedDeviceMediaItemFile.ReleaseReferences();
                 }
                 else
                 {
