@@ -293,7 +293,16 @@ namespace Ixnotia.Locker.WP8.Common
             if (!acquired)
                 return null;
 
-            var context = DatabaseExists() ? LoadSaved() : CreateDefault();
+            TransfersDataContext context;
+            try
+            {
+                context = DatabaseExists() ? LoadSaved() : CreateDefault();
+            }
+            catch
+            {
+                _semaphore.Release();
+                throw;
+            }
 
             if (context == null && acquired)
             {
@@ -321,7 +330,16 @@ namespace Ixnotia.Locker.WP8.Common
             if (!acquired)
                 return null;
             
-            var context = DatabaseExists() ? LoadSaved() : CreateDefault();
+            TransfersDataContext context;
+            try
+            {
+                context = DatabaseExists() ? LoadSaved() : CreateDefault();
+            }
+            catch
+            {
+                _semaphore.Release();
+                throw;
+            }
 
             if (context == null)
             {

@@ -47,5 +47,16 @@ namespace Tests.IxnotiaLockerWP8Common
             await SignIn("Queue.Two");
             TransfersDataContext.Using(2000, context => Assert.Empty(context.UploadItems));
         }
+
+        [Fact]
+        public async Task TheQueue_WithNoUserSignedIn_Throws_AndStaysFreeForTheNextUser()
+        {
+            ServiceLocator.Register<ILockerSettings>(new Settings());
+            IsolatedStorageSettings.ApplicationSettings.Remove("UserName");
+            Assert.Throws<ArgumentNullException>(() => TransfersDataContext.Using(2000, context => { }));
+
+            await SignIn("Queue.Three");
+            TransfersDataContext.Using(2000, context => Assert.NotNull(context));
+        }
     }
 }
