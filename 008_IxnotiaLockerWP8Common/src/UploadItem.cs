@@ -72,8 +72,8 @@ namespace Ixnotia.Locker.WP8.Common
         public override string GetAlbumName()
         {
             // Resolving to a full path first means a trailing separator or relative segments still
-            // give the last folder or file name.
-            return !string.IsNullOrEmpty(Path) ? System.IO.Path.GetFileName(System.IO.Path.GetFullPath(Path)) : null;
+            // give the containing folder name.
+            return !string.IsNullOrEmpty(Path) ? System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(Path))) : null;
         }
         public override string GetName()
         {
