@@ -37,8 +37,21 @@ namespace Ixnotia.Locker.WP8.UploadAgent
             }
 
 #pragma warning disable 4014            
-            Deployment.Current.Dispatcher.BeginInvoke(awaitableAction);
+            var completion = new TaskCompletionSource<bool>();
+            Deployment.Current.Dispatcher.BeginInvoke(async () =>
+            {
+                try
+                {
+                    await awaitableAction();
+                    completion.SetResult(true);
+                }
+                catch (Exception ex)
+                {
+                    completion.SetException(ex);
+                }
+            });
 #pragma warning restore 4014
+            await completion.Task;
         }
 
         public void DispatchToBackgroundThread(Action action)
