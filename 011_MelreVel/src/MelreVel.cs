@@ -229,7 +229,8 @@ namespace MelreVel
                 // if this is first time after usage start (or initial start)
                 if (tLastSyncDate.Equals(new DateTime(1950, 1, 1)))
                 {
-                    IxtaDorerancesManager.updateLastSyncDate(DateTime.Now);
+                    tLastSyncDate = DateTime.Now;
+                    IxtaDorerancesManager.updateLastSyncDate(tLastSyncDate);
                 }
 
                 DateTime tCurrentDate = DateTime.Now;
@@ -237,9 +238,10 @@ namespace MelreVel
                 TimeSpan tDif = tCurrentDate.Subtract(tLastSyncDate);
                 double hours = tDif.TotalHours;
 
-                // Elapsed hours are compared directly with the NoSyncRepeatDays value. With the
-                // default of 4, the reminder fires once 4 hours have passed since the stored sync
-                // date.
+                // Elapsed hours are compared with the NoSyncRepeatDays value, which holds hours
+                // despite its name (the app stores its NoSyncRepeatHours setting there). With
+                // the database default of 4, the reminder fires once 4 hours have passed since
+                // the stored sync date.
                 if (hours >= tLastSyncDaysRepeat)
                 {
                     LoggingHelper.LogMessage(ZONE_TYPE.ZONE_TRACE, TAG, "CheckApplicationLaunchStatus +  :-discovery days passed");
