@@ -64,11 +64,11 @@ namespace com.quavizo.MelvoBex
                         var addPim = from addpim in db.SDContext.AdditionalPims
                                          select addpim;
                         db.AllAdditionalPims = new ObservableCollection<AdditionalPims>(addPim);
-                        // SingleOrDefault returns null when the table is empty and throws when it
-                        // holds more than one row. A throw is caught below, and the caller then
-                        // gets the empty object created at the start. So this reads the table as
-                        // holding at most one entry.
-                        additionalPim = db.AllAdditionalPims.SingleOrDefault();
+                        // SingleOrDefault returns null when the table is empty, which keeps the
+                        // empty object created at the start, and throws when it holds more than
+                        // one row. A throw is caught below, and the caller then gets that empty
+                        // object too. So this reads the table as holding at most one entry.
+                        additionalPim = db.AllAdditionalPims.SingleOrDefault() ?? additionalPim;
                     }
                 }
             }
