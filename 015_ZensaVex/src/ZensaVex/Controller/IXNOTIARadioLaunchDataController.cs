@@ -92,13 +92,13 @@ namespace ZensaVex.Controller
         /// <summary>
         /// The stored "DONTSHOWDATAWARNING" flag skips the prompt, but the flow only continues by
         /// itself while IsCheckingSubscription is set. Note that a decline stores the key with
-        /// false, and ContainsProperty still finds it on the next launch.
+        /// false, which is treated as not set, so the prompt is shown again.
         /// </summary>
         private void CheckForDataWarningGetLaunchData()
         {
             LaunchState = LaunchStates.CheckForDataWarningGetLaunchData;
 
-            if (PropertiesManager.ContainsProperty("DONTSHOWDATAWARNING"))
+            if (PropertiesManager.ContainsProperty("DONTSHOWDATAWARNING") && !false.Equals(PropertiesManager.GetProperty("DONTSHOWDATAWARNING")))
             {
                 AcceptedDataWarning = true;
                 BaseRadioApplication.getInstance();
@@ -466,9 +466,8 @@ namespace ZensaVex.Controller
 
 
         /// <summary>
-        /// Proceed is called straight after queueing the alert, not when it closes, so the flow
-        /// moves on to the announcement step while the alert is still open. Closing it calls
-        /// Proceed again from whatever state is current by then.
+        /// When the alert is shown, Proceed is called only when it closes, so the flow waits for
+        /// the user; otherwise Proceed is called straight away.
         /// </summary>
         private void DisplaySubscriptionAlert()
         {
@@ -484,7 +483,10 @@ namespace ZensaVex.Controller
                    }
                 );
             }
-            Proceed();
+            else
+            {
+                Proceed();
+            }
         }
 
         private void x_SubscriptionAlertClosed(object sender, EventArgs e)
