@@ -99,8 +99,8 @@ namespace ZensaVex.Pages
         }
 
         /// <summary>
-        /// Subscription and registration share codes but show different texts; 600 and 602 throw in
-        /// both, and 603 alone keeps the user here to re-enter the PIN.
+        /// Subscription and registration share codes but show different texts; 600 and 602 show the
+        /// 601 failure text in both, and 603 alone keeps the user here to re-enter the PIN.
         /// </summary>
         private void SubController_SubscriptionCompleted(object sender, BaseRadioControllers.Controller.SubscriptionCompletedArgs e)
         {
@@ -112,12 +112,14 @@ namespace ZensaVex.Pages
                         ShowSimpleAlert(PropertiesManager.GetProperty("BuyPageSuccessText") as string, true);
                         break;
                     case 600:
-                        throw new NotSupportedException();
+                        ShowSimpleAlert(PropertiesManager.GetProperty("BuyPageFailText") as string, true);
+                        break;
                     case 601:
                         ShowSimpleAlert(PropertiesManager.GetProperty("BuyPageFailText") as string, true);
                         break;
                     case 602:
-                        throw new NotSupportedException();
+                        ShowSimpleAlert(PropertiesManager.GetProperty("BuyPageFailText") as string, true);
+                        break;
                     case 603:
                         ShowSimpleAlert(PropertiesManager.GetProperty("Subscribe603") as string, false);
                         break;
@@ -139,12 +141,14 @@ namespace ZensaVex.Pages
                         ShowSimpleAlert(PropertiesManager.GetProperty("Registration200") as string, true);
                         break;
                     case 600:
-                        throw new NotSupportedException();
+                        ShowSimpleAlert(PropertiesManager.GetProperty("Registration601") as string, true);
+                        break;
                     case 601:
                         ShowSimpleAlert(PropertiesManager.GetProperty("Registration601") as string, true);
                         break;
                     case 602:
-                        throw new NotSupportedException();
+                        ShowSimpleAlert(PropertiesManager.GetProperty("Registration601") as string, true);
+                        break;
                     case 603:
                         ShowSimpleAlert(PropertiesManager.GetProperty("Registration603") as string, false);
                         break;
@@ -191,7 +195,7 @@ namespace ZensaVex.Pages
 
             InputScope scope = new InputScope();
             InputScopeName name = new InputScopeName();
-            name.NameValue = InputScopeNameValue.Number;
+            name.NameValue = InputScopeNameValue.Text;
 
             scope.Names.Add(name);
 
