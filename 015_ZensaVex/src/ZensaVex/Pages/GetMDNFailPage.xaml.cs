@@ -202,7 +202,7 @@ namespace ZensaVex.Pages
                 return;
             }
 
-            else if (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9)
+            else if ((e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Back)
                 return;
 
             e.Handled = true;
