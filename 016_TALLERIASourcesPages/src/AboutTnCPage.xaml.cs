@@ -152,11 +152,11 @@ namespace TALLERIA.Sources.Pages
                     }
                     else if (action.Equals(SubscribeServiceManager.RESPONSE_EXCEPTION))
                     {
-                        // Stays -1 only if the key was never set; TryGetValue writes null when the
-                        // key is missing, and the int cast then throws.
+                        // TryGetValue writes null when the key is missing, so a missing code is
+                        // treated as -1.
                         object errorCode = -1;
                         outIntent.Parameters.TryGetValue(SubscribeServiceManager.RESPONSE_EXCEPTION_ERROR_CODE, out errorCode);
-                        HandleResponseException((int)errorCode);
+                        HandleResponseException(errorCode == null ? -1 : (int)errorCode);
                     }
                     else if (action.Equals(SubscribeServiceManager.RESPONSE_GET_TERMS_AND_CONDITIONS))
                     {

@@ -212,11 +212,11 @@ namespace TALLERIA.Sources.Pages
                     }
                     else if (outAction.Equals(SubscribeServiceManager.RESPONSE_EXCEPTION))
                     {
-                        // The -1 default is replaced when the key is missing (TryGetValue writes
-                        // null), so the int cast then throws.
+                        // TryGetValue writes null when the key is missing, so a missing code is
+                        // treated as -1.
                         object ret_code = -1;
                         outIntent.Parameters.TryGetValue(SubscribeServiceManager.RESPONSE_EXCEPTION_ERROR_CODE, out ret_code);
-                        HandleResponseException((int)ret_code);
+                        HandleResponseException(ret_code == null ? -1 : (int)ret_code);
                         return;
 
                     }

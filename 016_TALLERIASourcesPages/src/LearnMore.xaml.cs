@@ -261,11 +261,11 @@ namespace TALLERIA.Sources.Pages
                     }
                     else if (action.Equals(SubscribeServiceManager.RESPONSE_EXCEPTION))
                     {
-                        // The default of -1 is overwritten by TryGetValue. If the key is missing,
-                        // the value becomes null and the int cast throws.
+                        // TryGetValue writes null when the key is missing, so a missing code is
+                        // treated as -1.
                         Object respExcptionCode = -1;
                         outIntent.Parameters.TryGetValue(SubscribeServiceManager.RESPONSE_EXCEPTION_ERROR_CODE, out respExcptionCode);
-                        HandleResponseException((int)respExcptionCode);
+                        HandleResponseException(respExcptionCode == null ? -1 : (int)respExcptionCode);
                     }
                     else if (action.Equals(SubscribeServiceManager.RESPONSE_INITIATE_SUBSCRIBER))
                     {

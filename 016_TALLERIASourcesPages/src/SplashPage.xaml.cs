@@ -426,11 +426,11 @@ namespace TALLERIA.Sources.Pages
                     }
                     else if (mResponseAction.Equals(SubscribeServiceManager.RESPONSE_EXCEPTION))
                     {
-                        // If the error code key is missing, TryGetValue sets errorCode to null
-                        // rather than keeping -1.
+                        // TryGetValue writes null when the key is missing, so a missing code is
+                        // treated as -1.
                         object errorCode = -1;
                         outIntent.Parameters.TryGetValue(SubscribeServiceManager.RESPONSE_EXCEPTION_ERROR_CODE, out errorCode);
-                        HandleResponseException((int)errorCode);
+                        HandleResponseException(errorCode == null ? -1 : (int)errorCode);
                     }
                     else if (mResponseAction.Equals(SubscribeServiceManager.RESPONSE_IS_VALID_SUBSCRIBER))
                     {
