@@ -34,11 +34,12 @@ namespace TALLERIA.Sources.Pages
         }
 
         /// <summary>
-        /// The back key always leads to DebugPage; the press is not cancelled, so the normal back
-        /// navigation also runs.
+        /// The back key always leads to DebugPage; the press is cancelled, so the normal back
+        /// navigation does not run.
         /// </summary>
         protected override void OnBackKeyPress(CancelEventArgs e)
         {
+            e.Cancel = true;
             Dispatcher.BeginInvoke(() =>
             {
                 NavigationService.Navigate(new Uri("/Sources/Pages/DebugPage.xaml", UriKind.Relative));

@@ -436,20 +436,12 @@ namespace TALLERIA.Sources.Pages
         }
 
         /// <summary>
-        /// Back always goes to the logs page by a fresh forward navigation. Because the event is
-        /// not cancelled, the default back action still runs as well.
+        /// The page is opened only from the logs page, so Back is left to the default back
+        /// navigation, which returns to it; the logs page rebuilds its list when shown again.
         /// </summary>
         protected override void OnBackKeyPress(CancelEventArgs e)
         {
-            GoToLogsPage();
-        }
-
-        private void GoToLogsPage()
-        {
-            Dispatcher.BeginInvoke(() =>
-            {
-                NavigationService.Navigate(new Uri("/Sources/Pages/Logs.xaml", UriKind.Relative));
-            });
+            base.OnBackKeyPress(e);
         }
     }
 }

@@ -75,6 +75,23 @@ namespace Tests.TALLERIASourcesPages
         }
 
         [Fact]
+        public void HistoryDetails_BackReturnsToTheLogs_AndBackAgainToTheMenu()
+        {
+            using (BackupPhone phone = new BackupPhone(BackupPhone.ValidSim, true, "Ann Lee"))
+            {
+                Host host = phone.Provisioned();
+                BackupPhone.Until(host, "lstMainMenu", "go /Sources/Pages/MainMenu.xaml");
+                host.Execute("select lstMainMenu 0");
+                phone.Backup(host, 1);
+                BackupPhone.Until(host, "Last backup: ");
+                BackupPhone.Until(host, "listBox1", "select lstMainMenu 1");
+                BackupPhone.Until(host, "HistoryDetailsPage", "select listBox1 0");
+                Assert.Contains("page: TALLERIA.Sources.Pages.Logs", BackupPhone.Until(host, "page: TALLERIA.Sources.Pages.Logs", "back"));
+                Assert.Contains("page: TALLERIA.Sources.Pages.MainMenu", BackupPhone.Until(host, "page: TALLERIA.Sources.Pages.MainMenu", "back"));
+            }
+        }
+
+        [Fact]
         public void OnWiFi_TheSplashsBoxWaitsOffTheUIThread_AndTakesTheUsersAnswerOnce()
         {
             using (BackupPhone phone = new BackupPhone(BackupPhone.ValidSim, false))
