@@ -109,8 +109,8 @@ namespace TALLERIA.Sources.Pages
 
         #region 3
         /// <summary>
-        /// The back key is not cancelled here, so default back navigation still happens after these
-        /// steps.
+        /// The back key is cancelled for the about and max-errors flows; otherwise default back
+        /// navigation still happens after these steps.
         /// </summary>
         protected override void OnBackKeyPress(CancelEventArgs e)
         {
@@ -125,10 +125,12 @@ namespace TALLERIA.Sources.Pages
                 }
                 else if (_initiatedValue == Constants.about_page_init_value)
                 {
+                    e.Cancel = true;
                     GoToAboutPage();
                 }
                 else if (_initiatedValue == Constants.max_errors_init_value)
                 {
+                    e.Cancel = true;
                     GoToMaxRetryPage();
                 }
             }
