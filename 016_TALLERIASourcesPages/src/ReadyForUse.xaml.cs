@@ -42,10 +42,11 @@ namespace TALLERIA.Sources.Pages
         {
             base.OnBackKeyPress(e);
             // With no previous page the default Back behaviour proceeds and leaves the app;
-            // otherwise a fresh main menu is opened, and the default back navigation is not
+            // otherwise a fresh main menu is opened, and the default back navigation is
             // cancelled.
             if (NavigationService.CanGoBack)
             {
+                e.Cancel = true;
                 GoToMainPage();
             }
         }
