@@ -47,8 +47,8 @@ namespace TALLERIA.Sources.Pages
             if (BAppConfig.DEBUG)
                 Log.d("PHONEBACKUP", TAG + "OnBackKeyPress");
 
-            // Back is blocked only while the delete runs; the flag is never cleared, but the
-            // completed handler navigates away.
+            // Back is blocked only while the delete runs; the completed handler clears the flag
+            // and navigates away.
             if (isRemovingContacts)
             {
                 e.Cancel = true;
@@ -105,6 +105,9 @@ namespace TALLERIA.Sources.Pages
             // delete is not checked.
             Dispatcher.BeginInvoke(() =>
             {
+                isRemovingContacts = false;
+                RemoveContactsButtonNo.IsEnabled = true;
+                RemoveContactsButtonYes.IsEnabled = true;
                 NavigationService.Navigate(new Uri("/Sources/Pages/Sync.xaml?initiated=" + MainMenu.INITIATED_MENU, UriKind.Relative));
                 progress.Hide();
             });
