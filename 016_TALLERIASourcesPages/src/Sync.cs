@@ -159,9 +159,10 @@ namespace TALLERIA.Sources.Pages
 
             stopSync();
 
-            // Back never leaves the page. It only requests a stop, and leaving happens once the
-            // end result is handled.
-            e.Cancel = true;
+            // While a sync runs, Back does not leave the page. It only requests a stop, and leaving
+            // happens once the end result is handled.
+            if (PhonebackupSyncCoreServices.isSyncing(mClient))
+                e.Cancel = true;
         }
 
         private void StopButton_Clicked(object sender, RoutedEventArgs e)
