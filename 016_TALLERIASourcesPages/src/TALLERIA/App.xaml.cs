@@ -37,7 +37,7 @@ namespace TALLERIA
         /// </summary>
         private const int TIME_THREAD_PROMPT_SAN = 30000;
 
-        private Thread threadPromptSan;
+        private volatile Thread threadPromptSan;
         /// <summary>
         /// Captured in the constructor, which runs on the UI thread, so the background prompt task
         /// can post work back to that thread.
@@ -81,7 +81,12 @@ namespace TALLERIA
         /// The prompt loop reads this flag only after each sleep, so clearing it can take up to 30
         /// seconds to stop the loop.
         /// </summary>
-        private bool activateThreadPromptSan = true;
+        private volatile bool activateThreadPromptSan = true;
+
+        /// <summary>
+        /// True while a push prompt is open, so the loop does not open another one.
+        /// </summary>
+        private volatile bool promptSanShowing = false;
 
         /// <summary>
         /// Provides easy access to the root frame of the Phone Application.
@@ -364,6 +369,10 @@ namespace TALLERIA
             while (activateThreadPromptSan)
             {
                 Thread.Sleep(TIME_THREAD_PROMPT_SAN);
+                if (!activateThreadPromptSan || threadPromptSan != Thread.CurrentThread)
+                {
+                    break;
+                }
 
                 int startSync = 0;
                 int syncSource = 0;
@@ -382,8 +391,10 @@ namespace TALLERIA
                 }
 
                 if (startSync == 1
-                    && syncSource == 2)
+                    && syncSource == 2
+                    && !promptSanShowing)
                 {
+                    promptSanShowing = true;
                     TaskFactory factory = Task.Factory;
                      // The message box blocks, so it runs on a pool task to keep this loop from
                      // waiting on the user.
@@ -405,6 +416,7 @@ namespace TALLERIA
      						Log.e("checkForReceivedSan : - "+e.Message);
       					}
 
+                        promptSanShowing = false;
                         switch (result)
                         {
                             case MyMessageBoxResult.Button1:
@@ -439,8 +451,8 @@ namespace TALLERIA
 
         public void startThreadPromptSan()
         {
-            // A new thread is created on every call. The earlier thread is not joined, and setting
-            // the flag to true again lets an earlier loop keep running.
+            // A new thread is created on every call. The earlier thread is not joined; it exits
+            // after its next sleep because it is no longer the current prompt thread.
             threadPromptSan = new Thread(new ThreadStart(checkForReceivedSan));
             activateThreadPromptSan = true;
             threadPromptSan.Start();
