@@ -330,7 +330,7 @@ namespace Alrovia.Service
             DirectoryInfo di1      = new DirectoryInfo(srcDir);
             DirectoryInfo destInfo =new  DirectoryInfo(destDir);
 
-            if (destInfo.FullName.StartsWith(di1.FullName, StringComparison.OrdinalIgnoreCase))
+            if ((destInfo.FullName.TrimEnd('\\', '/') + Path.DirectorySeparatorChar).StartsWith(di1.FullName.TrimEnd('\\', '/') + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
             {
                 throw (new Exception("forbid copying files from parent Directory to child Directory！"));
             }
