@@ -228,14 +228,14 @@ namespace BaseRadioControllers.Controller
                 PhoneApplicationService.Current.State[UPGRADEALERTURL_KEY] = upgrade.Value;
             }
             // Any upgrade child named CHUPGR overrides a FUPGR child and makes the alert optional,
-            // but the forced flag is not written to the page state here. A resume after this can
-            // therefore restore a forced value of true.
+            // and the cleared forced flag is written to the page state as well.
             if (xe.Element("CHUPGR") != null)
             {
                 XElement upgrade = xe.Element("CHUPGR");
                 mIsServerUpgradeAlert = true;
                 PhoneApplicationService.Current.State[ISUPGRADEALERT_KEY] = true;
                 mIsServerUpgradeAlertForced = false;
+                PhoneApplicationService.Current.State[ISFORCEDUPGRADEALERT_KEY] = false;
                 mServerUpgradeUrl = upgrade.Value;
                 PhoneApplicationService.Current.State[UPGRADEALERTURL_KEY] = upgrade.Value;
             }
@@ -403,8 +403,8 @@ namespace BaseRadioControllers.Controller
                 }
 
                 // Data of five characters or fewer counts as missing and starts a new request.
-                // Data that is long enough but fails to parse is dropped silently, with no new
-                // request and no Proceed.
+                // Data that is long enough but fails to parse sets the error state and
+                // reactivates.
                 if (data != null && data.Length > 5)
                 {
                     bool xmlParses = true;
@@ -421,6 +421,12 @@ namespace BaseRadioControllers.Controller
                     if (xmlParses)
                     {
                         parseLaunchData(xe);
+                    }
+                    else
+                    {
+                        LaunchState = LaunchStates.ERROR;
+                        mErrorCode = "XML";
+                        Activate();
                     }
                 }
                 else
