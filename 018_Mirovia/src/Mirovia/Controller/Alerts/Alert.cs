@@ -184,7 +184,7 @@ namespace Mirovia.Controller.Alerts
             mMessage = newMessage;
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
-                mTitle = Application.Current.Resources["AlertTitle"] as string;
+                mTitle = newTitle;
             });
         }
 
