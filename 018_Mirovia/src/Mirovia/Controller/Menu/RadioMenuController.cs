@@ -343,8 +343,9 @@ namespace Mirovia.Controller.Menu
                 if (fileName != null && fileName.Length > 0)
                 {
                     mMenuItemList = PropertiesManager.GetProperty(fileName) as List<RadioMenuItem>;
-                    if (mMenuDataToParse != null)
+                    if (mMenuItemList != null)
                     {
+                        RadioMenuState = MenuState.Complete;
                         return LoadState.DONE;
                     }
                 }
