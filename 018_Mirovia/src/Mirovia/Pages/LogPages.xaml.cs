@@ -50,9 +50,9 @@ namespace Mirovia.Pages
             // Flushes the logger's writer so the file being read holds the latest entries;
             // ReadWrite sharing lets the logger keep the file open.
             Logger.Log.PageLogger.TW.Flush();
-            // Only the first newly selected item is read, and clearing the list fires this handler
-            // with no added items.
-            if (fs.FileExists(e.AddedItems[0].ToString()))
+            // Only the first newly selected item is read; clearing the list fires this handler
+            // with no added items, and then nothing is read.
+            if (e.AddedItems.Count > 0 && fs.FileExists(e.AddedItems[0].ToString()))
             {
                 using (TextReader tr = new StreamReader(fs.OpenFile(e.AddedItems[0].ToString(), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
                 {
