@@ -376,7 +376,12 @@ namespace Mirovia {
 
 					// first remove one if exists
 					PhoneApplicationPage page = (BaseRadioApplication.getInstance().RootVisual as PhoneApplicationFrame).Content as PhoneApplicationPage;
-					this.parentPageRoot = page.FindName("PlayerLayoutRoot") as Grid;
+					this.parentPageRoot = (page != null) ? page.FindName("PlayerLayoutRoot") as Grid : null;
+					if (this.parentPageRoot == null) {
+						lyricsString = "";
+						BaseRadioApplication.HideBusy();
+						return;
+					}
 
 					// Only one lyrics panel is kept in the page; the previous one is removed
 					// before the new one is added.
@@ -394,6 +399,7 @@ namespace Mirovia {
 				} else {
 
 					LyricsButton.Visibility = Visibility.Collapsed;
+					BaseRadioApplication.HideBusy();
 
 				}
 
