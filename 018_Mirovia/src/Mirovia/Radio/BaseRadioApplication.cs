@@ -591,8 +591,8 @@ namespace Mirovia.Radio
         protected void Application_Activated(object sender, ActivatedEventArgs e)
         {
             Logger.Log.Logger.Log("[Lifetime]Activated");
-            MyAppLaunchingOrActivating();
             IsLaunching = false;
+            MyAppLaunchingOrActivating();
             // Making sure
             mIsDeactivated = false;
 
@@ -1420,7 +1420,8 @@ namespace Mirovia.Radio
 
         /// <summary>
         /// Completion callback for BeginGetResponse, with a PlayerInfo as the async state. It may
-        /// run off the UI thread, which is why the alert below is queued on the dispatcher.
+        /// run off the UI thread, which is why its work on the popups, the player and the pages is
+        /// queued on the dispatcher.
         /// </summary>
         public static void CheckContentType(IAsyncResult result)
         {
@@ -1432,7 +1433,7 @@ namespace Mirovia.Radio
             }
             catch (WebException)
             {
-                BaseRadioApplication.HideBusy();
+                System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() => BaseRadioApplication.HideBusy());
                 // Frame 0 is this method, so the error report names CheckContentType as its
                 // source.
                 StackFrame sf = new StackTrace().GetFrame(0);
@@ -1444,12 +1445,15 @@ namespace Mirovia.Radio
                 // Puts back the state recorded before this attempt, if one was recorded.
                 // PreviousPlayerState is then cleared to NONE so a later failure cannot restore a
                 // stale state.
-                if (BaseRadioApplication.PC.PreviousPlayerState != BasePlayerController.PlayerStates.NONE)
+                System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    BaseRadioApplication.PC.PlayerState = BaseRadioApplication.PC.PreviousPlayerState;
-                }
-                BaseRadioApplication.PC.PreviousPlayerState = BasePlayerController.PlayerStates.NONE;
-                BaseRadioApplication.PC.RestoreMetaData();
+                    if (BaseRadioApplication.PC.PreviousPlayerState != BasePlayerController.PlayerStates.NONE)
+                    {
+                        BaseRadioApplication.PC.PlayerState = BaseRadioApplication.PC.PreviousPlayerState;
+                    }
+                    BaseRadioApplication.PC.PreviousPlayerState = BasePlayerController.PlayerStates.NONE;
+                    BaseRadioApplication.PC.RestoreMetaData();
+                });
 
                 return;
             }
@@ -1475,8 +1479,11 @@ namespace Mirovia.Radio
             // a real type.
             if (contentType == null)
             {
-                BaseRadioApplication.HideBusy();
-                PlayerPage.OpenPlayerPage(pi.action, pi.uri, pi.title, pi.formattype, pi.metadataurl, "forceStream", radioStreams: pi.radioStreams);
+                System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() =>
+                {
+                    BaseRadioApplication.HideBusy();
+                    PlayerPage.OpenPlayerPage(pi.action, pi.uri, pi.title, pi.formattype, pi.metadataurl, "forceStream", radioStreams: pi.radioStreams);
+                });
                 return;
             }
             // Drops parameters after the first semicolon, e.g. "audio/mpeg; charset=utf-8" becomes
@@ -1484,8 +1491,11 @@ namespace Mirovia.Radio
             int semicolonIndex = contentType.IndexOf(';');
             string contentTypeNoCharset = (semicolonIndex != -1) ? contentType.Substring(0, semicolonIndex) : contentType;
 
-            BaseRadioApplication.HideBusy();
-            PlayerPage.OpenPlayerPage(pi.action, pi.uri, pi.title, pi.formattype, pi.metadataurl, contentTypeNoCharset, radioStreams: pi.radioStreams);
+            System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() =>
+            {
+                BaseRadioApplication.HideBusy();
+                PlayerPage.OpenPlayerPage(pi.action, pi.uri, pi.title, pi.formattype, pi.metadataurl, contentTypeNoCharset, radioStreams: pi.radioStreams);
+            });
         }
 
         /// <summary>
