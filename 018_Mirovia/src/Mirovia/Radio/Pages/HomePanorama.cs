@@ -617,6 +617,8 @@ namespace Mirovia.Radio.Pages {
             } else {
                 PanoramaWelcomeImage.Visibility = System.Windows.Visibility.Collapsed;
                 AlbumBackgroundGrid.Opacity = 1d;
+                AlbumButton.IsEnabled = true;
+                AlbumButton.Opacity = 1d;
                 RecentAlbumsPanel.Visibility = System.Windows.Visibility.Visible;
                 if (player.IsActive) {
                     RecentSectionTitle.Text = "now playing";
