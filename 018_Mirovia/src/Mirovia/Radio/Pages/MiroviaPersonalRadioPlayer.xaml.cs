@@ -1109,7 +1109,8 @@ namespace Mirovia.Radio.Pages
         /// </summary>
         private void HidePlayer()
         {
-            PlayerPivotItem.Tag = PlayerPivotItem.Header;
+            if (PlayerPivotItem.Header != null)
+                PlayerPivotItem.Tag = PlayerPivotItem.Header;
             PlayerPivotItem.Header = null;
         }
 
