@@ -120,9 +120,9 @@ namespace Mirovia.Radio.Pages
             if (location == "1" && d != null)
             {
                 // The coordinates are appended with "&", so this assumes the uri already carries a
-                // query string; an empty uri gets "&lat=..." alone. String.Format uses the current
-                // culture, so a comma decimal separator can show up in the numbers.
-                uri += string.Format("&lat={0}&long={1}", d[0], d[1]);
+                // query string; an empty uri gets "&lat=..." alone. The numbers are formatted with
+                // the invariant culture, so the decimal separator is always a dot.
+                uri += string.Format(System.Globalization.CultureInfo.InvariantCulture, "&lat={0}&long={1}", d[0], d[1]);
             }
 
             description = xe.getValue("description");
