@@ -175,8 +175,9 @@ namespace Mirovia.Radio.Pages
 
             FadeInBackground.Begin();
 
-            // A handler is added on every selection change and never removed, so a controller
-            // visited several times calls UpdateActiveMenu once for each visit when it completes.
+            // Any earlier handler on this controller is removed first, so a controller visited
+            // several times calls UpdateActiveMenu only once when it completes.
+            mActiveMenuController.Completed -= new EventHandler(UpdateActiveMenu);
             mActiveMenuController.Completed += new EventHandler(UpdateActiveMenu);
 
             if (mActiveMenuController.RadioMenuState == RadioMenuController.MenuState.Complete)
@@ -249,6 +250,8 @@ namespace Mirovia.Radio.Pages
         private void UpdateActiveMenu(Object sender, EventArgs args)
         {
             RadioMenuController menuController = sender as RadioMenuController;
+            if (menuController != mActiveMenuController)
+                return;
             mActiveListBox.ItemsSource = null;
             mActiveListBox.SelectedIndex = -1;
             mActiveListBox.ItemsSource = menuController.MenuItemList;
@@ -383,8 +386,9 @@ namespace Mirovia.Radio.Pages
                             // in mLaunchDataController_Complete, and the selection is kept because
                             // that handler reads SelectedIndex.
                             case BaseRadioApplication.CanDoResponse.CHECKING:
-                                // The handler is never removed, so every later Complete from this
-                                // controller runs it again.
+                                // The handler removes itself when it runs, and any earlier one is
+                                // removed here so it is registered only once.
+                                d.Complete -= new BaseRadioControllers.Controller.DelegateComplete(mLaunchDataController_Complete);
                                 d.Complete += new BaseRadioControllers.Controller.DelegateComplete(mLaunchDataController_Complete);
                                 return;
                             case BaseRadioApplication.CanDoResponse.CANT:
@@ -442,7 +446,8 @@ namespace Mirovia.Radio.Pages
         /// </summary>
         void mLaunchDataController_Complete()
         {
-            if (mActiveListBox != null && mActiveMenuController != null && mActiveMenuController.MenuItemList != null && mActiveMenuController.MenuItemList.Count > mActiveListBox.SelectedIndex)
+            BaseRadioApplication.GetLaunchDataController().Complete -= new BaseRadioControllers.Controller.DelegateComplete(mLaunchDataController_Complete);
+            if (mActiveListBox != null && mActiveListBox.SelectedIndex >= 0 && mActiveMenuController != null && mActiveMenuController.MenuItemList != null && mActiveMenuController.MenuItemList.Count > mActiveListBox.SelectedIndex)
             {
                 RadioMenuItem radioMenuItem = mActiveMenuController.MenuItemList[mActiveListBox.SelectedIndex];
                 switch (BaseRadioApplication.CanDoStatic(radioMenuItem.action))
@@ -854,7 +859,7 @@ namespace Mirovia.Radio.Pages
                 }
                 double lat = BaseRadioApplication.Location[0];
                 double lon = BaseRadioApplication.Location[1];
-                url += string.Format("&lat={0}&long={1}", lat, lon);
+                url += string.Format(System.Globalization.CultureInfo.InvariantCulture, "&lat={0}&long={1}", lat, lon);
             }
             // Replacing the controller drops its old state, so the next selection change activates
             // the new controller from None.

@@ -324,8 +324,10 @@ namespace Mirovia.Radio.Pages
                             SlideOutLeft.Begin();
                             break;
                         // While the subscription check is still running, the choice is
-                        // re-evaluated in mLaunchDataController_Complete.
+                        // re-evaluated in mLaunchDataController_Complete, which is registered only
+                        // once and removes itself when it runs.
                         case BaseRadioApplication.CanDoResponse.CHECKING:
+                            controller.Complete -= mLaunchDataController_Complete;
                             controller.Complete += mLaunchDataController_Complete;
                             break;
                         case BaseRadioApplication.CanDoResponse.CANT:
@@ -397,11 +399,12 @@ namespace Mirovia.Radio.Pages
 
         /// <summary>
         /// This reads StationListBox.SelectedIndex, which StationListBox_SelectionChanged has
-        /// already reset to -1 by the time this runs.
+        /// already reset to -1 by the time this runs; then no row is decided again.
         /// </summary>
         private void mLaunchDataController_Complete()
         {
-            if (StationListBox != null && mRadioMenuController != null &&
+            BaseRadioApplication.GetLaunchDataController().Complete -= mLaunchDataController_Complete;
+            if (StationListBox != null && StationListBox.SelectedIndex >= 0 && mRadioMenuController != null &&
                 mRadioMenuController.MenuItemList != null &&
                 mRadioMenuController.MenuItemList.Count > StationListBox.SelectedIndex)
             {
