@@ -416,7 +416,7 @@ namespace Mirovia.Radio.Pages
 
         /// <summary>
         /// Starts loading the sub-list while the page slides out. SlideUpNextTitle waits until the
-        /// load is Complete, so the next page opens with its data ready.
+        /// load is Complete or in Error, so the next page opens with its data ready.
         /// </summary>
         private void PreloadFolderMenu()
         {
@@ -433,7 +433,8 @@ namespace Mirovia.Radio.Pages
 
          void mPreloadRadioMenuController_MenuStateChanged(object sender, EventArgs e)
         {
-            if (mPreloadRadioMenuController.RadioMenuState == RadioMenuController.MenuState.Complete)
+            if (mPreloadRadioMenuController.RadioMenuState == RadioMenuController.MenuState.Complete ||
+                mPreloadRadioMenuController.RadioMenuState == RadioMenuController.MenuState.Error)
             {
                 SlideUpNextTitle.Begin();
                 FadeOutBackground.Begin();

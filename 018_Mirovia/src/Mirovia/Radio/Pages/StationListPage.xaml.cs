@@ -384,7 +384,8 @@ namespace Mirovia.Radio.Pages
         private void SlideUpFolderTitle()
         {
             if (!waitingSlideOutCompletion && 
-                mPreloadRadioMenuController.RadioMenuState == MenuController.MenuState.Complete)
+                (mPreloadRadioMenuController.RadioMenuState == MenuController.MenuState.Complete ||
+                 mPreloadRadioMenuController.RadioMenuState == MenuController.MenuState.Error))
             {
                 SelectedStationName.Visibility = Visibility.Visible;
                 SlideUpNextTitle.Begin();
@@ -478,7 +479,7 @@ namespace Mirovia.Radio.Pages
 
         /// <summary>
         /// Clearing the flag here is what lets SlideUpFolderTitle proceed once the preloaded menu
-        /// is Complete.
+        /// is Complete or in Error.
         /// </summary>
         private void SlideOutLeft_Completed(object sender, EventArgs e)
         {
