@@ -90,6 +90,19 @@ namespace Tests.CareUIContentProvider
         }
 
         [Fact]
+        public async Task SocialService_IsHiddenWhenTheServerCannotBeReached()
+        {
+            string url;
+            using (var server = new LocalServer(ctx => Reply(ctx, 200, "ok", null)))
+                url = server.Url;
+            using (var factory = new WebClientFactory())
+            {
+                var provider = new SocialServiceAvailabilityProvider(new Settings(url), new UserCulture("FI", "fi"), factory);
+                Assert.False(await provider.GetServiceAvailability(SocialService.Facebook));
+            }
+        }
+
+        [Fact]
         public void ServerSettings_ComeFromTheApplicationResources()
         {
             var app = new Application();

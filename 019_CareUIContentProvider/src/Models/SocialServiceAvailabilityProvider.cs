@@ -107,7 +107,11 @@ namespace CareUI.ContentProvider.Providers
             // Redirects are not followed so that the server's redirect target stays readable in
             // the Location header.
             request.AllowAutoRedirect = false;
-            var response = (await request.GetResponseAsync());
+            // Called by name: the framework's own GetResponseAsync would otherwise be bound, which
+            // throws where this one gives the error's response, or null when there is none.
+            var response = (await HttpExtensions.GetResponseAsync(request));
+            if (response == null)
+                return false;
             // A Location containing "hidemenuitem" means the channel is hidden; any other
             // response, including one without a redirect, counts as available.
             if (response.Headers.AllKeys.Contains("Location")) 
