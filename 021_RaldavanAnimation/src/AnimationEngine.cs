@@ -18,6 +18,9 @@ namespace Raldavan.Animation
     /// </summary>
     public class AnimationEngine
     {
+        private readonly Dictionary<Storyboard, EventHandler> completedHandlers = new Dictionary<Storyboard, EventHandler>();
+        private readonly Dictionary<Storyboard, DispatcherTimer> pendingStarts = new Dictionary<Storyboard, DispatcherTimer>();
+
         /// <summary>
         /// Runs every descriptor of a context in one storyboard. Descriptors that animate the same
         /// object and property are merged into a single timeline, because two timelines on one
@@ -63,8 +66,9 @@ namespace Raldavan.Animation
                         animationTimeline = CreateAnimation(target.ToList());
                     }
 
-                    // The group's begin time comes only from its first descriptor's delay.
-                    animationTimeline.BeginTime = TimeSpan.FromSeconds((target.FirstOrDefault()).Delay);
+                    // A single descriptor begins after its own delay. A merged group begins at
+                    // once, because its key frames already include each delay.
+                    animationTimeline.BeginTime = TimeSpan.FromSeconds(target.Count() == 1 ? (target.FirstOrDefault()).Delay : 0);
                     context.Storyboard.Children.Add(animationTimeline);
                 }
 
@@ -96,7 +100,7 @@ namespace Raldavan.Animation
                         animationTimeline = CreateAnimation(target.ToList());
                     }
 
-                    animationTimeline.BeginTime = TimeSpan.FromSeconds((target.FirstOrDefault()).Delay);
+                    animationTimeline.BeginTime = TimeSpan.FromSeconds(target.Count() == 1 ? (target.FirstOrDefault()).Delay : 0);
                     context.Storyboard.Children.Add(animationTimeline);
                 }
             }
@@ -183,6 +187,12 @@ namespace Raldavan.Animation
         {
             EventHandler completed = null;
 
+            EventHandler previousCompleted;
+            if (completedHandlers.TryGetValue(sb, out previousCompleted))
+            {
+                sb.Completed -= previousCompleted;
+            }
+
             // The handler detaches itself on first completion. A cached storyboard that is started
             // again would otherwise gain one more handler per run and call the stop action several
             // times.
@@ -190,10 +200,12 @@ namespace Raldavan.Animation
             {
                 sb.Completed -= completed;
                 completed = null;
+                completedHandlers.Remove(sb);
                 completedAction();
             };
 
             sb.Completed += completed;
+            completedHandlers[sb] = completed;
 
             // A dispatched start defers Begin to a dispatcher tick on the UI thread. The extra
             // 0.01 s keeps the interval above zero when delay is 0. Example: a delay of 0.5 gives
@@ -212,11 +224,13 @@ namespace Raldavan.Animation
                     startTimer.Stop();
                     startTimer.Tick -= timerHandler;
                     timerHandler = null;
+                    pendingStarts.Remove(sb);
                     sb.Begin();
                 };
 
                 startTimer.Tick += timerHandler;
 
+                pendingStarts[sb] = startTimer;
                 startTimer.Start();
             }
             else
@@ -353,9 +367,10 @@ namespace Raldavan.Animation
                         // completed total. Example with 0→100 and 0→50 on a linear curve: at
                         // progress 0.8 the distance is 120, the first part overshoots, 100 is
                         // completed, and 20 is carried into the second part.
-                        completedWayToGo += Math.Abs(currentTarget - currentValue);
+                        var finishedWayToGo = Math.Abs(currentTarget - currentValue);
+                        completedWayToGo += finishedWayToGo;
 
-                        normalized -= completedWayToGo;
+                        normalized -= finishedWayToGo;
                         if(normalized < 0)
                         {
                             normalized = 0;
@@ -538,7 +553,12 @@ namespace Raldavan.Animation
                 }
                 else
                 {
-                    GeneratingKeyFramesForCustomInterpolator(descriptor);
+                    GetPath(descriptor);
+                    foreach (var keyFrame in GeneratingKeyFramesForCustomInterpolator(descriptor))
+                    {
+                        keyFrame.KeyTime = TimeSpan.FromSeconds(descriptor.Delay) + keyFrame.KeyTime.TimeSpan;
+                        animation.KeyFrames.Add(keyFrame);
+                    }
                 }
 
                 // The merged duration is the latest end among the descriptors. Example: parts with
@@ -721,9 +741,10 @@ namespace Raldavan.Animation
                     {
                         if (intermediateInterpolator != null)
                         {
-                            completedWayToGo += Math.Abs(currentTarget - currentValue);
+                            var finishedWayToGo = Math.Abs(currentTarget - currentValue);
+                            completedWayToGo += finishedWayToGo;
 
-                            normalized -= completedWayToGo;
+                            normalized -= finishedWayToGo;
                             if (normalized < 0)
                             {
                                 normalized = 0;
@@ -761,6 +782,7 @@ namespace Raldavan.Animation
         /// </summary>
         internal void StopAnimationAndReachEndValue(AnimationDescriptor descriptor, bool fireCompleted)
         {
+            CancelPendingStart(descriptor.Storyboard);
             // An already stopped or never built storyboard is left alone, but the completion
             // callbacks still fire.
             if (descriptor.Storyboard != null && descriptor.Storyboard.GetCurrentState() != System.Windows.Media.Animation.ClockState.Stopped)
@@ -785,6 +807,7 @@ namespace Raldavan.Animation
         /// </summary>
         internal void StopAnimationAndResetStartValue(AnimationDescriptor descriptor, bool fireCompleted)
         {
+            CancelPendingStart(descriptor.Storyboard);
             if (descriptor.Storyboard != null && descriptor.Storyboard.GetCurrentState() != System.Windows.Media.Animation.ClockState.Stopped)
             {
                 descriptor.Storyboard.Stop();
@@ -810,6 +833,7 @@ namespace Raldavan.Animation
         /// </summary>
         internal void StopAnimationAndKeepValue(AnimationDescriptor descriptor, bool fireCompleted)
         {
+            CancelPendingStart(descriptor.Storyboard);
             if (descriptor.Storyboard != null && descriptor.Storyboard.GetCurrentState() != System.Windows.Media.Animation.ClockState.Stopped)
             {
                 descriptor.Storyboard.Pause();
@@ -835,6 +859,7 @@ namespace Raldavan.Animation
         /// </summary>
         internal void StopAnimationAndReachEndValue(AnimationContextBase animationContext, bool fireCompleted)
         {
+            CancelPendingStart(animationContext.Storyboard);
             if (animationContext.Storyboard != null && animationContext.Storyboard.GetCurrentState() != System.Windows.Media.Animation.ClockState.Stopped)
             {
                 animationContext.Storyboard.Stop();
@@ -842,7 +867,10 @@ namespace Raldavan.Animation
                 List<double> values = new List<double>();
                 foreach(var animation in animationContext.Animations)
                 {
-                    values.Add(animation.To);
+                    if (animation.SetValueAction != null)
+                    {
+                        values.Add(animation.To);
+                    }
                 }
 
                 SetAnimationValues(animationContext, values);
@@ -862,13 +890,17 @@ namespace Raldavan.Animation
         /// </summary>
         internal void StopAnimationAndResetStartValue(AnimationContextBase animationContext, bool fireCompleted)
         {
+            CancelPendingStart(animationContext.Storyboard);
             if (animationContext.Storyboard != null && animationContext.Storyboard.GetCurrentState() != System.Windows.Media.Animation.ClockState.Stopped)
             {
                 animationContext.Storyboard.Stop();
                 List<double> values = new List<double>();
                 foreach (var animation in animationContext.Animations)
                 {
-                    values.Add(animation.From == null ? 0 : (double)animation.From);
+                    if (animation.SetValueAction != null)
+                    {
+                        values.Add(animation.From == null ? 0 : (double)animation.From);
+                    }
                 }
 
                 SetAnimationValues(animationContext, values);
@@ -889,6 +921,7 @@ namespace Raldavan.Animation
         /// </summary>
         internal void StopAnimationAndKeepValue(AnimationContextBase animationContext, bool fireCompleted)
         {
+            CancelPendingStart(animationContext.Storyboard);
             if (animationContext.Storyboard != null && animationContext.Storyboard.GetCurrentState() != System.Windows.Media.Animation.ClockState.Stopped)
             {
                 animationContext.Storyboard.Pause();
@@ -953,6 +986,16 @@ namespace Raldavan.Animation
             if (descriptor.Completed != null)
             {
                 descriptor.Completed();
+            }
+        }
+
+        private void CancelPendingStart(Storyboard sb)
+        {
+            DispatcherTimer timer;
+            if (sb != null && pendingStarts.TryGetValue(sb, out timer))
+            {
+                timer.Stop();
+                pendingStarts.Remove(sb);
             }
         }
 

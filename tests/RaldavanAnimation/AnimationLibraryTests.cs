@@ -92,6 +92,22 @@ namespace Tests.RaldavanAnimation
         }
 
         [Fact]
+        public void AnAnimationStoppedEarlyAndRunAgain_ReportsItsCompletionOnce()
+        {
+            var border = new Border { Opacity = 1 };
+            int completed = 0;
+            AnimationDescriptor fade = AnimationLibrary.CreateAnimation(border, EnumAnimationProperties.Opacity, 1, 0.5, null, 0, 0.3, null, () => completed++);
+
+            fade.Run(false);
+            fade.Stop(AnimationStopBehavior.StopAndKeepValue);
+            fade.Run(false);
+            RunLoop();
+
+            Assert.Equal(0.5, border.Opacity);
+            Assert.Equal(1, completed);
+        }
+
+        [Fact]
         public void OnlyAStartedAnimationPauses_AndOnlyAPausedOneResumes()
         {
             var fade = AnimationLibrary.CreateAnimation(new Border(), EnumAnimationProperties.Opacity, 0.5);
