@@ -4,7 +4,7 @@ using System.Windows.Media.Animation;
 namespace Raldavan.Animation.Interpolator
 {
     /// <summary>
-    /// Dummy class which implements a linear curve by using an exp ease out with $\exp=1$.
+    /// Dummy class which implements a linear curve by using a power ease out with power 1.
     /// </summary>
     public class LinearInterpolator : RuntimeInterpolator
     {
@@ -13,10 +13,10 @@ namespace Raldavan.Animation.Interpolator
         /// </summary>
         protected override EasingFunctionBase createEasingFunction()
         {
- 	        // An exponential ease with exponent 1 is not a straight line; the class still relies
+ 	        // A power ease with power 1 is a straight line; the class relies
  	        // on it and on the matching inverse below.
- 	        ExponentialEase ease = new ExponentialEase();
-            ease.Exponent = 1;
+ 	        PowerEase ease = new PowerEase();
+            ease.Power = 1;
             ease.EasingMode = EasingMode.EaseOut;
             return ease;
         }
@@ -27,9 +27,8 @@ namespace Raldavan.Animation.Interpolator
         /// <param name="interpolatedValue">The interpolated value.</param>
         public override double GetNormalizedTime(double interpolatedValue)
         {
-            // This is the exponential ease-out inverse with E fixed at 1: t = 1 − ln((1 − v)(e −
-            // 1) + 1). With v = 0.5, ln(1.859) is about 0.620, so t is about 0.380.
-            double x = 1 - Math.Log((1 - interpolatedValue) * (Math.Pow(Math.E, 1) - 1) + 1, Math.E) / 1.0;
+            // This is the power ease-out inverse with power fixed at 1: t = v.
+            double x = interpolatedValue;
             return x;
         }
     }
