@@ -13,6 +13,7 @@ namespace Raldavan.Common.UI.Controls
     public class ControlBase<VM> : Control where VM : class, INotifyPropertyChanged
     {
         private VM _viewModel; 
+        private bool _handlersDetached;
         /// <summary>
         /// Keys are "prefix_PropertyName". For example, prefix "Item" and property "Title" give
         /// "Item_Title".
@@ -27,14 +28,18 @@ namespace Raldavan.Common.UI.Controls
 
         protected virtual void ControlBase_Loaded(object sender, RoutedEventArgs e)
         {
+            if (!_handlersDetached)
+                return;
+            _handlersDetached = false;
+            SetPropertyChangedEventHandlers(null, ViewModel);
+            SetData();
         }
 
         protected virtual void ControlBase_Unloaded(object sender, RoutedEventArgs e)
         {
             // A null new view model lets the subclass detach from the current one.
             SetPropertyChangedEventHandlers(ViewModel, null);
-            this.Loaded -= ControlBase_Loaded;
-            this.Unloaded -= ControlBase_Unloaded;
+            _handlersDetached = true;
         }
 
         public VM OldViewModel { get; set; }
@@ -48,7 +53,7 @@ namespace Raldavan.Common.UI.Controls
                     return;
                 // Handlers are swapped before the fields change, so the override sees both
                 // instances. SetData can read OldViewModel.
-                SetPropertyChangedEventHandlers(_viewModel, value);
+                SetPropertyChangedEventHandlers(_viewModel, _handlersDetached ? null : value);
                 OldViewModel = _viewModel;
                 _viewModel = value;
                 SetData();
