@@ -46,6 +46,13 @@ namespace Tests.RaldavanCommonUI
         }
 
         [Fact]
+        public void Panel_IsAsLongAsItsItems()
+        {
+            var panel = new TilePanel { ItemsSource = Enumerable.Range(0, 3).Select(i => new Item { Position = i * 200 }).ToList() };
+            Assert.Equal(600, panel.Width);
+        }
+
+        [Fact]
         public void Arranging_FillsRowsAcrossColumns_OrColumnsDownRows()
         {
             var rows = ItemArrangeHelper.SetRowContinuous(Enumerable.Range(0, 10).ToList(), false, 3, i => new Cell(), null, null);

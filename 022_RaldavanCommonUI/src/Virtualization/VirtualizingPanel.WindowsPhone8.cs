@@ -560,8 +560,8 @@ namespace Raldavan.Common.UI.Virtualization
         }
 
         /// <summary>
-        /// Sets the panel's length along the scroll axis from Size; the loop adds nothing, so a
-        /// non-null source leaves Size at its earlier value.
+        /// Sets the panel's length along the scroll axis from Size, which is recomputed as the
+        /// sum of the measured item sizes.
         /// </summary>
         protected virtual void MeasureViewModel()
         {
@@ -571,9 +571,10 @@ namespace Raldavan.Common.UI.Virtualization
             }
             else
             {
+                Size = 0;
                 foreach (T item in this.ItemsSource)
                 {
-                    Size += 0;
+                    Size += MeasureOrGetSize(item);
                 }
             }
             if (ScrollMode == ScrollMode.Horizontal)
