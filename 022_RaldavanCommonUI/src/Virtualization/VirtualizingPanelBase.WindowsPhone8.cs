@@ -57,7 +57,7 @@ namespace Raldavan.Common.UI.Virtualization
         protected virtual void VirtualizingPanel_Unloaded(object sender, RoutedEventArgs e)
         {
             // HACK force UPDATE on attached properties                          
-            (this as VirtualizingPanelBase).OriginalScrollViewerChanged(null, this.OriginalScrollViewer);
+            (this as VirtualizingPanelBase).OriginalScrollViewerChanged(this.OriginalScrollViewer, null);
             this.DetachEventHandlers();
         }
 
