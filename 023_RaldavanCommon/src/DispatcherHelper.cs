@@ -28,8 +28,15 @@ namespace Raldavan.Common
                 // run there.
                 Dispatcher.BeginInvoke(() =>
                 {
-                    action();
-                    tcs.SetResult(true);
+                    try
+                    {
+                        action();
+                        tcs.SetResult(true);
+                    }
+                    catch (Exception ex)
+                    {
+                        tcs.SetException(ex);
+                    }
                 });
             }
             else
@@ -42,8 +49,8 @@ namespace Raldavan.Common
         }
 
         /// <summary>
-        /// The action receives the completion source and must complete it itself; on the inline
-        /// paths nothing else does.
+        /// The action receives the completion source and must complete it itself; nothing else
+        /// does.
         /// </summary>
         public static Task RunAndWaitAsync(Action<TaskCompletionSource<bool>> action)
         {
@@ -58,7 +65,6 @@ namespace Raldavan.Common
                 Dispatcher.BeginInvoke(() =>
                 {
                     action.Invoke(tcs);
-                    tcs.SetResult(true);
                 });
             }
             else
