@@ -28,7 +28,7 @@ namespace Raldavan.Common.REST
         {
             get
             {
-                return Error.ToString();
+                return Error.Safe(s => s.ToString(), "");
             }
         }
 
