@@ -37,9 +37,9 @@ namespace Raldavan.Common.Serialization
         public string CreateCsv(List<List<string>> items)
         {
             // Every field is wrapped in double quotes and fields are joined with Separator, then
-            // rows are joined with newlines. Embedded quotes are not doubled here, while ReadCsv
+            // rows are joined with newlines. Embedded quotes are doubled here, and ReadCsv
             // turns doubled quotes back into single ones.
-            return items.Serialize(Environment.NewLine, row => row.Select(s => "\"{0}\"".Complete(s)).Serialize(Separator));
+            return items.Serialize(Environment.NewLine, row => row.Select(s => "\"{0}\"".Complete(s?.Replace("\"", "\"\""))).Serialize(Separator));
         }
 
         #endregion
@@ -99,6 +99,7 @@ namespace Raldavan.Common.Serialization
                         }
                         // Add next line
                         i++;
+                        text2 += Environment.NewLine;
                     }
                 }
 
