@@ -51,16 +51,17 @@ namespace Raldavan.Common
                 try
                 {
                     // Only an exception from this block leads to the dispatcher path below.
-                    Deployment.Current.Dispatcher.CheckAccess();
+                    if (!Deployment.Current.Dispatcher.CheckAccess()) throw new InvalidOperationException();
 
                     action();
 
                 }
                 catch (Exception)
                 {
+                    if (Deployment.Current.Dispatcher.CheckAccess()) throw;
                     var dispatcher = Deployment.Current.Dispatcher;
 
-                    // When the direct call throws, the action runs again on the dispatcher, and
+                    // Off the dispatcher thread, the action runs on the dispatcher, and
                     // this thread blocks until the set after it.
                     dispatchedAction = dispatchedAction ?? new Action(() =>
                                                                  {
@@ -85,13 +86,14 @@ namespace Raldavan.Common
             {
                 try
                 {
-                    Application.Current.RootVisual.Dispatcher.CheckAccess();
+                    if (!Application.Current.RootVisual.Dispatcher.CheckAccess()) throw new InvalidOperationException();
 
                     await action();
 
                 }
                 catch (Exception)
                 {
+                    if (Application.Current.RootVisual.Dispatcher.CheckAccess()) throw;
                     var dispatcher = Deployment.Current.Dispatcher;
 
                     // An async lambda passed as Action is fire-and-forget, so the event is set
