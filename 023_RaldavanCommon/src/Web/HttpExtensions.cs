@@ -16,12 +16,15 @@ namespace Raldavan.Common.Web
             var tcs = new TaskCompletionSource<string>();
             // The handler is attached before the download starts, so the completion event cannot
             // be missed.
-            webClient.DownloadStringCompleted += (s, e) => {
+            DownloadStringCompletedEventHandler handler = null;
+            handler = (s, e) => {
+                webClient.DownloadStringCompleted -= handler;
                 if (e.Error != null)
                     tcs.SetException(e.Error);
                 else
                     tcs.SetResult(e.Result);
             };
+            webClient.DownloadStringCompleted += handler;
             // The call returns at once, and the result arrives through the handler above.
             webClient.DownloadStringAsync(uri);
 
