@@ -124,7 +124,18 @@ namespace Drive.Controls
             }
             set
             {
-                ((ListLoopingDataSource<string>)this.DataSource).SelectedItem = value;
+                string ItemSelection = value;
+
+                if ((Is12Hours == true) && (ItemSelection == "AM"))
+                {
+                    ItemSelection = amFormat;
+                }
+                else if ((Is12Hours == true) && (ItemSelection == "PM"))
+                {
+                    ItemSelection = pmFormat;
+                }
+
+                ((ListLoopingDataSource<string>)this.DataSource).SelectedItem = ItemSelection;
             }
         }
     }
