@@ -82,9 +82,12 @@ namespace Drive.Controls.Toolkit
 
             for (; i < list.Items.Count; i++)
             {
-                // No null check here: items after the first visible one are expected to have
-                // generated containers.
+                // An item without a generated container ends the visible range.
                 FrameworkElement container = list.ItemContainerGenerator.ContainerFromIndex(i) as FrameworkElement;
+                if (container == null)
+                {
+                    break;
+                }
                 GeneralTransform transform = null;
                 try
                 {
