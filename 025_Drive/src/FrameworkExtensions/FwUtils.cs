@@ -216,6 +216,12 @@ namespace Drive.FrameworkExtensions
                 // 3 and 4 below are the lengths of "<b>" and "</b>".
                 mainIndex = mainIndex + 3;
                 var boldStartIndex = content.IndexOf("</b>", mainIndex);
+                if (boldStartIndex == -1)
+                {
+                    // No closing tag: the remaining text becomes a plain run.
+                    content = content.Substring(mainIndex);
+                    break;
+                }
                 string boldText = content.Substring(mainIndex, boldStartIndex - mainIndex);
 
                 runs.Add(new Run()
