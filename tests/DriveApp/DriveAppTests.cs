@@ -487,6 +487,19 @@ namespace Tests.DriveApp
             }
         }
 
+        private class CarLiveSightPanel : Drive.Pages.CarLsTextureProvider
+        {
+            public Nokia.Maps.OneWorld.Texture Request(Nokia.Maps.OneWorld.IMarker marker) { return GetDetailTexture(marker); }
+        }
+
+        [Fact]
+        public void CarLiveSight_TheCarsPanelIsDrawnBeforeThePhoneHasAFix()
+        {
+            Start();
+            var car = new Nokia.Maps.OneWorld.BubbleMarker { Title = "My car", Location = new GeoCoordinate(60.17, 24.94) };
+            Assert.NotNull(new CarLiveSightPanel().Request(car).Element);
+        }
+
         [Fact]
         public void CarLocation_TheDriveEndsWhereTheCarIsShown()
         {

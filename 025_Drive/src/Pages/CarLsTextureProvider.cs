@@ -41,8 +41,11 @@ namespace Drive.Pages
                 // Subscribed each time a detail texture is requested and unsubscribed when it is
                 // removed.
                 _positioning.PositionChanged += OnPositionChanged;
-                double distanceToCar = _lastLocation.GetDistanceTo(_carMarker.Location);
-                _carMarkerControl.Distance = DistanceConverter.ConvertDistance(distanceToCar);
+                if (_lastLocation != null && !_lastLocation.IsUnknown)
+                {
+                    double distanceToCar = _lastLocation.GetDistanceTo(_carMarker.Location);
+                    _carMarkerControl.Distance = DistanceConverter.ConvertDistance(distanceToCar);
+                }
                 _carMarkerControl.Title = marker.Title;
                 return CreateFrameworkElementTexture(_carMarkerControl, DetailTextureOpacity);
             }
@@ -54,7 +57,7 @@ namespace Drive.Pages
         {
             // Redraws only after moving more than 10 metres since the last update, limiting
             // texture rebuilds; unknown positions are ignored.
-            if (e.Value != null && !e.Value.IsUnknown && _lastLocation.GetDistanceTo(e.Value) > 10)
+            if (e.Value != null && !e.Value.IsUnknown && (_lastLocation == null || _lastLocation.IsUnknown || _lastLocation.GetDistanceTo(e.Value) > 10))
             {
                 double distanceToCar = e.Value.GetDistanceTo(_carMarker.Location);
                 _carMarkerControl.Distance = DistanceConverter.ConvertDistance(distanceToCar);

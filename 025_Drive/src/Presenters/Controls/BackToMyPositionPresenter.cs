@@ -219,8 +219,8 @@ namespace Drive.Presenters.Controls
         /// <param name="currentPosition">Current position of the device</param>
         private void UpdateDistanceAndUnit(GeoCoordinate mapCenter, GeoCoordinate currentPosition)
         {
-            // Distance is left as it was when either point is missing.
-            if (mapCenter != null && currentPosition != null)
+            // Distance is left as it was when either point is missing or the position is unknown.
+            if (mapCenter != null && currentPosition != null && !currentPosition.IsUnknown)
             {
                 double distance = mapCenter.GetDistanceTo(currentPosition);
                 GenericMeasure readableDistanceMeasure = DistanceHelper.GetReadableDistanceMeasure(distance, ApplicationContext.Services.AppSettings.Unit);
