@@ -138,6 +138,7 @@ namespace Drive.Presenters.Controls
       string string1 = null;
       if (!positioning.Enabled)
       {
+        StopNoGPSTimer();
         string1 = StringResources.wp7_drive_gps_disabled_not;
       }
       else if (!hadGps)
