@@ -107,6 +107,8 @@ namespace Drive.Services
                                      count++;
                                      if (favorite.FavoriteId == favoriteId)
                                      {
+                                         destination.FavoriteId = favoriteId;
+                                         destination.RemoteId = favorite.RemoteId;
                                          favorites[count - 1] = destination;
                                          break;
                                      }
