@@ -250,6 +250,8 @@ namespace Drive.Services
             if (!IsSynchronizing)
             {
                 IsSynchronizing = true;
+                try
+                {
                 // Order matters: pull remote trips, then sync favorites, then drop places whose
                 // favorite vanished, and push last so the server receives the cleaned-up state.
                 error = await myRoute.PullAsync();
@@ -265,9 +267,13 @@ namespace Drive.Services
                     else
                         error = MyRouteError.FavoriteOperationsFail;
                 }
-                // Not reset in a finally block, so an exception from any await leaves
+                }
+                finally
+                {
+                // Reset in a finally block, so an exception from any await does not leave
                 // IsSynchronizing set.
                 IsSynchronizing = false;
+                }
 
             }
 
