@@ -38,6 +38,7 @@ namespace Drive.Services
 
         private readonly IList<IReverseGeoCoder> runningGeoCodders;
         private DispatcherTimer timer;
+        private RouteOptions planRouteOptions;
 
         #endregion
 
@@ -147,7 +148,7 @@ namespace Drive.Services
             lock (router)
             {
                 // Options take the heading of the first waypoint, which is the start point.
-                router.CalculateRoute(routePlan, CreateRouteOptions(routePlan.GetWaypointParameters(0).Coordinates), handler);
+                router.CalculateRoute(routePlan, planRouteOptions, handler);
             }
 
             return await taskSource.Task;
@@ -189,6 +190,7 @@ namespace Drive.Services
             }
             routePlan.AddStopover(GeoHelper.ToNMAACoordinates(endPoint));
             var routeOptions = CreateRouteOptions(startPoint);
+            planRouteOptions = routeOptions;
             routePlan.SetAllRouteOptions(routeOptions);
             return routePlan;
         }
