@@ -110,9 +110,12 @@ namespace Drive.Services
 
                 using (var file = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    // The file may be absent, so callers should not assume it exists before
-                    // deleting.
-                    file.DeleteFile(SEARCH_HISTORY_FILENAME);
+                    // The file may be absent (nothing saved yet, or already deleted); then there
+                    // is nothing to delete.
+                    if (file.FileExists(SEARCH_HISTORY_FILENAME))
+                    {
+                        file.DeleteFile(SEARCH_HISTORY_FILENAME);
+                    }
                 }
             }
             finally
