@@ -92,7 +92,7 @@ namespace Drive.Utils
         /// </summary>
         private static int[] goingoutCategories =
         {
-            GOINGOUT_CATEGORY_ID,4,6,9,15,26,178,181,182,203,237
+            GOINGOUT_CATEGORY_ID,4,6,15,26,178,181,182,203,237
         };
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace Drive.Utils
 
         private static int[] facilitiesCategories =
         {
-            8,11,12,16,25,29,34,36,37,39,106,109,111,128,131,132,133,136,156,159,160,164,168,169,175,176,177,186,187,200,201,202,204,214,224,231
+            FACILITY_CATEGORY_ID,8,11,12,16,25,29,34,36,37,39,106,109,111,128,131,132,133,136,156,159,160,164,168,169,175,176,177,186,187,200,201,202,204,214,224,231
         };
         /// <summary>
         /// Accomodation Category Group
@@ -416,7 +416,7 @@ namespace Drive.Utils
 
             var cat = isListIconOrHiRes ? MapCategoriesHiRes : MapCategories;
             // Dictionary enumeration order is not guaranteed. An ID listed in two groups, such as
-            // 225 in both shopping and nature, or 9 in going-out, may resolve to either group.
+            // 225 in both shopping and nature, may resolve to either group.
             foreach (var cur in cat)
             {
                 if (Array.IndexOf(cur.Value, categoryId) != -1)
