@@ -59,7 +59,7 @@ namespace Drive.Utils
 
             var lon = Math.Floor(Math.Abs(location.Longitude));
             var lonfinal = (double)((lon * 100) + (Math.Abs(location.Longitude) - lon) * 60.0);
-            string strlon = lonfinal.ToString("0000.000", CultureInfo.InvariantCulture);
+            string strlon = lonfinal.ToString("00000.000", CultureInfo.InvariantCulture);
 
             if (location.Longitude > 0)
             {
