@@ -125,11 +125,12 @@ namespace Drive.Utils
             }
 
             // No mismatch means one list is a suffix of the other; the loop left one index at -1,
-            // so the increment points at the first element of the shared tail. E.g. A has 3 ids, B
-            // has 5 and all 3 match: B ends at 1 after the loop and element 2 is returned. An
-            // empty B throws here.
-            if (!divergenceFound)
+            // so the increments point both at the first element of the shared tail. E.g. A has 3
+            // ids, B has 5 and all 3 match: A ends at -1 and B at 1 after the loop, so A's index 0
+            // and B's element 2 are returned. An empty A gives null; an empty B throws here.
+            if (!divergenceFound && elementsRouteA.Length > 0)
             {
+                ++routeAidx;
                 ++routeBidx;
                 return elementsRouteB[routeBidx];
             }
