@@ -40,9 +40,9 @@ namespace Drive.BackgroundAgent
                     mutex.ReleaseMutex();
                 }
             }
-            // This is reached only when the mutex wasn't acquired, and it returns true whatever
-            // the default is.
-            return value;
+            // This is reached only when the mutex wasn't acquired, and it returns the supplied
+            // default.
+            return defaultValue;
         }
 
         static System.Threading.Mutex mutex = new System.Threading.Mutex(false, "SettingsMutex");
