@@ -67,12 +67,13 @@ namespace Drive.NoA
 
             try
             {
-                // Exceptions from the SDK call are swallowed, so a throw here raises neither
-                // SignInSucceeded nor SignInFailed.
+                // A throw from the SDK call raises no response, so it is reported as a failure.
                 noaInterface.SignIn(invalidateToken);
             }
             catch (Exception)
             {
+                if (SignInFailed != null)
+                    SignInFailed(ErrorStatus.SystemError);
             }
         }
 
