@@ -304,8 +304,9 @@ namespace eMMCCleaner
             // stale value.
             string sdMaps = Utils.BytesToSuitableDataUnit(0);
 
-            // Summary can be null if the summary file failed to parse; this loop then throws.
+            // Summary can be null if the summary file failed to parse; this loop is then skipped.
             // Entries are matched by exact, case-sensitive id.
+            if (MemorySummary.Summary != null)
             foreach (SummaryEntry entry in MemorySummary.Summary.DirSummary)
             {
                 if (string.Equals(entry.id, "MapsCache"))
