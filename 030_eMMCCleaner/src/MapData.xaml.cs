@@ -120,11 +120,11 @@ namespace eMMCCleaner
             {
                 //Wait unti the initial Summary data is populated
                 BackgroundWorker bg = new BackgroundWorker();
-                // First visit: poll every 200 ms until another path has loaded Summary. This loops
-                // forever if no load ever sets it.
+                // First visit: poll every 200 ms until another path has loaded Summary, or until a
+                // refresh has ended without one.
                 bg.DoWork += delegate(object s, DoWorkEventArgs args)
                 {
-                    while (MemorySummary.Summary == null)
+                    while (MemorySummary.Summary == null && !MemorySummary.SummaryRefreshed)
                     {
                         System.Threading.Thread.Sleep(200);
                     }

@@ -153,6 +153,10 @@ namespace eMMCCleaner
         /// </summary>
         internal static bool MapsRefreshQueued { get; set; }
         internal static EmmcMemorySummary Summary { get; private set; }
+        /// <summary>
+        /// True once a refresh has ended, whether or not it gave a summary.
+        /// </summary>
+        internal static bool SummaryRefreshed { get; private set; }
         static Object _thisLock;
 
         /// <summary>
@@ -213,15 +217,18 @@ namespace eMMCCleaner
 
                 //Trigger the daemon to refresh storage info
                 uint ret = Utils.RPCeMMCCleaner.Trigger();
-                // A nonzero return is logged in hex and the method continues, so a failed trigger
-                // can make WaitSummaryFile wait forever.
+                // A nonzero return is logged in hex and the summary file is not awaited, since the
+                // daemon will not write a new one.
                 if (ret != 0)
                 {
                     NACUtils.LogNonUIErrorEvent("eMMCRPC trigger error 0x" + ret.ToString("X4"));
                 }
-
-                //Get the new summary
-                Summary = GetMemorySummary();
+                else
+                {
+                    //Get the new summary
+                    Summary = GetMemorySummary();
+                }
+                SummaryRefreshed = true;
 
                 if (type != RefreshType.Maps)
                 {
