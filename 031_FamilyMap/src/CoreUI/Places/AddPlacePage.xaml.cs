@@ -223,6 +223,7 @@ namespace FamilyMap.UI
       {
          // Tracked before the add is sent, so the event is counted whether or not the save
          // succeeds.
+         ShowProgress();
          RenraVelEngine.Instance.Track(ATTFM_WP8_GAEvents.SAVE_PLACE.ToString(), R.GetResourceString(""), ATTFM_WP8_GAEvents.PLACES.ToString());
          LandmarkManager landmarkManager = LandmarkManager.Instance;
          landmarkManager.landmarkAddSuccessCallback += this.LandmarkAddSuccessCallback;
@@ -327,8 +328,7 @@ namespace FamilyMap.UI
       }
 
       /// <summary>
-      /// The flag reflects only the address field that last changed or lost focus, not all three
-      /// together; the name field never changes it.
+      /// The flag reflects all three address fields together; the name field never changes it.
       /// </summary>
       private void CheckText(object sender)
       {
@@ -371,6 +371,7 @@ namespace FamilyMap.UI
                isEveryFieldCorrect = true;
             }
          }
+         isEveryFieldCorrect = !string.IsNullOrEmpty(this.txt_street.Text) && !string.IsNullOrEmpty(this.txt_city.Text) && !string.IsNullOrEmpty(this.txt_state.Text);
          SaveButtonState();
       }
 
