@@ -289,7 +289,7 @@ namespace FamilyMap.UI
 
         void AddressRequestCompletded()
         {
-            // Removes only the success and fail handlers; the completed handler stays attached.
+            // Removes the success, fail and completed handlers.
             RemoveAddressRequestDelegates();
         }
 
@@ -345,6 +345,7 @@ namespace FamilyMap.UI
         {
             GeocodeManager.Instance.successCallback -= new GeocodeReqSuccessNotifier(AddressRequestSuccess);
             GeocodeManager.Instance.failedCallback -= new GeocodeReqFailWithException(AddressRequestFailed);
+            GeocodeManager.Instance.completedCallback -= new GeocodeReqCompleteCallback(AddressRequestCompletded);
         }
 
         private void GetGeocode(TAddress address)
@@ -436,6 +437,7 @@ namespace FamilyMap.UI
                         //Logic to check selection and pass the result accordingly
                         StackPanel stackPanel = (StackPanel)messageBox.Content;
                         UIElementCollection container = stackPanel.Children;
+                        bool selected = false;
                         // Buttons were added in list order, so index i in the panel matches
                         // list[i].
                         for (int i = 0; i < container.Count; i++)
@@ -445,9 +447,14 @@ namespace FamilyMap.UI
                             if (result == true)
                             {
                                 // If no button is checked, nothing is saved and the progress
-                                // overlay stays shown.
+                                // overlay is closed.
+                                selected = true;
                                 AddLandmark(list[i]);
                             }
+                        }
+                        if (!selected)
+                        {
+                            StopProgress();
                         }
                         break;
                     case CustomMessageBoxResult.RightButton:
