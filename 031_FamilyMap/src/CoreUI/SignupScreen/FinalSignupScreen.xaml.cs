@@ -247,6 +247,8 @@ namespace FamilyMap.UI
                     // the register button.
                     lv_children.SelectedItems.Add(Children[count]);
                 }
+                // Register needs a selected phone, so it stays off when the list brought none.
+                btn_locate.IsEnabled = lv_children.SelectedItems.Count > 0;
                 // Two phones or fewer show the plain pricing text. More than two show the pricing
                 // panel instead.
                 if (Children.Count <= 2)
@@ -270,7 +272,7 @@ namespace FamilyMap.UI
         {
             Dispatcher.BeginInvoke(() =>
             {
-                btn_locate.IsEnabled = true;
+                btn_locate.IsEnabled = lv_children.SelectedItems.Count > 0;
                 progress_bar.IsIndeterminate = false;
             });
             SignupManager.Instance.successCallback -= this.SignupChildPhoneListSuccessWithObject;
