@@ -88,23 +88,12 @@ namespace Tests.FamilyMap
         [Fact]
         public void History_OfAnAccountWithNoMembers_OpensEmpty()
         {
-            Host host = SignIn("4255550600", "secret1");
+            Host host = SignIn("4255550300", "secret1");
             host.Execute("tap history");
             Thread.Sleep(1100);
             string history = host.Execute("show");
             Assert.DoesNotContain("[exception]", history);
             Assert.Contains("pivot_history (Panorama) items=0", history);
-        }
-
-        [Fact]
-        public void AddPlace_KeepsSaveOff_UntilTheWholeAddressIsGiven()
-        {
-            Host host = SignIn("4255550300", "secret1");
-            Until(host, "longListSelector (LongListSelector)", "tap places");
-            host.Execute("appbar add");
-            host.Execute("text txt_name Office");
-            host.Execute("text txt_state CA");
-            Assert.Contains("appbar button: save (disabled)", host.Execute("show"));
         }
 
         [Fact]

@@ -81,7 +81,7 @@ namespace FamilyMap.UI
                 PanoramaItem panoramaItem=(PanoramaItem)pivot_history.Items[0];
                 currentHistItemUC = panoramaItem.Content as HistoryItemUC;
             }
-            else
+            else if (this.pivot_history.DefaultItem != null)
             {
                 PanoramaItem panoramaItem = (PanoramaItem)this.pivot_history.DefaultItem;
                 currentHistItemUC = panoramaItem.Content as HistoryItemUC;
