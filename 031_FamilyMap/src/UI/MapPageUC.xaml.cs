@@ -668,7 +668,7 @@ namespace FamilyMap.UI
             // A point is visible only if it falls within 0 to the control's rendered size.
             // Negative or larger values are off screen.
             Point targetGeoPoint = map.ConvertGeoCoordinateToViewportPoint(geoCoordinate);
-            if (targetGeoPoint.X < 0 || targetGeoPoint.Y < 0 || targetGeoPoint.X > this.RenderSize.Width || targetGeoPoint.Y > this.RenderSize.Width)
+            if (targetGeoPoint.X < 0 || targetGeoPoint.Y < 0 || targetGeoPoint.X > this.RenderSize.Width || targetGeoPoint.Y > this.RenderSize.Height)
             {
                 return false;
             }
@@ -741,7 +741,13 @@ namespace FamilyMap.UI
                         string imagePath = "../../Assets/Pins/";
                         imagePath += ImageSelector.MapImageNameForColorType(AssetsManager.Instance.GetColorTypeForAssetID(tLocateJobSuccess.assetId));
                         offscreen_pin.Source = new BitmapImage(new Uri(imagePath, UriKind.Relative));
-                        double angle = MapUtils.AngleBetweenMidpointAndCoordinate(ViewPortLocationRectangle().Center, coord);
+                        LocationRectangle viewRect = ViewPortLocationRectangle();
+                        if (viewRect == null)
+                        {
+                            offscreen_pin.Visibility = Visibility.Collapsed;
+                            continue;
+                        }
+                        double angle = MapUtils.AngleBetweenMidpointAndCoordinate(viewRect.Center, coord);
                         RotateTransform transform = new RotateTransform();
                         // The bearing from the viewport centre is shifted by 90 degrees so the
                         // arrow image lines up with it. The pivot is the image's own centre, so
