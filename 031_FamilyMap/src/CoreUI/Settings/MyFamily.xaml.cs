@@ -41,6 +41,15 @@ namespace FamilyMap.UI
             SetNonAddedMember();
         }
 
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            base.OnNavigatedFrom(e);
+            if (e.NavigationMode == NavigationMode.Back)
+            {
+                AssetsManager.Instance.assetAddSuccess -= AssetAdded;
+            }
+        }
+
         /// <summary>
         /// When AssetList is null, no members are added and the button is left untouched, but the
         /// list is still sorted and bound as DataContext.
