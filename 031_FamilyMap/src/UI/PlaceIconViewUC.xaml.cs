@@ -54,6 +54,7 @@ namespace FamilyMap.UI
                     this.tb_Grid.Background = new SolidColorBrush(Colors.Transparent);
                     this.pointer.Fill = new SolidColorBrush(Colors.Transparent);
                     this.tb_msg.Foreground = new SolidColorBrush(Colors.Transparent);
+                    this.img_homeIcon.Visibility = System.Windows.Visibility.Visible;
                 }
                 else
                 {
