@@ -123,6 +123,8 @@ namespace FamilyMap.UI
 
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
         {
+            this.mapPageControl.selectedPlaceChangeDelegate -= new NotifySelectedPlaceChangeDelegate(PlacesIconTapped);
+            this.mapPageControl.selectedPlaceChangeDelegate += new NotifySelectedPlaceChangeDelegate(PlacesIconTapped);
         }
 
         /// <summary>
@@ -338,9 +340,9 @@ namespace FamilyMap.UI
                     newLandmarkItem.Address = updatedLandmark.address;
                     newLandmarkItem.ID = updatedLandmark.id;
                     newLandmarkItem.Longlat = updatedLandmark.location;
-                    // A new UniqueId is made each time, so the edited item gets an identity
-                    // different from the one the page was opened with.
-                    newLandmarkItem.UniqueId = System.Guid.NewGuid().ToString("N");
+                    // The UniqueId is kept from the selected item, so the edited item keeps the
+                    // identity the page was opened with.
+                    newLandmarkItem.UniqueId = selectedLandmark.UniqueId;
                     newLandmarkItem.Name = updatedLandmark.name;
                     LandmarkManager.Instance.ReplaceLandmarkWithIdInObservableList(newLandmarkItem);
                     // The icon is found by its old name, so this call must come before
