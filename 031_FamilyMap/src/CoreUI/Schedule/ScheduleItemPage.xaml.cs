@@ -170,7 +170,7 @@ namespace FamilyMap.UI
             string notificationstring = (string)notificationListPicker.SelectedItem;
             // All these fields must be unchanged for the answer to be "no change". IsMatchWithDays
             // returns true when the days differ, which is why it is negated here.
-            if (timePicker.ValueString.Equals(initTimePickerVal) && !IsMatchWithDays(daysToFire) && placeName.Equals(schedule_Place_Name)
+            if (timePicker.ValueString.Equals(initTimePickerVal) && !IsMatchWithDays(daysToFire) && string.Equals(placeName, schedule_Place_Name)
                 && email_CheckBox.IsChecked ==  schedule.notifyParentViaEmail && textMe_CheckBox.IsChecked == schedule.notifyParentViaSMS
                 && notificationstring.Equals(notificationPickerString) && emmail_cc_txt.Text.Equals(schedule.thirdPartyEmail)) {
                 return false;
