@@ -45,8 +45,8 @@ namespace FamilyMap.UI
         private DispatcherTimer timer = new DispatcherTimer() { Interval = TimeSpan.FromSeconds(1)};
 
         /// <summary>
-        /// The schedule-update handler is added here and no shown code removes it, so the manager
-        /// keeps a reference to this page.
+        /// The schedule-update handler is added here and removed when the page is left by Back, so
+        /// the manager does not keep a closed page alive.
         /// </summary>
         public Schedule()
         {
@@ -118,6 +118,15 @@ namespace FamilyMap.UI
                 this.ApplicationBar.IsVisible = false;
                 this.timer.Tick += this.OnTimerTick;
                 this.timer.Start();
+            }
+        }
+
+        protected override void OnNavigatedFrom(System.Windows.Navigation.NavigationEventArgs e)
+        {
+            base.OnNavigatedFrom(e);
+            if (e.NavigationMode == System.Windows.Navigation.NavigationMode.Back)
+            {
+                SchedulerManager.Instance.scheduleUpdateDelegate -= this.UpdateSchedulesUI;
             }
         }
 
