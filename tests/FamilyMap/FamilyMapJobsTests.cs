@@ -165,6 +165,19 @@ namespace Tests.FamilyMap
         }
 
         [Fact]
+        public void MyEmail_IsKeptWhenItsEditIsCancelled()
+        {
+            Host host = SignIn("4255550100", "anna123");
+            host.Execute("tap settings");
+            host.Execute("tap my_email");
+            host.Execute("text TextBox anna@fabrikam.example");
+            host.Execute("answer cancel");
+            Thread.Sleep(500);
+            Assert.Contains("txt_Email (TextBlock) text=\"anna@contoso.example\"", host.Execute("show"));
+            Assert.Equal("anna@contoso.example", (string)Account("4255550100")["email"]);
+        }
+
+        [Fact]
         public void AddFamilyMember_AddsOneOfTheAccountsPhones()
         {
             Host host = SignIn("4255550500", "secret1");

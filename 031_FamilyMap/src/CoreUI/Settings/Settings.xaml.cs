@@ -127,7 +127,7 @@ namespace FamilyMap.UI
         private void MessageBoxDismissed(object sender, DismissedEventArgs e)
         {
             CustomMessageBox currentCustomMessageBox = sender as CustomMessageBox;
-            if (currentCustomMessageBox != null)
+            if (currentCustomMessageBox != null && e.Result == CustomMessageBoxResult.LeftButton)
             {
                 TextBox emailTextBox = currentCustomMessageBox.Content as TextBox;
 
