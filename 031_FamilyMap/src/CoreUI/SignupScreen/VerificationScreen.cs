@@ -57,6 +57,7 @@ namespace FamilyMap.UI
                     {
                         if (permission.Equals("SHOW_ACCOUNT_DETAILS"))
                         {
+                            this.ShowProgressRing(false);
                             return;
                         }
                     }
@@ -66,6 +67,10 @@ namespace FamilyMap.UI
                 {
                     this.GetSignupPhoneDetails();
                 });
+            }
+            else
+            {
+                this.ShowProgressRing(false);
             }
         }
 
@@ -290,6 +295,7 @@ namespace FamilyMap.UI
             IStorageInterface storage;
             if (this.isSignupInComplete)
             {
+                e.Cancel = true;
                 storage = LocalStorageManager.GetLocalStorage();
                 Dictionary<string,string> signupDict = storage.GetSignupDict();
                 base.NavigationService.Navigate(new Uri("/CoreUI/SignupScreen/SignupScreen.xaml?EMAIL=" + QueryValue(signupDict["EMAIL"]) + "&PHONE=" + QueryValue(signupDict["PHONE"]) + "&PASSWORD=" + QueryValue(signupDict["PASSWORD"]) + "&FROM_VERIFY=true", UriKind.Relative));
