@@ -334,7 +334,7 @@ namespace VoiceActivationBgTask
                         LogError("CheckServiceUpdates: Failed to query OS version, error = " + resultCode);
                         continue;
                     }
-                    Version os = new Version(osMajor, osMinor, 0, 0);
+                    Version os = new Version(osMajor, osMinor);
                     if (os > update.MaxOs)
                     {
                         LogInfo("CheckServiceUpdates: Max OS doesn't match. Maximum = " + update.MaxOs.ToString(2) + ", current = " + os.ToString(2));
