@@ -4,7 +4,7 @@ namespace VoiceActivationBgTask
 {
     using System.Resources;
     using Windows.ApplicationModel.Background;
-    using Windows.ApplicationModel.Resources;
+    using Windows.ApplicationModel.Resources.Core;
     using Windows.ApplicationModel.Store;
     using Windows.Globalization;
     using Windows.System.UserProfile;
@@ -13,11 +13,11 @@ namespace VoiceActivationBgTask
 
     /// <summary>
     /// Looks up strings in the "VoiceActivationBgTask/Resources" map so every task in this assembly
-    /// shares one loader.
+    /// shares one map.
     /// </summary>
     public static class StringResources
     {
-        private static ResourceLoader resourceLoader;
+        private static ResourceMap resourceMap;
 
         /// <summary>
         /// Gets a resource in relation to the public namespace provided.
@@ -25,14 +25,15 @@ namespace VoiceActivationBgTask
         /// <param name="resourceName">Resource name</param>
         public static string GetString(string resourceName)
         {
-            // The loader is created lazily on first use and then reused, so the first call decides
-            // which view it is bound to.
-            if (resourceLoader == null)
+            // The map is looked up lazily on first use and then reused; it is read in a context of its
+            // own, not bound to any view, so it also works in background tasks.
+            if (resourceMap == null)
             {
-                resourceLoader = ResourceLoader.GetForCurrentView("VoiceActivationBgTask/Resources");
+                resourceMap = Windows.ApplicationModel.Resources.Core.ResourceManager.Current.MainResourceMap.GetSubtree("VoiceActivationBgTask/Resources");
             }
 
-            return resourceLoader.GetString(resourceName);
+            ResourceCandidate value = resourceMap.GetValue(resourceName, new ResourceContext());
+            return value == null ? string.Empty : value.ValueAsString;
         }
     }
 }
