@@ -58,7 +58,7 @@ namespace Nokia.DeviceHub.BackgroundBLEDevices
                 IDeviceProperty savedIntensity = deviceInfo.Properties.GetProperty(ExtendedDeviceProperties.UserSetDayLightIntensityKey);
                 int value = 0;
                 // A missing, unparseable or zero saved value falls back to the default level of 3.
-                if (!int.TryParse(savedIntensity.Value, out value) || value == 0)
+                if (savedIntensity == null || !int.TryParse(savedIntensity.Value, out value) || value == 0)
                 {
                     Logger.Info("Light intensity was not saved");
                     await EnableNotifications();

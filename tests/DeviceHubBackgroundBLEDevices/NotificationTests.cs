@@ -78,6 +78,21 @@ namespace Tests.DeviceHubBackgroundBLEDevices
             Assert.Equal(new byte[] { 2 }, light[1].Value);
         }
 
+        // The phone's store gives no property for a key that was never saved.
+        private sealed class NoProperties : IProperties
+        {
+            public IDeviceProperty GetProperty(string key) { return null; }
+            public void SetProperty(IDeviceProperty prop) { }
+        }
+
+        [Fact]
+        public void DayModeWithoutASavedIntensity_SetsTheDefaultLevel()
+        {
+            GattCharacteristic[] light = Pair(0xA10000000005, 0xae03, 1);
+            Assert.True(Notify("A1:00:00:00:00:05", false, new NoProperties()));
+            Assert.Equal(new byte[] { 3 }, light[1].Value);
+        }
+
         [Fact]
         public void NightModeTurnsTheLightOff_AndAnUnknownProductOrDeviceIsNotDetected()
         {
