@@ -53,7 +53,8 @@ namespace Nokia.DeviceHub.BackgroundBLEDevices
         public void DetectDevices(IList<IDetectionEntry> devices, IDeviceTypeDetectionCompletedCallback completedCallback)
         {
             Logger.Info("DetectDevices start");
-            // Stored before the async run starts because the run invokes it at its end.
+            // Stored before the async run starts; the run copies it before its first await, so a
+            // later call does not change the callback an earlier run reports to.
             this.completedCallback = completedCallback;
             DetectDevicesAsync(devices);
             Logger.Info("DetectDevices end");
@@ -67,6 +68,7 @@ namespace Nokia.DeviceHub.BackgroundBLEDevices
         private async void DetectDevicesAsync(IList<IDetectionEntry> devices)
         {
             Logger.Info("DetectDevicesAsync start");
+            IDeviceTypeDetectionCompletedCallback callback = this.completedCallback;
             // Counts entries with a match; zero means no supported device was found.
             var found = 0;
 
@@ -124,7 +126,7 @@ namespace Nokia.DeviceHub.BackgroundBLEDevices
 
             Logger.Info("DetectDevicesAsync end");
             // Always reached, even after errors, so the callback fires exactly once per run.
-            this.completedCallback.DetectionCompleted(found > 0);
+            callback.DetectionCompleted(found > 0);
         }
     }
 }

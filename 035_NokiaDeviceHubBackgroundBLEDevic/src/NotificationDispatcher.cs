@@ -23,8 +23,8 @@ namespace Nokia.DeviceHub.BackgroundBLEDevices
 
         public void NotifyDevices(IList<INotificationDevice> devices, INotificationCompleted completedCallback)
         {
-            // The callback is stored in a field, so a second call before the first finishes
-            // replaces the callback the first run will report to.
+            // The callback is stored in a field; each run copies it before its first await,
+            // so a later call does not change the callback an earlier run reports to.
             this.completedCallback = completedCallback;
             this.NotifyDevices(devices);
         }
@@ -38,6 +38,7 @@ namespace Nokia.DeviceHub.BackgroundBLEDevices
             // Becomes true once a single notifier finishes without throwing, so one reachable
             // accessory out of many is reported as success.
             bool overallsuccess = false;
+            INotificationCompleted callback = this.completedCallback;
             foreach(INotificationDevice deviceInfo in devices)
             {
                 // Any exception for one device is swallowed so the remaining devices are still
@@ -66,7 +67,7 @@ namespace Nokia.DeviceHub.BackgroundBLEDevices
                 }
             }
             // An empty device list reports Success false.
-            completedCallback.Completed(new NotificationCompletedArgs { Success = overallsuccess });
+            callback.Completed(new NotificationCompletedArgs { Success = overallsuccess });
         }
 
         /// <summary>
