@@ -227,6 +227,7 @@ namespace Nokia.Maps.OneWorld.Venue.Service
         private void LoadingCallback(IAsyncResult ar)
         {
             var indexRequest = (HttpWebRequest)ar.AsyncState;
+            var newIndexLoaded = false;
 
             try
             {
@@ -239,23 +240,33 @@ namespace Nokia.Maps.OneWorld.Venue.Service
                         DateTime lastEditDate;
                         if (DateTime.TryParse(lastEditString, out lastEditDate))
                         {
-                            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
-                            using (var file = store.OpenFile(FileFullName, FileMode.Create))
                             using (var s = ServiceHelper.GetZippedResponseStream(response))
+                            using (var ms = new MemoryStream())
                             {
-                                s.CopyTo(file);
-                                // The same decompressed stream is first copied to the cache file
-                                // and then rewound, so it can be parsed without a second download.
-                                // This needs GetZippedResponseStream to return a seekable stream.
-                                s.Position = 0;
+                                // The decompressed stream is first read whole into memory and
+                                // parsed there, so the cache file is only replaced by content
+                                // that arrived complete and could be parsed.
+                                s.CopyTo(ms);
+                                ms.Position = 0;
 
-                                InitializeBuildingBoxes(s);
-                                
-                                // The date is written only after the file has been saved and
-                                // parsed. A failure before this line leaves the stored date
-                                // unchanged, so the old cache stays in use and the retry logic
-                                // below runs.
-                                LastModifiedDate = lastEditDate;
+                                InitializeBuildingBoxes(ms);
+
+                                if (buildingBoxes != null)
+                                {
+                                    var bytes = ms.ToArray();
+                                    using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                                    using (var file = store.OpenFile(FileFullName, FileMode.Create))
+                                    {
+                                        file.Write(bytes, 0, bytes.Length);
+                                    }
+
+                                    // The date is written only after the file has been saved and
+                                    // parsed. A failure before this line leaves the stored date
+                                    // unchanged, so the old cache stays in use and the retry logic
+                                    // below runs.
+                                    LastModifiedDate = lastEditDate;
+                                    newIndexLoaded = true;
+                                }
                             }
                         }
                     }
@@ -270,7 +281,12 @@ namespace Nokia.Maps.OneWorld.Venue.Service
             // IndexCallsMaxCount (3) times. If those all fail, GetIndexCompleted is never raised.
             if (LastModifiedDate != DateTime.MinValue)
             {
-                OnGetIndexCompleted(newIndexFile: true);
+                if (!newIndexLoaded)
+                {
+                    InitializeBuildingBoxesFromCache();
+                }
+
+                OnGetIndexCompleted(newIndexFile: newIndexLoaded);
             }
             else
             {

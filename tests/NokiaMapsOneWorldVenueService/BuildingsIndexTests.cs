@@ -49,6 +49,21 @@ namespace Tests.NokiaMapsOneWorldVenueService
             }
         }
 
+        [Fact]
+        public void ABrokenNewerServerIndex_LeavesTheCacheInUse()
+        {
+            ResetCache("\"2020-01-01T00:00:00\"");
+            WriteStore(BuildingsIndexManager.FileFullName, Index);
+            using (IndexServer server = new IndexServer("Wed, 01 Jan 2025 00:00:00 GMT", "<html>Service unavailable</html>"))
+            {
+                BuildingsIndexManager manager = new BuildingsIndexManager(server.Prefix + "{0}");
+                Assert.False(WaitForIndex(manager));
+                Assert.Equal(1, server.Downloads);
+                AssertSearches(manager);
+                Assert.Equal(Index, ReadStore(BuildingsIndexManager.FileFullName));
+            }
+        }
+
         private static void AssertSearches(BuildingsIndexManager manager)
         {
             List<BuildingBox> found = manager.BuildingsBinarySearch(new GeoCoordinate(60.3, 25.1), new GeoCoordinate(60.0, 24.95));
@@ -102,12 +117,14 @@ namespace Tests.NokiaMapsOneWorldVenueService
         {
             private readonly HttpListener listener = new HttpListener();
             private readonly string lastModified;
+            private readonly string body;
             public int Downloads;
             public string Prefix { get; private set; }
 
-            public IndexServer(string lastModified)
+            public IndexServer(string lastModified, string body = Index)
             {
                 this.lastModified = lastModified;
+                this.body = body;
                 TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
                 int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -133,7 +150,7 @@ namespace Tests.NokiaMapsOneWorldVenueService
                         Interlocked.Increment(ref Downloads);
                         MemoryStream zipped = new MemoryStream();
                         using (GZipStream gzip = new GZipStream(zipped, CompressionMode.Compress, true))
-                            gzip.Write(Encoding.UTF8.GetBytes(Index));
+                            gzip.Write(Encoding.UTF8.GetBytes(body));
                         context.Response.Headers.Add("Content-Encoding", "gzip");
                         context.Response.OutputStream.Write(zipped.ToArray());
                     }
