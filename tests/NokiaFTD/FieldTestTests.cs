@@ -69,11 +69,19 @@ namespace Tests.NokiaFTD
         }
 
         [Fact]
+        public void Settings_OfferEachNetworkModeOnce_AndStartOnAutomatic()
+        {
+            Host host = Dial();
+            host.Execute("appbar settings");
+            Assert.Contains("networkTypePicker (ListPicker) items=4 selected=\"automatic\"", host.Execute("show"));
+        }
+
+        [Fact]
         public void Settings_SendTheNetworkModeAndTheLockedLteBands_AndNoBandMeansAll()
         {
             Host host = Dial();
             host.Execute("appbar settings");
-            Assert.Contains("[modem] mode = 0x8", host.Execute("select networkTypePicker 5"));
+            Assert.Contains("[modem] mode = 0x8", host.Execute("select networkTypePicker 3"));
             Assert.DoesNotContain("lteBandsPicker (ListPicker) items=2 collapsed", host.Execute("show"));
 
             // The pick of LTE Band 3 locks it beside Band 1; unpicking both leaves every band locked.

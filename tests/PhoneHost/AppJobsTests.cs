@@ -133,7 +133,7 @@ namespace Tests.PhoneHost
                 host.Start("Launcher", "/MainPage.xaml?DialString=*%233282");
                 host.Execute("tap continue");
                 host.Execute("appbar settings");
-                Assert.Contains("[modem] mode = 0x8", host.Execute("select networkTypePicker 5"));
+                Assert.Contains("[modem] mode = 0x8", host.Execute("select networkTypePicker 3"));
                 Assert.Contains("\"LTE Band 3\"", host.Execute("show"));
                 // A band picked twice is picked, then unpicked (or the other way round), each sent to the modem.
                 string first = host.Execute("select lteBandsPicker 1"), second = host.Execute("select lteBandsPicker 1");

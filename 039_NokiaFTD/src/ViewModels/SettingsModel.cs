@@ -170,10 +170,9 @@ namespace Nokia.FTD.ViewModels
                 {
                     foreach (NetworkMode mode in NETWORK_MODES)
                     {
-                        // A mode is listed only if all of its bits are in the supported mask. The
-                        // manual entry shares AUTOMATIC's mode value, so it passes this test
-                        // whenever automatic does.
-                        if ((oemrilSupportedMask & mode.Mode) == mode.Mode)
+                        // A mode is listed only if all of its bits are in the supported mask.
+                        // Automatic is already listed and manual needs wmril, so both are skipped.
+                        if (mode != NETWORK_MODES[0] && mode != NETWORK_MODES[1] && (oemrilSupportedMask & mode.Mode) == mode.Mode)
                         {
                             List.Add(mode);
                         }
@@ -419,6 +418,8 @@ namespace Nokia.FTD.ViewModels
             // This walks the mask from its lowest bit upward, using counter as a 1-based band
             // number. For example, mask 0x9 yields LTE Band 1 and LTE Band 4, and a zero mask adds
             // nothing.
+            LteBands.Clear();
+            AllBands.RemoveAll(item => item.IsLteBand);
             while (lteAvailableBandsMask > 0)
             {
                 counter++;
@@ -428,8 +429,8 @@ namespace Nokia.FTD.ViewModels
                 if (shifting_bit == 1)
                 {
                     bandName = "LTE Band " + counter;
-                    // Items are appended and never cleared first. Setting the available mask a
-                    // second time therefore duplicates entries in both lists.
+                    // Earlier LTE items are removed before the walk, so setting the available
+                    // mask again rebuilds both lists.
                     LteBands.Add(new BandViewItem(bandName, counter, false, true, FtdNetworkMode.FTD_NETWORK_MODE_4G_ONLY));
                     // LTE bands go into the combined AllBands list only when the modem reports 4G
                     // support. LteBands always receives them.
@@ -456,7 +457,16 @@ namespace Nokia.FTD.ViewModels
                 FtdCellularBridge ftd = FtdCellularBridge.GetInstance();
                 // The await resumes later, so by that time LteBands or AllBands may hold items
                 // that did not exist when the call began.
-                FtdNetworkMode networkMode = await ftd.GetNetworkModeAsync();
+                FtdNetworkMode networkMode;
+                try
+                {
+                    networkMode = await ftd.GetNetworkModeAsync();
+                }
+                catch (Exception e)
+                {
+                    Debug.WriteLine("Failed to get network mode: " + e);
+                    return;
+                }
                 FtdNetworkMode modemNetworkMode;
                 // A nonzero NetworkModeMask takes precedence over the mode read back from the
                 // modem. Zero means no mask was set, so the modem's current mode is used instead.
@@ -530,6 +540,8 @@ namespace Nokia.FTD.ViewModels
             ulong shifting_bit = 0;
             string bandName = String.Empty;
 
+            UmtsBands.Clear();
+            AllBands.RemoveAll(item => !item.IsLteBand);
             while (umtsAvailableBandsMask > 0)
             {
                 counter++;
@@ -570,7 +582,16 @@ namespace Nokia.FTD.ViewModels
         private async void SetUmtsBandItems(ulong umtsLockedBandsMask)
         {
                 FtdCellularBridge ftd = FtdCellularBridge.GetInstance();
-                FtdNetworkMode networkMode = await ftd.GetNetworkModeAsync();
+                FtdNetworkMode networkMode;
+                try
+                {
+                    networkMode = await ftd.GetNetworkModeAsync();
+                }
+                catch (Exception e)
+                {
+                    Debug.WriteLine("Failed to get network mode: " + e);
+                    return;
+                }
                 FtdNetworkMode modemNetworkMode;
                 ulong networkModeMask = NetworkModeMask;
                 if (networkModeMask != 0)

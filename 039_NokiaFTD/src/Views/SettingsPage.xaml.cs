@@ -107,10 +107,10 @@ namespace Nokia.FTD.Views
                 }
                 else
                 {
-                    // With manual selection off, the second entry of NetworkModes is forced,
-                    // whatever mode the modem reports. This assumes the list holds at least two
-                    // modes.
-                    SettingsModel.GetInstance().NetworkMode = SettingsModel.GetInstance().NetworkModes[1];
+                    // With manual selection off, the second entry of NetworkModes (manual) is
+                    // forced when wmril is supported, else the first (automatic), whatever mode
+                    // the modem reports.
+                    SettingsModel.GetInstance().NetworkMode = SettingsModel.GetInstance().NetworkModes[SettingsModel.GetInstance().wmrilFtdCaps != 0 ? 1 : 0];
                 }
                 SettingsModel.GetInstance().LTEBand = (int)lteBand;
                 SettingsModel.GetInstance().LTELockedBandsMask = lteLockedBandsMask;
