@@ -69,13 +69,20 @@ namespace Nokia.FTD.Views
 		/// </summary>
 		private async void UpdateOperatorName()
 		{
-			FtdCellularBridge bridge = FtdCellularBridge.GetInstance();
+			try
+			{
+				FtdCellularBridge bridge = FtdCellularBridge.GetInstance();
 
-			// Get current operator name
-			string name = await bridge.GetOperatorNameAsync();
-			
-			// Update the value. SettingsModel will trigger NotifyPropertyChanged events.
-			SettingsModel.GetInstance().OperatorName = name;
+				// Get current operator name
+				string name = await bridge.GetOperatorNameAsync();
+				
+				// Update the value. SettingsModel will trigger NotifyPropertyChanged events.
+				SettingsModel.GetInstance().OperatorName = name;
+			}
+			catch (Exception exception)
+			{
+				Debug.WriteLine("Failed to get operator name: " + exception);
+			}
 		}
 
 		/// <summary>
