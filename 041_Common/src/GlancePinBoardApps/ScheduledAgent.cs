@@ -43,6 +43,9 @@ namespace GlancePinBoardApps
         //This is created when the provider registry change is set && is active in provider
         private GlanceRuntimeComponent _glanceActivity ;
 
+        // Standby registry handler attached to _glanceActivity by RunService
+        private GlancePinBoardRunTime.RegistryChangedEventHandler _standbyHandler;
+
         private object _updateLock = new object();
         private object _minuteLock = new object();
 
@@ -428,7 +431,7 @@ namespace GlancePinBoardApps
         private void RunService(ProviderID aProvider)
         {
 
-            GlancePinBoardRunTime.RegistryChangedEventHandler handler = null;
+            GlancePinBoardRunTime.RegistryChangedEventHandler handler = _standbyHandler;
 
             WriteToLog("Service running: " + aProvider.ToString());
 
@@ -442,8 +445,12 @@ namespace GlancePinBoardApps
                     _currentContent1 = "";
                     _currentContent2 = "";
 
+                    if (handler != null)
+                    {
+                        _glanceActivity.RegistryChanged -= handler;
+                    }
                     _glanceActivity.RegistryChanged += handler ??
-                       (handler = (oo, ee) =>
+                       (_standbyHandler = handler = (oo, ee) =>
                        {
                                 // Only the value 1 counts as active. Any other value releases the
                                 // interface.
@@ -460,6 +467,10 @@ namespace GlancePinBoardApps
                         else
                         {
                             InitStandbyScreen();
+                            if (_sbif == null)
+                            {
+                                return;
+                            }
                             StandbyScreenReturnCode rc = StandbyScreenReturnCode.OK;
                             uint maxWidth = 0, maxHeight = 0;
                             bool useSystemGraphic;
@@ -627,6 +638,10 @@ namespace GlancePinBoardApps
                 // Released after the try/catch, so an exception cannot leave the mutex held. It
                 // runs on the same dispatcher thread that acquired it.
                 mut.ReleaseMutex();
+                if (rc == StandbyScreenReturnCode.PermissionDenied)
+                {
+                    _glanceProvider.SetRegistryValue(REGISTRY_GLANCE_PROVIDER_KEY, REGISTRY_VALUE_OBAProvider, -1);
+                }
             });
             return rc;
         }
