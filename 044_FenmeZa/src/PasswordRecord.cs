@@ -118,19 +118,20 @@ namespace FenmeZa
             {
                 return this.Folder.CompareTo(mm.Folder);
             }
-            else if (this.Folder != null && mm.Folder != null && this.Title != null && mm.Title != null && this.Folder.Length == 0 && mm.Folder.Length == 0)
+            else if (this.Folder != null && mm.Folder != null && this.Folder.Length == 0 && mm.Folder.Length == 0)
             {
-                return this.Title.CompareTo(mm.Title);
-            }
-            else if (this.Folder != null && this.Folder.Length == 0)
-            {
-                return 1;
+                return string.Compare(this.Title, mm.Title);
             }
             else
             {
-                return -1;
+                return FolderRank(this.Folder).CompareTo(FolderRank(mm.Folder));
             }
            
+        }
+
+        private static int FolderRank(string folder)
+        {
+            return folder == null ? 1 : (folder.Length > 0 ? 0 : 2);
         }
 
         public List<PasswordRecord> SortList(List<PasswordRecord> unsorted)
@@ -138,8 +139,8 @@ namespace FenmeZa
             // The input is copied first, so the caller's list keeps its order; a null list throws
             // here.
             List<PasswordRecord> sortedList = new List<PasswordRecord>(unsorted);
-            // List.Sort uses CompareTo above, which is not antisymmetric for null folders, so the
-            // order of such entries is not guaranteed.
+            // List.Sort uses CompareTo above; entries with equal keys, such as two null folders,
+            // have no guaranteed relative order.
             sortedList.Sort();
             return sortedList;
 
