@@ -473,29 +473,46 @@ namespace FenmeZa
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread. Nothing is caught here, so a WebException from
-        /// EndGetRequestStream is not passed to ErrorHandler, unlike the PostRequestStreamCallback
-        /// path.
+        /// Runs on a thread-pool thread. A WebException from EndGetRequestStream is passed to
+        /// ErrorHandler, as on the PostRequestStreamCallback path.
         /// </summary>
         private void GetRequestStreamCallback(IAsyncResult asynchronousResult)
         {
-            HttpWebRequest webRequest = (HttpWebRequest)asynchronousResult.AsyncState;
-            Stream postStream = webRequest.EndGetRequestStream(asynchronousResult);
-            // The JSON body goes out as a single form field named "data", URL-encoded so that '&',
-            // '=' and '+' in the JSON survive the form encoding set on the request.
-            string postData = "data=" + System.Net.HttpUtility.UrlEncode(_postData);
-            byte[] byteArray = Encoding.UTF8.GetBytes(postData);
-            postStream.Write(byteArray, 0, byteArray.Length);
-            postStream.Flush();
-            postStream.Close();
+            try
+            {
+                HttpWebRequest webRequest = (HttpWebRequest)asynchronousResult.AsyncState;
+                Stream postStream = webRequest.EndGetRequestStream(asynchronousResult);
+                // The JSON body goes out as a single form field named "data", URL-encoded so that '&',
+                // '=' and '+' in the JSON survive the form encoding set on the request.
+                string postData = "data=" + System.Net.HttpUtility.UrlEncode(_postData);
+                byte[] byteArray = Encoding.UTF8.GetBytes(postData);
+                postStream.Write(byteArray, 0, byteArray.Length);
+                postStream.Flush();
+                postStream.Close();
 
-            // send the request
-            webRequest.BeginGetResponse(new AsyncCallback(GetResponseCallbackNew), webRequest);
+                // send the request
+                webRequest.BeginGetResponse(new AsyncCallback(GetResponseCallbackNew), webRequest);
+            }
+            catch (WebException we)
+            {
+                // Check if the exception is because of lack of connection
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
+                {
+                    if (ErrorHandler != null)
+                    {
+                        this.ErrorHandler(we.ToString());
+                    }
+                    else
+                    {
+                        MessageBox.Show("A Wi-Fi or Data connection is required.");
+                    }
+                });
+            }
         }
 
         /// <summary>
-        /// Callback for SendRequestNew. Only a WebException is caught here. A deserialize error or
-        /// a handler exception escapes on the callback thread.
+        /// Callback for SendRequestNew. A WebException, a deserialize error or a handler exception
+        /// is passed to ErrorHandler.
         /// </summary>
         private void GetResponseCallbackNew(IAsyncResult asynchronousResult)
         {
@@ -617,6 +634,15 @@ namespace FenmeZa
                     }
                 }
                                                  );
+            }
+            catch (Exception e)
+            {
+                KeeperGlobal.KeeperLog("ServerRequest + GetResponseCallbackNew Exception e " + e.Message);
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
+                {
+                    if (ErrorHandler != null)
+                        this.ErrorHandler(e.ToString());
+                });
             }
         }
 
@@ -943,6 +969,15 @@ namespace FenmeZa
                     }
                 }
                                                 );      
+            }
+            catch (Exception e)
+            {
+                KeeperGlobal.KeeperLog("ServerRequest + GetResponseCallback Exception e " + e.Message);
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
+                {
+                    if (ErrorHandler != null)
+                        this.ErrorHandler(e.ToString());
+                });
             }
         }
 
