@@ -20,7 +20,7 @@ namespace EvmeVia
 
         public HttpClient()
         {
-            // The timer is created disarmed and is only armed after each request is started.
+            // The timer is created disarmed and is only armed as each request is sent.
             _timeoutTimer = new Timer(TimeoutCallback);
         }
 
@@ -29,15 +29,16 @@ namespace EvmeVia
             try
             {
                 _httpRequest = (HttpWebRequest)WebRequest.Create(message);
+                // The 30000 ms timeout is armed before BeginGetResponse, so a response arriving
+                // very quickly always finds the timer set and can stop it.
+                SetupTimer(30000);
                 // The request is passed as state so the callback ends the request it started, even
                 // if the field has since been replaced.
                 _httpRequest.BeginGetResponse(new AsyncCallback(HttpResponseCallBack), _httpRequest);
-                // The 30000 ms timeout is armed after BeginGetResponse, so a response arriving
-                // very quickly can stop the timer before it is set.
-                SetupTimer(30000);
             }
             catch (Exception e)
             {
+                StopTimer();
                 RenvarioLog.Console("Exception thrown in Sending Http Request:" + e.Message);
                 // Abort here means the request could not even be created or started, as with a
                 // malformed URL, so the owner drops the message rather than retrying it.
@@ -67,10 +68,12 @@ namespace EvmeVia
                 HttpWebRequest httpRequest = (HttpWebRequest)result.AsyncState;
 
                 HttpWebResponse response = (HttpWebResponse)httpRequest.EndGetResponse(result);
+                HttpStatusCode statusCode = response.StatusCode;
+                response.Close();
 
                 // Any status other than 200, including other 2xx codes, is reported as a failure
                 // and leads to a retry.
-                if (response.StatusCode == HttpStatusCode.OK)
+                if (statusCode == HttpStatusCode.OK)
                 {
                     if (HttpRequestSuccess != null)
                     {
@@ -88,6 +91,11 @@ namespace EvmeVia
             catch (WebException e)
             {
                 RenvarioLog.Console("WebException thrown in Getting Http Response:" + e.Message);
+
+                if (e.Response != null)
+                {
+                    e.Response.Close();
+                }
 
                 if (HttpRequestFailed != null)
                 {
