@@ -20,6 +20,7 @@ namespace EvmeVia
         Queue<string> _msgQueue;
         bool _isRunning;
         HttpClient _httpClient;
+        readonly object _syncRoot = new object();
 
         public MessageQueue()
         {
@@ -39,16 +40,18 @@ namespace EvmeVia
             _httpClient.HttpRequestFailed += OnHttpRequestFailed;
 
             _httpClient.AbortHttpRequest += OnAbortHttpRequest;
+
+            ProcessQueue();
         }
 
         public void Stop()
         {
+            StopTimer();
+
             if (_msgQueue != null && _msgQueue.Count > 0)
             {
-                // The head is removed before saving, so the message in flight or waiting for a
-                // retry is never written to storage.
-                _msgQueue.Dequeue();
-
+                // The head is kept when saving, so the message in flight or waiting for a retry is
+                // written to storage too.
                 Utils.SaveMessagesToStorageFile(_msgQueue);
             }
 
@@ -57,28 +60,33 @@ namespace EvmeVia
                 _isRunning = !_isRunning;
             }
 
-            // AbortHttpRequest stays subscribed, so calling Start again attaches it a second time.
+            // Every handler is detached, so calling Start again attaches each one only once.
             _httpClient.HttpRequestSuccess -= OnHttpRequestSuccess;
 
             _httpClient.HttpRequestFailed -= OnHttpRequestFailed;
+
+            _httpClient.AbortHttpRequest -= OnAbortHttpRequest;
         }
 
         public void EnQueue(string message)
         {
-            if (_msgQueue != null && _msgQueue.Count < _maxQueueSize)
+            lock (_syncRoot)
             {
-                _msgQueue.Enqueue(message);
-
-                // Sending only begins when the queue is idle; otherwise the success handler picks
-                // the new message up later.
-                if (!_isRunning)
+                if (_msgQueue != null && _msgQueue.Count < _maxQueueSize)
                 {
-                    ProcessQueue();
+                    _msgQueue.Enqueue(message);
+
+                    // Sending only begins when the queue is idle; otherwise the success handler picks
+                    // the new message up later.
+                    if (!_isRunning)
+                    {
+                        ProcessQueue();
+                    }
                 }
-            }
-            else
-            {
-                RenvarioLog.Console("Unable to send message - queue size is full");
+                else
+                {
+                    RenvarioLog.Console("Unable to send message - queue size is full");
+                }
             }
         }
 
@@ -99,72 +107,84 @@ namespace EvmeVia
 
         void ProcessQueue()
         {
-            if (_httpClient != null && _msgQueue != null && _msgQueue.Count > 0)
+            lock (_syncRoot)
             {
-                // The running flag is set before the network check so new messages do not start a
-                // second send while waiting for a retry.
-                _isRunning = true;
-
-                if (!Utils.IsNetworkAvailable())
+                if (_httpClient != null && _msgQueue != null && _msgQueue.Count > 0)
                 {
-                    RenvarioLog.Console("No network connection, retry in 10 seconds....");
+                    // The running flag is set before the network check so new messages do not start a
+                    // second send while waiting for a retry.
+                    _isRunning = true;
 
-                    SetupTimer(10000);
+                    if (!Utils.IsNetworkAvailable())
+                    {
+                        RenvarioLog.Console("No network connection, retry in 10 seconds....");
 
-                    return;
+                        SetupTimer(10000);
+
+                        return;
+                    }
+
+                    // Peek rather than Dequeue, so a failed send leaves the message at the head to be
+                    // retried.
+                    _httpClient.SendHttpRequest(_msgQueue.Peek());
                 }
-
-                // Peek rather than Dequeue, so a failed send leaves the message at the head to be
-                // retried.
-                _httpClient.SendHttpRequest(_msgQueue.Peek());
             }
         }
 
         void OnHttpRequestSuccess(object sender, EventArgs e)
         {
-            if (_msgQueue != null && _msgQueue.Count > 0)
+            lock (_syncRoot)
             {
-                string message = _msgQueue.Dequeue();
-
-                RenvarioLog.Console("Send message success:" + message);
-
-                if (_msgQueue.Count > 0)
+                if (_msgQueue != null && _msgQueue.Count > 0)
                 {
-                    ProcessQueue();
-                }
-                else
-                {
-                    // Clearing the flag is the only way back to idle, and it lets the next EnQueue
-                    // start sending again.
-                    _isRunning = false;
+                    string message = _msgQueue.Dequeue();
+
+                    RenvarioLog.Console("Send message success:" + message);
+
+                    if (_msgQueue.Count > 0)
+                    {
+                        ProcessQueue();
+                    }
+                    else
+                    {
+                        // Clearing the flag is the only way back to idle, and it lets the next EnQueue
+                        // start sending again.
+                        _isRunning = false;
+                    }
                 }
             }
         }
 
         void OnHttpRequestFailed(object sender, EventArgs e)
         {
-            if (_msgQueue != null && _msgQueue.Count > 0)
+            lock (_syncRoot)
             {
-                string message = _msgQueue.Peek();
+                if (_msgQueue != null && _msgQueue.Count > 0)
+                {
+                    string message = _msgQueue.Peek();
 
-                RenvarioLog.Console("Send message failed:" + message + ", retry in 10 sec");
+                    RenvarioLog.Console("Send message failed:" + message + ", retry in 10 sec");
 
-                // The message is retried every 10 seconds with no limit and no backoff.
-                SetupTimer(10000);
+                    // The message is retried every 10 seconds with no limit and no backoff.
+                    SetupTimer(10000);
+                }
             }
         }
 
         void OnAbortHttpRequest(object sender, EventArgs e)
         {
-            if (_msgQueue != null && _msgQueue.Count > 0)
+            lock (_syncRoot)
             {
-                // A request that could not be started is dropped rather than retried, then the
-                // next message is tried.
-                string message = _msgQueue.Dequeue();
+                if (_msgQueue != null && _msgQueue.Count > 0)
+                {
+                    // A request that could not be started is dropped rather than retried, then the
+                    // next message is tried.
+                    string message = _msgQueue.Dequeue();
 
-                RenvarioLog.Console("Send message failed:" + message);
+                    RenvarioLog.Console("Send message failed:" + message);
 
-                ProcessQueue();
+                    ProcessQueue();
+                }
             }
         }
 
