@@ -169,8 +169,8 @@ namespace EvmeVia
         {
             string url = isTestServer ? _testUrlPrefix : _urlPrefix;
 
-            // Values are added without URL encoding, so a value containing "&" or "=" would
-            // corrupt the query string.
+            // Parameter values are URL encoded, so a value containing "&" or "=" keeps the
+            // query string intact.
             url += type + "/?s=" + _senderId + "&ts=" + Timestamp();
 
             if (eventParams !=null)
@@ -180,7 +180,7 @@ namespace EvmeVia
                     url += "&";
                     url += kvp.Key;
                     url += "=";
-                    url += kvp.Value;
+                    url += Uri.EscapeDataString(kvp.Value ?? String.Empty);
                 }
             }
 
