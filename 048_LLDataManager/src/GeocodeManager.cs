@@ -88,9 +88,9 @@ namespace LLDataManager
 
         public void GetCoordForZipcode(string zipcode) 
         {
-            // The postal code is quoted into the array without escaping and, unlike the other
-            // requests, without a session token.
-            string paramsString = "[\"" + zipcode + "\"]";
+            // The postal code is serialized as a JSON string into the array and, unlike the other
+            // requests, sent without a session token.
+            string paramsString = "[" + JSONService.toJSON(zipcode ?? "") + "]";
 
             NetworkManager networkManager = NetworkManager.Instance;
             NetworkRequest request = new NetworkRequest("geo", "getCoordForZipcode", paramsString, typeof(TLongLat));
