@@ -181,9 +181,10 @@ namespace LLDataManager
                 // than the requested id.
                 HistoryViewModelCommon hvm = GetHistoryViewModelById(res.assetId, true);
                 ItemViewModel assetViewModel = AssetsManager.Instance.GetItemViewModelByID(res.assetId);
+                // A locate whose asset has no view model in AssetsManager is skipped.
+                if (assetViewModel == null)
+                    continue;
                 String accuracy = GetLocateDescription(res.result);
-                // Throws if AssetsManager has no view model for this asset, because assetViewModel
-                // is used without a null check.
                 hvm.AddHistoryLocate(res, assetViewModel.LLColor, accuracy, timeSector);
             }
 
