@@ -58,7 +58,7 @@ namespace LLDataManager
 
             if (job1 == null)
             {
-                return 1;
+                return job2 == null ? 0 : 1;
             }
 
             if (job2 == null)
