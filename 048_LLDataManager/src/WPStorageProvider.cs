@@ -644,14 +644,14 @@ namespace LLDataManager
         }
 
         /// <summary>
-        /// Lookup and the inner removal both use key, while the write-back goes to settingsKey. So
-        /// settingsKey receives the dictionary read from key.
+        /// Lookup and the write-back both use settingsKey, while the inner removal uses key. So key
+        /// is removed from the dictionary stored under settingsKey.
         /// </summary>
         public void RemoveKey(String settingsKey, String key)
         {
-            if (localSettings.Contains(key))
+            if (localSettings.Contains(settingsKey))
             {
-                Dictionary<string, Object> dict = (Dictionary<string, Object>)localSettings[key];
+                Dictionary<string, Object> dict = (Dictionary<string, Object>)localSettings[settingsKey];
                 if (dict != null)
                 {
                     if (dict.ContainsKey(key)) dict.Remove(key);
