@@ -41,7 +41,7 @@ namespace DALVERO
             else
                 return this.date;
         }
-        set { this.dateRecorded = value.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffzzz"); }
+        set { this.dateRecorded = value.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffzzz"); this.date = DateTime.MinValue; }
     }
     }
 }

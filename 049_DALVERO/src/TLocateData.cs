@@ -36,8 +36,8 @@ namespace DALVERO
         }else
         return this.date;
     }
-     // The setter writes only the string, in the same format the getter parses.
-     set { this.observedTime = value.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffzzz"); }
+     // The setter writes the string, in the same format the getter parses, and clears the cache.
+     set { this.observedTime = value.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffzzz"); this.date = DateTime.MinValue; }
         }
       /**
        * Coordinates of the device when the request for location was fulfilled.

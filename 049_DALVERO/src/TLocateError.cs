@@ -38,7 +38,7 @@ namespace DALVERO
                 else
                     return this.date;
             }
-            set { this.observedTime = value.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffzzz"); }
+            set { this.observedTime = value.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffzzz"); this.date = DateTime.MinValue; }
     }
 
     /**
