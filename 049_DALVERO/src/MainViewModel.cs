@@ -100,6 +100,7 @@ namespace DALVERO
             for (int i = 0; i < line1.Count; i++)
             {
                 ItemViewModel item = new ItemViewModel();
+                item.Id = ids[i];
                 item.Name = line1[i];
                 item.LocateNotification = line2[i];
                 item.LineThree = line3[i];
