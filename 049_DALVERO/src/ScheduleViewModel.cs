@@ -46,6 +46,7 @@ namespace DALVERO
         public void AddSchedule(TScheduleCheck sCheck, Func<long, string> placeSelector)
         {
             ScheduleItemModel item = GetScheduleItemModel(sCheck.id);
+            bool isNew = !Items.Contains(item);
             item.Id = sCheck.id;
             item.AssetID = sCheck.assetId;
             item.ScheduleTime = DTOUtil.GetScheduleTime(sCheck);
@@ -60,7 +61,10 @@ namespace DALVERO
             // placeSelector turns the landmark id into a display name. Any exception it throws
             // stops the add.
             item.PlaceName = placeSelector(sCheck.landmarkId);
-            Items.Add(item);
+            if (isNew)
+            {
+                Items.Add(item);
+            }
         }
 
         /// <summary>
