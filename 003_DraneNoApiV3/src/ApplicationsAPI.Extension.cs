@@ -233,7 +233,12 @@ namespace DraneNo.ApiV3
                 // The byte reply is decoded according to both the format and the compressed flag.
                 // For example, Binary with compressed=true is decompressed first and then read as
                 // binary.
-                return SerializationHelper.DeserializeStream<EntityResultV3<ApplicationV3>>(new global::System.IO.MemoryStream(rowData), dataFormat, compressed);
+                var binaryResult = SerializationHelper.DeserializeStream<EntityResultV3<ApplicationV3>>(new global::System.IO.MemoryStream(rowData), dataFormat, compressed);
+                if (binaryResult.ResultCode != EnumResultCode.Success)
+                {
+                    throw new APIException<EntityResultV3<ApplicationV3>>(binaryResult);
+                }
+                return binaryResult;
             }
             catch (WebException ex2)
             {
@@ -536,7 +541,12 @@ namespace DraneNo.ApiV3
             try
             {
                 rowData = await api.GetDataAsync("Applications/SuggestApp", query);
-                return SerializationHelper.DeserializeStream<BaseResultV3>(new global::System.IO.MemoryStream(rowData), dataFormat, compressed);
+                var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new global::System.IO.MemoryStream(rowData), dataFormat, compressed);
+                if (binaryResult.ResultCode != EnumResultCode.Success)
+                {
+                    throw new APIException<BaseResultV3>(binaryResult);
+                }
+                return binaryResult;
             }
             catch (WebException ex2)
             {

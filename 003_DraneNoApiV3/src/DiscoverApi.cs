@@ -105,7 +105,10 @@ namespace DraneNo.ApiV3
                 try
                 {
                     data = await this.api.GetDataAsync($"Discover/Stream", args);
-                    return SerializationHelper.DeserializeStream<DiscoverResultV3>(new System.IO.MemoryStream(data), responseformat, compressedOut );
+                    var binaryResult = SerializationHelper.DeserializeStream<DiscoverResultV3>(new System.IO.MemoryStream(data), responseformat, compressedOut );
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<DiscoverResultV3>(binaryResult, System.Net.WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (System.Net.WebException wex)
                 {

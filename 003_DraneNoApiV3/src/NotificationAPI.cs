@@ -153,9 +153,11 @@ namespace DraneNo.ApiV3 {
                     // The endpoint path must match the one in GetUrlForClear, so the returned URL
                     // points at the same call.
                     data = await api.GetDataAsync("Notification/Clear", query);
-                    // In this branch the decoded ResultCode is not checked, so a non-success
-                    // result comes back as a normal return value.
-                    return SerializationHelper.DeserializeStream<BaseResultV3>(new System.IO.MemoryStream(data), dataFormat, compressed);
+                    // As on the text path, a non-success result is thrown.
+                    var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new System.IO.MemoryStream(data), dataFormat, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException ex)
                 {
@@ -433,9 +435,11 @@ namespace DraneNo.ApiV3 {
                 {
                     // The path must match the one in GetUrlForInfo.
                     data = await api.GetDataAsync("Notification/Info", query);
-                    // No ResultCode check happens here. A decoded non-success NotificationInfo is
-                    // returned to the caller.
-                    return SerializationHelper.DeserializeStream<NotificationInfo>(new System.IO.MemoryStream(data), dataFormat, compressed);
+                    // As on the text path, a non-success result is thrown.
+                    var binaryResult = SerializationHelper.DeserializeStream<NotificationInfo>(new System.IO.MemoryStream(data), dataFormat, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<NotificationInfo>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException ex)
                 {
@@ -713,8 +717,11 @@ namespace DraneNo.ApiV3 {
                 {
                     // The path must match the one in GetUrlForList.
                     data = await api.GetDataAsync("Notification/List", query);
-                    // The result is returned without checking ResultCode on this path.
-                    return SerializationHelper.DeserializeStream<NotificationsResult>(new System.IO.MemoryStream(data), dataFormat, compressed);
+                    // As on the text path, a non-success result is thrown.
+                    var binaryResult = SerializationHelper.DeserializeStream<NotificationsResult>(new System.IO.MemoryStream(data), dataFormat, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<NotificationsResult>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException ex)
                 {
@@ -974,9 +981,11 @@ namespace DraneNo.ApiV3 {
                 {
                     // The path must match the one in GetUrlForSetViewDate.
                     data = await api.GetDataAsync("Notification/SetViewDate", query);
-                    // The ResultCode is not checked on the byte path. A non-success BaseResultV3
-                    // is returned.
-                    return SerializationHelper.DeserializeStream<BaseResultV3>(new System.IO.MemoryStream(data), dataFormat, compressed);
+                    // As on the text path, a non-success result is thrown.
+                    var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new System.IO.MemoryStream(data), dataFormat, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
+                    return binaryResult;
                 }
                 catch (WebException ex)
                 {

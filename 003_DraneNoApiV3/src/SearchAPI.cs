@@ -220,7 +220,10 @@ namespace DraneNo.ApiV3
 					// The raw bytes are kept in response so the catch block can attempt to
 					// deserialize them again. If GetDataAsync itself fails, response stays null.
 					response = await api.GetDataAsync("Search/AppStoreSearch", query);
-					return SerializationHelper.DeserializeStream<ListResultV3<AppStoreApp>>(new MemoryStream(response), dataFormat, isCompressed);
+					var binaryResult = SerializationHelper.DeserializeStream<ListResultV3<AppStoreApp>>(new MemoryStream(response), dataFormat, isCompressed);
+					if (binaryResult.ResultCode != EnumResultCode.Success)
+						throw new APIException<ListResultV3<AppStoreApp>>(binaryResult, WebExceptionStatus.Success);
+					return binaryResult;
                 }
 				catch (WebException ex)
 				{		
@@ -501,7 +504,10 @@ namespace DraneNo.ApiV3
 					response = await api.GetDataAsync("Search/Developers", query);
 					// Binary or compressed replies are decoded from bytes by SerializationHelper,
 					// using the same format and compression flags that were sent.
-					return SerializationHelper.DeserializeStream<SearchResultV3>(new MemoryStream(response), dataFormat, isCompressed);
+					var binaryResult = SerializationHelper.DeserializeStream<SearchResultV3>(new MemoryStream(response), dataFormat, isCompressed);
+					if (binaryResult.ResultCode != EnumResultCode.Success)
+						throw new APIException<SearchResultV3>(binaryResult, WebExceptionStatus.Success);
+					return binaryResult;
                 }
 				catch (WebException ex)
 				{		
@@ -1030,7 +1036,10 @@ namespace DraneNo.ApiV3
 				try
 				{
 					response = await api.GetDataAsync("Search/More", query);
-					return SerializationHelper.DeserializeStream<SearchResultV3>(new MemoryStream(response), dataFormat, isCompressed);
+					var binaryResult = SerializationHelper.DeserializeStream<SearchResultV3>(new MemoryStream(response), dataFormat, isCompressed);
+					if (binaryResult.ResultCode != EnumResultCode.Success)
+						throw new APIException<SearchResultV3>(binaryResult, WebExceptionStatus.Success);
+					return binaryResult;
                 }
 				catch (WebException ex)
 				{		
@@ -1295,7 +1304,10 @@ namespace DraneNo.ApiV3
 				try
 				{
 					response = await api.GetDataAsync("Search/Preview", query);
-					return SerializationHelper.DeserializeStream<SearchResultV3>(new MemoryStream(response), dataFormat, isCompressed);
+					var binaryResult = SerializationHelper.DeserializeStream<SearchResultV3>(new MemoryStream(response), dataFormat, isCompressed);
+					if (binaryResult.ResultCode != EnumResultCode.Success)
+						throw new APIException<SearchResultV3>(binaryResult, WebExceptionStatus.Success);
+					return binaryResult;
                 }
 				catch (WebException ex)
 				{		

@@ -388,7 +388,10 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 				try
 				{
 					data = await api.GetDataAsync(@"Settings/Get", param);
-					return SerializationHelper.DeserializeStream<SettingsResultV3>(new MemoryStream(data), dataFormat, compressed);
+					var binaryResult = SerializationHelper.DeserializeStream<SettingsResultV3>(new MemoryStream(data), dataFormat, compressed);
+					if (binaryResult.ResultCode != EnumResultCode.Success)
+						throw new APIException<SettingsResultV3>(binaryResult, WebExceptionStatus.Success);
+					return binaryResult;
 				}
 				catch (WebException ex)
 				{
@@ -637,7 +640,10 @@ result = await api.GetAsync(@"Settings/Get", param);
 				try
 				{
 					data = await api.GetDataAsync(@"Settings/GetUserSettings", param);
-					return SerializationHelper.DeserializeStream<EntityResultV3<UserSettingsV3>>(new MemoryStream(data), dataFormat, compressed);
+					var binaryResult = SerializationHelper.DeserializeStream<EntityResultV3<UserSettingsV3>>(new MemoryStream(data), dataFormat, compressed);
+					if (binaryResult.ResultCode != EnumResultCode.Success)
+						throw new APIException<EntityResultV3<UserSettingsV3>>(binaryResult, WebExceptionStatus.Success);
+					return binaryResult;
 				}
 				catch (WebException ex)
 				{

@@ -158,7 +158,11 @@ namespace DraneNo.ApiV3 {
                 byte[] data = null;
                 try {
                     data = await this.api.GetDataAsync("Share/AddSharedApp", query);
-                    return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(data), dataFormat, compressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(data), dataFormat, compressed);
+                    if (binaryResult.ResultCode != EnumResultCode.Success) {
+                        throw new APIException<BaseResultV3>(binaryResult, 0);
+                    }
+                    return binaryResult;
                 } catch (WebException we) {
                     byte[] webResult = null;
                     try {

@@ -207,7 +207,10 @@ try
 {
 
         resultData = await api.GetDataAsync("Stats/AppDeeplink", query);
-        return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(resultData), format, compressed);
+        var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(resultData), format, compressed);
+        if( binaryResult.ResultCode != EnumResultCode.Success )
+            throw new APIException<BaseResultV3>( binaryResult );
+        return binaryResult;
 
 
 }
@@ -470,7 +473,10 @@ try
 {
 
         resultData = await api.GetDataAsync("Stats/Launch", query);
-        return SerializationHelper.DeserializeStream<StatLaunchResult>(new MemoryStream(resultData), format, compressed);
+        var binaryResult = SerializationHelper.DeserializeStream<StatLaunchResult>(new MemoryStream(resultData), format, compressed);
+        if( binaryResult.ResultCode != EnumResultCode.Success )
+            throw new APIException<StatLaunchResult>( binaryResult );
+        return binaryResult;
 
 
 }
@@ -718,7 +724,10 @@ try
 {
 
         resultData = await api.GetDataAsync("Stats/Tick", query);
-        return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(resultData), format, compressed);
+        var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(resultData), format, compressed);
+        if( binaryResult.ResultCode != EnumResultCode.Success )
+            throw new APIException<BaseResultV3>( binaryResult );
+        return binaryResult;
 
 
 }

@@ -189,9 +189,11 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 var mdata = await api.GetDataAsync("Spotlight/FeaturedV4", q);
                 dr = mdata;
                 // Binary and compressed replies are handed to DeserializeStream with the
-                // compression flag. Unlike the text path, this path does not check ResultCode, so
-                // a non-success result is returned to the caller.
-                return SerializationHelper.DeserializeStream<FeaturedResultV4>(new MemoryStream(dr), dataFormat, compressed);
+                // compression flag. As on the text path, a non-success result is thrown.
+                var binaryResult = SerializationHelper.DeserializeStream<FeaturedResultV4>(new MemoryStream(dr), dataFormat, compressed);
+                if(binaryResult.ResultCode != EnumResultCode.Success)
+                    throw new APIException<FeaturedResultV4>(binaryResult);
+                return binaryResult;
             }
             catch (WebException ex3) 
             {
@@ -378,8 +380,11 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
             {
                 var mdata = await api.GetDataAsync("Home/FeaturedMetadata", q);
                 dr = mdata;
-                // The binary path returns whatever result it parses, without checking ResultCode.
-                return SerializationHelper.DeserializeStream<FeaturedMetadata>(new MemoryStream(dr), dataFormat, compressed);
+                // As on the text path, a non-success result is thrown.
+                var binaryResult = SerializationHelper.DeserializeStream<FeaturedMetadata>(new MemoryStream(dr), dataFormat, compressed);
+                if(binaryResult.ResultCode != EnumResultCode.Success)
+                    throw new APIException<FeaturedMetadata>(binaryResult);
+                return binaryResult;
             }
             catch (WebException ex3) 
             {
@@ -561,8 +566,11 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
             {
                 var mdata = await api.GetDataAsync("Home/FeaturedWP8", q);
                 dr = mdata;
-                // No ResultCode check is made on this path.
-                return SerializationHelper.DeserializeStream<FeaturedResultV3>(new MemoryStream(dr), dataFormat, compressed);
+                // As on the text path, a non-success result is thrown.
+                var binaryResult = SerializationHelper.DeserializeStream<FeaturedResultV3>(new MemoryStream(dr), dataFormat, compressed);
+                if(binaryResult.ResultCode != EnumResultCode.Success)
+                    throw new APIException<FeaturedResultV3>(binaryResult);
+                return binaryResult;
             }
             catch (WebException ex3) 
             {
@@ -731,7 +739,10 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
             {
                 var mdata = await api.GetDataAsync("Home/MultiFeaturedMetadata", q);
                 dr = mdata;
-                return SerializationHelper.DeserializeStream<MultiFeaturedMetadata>(new MemoryStream(dr), dataFormat, compressed);
+                var binaryResult = SerializationHelper.DeserializeStream<MultiFeaturedMetadata>(new MemoryStream(dr), dataFormat, compressed);
+                if(binaryResult.ResultCode != EnumResultCode.Success)
+                    throw new APIException<MultiFeaturedMetadata>(binaryResult);
+                return binaryResult;
             }
             catch (WebException ex3) 
             {
