@@ -116,8 +116,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 
 					// Deserialize
 					NotificationsResult okr = format == DataFormat.Json ? Updaters.JsonConvert.DeserializeObject<NotificationsResult>(result) : SerializationHelper.Deserialize<NotificationsResult>(result, format);
-					// Only a Success result is returned as is.
-					if (okr.ResultCode != EnumResultCode.Success)
+					// Any result code other than UnknownError is a success and is returned as is.
+					if (okr.ResultCode != EnumResultCode.UnknownError)
 					{
 						return okr;
 					}
@@ -264,7 +264,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 				}
 				catch (Exception)
 				{
-					NotificationsResult r = new NotificationsResult { ResultCode = EnumResultCode.Success };
+					NotificationsResult r = new NotificationsResult { ResultCode = EnumResultCode.UnknownError };
 					throw new APIException<NotificationsResult>(r);
 				}
 			}
@@ -283,7 +283,7 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
 				}
 				catch (Exception)
 				{
-					NotificationsResult r = new NotificationsResult { ResultCode = EnumResultCode.Success };
+					NotificationsResult r = new NotificationsResult { ResultCode = EnumResultCode.UnknownError };
 					throw new APIException<NotificationsResult>(r);
 				}
 			}
