@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using AppListServer;
 using DraneNo.WindowsPhone8.BackgroundTask.Updaters;
 using DraneNo.WindowsPhone8.Model.Models;
+using DraneNo.WindowsPhone8.Model.Models.Requests;
 using DraneNo.WindowsPhone8.Model.REST;
 using PhoneHost;
 using Raldavan.Common.IO;
@@ -48,7 +51,7 @@ namespace Tests.DraneNoWindowsPhone8BackgroundTask
             {
                 store.CreateDirectory("FeaturedCache");
                 store.CreateDirectory("Shared/ShellContent");
-                foreach (string file in new[] { "tileData.bin", "multifeatured-cache.json" }.Concat(store.GetFileNames("FeaturedCache/*").Select(f => "FeaturedCache/" + f))
+                foreach (string file in new[] { "tileData.bin", "multifeatured-cache.json", "user.json" }.Concat(store.GetFileNames("FeaturedCache/*").Select(f => "FeaturedCache/" + f))
                     .Concat(store.GetFileNames("Shared/ShellContent/*_" + Featured + ".png").Select(f => "Shared/ShellContent/" + f)))
                     if (store.FileExists(file)) store.DeleteFile(file);
             }
@@ -80,6 +83,28 @@ namespace Tests.DraneNoWindowsPhone8BackgroundTask
             Assert.Contains("WideBackgroundImage=isostore:/Shared/ShellContent/MainTile_wide_" + Featured + ".png", output);
             Assert.True(Stored("Shared/ShellContent/lockscreen_" + Featured + ".png"));
             Assert.Equal(new[] { "Home/MultiFeaturedMetadata", "Home/FeaturedWP8", "Home/FeaturedWP8" }, server.Requests.Where(r => r.StartsWith("Home/")));
+        }
+
+        [Fact]
+        public void Agent_PutsTheSignedInUsersNewNotificationOnTheTile()
+        {
+            // Anna follows Ben's list, which makes Ben a notification; the app has Ben signed in.
+            var api = new DraneNo.ApiV3.DraneNoAPIV3(new Raldavan.Common.REST.WebAPI(server.Address + "APIv3/"));
+            UserV3 ben = null;
+            Task.Run(async () =>
+            {
+                ben = (await api.User.Login(new LoginRequest { Username = "ben", PasswordHash = "d4e5f6" })).Entity;
+                string anna = (await api.User.Login(new LoginRequest { Username = "anna", PasswordHash = "a1b2c3" })).Entity.Token;
+                await api.AppLists.Follow(new MultiListRequest { Token = anna, AppListIds = new List<string> { Featured } });
+            }).Wait();
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (Stream file = store.CreateFile("user.json"))
+                JsonConvert.SerializeObject(file, new UserDataStore { UserModel = ben });
+
+            RunAgent(o => Stored("tileData.bin"));
+            string output = RunAgent(o => o.Contains("[tile] Update"));
+
+            Assert.Contains("[tile] Update / FlipTileData Count=1", output);
         }
 
         [Fact]
