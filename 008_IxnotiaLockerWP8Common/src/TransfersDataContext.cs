@@ -293,16 +293,7 @@ namespace Ixnotia.Locker.WP8.Common
             if (!acquired)
                 return null;
 
-            TransfersDataContext context;
-            try
-            {
-                context = DatabaseExists() ? LoadSaved() : CreateDefault();
-            }
-            catch
-            {
-                _semaphore.Release();
-                throw;
-            }
+            var context = LoadOrCreateHeld();
 
             if (context == null && acquired)
             {
@@ -312,6 +303,20 @@ namespace Ixnotia.Locker.WP8.Common
             }
 
             return context;
+        }
+
+        // Loads or creates the context while the semaphore is held; a failure releases it again.
+        private static TransfersDataContext LoadOrCreateHeld()
+        {
+            try
+            {
+                return DatabaseExists() ? LoadSaved() : CreateDefault();
+            }
+            catch
+            {
+                _semaphore.Release();
+                throw;
+            }
         }
 
         private static TransfersDataContext Acquire(int timeoutMilliseconds, string id = "")
@@ -330,16 +335,7 @@ namespace Ixnotia.Locker.WP8.Common
             if (!acquired)
                 return null;
             
-            TransfersDataContext context;
-            try
-            {
-                context = DatabaseExists() ? LoadSaved() : CreateDefault();
-            }
-            catch
-            {
-                _semaphore.Release();
-                throw;
-            }
+            var context = LoadOrCreateHeld();
 
             if (context == null)
             {
