@@ -157,6 +157,7 @@ namespace ContainerParser
 			
             while(lOffset - aOffset < aDataLen)
 			{
+				lBoxHeader = new BoxHeader();
 				lHeaderLen = Box.ParseBoxHeader( lBoxHeader, aData, lOffset, aDataLen - (lOffset - aOffset));
 				lOffset += lHeaderLen;
 
@@ -196,6 +197,7 @@ namespace ContainerParser
 
             while(lOffset - aOffset < aDataLen)
 			{
+				lBoxHeader = new BoxHeader();
 				lHeaderLen = Box.ParseBoxHeader( lBoxHeader, aData, lOffset, aDataLen - (lOffset - aOffset));
 				lOffset += lHeaderLen;
 				
@@ -260,7 +262,7 @@ namespace ContainerParser
 					lElstListEntry.mSegmentDuration = Endian.MK_LdB_U32( aData, lOffset );
 					lOffset += 4;
 
-					lElstListEntry.mMediaTime = Endian.MK_LdB_U32( aData, lOffset );
+					lElstListEntry.mMediaTime = Endian.MK_LdB_S32( aData, lOffset );
 					lOffset += 4;
 				}
 
@@ -295,6 +297,7 @@ namespace ContainerParser
 				
             while(lOffset - aOffset < aDataLen)
 			{
+				lBoxHeader = new BoxHeader();
 				lHeaderLen = Box.ParseBoxHeader( lBoxHeader, aData, lOffset, aDataLen - (lOffset - aOffset));
 				lOffset += lHeaderLen;
 
@@ -494,6 +497,7 @@ namespace ContainerParser
 
             while(lOffset - aOffset < aDataLen)
 			{
+				lBoxHeader = new BoxHeader();
 				lHeaderLen = Box.ParseBoxHeader( lBoxHeader, aData, lOffset, aDataLen - (lOffset - aOffset));
 				lOffset += lHeaderLen;
 
@@ -644,6 +648,7 @@ namespace ContainerParser
 
             while(lOffset - aOffset < aDataLen)
 			{
+				lBoxHeader = new BoxHeader();
 				lUdtaBoxListEntry = new UdtaBoxListEntry();
 
 				lHeaderLen = Box.ParseBoxHeader( lBoxHeader, aData, lOffset, aDataLen - ( lOffset - aOffset ) );
@@ -836,6 +841,7 @@ namespace ContainerParser
 
             while (lOffset - aOffset < aDataLen)
 			{
+				lBoxHeader = new BoxHeader();
 				lHeaderLen = Box.ParseBoxHeader( lBoxHeader, aData, lOffset, aDataLen - (lOffset-aOffset));
 				lOffset += lHeaderLen;
 
@@ -879,6 +885,7 @@ namespace ContainerParser
 
             while(lOffset - aOffset < aDataLen)
 			{
+				lBoxHeader = new BoxHeader();
 				lStblListEntry = new StblListEntry();
 				lHeaderLen = Box.ParseBoxHeader( lBoxHeader, aData, lOffset, aDataLen - ( lOffset - aOffset ) );
 				lOffset += lHeaderLen;
@@ -1321,6 +1328,7 @@ namespace ContainerParser
 			UInt32 lOffset = aOffset;
 			UInt32 i = 0;
 			StsdListEntry lStsdListEntry = null;
+			UInt32 lHeaderLen = 0;
 				
 			aStsdBox.mList = new LinkedList<StsdListEntry>();
 			
@@ -1353,9 +1361,10 @@ namespace ContainerParser
 					lStsdListEntry.mAudioSampleEntry = new AudioSampleEntry();
 					lStsdListEntry.mAudioSampleEntry.mSampleEntry = new SampleEntry();
 					lStsdListEntry.mAudioSampleEntry.mSampleEntry.mBoxHeader = new BoxHeader();
-					lOffset += Box.ParseBoxHeader( lStsdListEntry.mAudioSampleEntry.mSampleEntry.mBoxHeader, aData, lOffset, aDataLen - ( lOffset - aOffset ) );
+					lHeaderLen = Box.ParseBoxHeader( lStsdListEntry.mAudioSampleEntry.mSampleEntry.mBoxHeader, aData, lOffset, aDataLen - ( lOffset - aOffset ) );
+					lOffset += lHeaderLen;
 					
-					lOffset += Box.ParseAudioSampleEntry( lStsdListEntry.mAudioSampleEntry, aData, lOffset, aDataLen - ( lOffset - aOffset ) );
+					lOffset += Box.ParseAudioSampleEntry( lStsdListEntry.mAudioSampleEntry, aData, lOffset, lStsdListEntry.mAudioSampleEntry.mSampleEntry.mBoxHeader.mSize - lHeaderLen );
 				}
 				else if( Constants.VIDE == aHandlerType )
 				{
@@ -1363,9 +1372,10 @@ namespace ContainerParser
 					lStsdListEntry.mVisualSampleEntry = new VisualSampleEntry();
 					lStsdListEntry.mVisualSampleEntry.mSampleEntry = new SampleEntry();
 					lStsdListEntry.mVisualSampleEntry.mSampleEntry.mBoxHeader = new BoxHeader();
-					lOffset += Box.ParseBoxHeader( lStsdListEntry.mVisualSampleEntry.mSampleEntry.mBoxHeader, aData, lOffset, aDataLen - (lOffset - aOffset) );
+					lHeaderLen = Box.ParseBoxHeader( lStsdListEntry.mVisualSampleEntry.mSampleEntry.mBoxHeader, aData, lOffset, aDataLen - (lOffset - aOffset) );
+					lOffset += lHeaderLen;
 					
-					lOffset += Box.ParseVisualSampleEntry( lStsdListEntry.mVisualSampleEntry, aData, lOffset, aDataLen - ( lOffset - aOffset ) );
+					lOffset += Box.ParseVisualSampleEntry( lStsdListEntry.mVisualSampleEntry, aData, lOffset, lStsdListEntry.mVisualSampleEntry.mSampleEntry.mBoxHeader.mSize - lHeaderLen );
 				}
 				else
 				{
@@ -1373,9 +1383,10 @@ namespace ContainerParser
 					lStsdListEntry.mHintSampleEntry = new HintSampleEntry();
 					lStsdListEntry.mHintSampleEntry.mSampleEntry = new SampleEntry();
 					lStsdListEntry.mHintSampleEntry.mSampleEntry.mBoxHeader = new BoxHeader();
-					lOffset += Box.ParseBoxHeader( lStsdListEntry.mHintSampleEntry.mSampleEntry.mBoxHeader, aData, lOffset, aDataLen - ( lOffset - aOffset ) );
+					lHeaderLen = Box.ParseBoxHeader( lStsdListEntry.mHintSampleEntry.mSampleEntry.mBoxHeader, aData, lOffset, aDataLen - ( lOffset - aOffset ) );
+					lOffset += lHeaderLen;
 					
-					lOffset += Box.ParseHintSampleEntry( lStsdListEntry.mHintSampleEntry, aData, lOffset, aDataLen - ( lOffset - aOffset ) );
+					lOffset += Box.ParseHintSampleEntry( lStsdListEntry.mHintSampleEntry, aData, lOffset, lStsdListEntry.mHintSampleEntry.mSampleEntry.mBoxHeader.mSize - lHeaderLen );
 				}
 				
 				if( lStsdListEntry != null )
@@ -1690,7 +1701,7 @@ namespace ContainerParser
 
 			lOffset += Box.ParseFullBox( aCo64Box.mFullBox, aData, lOffset );
 
-			aCo64Box.mEntryCount = ( byte )Endian.MK_LdB_U32( aData, lOffset );
+			aCo64Box.mEntryCount = Endian.MK_LdB_U32( aData, lOffset );
 			lOffset += 4;
 			
 			CheckEntryCount( aCo64Box.mEntryCount, 8, aData, aOffset, lOffset, aDataLen );
@@ -1750,6 +1761,7 @@ namespace ContainerParser
 
             while(lOffset - aOffset < aDataLen)
 			{
+				lBoxHeader = new BoxHeader();
 				lBoxLen = Box.ParseBoxHeader( lBoxHeader, aData, lOffset, aDataLen - ( lOffset - aOffset ) );
 				lOffset += lBoxLen;
 				
@@ -2292,18 +2304,18 @@ namespace ContainerParser
 
 			if( lOffset - aOffset < aDataLen )
 			{
-				for(j = ( int )aOffset;j<aDataLen;j++)
+				for(j = ( int )lOffset;j<aOffset + aDataLen;j++)
 				{
 					char c = (char)(aData[j]);
 					if( c == (char)0 )
 					{
-						int l = ( int )( j - aOffset + 1);
+						int l = ( int )( j - lOffset + 1);
 						
 						char[] lUrlBuf = new char[l];
 						
 						for( i = 0; i < l; ++i )
 						{
-							lUrlBuf[i] = (char)( aData[i + aOffset] );
+							lUrlBuf[i] = (char)( aData[i + lOffset] );
 						}
 						aUrlBox.mLocation = new string( lUrlBuf );
 						lOffset += (UInt32)l;
@@ -2356,6 +2368,7 @@ namespace ContainerParser
 
 			for( i = 0; i < aDrefBox.mEntryCount; ++i )
 			{
+				lBoxHeader = new BoxHeader();
 				lBoxLen = Box.ParseBoxHeader( lBoxHeader, aData, lOffset, aDataLen - ( lOffset - aOffset ) );
 				lOffset += lBoxLen;
 				

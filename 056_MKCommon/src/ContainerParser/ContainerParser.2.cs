@@ -435,7 +435,7 @@ namespace ContainerParser
         public class Co64Box
         {
 	        public FullBox mFullBox;
-	        public byte mEntryCount;
+	        public uint mEntryCount;
 	        public LinkedList<UInt64> mList;
         }
 
