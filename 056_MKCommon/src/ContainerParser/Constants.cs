@@ -47,7 +47,7 @@ namespace ContainerParser
         public static readonly uint STSZBOX = 1937011578u;
         public static readonly uint STZ2BOX = 1937013298u;
         public static readonly uint STCOBOX = 1937007471u;
-        public static readonly uint CO64BOX = 1668232771u;
+        public static readonly uint CO64BOX = 1668232756u;
         public static readonly uint STSSBOX = 1937011571u;
         public static readonly uint STSHBOX = 1937011560u;
         public static readonly uint PADBBOX = 1885430882u;
