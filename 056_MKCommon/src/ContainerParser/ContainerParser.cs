@@ -449,6 +449,11 @@ namespace ContainerParser
 
                 TempBuffer = null;
             }
+            else
+            {
+                Log.MK_LOGERR("<ContainerParser> Box size smaller than header size");
+                return MKResult.MK_E_SNTX;
+            }
 
             return MKResult.MK_S_OK;
         }
@@ -912,7 +917,7 @@ namespace ContainerParser
                     {
                         /* If there is no sync point it is not possible to find it, so then we infer the sample number from the time */ 
 
-                        trakBox.mNextSample = GetSampleNumberFromTime(trakBox, aTime);
+                        trakBox.mNextSample = GetSampleNumberFromTime(trakBox, Time.MK_Time_Scale(aTime, mdiaBox.mMdhdBox.mTimeScale, 1, MKResult.MK_FALSE));
                         TargetFileOffset = Stbl.MK_STBL_OffsetFromSample(StblBox, trakBox.mNextSample);
                         aActualTime = Time.MK_Time_Init(Stbl.MK_STBL_SampleTime(StblBox, trakBox.mNextSample), mdiaBox.mMdhdBox.mTimeScale, MKResult.MK_FALSE);
                         Log.MK_LOGDBG("Didn't find a track with sync samples, using seek time as reference(time {0} -> sample {1} -> offset {2} and actual time {3})", aTime, trakBox.mNextSample, TargetFileOffset, aActualTime);
@@ -925,7 +930,7 @@ namespace ContainerParser
 
             LinkedListNode<MdatBox> MdatBoxIterator = mFileContainer.mMdatBoxes.First;
             MdatBox CurrMdatBox = null;
-            if(null != (CurrMdatBox = MdatBoxIterator.Value))
+            if(null != MdatBoxIterator && null != (CurrMdatBox = MdatBoxIterator.Value))
             {
                 CurrMdatBox.mDataOffset = (uint)TargetFileOffset;
                 CurrMdatBox.mDataLen = 0;
