@@ -46,6 +46,10 @@ namespace ContainerParser
 
                     aMoofBox.mTrackFragments.AddLast(trafBox);
                 }
+                else
+                {
+                    offset += tempHeader.mSize - sz;
+                }
 
             }
 
@@ -141,6 +145,7 @@ namespace ContainerParser
                     else
                     {
                         trafListEntry = null;
+                        offset += tempBoxHeader.mSize - sz;
                     }
 
                 }
@@ -244,7 +249,7 @@ namespace ContainerParser
                 aTrunBox.mFirstSampleFlags = Endian.MK_LdB_U32(aData, offset); offset += 4;
             }
 
-            if (0 < aTrunBox.mSampleCount && 0 != (aTrunBox.mFullBox.mFlags & (Constants.SAMPLE_DURATION_PRESENT | Constants.SAMPLE_SIZE_PRESENT | Constants.SAMPLE_FLAGS_PRESENT | Constants.SAMPLE_COMPOSITION_TIME_OFFSET_PRESENT)))
+            if (0 < aTrunBox.mSampleCount)
             {
 
                 aTrunBox.mSamples = new ContainerParser.TrunSampleEntry[aTrunBox.mSampleCount];
@@ -852,7 +857,7 @@ namespace ContainerParser
                 }
                 moofNode = moofNode.Next;
             }
-            return moof;
+            return null != moofNode ? moof : null;
         }
 
         public static ContainerParser.TfraEntry MK_ContainerParser_GetTfraEntryForTime(ContainerParser.FileContainer aFileContainer, uint aTrackID, long aTime, ref uint aIndex)
@@ -893,7 +898,7 @@ namespace ContainerParser
                                 if (0 < tfra.mNumberOfEntries)
                                 {
                                     aIndex = 1;
-                                    candidate = tfra.mEntries[tfra.mNumberOfEntries - 1];
+                                    candidate = tfra.mEntries[0];
                                     break;
                                 }
                             }
@@ -1151,7 +1156,7 @@ namespace ContainerParser
                                 MK_FileBox_Obj fileBox = new MK_FileBox_Obj();
                                 fileBox.Name = aCP.mFileContainer.mElranexBox.mFileBox.mFileName;
                                 fileBox.SeqNo = ContainerParser.MK_ContainerParser_GetLastFragSeqNo(aCP);
-                                fileBox.Time = ElvaZo.Time.MK_Time_Init((long)moofBox.mExtensionBox.mStartTime, mvhdBox.mTimeScale, false);
+                                fileBox.Time = (null != moofBox) ? ElvaZo.Time.MK_Time_Init((long)moofBox.mExtensionBox.mStartTime, mvhdBox.mTimeScale, false) : 0;
 
 
                                 aCP.mFileBoxFunc(aCP.mFileBoxFuncObj, MK_FileBoxType.kFileBox_Start, fileBox);
