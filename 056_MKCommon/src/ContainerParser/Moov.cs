@@ -34,6 +34,7 @@ namespace ContainerParser
 
             while ((bytesRead - offset) < aDataLen)
             {
+                aBoxHeader = new BoxHeader();
                 boxSz = Box.ParseBoxHeader(aBoxHeader, aData, bytesRead, aDataLen - (bytesRead - offset));
 
                 // Stop at a box whose size does not fit in the data that is left.

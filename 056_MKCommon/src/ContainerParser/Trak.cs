@@ -18,6 +18,7 @@ namespace ContainerParser
             aTrakBox.mList = new LinkedList<TrakBoxListEntry>();
             while ((offset - start) < aDataLen)
             {
+                header = new BoxHeader();
                 uint remaining = aDataLen - (offset - start);
                 size = Box.ParseBoxHeader(header, aData, offset, remaining);
                 if (size == 0 || header.mSize < size || header.mSize > remaining)
