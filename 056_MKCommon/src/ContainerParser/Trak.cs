@@ -67,6 +67,7 @@ namespace ContainerParser
                 else
                 {
                     entry = null;
+                    offset += header.mSize - size;
                     MKType.MK_ASSERT(false);
                 }
 
