@@ -33,6 +33,7 @@ namespace DRM
         {
             mRBufDecrypted      = null;
             mCryptoHandle       = null;
+            mCryptoHandleNative = null;
             mCurrentTime        = 0;
             mLicenseType        = 0;
             mLicMajorVer        = 0;
