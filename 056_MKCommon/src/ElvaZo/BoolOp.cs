@@ -371,9 +371,8 @@ namespace ElvaZo
                     _MK_BoolOp_SIn_iStart++;
                 }
 
-                // After a CR, the next character is read without a bounds check; a set that ends
-                // in CR throws IndexOutOfRange here.
-                if ((char)10 == aSet[_MK_BoolOp_SIn_iStart]) {
+                // After a CR, the next character is read only if it lies within the set string.
+                if (aSet.Length > _MK_BoolOp_SIn_iStart && (char)10 == aSet[_MK_BoolOp_SIn_iStart]) {
                     _MK_BoolOp_SIn_iStart++;
                 }
 
@@ -472,9 +471,8 @@ namespace ElvaZo
                     _MK_BoolOp_IIn_iStart++;
                 }
 
-                // After a CR, the next character is read without a bounds check; a set that ends
-                // in CR throws here.
-                if ((char)10 == aSet[_MK_BoolOp_IIn_iStart]) {
+                // After a CR, the next character is read only if it lies within the set string.
+                if (aSet.Length > _MK_BoolOp_IIn_iStart && (char)10 == aSet[_MK_BoolOp_IIn_iStart]) {
                     _MK_BoolOp_IIn_iStart++;
                 }
 
