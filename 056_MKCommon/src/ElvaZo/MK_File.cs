@@ -44,11 +44,11 @@ namespace ElvaZo
                     }
 
                     // CreateFile returns an open stream; closing it lets OpenFile below reopen the
-                    // same path with the caller's mode.
+                    // same path with the caller's mode, CreateNew becoming Create as the file now exists.
                     mFile.Close(); // Get rid of our previous fd, we're about to open again
                 }
 
-                mFile = matStoreLocal.OpenFile(aPath, aMode, aAccess);
+                mFile = matStoreLocal.OpenFile(aPath, (FileAccess.Write == aAccess && FileMode.CreateNew == aMode) ? FileMode.Create : aMode, aAccess);
 
                 // ReadWrite access gets neither a reader nor a writer, so the line methods would
                 // fail on a null field.
