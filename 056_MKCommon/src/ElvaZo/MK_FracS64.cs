@@ -157,10 +157,11 @@ namespace ElvaZo
 
 
         public MK_FracS64 MK_FracS64_Mod(MK_FracS64 aFrac1, MK_FracS64 aFrac2) {
-            // Both operands are brought onto the denominator Den1*Num2 before taking the
-            // remainder; for example, 3/4 mod 1/2 gives 6 % 4 = 2 over 4. The first argument's
-            // denominator is replaced within the expression.
-            aFrac1.Num = ((aFrac1.Num * aFrac2.Den) % ((aFrac1.Den = (aFrac1.Den * aFrac2.Num))));
+            // Both operands are brought onto the denominator Den1*Den2 before taking the
+            // remainder; for example, 3/4 mod 1/2 gives 6 % 4 = 2 over 8. The first argument is
+            // changed in place.
+            aFrac1.Num = ((aFrac1.Num * aFrac2.Den) % (aFrac2.Num * aFrac1.Den));
+            aFrac1.Den *= aFrac2.Den;
             return aFrac1;
         }
 
