@@ -102,10 +102,10 @@ namespace ElvaZo
 		/// Splits at the array end: with length 8, WIdx 6 and 5 bytes, 2 go to 6..7 and 3 go to
 		/// 0..2.
 		/// </summary>
-		protected void					_Write( byte[] aBuf, int aOff, int aCnt )		{ int wIdx = WIdx, avail = Math.Min( aCnt, BSz - wIdx ); Array.Copy( aBuf, aOff, Buf, wIdx, avail ); if( aCnt != avail ) Array.Copy( aBuf, aOff + avail, Buf, 0, aCnt - avail ); _Advance( aCnt ); }
+		protected void					_Write( byte[] aBuf, int aOff, int aCnt )		{ if( Buf == null ) return; int wIdx = WIdx, avail = Math.Min( aCnt, BSz - wIdx ); Array.Copy( aBuf, aOff, Buf, wIdx, avail ); if( aCnt != avail ) Array.Copy( aBuf, aOff + avail, Buf, 0, aCnt - avail ); _Advance( aCnt ); }
 		protected void					_Skip( int aCnt )								{ RSz -= aCnt; if( ( RIdx += aCnt ) >= BSz ) RIdx -= BSz; }
 		protected byte					_Peek()											{ return Buf[RIdx]; }
-		protected void					_Peek( byte[] aBuf, int aOff, int aCnt )		{ int rIdx = RIdx, avail = Math.Min( aCnt, BSz - rIdx ); Array.Copy( Buf, rIdx, aBuf, aOff, avail ); if( aCnt != avail ) Array.Copy( Buf, 0, aBuf, aOff + avail, aCnt - avail ); }
+		protected void					_Peek( byte[] aBuf, int aOff, int aCnt )		{ if( Buf == null ) return; int rIdx = RIdx, avail = Math.Min( aCnt, BSz - rIdx ); Array.Copy( Buf, rIdx, aBuf, aOff, avail ); if( aCnt != avail ) Array.Copy( Buf, 0, aBuf, aOff + avail, aCnt - avail ); }
 		protected byte					_PeekAt( int aAt )								{ if( ( aAt += RIdx ) >= BSz ) aAt -= BSz; return Buf[aAt]; }
 		/// <summary>
 		/// If the start itself wraps, the whole range sits at the array start, because it ends
