@@ -123,5 +123,17 @@ namespace Tests.MKCommon
             Assert.Equal(Convert.ToHexString(System.Security.Cryptography.MD5.HashData(text.AsSpan(2, text.Length - 4))),
                 Convert.ToHexString(MD5Core.GetHash(text, 2, text.Length - 4)));
         }
+
+        [Fact]
+        public void EvtCtrl_RunsTheCallThatARunningCallPushes()
+        {
+            ElvaZo.MK_EvtCtrl ctrl = new ElvaZo.MK_EvtCtrl();
+            int runs = 0;
+            ManualResetEvent again = new ManualResetEvent(false);
+            ElvaZo.MK_CallFunc call = null;
+            call = () => { if (1 == Interlocked.Increment(ref runs)) ctrl.MK_EvtCtrl_PushCall(call, 10); else again.Set(); return 0; };
+            ctrl.MK_EvtCtrl_PushCall(call, 0);
+            Assert.True(again.WaitOne(5000));
+        }
     }
 }

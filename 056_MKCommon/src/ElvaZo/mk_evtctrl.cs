@@ -62,8 +62,9 @@ namespace ElvaZo
             if (mCallFunc != null)
             {
                 Log.MK_LOGTRAC("[EvtCtrl_TimerFunc]: Timer expired, Call {0}", mCallFunc.Method.ToString());
-                mCallFunc.Invoke();
+                MK_CallFunc func = mCallFunc;
                 mCallFunc = null;
+                func.Invoke();
             }
         }
 
