@@ -541,7 +541,7 @@ namespace FileMgr
 				{
 					if(f.MK_FileSrc_GetEnabled())
 					{
-						if(null == max || f.MK_FileSrc_GetNext() < max.MK_FileSrc_GetNext())
+						if(null == max || MK_FracS64.MK_FracS64_Scale(new MK_FracS64(f.MK_FileSrc_GetNext(), f.MK_FileSrc_GetTimeRes()), max.MK_FileSrc_GetTimeRes(), true).Num > max.MK_FileSrc_GetNext())
 						{
 							max = f;
 						}
