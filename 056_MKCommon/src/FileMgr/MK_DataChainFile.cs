@@ -184,6 +184,16 @@ namespace FileMgr
 					}
 					return MKResult.MK_S_OK;
 				}
+				if (size == 1)
+				{
+					if (8 != this.mFile.MK_File_Read(s, 8))
+					{
+						break;
+					}
+					ulong largeSize = ((ulong)Endian.MK_LdB_U32(s, 0) << 32) | Endian.MK_LdB_U32(s, 4);
+					this.mFile.MK_File_Seek((long)largeSize - 16, SeekOrigin.Current);
+					continue;
+				}
 				this.mFile.MK_File_Seek(size - 8, SeekOrigin.Current);
 			}
 			return MKResult.MK_E_FAIL;
@@ -285,6 +295,10 @@ namespace FileMgr
 		public int MK_DataChainFile_Stop()
 		{
 			MK_EvtCtrl evt = this.mCtrl;
+			if (null == evt)
+			{
+				return MKResult.MK_S_OK;
+			}
 			System.Threading.Monitor.Enter(evt);
 			try {
 			
