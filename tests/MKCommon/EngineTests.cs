@@ -60,6 +60,22 @@ namespace Tests.MKCommon
         }
 
         [Fact]
+        public void Player_OpensAServedMp4_WithNoNetworkInterfacesSet()
+        {
+            using (GuideServer server = new GuideServer("{\"c/p/1\":{\"vod\":[{\"id\":\"m1\"}]}}"))
+            {
+                MK_Player player = new MK_Player();
+                ManualResetEvent opened = new ManualResetEvent(false);
+                player.MK_Player_SetBufferFunc((o, on, fill) => { }, null);
+                player.MK_Player_SetEventFunc((o, e, arg) => { if (e == MK_Event.MK_kEvent_Open) opened.Set(); }, null);
+                Assert.Equal(0, player.MK_Player_Open(server.Address + "stream/main/m1/start/0.fmp4"));
+                Assert.True(opened.WaitOne(10000));
+                Assert.Equal(2u, player.MK_Player_GetTrackCount());
+                player.MK_Player_Close(true);
+            }
+        }
+
+        [Fact]
         public void ParseSps_GivesThePictureSizeProfileAndLevel_AndRefusesOtherUnits()
         {
             byte[] sps = Mp4Maker.Sps(1280, 720);

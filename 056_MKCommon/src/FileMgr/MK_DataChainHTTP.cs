@@ -219,6 +219,7 @@ namespace FileMgr
 
       if (MKResult.MK_FAIL(lRes = _MK_DataChainHTTP_SetIFs()))
         Log.MK_LOGWARN("Failed to set current interface limitations: {0:x}", lRes);
+      lRes = Result.MK_S_OK;
       
       if (null != (Url = aUrl.MK_Url_Write()))
       {
