@@ -127,7 +127,7 @@ namespace FileMgr
             if (this.MK_FileMgr_IsPlaying() || this.MK_FileMgr_IsStopped())
             {
                 this.MK_FileMgr_Close();
-                ElvaZo.MKType.MK_ASSERT(!(this.MK_FileMgr_IsIdle()));
+                ElvaZo.MKType.MK_ASSERT(this.MK_FileMgr_IsIdle());
             }
 
             this.MK_FileMgr_ResetEvt();
@@ -140,7 +140,18 @@ namespace FileMgr
                 return MKResult.MK_S_OK;
             }
             else
+            {
+                if (null != this.mChain)
+                {
+                    this.Free();
+                    this.mChain = null;
+                }
+
+                this.MK_FileMgr_FreeTracks(this.mTracks);
+                this.mPlaylist.MK_Playlist_Destroy();
+                this.TimeoutTmr.Change(Timeout.Infinite, Timeout.Infinite);
                 return rslt;
+            }
         }
 
         /// <summary>
@@ -195,8 +206,9 @@ namespace FileMgr
                 else if (MK_PlayType.kPlayType_AfterStop == this.MK_FileMgr_GetPlayType())
                 {
                     // Play is only assigned for HTTP chains. For file chains it is null, so
-                    // AfterStop on a file chain would throw here.
-                    this.Play();
+                    // the call is skipped for a file chain.
+                    if (null != this.Play)
+                        this.Play();
                     rslt = MKResult.MK_S_OK;
                 }
                 else if (MK_PlayType.kPlayType_AfterSeek == this.MK_FileMgr_GetPlayType())
@@ -1132,9 +1144,9 @@ namespace FileMgr
 
             this.mMediaInfo.EndTime += aItem.MK_Item_GetDur();
 
-            // mEventFunc is invoked without a null check here, unlike every other event path, so a
-            // handler has to be set before the chain reports open.
-            this.mEventFunc.Invoke(this.mEventFuncObj, MK_Event.MK_kEvent_Open, (object)aMaxRes);
+            // The Open event reaches listeners only when a handler has been set.
+            if (null != this.mEventFunc)
+                this.mEventFunc.Invoke(this.mEventFuncObj, MK_Event.MK_kEvent_Open, (object)aMaxRes);
             return MKResult.MK_S_OK;
         }
 
@@ -1205,8 +1217,11 @@ namespace FileMgr
                     /*for data-URI: "data:" resource name will be "anonymous_item" this is by design
                     so dataURI could be recognized by the presence of word anonymous followed by URL
                     within the item name */
-                    MK_DataChainFile dcf = (MK_DataChainFile)this.mChain;
-                    item_name = dcf.MK_DataChainFile_ParseResource(item.MK_Item_GetUrl());
+                    MK_DataChainFile dcf = this.mChain as MK_DataChainFile;
+                    if (null != dcf)
+                        item_name = dcf.MK_DataChainFile_ParseResource(item.MK_Item_GetUrl());
+                    else
+                        item_name = item.MK_Item_GetUrl();
                     name = item_name;
                 }
 
@@ -1342,6 +1357,8 @@ namespace FileMgr
                     this.StopEvtCtrl = c.MK_DataChainFile_DisableEvtCtrl;
                     this.GetUrl = c.MK_DataChainFile_GetPosition;
                     this.Next = c.MK_DataChainFile_Step;
+                    this.DecStat = null;
+                    this.ApplyConstraints = null;
                 }
                 else
                 {
@@ -1831,6 +1848,7 @@ namespace FileMgr
             this.mConfig.mCommon.MK_Config_Free();
             this.mConfig.mNetwork.MK_Net_Config_Free();
             this.mPlaylist.MK_Playlist_Destroy();
+            this.mMediaInfo.EndTime = 0;
             this.TimeoutTmr.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
