@@ -1,6 +1,7 @@
 using System;
 using ElvaZo;
 using System.Net;
+using System.Globalization;
 
 namespace FileMgr
 {
@@ -71,9 +72,18 @@ namespace FileMgr
             }
             else
             {
-                // Only numeric values parse; a date-form Retry-After makes Convert.ToInt32 throw a
-                // FormatException.
-                mRetryAfter = Convert.ToInt32(val);
+                // A date-form Retry-After becomes the number of seconds from now until that date;
+                // otherwise the value is read as a number of seconds.
+                DateTime when;
+                if (DateTime.TryParseExact(val.Trim(), "r", CultureInfo.InvariantCulture,
+                        DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out when))
+                {
+                    mRetryAfter = Math.Max(0, (int)(when - DateTime.UtcNow).TotalSeconds);
+                }
+                else
+                {
+                    mRetryAfter = Convert.ToInt32(val);
+                }
             }
         }
 

@@ -587,11 +587,17 @@ namespace MKNet.HTTP
 					//
 					if (ResponseHeaders.TryGetValue("Retry-After", out val))
 					{
-						// Only delay-seconds are accepted and stored as milliseconds. Age is
-						// subtracted, so Retry-After 5 with Age 2 gives 3000.
-						ResponseRetryAfter = 1000 * Int32.Parse(val);
-						if (ResponseHeaders.TryGetValue("Age", out val))
-							ResponseRetryAfter -= 1000 * Int32.Parse(val);
+						// Stored as milliseconds. A date is turned into the time left until it;
+						// delay-seconds have Age subtracted, so Retry-After 5 with Age 2 gives 3000.
+						DateTime when;
+						if (DateTime.TryParseExact(val, "r", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal, out when))
+							ResponseRetryAfter = Math.Max(0, (int)(when - DateTime.UtcNow).TotalMilliseconds);
+						else
+						{
+							ResponseRetryAfter = 1000 * Int32.Parse(val);
+							if (ResponseHeaders.TryGetValue("Age", out val))
+								ResponseRetryAfter -= 1000 * Int32.Parse(val);
+						}
 					}
 
 					//
