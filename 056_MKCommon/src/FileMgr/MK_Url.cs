@@ -91,7 +91,7 @@ namespace FileMgr
 
             // Prefix.
 
-            if ((mPrefix      = aList[1]) == null)
+            if (aList.Count < 4 || (mPrefix      = aList[1]) == null)
             {
                 return ElvaZo.MKResult.MK_E_FAIL;
             }
@@ -125,9 +125,9 @@ namespace FileMgr
             int     i = 4;
             int     j = 4;
 
-            // The scan never checks Count, so the list must hold a command token within index 5; a
-            // list that runs out first throws instead of returning a failure code.
-            while ((mystr = aList[j]) != null)
+            // The scan stops at the end of the list; a list that runs out before a command token
+            // returns a failure code.
+            while (j < aList.Count && (mystr = aList[j]) != null)
             {
                 if (mystr.Equals(LIVE_CMD)                  || 
                     mystr.Equals(START_CMD)                 || 
@@ -142,6 +142,11 @@ namespace FileMgr
 
                 j++;
                 i++;
+            }
+
+            if (j >= aList.Count)
+            {
+                return ElvaZo.MKResult.MK_E_FAIL;
             }
 
             // Only two layouts are accepted: the command right after the channel (index 4), or one
