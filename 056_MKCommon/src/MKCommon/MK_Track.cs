@@ -193,7 +193,7 @@ namespace MKCommon
                     }
                     return sp;
                 }
-                else if (MK_Track_IsEnded())
+                else if (MK_Track_GetEnded())
                 {
                     snk.MK_Sink_Ended();
                 }
