@@ -95,9 +95,10 @@ namespace MKNet.HTTP
         {
             string str = aRBuf.ReadTo(aVal);
 
-            // Consumes the one-byte delimiter even when ReadTo returned null, so a null result
-            // here can still have moved the buffer on by one byte.
-            aRBuf.Skip(1);
+            // Consumes the one-byte delimiter only when ReadTo found it, so a null result
+            // leaves the buffer untouched.
+            if(null != str)
+                aRBuf.Skip(1);
 
             return str;
         }
@@ -127,7 +128,8 @@ namespace MKNet.HTTP
 
             // Skips aCnt bytes whatever aOff is, because the matched delimiter is the aCnt bytes
             // taken from aBuf starting at aOff.
-            aRBuf.Skip(aCnt);
+            if(null != str)
+                aRBuf.Skip(aCnt);
 
             return str;
         }
