@@ -261,6 +261,14 @@ namespace MKNet.HTTP
 			return res;
 		}
 
+		private static long _ParseNonNegativeLong(string aVal, System.Globalization.NumberStyles aStyle)
+		{
+			long res = Int64.Parse(aVal, aStyle);
+			if (0 > res)
+				throw new FormatException("Negative value not allowed: " + aVal);
+			return res;
+		}
+
 		/// <summary>
 		/// Returns false when the OnStateChange callback moved the state elsewhere, so callers can
 		/// abandon the step that was in progress.
@@ -531,7 +539,7 @@ namespace MKNet.HTTP
 					// empty. Any Transfer-Encoding value selects chunked reading (-1).
 					ResponseEntityLength = 0;
 					if (ResponseHeaders.TryGetValue("Content-Length", out val))
-						ResponseEntityLength = _ParseNonNegative(val, System.Globalization.NumberStyles.Integer);
+						ResponseEntityLength = _ParseNonNegativeLong(val, System.Globalization.NumberStyles.Integer);
 					else if (ResponseHeaders.TryGetValue("Transfer-Encoding", out val))
 						ResponseEntityLength = -1; // Star workin'
 
@@ -554,9 +562,9 @@ namespace MKNet.HTTP
 						var range_d = range_v.Split(new char[] { '-' });
 						if (2 != range_d.Length)
 							throw new FormatException("Malformed Content-Range: " + val);
-						long rangeLength = _ParseNonNegative(range_l[1], System.Globalization.NumberStyles.Integer);
-						long rangeFrom = _ParseNonNegative(range_d[0], System.Globalization.NumberStyles.Integer);
-						long rangeTo = _ParseNonNegative(range_d[1], System.Globalization.NumberStyles.Integer);
+						long rangeLength = _ParseNonNegativeLong(range_l[1], System.Globalization.NumberStyles.Integer);
+						long rangeFrom = _ParseNonNegativeLong(range_d[0], System.Globalization.NumberStyles.Integer);
+						long rangeTo = _ParseNonNegativeLong(range_d[1], System.Globalization.NumberStyles.Integer);
 						if (rangeFrom > rangeTo)
 							throw new FormatException("Malformed Content-Range: " + val);
 						ResponseRangeLength = rangeLength;
