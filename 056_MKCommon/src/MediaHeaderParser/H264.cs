@@ -80,7 +80,8 @@ namespace MediaHeaderParser
             if (aSPS != null && IsSPS(aSPS))
             {
                 sPS = new Parset.seq_parameter_set_rbsp_t();
-                Parset.ProcessSPS(sPS, aSPS, (int)aSPSLen);
+                if (!Parset.ProcessSPS(sPS, aSPS, (int)aSPSLen))
+                    return ElvaZo.MKResult.MK_E_FAIL;
                 // The SPS codes dimensions in 16x16 macroblocks less one, so a value of 79 gives
                 // (79+1)*16 = 1280 pixels; cropping is not applied here.
                 aInfo.mWidth = (uint)(sPS.pic_width_in_mbs_minus1 + 1) * 16;

@@ -200,7 +200,7 @@ namespace MediaHeaderParser
                                             58, 59, 52, 45, 38, 31, 39, 46, 53, 60, 61, 54, 47, 55, 62, 63
                                           };
 
-        public static void ProcessSPS(seq_parameter_set_rbsp_t sps, byte[] aSPS, int aSPSLength)
+        public static bool ProcessSPS(seq_parameter_set_rbsp_t sps, byte[] aSPS, int aSPSLength)
         {
             int NumBytesInRBSP = aSPSLength - 1;//strip Nal header
  
@@ -210,12 +210,17 @@ namespace MediaHeaderParser
 
             //In-place conversion of EBSPtoRBSP 
             NumBytesInRBSP = EBSPtoRBSP(s.streamBuffer, NumBytesInRBSP, 0);
+            if (NumBytesInRBSP < 0)
+            {
+                return false;
+            }
             s.code_len = s.bitstream_length = RBSPtoSODB(s.streamBuffer, NumBytesInRBSP);
             s.ei_flag = 0;
             s.read_len = s.frame_bitoffset = 0;
 
             InterpretSPS(s, sps);
             s = null;
+            return true;
 
         }
 
