@@ -40,7 +40,7 @@ namespace Tests.MKCommon
                 Assert.Equal(44100u, audio.mTimeRes);
                 // The AAC config from the esds, and the LATM StreamMuxConfig written around it.
                 Assert.Equal(new byte[] { 0x12, 0x10 }, ((MK_TrackInfo_MP4A)audio).ASC.Buf);
-                Assert.Equal(new byte[] { 0x40, 0x00, 0x24, 0x20 }, ((MK_TrackInfo_MP4A)audio).SMC.Buf);
+                Assert.Equal(new byte[] { 0x40, 0x00, 0x24, 0x20, 0x3F, 0xC0 }, ((MK_TrackInfo_MP4A)audio).SMC.Buf);
 
                 // 2 s at 25 frames a second: 50 video samples 40 ms apart, the first a key frame.
                 List<long> times = new List<long>();

@@ -114,7 +114,7 @@ namespace MediaHeaderParser
                 return MKResult.MK_E_FAIL;
             }
 
-            // frameLengthType = 000b:
+            // numLayer = 000b:
             if (Bitstream.BitWriterWrite(hw, 0, 3) != 3)
             {
                 return MKResult.MK_E_FAIL;
@@ -151,6 +151,20 @@ namespace MediaHeaderParser
                 {
                     return MKResult.MK_E_FAIL;
                 }
+            }
+
+            // frameLengthType = 000b, latmBufferFullness = 0xFF, otherDataPresent = 0, crcCheckPresent = 0.
+            if (Bitstream.BitWriterWrite(hw, 0, 3) != 3)
+            {
+                return MKResult.MK_E_FAIL;
+            }
+            if (Bitstream.BitWriterWrite(hw, 0xFF, 8) != 8)
+            {
+                return MKResult.MK_E_FAIL;
+            }
+            if (Bitstream.BitWriterWrite(hw, 0, 2) != 2)
+            {
+                return MKResult.MK_E_FAIL;
             }
 
             Bitstream.BitWriterFinalize(hw);
