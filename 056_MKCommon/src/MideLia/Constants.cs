@@ -161,7 +161,7 @@ namespace MideLia
         /**
          * The <code>ChunkLargeOffsetBox</code> is defined in ISO/IEC 14496 Part 12 Section 8.7.5.
          */
-        public static readonly uint CO64BOX = 0x636f3643;
+        public static readonly uint CO64BOX = 0x636f3634;   // ('co64');
 
         /**
          * The <code>SyncSampleBox</code> is defined in ISO/IEC 14496 Part 12 Section 8.10.1.
