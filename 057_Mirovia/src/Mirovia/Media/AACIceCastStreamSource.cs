@@ -169,6 +169,7 @@ namespace Mirovia.Media {
                     long skip = FrameHeaderSize;
                     if (currentFrame != null && currentFrame.IsProtected)
                         skip += 2;
+                    audioDataPos += (int) length;
                     try {
                         retVal = PeekAtFrameHeader(out currentFrame);
                     }
@@ -187,6 +188,8 @@ namespace Mirovia.Media {
             }
             if (retVal == BUFFERFORFRAME || retVal == BUFFERFORHEADER) {
                 currentFrame = null;
+                if (msSamp == null)
+                    bSampleRequestEnqueued = true;
                 Buffer();
             }
         }
@@ -393,7 +396,7 @@ namespace Mirovia.Media {
                 data = new[] { audioData[audioDataPos], audioData[audioDataPos + 1] };
                 if (data[0] == 0xFF && data[1] == 0xFF) {
                     unknownPos = true;
-                    audioDataPos++;
+                    syncPos = audioDataPos + 1;
                 }
                 else
                     unknownPos = false;
