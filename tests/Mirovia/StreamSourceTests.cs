@@ -98,6 +98,40 @@ namespace Tests.Mirovia
             Assert.Equal(2, source.mChannels);
         }
 
+        /// <summary>A network stream whose reads give at most the sizes listed, in turn, the last one from then on.</summary>
+        private class PiecewiseStream : MemoryStream
+        {
+            private readonly Queue<int> sizes;
+
+            public PiecewiseStream(byte[] data, params int[] sizes) : base(data) { this.sizes = new Queue<int>(sizes); }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, Math.Min(count, sizes.Count > 1 ? sizes.Dequeue() : sizes.Peek()));
+            }
+        }
+
+        [Fact]
+        public void IcecastMetadataReadInShortPiecesIsStillStripped()
+        {
+            byte[] audio = Mp3Frames(0, 2);
+            byte[] meta = new byte[48];
+            Encoding.ASCII.GetBytes("StreamTitle='Some Band - A Song';").CopyTo(meta, 0);
+            MemoryStream stream = new MemoryStream();
+            stream.Write(audio, 0, audio.Length);
+            stream.WriteByte(3);
+            stream.Write(meta, 0, meta.Length);
+            Mp3IceCastStreamSource source = new Mp3IceCastStreamSource(new PiecewiseStream(stream.ToArray(), 300), audio.Length);
+            List<string> changes = new List<string>();
+            source.ShoutcastArtistChanged += (s, e) => changes.Add("artist:" + s);
+            source.ShoutcastTitleChanged += (s, e) => changes.Add("title:" + s);
+
+            new MediaElement().SetSource(source);
+            PumpUntil(() => changes.Count == 2);
+
+            Assert.Equal(new[] { "artist:Some Band", "title:A Song" }, changes);
+        }
+
         [Fact]
         public void DummySourceOpensAndEndsWithAnEmptySample()
         {

@@ -41,6 +41,9 @@ namespace Mirovia.Media
         public int mLeftoverMetadata;
         protected string mMetadataTitle;
         protected string mMetadataArtist;
+        private bool mMetaLengthPending;
+        private byte[] mPendingMeta;
+        private int mPendingMetaPos;
 
         public string ShoutcastTitle
         {
@@ -130,34 +133,34 @@ namespace Mirovia.Media
 
         protected byte[] ParseShoutcastMetadata(byte[] audioData, int bytesRead)
         {
-            if (mMetaint > bytesRead)
+            if (mMetaint <= 0)
             {
                 return audioData;
             }
 
             var newAudioData = new byte[bytesRead];
 
-            Stream str = new MemoryStream(audioData);
+            Stream str = new MemoryStream(audioData, 0, bytesRead);
 
             int oldDataPos = 0;
             var metaSize = 0;
             var metaData = new byte[] {};
             while (str.Position < bytesRead)
             {
-                if (mLeftoverMetadata != 0)
+                if (mMetaLengthPending || mPendingMeta != null)
                 {
-                    str.Read(newAudioData, oldDataPos, mLeftoverMetadata);
-                    oldDataPos += mLeftoverMetadata;
+                    metaData = ReadMetadataBlock(str, metaData);
+                }
+                else if (mLeftoverMetadata != 0)
+                {
+                    int leftoverRead = Math.Min(mLeftoverMetadata, bytesRead - (int)str.Position);
+                    str.Read(newAudioData, oldDataPos, leftoverRead);
+                    oldDataPos += leftoverRead;
 
-                    mLeftoverMetadata = 0;
-                    metaSize = str.ReadByte() * 16;
-                    if (metaSize > 0)
+                    mLeftoverMetadata -= leftoverRead;
+                    if (mLeftoverMetadata == 0)
                     {
-                        metaData = new byte[metaSize];
-                        if (str.Read(metaData, 0, metaSize) != metaSize)
-                        {
-                            metaData = new byte[] {};
-                        }
+                        metaData = ReadMetadataBlock(str, metaData);
                     }
                 }
                 else if (str.Position + mMetaint > bytesRead)
@@ -173,17 +176,7 @@ namespace Mirovia.Media
                     str.Read(newAudioData, oldDataPos, mMetaint);
                     oldDataPos += mMetaint;
 
-                    metaSize = str.ReadByte() * 16;
-
-                    if (metaSize > 0)
-                    {
-                        metaData = new byte[metaSize];
-
-                        if (str.Read(metaData, 0, metaSize) != metaSize)
-                        {
-                            metaData = new byte[] {};
-                        }
-                    }
+                    metaData = ReadMetadataBlock(str, metaData);
                 }
             }
 
@@ -237,6 +230,34 @@ namespace Mirovia.Media
         protected override void SwitchMediaStreamAsync(MediaStreamDescription mediaStreamDescription)
         {
             throw new NotSupportedException();
+        }
+
+        private byte[] ReadMetadataBlock(Stream str, byte[] metaData)
+        {
+            if (mPendingMeta == null)
+            {
+                int lengthByte = str.ReadByte();
+                if (lengthByte < 0)
+                {
+                    mMetaLengthPending = true;
+                    return metaData;
+                }
+                mMetaLengthPending = false;
+                if (lengthByte == 0)
+                {
+                    return metaData;
+                }
+                mPendingMeta = new byte[lengthByte * 16];
+                mPendingMetaPos = 0;
+            }
+            mPendingMetaPos += str.Read(mPendingMeta, mPendingMetaPos, mPendingMeta.Length - mPendingMetaPos);
+            if (mPendingMetaPos < mPendingMeta.Length)
+            {
+                return metaData;
+            }
+            var complete = mPendingMeta;
+            mPendingMeta = null;
+            return complete;
         }
 
         protected void ShowError()
