@@ -133,6 +133,21 @@ namespace Tests.Mirovia
         }
 
         [Fact]
+        public void Mp3IcecastSamplesAreStampedAtTheirPlayTime()
+        {
+            Mp3IceCastStreamSource source = new Mp3IceCastStreamSource(new MemoryStream(Mp3Frames(0, 3)), 0);
+            MediaElement element = new MediaElement();
+            bool ended = false;
+            element.MediaEnded += (s, e) => ended = true;
+
+            element.SetSource(source);
+            PumpUntil(() => ended);
+
+            // The second frame, the last one followed by a header, starts 1152 samples in.
+            Assert.Equal(TimeSpan.FromTicks(1152 * TimeSpan.TicksPerSecond / 44100), element.Position);
+        }
+
+        [Fact]
         public void DummySourceOpensAndEndsWithAnEmptySample()
         {
             DummyStreamSource source = new DummyStreamSource(new MemoryStream());

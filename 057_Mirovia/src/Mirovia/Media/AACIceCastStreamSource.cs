@@ -179,7 +179,7 @@ namespace Mirovia.Media {
                     var totalFrameOffset = offset + skip;
                     var remainingBytes = length - skip;
 
-                    msSamp = CreateSampleDescription(totalFrameOffset, remainingBytes);
+                    msSamp = CreateSampleDescription(totalFrameOffset, remainingBytes, TimeStamp);
                 }
             }
             if (msSamp != null) {

@@ -13,7 +13,7 @@ namespace Mirovia.Media
     {
         #region Constants and Fields
 
-        protected const long TO_HUNDREDS_NANO_SECONDS = 10000;
+        protected const long TO_HUNDREDS_NANO_SECONDS = 10000000;
 
         protected MediaStreamDescription audioStreamDescription;
         protected Stream mAudioStream;

@@ -49,10 +49,10 @@ namespace Mirovia.Media
 
         private long TimeStamp
         {
-            // Divides by mSampleRate * 2, so the value is half of frames * 1152 / rate; at 44100
-            // Hz frame 100 gives 100*1152*TO_HUNDREDS_NANO_SECONDS/88200. mSampleRate must be set
+            // Divides by mSampleRate, so the value is frames * 1152 / rate; at 44100 Hz frame 100
+            // gives 100*1152*TO_HUNDREDS_NANO_SECONDS/44100. mSampleRate must be set
             // by OpenMediaReadImpl first, or this divides by zero.
-            get { return mFramesDelivered * SAMPLES_PER_FRAME * TO_HUNDREDS_NANO_SECONDS / (mSampleRate * 2); }
+            get { return mFramesDelivered * SAMPLES_PER_FRAME * TO_HUNDREDS_NANO_SECONDS / mSampleRate; }
         }
 
         #endregion
