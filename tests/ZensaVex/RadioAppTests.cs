@@ -351,6 +351,15 @@ namespace Tests.ZensaVex
         }
 
         [Fact]
+        public void PlaylistFile_ThatCannotBeDownloaded_EndsInError()
+        {
+            IcecastPlaylist playlist = new IcecastPlaylist("station", app.Server.Address + "stream/missing.pls", null, "audio/x-scpls");
+            playlist.Refresh();
+            app.Until(() => playlist.State == global::Media.Playlist.Playlist.PlaylistState.ERROR);
+            Assert.False(playlist.IsRefreshing);
+        }
+
+        [Fact]
         public void TrialTimer_WhenTheTrialRunsOut_PlayingStopsAndTheSubscriptionIsOffered()
         {
             IXNOTIARadioLaunchDataController launch = (IXNOTIARadioLaunchDataController)app.Launch;

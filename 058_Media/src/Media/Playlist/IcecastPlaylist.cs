@@ -28,6 +28,7 @@ namespace Media.Playlist
         /// </summary>
         public static DispatcherTimer mUrlTimeoutTimer;
         private static string[] splitString;
+        private static EventHandler mUrlTimeoutHandler;
 
         public static IcecastPlaylist createPlaylistFromStreamURL(string title, string newStreamUriString, string MetaDataUrl, string ContentType)
         {
@@ -93,20 +94,21 @@ namespace Media.Playlist
 
         private void mPlaylistWebClient_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-            if (e.Error != null)
-            {
-                throw new Exception("Error getting Mirrors!");
-            }
             if (e.Cancelled)
             {
-                throw new Exception("Cancled!");
+                return;
+            }
+            if (e.Error != null)
+            {
+                base.IsRefreshing = false;
+                base.State = PlaylistState.ERROR;
+                return;
             }
             if (e.Result != null)
             {
                 string playlistString = e.Result;
                 base.IsRefreshing = false;
                 base.IsRefreshable = false;
-                this.parsePlaylist(playlistString);
                 // DispatcherTimer must be created and started on the UI thread; the download
                 // callback may arrive on another thread.
                 Platform.Platform.RootFrame.Dispatcher.BeginInvoke(delegate
@@ -116,17 +118,23 @@ namespace Media.Playlist
                         mUrlTimeoutTimer = new DispatcherTimer();
                         Logger.Log.Logger.Log("[IcecastPlaylist]\t\tTIMEOUTTIMER STARTING.\t\t[IcecastPlaylist]\t\tTIMEOUTTIMER STARTING.\t\t[IcecastPlaylist]\t\tTIMEOUTTIMER STARTING.");
                         mUrlTimeoutTimer.Interval = new TimeSpan(0, 0, 10);
-                        mUrlTimeoutTimer.Tick += new EventHandler(UrlTimeoutTimer_Tick);
                     }
+                    if (mUrlTimeoutHandler != null)
+                    {
+                        mUrlTimeoutTimer.Tick -= mUrlTimeoutHandler;
+                    }
+                    mUrlTimeoutHandler = new EventHandler(this.UrlTimeoutTimer_Tick);
+                    mUrlTimeoutTimer.Tick += mUrlTimeoutHandler;
 
                     // Stop then Start resets the countdown to a full 10 seconds.
                     mUrlTimeoutTimer.Stop();
                     mUrlTimeoutTimer.Start();
                 });
 
-                // Set after parsing; items resolved synchronously (mms or asf) may already have
-                // moved the state to START.
+                // Set before parsing, so items resolved synchronously (mms or asf) can move the
+                // state to START.
                 base.State = PlaylistState.STOPPED;
+                this.parsePlaylist(playlistString);
             }
         }
 
@@ -135,13 +143,13 @@ namespace Media.Playlist
         /// </summary>
         private void ThrowPlayListRefreshCompleteEvent()
         {
-            if (mUrlTimeoutTimer != null)
+            Platform.Platform.RootFrame.Dispatcher.BeginInvoke(delegate
             {
-                Platform.Platform.RootFrame.Dispatcher.BeginInvoke(delegate
+                if (mUrlTimeoutTimer != null)
                 {
                     mUrlTimeoutTimer.Stop();
-                });
-            }
+                }
+            });
 
             if (this.PlayListRefreshCompleteEvent != null)
             {
