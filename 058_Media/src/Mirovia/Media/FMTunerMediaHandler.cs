@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Microsoft.Devices.Radio;
 
 namespace Mirovia.Media
@@ -64,7 +65,7 @@ namespace Mirovia.Media
                 myRadio.CurrentRegion = RadioRegion.Japan;
 
                 //Currenly we're always at the specified URI so this shouldn't be harmful
-                Frequency = double.Parse(mUri.Host.Replace('_', '.'));
+                Frequency = double.Parse(mUri.Host.Replace('_', '.'), CultureInfo.InvariantCulture);
             }
             catch (RadioDisabledException) { return ErrorStates.GENERAL; }
             catch (FormatException) { return ErrorStates.BADURI; }
