@@ -336,6 +336,19 @@ namespace Tests.ZensaVex
             handler.Stop();
         }
 
+        [Fact]
+        public void MediaHandler_StoppedWhileBuffering_DoesNotPlay()
+        {
+            MediaElement element = new MediaElement();
+            SilverlightMediaHandler handler = new SilverlightMediaHandler(element);
+            handler.Play(new Uri(app.Server.Address + "stream/nullset"));
+            Assert.Equal(IMediaHandler.ErrorStates.SUCCESS, handler.Stop());
+            for (int i = 0; i < 10; i++)
+                app.Host.Execute("pump");
+            Assert.Equal(IMediaHandler.PlaybackStates.STOPPED, handler.PlaybackState);
+            Assert.Null(element.Source);
+        }
+
         [Theory]
         [InlineData("mocks.pls", "audio/x-scpls", "mocks")]
         [InlineData("nullset.m3u", "audio/x-mpegurl", "nullset")]

@@ -135,13 +135,21 @@ namespace Mirovia.Media
             } 
             else if (PlaybackState == IMediaHandler.PlaybackStates.BUFFERING || PlaybackState == IMediaHandler.PlaybackStates.UNDERRUN)
             {
-                if (mWebClient != null)
+                if (mWebClient != null || mMediaElement != null)
                 {
-                    mWebClient.CancelAsync();
-                    mWebClient.Dispose();
-                    mWebClient = null;
+                    if (mWebClient != null)
+                    {
+                        mWebClient.CancelAsync();
+                        mWebClient.Dispose();
+                        mWebClient = null;
+                    }
                     mUri = null;
                     PlaybackState = IMediaHandler.PlaybackStates.STOPPED;
+                    if (mMediaElement != null)
+                    {
+                        mMediaElement.Stop();
+                        mMediaElement.Source = null;
+                    }
                     throwStopOfMedia();
                 }
                 else
