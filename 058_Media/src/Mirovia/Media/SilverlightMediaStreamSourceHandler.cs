@@ -59,6 +59,7 @@ public class SilverlightMediaStreamSourceHandler : IMediaHandler
   MiroviaWebClient mWebClient ;
   MediaStreamSource mStreamSource ;
   AudioCodec mCodec ;
+  AudioCodec mRequestedCodec ;
   Stream mStream;
   Thread mParseThread ;
   /// <summary>
@@ -76,6 +77,7 @@ public class SilverlightMediaStreamSourceHandler : IMediaHandler
   {
     mMediaElement = me ;
     mCodec = codec ;
+    mRequestedCodec = codec ;
     setupProgressTimer();
     mMetaintValue = -1 ;
     
@@ -122,6 +124,7 @@ public class SilverlightMediaStreamSourceHandler : IMediaHandler
   {
     BufferingState = BufferingStates.BUFFERING ;
     PlaybackState = PlaybackStates.BUFFERING ;
+    mCodec = mRequestedCodec ;
     Logger.Log.Logger.Log("SimpleMediaHandler:Buffer()") ;
 
     if( mWebClient != null ) {
@@ -192,7 +195,7 @@ public class SilverlightMediaStreamSourceHandler : IMediaHandler
         mMetaintValue = Convert.ToInt32(wc.ResponseHeaders["icy-metaint"]);
         SetSourceCodecAndReportBufferingFinished(e.Result, mMetaintValue) ;
       }
-    }else {
+    }else if( !e.Cancelled ) {
       PlaybackState = PlaybackStates.ERROR ;
     }
   }
