@@ -135,6 +135,17 @@ namespace Tests.telneLia
         }
 
         [Fact]
+        public void Login_WithTheServerDown_EndsWithAMessage()
+        {
+            var host = Start();
+            webServiceURL.WEB_SERVICE_URL = "http://127.0.0.1:9";
+            host.Execute("text userIDTxtBx 4255550100");
+            host.Execute("text passwordPassBx secret1");
+            Run(host, "[messagebox]", "tap loginBtn");
+            Assert.Contains("loginPrgssDialog (StackPanel) collapsed", host.Execute("show"));
+        }
+
+        [Fact]
         public void HardUpgradeBlock_KeepsTheUserOut()
         {
             var host = Start();

@@ -116,8 +116,8 @@ namespace lanmeVo
                 var myHttpWebRequest = (HttpWebRequest)asynchronousResult.AsyncState;
                 var postStream = myHttpWebRequest.EndGetRequestStream(asynchronousResult);
 
-                // A null requestStr makes GetBytes throw, which is caught and ends the call with
-                // no response callback.
+                // A null requestStr makes GetBytes throw, which is caught and reported to the
+                // delegate through NetworkErrorCall.
                 byte[] bytes = Encoding.UTF8.GetBytes(requestStr);
                 postStream.Write(bytes, 0, bytes.Length);
                 postStream.Close();
@@ -126,6 +126,11 @@ namespace lanmeVo
             catch (Exception requestStreamError)
             {
                 lanmeVoDebug.WriteLine("BaseService -> GetRequestStreamCallback : error " + requestStreamError.ToString());
+                if (webServiceClientObject.currentDispatcher != null)
+                {
+                    Action failedConnCallBack = NetworkErrorCall;
+                    webServiceClientObject.currentDispatcher.BeginInvoke(failedConnCallBack, null);
+                }
                 return;
             }
             finally
@@ -142,12 +147,6 @@ namespace lanmeVo
             try
             {
                 HttpWebRequest webRequest = (HttpWebRequest)asynchronousResult.AsyncState;
-                // With no response the method returns silently and neither ValidateResponse nor
-                // NetworkErrorCall runs.
-                if (!webRequest.HaveResponse)
-                {
-                    return;
-                }
                 HttpWebResponse response = (HttpWebResponse)webRequest.EndGetResponse(asynchronousResult);
                 foreach (Cookie responseCookie in response.Cookies)
                 {
@@ -182,8 +181,8 @@ namespace lanmeVo
             {
                 lanmeVoDebug.WriteLine("BaseService -> GetResponseCallback : error \n " + responseWebExecption.ToString());
                 // Without a dispatcher a network failure is only logged and the delegate is never
-                // told.
-                if (webServiceClientObject.currentDispatcher != null)
+                // told; a request aborted by a cancelled login (ClearConnection) is no failure.
+                if (webServiceClientObject.currentDispatcher != null && responseWebExecption.Status != WebExceptionStatus.RequestCanceled)
                 {
                     Action failedConnCallBack = NetworkErrorCall;
                     webServiceClientObject.currentDispatcher.BeginInvoke(failedConnCallBack, null);
