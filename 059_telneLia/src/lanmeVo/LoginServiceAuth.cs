@@ -182,11 +182,9 @@ namespace lanmeVo
 
             try
             {
-                // AuthenticationResponse is dereferenced here before the null check below. A
-                // response without that wrapper throws and takes the error-shape path.
+                // A response without the AuthenticationResponse wrapper is parsed as the flat
+                // shape below.
                 authentResponse = JsonConvert.DeserializeObject<telneLia.Model.AuthentResponse>(responseString);
-                ((telneLia.App)Application.Current).webTokenCTN = authentResponse.AuthenticationResponse.AuthenticationToken;
-                ((telneLia.App)Application.Current).serverIdCTN = authentResponse.AuthenticationResponse.CommonData.ServerId;
 
 
                 if (authentResponse.AuthenticationResponse == null)
@@ -197,6 +195,8 @@ namespace lanmeVo
                 {
                     serializedResponse = authentResponse.AuthenticationResponse;
                 }
+                ((telneLia.App)Application.Current).webTokenCTN = serializedResponse.AuthenticationToken;
+                ((telneLia.App)Application.Current).serverIdCTN = serializedResponse.CommonData.ServerId;
             }
             catch (Exception)
             {
