@@ -172,6 +172,14 @@ namespace Tests.telneLia
         }
 
         [Fact]
+        public void SessionError_OfAFailureWithNoCode_NeedsNoFullLogout()
+        {
+            var response = new CommonResponse();
+            response.responseDetailList.Add(ResponseDetail.ExtractCommonResponse("FAILURE", null, "d", null));
+            Assert.False(response.handleSessionError());
+        }
+
+        [Fact]
         public void LegacySavedPasswords_AreMigratedOnce_PlainOrProtected()
         {
             Start();

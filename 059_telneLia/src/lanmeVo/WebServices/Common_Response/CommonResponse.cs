@@ -79,11 +79,13 @@ namespace lanmeVo.WebServices.Common_Response
         }
 
         /// <summary>
-        /// A null code throws here; codes from ExtractCommonResponse fall back to the reply code,
+        /// A null code never requires a full logout; codes from ExtractCommonResponse fall back to the reply code,
         /// which may be null.
         /// </summary>
         private bool requirefullLogout(String code)
         {
+            if (code == null)
+                return false;
             return (code.Equals("W003") ||
                 code.Equals("W009") ||
                 code.Equals("W010") ||
