@@ -186,9 +186,8 @@ namespace lanmeVo
             var month = date.Month;
             var year = date.Year;
             DateTime date1 = DateTime.UtcNow;
-            // The current UTC hour is folded into 1 to 12, so 15:00 UTC becomes 03:00 while 00:00
-            // stays 0; the time sent is not the real UTC time.
-            var hour = date1.Hour > 12 ? date1.Hour - 12 : date1.Hour;
+            // The current UTC hour is used in 24-hour form, so the time sent is the real UTC time.
+            var hour = date1.Hour;
             var minute = date1.Minute;
             var second = date1.Second;
 
@@ -450,10 +449,9 @@ namespace lanmeVo
 
             foreach (string perItem in seperatinParts)
             {
-                // Text after the '>' is kept only if it is more than one character long, so
-                // one-letter text such as "<b>a</b>" is lost. A piece with no '>' has IndexOf -1
-                // and is kept whole when it has at least two characters.
-                if ((perItem.Length - 2) > perItem.IndexOf(">") + 1)
+                // Text after the '>' is kept only if it is not empty, so one-letter text such as
+                // "<b>a</b>" is kept. A piece with no '>' has IndexOf -1 and is kept whole.
+                if (perItem.Length > perItem.IndexOf(">") + 1)
                 {
                     if (cleanedUpString.Length == 0)
                     {
