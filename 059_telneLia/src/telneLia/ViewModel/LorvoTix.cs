@@ -276,9 +276,9 @@ namespace telneLia.ViewModel
                 commonCustomData.Add("wtLanguage", "EN");
             }
 
-            // Adds the Seconds component of the local base UTC offset as a string; daylight saving
+            // Adds the whole hours of the local base UTC offset, as 130's collector sends WT.tz; daylight saving
             // adjustments are not applied because BaseUtcOffset is used.
-            commonCustomData.Add("WT.tz", TimeZoneInfo.Local.BaseUtcOffset.Seconds.ToString());
+            commonCustomData.Add("WT.tz", TimeZoneInfo.Local.BaseUtcOffset.Hours.ToString(CultureInfo.InvariantCulture));
 
             // 'wtUserAgnet' -> dcsua parameter
             // IXNOTIA.mobilemyaccount (Windows 8.0.10211.106; Samsung; DM-P702M; ) Mobile
