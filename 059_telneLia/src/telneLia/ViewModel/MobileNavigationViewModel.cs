@@ -382,6 +382,16 @@ namespace telneLia.ViewModel
 					mobileNavList.Add(itemToAdd);
 				}
 			}
+			// Keep the browser entry as the last item when it was already shown.
+			if (launchInBrowserAdded == true)
+			{
+				MobNavDisplayMenuItem browserItem = new MobNavDisplayMenuItem();
+				browserItem.id = "launchInBrowser";
+				browserItem.value = AppResources.Launch_in_browser;
+				browserItem.href = "launchInBrowser";
+				browserItem.child = false;
+				mobileNavList.Add(browserItem);
+			}
 			// Only the download path passes true, because the UI list already exists by then.
 			if (shouldRebuildList==true)
 			{
