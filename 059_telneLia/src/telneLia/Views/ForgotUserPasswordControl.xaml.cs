@@ -131,6 +131,11 @@ namespace telneLia.Views
                     string[] splitStrs = { "::" };
                     // Each pair is "name::value". Later duplicates overwrite earlier ones.
                     string[] nameValuePair = aStr.Split(splitStrs, StringSplitOptions.None); // Splits on "::" and given StringSplitOptions
+                    if (nameValuePair.Length < 2)
+                    {
+                        continue;
+                    }
+                    bool flagValue;
 
                     if (nameValuePair[0].Equals("WebToken"))
                     {
@@ -156,7 +161,7 @@ namespace telneLia.Views
                     {
                         aToken = nameValuePair[1];
                     }
-                    else
+                    else if (bool.TryParse(nameValuePair[1], out flagValue))
                     {
                         aRemember = nameValuePair[1];
                     }
