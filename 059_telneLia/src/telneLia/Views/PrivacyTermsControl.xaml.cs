@@ -126,7 +126,7 @@ namespace telneLia.Views
         private void MainWebView_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)
         {
             //Set special private cookie
-            setCookie("accessDomain", "native", "/", ".carrier.example", false, "Thu, 2 Aug 2025 20:47:11 UTC");
+            setCookie("accessDomain", "native", "/", ".carrier.example", false);
         }
 
         private void MainWebView_Navigating(object sender, NavigatingEventArgs e)
