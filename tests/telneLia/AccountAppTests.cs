@@ -135,6 +135,26 @@ namespace Tests.telneLia
         }
 
         [Fact]
+        public void TierSwitch_SavedWithNoTierPicked_KeepsTheTypedAddress()
+        {
+            var host = Start();
+            Run(host, "SaveBtn", "tap SetupBtn");
+            host.Execute("text WebServiceUrlTxt " + Server.Address);
+            try
+            {
+                host.Execute("tap SaveBtn");
+                // Saved, the setup view closes.
+                Assert.DoesNotContain("SaveBtn", host.Execute("show"));
+                NewLogin(host, "secret1", false, "nativeLogin?token=");
+            }
+            finally
+            {
+                IsolatedStorageSettings.ApplicationSettings.Clear();
+                IsolatedStorageSettings.ApplicationSettings.Save();
+            }
+        }
+
+        [Fact]
         public void Login_WithTheServerDown_EndsWithAMessage()
         {
             var host = Start();

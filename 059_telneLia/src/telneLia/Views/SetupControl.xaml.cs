@@ -167,11 +167,18 @@ namespace telneLia.Views
 
         /// <summary>
         /// Only the four URL fields come from the text boxes; the remaining settings are read from
-        /// tier_to_save. If no tier has ever been selected, tier_to_save is still the empty
-        /// dictionary created at construction, and the first lookup throws KeyNotFoundException.
+        /// tier_to_save. If no tier has ever been selected, the PROD tier values are used, keeping
+        /// any version already picked.
         /// </summary>
         private void SaveBtn_Click(object sender, RoutedEventArgs e)
         {
+            if (!tier_to_save.ContainsKey("VersionCodeSetting"))
+            {
+                Dictionary<string, string> chosen = tier_to_save;
+                tier_to_save = tier_prod;
+                foreach (KeyValuePair<string, string> pair in chosen)
+                    tier_to_save[pair.Key] = pair.Value;
+            }
             settings.WebServiceUrlSetting = WebServiceUrlTxt.Text;
             settings.MobNavPrefixSetting = MobNavPrefixTxt.Text;
             settings.EcomPrefixSetting = EcomPrefixTxt.Text;
