@@ -24,11 +24,16 @@ namespace Tests.NokiaBeamerComponents
         {
             public readonly Dictionary<Guid, object> Properties = new Dictionary<Guid, object>();
             public int Writes, Disposed;
+            public System.Threading.Tasks.TaskCompletionSource<bool> Applying;
             public CameraSensorLocation SensorLocation { get { return CameraSensorLocation.Back; } }
             public Size CaptureResolution { get; set; }
             public Size PreviewResolution { get; set; }
             public event TypedEventHandler<ICameraCaptureDevice, object> PreviewFrameAvailable { add { } remove { } }
-            public IAsyncAction SetCaptureResolutionAsync(Size value) { CaptureResolution = value; return System.Threading.Tasks.Task.CompletedTask.AsAsyncAction(); }
+            public IAsyncAction SetCaptureResolutionAsync(Size value)
+            {
+                if (Applying != null) return Applying.Task.ContinueWith(t => { CaptureResolution = value; }, System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously).AsAsyncAction();
+                CaptureResolution = value; return System.Threading.Tasks.Task.CompletedTask.AsAsyncAction();
+            }
             public IAsyncAction SetPreviewResolutionAsync(Size value) { PreviewResolution = value; return System.Threading.Tasks.Task.CompletedTask.AsAsyncAction(); }
             public object GetProperty(Guid id) { object v; Properties.TryGetValue(id, out v); return v; }
             public void SetProperty(Guid id, object value) { Properties[id] = value; Writes++; }
@@ -91,6 +96,18 @@ namespace Tests.NokiaBeamerComponents
             Assert.True(device.GetPreviewBufferY(ref y) && device.GetPreviewBufferArgb(ref argb));
             Assert.Equal(7, y[0]);
             Assert.Equal(7, argb[0]);
+        }
+
+        [Fact]
+        public void ANewCaptureResolution_IsReported_WhileTheCameraStillAppliesIt()
+        {
+            var camera = new OpenCamera { CaptureResolution = new Size(640, 480), Applying = new System.Threading.Tasks.TaskCompletionSource<bool>() };
+            var device = new OpenedDevice(camera);
+
+            device.CaptureResolution = new Size(1280, 720);
+            Assert.Equal(new Size(1280, 720), device.CaptureResolution);
+            camera.Applying.SetResult(true);
+            Assert.Equal(new Size(1280, 720), camera.CaptureResolution);
         }
 
         [Fact]

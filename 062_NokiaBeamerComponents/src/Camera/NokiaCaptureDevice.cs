@@ -124,9 +124,9 @@ namespace Nokia.Beamer.Components.Camera
                     if (ReadyForCapture())
                     {
                         SetCaptureResolution(value.Value);
-                        // SetCaptureResolution is not awaited, so this reads whatever the device
-                        // reports when the call returns.
-                        m_captureResolution = m_cameraCaptureDevice.CaptureResolution;
+                        // SetCaptureResolution is not awaited, so the requested value is cached
+                        // rather than what the device reports when the call returns.
+                        m_captureResolution = value;
                         // Changing the capture resolution can change the device's preview
                         // resolution, so the cached preview value is refreshed from the device.
                         PreviewResolution = m_cameraCaptureDevice.PreviewResolution;
@@ -190,9 +190,15 @@ namespace Nokia.Beamer.Components.Camera
         /// </summary>
         protected async void SetCaptureResolution(Size resolution)
         {
-            if (m_cameraCaptureDevice != null && m_cameraCaptureDevice.CaptureResolution != resolution)
+            try
             {
-                await m_cameraCaptureDevice.SetCaptureResolutionAsync(resolution);
+                if (m_cameraCaptureDevice != null && m_cameraCaptureDevice.CaptureResolution != resolution)
+                {
+                    await m_cameraCaptureDevice.SetCaptureResolutionAsync(resolution);
+                }
+            }
+            catch
+            {
             }
         }
 
@@ -362,15 +368,21 @@ namespace Nokia.Beamer.Components.Camera
 
                 if (cancelToken.IsCancellationRequested)
                 {
-                    CaptureDeviceState = NokiaCaptureDeviceState.Uninitialized;
+                    Dispose();
                     return;
                 }
 
-                if (PreviewResolution != null)
+                if (PreviewResolution != null && this.m_cameraCaptureDevice != null)
                 {
                     // This is called directly because the PreviewResolution setter would only
                     // store the value while the state is Initializing.
-                    SetPreviewResolution(PreviewResolution.Value);
+                    try
+                    {
+                        await this.m_cameraCaptureDevice.SetPreviewResolutionAsync(PreviewResolution.Value);
+                    }
+                    catch
+                    {
+                    }
                 }
 
                 if (this.m_cameraCaptureDevice != null)
