@@ -103,13 +103,14 @@ namespace Nokia.Beamer.NextGeneration
 
         /// <summary>
         /// The other two settings are read only once the welcome has been accepted; before that
-        /// they keep the C# defaults, false and Error, not Balanced.
+        /// they keep the defaults, false and Balanced.
         /// </summary>
         static AppSettings()
         {
             try
             {
                 AcceptedWelcomeComplete = (bool)Read(ACCEPTED_WELCOME, false);
+                Quality = QualitySettings.Balanced;
                 if (AcceptedWelcomeComplete)
                 {
                     HelpSequenceCompleted = (bool)Read(HELP_SEQUENCE_COMPLETED, false);
