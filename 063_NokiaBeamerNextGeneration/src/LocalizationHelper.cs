@@ -51,7 +51,7 @@ namespace Nokia.Beamer.NextGeneration
           continue;
         }
         // Counts the placeholders seen so far in this Run. Example: in the Run at i=0, "{0}" is
-        // the first placeholder and gives target 0+0+1+1 = 2.
+        // the first placeholder and gives target 0+0+1 = 1.
         int iCurrentDataIncrement = 0;
         //Start analysis
         String drawableContentLeft = subSequence.Text;
@@ -82,7 +82,7 @@ namespace Nokia.Beamer.NextGeneration
               int iTargetIndex = int.Parse(sNewPosition);
               iCurrentDataIncrement++;
 
-              iTargetIndex += i + 1 + iCurrentDataIncrement;
+              iTargetIndex += i + iCurrentDataIncrement;
 
               //When position exeed the currently read element, update the next step accordingly
               if (iTargetIndex >= iMinimumNextIndex)
