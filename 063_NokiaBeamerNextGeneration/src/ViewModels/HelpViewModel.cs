@@ -164,9 +164,13 @@ namespace Nokia.Beamer.NextGeneration.ViewModels
                         this.m_ShakeTestEventHandler(this, new ShakeTestEventArgs(this.m_shakeTestNumber));
                     }
                 });
-                // Restarting here assumes Dispose has not nulled the accelerometer during the
+                // Restart only if Dispose has not released the accelerometer during the
                 // vibration sequence.
-                this.m_Accelerometer.Start();
+                Accelerometer accelerometer = this.m_Accelerometer;
+                if (accelerometer != null)
+                {
+                    accelerometer.Start();
+                }
                 this.m_Demonstrating = false;
             });
         }
