@@ -14,9 +14,9 @@ namespace Nokia.Beamer.NextGeneration.ViewModels
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Only called when a radio button becomes checked, so the button's parameter becomes
+            // When a radio button becomes checked, the button's parameter becomes
             // the new value; the binding must accept the parameter's type.
-            return parameter;
+            return (value is bool && (bool)value) ? parameter : System.Windows.DependencyProperty.UnsetValue;
         }
     }
 }
