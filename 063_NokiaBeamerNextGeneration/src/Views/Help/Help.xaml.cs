@@ -142,12 +142,12 @@ namespace Nokia.Beamer.NextGeneration.Views.Help
         {
             if (FlowDirection == System.Windows.FlowDirection.RightToLeft)
             {
-                // One mirroring transform is shared by the nearby and stop-sharing images. Their
+                // The nearby and stop-sharing images each get their own mirroring transform. Their
                 // RenderTransformOrigin of 0.5,0.5 keeps them flipping in place. In right-to-left
                 // layouts the remote image is hidden rather than mirrored.
                 var nearbyTransform = new ScaleTransform() { ScaleX = -1 };
                 ShareNearbyImage.RenderTransform = nearbyTransform;
-                StopSharingImage.RenderTransform = nearbyTransform;
+                StopSharingImage.RenderTransform = new ScaleTransform() { ScaleX = -1 };
 
                 ShareRemotelyImage.Visibility = System.Windows.Visibility.Collapsed;
             }
