@@ -58,8 +58,8 @@ namespace Nokia.Beamer.NextGeneration.Views
         {
             InitializeComponent();
             m_viewFinder.FlowDirection = System.Windows.FlowDirection.LeftToRight;
-            // Subscribed once per page instance but removed in Dispose on every navigation away,
-            // so a page that is revisited no longer gets QR-added events.
+            // Subscribed once per page instance, removed in Dispose on every navigation away and
+            // added again in OnNavigatedTo.
             App.ServerCommunication.ServerCommunicationQRCodeAdded += ServerCommunication_QRCodeAdded;
         }
         /// <summary>
@@ -70,6 +70,8 @@ namespace Nokia.Beamer.NextGeneration.Views
         /// </param>
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
+            App.ServerCommunication.ServerCommunicationQRCodeAdded -= ServerCommunication_QRCodeAdded;
+            App.ServerCommunication.ServerCommunicationQRCodeAdded += ServerCommunication_QRCodeAdded;
             // Clear screen
             Aperture.Visibility = Visibility.Collapsed;
             // Resets both storyboards so a page shown again starts black with no shutter, and the
@@ -122,13 +124,16 @@ namespace Nokia.Beamer.NextGeneration.Views
             if (CaptureDevice != null)
             {
                 m_cancellationTokenSource = new CancellationTokenSource();
+                // Captured, so ReleaseCaptureDevice nulling the fields does not affect the task.
+                CancellationToken token = m_cancellationTokenSource.Token;
+                NokiaCaptureDevice device = CaptureDevice;
                 // StartNew with an async lambda returns Task<Task>, so m_initializationTask
                 // completes at the first await, not when initialization ends; readiness comes from
                 // the CaptureDeviceState change instead.
                 m_initializationTask = Task.Factory.StartNew(async () =>
                 {
-                    await CaptureDevice.InitializeAsync(m_cancellationTokenSource.Token);
-                }, m_cancellationTokenSource.Token);
+                    await device.InitializeAsync(token);
+                }, token);
             }
         }
 
@@ -242,6 +247,7 @@ namespace Nokia.Beamer.NextGeneration.Views
         {
             if (CaptureDevice != null)
             {
+                m_cancellationTokenSource.Cancel();
                 // The viewfinder is released before the device that feeds its video brush.
                 m_viewFinder.Dispose();
                 CaptureDevice.Dispose();
