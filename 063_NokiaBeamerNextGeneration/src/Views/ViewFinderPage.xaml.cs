@@ -58,15 +58,17 @@ namespace Nokia.Beamer.NextGeneration.Views
 
         private void InitializeCaptureDeviceAsync()
         {
-            m_cancellationTokenSource = new CancellationTokenSource();
+            CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
+            m_cancellationTokenSource = cancellationTokenSource;
+            Components.Camera.NokiaCaptureDevice device = CaptureDevice;
             // StartNew with an async lambda returns Task<Task>, so m_initializationTask finishes
             // at the first await, not when initialization ends.
             m_initializationTask = Task.Factory.StartNew(async () =>
             {
-                // The token is read from the field when the task runs, so it is the source created
-                // just above only if the field is not replaced first.
-                await CaptureDevice.InitializeAsync(m_cancellationTokenSource.Token);
-            }, m_cancellationTokenSource.Token);
+                // The device and token are captured above, so replacing the fields does not
+                // affect this task.
+                await device.InitializeAsync(cancellationTokenSource.Token);
+            }, cancellationTokenSource.Token);
         }
 
         private void CreatePhotoCaptureDevice()
@@ -131,6 +133,11 @@ namespace Nokia.Beamer.NextGeneration.Views
 
         private void ReleaseCaptureDevice()
         {
+            if (m_cancellationTokenSource != null)
+            {
+                m_cancellationTokenSource.Cancel();
+                m_cancellationTokenSource = null;
+            }
             if (CaptureDevice != null)
             {
                 // The viewfinder is disposed before the device whose video it shows.
