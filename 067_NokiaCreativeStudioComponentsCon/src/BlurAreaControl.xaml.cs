@@ -303,11 +303,13 @@ namespace Nokia.CreativeStudio.Components.Controls
             // Tools other than radial and tilt show nothing.
             if (BlurViewModel.SelectedSliderItem.Id == ToolId.BlurCircularTool)
             {
+                RectangularBlurArea.Visibility = Visibility.Collapsed;
                 CircularBlurArea.Visibility = Visibility.Visible;
                 CircularBlurArea.Opacity = 1;
             }
             else if (BlurViewModel.SelectedSliderItem.Id == ToolId.BlurTiltTool)
             {
+                CircularBlurArea.Visibility = Visibility.Collapsed;
                 RectangularBlurArea.Visibility = Visibility.Visible;
                 RectangularBlurArea.Opacity = 1;
             }

@@ -169,6 +169,17 @@ namespace Tests.NokiaCreativeStudio
         }
 
         [Fact]
+        public void Blur_SwitchingFromRadialToTilt_ShowsOnlyTheBand()
+        {
+            host.Execute("appbar blur");
+            host.Execute("tap RadialBtn");
+            host.Execute("tap TiltBtn");
+            string screen = host.Execute("show").Replace("\r", "");
+            Assert.Contains("RectangularBlurArea (", screen);
+            Assert.DoesNotContain("CircularBlurArea (Ellipse)\n", screen);
+        }
+
+        [Fact]
         public void ColorPop_FirstDominantColour_KeepsOneRegionAndGreysTheRest()
         {
             host.Execute("appbar Color pop");
