@@ -432,8 +432,7 @@ namespace Nokia.CreativeStudio.Components.Controls
 
         /// <summary>
         /// Fire-and-forget handler: nothing awaits the returned void, so the NullReferenceException
-        /// catch is the only guard, and a swallowed exception leaves IsBusy set to true because the
-        /// reset below is skipped.
+        /// catch is the only guard, and it also clears IsBusy so later colour taps are applied.
         /// </summary>
         private async void ChangeButtonState()
         {
@@ -451,6 +450,7 @@ namespace Nokia.CreativeStudio.Components.Controls
             }
             catch (NullReferenceException)
             {
+                this.ColorPopViewModel.IsBusyViewModel.IsBusy = false;
             }
         }
 
