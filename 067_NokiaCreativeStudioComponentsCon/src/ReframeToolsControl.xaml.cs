@@ -174,12 +174,11 @@ namespace Nokia.CreativeStudio.Components.Controls
             if (senderToggleBtn != null && senderToggleBtn.Tag != null && senderToggleBtn.Tag is IPickerItem)
             {
                 IPickerItem senderPickerItem = senderToggleBtn.Tag as IPickerItem;
-                IPickerItem btnRotateTag = ReframeBtn.Tag as IPickerItem;
-                IPickerItem btnReframTag = RotateBtn.Tag as IPickerItem;
+                IPickerItem btnRotateTag = RotateBtn.Tag as IPickerItem;
+                IPickerItem btnReframTag = ReframeBtn.Tag as IPickerItem;
 
-                // The tag locals are crossed: btnRotateTag holds ReframeBtn's tag and btnReframTag
-                // holds RotateBtn's tag, so each check unchecks the other button only when the
-                // sender is not it.
+                // btnRotateTag holds RotateBtn's tag and btnReframTag holds ReframeBtn's tag, so
+                // each check unchecks a button only when the sender is not it.
                 if (senderPickerItem.Id != btnRotateTag.Id)
                     RotateBtn.IsChecked = false;
 
