@@ -313,11 +313,11 @@ namespace Nokia.CreativeStudio.Components.Controls
                             break;
                     }
                     break;
-                // Hides at once and returns true without touching IsInTransition, which stays true
-                // until another transition ends.
+                // Hides at once, ends the transition and returns true.
                 case HidingMode.HideWithoutAnimation:
                     Visibility = Visibility.Collapsed;
                     IsVisible = false;
+                    IsInTransition = false;
                     return true;
                 default:
                     // Any other HidingMode value is rejected.
