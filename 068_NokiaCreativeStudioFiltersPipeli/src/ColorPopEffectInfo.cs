@@ -62,7 +62,7 @@ namespace Nokia.CreativeStudio.FiltersPipeline
                 return true;
             }
 
-            return Equals(obj as ColorPopEffectInfo);
+            return obj is ColorPopEffectInfo && Equals((ColorPopEffectInfo)obj);
         }
 
         /// <summary>
