@@ -331,10 +331,13 @@ namespace Nokia.CreativeStudio.FiltersPipeline
                 _processingFlags.ProcessOffline = true;
                 _processingFlags.ProcessDepthOfField = _dofEffect.IsActive;
 
-                Utils.SafeDisposeAndNull(ref _clarityEffect);
-                Utils.SafeDisposeAndNull(ref _clarityRenderer);
+                lock (adjustOutputLock)
+                {
+                    Utils.SafeDisposeAndNull(ref _clarityEffect);
+                    Utils.SafeDisposeAndNull(ref _clarityRenderer);
 
-                Utils.SafeDisposeAndNull(ref _colorPopEffect);
+                    Utils.SafeDisposeAndNull(ref _colorPopEffect);
+                }
 
                 Monitor.Pulse(syncLock);
             }
@@ -799,6 +802,7 @@ namespace Nokia.CreativeStudio.FiltersPipeline
 
         void CreateColorPopPipeline(IImageProvider source)
         {
+            Utils.SafeDisposeAndNull(ref _colorPopEffect);
             _colorPopPipeline = CreateColorPopEffect(source);
             if (_colorPopPipelineRenderer != null)
                 _colorPopPipelineRenderer.Dispose();
