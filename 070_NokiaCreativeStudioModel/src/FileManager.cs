@@ -128,21 +128,21 @@ namespace Nokia.CreativeStudio.Model
         }
 
         /// <summary>
-        /// OpenStreamForWriteAsync does not truncate, so content shorter than the old file leaves
-        /// trailing old bytes.
+        /// OpenStreamForWriteAsync does not truncate, so the stream is emptied before func writes.
         /// </summary>
         public async Task ReplaceFileContentAsync(StorageFile file, Action<Stream> func)
         {
             using (var stream = await file.OpenStreamForWriteAsync())
             {
+                stream.SetLength(0);
                 func(stream);
                 stream.Flush();
             }
         }
 
         /// <summary>
-        /// Encodes into memory first so the file is opened only after func succeeds. File.OpenWrite
-        /// does not truncate either, so a shorter image leaves old bytes at the end.
+        /// Encodes into memory first so the file is opened only after func succeeds. The file is
+        /// truncated on open, so no old bytes remain after a shorter image.
         /// </summary>
         public void ReplaceFileContent(string imagePath, Action<Stream> func)
         {
@@ -152,7 +152,7 @@ namespace Nokia.CreativeStudio.Model
                 // Rewind after func has written, otherwise CopyTo starts at the end and copies
                 // nothing.
                 ms.Position = 0;
-                using (var fs = File.OpenWrite(imagePath))
+                using (var fs = File.Create(imagePath))
                 {
                     ms.CopyTo(fs);
                     fs.Flush();

@@ -99,6 +99,18 @@ namespace Tests.NokiaCreativeStudio
             Assert.Equal(EffectType.VividEffect, reopened.StoredParams.Effect);
         }
 
+        [Fact]
+        public async Task ReplacingAFile_WithShorterContent_LeavesNoOldBytes()
+        {
+            byte[] shorter = { 1, 2, 3 };
+            new FileManager().ReplaceFileContent(photo, stream => stream.Write(shorter, 0, shorter.Length));
+            Assert.Equal(shorter, File.ReadAllBytes(photo));
+
+            ImageEditorTests.WritePhoto(photo);
+            await new FileManager().ReplaceFileContentAsync(await global::Windows.Storage.StorageFile.GetFileFromPathAsync(photo), stream => stream.Write(shorter, 0, shorter.Length));
+            Assert.Equal(shorter, File.ReadAllBytes(photo));
+        }
+
         [Theory]
         [InlineData("/MainPage.xaml?token=abc", "/Views/ImageEditorPage.xaml?FileId=abc&Type=EditMode")]
         [InlineData("/MainPage.xaml?Action=EditPhotoContent&FileId=7", "/Views/ImageEditorPage.xaml?FileId=7&Type=PhotoLib")]
