@@ -19,6 +19,8 @@ namespace Nokia.CreativeStudio.Model
                 throw new NullReferenceException("ContextFactory member null, Call Reset before using this method");
 
             IEditingContext ctx = _ctxFactory.CurrentContext;            
+            if (_imageParams == null || ctx == null)
+                return (_imageParams == null) != (ctx == null);
             return !_imageParams.Equals(ctx.ImageAdjust) || !_regionOfInterest.Equals(ctx.CurrentRegionOfInterest);
         }
 
@@ -31,6 +33,11 @@ namespace Nokia.CreativeStudio.Model
                 // Cloned so later edits to the live context do not also change the snapshot.
                 _imageParams = ctx.ImageAdjust.Clone();
                 _regionOfInterest = ctx.CurrentRegionOfInterest.Clone();
+            }
+            else
+            {
+                _imageParams = null;
+                _regionOfInterest = null;
             }
         }
     }
