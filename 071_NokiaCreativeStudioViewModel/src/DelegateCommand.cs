@@ -36,9 +36,9 @@ namespace Nokia.CreativeStudio.ViewModel
 
         public bool CanExecute(object parameter)
         {
-            // A null parameter never matches T, so a null parameter disables the command even when
-            // T is a reference type.
-            return parameter is T;
+            // A null parameter is accepted only when T can hold null; otherwise the parameter
+            // must be an instance of T.
+            return parameter is T || (parameter == null && (object)default(T) == null);
         }
 
         public void Execute(object parameter)
