@@ -185,9 +185,10 @@ namespace Nokia.CreativeStudio.ViewModel
                 IsBusy = false;
                 if (IsBusyReadyCallback != null)
                 {
-                    IsBusyReadyCallback();
-                    // Cleared after running, so each callback fires at most once.
+                    var callback = IsBusyReadyCallback;
+                    // Cleared before running, so each callback fires at most once.
                     IsBusyReadyCallback = null;
+                    callback();
                 }
             }
             );
