@@ -92,7 +92,7 @@ namespace ExifLibrary
                     if (field1 == null || field2 == null)
                         throw new InvalidOperationException("JPEGInterchangeFormat or JPEGInterchangeFormatLength tag was not detected");
 
-                    field1.ValueOffset = (uint)(exifData.Size() - exifData.ThumbnailJpeg.Count() - 8);
+                    field1.ValueOffset = (uint)(exifData.Size() - exifData.ThumbnailJpeg.Count() - 4 - TIFF_OFFSET);
                     field2.ValueOffset = (uint)(exifData.ThumbnailJpeg.Count());
                 }
                 
