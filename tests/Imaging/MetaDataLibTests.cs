@@ -39,6 +39,28 @@ namespace Tests.Imaging
         }
 
         [Fact]
+        public void ARegionWithoutATitle_StillLoadsTheImagesMetadata()
+        {
+            var lib = new MetaDataLib();
+            lib.CreateBasicExif("Maker", 64, 48, 72);
+            Assert.True(lib.LoadNewImageData(TestImages.Jpeg(64, 48)));
+            lib.SetExifOrientation(6);
+            lib.PoiList.Add(new PointOfInterest("Face", 0.25, 0.5, 0.1, 0.2));
+            var stored = new MemoryStream();
+            Assert.True(lib.StoreImageAndMetaData(stored));
+            // Other region tools may leave the title out; blanks of the same length keep the segment's size.
+            string text = Encoding.GetEncoding("ISO-8859-1").GetString(stored.ToArray());
+            int title = text.IndexOf("<mwg-rs:Title>Face</mwg-rs:Title>");
+            Assert.True(title > 0, text);
+            byte[] untitled = Encoding.GetEncoding("ISO-8859-1").GetBytes(text.Remove(title, 33).Insert(title, new string(' ', 33)));
+
+            var read = new MetaDataLib();
+            Assert.True(read.LoadImageAndMetaData(untitled));
+            Assert.Equal(6, read.GetExifOrientation());
+            Assert.Equal(0.25, Assert.Single(read.PoiList).X);
+        }
+
+        [Fact]
         public void ABufferThatIsNotAJpegLoadsNothing()
         {
             var lib = new MetaDataLib();

@@ -661,7 +661,7 @@ namespace MetaDataLibrary
             if ( mExif != null )
             {
                 // DateTime should include null termination
-                string dateString = dateTime.ToString( "yyyy:MM:dd HH:mm:ss\0" );
+                string dateString = dateTime.ToString( "yyyy:MM:dd HH:mm:ss\0", CultureInfo.InvariantCulture );
                 byte[] buf = Encoding.UTF8.GetBytes( dateString );
 
                 mExif.SetExifDateTimeTag( buf, Exif.ExifDateTimeFlags.DateTimeAll );
@@ -673,7 +673,7 @@ namespace MetaDataLibrary
             if ( mExif != null )
             {
                 // DateTime should include null termination
-                string dateString = dateTime.ToString( "yyyy:MM:dd HH:mm:ss\0" );
+                string dateString = dateTime.ToString( "yyyy:MM:dd HH:mm:ss\0", CultureInfo.InvariantCulture );
                 byte[] buf = Encoding.UTF8.GetBytes( dateString );
 
                 mExif.SetExifDateTimeTag( buf, Exif.ExifDateTimeFlags.DateTimeTiff );
@@ -794,7 +794,14 @@ namespace MetaDataLibrary
                     stream.Read( mDataArray, 0, length );
 
                     // Extract metadata
-                    success = this.ExtractMetaData( mDataArray, MetaDataType.Exif | MetaDataType.Xmp );
+                    try
+                    {
+                        success = this.ExtractMetaData( mDataArray, MetaDataType.Exif | MetaDataType.Xmp );
+                    }
+                    catch
+                    {
+                        success = false;
+                    }
                 }
                 // if we failed loading file or try to read the full stream
                 if ( !success )
@@ -894,7 +901,7 @@ namespace MetaDataLibrary
                 double x = Convert.ToDouble( elmDetail.Element( NsStArea + "x" ).Value, CultureInfo.InvariantCulture );
                 double y = Convert.ToDouble( elmDetail.Element( NsStArea + "y" ).Value, CultureInfo.InvariantCulture );
 
-                poi = new PointOfInterest( regionElement.Element( NsMwg + "Title" ).Value, x, y, 0.0d, 0.0d );
+                poi = new PointOfInterest( (string)regionElement.Element( NsMwg + "Title" ) ?? "", x, y, 0.0d, 0.0d );
 
                 // Try to read width and height, if they exist
                 XElement wEle = elmDetail.Element( NsStArea + "w" );
@@ -907,7 +914,7 @@ namespace MetaDataLibrary
                     poi.H = Convert.ToDouble( elmDetail.Element( NsStArea + "h" ).Value, CultureInfo.InvariantCulture );
                 }
 
-                var unitElement = regionElement.Element( NsMwg + "Area" ).Element( NsStArea + "unit" ).Value;
+                var unitElement = (string)regionElement.Element( NsMwg + "Area" ).Element( NsStArea + "unit" );
 
                 XElement elmDetails = regionElement.Element( NsMwg + "Extensions" );
                 Dictionary<String, Object> poiDetails;
