@@ -272,10 +272,18 @@ namespace ImageViewerD3D
             double firstLineSlope = Math.Atan2(deltaYFirstLine, deltaXFirstLine);
             double secondLineSlope = Math.Atan2(deltaYSecondLine, deltaXSecondLine);
 
-            // The difference is not normalised, so it can exceed pi in magnitude. Lines at +170
-            // degrees and then -170 degrees give -340 degrees, about -5.93 rad, instead of +20
-            // degrees.
-            return secondLineSlope - firstLineSlope;
+            // The difference is normalised to lie within -pi..pi. Lines at +170 degrees and then
+            // -170 degrees give +20 degrees.
+            double angle = secondLineSlope - firstLineSlope;
+            if (angle > Math.PI)
+            {
+                angle -= 2 * Math.PI;
+            }
+            else if (angle < -Math.PI)
+            {
+                angle += 2 * Math.PI;
+            }
+            return angle;
         }
 
         /// <summary>

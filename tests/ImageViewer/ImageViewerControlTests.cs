@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using ImageViewerD3D;
 using Microsoft.Phone.Controls;
@@ -64,6 +65,24 @@ namespace Tests.ImageViewer
             viewer.SetOrientationNow(PageOrientation.LandscapeLeft);
             // In landscape a square image fills the screen's short side and is centred on the long one.
             Assert.Equal(new Point(0, 0.5), viewer.MapToImageCoordinates(new Point(160, 240)));
+        }
+
+        [Fact]
+        public void TurningTwoFingersPastTheLeftwardLine_TurnsTheImageALittle()
+        {
+            ImageViewerControl viewer = NewViewer();
+            float reportedRotation = 0;
+            viewer.ImagePropertiesChanged += (x, y, rot, scale) => reportedRotation = rot;
+            viewer.EnableImageOrientationChangeEvents = true;
+            UIElement surface = (UIElement)viewer.FindName("DrawingSurface");
+            // The second finger sits left of the first, 10 degrees below the line, then 10 degrees above it.
+            foreach (double degrees in new[] { 170.0, -170.0 })
+            {
+                double radians = degrees * Math.PI / 180;
+                var fingers = new PinchContactPoints(new Point(240, 400), new Point(240 + 100 * Math.Cos(radians), 400 + 100 * Math.Sin(radians)));
+                surface.RaiseManipulation(null, new ManipulationDeltaEventArgs { PinchManipulation = new PinchManipulation(fingers, fingers) }, null);
+            }
+            Assert.Equal(20 * Math.PI / 180, reportedRotation, 4);
         }
 
         [Fact]
