@@ -55,7 +55,7 @@ namespace Nokia.Maps.Navigation
 
             target.IsSignInRequired = this.IsSignInRequired;
             target.Result = this.Result;
-            target.SelectedCollections = this.SelectedCollections.ToList();
+            target.SelectedCollections = this.SelectedCollections == null ? null : this.SelectedCollections.ToList();
             target.VisualState = this.VisualState;
 
             Collection added = target.AddedCollection ?? this.AddedCollection;
