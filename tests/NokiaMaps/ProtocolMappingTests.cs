@@ -3,6 +3,7 @@ using Nokia.Maps.Navigation;
 using Nokia.Maps.Navigation.Mapper;
 using Nokia.Maps.Services;
 using Nokia.Maps.UIProcess;
+using PhoneHost;
 using Xunit;
 
 namespace Tests.NokiaMaps
@@ -19,6 +20,17 @@ namespace Tests.NokiaMaps
             Uri page = new NokiaUriMapper().MapUri(new Uri("/Protocol?encodedLaunchUri=explore-maps%3A%2F%2Fv3.0%2Fshow%2Fmap%2F%3Flatlon%3D1%2C2", UriKind.Relative));
             Assert.Equal(Main.PageUrl, page.OriginalString);
             Assert.True(NokiaUriMapper.UnsupportedProtocolVersion);
+        }
+
+        [Fact]
+        public void PlacesLinkOfVersion1_WithAPlaceLinkWithoutQuery_OpensThePlace()
+        {
+            SettingsService.Current.ApplicationSettings.FTUAccepted = true;
+            SettingsService.Current.ApplicationSettings.LastFTUVersion = FirstTimeUsagePage.Version;
+            new Host().Start("075_NokiaMaps", "/Map"); // the link is signed with the app's resources
+            Uri page = new NokiaUriMapper().MapUri(new Uri("/Protocol?encodedLaunchUri=places%3A%2F%2Fv1.0%2F%3FplaceHref%3Dhttp%253A%252F%252Fplaces.example%252Fplaces%252Fabc", UriKind.Relative));
+            Assert.StartsWith("/PlaceDetails?placeHref=", page.OriginalString);
+            Assert.StartsWith("http://places.example/places/abc?app_id=", page.ParseQueryString()["placeHref"]);
         }
 
         [Fact]

@@ -128,7 +128,9 @@ namespace Nokia.Maps.Navigation.Mapper.Protocol
             Dictionary<string, string> queryParams = tempuri.ParseQueryString();
             queryParams.AddOrUpdate<string, string>("app_id", (System.Windows.Application.Current.Resources).GetResource<string>("AppID", "0"));
             queryParams.AddOrUpdate<string, string>("app_code", (System.Windows.Application.Current.Resources).GetResource<string>("AppToken", "0"));
-            return (new Uri(tempuri.OriginalString.Remove(tempuri.OriginalString.IndexOf('?')), UriKind.Absolute)).FormatQueryString(queryParams).OriginalString;
+            int queryStart = tempuri.OriginalString.IndexOf('?');
+            string baseHref = queryStart < 0 ? tempuri.OriginalString : tempuri.OriginalString.Remove(queryStart);
+            return (new Uri(baseHref, UriKind.Absolute)).FormatQueryString(queryParams).OriginalString;
         }
     }
 }
