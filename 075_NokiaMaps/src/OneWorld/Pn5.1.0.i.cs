@@ -45,7 +45,10 @@ namespace Nokia.Maps.OneWorld
                     var serializer = GetSerializer();
                     // The stored values must be of the declared known types or primitives. Any
                     // other type makes WriteObject throw, and that is caught below.
-                    serializer.WriteObject(stream, InternalStorage);
+                    lock (InternalStorage)
+                    {
+                        serializer.WriteObject(stream, InternalStorage);
+                    }
                     // WriteObject leaves the position at the end, so it is rewound before the
                     // stream is copied out.
                     stream.Position = 0;
