@@ -203,7 +203,8 @@ namespace Nokia.Maps.Services.Analytics
             // reaches the caller.
             try
             {
-                (analytics as AnalyticsHandle).LogEvent(AnalyticsHandle.EventTypes.ActivityEvent, pageName, activity, nacDictionary);
+                AnalyticsHandle.EventTypes eventType = (AnalyticsHandle.EventTypes)Enum.Parse(typeof(AnalyticsHandle.EventTypes), nacEventType.ToString(), false);
+                (analytics as AnalyticsHandle).LogEvent(eventType, pageName, activity, nacDictionary);
             }
             catch (Exception)
             {
