@@ -48,6 +48,8 @@ namespace Nokia.Maps.Services
 
                 MelsanorService.Current.IsRetrievingFavorites = true;
 
+                try
+                {
                 MelsanorListResponse<FavoritePlace> response = await this.MelsanorClient.RetrieveAllAsync<FavoritePlace>();
                 MelsanorResultArgs args = null;
                 // Aborted is tested before cancellation, so an aborted response reports
@@ -112,6 +114,13 @@ namespace Nokia.Maps.Services
                 }
 
                 return args;
+                }
+                catch (Exception ex)
+                {
+                    MelsanorService.Current.IsRetrievingFavorites = false;
+                    this.retrieveFavoritesHandle.TrySetException(ex);
+                    throw;
+                }
             }
 
             return null;
@@ -148,6 +157,8 @@ namespace Nokia.Maps.Services
             }
 
 
+            try
+            {
             MelsanorSynchronizeResponse<EvvoLor.DataModel.Collection> response = await this.MelsanorClient.SynchronizeAsync<EvvoLor.DataModel.Collection>();
             MelsanorResultArgs args = null;
 
@@ -178,9 +189,9 @@ namespace Nokia.Maps.Services
                                 foreach (EvvoLor.DataModel.Collection collection in response.New)
                                 {
                                     Entities.Collection mapsCollection = collection.ToMapsCollection();
-                                    // Add throws when the id is already present, unlike the
-                                    // AddOrUpdate used for updated collections.
-                                    this.collectionsDict.Add(mapsCollection.Id, mapsCollection);
+                                    // An id that is already present is overwritten, the same as
+                                    // for updated collections.
+                                    this.collectionsDict.AddOrUpdate(mapsCollection.Id, mapsCollection);
                                     added.Add(mapsCollection);
                                 }
                                 addedOrUpdatedOrRemoved = true;
@@ -266,6 +277,12 @@ namespace Nokia.Maps.Services
             }
 
             return args;
+            }
+            catch (Exception ex)
+            {
+                this.syncCollectionsHandle.TrySetException(ex);
+                throw;
+            }
         }
 
         /// <summary>
