@@ -48,6 +48,8 @@ namespace Nokia.Maps.Services
                 return await this.syncFavoritesHandle.Task;
             }
 
+            try
+            {
             MelsanorSynchronizeResponse<FavoritePlace> syncedResult = await MelsanorClient.SynchronizeAsync<FavoritePlace>();
 
             MelsanorResultArgs result;
@@ -155,6 +157,12 @@ namespace Nokia.Maps.Services
                 syncFavoritesHandle.SetResult(result);
 
             return result;
+            }
+            catch (Exception ex)
+            {
+                this.syncFavoritesHandle.TrySetException(ex);
+                throw;
+            }
         }
         #endregion
         
@@ -199,10 +207,13 @@ namespace Nokia.Maps.Services
 
             if (AccountService.Current.AccountInfo == null || this.MelsanorClient == null)
             {
+                this.syncHandle.TrySetResult(false);
                 return false;
             }
             else
             {
+                try
+                {
                 // Credentials are copied onto the client before every sync so that a changed
                 // account or refreshed token is used.
                 MelsanorClient.UserId = AccountService.Current.AccountInfo.AccountId;
@@ -250,6 +261,12 @@ namespace Nokia.Maps.Services
                 }
 
                 return success;
+                }
+                catch (Exception ex)
+                {
+                    this.syncHandle.TrySetException(ex);
+                    throw;
+                }
             }
         }
 
