@@ -10,12 +10,22 @@ namespace Nokia.Maps.UIProcess.Commands
 
         public event EventHandler CanExecuteChanged;
 
+        private bool raisingCanExecuteChanged;
+
         public virtual bool CanExecute(object parameter)
         {
-            // Only a bool parameter with a subscriber raises CanExecuteChanged.
-            if (parameter is bool && CanExecuteChanged != null)
+            // Only a bool parameter with a subscriber raises CanExecuteChanged, once per outer call.
+            if (parameter is bool && CanExecuteChanged != null && !raisingCanExecuteChanged)
             {
-                CanExecuteChanged(this, EventArgs.Empty);
+                raisingCanExecuteChanged = true;
+                try
+                {
+                    CanExecuteChanged(this, EventArgs.Empty);
+                }
+                finally
+                {
+                    raisingCanExecuteChanged = false;
+                }
             }
             // Always runnable, whatever the parameter.
             return true;
