@@ -75,6 +75,9 @@ namespace Nokia.Maps.UIProcess
                 // Back navigation that this app did not start means the page is coming back after
                 // tombstoning, so state comes from storage, not from the message.
                 RestoreTombstone();
+                // The pivot is new, so its selection is tracked afresh as on a first navigation.
+                oldPivotIndex = -1;
+                UpdatePivotItems();
             }
             else if (NavigationMessage.Current is MediaNavigationMessage )
             {
