@@ -441,6 +441,8 @@ namespace Nokia.Maps.UIProcess.ViewModels
                 var mosRoute = request.GetRoute(request.CurrentMode) as ManagedRoute;
                 if (mosRoute == null)
                 {
+                    this.Rerouting = false;
+                    this.SendVisualStateUpdateEvent();
                     return;
                 }
 
