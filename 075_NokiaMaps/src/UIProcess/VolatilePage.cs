@@ -70,8 +70,12 @@ namespace Nokia.Maps.UIProcess
         {
             base.OnNavigatedFrom(e);
             PhoneApplicationFrame frame = Application.Current.GetRootFrame();
-            // Leaving in any direction drops the previous journal entry and this page's tombstone
+            // Leaving within the app in any direction drops the previous journal entry and this page's tombstone
             // key, so the page cannot be reached again with Back or restored with a stale path.
+            if (!e.IsNavigationInitiator)
+            {
+                return;
+            }
             frame.RemoveBackEntry();
             Services.Storage.ClearTombstoneKey(PageType.ToString());
         }                
