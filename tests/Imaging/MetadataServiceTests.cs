@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Nokia.Metadata;
 using Nokia.Metadata.Interface;
@@ -63,6 +64,20 @@ namespace Tests.Imaging
             var notJpeg = new MemoryStream(Encoding.ASCII.GetBytes("This is plain text, not a picture."));
             Assert.Throws<UnsupportedFileException>(() => MetadataService.Initialize(notJpeg, ImageType.JPEG));
             Assert.Equal(ImageFileType.UNKNOWN, MetadataService.GetImageFileTypeFromStream(notJpeg));
+        }
+
+        [Fact]
+        public void CustomMarker_IsAddedAfterAnXmpSegmentOfTheLargestSize()
+        {
+            // An APP1 of 65533 payload bytes: its length field is 65535, the most a segment holds.
+            byte[] xmp = TestImages.Segment(0xE1, TestImages.Concat(Encoding.ASCII.GetBytes("http://ns.adobe.com/xap/1.0/\0"), new byte[65533 - 29]));
+            byte[] photo = TestImages.Jpeg(8, 8, xmp);
+            int xmpEnd = 20 + xmp.Length;
+
+            byte[] marked = Nokia.Metadata.Jpeg.JpegExtender.AddCustomMarker("colorpopData", new byte[] { 1, 2, 3 }, photo);
+
+            Assert.Equal(photo.Take(xmpEnd), marked.Take(xmpEnd));
+            Assert.Equal(new byte[] { 1, 2, 3 }, Nokia.Metadata.Jpeg.JpegExtender.GetCustomMarkerData("colorpopData", marked));
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Nokia.Metadata.Jpeg
 
         public UInt32 Identifier;
 
-        public UInt16 Length;
+        public Int32 Length;
 
         public UInt16 DataLength;
 
@@ -44,7 +44,7 @@ namespace Nokia.Metadata.Jpeg
         private Marker(ushort length, int index)
         {
             this.DataLength = length;
-            this.Length = (ushort)(length + 2);
+            this.Length = length + 2;
             this.Index = index;
         }
 
