@@ -161,9 +161,12 @@ namespace Nokia.PngParser
                             {
                                 metadata.TextFields = new Dictionary<string, string>();
                             }
-                            // Dictionary.Add throws on a repeated keyword, and this loop has no
-                            // try block to turn that into a ParsingException.
-                            metadata.TextFields.Add(ParsetEXt(chunk));
+                            // A repeated keyword keeps the value from its first chunk.
+                            var textField = ParsetEXt(chunk);
+                            if (!metadata.TextFields.Any(f => f.Key == textField.Key))
+                            {
+                                metadata.TextFields.Add(textField);
+                            }
                             break;
                         }
                     case Chunk.gAMA:

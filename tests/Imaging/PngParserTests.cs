@@ -43,6 +43,19 @@ namespace Tests.Imaging
         }
 
         [Fact]
+        public void RepeatedTextKeyword_KeepsTheFirstValue()
+        {
+            byte[] png = TestImages.Png(
+                ("IHDR", TestImages.Ihdr(30, 20, 8, 2)),
+                ("tEXt", Encoding.UTF8.GetBytes("Comment\0first")),
+                ("tEXt", Encoding.UTF8.GetBytes("Comment\0second")),
+                ("IEND", new byte[0]));
+
+            var metadata = (Metadata)new PNGParser().Parse(new MemoryStream(png), ParsingMode.CompleteFile);
+            Assert.Equal("first", metadata.TextFields["Comment"]);
+        }
+
+        [Fact]
         public void TruncatedOrForeignDataIsRejected()
         {
             var parser = new PNGParser();
