@@ -143,6 +143,7 @@ namespace Nokia.MobileDevices.Ymtf
         /// </summary>
         public static void WriteBinaryDataToFile(string fileNamePath, byte[] data, FileMode mode = FileMode.Create)
         {
+            EnsureFolderForFileExists(fileNamePath);
             using (IsolatedStorageFile iso = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 using (IsolatedStorageFileStream isostream = new IsolatedStorageFileStream(fileNamePath, mode, iso))
