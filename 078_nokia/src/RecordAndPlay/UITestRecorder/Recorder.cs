@@ -212,9 +212,9 @@ namespace Nokia.RecordAndPlay.UITestRecorder
                         continue;
                     }
 
-                    // Each popup is hooked once, with membership checked by reference. Closed only
-                    // detaches input handlers; the popup stays in _knownPopups, so a reopened
-                    // popup is not hooked again.
+                    // Each popup is hooked once while open, with membership checked by reference.
+                    // Closed detaches input handlers and drops the popup from _knownPopups, so a
+                    // reopened popup is hooked again.
                     _knownPopups.Add(openedPopup);
                     AddEventHandlersForRootElement(openedPopup.Child);
                     openedPopup.Closed += new EventHandler(openedPopup_Closed);
@@ -240,6 +240,9 @@ namespace Nokia.RecordAndPlay.UITestRecorder
             {
                 return;
             }
+
+            _knownPopups.Remove(popup);
+            popup.Closed -= new EventHandler(openedPopup_Closed);
 
             if (popup.Child == null)
             {
