@@ -18,7 +18,7 @@ namespace nokia.test.applicationtestlib.Playback
     [System.Runtime.Serialization.DataContractAttribute(Name = "HardwareButtons", Namespace = "http://www.nokia.com/UITestManager")]
     public enum HardwareButtons
     {
-        Back, Start, Search, Camera,
-        Power, VolumeUp, VolumeDown
+        [System.Runtime.Serialization.EnumMemberAttribute] Back, [System.Runtime.Serialization.EnumMemberAttribute] Start, [System.Runtime.Serialization.EnumMemberAttribute] Search, [System.Runtime.Serialization.EnumMemberAttribute] Camera,
+        [System.Runtime.Serialization.EnumMemberAttribute] Power, [System.Runtime.Serialization.EnumMemberAttribute] VolumeUp, [System.Runtime.Serialization.EnumMemberAttribute] VolumeDown
     }
 }
