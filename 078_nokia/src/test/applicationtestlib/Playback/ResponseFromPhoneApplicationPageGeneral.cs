@@ -219,11 +219,11 @@ namespace nokia.test.applicationtestlib.Playback
             {
                 return false;
             }
-            if (ApplicationMenuButtonsAsString.Except(other.ApplicationMenuButtonsAsString).Any())
+            if (!ApplicationMenuButtonsAsString.OrderBy(s => s, StringComparer.Ordinal).SequenceEqual(other.ApplicationMenuButtonsAsString.OrderBy(s => s, StringComparer.Ordinal)))
             {
                 return false;
             }
-            if (ApplicationMenuItemsAsString.Except(other.ApplicationMenuItemsAsString).Any())
+            if (!ApplicationMenuItemsAsString.OrderBy(s => s, StringComparer.Ordinal).SequenceEqual(other.ApplicationMenuItemsAsString.OrderBy(s => s, StringComparer.Ordinal)))
             {
                 return false;
             }
