@@ -32,8 +32,11 @@ namespace nokia.test.applicationtestlib.Playback
         {
             get
             {
-                // Requires EncodedReturnValue to be set. A null value makes FromBase64String throw
-                // ArgumentNullException.
+                // A null EncodedReturnValue, as stored for empty text, reads back as empty text.
+                if (EncodedReturnValue == null)
+                {
+                    return string.Empty;
+                }
                 byte[] bytes = Convert.FromBase64String(EncodedReturnValue);
                 return Encoding.Unicode.GetString(bytes, 0, bytes.Length);
             }
@@ -57,6 +60,10 @@ namespace nokia.test.applicationtestlib.Playback
         {
             get
             {
+                if (EncodedReturnValueType == null)
+                {
+                    return string.Empty;
+                }
                 byte[] bytes = Convert.FromBase64String(EncodedReturnValueType);
                 return Encoding.Unicode.GetString(bytes, 0, bytes.Length);
             }
@@ -81,6 +88,10 @@ namespace nokia.test.applicationtestlib.Playback
         {
             get 
             {
+                if (EncodedException == null)
+                {
+                    return string.Empty;
+                }
                 byte[] bytes = Convert.FromBase64String(EncodedException);
                 return Encoding.Unicode.GetString(bytes, 0, bytes.Length);
             }
@@ -91,6 +102,10 @@ namespace nokia.test.applicationtestlib.Playback
         {
             get 
             {
+                if (EncodedExceptionType == null)
+                {
+                    return string.Empty;
+                }
                 byte[] bytes = Convert.FromBase64String(EncodedExceptionType);
                 return Encoding.Unicode.GetString(bytes, 0, bytes.Length);
             }
