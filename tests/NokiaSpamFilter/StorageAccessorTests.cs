@@ -64,6 +64,20 @@ namespace Tests.NokiaSpamFilter
         }
 
         [Fact]
+        public void UnreadableCallLog_IsStartedAfresh_WithTheNewCalls()
+        {
+            StorageAccessor storage = new StorageAccessor();
+            Assert.True(storage.AddBlockedCall(new Call { DateTime = Ticks(1), PhoneNumber = "13912345678", Type = Call.PhoneNumberType.Normal }));
+            Assert.True(storage.PrepareToReadBlockedCall());
+            Assert.Single(storage.GetAllBlockedCalls());
+            File.WriteAllText(Path.Combine(data, "Data", "SharedData", "OEM", "Public", "SpamFilter", "blockedcall.xml"), "<BlockedCall totalItemsCount=\"1\"");
+
+            Assert.True(storage.AddBlockedCall(new Call { DateTime = Ticks(2), PhoneNumber = "13812345678", Type = Call.PhoneNumberType.Normal }));
+            Assert.True(storage.PrepareToReadBlockedCall());
+            Assert.Equal(new[] { "13812345678" }, storage.GetAllBlockedCalls().Select(c => c.PhoneNumber));
+        }
+
+        [Fact]
         public void MessageBlockedReason_OnTheChinaVariant_IsTheBlockListOnlyWhenItsFilterIsOnAndHoldsTheNumber()
         {
             StorageAccessorEngine engine = new StorageAccessorEngine();

@@ -385,6 +385,13 @@ namespace Nokia.SpamFilter.DataAccess
 
             int before = lBefore.Count;
             int after = lAfter.Count;
+            if (before == 0 && after > 0)
+            {
+                lBefore = lAfter;
+                faMiddle = faAfter;
+                before = after;
+                after = 0;
+            }
             if (before > 0 && after > 0)
             {
                 if (lResult.Count > 0)
@@ -510,6 +517,13 @@ namespace Nokia.SpamFilter.DataAccess
 
             int before = lBefore.Count;
             int after = lAfter.Count;
+            if (before == 0 && after > 0)
+            {
+                lBefore = lAfter;
+                faMiddle = faAfter;
+                before = after;
+                after = 0;
+            }
             if (before > 0 && after > 0)
             {
                 if (lResult.Count > 0)
@@ -1408,7 +1422,7 @@ namespace Nokia.SpamFilter.DataAccess
                     }
                 }
             }
-            else
+            if (xDoc == null)
             {
                 xDoc = new XDocument(new XDeclaration("1.0", "UTF-8", "yes"));
                 if (xDoc != null)
