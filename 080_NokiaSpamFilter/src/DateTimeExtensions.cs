@@ -17,7 +17,7 @@ namespace Nokia.SpamFilter
 
 		public static bool WithinWeek(this DateTime dt)
 		{
-			DateTime monday = StartOfWeek(dt, DayOfWeek.Monday);
+			DateTime monday = StartOfWeek(DateTime.Now, DayOfWeek.Monday);
 			// The upper bound is eight days after Monday, so the next Monday also counts.
 			return (dt >= monday.Date && dt < monday.Date.AddDays(7 + 1));
 		}
