@@ -210,12 +210,20 @@ namespace velneNex.Umbrella.Client.Commands
 		/// </summary>
 		private void OnNext(TResult value)
 		{
-			if (_subscriber != null)
+			try
 			{
-				_subscriber(value);
-			}
+				if (_subscriber != null)
+				{
+					_subscriber(value);
+				}
 
-			_dependencies.ForEach(command => command.Execute(value));
+				_dependencies.ForEach(command => command.Execute(value));
+			}
+			catch (Exception ex)
+			{
+				OnError(ex);
+				return;
+			}
 
 			lock (_gate)
 			{
