@@ -12,8 +12,8 @@ namespace velneNex.Umbrella.Client.Security
 	{
 		public CredentialsService()
 		{
-			UserName = "admin";
-			Password = "password";
+			UserName = null;
+			Password = null;
 		}
 
 		private string userName;
