@@ -198,7 +198,7 @@ namespace velneNex.Umbrella.Phone.Utilities.Status
                             // ignored.
                             if (ErrorActions != null)
                             {
-                                noMessageAvailable = NoMessageBoxExceptions.Any(ignoredEx => ex.GetType().IsAssignableFrom(ignoredEx));
+                                noMessageAvailable = NoMessageBoxExceptions.Any(ignoredEx => ignoredEx.IsAssignableFrom(ex.GetType()));
                             }
 
                             if (noMessageAvailable == false && ErrorActions != null)
