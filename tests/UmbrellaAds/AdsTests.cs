@@ -51,6 +51,27 @@ namespace Tests.UmbrellaAds
         }
 
         [Fact]
+        public void AnAdWithAnEmptyPixelsElement_IsRead()
+        {
+            var container = UmbrellaApp.Start();
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            using (var server = new AdServer("<sites><site id=\"videos\" partner=\"p-1\"><ad type=\"text\"><clickurl>http://shop.example/a</clickurl><pixels/><text>Hiking boots</text></ad></site></sites>"))
+            {
+                try
+                {
+                    WebRequest.DefaultWebProxy = new WebProxy(server.Address);
+                    var ad = new AdMarvelProvider(new AdMarvelRepository(container), "videos", "p-1", "1.0").GetAd().Timeout(TimeSpan.FromSeconds(20)).Wait();
+                    Assert.Equal("Hiking boots", ad.LiteralContent);
+                    Assert.Empty(ad.Pixels);
+                }
+                finally
+                {
+                    WebRequest.DefaultWebProxy = proxy;
+                }
+            }
+        }
+
+        [Fact]
         public void AnUnknownPartner_GetsAnErrorAd()
         {
             var container = UmbrellaApp.Start();

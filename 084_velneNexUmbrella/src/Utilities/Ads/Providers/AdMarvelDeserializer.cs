@@ -79,10 +79,18 @@ namespace velneNex.Umbrella.Utilities.Ads.Providers
                         case "pixels":
                             // ReadSubtree gives a reader limited to this element; ToArray runs the
                             // lazy pixel reader right away, before the outer reader moves on.
-                            ad.Pixels = ReadPixels(reader.ReadSubtree()).ToArray();
+                            using (var pixelsReader = reader.ReadSubtree())
+                            {
+                                ad.Pixels = ReadPixels(pixelsReader).ToArray();
+                            }
+                            reader.Read();
                             break;
                         case "image":
-                            ad.Image = ReadImage(reader.ReadSubtree());
+                            using (var imageReader = reader.ReadSubtree())
+                            {
+                                ad.Image = ReadImage(imageReader);
+                            }
+                            reader.Read();
                             break;
                         default:
                             // Read, not Skip, is used, so the children of an unknown element are
