@@ -64,5 +64,28 @@ namespace Tests.UmbrellaUtilities
             Assert.Contains(HostRecords.All, r => r.StartsWith("tile: Update /News.xaml?feed=" + name + " ") && r.Contains("BackTitle=3 new"));
             Assert.Contains("tile: Delete /News.xaml?feed=" + name, HostRecords.All);
         }
+
+        [Fact]
+        public void ARemovedTileRecord_IsNoLongerListed_AndCanBeCreatedAgain()
+        {
+            HostRecords.Clear();
+            var name = "news" + Guid.NewGuid().ToString("N");
+            var uri = new Uri("/News.xaml?feed=" + name, UriKind.Relative);
+            using (var tiles = new velneNex.Umbrella.Phone.Utilities.Tasks.Tile.Service.TileService())
+            {
+                var tile = tiles.GetOrCreate(name, uri);
+                tile.Show();
+                tiles.Flush();
+
+                tiles.Remove(tile);
+                Assert.DoesNotContain(tiles.Tiles, t => t.Name == name);
+                var again = tiles.GetOrCreate(name, uri);
+                Assert.NotSame(tile, again);
+                again.Show();
+                tiles.Flush();
+            }
+
+            Assert.StartsWith("tile: Create /News.xaml?feed=" + name + " ", HostRecords.All.Last(r => r.Contains("/News.xaml?feed=" + name)));
+        }
 }
 }

@@ -123,7 +123,7 @@ namespace velneNex.Umbrella.Phone.Utilities.Tasks.Tile.Service
 				Tile[] allTiles;
 				lock (_lock) 
 				{ 
-					allTiles = DataContext.Tiles.ToArray(); 
+					allTiles = DataContext.Tiles.ToArray().Where(t => !removedTiles.Contains(t)).ToArray(); 
 				}
 
 				// Each stored tile's IsVisible is refreshed from the shell's active tiles, which
@@ -160,6 +160,7 @@ namespace velneNex.Umbrella.Phone.Utilities.Tasks.Tile.Service
 				// IsVisible, so the database is written a second time.
 				if (!DataContext.Tiles
 					.Select(UpdateShellTile)
+					.ToArray()
 					.All(applyWithNoChanged => applyWithNoChanged))
 				{
 					DataContext.SubmitChanges(); 
@@ -233,9 +234,9 @@ namespace velneNex.Umbrella.Phone.Utilities.Tasks.Tile.Service
 	
 		private bool ShouldBeVisible(Tile tile)
 		{
-			// Nothing keeps the current visibility; any other action hides the tile.
+			// None keeps the current visibility; any other action hides the tile.
 			return tile.ShowAction == TileAction.Add 
-				|| (tile.ShowAction == TileAction.Nothing && tile.IsVisible);
+				|| (tile.ShowAction == TileAction.None && tile.IsVisible);
 		}
 
 		/// <summary>
