@@ -60,7 +60,7 @@ namespace velneNex.Umbrella.Utilities.Tiles.Managers
       return newData;
     }
 
-    StandardTileData BuildFlipLayout(ITileDefinition def)
+    ShellTileData BuildFlipLayout(ITileDefinition def)
     {
       var newData = new FlipTileData();
       newData.Title = def.FindProperty<string>("Tile.Title");
