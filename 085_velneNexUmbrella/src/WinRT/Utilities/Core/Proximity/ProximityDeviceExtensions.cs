@@ -96,9 +96,9 @@ namespace velneNex.Umbrella.WinRT.Utilities.Core.Proximity
 			{
 				_log = this.Log();
 				_device = device;
-				// The schedule handle is stored before the work runs, and the work clears it under
-				// the gate, so Dispose can tell which case applies.
-				_scheduled = startPublishingScheduler.Schedule(() =>
+				// The schedule handle is stored only if the work has not run yet, and the work clears it
+				// under the gate, so Dispose can tell which case applies.
+				var scheduled = startPublishingScheduler.Schedule(() =>
 				{
 					// The builder runs outside the lock, so a slow builder does not block Dispose.
 					var message = messageBuilder();
@@ -119,6 +119,13 @@ namespace velneNex.Umbrella.WinRT.Utilities.Core.Proximity
 					// This reads the id outside the lock, for logging only.
 					Log("NDEF message publication #" + _messageId);
 				});
+				lock (_gate)
+				{
+					if (_messageId == null)
+					{
+						_scheduled = scheduled;
+					}
+				}
 			}
 
 			public void Dispose()
@@ -165,7 +172,7 @@ namespace velneNex.Umbrella.WinRT.Utilities.Core.Proximity
 			internal UriPublicationSubscription(IObserver<Unit> observer, ProximityDevice device, Uri uri, IScheduler startPublishingScheduler)
 			{
 				_device = device;
-				_scheduled = startPublishingScheduler.Schedule(() =>
+				var scheduled = startPublishingScheduler.Schedule(() =>
 				{
 					// Everything inside the lock mirrors the binary version, so a concurrent
 					// Dispose sees either the pending schedule or the id.
@@ -179,6 +186,13 @@ namespace velneNex.Umbrella.WinRT.Utilities.Core.Proximity
 							});
 					}
 				});
+				lock (_gate)
+				{
+					if (_messageId == null)
+					{
+						_scheduled = scheduled;
+					}
+				}
 			}
 
 			public void Dispose()
@@ -214,7 +228,7 @@ namespace velneNex.Umbrella.WinRT.Utilities.Core.Proximity
 			internal SubscribeForCustomMessageSubscription(IObserver<INdefMessageData> observer, ProximityDevice device, IScheduler startPublishingScheduler, string messageType)
 			{
 				_device = device;
-				_scheduled = startPublishingScheduler.Schedule(() =>
+				var scheduled = startPublishingScheduler.Schedule(() =>
 				{
 					lock (_gate)
 					{
@@ -227,6 +241,13 @@ namespace velneNex.Umbrella.WinRT.Utilities.Core.Proximity
 						});
 					}
 				});
+				lock (_gate)
+				{
+					if (_subscriptionId == null)
+					{
+						_scheduled = scheduled;
+					}
+				}
 			}
 
 			public void Dispose()
