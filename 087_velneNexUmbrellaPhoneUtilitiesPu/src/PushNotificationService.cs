@@ -172,6 +172,11 @@ namespace velneNex.Umbrella.Phone.Utilities.Push
                                 _ => this.Log().DebugFormat("Received raw notification for channel [{0}]", _channelName),
                                   e => this.Log().ErrorFormat("Error while observing raw notifications for channel [{0}]", _channelName));
                     })
+                .Catch<Uri, Exception>(ex =>
+                    {
+                        this.Log().Error("Push notification channel failed", ex);
+                        return Observable.Empty<Uri>();
+                    })
                 .AsAsyncValue()
                 .SelectValue(_registrar.RegisterDevice);
         }
