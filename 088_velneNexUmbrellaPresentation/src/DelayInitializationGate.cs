@@ -20,11 +20,11 @@ namespace velneNex.Umbrella.Presentation
 			this.Status = startStatus;
 
 			if (autoOpen && !this.IsOpened())
-				scheduler.Schedule(delay, Open);
+				scheduler.Schedule(delay, () => { if (Status != GateStatus.Destroyed) Open(); });
 		}
 
 		/// <summary>
-		/// A scheduled Open throws if the gate was destroyed before the delay ran out.
+		/// Open throws once the gate is destroyed; a scheduled Open is then skipped.
 		/// </summary>
 		public void Open()
 		{
@@ -40,7 +40,7 @@ namespace velneNex.Umbrella.Presentation
 			// Each Close schedules another Open after the delay; repeated closes stack several
 			// pending opens.
 			if (IsAutoReopenEnabled)
-				scheduler.Schedule(delay, Open);
+				scheduler.Schedule(delay, () => { if (Status != GateStatus.Destroyed) Open(); });
 		}
 
 		public void Destroy()
