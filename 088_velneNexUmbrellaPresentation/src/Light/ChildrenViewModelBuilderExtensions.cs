@@ -34,9 +34,9 @@ namespace velneNex.Umbrella.Presentation.Light
 				}
 			}, viewName);
 
-			// The property exposes the subject itself; its value appears only once the child is
-			// actually built.
-			builder.Parent.Properties(property => property.Attach(propertyName, () => subject));
+			// The property takes its value from the subject; its value appears only once the child
+			// is actually built.
+			builder.Parent.Properties(property => property.Attach(propertyName, () => (IObservable<object>)subject));
 
 			return builder;
 		}
