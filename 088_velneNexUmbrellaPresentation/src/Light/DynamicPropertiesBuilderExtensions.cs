@@ -111,7 +111,7 @@ namespace velneNex.Umbrella.Presentation.Light
 					s
 						.Where(m => m.Source != builder)
 						.Select(m => (T)m.Value)
-						.SelectMany(value => observerBuilder(value))
+						.SelectMany(value => Observable.Catch<Unit, Exception>(observerBuilder(value), e => { e.Log().Error("An error occured in the dynamic property", e); return Observable.Empty<Unit>(); }))
 						.Subscribe(Actions<Unit>.Null, e => e.Log().Error("An error occured in the dynamic property", e))
 						.DisposeWith(disposables);
 
