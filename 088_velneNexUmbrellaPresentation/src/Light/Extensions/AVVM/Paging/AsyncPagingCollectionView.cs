@@ -79,7 +79,7 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions.AVVM.Paging
                                             {
                                                 _executing.OnNext(true);
 
-                                                return _source(_startPage, _pageSize);
+                                                return _source(_initialPage, _pageSize);
                                             })
                     .ObserveOn(_dispatcherScheduler)
                     .Select(a => ResetCollection(a))
