@@ -242,14 +242,14 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions.AVVM.Paging
         /// This is the item before the current one, or the first item when the current one is
         /// first. With items A,B,C and current C, TakeWhile gives A,B, Skip(1) leaves B, and B is
         /// returned. With current B, TakeWhile gives A, Skip(1) leaves nothing, and the fallback
-        /// gives A. Returns null when nothing is current.
+        /// gives A. When nothing is current, this is the last item after the last position, else null.
         /// </summary>
         private TValue GetItemAfterMoveCurrentToPrevious()
         {
             TValue current = viewSource.View.CurrentItem as TValue;
             if (current == null)
             {
-                return null;
+                return viewSource.View.IsCurrentAfterLast ? viewSource.View.Cast<TValue>().LastOrDefault() : null;
             }
 
             TValue item =
@@ -270,7 +270,7 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions.AVVM.Paging
             TValue current = viewSource.View.CurrentItem as TValue;
             if (current == null)
             {
-                return null;
+                return viewSource.View.IsCurrentBeforeFirst ? viewSource.View.Cast<TValue>().FirstOrDefault() : null;
             }
 
             TValue item =
