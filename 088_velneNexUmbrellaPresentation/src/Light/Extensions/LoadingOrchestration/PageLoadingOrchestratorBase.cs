@@ -35,6 +35,7 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions.LoadingOrchestration
         {
             public bool CanLoad { get; set; }
             public ISubject<bool> CanLoadSubject { get; set; }
+            public int Version { get; set; }
         }
 
 		/// <summary>
@@ -97,8 +98,8 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions.LoadingOrchestration
             CanLoadState state;
             if (!_canLoadSubjects.TryGetValue(name, out state))
             {
-                // A new name starts with the current global value but raises nothing. Observers of
-                // it therefore receive no value until a change is raised for it or for "*".
+                // A new name starts with the current global value. It raises that value only when it
+                // is true; otherwise observers receive no value until a change is raised for it or for "*".
                 var canLoad = _anyViewNameLoadSubject.CanLoad;
 
 				state = new CanLoadState
@@ -110,6 +111,10 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions.LoadingOrchestration
 				};
 
                 _canLoadSubjects[name] = state;
+                if (canLoad)
+                {
+                    state.CanLoadSubject.OnNext(true);
+                }
             }
 
 			return state;
@@ -137,6 +142,11 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions.LoadingOrchestration
 				namesToNotify.Add(GetCanLoadState(name));
 			}
 
+			foreach (var state in namesToNotify)
+			{
+				state.Version++;
+			}
+
 			// The states to change are chosen now, not when a deferred change fires. A name first
 			// used after this call is not included, and states already at the target value raise
 			// nothing.
@@ -154,8 +164,9 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions.LoadingOrchestration
 					// A deferred change is tied to the current view load, so unloading the view
 					// cancels it before it fires. Until it fires, GetCanLoad keeps returning the
 					// old value.
+					var versions = namesToNotify.ToDictionary(x => x, x => x.Version);
 					Observable.Timer(defer.Value, Schedulers.Default)
-						.Do(_ => RaiseCanLoad(namesToNotify, canLoad))
+						.Do(_ => RaiseCanLoad(namesToNotify.Where(x => x.Version == versions[x]).ToList(), canLoad))
 						.Subscribe(
 							_ => { },
 							exc => this.Log().Error("Listening to timer for orchestration canload", exc))
