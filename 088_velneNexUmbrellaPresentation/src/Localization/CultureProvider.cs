@@ -45,6 +45,9 @@ namespace velneNex.Umbrella.Presentation.Localization
                     Debugger.Break();
                 })
                 .DisposeWith(Subscriptions);
+
+            cultureInfos.OnNext(c);
+            IsCurrentAutoSelected = true;
         }
 
         public IServiceLocator ServiceLocator { get; private set; }
@@ -67,8 +70,8 @@ namespace velneNex.Umbrella.Presentation.Localization
         }
 
         /// <summary>
-        /// The starting value is whatever Current holds when this property is read, and it is null
-        /// until a culture has been assigned.
+        /// The starting value is whatever Current holds when this property is read, and it starts
+        /// as the supported culture nearest to the UI culture at construction.
         /// </summary>
         public IObservable<CultureInfoDecorator> CultureInfos { get { return Observable.StartWith<CultureInfoDecorator>(cultureInfos, Concurrency.Schedulers.Default, current); } }
 
