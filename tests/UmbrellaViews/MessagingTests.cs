@@ -1,17 +1,20 @@
 using System;
 using System.Linq;
 using System.Reactive.Concurrency;
+using System.Reactive.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using Microsoft.Phone.Controls;
+using velneNex.Umbrella.Client.Commands;
 using velneNex.Umbrella.Concurrency;
 using velneNex.Umbrella.Presentation.Light;
 using velneNex.Umbrella.Presentation.Messaging;
 using velneNex.Umbrella.Presentation.Messaging.Prompt;
 using velneNex.Umbrella.Presentation.Messaging.Show;
+using velneNex.Umbrella.Services.Settings;
 using velneNex.Umbrella.Views;
 using velneNex.Umbrella.Views.Messaging;
 using velneNex.Umbrella.Views.Messaging.DisplayStrategies;
@@ -111,6 +114,23 @@ namespace Tests.UmbrellaViews
             PumpUntil(() => cancelled);
             Assert.Null(answer);
             PumpUntil(() => !IsOpen(prompt));
+        }
+
+        [Fact]
+        public void ShowIfNecessary_WhenTheUserAskedNotToSeeItAgain_ShowsNothingAndEnds()
+        {
+            velneNex.Umbrella.Patterns.IoC.Container container;
+            var service = Service(out container);
+            var key = "SwipeTip" + Guid.NewGuid().ToString("N");
+            var settings = new SettingsService<string>(new IsolatedStorageSettingProvider(Scheduler.Immediate, Scheduler.Immediate), Scheduler.Immediate);
+            settings.SetValue(key, true).Wait();
+            var gotIt = new MessagingCommand { Text = "Got it", Command = new CommandProvider2(container.Resolve<ISchedulers>()).Get("Got it", b => b.Execute(_ => { }).Error(e => { })) };
+
+            var done = false;
+            service.ShowIfNecessary(container, "Tip", "Swipe left to delete a video.", key, settings, false, gotIt).Subscribe(_ => done = true);
+
+            PumpUntil(() => done);
+            Assert.DoesNotContain(Popup.OpenPopups, p => p.Child is Panel && ((Panel)p.Child).Children.OfType<ShowControl>().Any());
         }
     }
 }

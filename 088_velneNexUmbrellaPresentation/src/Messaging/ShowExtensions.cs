@@ -44,10 +44,11 @@ namespace velneNex.Umbrella.Presentation.Messaging
 				return ShowIfNecessary( service, serviceLocator, caption, text, settingKey, settingsService, defaultDontShowAgain, new MessagingButton[0] ).SelectValueUnit();
 			}
 
-			Subject<Unit> gate = new Subject<Unit>();
+			ReplaySubject<Unit> gate = new ReplaySubject<Unit>( 1 );
 			// Zip holds the value back until both the dialog has closed and a decorated command
 			// has signalled completion through the gate, in either order.
 			return InnerShow( service, serviceLocator, caption, text, vm => vm.GetCommands( () => gate.OnNext( Unit.Default ), commands ), settingKey, settingsService, defaultDontShowAgain )
+				.Select( r => { if( !r.HasValue ) gate.OnNext( Unit.Default ); return r; } )
 				.SelectUnit()
 				.Zip( gate )
 				.SelectValueUnit();
