@@ -247,10 +247,7 @@ namespace velneNex.Umbrella.Services.BackgroundTransfer
 			{
 				InnerStart();
 
-				// Moves one InQueue unit to Canceled here, and Complete then moves it again. Each
-				// cancel therefore lowers InQueueCount by two and raises CanceledCount by two.
-				GetInternalStats(item.Scope).InQueueCount -= 1;
-				GetInternalStats(item.Scope).CanceledCount += 1;
+				// Complete moves the InQueue unit to Canceled.
 
 				// Observers get CancelException before the item leaves the current subjects inside
 				// Complete.
@@ -466,8 +463,9 @@ namespace velneNex.Umbrella.Services.BackgroundTransfer
 
 						// If Add fails, the entry is marked Error and Complete moves on to the
 						// next entry before the subscriber sees the failure.
+						var target = GetStatusSubject(newItem);
 						Complete(newItem, BackgroundTransferItem.ItemState.Error);
-						GetStatusSubject(newItem).OnError(e);
+						target.OnError(e);
 					}
 				}
 			}
@@ -505,12 +503,18 @@ namespace velneNex.Umbrella.Services.BackgroundTransfer
 						case NotificationKind.OnError:
 							// Complete runs before the subject is notified, so the entry is
 							// already persisted and counted when observers react.
-							Complete(item, BackgroundTransferItem.ItemState.Error);
+							lock (_sync)
+							{
+								Complete(item, BackgroundTransferItem.ItemState.Error);
+							}
 							target.OnError(notification.Exception);
 							break;
 
 						case NotificationKind.OnCompleted:
-							Complete(item, BackgroundTransferItem.ItemState.Completed);
+							lock (_sync)
+							{
+								Complete(item, BackgroundTransferItem.ItemState.Completed);
+							}
 							target.OnNext(BackgroundTransferState.CreateComplete(request.StatusCode));
 							target.OnCompleted();
 							break;

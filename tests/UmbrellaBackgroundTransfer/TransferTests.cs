@@ -55,6 +55,35 @@ namespace Tests.UmbrellaBackgroundTransfer
         }
 
         [Fact]
+        public void RemovingATransferUnderWay_LeavesItCountedNowhere()
+        {
+            UmbrellaApp.Start();
+            var received = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            using (var server = new LocalServer(context =>
+            {
+                received.Set();
+                release.Wait(TimeSpan.FromSeconds(20));
+                context.Response.StatusCode = 201;
+                context.Response.Close();
+            }))
+            {
+                var service = new BackgroundTransferService("isostore:/Transfers" + Guid.NewGuid().ToString("N") + ".sdf", TimeSpan.FromDays(1), 10,
+                    new IsolatedStorageService(), Scheduler.Default, Scheduler.Default);
+                var item = service.Create("Uploads", server.Url + "upload");
+                item.UploadContent = new MemoryStreamProvider(new MemoryStream(Encoding.UTF8.GetBytes("captured video")), "video/mp4");
+                item.Enqueue(Scheduler.Default).Wait();
+                Assert.True(received.Wait(TimeSpan.FromSeconds(20)));
+
+                item.Remove(Scheduler.Default).Wait();
+                release.Set();
+
+                Assert.Equal(0, service.GetStats("Uploads", Scheduler.Immediate).InQueueCount);
+                Assert.Equal(0, service.GetStats("Uploads", Scheduler.Immediate).CanceledCount);
+            }
+        }
+
+        [Fact]
         public void AFailedTransfer_EndsTheItemsStatesWithTheError_AndCountsIt()
         {
             UmbrellaApp.Start();
