@@ -74,18 +74,20 @@ namespace velneNex.Umbrella.Services.BackgroundTransfer
         {
             // Every counter change is pushed to each live view. Views that were already collected
             // are skipped until the next prune.
-            _wrappers.Where(weak => weak.IsAlive)
-                     .ForEach(weak => ((BackgroundTransferStatsWrapper)weak.Target).OnPropertyChanged(propertyName));
+            _wrappers.Select(weak => weak.Target as BackgroundTransferStatsWrapper)
+                     .Where(target => target != null)
+                     .ForEach(target => target.OnPropertyChanged(propertyName));
         }
 
         public IBackgroundTransferStats CreateClone(IScheduler scheduler)
         {
             // There is at most one live view per scheduler. An existing view is reused; otherwise
             // a new one is created and added to the list.
-            var wrapper = _wrappers.FindOrCreate(w => w.IsAlive
-                                                      && ((BackgroundTransferStatsWrapper)w.Target).DispatcherScheduler == scheduler,
-                                                 () => new WeakReference(new BackgroundTransferStatsWrapper(this, scheduler)));
-            return (IBackgroundTransferStats)wrapper.Target;
+            BackgroundTransferStatsWrapper result = null;
+            _wrappers.FindOrCreate(w => (result = w.Target as BackgroundTransferStatsWrapper) != null
+                                        && result.DispatcherScheduler == scheduler,
+                                   () => new WeakReference(result = new BackgroundTransferStatsWrapper(this, scheduler)));
+            return (IBackgroundTransferStats)result;
         }
 
         public void Dispose()
