@@ -20,7 +20,17 @@ namespace velneNex.Umbrella.Services.Settings
 			// save.
 			_dirtySubject
 				.Throttle(TimeSpan.FromSeconds(1), saveScheduler)
-				.Subscribe(_ => Save(),
+				.Subscribe(_ =>
+					{
+						try
+						{
+							Save();
+						}
+						catch (Exception e)
+						{
+							this.Log().Error("Error occured trying to save settings.", e);
+						}
+					},
 					e => this.Log().Error("Error occured trying to save settings.", e))
 				.DisposeWith(_disposables);
 			// The base constructor already added the subject; disposing it twice does nothing
