@@ -22,7 +22,7 @@ namespace velneNex.Umbrella.Views.Behaviors
 
 		private static FieldInfo[] GetDependencyPropertyFields(Type type, string propertyName)
 		{
-			return type.GetFields()
+			return type.GetFields(BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)
 				.Where(field => field.IsStatic && field.IsPublic && field.FieldType == typeof(DependencyProperty) && field.Name == propertyName)
 				.ToArray();
 		}
@@ -77,7 +77,8 @@ namespace velneNex.Umbrella.Views.Behaviors
 				var currentBindingExpression = AssociatedObject.GetBindingExpression(dependencyProperty);
 				if (currentBindingExpression == null)
 				{
-					System.Diagnostics.Debugger.Break();
+					if (System.Diagnostics.Debugger.IsAttached)
+						System.Diagnostics.Debugger.Break();
 					return false;
 				}
 
@@ -131,7 +132,11 @@ namespace velneNex.Umbrella.Views.Behaviors
 				.Maybe(d => d.Dispose());
 
 			subscription = DispatcherScheduler.Instance
-				.Schedule(delay, () => AssociatedObject.SetBinding(dependencyProperty, binding));
+				.Schedule(delay, () =>
+				{
+					if (AssociatedObject != null)
+						AssociatedObject.SetBinding(dependencyProperty, binding);
+				});
 		}
 
 		protected override void OnDetaching()
