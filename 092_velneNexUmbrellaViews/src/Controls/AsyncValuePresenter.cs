@@ -658,9 +658,10 @@ namespace velneNex.Umbrella.Views.Controls
 			}
 			else
 			{
-				// The visual state name is the enum member's name as text. IsAnimationDisabled is
+				// The visual state name is the enum member's name as text, except Value, which maps
+				// to the ValuePresent state. IsAnimationDisabled is
 				// always false in this branch, so transitions animate.
-				stateName = state.ToString();
+				stateName = state == AsyncValueDataState.Value ? valueStateName : state.ToString();
 				VisualStateManager.GoToState(this, stateName, IsAnimationDisabled);
 			}
 		}
