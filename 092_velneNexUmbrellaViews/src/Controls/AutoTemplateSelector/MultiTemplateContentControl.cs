@@ -25,8 +25,8 @@ namespace velneNex.Umbrella.Views.Controls.AutoTemplateSelector
             new DependencyPropertyObserver<TemplateSelectorCollection>();
 
         /// <summary>
-        /// The default collection instance is shared by every control that does not set its own
-        /// Selectors.
+        /// Each control sets its own collection in its constructor, so the default instance is
+        /// not shared.
         /// </summary>
         public static DependencyProperty SelectorsProperty = DependencyPropertyFactory.Register(() => SelectorsProperty,
             new TemplateSelectorCollection(), SelectorsObserver);
@@ -48,6 +48,8 @@ namespace velneNex.Umbrella.Views.Controls.AutoTemplateSelector
                 .Select(collection => collection)
                 .ObserveEnumerable()
                 .Subscribe(__ => InvalidateMeasure());
+
+            Selectors = new TemplateSelectorCollection();
 
 
             // On each size change the first selector that accepts the current size wins, so
