@@ -25,6 +25,11 @@ namespace velneNex.Umbrella.Views.Controls
                     })
                 .Max(item => item.DesiredSize.Height);
 
+            if (double.IsInfinity(width))
+            {
+                width = Children.Cast<UIElement>().Max(item => item.DesiredSize.Width) * Children.Count;
+            }
+
             return new Size(width, height);
         }
 
