@@ -42,6 +42,7 @@ namespace velneNex.Umbrella.Views.Controls
 		private Image _defaultImage;
 		private Image _image;
 		private IScheduler _dispatcher;
+		private bool _imageShown;
 
 		public static void RegisterDecoder(IImageDecoder decoder)
 		{
@@ -288,6 +289,7 @@ namespace velneNex.Umbrella.Views.Controls
 				}
 
 				_image.Source = null;
+				_imageShown = false;
 			}
 		}
 
@@ -367,9 +369,13 @@ namespace velneNex.Umbrella.Views.Controls
 				// An empty OriginalString is ignored the same way, and the current picture stays.
 				if (image != null && !uri.OriginalString.IsNullOrEmpty() && uri != existingUri)
 				{
+					if (image == _image) _imageShown = false;
 					Action onLoaded = () =>
 					{								
 						if (ResolutionDebuggingHintsVisible) ShowResolutionHints(image);
+						// The default image never covers a main image that is already shown.
+						if (image == _defaultImage && _imageShown) return;
+						if (image == _image) _imageShown = true;
 						if (UseAnimations)
 						{
 							VisualStateManager.GoToState(this, visibleState, true);
@@ -436,6 +442,7 @@ namespace velneNex.Umbrella.Views.Controls
 			{
 				// When the uri is null, this image is hidden and its source dropped. For the main
 				// image, the state goes back to DefaultVisible.
+				if (image == _image) _imageShown = false;
 				if (UseAnimations)
 				{
 					VisualStateManager.GoToState(this, invisibleState, true);
@@ -519,7 +526,7 @@ namespace velneNex.Umbrella.Views.Controls
 
 			// A relative BitmapImage may not report pixel sizes yet, so the file is read from the
 			// app package and decoded again only to measure it.
-			if (!bitmapImage.UriSource.IsAbsoluteUri && bitmapImage.PixelWidth == 0) // try to check resolution of file f image not absolute uri
+			if (bitmapImage.UriSource != null && !bitmapImage.UriSource.IsAbsoluteUri && bitmapImage.PixelWidth == 0) // try to check resolution of file f image not absolute uri
 			{
 			    // The leading slash is trimmed and the separators are turned into backslashes so
 			    // that Path.Combine stays under the install folder.
