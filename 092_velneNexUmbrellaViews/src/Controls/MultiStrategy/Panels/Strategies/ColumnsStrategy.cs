@@ -98,9 +98,8 @@ namespace velneNex.Umbrella.Views.Controls.MultiStrategy.Panels.Strategies {
             foreach (var c in children) {
                 var r = new Rect(0, h, width, ElementHeight);
                 c.Arrange(r);
-                // Arrange advances by the arranged RenderSize rather than ElementHeight, so a
-                // child that renders shorter pulls the following ones up.
-                h += c.RenderSize.Height + InterElementMargin;
+                // Arrange advances by ElementHeight, the same slot height that Measure counts.
+                h += ElementHeight + InterElementMargin;
             }
             return new Size(width, h);
         }
