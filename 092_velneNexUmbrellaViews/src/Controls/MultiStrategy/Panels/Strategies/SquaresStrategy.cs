@@ -121,9 +121,8 @@ namespace velneNex.Umbrella.Views.Controls.MultiStrategy.Panels.Strategies {
                 FeaturedSize = 1;
             }
             
-            // Collapsed children get an empty measure. The filtered result is discarded, so they
-            // still count in pc and take a cell below.
-            children.Where(c => {
+            // Collapsed children get an empty measure and are left out of pc and the cells below.
+            children = children.Where(c => {
                                  if (c.Visibility == Visibility.Collapsed) {
                                      c.Measure(Size.Empty);
                                      return false;
@@ -253,6 +252,7 @@ namespace velneNex.Umbrella.Views.Controls.MultiStrategy.Panels.Strategies {
         public Size Arrange(ICollection<UIElement> children, Size finalSize) {
             // Available size
             var width = finalSize.Width;
+            children = children.Where(c => c.Visibility != Visibility.Collapsed).ToArray();
             
             // By convention, the height of the panel is restrained with the element size (which is a square)
             // This does not break the layout, as the availableSize.Height is used when calculating the number
