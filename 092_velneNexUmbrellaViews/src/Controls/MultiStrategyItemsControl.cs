@@ -160,12 +160,14 @@ namespace velneNex.Umbrella.Views.Controls
             // update all cells whenever the collection itself raises a change event
             ItemsSourceObserver.NewValuesForObject(this)
                                .Select(x => x as INotifyCollectionChanged)
-                               .Where(x => x != null)
-                               .SelectMany(x => Observable.FromEventPattern<NotifyCollectionChangedEventHandler, NotifyCollectionChangedEventArgs>(
+                               .Select(x => x == null
+                                   ? Observable.Empty<NotifyCollectionChangedEventArgs>()
+                                   : Observable.FromEventPattern<NotifyCollectionChangedEventHandler, NotifyCollectionChangedEventArgs>(
                                          h => new NotifyCollectionChangedEventHandler(h.Invoke),
                                          h => x.CollectionChanged += h,
                                          h => x.CollectionChanged -= h)
                                          .Select(evt => evt.EventArgs))
+                               .Switch()
                                .Subscribe(ProcessCollectionChanged)
                                .DisposeWith(_disposables);
 
@@ -293,8 +295,9 @@ namespace velneNex.Umbrella.Views.Controls
         {
             var itemsToAdd = ItemsSource;
 
-            // Clearing the panel does not touch addItemQueue.
+            // Clearing the panel also drops any cells still waiting in addItemQueue.
             _itemsPanel.Children.Clear();
+            addItemQueue.Clear();
             
             if (itemsToAdd == null)
             {
@@ -309,10 +312,8 @@ namespace velneNex.Umbrella.Views.Controls
             // hack to get all current template page (in the designer) instantiated
             if (_currentTemplate == null) return;
             
-            // Positions start one past index. Adding three items at 0 queues positions 1, 2 and 3.
-            // AddItem clamps each to the current child count, so the first lands at 0 in an empty
-            // panel.
-            index++;
+            // Positions start at index. Adding three items at 0 queues positions 0, 1 and 2.
+            // AddItem clamps each to the current child count.
             items.ForEach(item => addItemQueue.Enqueue(new Tuple<object, int> { T = item, U = index++ }));
         }
 
@@ -396,8 +397,37 @@ namespace velneNex.Umbrella.Views.Controls
             for (int i = 0; i < number; i++)
             {
                 // Each RemoveAt shifts later children down, so the same index is removed
-                // repeatedly.
-                _itemsPanel.Children.RemoveAt(index);
+                // repeatedly. Items without a cell yet are dropped from the queue instead.
+                if (index < _itemsPanel.Children.Count)
+                {
+                    _itemsPanel.Children.RemoveAt(index);
+                }
+                else
+                {
+                    RemoveQueuedItem(index);
+                }
+            }
+        }
+
+        private void RemoveQueuedItem(int index)
+        {
+            var offset = index - _itemsPanel.Children.Count;
+            var pending = addItemQueue.ToList();
+            addItemQueue.Clear();
+            for (int i = 0; i < pending.Count; i++)
+            {
+                if (i != offset) addItemQueue.Enqueue(pending[i]);
+            }
+        }
+
+        private void ReplaceQueuedItem(int index, object item)
+        {
+            var offset = index - _itemsPanel.Children.Count;
+            var pending = addItemQueue.ToList();
+            addItemQueue.Clear();
+            for (int i = 0; i < pending.Count; i++)
+            {
+                addItemQueue.Enqueue(i == offset ? new Tuple<object, int> { T = item, U = pending[i].U } : pending[i]);
             }
         }
 
@@ -407,6 +437,13 @@ namespace velneNex.Umbrella.Views.Controls
 
             foreach (var item in items)
             {
+                // Items without a cell yet are swapped in the queue.
+                if (curIndex >= _itemsPanel.Children.Count)
+                {
+                    ReplaceQueuedItem(curIndex++, item);
+                    continue;
+                }
+
                 // Replace keeps the existing cell and visual and only swaps its DataContext.
                 var content = _itemsPanel.Children[curIndex++] as ContentControl;
 

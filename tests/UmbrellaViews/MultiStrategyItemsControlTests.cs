@@ -1,0 +1,42 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Threading;
+using velneNex.Umbrella.Views.Controls;
+using Xunit;
+
+namespace Tests.UmbrellaViews
+{
+    [Collection("PhoneHost")]
+    public class MultiStrategyItemsControlTests
+    {
+        private static void PumpUntil(Func<bool> condition)
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(10); !condition(); Thread.Sleep(10))
+            {
+                if (DateTime.UtcNow > end) throw new TimeoutException("The condition never held.");
+                DispatcherLoop.Current.Pump();
+            }
+        }
+
+        [Fact]
+        public void AnItemInsertedAtTheTop_GetsTheFirstCell()
+        {
+            UmbrellaApp.Start();
+            var videos = new ObservableCollection<string> { "Lake", "Harbour" };
+            var list = new MultiStrategyItemsControl { ItemTemplate = new DataTemplate { ContentFactory = () => new TextBlock() }, ItemsSource = videos };
+            list.RaiseLoaded();
+            var cells = ((Panel)VisualTreeHelper.GetChild(list, 0)).Children;
+            PumpUntil(() => cells.Count == 2);
+
+            videos.Insert(0, "Skaters");
+            PumpUntil(() => cells.Count == 3);
+
+            Assert.Equal(videos, cells.Cast<FrameworkElement>().Select(c => (string)c.DataContext));
+        }
+    }
+}
