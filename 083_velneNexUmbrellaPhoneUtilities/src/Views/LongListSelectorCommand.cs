@@ -31,10 +31,20 @@ namespace velneNex.Umbrella.Phone.Utilities.Views
 			obj.SetValue(CommandProperty, value);
 		}
 
+		private static readonly DependencyProperty SubscriptionProperty = DependencyProperty.RegisterAttached(
+			"Subscription",
+			typeof(IDisposable),
+			typeof(LongListSelectorCommand),
+			new PropertyMetadata(null));
+
 		static void OnSelectedItemCommandChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
-			// Only a non-null command on a LongListSelector is wired; clearing or replacing the
-			// command leaves earlier subscriptions attached.
+			// Clearing or replacing the command ends the earlier subscription; only a non-null
+			// command on a LongListSelector is wired.
+			var old = sender.GetValue(SubscriptionProperty) as IDisposable;
+			if (old != null)
+				old.Dispose();
+			sender.ClearValue(SubscriptionProperty);
 			if (e.NewValue != null && sender as LongListSelector != null)
 			{
 
@@ -42,14 +52,14 @@ namespace velneNex.Umbrella.Phone.Utilities.Views
 				// skips hooking or unhooking once it has been collected.
 				var weak = new WeakReference(sender as LongListSelector);
 
-				Observable.FromEventPattern<SelectionChangedEventHandler, SelectionChangedEventArgs>(
+				sender.SetValue(SubscriptionProperty, Observable.FromEventPattern<SelectionChangedEventHandler, SelectionChangedEventArgs>(
 					h => new SelectionChangedEventHandler(h),
 					h => weak.Target.Maybe<LongListSelector>(s => s.SelectionChanged += h),
 					h => weak.Target.Maybe<LongListSelector>(s => s.SelectionChanged -= h))
 						 .Where(a => a.EventArgs.AddedItems != null && a.EventArgs.AddedItems.Count == 1 && a.EventArgs.AddedItems[0] != null)
 						 .Select(p => (weak.Target as LongListSelector).SelectOrDefault(a => a.SelectedItem, null))
 						 .SubscribeOnDispatcher()
-						  .Subscribe((e.NewValue as ICommand).Execute);
+						  .Subscribe((e.NewValue as ICommand).Execute));
 			}
 		}
 	}

@@ -32,9 +32,22 @@ namespace velneNex.Umbrella.Views.Controls
 			obj.SetValue(CommandProperty, value);
 		}
 
+		private static readonly DependencyProperty SubscriptionProperty = DependencyProperty.RegisterAttached(
+			"Subscription",
+			typeof(IDisposable),
+			typeof(SelectorCommand),
+			new PropertyMetadata(null));
+
 		private static void OnCommandChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
 			var uiElement = sender as Selector;
+			if (uiElement != null)
+			{
+				var old = uiElement.GetValue(SubscriptionProperty) as IDisposable;
+				if (old != null)
+					old.Dispose();
+				uiElement.ClearValue(SubscriptionProperty);
+			}
 			// Build subscription only when the two values are not null.
 			if (e.NewValue != null && uiElement != null)
 			{
@@ -44,7 +57,7 @@ namespace velneNex.Umbrella.Views.Controls
 				// Order matters: the parameter is read before SelectedItem is cleared, and
 				// CanExecute is checked after the clear, so the selection resets even when the
 				// command refuses. Deselections and multi-item changes are filtered out first.
-				Observable
+				uiElement.SetValue(SubscriptionProperty, Observable
 					.FromEventPattern<SelectionChangedEventHandler, SelectionChangedEventArgs>(
 						h => h.Invoke,
 						h => weak.Target.Maybe<Selector>(s => s.SelectionChanged += h),
@@ -57,7 +70,7 @@ namespace velneNex.Umbrella.Views.Controls
 					         	})
 					.Where(icommand.CanExecute)
 					.SubscribeOn(System.Reactive.Concurrency.DispatcherScheduler.Instance)
-					.Subscribe(icommand.Execute)
+					.Subscribe(icommand.Execute))
 					;
 			}
 		}
