@@ -41,6 +41,8 @@ namespace velneNex.Umbrella.Views.Controls
 				}
 			}
 
+			if (desiredSize.IsEmpty && (!double.IsNaN(Width) || !double.IsNaN(Height)))
+				desiredSize = new Size(0, 0);
 			if (!double.IsNaN(Width))
 				desiredSize.Width = Width;
 			if (!double.IsNaN(Height))
