@@ -27,10 +27,10 @@ namespace velneNex.Umbrella.Views.Extensions
         public static IObservable<EventPattern<TArgs>> FromEventPattern<THandler, TArgs>(Action<THandler> addHandler, Action<THandler> removeHandler, DependencyObject element, UiEventSubscriptionsOptions options)
             where TArgs : EventArgs
         {
-            // With Default, both flags count as set and the event is passed straight through with
-            // no dispatcher involved.
+            // With Default, only the subscribe flag is set, so handlers are added directly and
+            // removed on the dispatcher.
             var immediateSub = (options & UiEventSubscriptionsOptions.ImmediateSubscribe) == UiEventSubscriptionsOptions.ImmediateSubscribe;
-            var immediateUnsub = (options & UiEventSubscriptionsOptions.ImmediateSubscribe) == UiEventSubscriptionsOptions.ImmediateSubscribe;
+            var immediateUnsub = (options & UiEventSubscriptionsOptions.ImmediateUnsubscribe) == UiEventSubscriptionsOptions.ImmediateUnsubscribe;
 
             // Both flags set: the handler is added and removed on whichever thread subscribes or
             // disposes.
