@@ -7,6 +7,30 @@ namespace velneNex.Umbrella.Views.Extensions
 {
 	public static class ScrollViewerExtensions
 	{
+		private static readonly DependencyProperty AnimatedVerticalOffsetProperty = DependencyProperty.RegisterAttached(
+			"AnimatedVerticalOffset", typeof( double ), typeof( ScrollViewerExtensions ), new PropertyMetadata( 0.0, OnAnimatedVerticalOffsetChanged ) );
+
+		private static readonly DependencyProperty AnimatedHorizontalOffsetProperty = DependencyProperty.RegisterAttached(
+			"AnimatedHorizontalOffset", typeof( double ), typeof( ScrollViewerExtensions ), new PropertyMetadata( 0.0, OnAnimatedHorizontalOffsetChanged ) );
+
+		private static void OnAnimatedVerticalOffsetChanged( DependencyObject d, DependencyPropertyChangedEventArgs e )
+		{
+			var scrollViewer = d as ScrollViewer;
+			if( scrollViewer != null )
+			{
+				scrollViewer.ScrollToVerticalOffset( (double)e.NewValue );
+			}
+		}
+
+		private static void OnAnimatedHorizontalOffsetChanged( DependencyObject d, DependencyPropertyChangedEventArgs e )
+		{
+			var scrollViewer = d as ScrollViewer;
+			if( scrollViewer != null )
+			{
+				scrollViewer.ScrollToHorizontalOffset( (double)e.NewValue );
+			}
+		}
+
 		public static void ScrollIntoView( this ScrollViewer viewer, FrameworkElement element )
 		{
 			if( viewer == null )
@@ -108,18 +132,22 @@ namespace velneNex.Umbrella.Views.Extensions
 
 			var animationY = new DoubleAnimation
 				{
+					From = viewer.VerticalOffset,
 					To = offsetY,
 					Duration = duration
 				};
 
 			var animationX = new DoubleAnimation
 				{
+					From = viewer.HorizontalOffset,
 					To = offsetX,
 					Duration = duration
 				};
 
 			Storyboard.SetTarget( animationY, viewer );
 			Storyboard.SetTarget( animationX, viewer );
+			Storyboard.SetTargetProperty( animationY, new PropertyPath( AnimatedVerticalOffsetProperty ) );
+			Storyboard.SetTargetProperty( animationX, new PropertyPath( AnimatedHorizontalOffsetProperty ) );
 			storyboard.Children.Add( animationX );
 			storyboard.Children.Add( animationY );
 
