@@ -84,9 +84,9 @@ namespace velneNex.Umbrella.Views.Extensions
 				items = items.Where( x => filter( x.WidthDifference ) && filter( x.HeightDifference ) );
 			}
 
-			// Differences are summed before taking the absolute value, so opposite signs cancel: a
-			// size 10 wider and 10 shorter than the target scores 0.
-			var closest = items.OrderBy( x => Math.Abs( x.WidthDifference + x.HeightDifference ) ).Select( x => x.Value ).FirstOrDefault();
+			// Absolute differences are summed, so opposite signs do not cancel: a size 10 wider and
+			// 10 shorter than the target scores 20.
+			var closest = items.OrderBy( x => Math.Abs( x.WidthDifference ) + Math.Abs( x.HeightDifference ) ).Select( x => x.Value ).FirstOrDefault();
 
 			return closest;
 		}
