@@ -296,7 +296,7 @@ namespace velneNex.Umbrella.Views.Localization
         }
 
 
-        private static readonly Regex resourceCodeRegex = new Regex(@"^(?<prefix>[^/]+)/((?<firstProperty>[^:]+):)?(?<firstName>[^;]+);?(?<properties>.*)$", LocalizationRegexOptions);
+        private static readonly Regex resourceCodeRegex = new Regex(@"^(?<prefix>[^/]+)/((?<firstProperty>[^:;]+):)?(?<firstName>[^;]+);?(?<properties>.*)$", LocalizationRegexOptions);
 
         private static readonly Regex subResourceCodeRegex = new Regex(@"^(?<property>[^:]+)(:(?<name>.*))?$", LocalizationRegexOptions);
 
