@@ -42,9 +42,11 @@ namespace velneNex.Umbrella.Presentation.Light
                     AutoResetEvent mre = new AutoResetEvent(false);
                     Scheduler.Schedule(_dispatcher, () =>
                         {
-                            // The recursive call runs on the UI thread, so it takes the direct
-                            // path below.
-                            res = Get(id, view, scope);
+                            // Runs on the dispatcher scheduler and reads the resources directly,
+                            // unwrapping LocalizedString as the path below does.
+                            var value = view.Resources.GetValueOrDefault(id, "[" + id + "]");
+                            var lsv = value as LocalizedString;
+                            res = lsv != null ? lsv.Value : value;
                             mre.Set();
                         });
 
