@@ -75,6 +75,19 @@ namespace Tests.UmbrellaPhone
         }
 
         [Fact]
+        public void NavigateTo_AUri_PassesItsOwnAndTheGivenParameters()
+        {
+            PhoneApplicationFrame frame;
+            var controller = Controller(out frame);
+            controller.NavigateTo(new Uri(Root + "DetailsPage.xaml?from=list", UriKind.Relative), null, Id("7"));
+            PumpUntil(() => frame.Content is DetailsPage);
+
+            var query = ((DetailsPage)frame.Content).NavigationContext.QueryString;
+            Assert.Equal("list", query["from"]);
+            Assert.Equal("7", query["id"]);
+        }
+
+        [Fact]
         public void NavigateTo_APageInTheHistory_GoesBackToIt_AndRemovePreviousTrimsTheBackStack()
         {
             PhoneApplicationFrame frame;

@@ -174,7 +174,7 @@ namespace velneNex.Umbrella.Presentation.Navigation
 
                 // Only the parameters are taken from the uri; its path is used only to find the
                 // registered page.
-                NavigateTo(page, _defaultBackStrategy, entity, uri.GetParameters().ToArray());
+                NavigateTo(page, _defaultBackStrategy, entity, uri.GetParameters().Concat(parameters).ToArray());
             });
         }
 
@@ -271,11 +271,12 @@ namespace velneNex.Umbrella.Presentation.Navigation
                             .Subscribe();
                         _rootFrame.GoBack();
                     }
-                    finally
+                    catch
                     {
-                        // This runs as soon as the first GoBack is started, so the flag is cleared
-                        // again before later steps complete; the Finally above clears it too.
+                        // If starting the unwind fails, the flag is cleared here; otherwise the
+                        // Finally above clears it once all steps complete.
                         _unwrapping = false;
+                        throw;
                     }
                 });
             }
@@ -396,7 +397,7 @@ namespace velneNex.Umbrella.Presentation.Navigation
 
             // The previous page is taken from the uri captured at Navigating, because by now the
             // frame's current source is already the target.
-            var navigatedArgs = new NavigatedToEventArgs<TPage>(navigationEventArgs, _navigationHelper.NavigationMode, target, current,null);
+            var navigatedArgs = new NavigatedToEventArgs<TPage>(navigationEventArgs, _navigationHelper.SelectOrDefault(h => h.NavigationMode, navigationEventArgs.NavigationMode), target, current,null);
 
             _observeNavigatedSubject.OnNext(navigatedArgs);
 
