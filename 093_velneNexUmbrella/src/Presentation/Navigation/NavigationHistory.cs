@@ -101,7 +101,8 @@ namespace velneNex.Umbrella.Presentation.Navigation
 					{
 						// A pending request is stored in place of a bare URI, so any extra data it
 						// holds is kept.
-						var request = _pendingRequests.FirstOrDefault(r => r.CompareWithoutFragment(_navigationStack.Last()) != 0);
+						var target = NavigationRequest.FromUri(uri);
+						var request = _pendingRequests.FirstOrDefault(r => r.CompareWithoutFragment(target) == 0);
 						if (request.IsNull())
 							_navigationStack.Add(NavigationRequest.FromUri(uri));
 						else
