@@ -25,6 +25,7 @@ namespace velneNex.Umbrella.Views.Behaviors
 
         private IDisposable disposable;
         private string filename;
+        private bool navigatingToSource;
         
         /// <summary>
         /// Gets/sets the content source.
@@ -42,6 +43,7 @@ namespace velneNex.Umbrella.Views.Behaviors
             if (behavior != null && behavior.AssociatedObject != null)
             {
                 WebBrowser browser = behavior.AssociatedObject;
+                behavior.navigatingToSource = true;
 
                 if ((e.NewValue as string).HasValue())
                 {
@@ -103,11 +105,12 @@ namespace velneNex.Umbrella.Views.Behaviors
                     handler => AssociatedObject.LoadCompleted -= handler);
 
                 // Interception starts only after the first LoadCompleted, so the initial load of
-                // the bound content is never cancelled. Every Navigating event after that goes
-                // through the filter below.
+                // the bound content is never cancelled; that load no longer counts as the
+                // behavior's own. Every Navigating event after that goes through the filter below.
                 disposable = webBrowserDoneLoadingEvent.Take(1)
+                    .Do(_ => navigatingToSource = false)
                     .SelectMany(_ => webBrowserNavigatingEvent)
-                    .Where(args => filename == null || args.EventArgs.Uri != new Uri(filename, UriKind.Relative))
+                    .Where(args => IsForeignNavigation(args.EventArgs.Uri))
                     .Subscribe(
                         f =>
                         {
@@ -136,6 +139,16 @@ namespace velneNex.Umbrella.Views.Behaviors
                             }
                         });
             }
+        }
+
+        private bool IsForeignNavigation(Uri uri)
+        {
+            if (navigatingToSource)
+            {
+                navigatingToSource = false;
+                return false;
+            }
+            return filename == null || uri != new Uri(filename, UriKind.Relative);
         }
 
         private void DeleteFile(IsolatedStorageFile store)
@@ -205,7 +218,13 @@ namespace velneNex.Umbrella.Views.Behaviors
         ~WebBrowserBehavior()
         {
             // Removes a leftover temporary file if the behavior was never detached.
-            Dispose();
+            if (filename != null)
+            {
+                using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                {
+                    DeleteFile(store);
+                }
+            }
         }
     }
 }
