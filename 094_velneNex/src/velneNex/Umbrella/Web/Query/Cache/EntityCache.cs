@@ -57,8 +57,9 @@ namespace velneNex.Umbrella.Web.Query.Cache
                 case CachePolicy.CacheAndRefresh:
                     return CacheAndRefreshPolicy(observer);
                 case CachePolicy.NoCache:
-                    return CacheAndRefreshPolicy(observer);
+                    return NoCachePolicy(observer);
                 case CachePolicy.CacheOnly:
+                    return CacheOnly(observer);
                 case CachePolicy.CacheThenRefresh:
                     return CacheThenRefreshPolicy(observer);
                 case CachePolicy.Discard:
