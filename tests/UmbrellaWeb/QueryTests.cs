@@ -2,10 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Text;
 using Umbrella.Web.Serialization.Json;
 using velneNex.Umbrella.Patterns.Serialization;
+using velneNex.Umbrella.Web.Cache;
 using velneNex.Umbrella.Web.Query;
 using Xunit;
 
@@ -87,6 +89,16 @@ namespace Tests.UmbrellaWeb
                 Assert.Contains("name=\"file_data\"; filename=\"clip.mp4\"\r\nContent-Type: video/mp4\r\n\r\nMOVIE", uploaded);
                 Assert.Contains("name=\"ticket_id\"\r\n\r\nt-1", uploaded);
             }
+        }
+
+        [Fact]
+        public void ACachedQuery_KeysItsKeptParametersAsSent_WhenOthersAreIgnored()
+        {
+            var container = UmbrellaApp.Start();
+            container.Register<ICacheService>(new WeakReferenceMemoryCache(Scheduler.Immediate, Scheduler.Immediate, Scheduler.Immediate, TimeSpan.FromMinutes(1)));
+            var query = container.Resolve<IQueryBuilderFactory>().Get(new Uri("http://127.0.0.1/search?q=rock%26roll&hd&token=t-1")).ToQuery()
+                .Cache(TimeSpan.FromMinutes(5)).CacheIgnoreParameter("token");
+            Assert.Equal("http://127.0.0.1/search?q=rock%26roll&hd", query.Uri.ToString());
         }
 
         [Fact]

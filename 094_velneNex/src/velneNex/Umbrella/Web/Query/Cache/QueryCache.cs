@@ -76,7 +76,7 @@ namespace velneNex.Umbrella.Web.Query.Cache
                                                     .Select(p =>
                                                     {
                                                         var s = p.Split('=');
-                                                        return new { Param = Uri.UnescapeDataString(s[0]), Value = s.Length > 1 ? Uri.UnescapeDataString(p) : string.Empty };
+                                                        return new { Param = Uri.UnescapeDataString(s[0]), Value = p };
                                                     })
                                                     .Where(k => !_ignoredQueryParameters.Contains(k.Param))
                                                     .Select(k => k.Value)
