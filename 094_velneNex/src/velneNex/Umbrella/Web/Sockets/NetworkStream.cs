@@ -101,7 +101,25 @@ namespace velneNex.Umbrella.Web.Sockets
 		/// </summary>
 		internal void Restore(int length)
 		{
-			_alreadyRead -= length;
+			if (length <= _alreadyRead)
+			{
+				_alreadyRead -= length;
+			}
+			else
+			{
+				lock (_pendingBytes)
+				{
+					var remaining = _pendingBytes.ToArray();
+					_pendingBytes.Clear();
+					_pendingBytes.Enqueue(LastReadBuffer.Skip(LastReadBuffer.Length - length).ToArray());
+					for (var i = 0; i < remaining.Length; i++)
+					{
+						_pendingBytes.Enqueue(i == 0 ? remaining[i].Skip(_alreadyRead).ToArray() : remaining[i]);
+					}
+					_alreadyRead = 0;
+					_pendingEvent.Set();
+				}
+			}
 			if (length < 0)
 			{
 				throw new Exception("TODO: Restore more data");
