@@ -89,9 +89,9 @@ namespace velneNex.Umbrella.Web.Sockets
 				var utf8 = new UTF8Encoding(false);
 				using (var tw = new StreamWriter(ms, utf8))
 				{
-					var path = uri.GetComponents(UriComponents.Path | UriComponents.Query, UriFormat.Unescaped);
+					var path = uri.GetComponents(UriComponents.Path | UriComponents.Query, UriFormat.UriEscaped);
 
-					// The path and query are sent unescaped, as the request line.
+					// The path and query are sent escaped, as the request line.
 					tw.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1} HTTP/1.1", method.ToUpperInvariant(), path));
 					tw.WriteLine(string.Format(CultureInfo.InvariantCulture, "Host: {0}", uri.Host));
 
