@@ -95,6 +95,9 @@
           }
           catch (Exception)
           {
+            // No usable match: clear both so listeners see that no disc/cut was found.
+            Disc = null;
+            Cut = null;
           }
         }
       }
