@@ -229,11 +229,10 @@
 
       internal void GetSimilar()
       {
-        // "&sort=relevance" is always appended after Sort, so a sort that was set appears twice in
-        // the query.
+        // "&sort=relevance" is appended only when no sort was set, so the query carries one sort.
         string work = APIConstants.SIMILAR + MiroviaID +
           Output + Artist + Title + DiscCut +
-          Sort + MaxReturns + "&sort=relevance&h&xml";
+          Sort + MaxReturns + (string.IsNullOrEmpty(sort) ? "&sort=relevance" : string.Empty) + "&h&xml";
 
         SubmitGet(work, APIConstants.API_URL);
       }
