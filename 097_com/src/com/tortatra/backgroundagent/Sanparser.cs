@@ -67,7 +67,7 @@ namespace com.tortatra.backgroundagent
             };
 
             san.UiMode = ((a_Header[1] >> 4) & 0x03);
-            san.Initiator = ((a_Header[1] >> 4) & 0x08);
+            san.Initiator = ((a_Header[1] >> 3) & 0x01);
             san.SessionId = (a_Header[5] << 8 | (a_Header[6] & 0xFF));
 
             int uriSize = a_Header[7];
