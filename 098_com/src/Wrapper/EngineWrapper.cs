@@ -80,7 +80,7 @@ namespace Wrapper
 			}
 
 			// if IMEI not available right now => wait up to 2 seconds (do not block permanently in case of nativeCellular error)
-			if (DeviceId.Length == 0)
+			if (DeviceId.Length == 0 && nativeCellular != null)
 			{
 				Stopwatch stopwatch = new Stopwatch();
 				stopwatch.Start();
@@ -554,11 +554,11 @@ namespace Wrapper
 							// 1.5 s.
 							a_OutIntent.putExtra("SyncHistoryDuration", (syncDuration * 10 * 1000 * 1000) / 1000); // 100 nanosecond
 
-							a_OutIntent.putExtra("SyncHistoryDbNumber", 1);
+							a_OutIntent.putExtra("SyncHistoryDbNumber", nbDatabases);
 							int databaseId = 0;
 							for (int idx = 0; idx < nbDatabases; idx++)
 							{
-								a_OutIntent.putExtra("SyncHistoryDbId" + databaseId, 2);
+								a_OutIntent.putExtra("SyncHistoryDbId" + databaseId, GetDatabaseId(Convert.ToString(scopesUsed.GetValue(idx))));
 								a_OutIntent.putExtra("SyncHistoryLastError" + databaseId, ConvertToReturnCode(Convert.ToInt64(errorCode.GetValue(idx))));
 
 								a_OutIntent.putExtra("SyncHistoryClientAdded" + databaseId, clientAdded.GetValue(idx));
@@ -567,6 +567,7 @@ namespace Wrapper
 								a_OutIntent.putExtra("SyncHistoryServerAdded" + databaseId, added.GetValue(idx));
 								a_OutIntent.putExtra("SyncHistoryServerUpdated" + databaseId, serverUpdated.GetValue(idx));
 								a_OutIntent.putExtra("SyncHistoryServerDeleted" + databaseId, serverDeleted.GetValue(idx));
+								databaseId++;
 							}
 
 							ret = 0;
