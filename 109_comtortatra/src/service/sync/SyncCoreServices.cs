@@ -862,10 +862,17 @@ namespace com.tortatra.service.sync
         /// </summary>
         protected static void enableSyncable(Context a_Context, bool a_Syncable)
         {
-            // Convert.ToInt32 needs a value that converts to an integer; a non-numeric string
-            // makes it throw FormatException.
             object obj = getPreference(a_Context, "UISettings", "synconceperday");
-            enableAutoSync(a_Context, Convert.ToInt32(obj) == REMINDER_NONE, a_Syncable);
+            bool bAutoSync = false;
+            try
+            {
+                bAutoSync = Convert.ToInt32(obj) == REMINDER_NONE;
+            }
+            catch (FormatException)
+            {
+                // A non-numeric value (such as the text default) leaves auto sync off.
+            }
+            enableAutoSync(a_Context, bAutoSync, a_Syncable);
         }
         /// <summary>
         /// Unlike the public overload, this lets the caller choose PARAM_SYNCABLE.

@@ -265,7 +265,16 @@ namespace com.tortatra.service.phonebackupClient
             Object oSyncValue = PhonebackupSyncCoreServices.getPreference(a_Client, "UISettings", "synconceperday");
 
             // Auto sync is turned on only when the stored value is exactly 0.
-            enableAutoSync(a_Client, Convert.ToInt32(oSyncValue) == 0, a_Syncable);
+            bool bAutoSync = false;
+            try
+            {
+                bAutoSync = Convert.ToInt32(oSyncValue) == 0;
+            }
+            catch (FormatException)
+            {
+                // A non-numeric value (such as the text default) leaves auto sync off.
+            }
+            enableAutoSync(a_Client, bAutoSync, a_Syncable);
         }
 
         protected static void enableAutoSync(IPhonebackupClient a_Client, bool a_AutoSync, bool a_Syncable)
