@@ -199,11 +199,11 @@ namespace Platform
                 this.m_downloadStringCompletedTimeOutTimer.Change(Timeout.Infinite, Timeout.Infinite);
             }
 
-            if (e.Cancelled == false)
+            if (e.Cancelled == false || this.IsTimedOut == true)
             {
-                // A retry happens only when the completion was not cancelled, retries remain, and
-                // the attempt either failed or was flagged as timed out. Otherwise the result goes
-                // to subscribers.
+                // A retry happens only when the completion was not cancelled or was cancelled by
+                // the timeout, retries remain, and the attempt either failed or was flagged as
+                // timed out. Otherwise the result goes to subscribers.
                 if (this.RetriesRemaining > 0 && (e.Error != null || this.IsTimedOut == true))
                 {
                     // The counter is filled only in Initialize and is shared by both download
@@ -234,7 +234,7 @@ namespace Platform
                 this.m_openReadTimeOutTimer.Change(Timeout.Infinite, Timeout.Infinite);
             }
 
-            if (e.Cancelled == false)
+            if (e.Cancelled == false || this.IsTimedOut == true)
             {
                 if (this.RetriesRemaining > 0 && (e.Error != null || this.IsTimedOut == true))
                 {

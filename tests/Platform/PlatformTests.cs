@@ -5,6 +5,7 @@ using System.IO.IsolatedStorage;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
@@ -149,6 +150,24 @@ namespace Tests.Platform
                 Assert.Equal(succeeds, args.Error == null);
                 Assert.Equal(remaining, client.RetriesRemaining);
                 Assert.Equal(Math.Min(failures + 1, retries + 1), hits);
+            }
+        }
+
+        [Fact]
+        public async Task WebClient_RetriesADownloadThatTimesOut_WhileRetriesRemain()
+        {
+            int hits = 0;
+            using (var server = new LocalServer(ctx => { if (Interlocked.Increment(ref hits) == 1) Thread.Sleep(3000); Reply(ctx, 200, "done"); }))
+            using (var client = new MiroviaWebClient(10, 1, 500))
+            {
+                var done = new TaskCompletionSource<DownloadStringCompletedEventArgs>(TaskCreationOptions.RunContinuationsAsynchronously);
+                client.DownloadStringCompleted += (s, e) => done.TrySetResult(e);
+                client.DownloadStringAsync(new Uri(server.Url));
+
+                DownloadStringCompletedEventArgs args = await done.Task.WaitAsync(TimeSpan.FromSeconds(10));
+                Assert.False(args.Cancelled);
+                Assert.Equal("done", args.Result);
+                Assert.Equal(0, client.RetriesRemaining);
             }
         }
 
