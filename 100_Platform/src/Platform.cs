@@ -138,6 +138,7 @@ namespace Platform
 				if (CurrentNetworkType == NetworkInterfaceType.Unknown) {
 					Logger.Log.Logger.Log("IsWifi: zzzz(5000).   (NetworkInterfaceType.Unknown)");
 					System.Threading.Thread.Sleep(5000);
+					CurrentNetworkType = NetworkInterface.NetworkInterfaceType;
 				}
 
 
