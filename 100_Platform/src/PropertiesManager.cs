@@ -1,5 +1,6 @@
 using System;
 using System.IO.IsolatedStorage;
+using System.Threading;
 using System.Windows;
 
 namespace Platform
@@ -38,14 +39,23 @@ namespace Platform
                 bool bcontains = false;
                 object result = null;
 
-                // Resource lookups go through the UI thread. When called off that thread,
-                // BeginInvoke does not wait, so the default can be missed and an empty string is
-                // returned.
-                UIThread.Invoke(() => bcontains = m_ResourceDictionary.Contains(key));
-                if (bcontains)
+                // Resource lookups go through the UI thread; wait until the lookup has run there,
+                // but at most a second, so a busy UI thread cannot hold the caller.
+                ManualResetEvent done = new ManualResetEvent(false);
+                UIThread.Invoke(() =>
                 {
-                    UIThread.Invoke(() => result = m_ResourceDictionary[key]);
-                }
+                    try
+                    {
+                        bcontains = m_ResourceDictionary.Contains(key);
+                        if (bcontains)
+                            result = m_ResourceDictionary[key];
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                });
+                done.WaitOne(1000);
 
                 // Else return empty string.
                 return result != null ? result : string.Empty;

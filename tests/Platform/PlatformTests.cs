@@ -53,6 +53,19 @@ namespace Tests.Platform
         }
 
         [Fact]
+        public void Properties_AResourceDefaultIsReadFromAnotherThreadToo()
+        {
+            resources["carrier_name"] = "Default Carrier";
+            Task<object> read = Task.Run(() => PropertiesManager.GetProperty("carrier_name"));
+            while (!read.IsCompleted)
+            {
+                DispatcherLoop.Current.Pump();
+                Thread.Sleep(10);
+            }
+            Assert.Equal("Default Carrier", read.Result);
+        }
+
+        [Fact]
         public void SetURLs_ReadsTheServerUrlsFromTheProperties()
         {
             resources["radio_server_url"] = "http://radio.example";
