@@ -254,7 +254,11 @@ namespace Product_Support_Tool
                     ServiceSettings.imd.DebugLog(ServiceSettings.strDebugMsg);
 
                     PWDBox.Password = "";
-                    ServiceSettings.m_PageSettings.Get_PageSettings()[int.Parse(m_strPageID)].bPassSPC = false;
+                    int iPageID;
+                    if (int.TryParse(m_strPageID, out iPageID))
+                    {
+                        ServiceSettings.m_PageSettings.Get_PageSettings()[iPageID].bPassSPC = false;
+                    }
                     if (m_uSPCRetryCount > 0)
                     {
                         m_uSPCRetryCount--;
