@@ -17,10 +17,10 @@ namespace RcseHub
 
         private RcseEngine rcseEngine = null;
         /// <summary>
-        /// Static, so every handler instance shares one timer and timeUp flag.
+        /// Each handler instance has its own timer and timeUp flag.
         /// </summary>
-        private static System.Threading.Timer timer;
-        private static Boolean timeUp;
+        private System.Threading.Timer timer;
+        private Boolean timeUp;
 
         public static Boolean testMode;
         public static AutoResetEvent autoResetEvent;
@@ -47,7 +47,7 @@ namespace RcseHub
 
             deferredQueueData = new Queue<RcseOBAData>();
 
-            // Resets the shared flag for all instances, not only this one.
+            // Resets this instance's flag.
             timeUp = false;
         }
 
