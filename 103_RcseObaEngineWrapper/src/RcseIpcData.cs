@@ -286,8 +286,8 @@ namespace RcseObaEngineWrapper
         public int Encode()
         {
             // If building the line throws, for example when a setter stored a null string and
-            // .Length is called on it, the exception is swallowed. buffer then keeps its earlier
-            // content, and the return value is that content's length.
+            // .Length is called on it, the exception is swallowed. buffer is then emptied, and
+            // the return value is 0.
             try
             {
                 string genericListBuffer = RcseEngineUtil.EncodeGenericList(genericList);
@@ -327,10 +327,10 @@ namespace RcseObaEngineWrapper
             }
             catch
             {
+                buffer = "";
             }
 
-            // This is the length of the packed line in characters, or of the previous buffer if
-            // building it failed.
+            // This is the length of the packed line in characters, or 0 if building it failed.
             return buffer.Length;
         }
 
@@ -412,6 +412,7 @@ namespace RcseObaEngineWrapper
             fileSize                = 0;
             callStatus              = 0;
             callDirection           = 0;
+            localId                 = 0;
             sessionId               = "";
             storedMsgId             = "";
 
