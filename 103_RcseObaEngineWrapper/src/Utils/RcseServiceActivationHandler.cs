@@ -346,6 +346,7 @@ namespace RcseObaEngineWrapper.Utils
                 try
                 {
                     StopAppModeIpc();
+                    StartServiceActivationHandler();
                     GC.Collect();
                 }
                 catch (Exception)
