@@ -27,9 +27,9 @@ namespace RcseObaEngineWrapper.Utils
             {
                 try
                 {
-                    // CreateNew fails when the file already exists, so an existing settings file
-                    // is never overwritten; the failure is reported as false.
-                    using (FileStream stream = File.Open(RcseSettingsFileSource, FileMode.CreateNew))
+                    // Create truncates an existing settings file, so each save replaces
+                    // its previous contents.
+                    using (FileStream stream = File.Open(RcseSettingsFileSource, FileMode.Create))
                     {
                         // Two bytes per char, the in-memory UTF-16 layout, matching what
                         // SafeReadStringFromByteStream expects.
