@@ -59,7 +59,7 @@ namespace Regulatory
 
             // Rebuilt on every visit so the "legalnotices" query value can pick the notices file;
             // without it the file is legalnotices.txt.
-            Items["{6}"] = new RichTextItem() { Text = AppResources.NwwpAdditionalInfoCopyrightNoticesText, UriString = string.Format("http://asset.ent.vendor.example/asset/asw/{0}", legalNotices) };
+            Items["{5}"] = new RichTextItem() { LinkName="CopyrightNotices", Text = AppResources.NwwpAdditionalInfoCopyrightNoticesText.Trim(), UriString = string.Format("http://asset.ent.vendor.example/asset/asw/{0}", legalNotices) };
             // Must run before BuildParagraph reads Link. Each call makes a new Hyperlink, so click
             // handlers do not pile up across visits.
             foreach (var item in Items.Values)
