@@ -127,6 +127,7 @@ namespace Regulatory
                     }
                     else
                     {
+                        Items[match.Value].Initialize();
                         paragraph.Inlines.Add(Items[match.Value].Link);
                     }
                 }
