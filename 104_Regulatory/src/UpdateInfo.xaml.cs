@@ -31,9 +31,10 @@ namespace Regulatory
                 {
                     Application.Current.Terminate();
                 }
+                return;
             }
 
-            // The update page opens on every arrival at this page.
+            // The update page opens on every arrival at this page other than a return from the browser.
             new WebBrowserTask { Uri = new Uri("http://www.vendor.example/lumia-update", UriKind.Absolute) }.Show();
         }
     }

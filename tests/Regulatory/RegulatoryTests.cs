@@ -122,6 +122,19 @@ namespace Tests.Regulatory
         }
 
         [Fact]
+        public void ReturningFromTheUpdatePage_LeavesItWithoutOpeningTheBrowserAgain()
+        {
+            Host host = new Host();
+            host.Start("Regulatory");
+            host.Execute("tap ReleaseInfoHeader");
+            host.Execute("go /privacy.xaml");
+            // Back onto the update page, as on the return from the browser.
+            string returned = host.Execute("back");
+            Assert.IsType<Reg.MainPage>(host.Page);
+            Assert.DoesNotContain("WebBrowserTask", returned);
+        }
+
+        [Fact]
         public void TestPage_ShowsTheLoggedMemoryExtremesAndTheLastLimit()
         {
             Host host = new Host();
