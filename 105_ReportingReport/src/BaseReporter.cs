@@ -43,6 +43,7 @@ namespace Reporting.Report
         private static bool Continue = true;
 
         private static Queue<Report[]> SubmissionsQueue;
+        private static readonly object QueueLock = new object();
 
         private static MiroviaWebClient mReportWebClient;
 
@@ -351,6 +352,8 @@ namespace Reporting.Report
 
                     // With Count > QUEUE_LIMIT checked before the enqueue, up to QUEUE_LIMIT + 2
                     // batches can be held. The oldest batch is the one dropped.
+                    lock (QueueLock)
+                    {
                     if (SubmissionsQueue.Count > QUEUE_LIMIT)
                     {
                         SubmissionsQueue.Dequeue();
@@ -387,6 +390,7 @@ namespace Reporting.Report
                         }
                     }
                         );
+                    }
                     // Wakes the shipping thread. Batches are only sent when a new one is queued,
                     // never on a timer alone.
                     SendEvent.Set();
@@ -431,22 +435,29 @@ namespace Reporting.Report
                     return;
                 }
 
-                while (SubmissionsQueue.Count != 0)
+                while (true)
                 {
+                    Report[] head;
+                    lock (QueueLock)
+                    {
+                        if (SubmissionsQueue.Count == 0)
+                            break;
+                        head = SubmissionsQueue.Peek();
+                    }
 
                     // A fresh client is made for each batch, and the batch's three lists are sent
                     // as request headers.
                     mReportWebClient = Platform.Platform.getWebClient();
                     mReportWebClient.Reports = new List<string>();                   
                     
-                    Report currReport = getReport("X_MIROVIA_HLOG_LISTEN", SubmissionsQueue.Peek());
+                    Report currReport = getReport("X_MIROVIA_HLOG_LISTEN", head);
                     if (currReport != null && !string.IsNullOrEmpty(currReport.Content) )
                     {
                         mReportWebClient.Headers["X_MIROVIA_HLOG_LISTEN"] = currReport.Content;
                         mReportWebClient.Reports.Add("X_MIROVIA_HLOG_LISTEN");
                     }
                     
-                    currReport = getReport(NAME_NAV, SubmissionsQueue.Peek());
+                    currReport = getReport(NAME_NAV, head);
                     if (currReport != null && !string.IsNullOrEmpty(currReport.Content) )
                     {
                         mReportWebClient.Headers[NAME_NAV] =
@@ -454,7 +465,7 @@ namespace Reporting.Report
                         mReportWebClient.Reports.Add(NAME_NAV);
                     }
 
-                    currReport = getReport(NAME_OTHER, SubmissionsQueue.Peek());
+                    currReport = getReport(NAME_OTHER, head);
                     if (currReport != null && !string.IsNullOrEmpty(currReport.Content) )
                     {
                         mReportWebClient.Headers[NAME_OTHER] =
@@ -484,6 +495,8 @@ namespace Reporting.Report
                 return;
             }
 
+            lock (QueueLock)
+            {
             try
             {
                 SubmissionsQueue.Dequeue();
@@ -528,6 +541,7 @@ namespace Reporting.Report
                 // Once the queue is empty, the saved copy is removed so that a restart does not
                 // send it again.
                 Prefs.Remove(SUBMISSION_QUEUE);
+            }
             }
 
             Logger.Log.Logger.Log("[Reporting]Logs Sent Successfully");
