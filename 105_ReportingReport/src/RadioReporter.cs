@@ -31,8 +31,7 @@ namespace Reporting.Report
 
         public static void reportTrack(String stationUrl, String stationName, String title, String artist, String length, String offset, long start, long duration)
         {
-            // A missing length defaults to -1, which makes length - offset negative, so Math.Min
-            // then sends that negative value instead of the duration.
+            // A missing length defaults to -1, in which case the duration is sent uncapped.
             int iLength = convertStringToInt(length, -1);
             int iOffset = convertStringToInt(offset, 0);
 
@@ -40,7 +39,7 @@ namespace Reporting.Report
             // 200000 and an offset of 50000 cap a 180000 ms duration at 150000, which is sent as
             // 150.
             report(NAME_LISTEN, ACTION_TRACK, start, title, artist, stationUrl, stationName,
-                   Math.Min(iLength - iOffset, duration) / 1000);
+                   (iLength < 0 ? duration : Math.Min(iLength - iOffset, duration)) / 1000);
         }
 
         public static void reportStreamProblem(String stationURL, bool error)

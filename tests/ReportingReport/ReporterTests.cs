@@ -49,6 +49,15 @@ namespace Tests.ReportingReport
         }
 
         [Fact]
+        public void ATrackWithNoLength_ReportsTheTimeHeard()
+        {
+            RadioReporter.reportTrack("http://jazz", "Jazz", "Song", "Band", "", "0", 1000, 65400);
+            BaseReporter.flushReports();
+
+            Assert.Equal("SO|1000|Song|Band|http://jazz|Jazz|65", prefs[RadioReporter.NAME_LISTEN]);
+        }
+
+        [Fact]
         public void RestoredReports_AreContinued()
         {
             prefs[RadioReporter.NAME_LISTEN] = "LI|5|Jazz|65";
