@@ -190,13 +190,12 @@ namespace EvvoLor.Backends
             {
                 try
                 {
-                    // When no row exists a row holding 0 is inserted, not the given time, so the
-                    // first call only creates the row and a second call stores the value.
+                    // When no row exists a row holding the given time is inserted.
                     int count = this.sqlComp.Count(false, melsanorTypeName, userId, MelsanorSQLiteTable.LastSyncTime);
                     if (count > 0)
                         this.sqlComp.UpdateLastSyncTime(lastSyncTime, melsanorTypeName, userId);
                     else
-                        this.sqlComp.InsertLastSyncTime(0, melsanorTypeName, userId);
+                        this.sqlComp.InsertLastSyncTime(lastSyncTime, melsanorTypeName, userId);
                 }
                 catch (Exception) { }
             }
