@@ -120,11 +120,13 @@ namespace EvvoLor.Backends
             HttpResponse response = null;
             try {
                 // A timeout is checked before EndGetResponse so a late reply is reported as
-                // TimedOut rather than parsed. This early return skips StopTimer and leaves
-                // _webRequest set.
+                // TimedOut rather than parsed. This early return also stops the timer and clears
+                // _webRequest.
                 if (state.TimeoutState.TimedOut) {
                       response = new HttpResponse ();
                       response.Status = MelsanorResponseStatus.TimedOut;
+                      state.TimeoutState.StopTimer ();
+                      state._webRequest = null;
                       callback (response);
                       return;
                 }
@@ -167,6 +169,7 @@ namespace EvvoLor.Backends
             if (state.TimeoutState.TimedOut) {
                 HttpResponse response = new HttpResponse ();
                 response.Status = MelsanorResponseStatus.TimedOut;
+                state._webRequest = null;
                 callback (response);
                 return;
             }
@@ -193,6 +196,8 @@ namespace EvvoLor.Backends
                 else if (ex.Status == WebExceptionStatus.RequestCanceled) {
                     response.Status = MelsanorResponseStatus.Aborted;
                 }
+                state.TimeoutState.StopTimer ();
+                state._webRequest = null;
                 callback(response);
             }
             catch(Exception ex) {
@@ -200,6 +205,8 @@ namespace EvvoLor.Backends
                 response.ErrorMessage = ex.Message;
                 response.ErrorException = ex;
                 response.Status = MelsanorResponseStatus.Error;
+                state.TimeoutState.StopTimer ();
+                state._webRequest = null;
                 callback(response);
             }
         }
