@@ -411,13 +411,12 @@ namespace EvvoLor {
 				// mark local obj as locally modified
 				localObject.locallyModified = true;
 				if (scope == OperationScope.LocalScope) {
-					cache.Update(melsanorReqHandle, localObject, callback);
-
 					// !!! do this any time a lastModified attribute is set on a member of a MemberLimit DM !!!
 					PropertyInfo lastmodProp = MelsanorObject.GetMemberLimitOrderProperty(typeof(T));
 					if (lastmodProp != null) {
 						lastmodProp.SetValue(localObject, MelsanorWebServiceBackend.Timestamp(), null);
 					}
+					cache.Update(melsanorReqHandle, localObject, callback);
 
 					return melsanorReqHandle;
 				}
@@ -1337,7 +1336,10 @@ namespace EvvoLor {
 						response.HttpStatusDescription = "Failed to synchronize";
 					}
 
-					UpdateLastSyncTime<T>(newSyncTime);
+					if (successAllPages)
+					{
+						UpdateLastSyncTime<T>(newSyncTime);
+					}
 					melsanor.RequestPageSize = saveReqPageSize;
 
 					System.GC.Collect();
