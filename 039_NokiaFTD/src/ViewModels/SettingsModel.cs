@@ -457,16 +457,10 @@ namespace Nokia.FTD.ViewModels
                 FtdCellularBridge ftd = FtdCellularBridge.GetInstance();
                 // The await resumes later, so by that time LteBands or AllBands may hold items
                 // that did not exist when the call began.
-                FtdNetworkMode networkMode;
-                try
-                {
-                    networkMode = await ftd.GetNetworkModeAsync();
-                }
-                catch (Exception e)
-                {
-                    Debug.WriteLine("Failed to get network mode: " + e);
+                FtdNetworkMode? readMode = await GetNetworkModeOrNullAsync(ftd);
+                if (readMode == null)
                     return;
-                }
+                FtdNetworkMode networkMode = readMode.Value;
                 FtdNetworkMode modemNetworkMode;
                 // A nonzero NetworkModeMask takes precedence over the mode read back from the
                 // modem. Zero means no mask was set, so the modem's current mode is used instead.
@@ -576,22 +570,33 @@ namespace Nokia.FTD.ViewModels
         }
 
         /// <summary>
+        /// Reads the modem's network mode for SetLteBandItems and SetUmtsBandItems; null when the
+        /// read fails, so they leave the band flags as they are.
+        /// </summary>
+        private static async System.Threading.Tasks.Task<FtdNetworkMode?> GetNetworkModeOrNullAsync(FtdCellularBridge ftd)
+        {
+            try
+            {
+                return await ftd.GetNetworkModeAsync();
+            }
+            catch (Exception e)
+            {
+                Debug.WriteLine("Failed to get network mode: " + e);
+                return null;
+            }
+        }
+
+        /// <summary>
         /// Like SetLteBandItems, this runs as async void and updates the lock flags only after the
         /// modem's network mode has been read.
         /// </summary>
         private async void SetUmtsBandItems(ulong umtsLockedBandsMask)
         {
                 FtdCellularBridge ftd = FtdCellularBridge.GetInstance();
-                FtdNetworkMode networkMode;
-                try
-                {
-                    networkMode = await ftd.GetNetworkModeAsync();
-                }
-                catch (Exception e)
-                {
-                    Debug.WriteLine("Failed to get network mode: " + e);
+                FtdNetworkMode? readMode = await GetNetworkModeOrNullAsync(ftd);
+                if (readMode == null)
                     return;
-                }
+                FtdNetworkMode networkMode = readMode.Value;
                 FtdNetworkMode modemNetworkMode;
                 ulong networkModeMask = NetworkModeMask;
                 if (networkModeMask != 0)
