@@ -42,6 +42,36 @@ namespace Tests.comtortatra
             Assert.Equal(new[] { "a", "a" }, byName.Received);
         }
 
+        private sealed class OneShotReceiver : IIntentReceiver
+        {
+            private readonly Context context;
+            public int Calls;
+
+            public OneShotReceiver(Context context) { this.context = context; }
+
+            public void onReceiveIntent(Intent a_Intent)
+            {
+                Calls++;
+                context.unregisterIntentReceiver(this);
+            }
+        }
+
+        [Fact]
+        public void Broadcast_ReachesTheOthers_WhenAReceiverUnregistersItself()
+        {
+            Context context = new Context();
+            OneShotReceiver once = new OneShotReceiver(context);
+            Receiver after = new Receiver();
+            context.registerIntentReceiver(once, "a");
+            context.registerIntentReceiver(after, "a");
+
+            Assert.True(context.sendBroadcast(new Intent("a")));
+            context.sendBroadcast(new Intent("a"));
+
+            Assert.Equal(1, once.Calls);
+            Assert.Equal(new[] { "a", "a" }, after.Received);
+        }
+
         [Fact]
         public void Request_IsAnsweredByTheFirstResponderOnly()
         {

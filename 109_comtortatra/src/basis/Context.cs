@@ -212,9 +212,8 @@ namespace com.tortatra.basis
         public bool sendBroadcast(Intent a_Intent)
         {
             bool Res = false;
-            // Receivers run while the lock is held, on the caller's thread; a receiver that
-            // registers or unregisters for the same action changes the list being enumerated and
-            // the foreach throws.
+            // Receivers run while the lock is held, on the caller's thread; they are called from a
+            // copy of the list, so a receiver may register or unregister for the same action.
             lock (typeof(Context))
             {
                 // find if a broadcast receiver exists for this intent
@@ -223,7 +222,7 @@ namespace com.tortatra.basis
                 if (mRegisteredIntentReceiver.TryGetValue(lIntentName, out lReceivers))
                 {
                     // Notify the broadcast receiver
-                    foreach (IIntentReceiver receiver in lReceivers)
+                    foreach (IIntentReceiver receiver in lReceivers.ToList())
                     {
                         receiver.onReceiveIntent(a_Intent);
                         // True only if at least one receiver was called; an empty or absent list
