@@ -474,7 +474,7 @@ namespace com.tortatra.http
         /// <summary>
         /// Reads the reply into the caller's buffer if getReadableBuffer gives one, otherwise into
         /// a new array. It returns the bytes read and adds them to _sizeReceived. Exceptions thrown
-        /// inside, including the no-data BHttpException, are only logged.
+        /// inside, including the no-data BHttpException, are logged and passed on to the caller.
         /// </summary>
         protected internal virtual int readResponse(System.IO.Stream input, int aLength, string aContentSize,
                                                     string aContentEncoding, bool a_bNoError)
@@ -627,6 +627,7 @@ namespace com.tortatra.http
             catch (Exception e)
             {
                 Log.e(LOG_TAG, TAG + "BHttpConnection.send(): uncaught exception", e);
+                throw;
             }
             finally
             {
