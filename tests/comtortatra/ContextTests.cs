@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Net;
 using com.tortatra.basis;
+using com.tortatra.http;
 using Xunit;
 
 namespace Tests.comtortatra
@@ -70,6 +72,23 @@ namespace Tests.comtortatra
 
             Assert.Equal(1, once.Calls);
             Assert.Equal(new[] { "a", "a" }, after.Received);
+        }
+
+        [Fact]
+        public void SessionCookie_IsKeptAcrossARestart()
+        {
+            Context context = new Context();
+            BCookiesManager before = new BCookiesManager();
+            before.addCookie(context, "http://127.0.0.1/sync", "session", "abc");
+            before.serializeCookies(context);
+
+            BCookiesManager after = new BCookiesManager();
+            after.deserializeCookies(context);
+            HttpWebRequest request = WebRequest.CreateHttp("http://127.0.0.1/sync");
+            request.CookieContainer = new CookieContainer();
+            after.setCookies(context, request);
+
+            Assert.Equal("abc", request.CookieContainer.GetCookies(request.RequestUri)["session"]?.Value);
         }
 
         [Fact]

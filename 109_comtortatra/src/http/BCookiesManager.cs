@@ -70,7 +70,7 @@ namespace com.tortatra.http
 
 
         /// <summary>
-        /// Stores a name/value pair as a version 1 cookie whose path is the URL's absolute path; an
+        /// Stores a name/value pair as a version 1 cookie whose path is the root path; an
         /// existing cookie of the same name is replaced. The URL must be absolute or the Uri
         /// constructor throws.
         /// </summary>
@@ -85,7 +85,7 @@ namespace com.tortatra.http
             Uri uri = new Uri(aUrl);
             string host = uri.Host;
             NewCookie.Version = 1;
-            NewCookie.Path = uri.AbsolutePath;
+            NewCookie.Path = "/";
             if (_cookies.ContainsKey(a_Name))
             {
                 _cookies[a_Name] = NewCookie;
@@ -314,10 +314,9 @@ namespace com.tortatra.http
                             foreach (SerializableCookie cn in deserializelist.CookieList)
                             {
                                 Cookie ck = cn.Cookie;
-                                // Expires is a DateTime, so this test is always true. A cookie
-                                // with no expiry keeps its default value, which is earlier than
-                                // now, and is therefore skipped as expired.
-                                if (ck.Expires != null)
+                                // A cookie with no expiry keeps the default DateTime.MinValue and
+                                // is kept as a session cookie.
+                                if (ck.Expires != DateTime.MinValue)
                                 {
                                     DateTime dt = ck.Expires;
                                    // Compares against local time by ticks, so the result depends
