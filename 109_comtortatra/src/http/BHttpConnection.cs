@@ -527,7 +527,7 @@ namespace com.tortatra.http
                     rs.readDone.Set();
                 }
             }
-            catch (WebException e)
+            catch (Exception e)
             {
                 Log.e("PHONEBACKUP_SRV", TAG + "ReadCallBack - WebException =  " + e);
 
@@ -574,6 +574,12 @@ namespace com.tortatra.http
             catch (Exception e)
             {
                 Log.e("PHONEBACKUP_SRV", TAG + "GetRequestStreamCallback - Exception : ", e);
+                RequestState state = (RequestState)asynchronousResult.AsyncState;
+                state.exceptionError = e.Message;
+                if (state.allDone != null)
+                {
+                    state.allDone.Set();
+                }
                 
             }
 
