@@ -60,11 +60,11 @@ namespace com.tortatra.service
                 foreach (string key in a_ConfigParams._parameters.Keys)
                 {
                     Dictionary<string, string> param = (Dictionary<string, string>)a_ConfigParams._parameters[key];
-                    // The "value" lookup throws KeyNotFoundException if a parameter dictionary has
-                    // no such key.
-                    if (param != null && param["value"] != null)
+                    // A parameter dictionary with no "value" key is skipped.
+                    string value;
+                    if (param != null && param.TryGetValue("value", out value) && value != null)
                     {
-                        confParam[key] = param["value"];
+                        confParam[key] = value;
                     }
                 }
             }
