@@ -670,6 +670,7 @@ namespace com.tortatra.service
                                 // Dictionary.Add does not throw here on well-formed XML.
                                 Dictionary<String, String> attrs = new Dictionary<string, string>();
                                 name = reader.Name;
+                                bool isEmpty = reader.IsEmptyElement;
                                 for (int i = 0; i < reader.AttributeCount; i++)
                                 {
                                     // After MoveToAttribute, reader.Name is the last attribute's
@@ -687,10 +688,14 @@ namespace com.tortatra.service
                                 // The name is saved before the attribute loop because the loop
                                 // moves the reader off the element.
                                 startElement(name, attrs);
+                                if (isEmpty)
+                                {
+                                    endElement(name);
+                                }
                             }
                             break;
-                        // Self-closing elements raise no EndElement, so a self-closing service
-                        // never reaches the services list.
+                        // Self-closing elements raise no EndElement; they are closed above right
+                        // after startElement.
                         case System.Xml.XmlNodeType.EndElement: /* End Tag */
                             if (String.Compare(reader.Name, "services") == 0)
                             {
