@@ -315,9 +315,12 @@ namespace com.tortatra.service.impl
 			if(a_Reset)
 			{
 				mTimer.Dispose ();
+				mTimer = new Timer(new TimerCallback(TimerCallback), this, Timeout.Infinite, Timeout.Infinite);
 			}
 
-			mReminderTime = dtToTick.Ticks;
+			int iDays = a_FirstTime ? firstDelayFromToday : (int)getNextAlarmTime();
+			DateTime dtNext = dtToTick.Date.AddDays(iDays).AddHours(mReminderHour).AddMinutes(mReminderMinute);
+			mReminderTime = Math.Max(0L, (long)(dtNext - dtToTick).TotalMilliseconds);
 
 			mReminderPeriod = RepeatInterval;
 
