@@ -200,9 +200,8 @@ namespace com.tortatra.service.impl
 						if(mBatteryEventListenerList != null)
 						{
 							// A listener that registers or unregisters from inside this callback
-							// changes the list during the foreach, which throws
-							// InvalidOperationException.
-							foreach(BatteryEventListener batteryEventListener in mBatteryEventListenerList)
+							// only changes the list for later rounds, since a copy is iterated.
+							foreach(BatteryEventListener batteryEventListener in snapshotListeners())
 							{
 								batteryEventListener.batteryLevelGood();
 							}
@@ -227,7 +226,7 @@ namespace com.tortatra.service.impl
 					// Level is now bad
 					if(mBatteryEventListenerList != null)
 					{
-					foreach(BatteryEventListener batteryEventListener in mBatteryEventListenerList)
+					foreach(BatteryEventListener batteryEventListener in snapshotListeners())
 						{
 							batteryEventListener.batteryLevelBad();
 						}
@@ -242,13 +241,21 @@ namespace com.tortatra.service.impl
 				mbBadLevel = false;
 				if(mBatteryEventListenerList != null)
 				{
-					foreach(BatteryEventListener batteryEventListener in mBatteryEventListenerList)
+					foreach(BatteryEventListener batteryEventListener in snapshotListeners())
 					{
 						batteryEventListener.batteryLevelGood();
 					}
 				}
 			}
           
+		}
+
+		private BatteryEventListener[] snapshotListeners()
+		{
+			lock(mBatteryEventListenerList)
+			{
+				return mBatteryEventListenerList.ToArray();
+			}
 		}
 
 		public List<IDatabaseComponent> getDatabaseComponents()
@@ -306,7 +313,8 @@ namespace com.tortatra.service.impl
 					// Null listeners are rejected. Duplicates are not checked, so a listener added
 					// twice is notified twice per change.
 					if(a_BatteryEventListener != null)
-						enclosingInstance.mBatteryEventListenerList.Add(a_BatteryEventListener);
+						lock(enclosingInstance.mBatteryEventListenerList)
+							enclosingInstance.mBatteryEventListenerList.Add(a_BatteryEventListener);
 					else
 						Log.e("PHONEBACKUP_SRV",TAG + "registerEventListener FAILED listener null");
 				}
@@ -322,6 +330,7 @@ namespace com.tortatra.service.impl
 				if(enclosingInstance.mBatteryEventListenerList != null)
 				{
 					// Passing null removes every registered listener.
+					lock(enclosingInstance.mBatteryEventListenerList)
 					if(a_BatteryEventListener != null)
 					{
 						// List.Remove drops only the first matching entry, so a listener
