@@ -108,27 +108,27 @@ namespace com.tortatra.service.impl
 		public void RegisterEvent()
 		{
 			// Every call adds another set of lambdas, so calling this twice makes each native
-			// notification raise the managed event twice. Each lambda raises its event without a
-			// null check, so any event with no subscriber throws when the native side fires.
+			// notification raise the managed event twice. Each lambda raises its event only when
+			// the event has a subscriber.
 			if (myNative != null)
 	        {
 	            myNative.ConfigurationChanged += (s, ea) =>
                 {
-                    ConfigurationChanged();
+                    ConfigurationChanged?.Invoke();
                 };
                 myNative.ImsiChanged += (s, ea) =>
                 {
-                    ImsiChanged();
+                    ImsiChanged?.Invoke();
                 };
                 myNative.SubscriberNumbersChanged += (s, ea) =>
                 {
-                    SubscriberNumberChanged();
+                    SubscriberNumberChanged?.Invoke();
                 };
                 // InfoCompleted is mapped to ImeiChanged. Subscribers to ImeiChanged are therefore
                 // notified whenever the native info request completes.
                 myNative.InfoCompleted += (s, ea) =>
                 {
-                    ImeiChanged();
+                    ImeiChanged?.Invoke();
                 };
 	        }
 		}
