@@ -34,6 +34,7 @@ namespace com.tortatra.service.impl
 
         protected internal static NameResolutionResult mNameResolutionResult;
         protected internal static ManualResetEvent mNameResolutionDone;
+        private static readonly object mNameResolutionLock = new object();
 
         protected internal Context mContext;
         protected internal PhoneStateShareObject mPhoneStateShareObject;
@@ -67,20 +68,23 @@ namespace com.tortatra.service.impl
                 // The hostname lookup is only used to learn which interface would carry traffic.
                 // The calling thread blocks until the callback fires, so calling this on the
                 // thread that delivers the callback would deadlock.
-                mNameResolutionDone = new ManualResetEvent(false);
-                DeviceNetworkInformation.ResolveHostNameAsync(new DnsEndPoint("google.com", 0), HostNameResolutionCallback, null);
+                lock (mNameResolutionLock)
+                {
+                    mNameResolutionDone = new ManualResetEvent(false);
+                    DeviceNetworkInformation.ResolveHostNameAsync(new DnsEndPoint("google.com", 0), HostNameResolutionCallback, null);
 
-                // The result and the event are static and shared with Roaming and
-                // isRoamingNetwork. Two lookups at once can replace each other's event or result.
-                mNameResolutionDone.WaitOne();
-                mNameResolutionDone.Reset();
+                    // The result and the event are static and shared with Roaming and
+                    // isRoamingNetwork, so lookups are run one at a time under a shared lock.
+                    mNameResolutionDone.WaitOne();
+                    mNameResolutionDone.Reset();
 
-                // Resolution fails without a usable interface, which leaves NetworkInterface null.
-                // That case counts as not connected.
-                if (mNameResolutionResult.NetworkInterface == null)
-                    return false;
+                    // Resolution fails without a usable interface, which leaves NetworkInterface null.
+                    // That case counts as not connected.
+                    if (mNameResolutionResult.NetworkInterface == null)
+                        return false;
 
-                return (mNameResolutionResult.NetworkInterface.InterfaceType != NetworkInterfaceType.None);
+                    return (mNameResolutionResult.NetworkInterface.InterfaceType != NetworkInterfaceType.None);
+                }
             }
         }
 
@@ -88,19 +92,22 @@ namespace com.tortatra.service.impl
         {
             get
             {
-                mNameResolutionDone = new ManualResetEvent(false);
-                DeviceNetworkInformation.ResolveHostNameAsync(new DnsEndPoint("google.com", 0), HostNameResolutionCallback, null);
-
-                mNameResolutionDone.WaitOne();
-                mNameResolutionDone.Reset();
-                if (mNameResolutionResult.NetworkInterface != null)
+                lock (mNameResolutionLock)
                 {
-                    // This is an exact equality test against Roaming, not a flag test. A value
-                    // combining Roaming with other bits gives false.
-                    if (mNameResolutionResult.NetworkInterface.Characteristics == NetworkCharacteristics.Roaming)
-                        return true;
+                    mNameResolutionDone = new ManualResetEvent(false);
+                    DeviceNetworkInformation.ResolveHostNameAsync(new DnsEndPoint("google.com", 0), HostNameResolutionCallback, null);
+
+                    mNameResolutionDone.WaitOne();
+                    mNameResolutionDone.Reset();
+                    if (mNameResolutionResult.NetworkInterface != null)
+                    {
+                        // This is an exact equality test against Roaming, not a flag test. A value
+                        // combining Roaming with other bits gives false.
+                        if (mNameResolutionResult.NetworkInterface.Characteristics == NetworkCharacteristics.Roaming)
+                            return true;
+                    }
+                    return false;
                 }
-                return false;
             }
         }
 
@@ -184,12 +191,15 @@ namespace com.tortatra.service.impl
 
         public static bool isRoamingNetwork(Context a_Context)
         {
-            mNameResolutionDone = new ManualResetEvent(false);
-            DeviceNetworkInformation.ResolveHostNameAsync(new DnsEndPoint("google.com", 0), HostNameResolutionCallback, null);
+            lock (mNameResolutionLock)
+            {
+                mNameResolutionDone = new ManualResetEvent(false);
+                DeviceNetworkInformation.ResolveHostNameAsync(new DnsEndPoint("google.com", 0), HostNameResolutionCallback, null);
 
-            mNameResolutionDone.WaitOne();
-            mNameResolutionDone.Reset();
-            return mNameResolutionResult.NetworkInterface != null && mNameResolutionResult.NetworkInterface.Characteristics == NetworkCharacteristics.Roaming;
+                mNameResolutionDone.WaitOne();
+                mNameResolutionDone.Reset();
+                return mNameResolutionResult.NetworkInterface != null && mNameResolutionResult.NetworkInterface.Characteristics == NetworkCharacteristics.Roaming;
+            }
         }
 
         public static bool isNetworkConnected(Context a_Context)
@@ -365,7 +375,7 @@ namespace com.tortatra.service.impl
 
             else if ((intent.getAction().Equals(SyncCoreServices.ACTION_RESET_SIM_NUMBER)))
             {
-                saveSimNumber("");
+                SyncEngineWrapper.SyncLauncher.SetPreference(SyncEngineWrapper.PreferenceManagerKeys.PhoneNumber, "");
             }
 
             else if ((intent.getAction().Equals(SyncCoreServices.ACTION_GET_MSISDN)))
@@ -505,8 +515,8 @@ namespace com.tortatra.service.impl
 
         protected void saveSimNumber(string simNumber)
         {
-            // Only an empty string is skipped. ACTION_RESET_SIM_NUMBER passes "" and so writes
-            // nothing, while null passes the test and is handed to SetPreference.
+            // Only an empty string is skipped, while null passes the test and is handed to
+            // SetPreference. ACTION_RESET_SIM_NUMBER writes "" directly instead.
             if (simNumber == null || simNumber.Length != 0)
             {
                 SyncEngineWrapper.SyncLauncher.SetPreference(SyncEngineWrapper.PreferenceManagerKeys.PhoneNumber, simNumber);
