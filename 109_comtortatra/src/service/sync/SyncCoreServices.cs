@@ -862,7 +862,7 @@ namespace com.tortatra.service.sync
         /// </summary>
         protected static void enableSyncable(Context a_Context, bool a_Syncable)
         {
-            object obj = getPreference(a_Context, "UISettings", "synconceperday");
+            object obj = getPreference(a_Context, "synconceperday", REMINDER_NONE);
             bool bAutoSync = false;
             try
             {
@@ -870,7 +870,7 @@ namespace com.tortatra.service.sync
             }
             catch (FormatException)
             {
-                // A non-numeric value (such as the text default) leaves auto sync off.
+                // A stored value that is not a number leaves auto sync off.
             }
             enableAutoSync(a_Context, bAutoSync, a_Syncable);
         }

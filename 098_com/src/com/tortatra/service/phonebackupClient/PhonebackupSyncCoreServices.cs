@@ -259,10 +259,7 @@ namespace com.tortatra.service.phonebackupClient
 	    */
         protected static void enableSyncable(IPhonebackupClient a_Client, bool a_Syncable)
         {
-            // The second argument is the preference name and the third its default; reading
-            // "UISettings" with default "synconceperday" means Convert.ToInt32 succeeds only when
-            // the service returns a numeric value.
-            Object oSyncValue = PhonebackupSyncCoreServices.getPreference(a_Client, "UISettings", "synconceperday");
+            Object oSyncValue = PhonebackupSyncCoreServices.getPreference(a_Client, "synconceperday", SyncCoreServices.REMINDER_NONE);
 
             // Auto sync is turned on only when the stored value is exactly 0.
             bool bAutoSync = false;
@@ -272,7 +269,7 @@ namespace com.tortatra.service.phonebackupClient
             }
             catch (FormatException)
             {
-                // A non-numeric value (such as the text default) leaves auto sync off.
+                // A stored value that is not a number leaves auto sync off.
             }
             enableAutoSync(a_Client, bAutoSync, a_Syncable);
         }
