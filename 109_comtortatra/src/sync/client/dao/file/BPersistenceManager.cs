@@ -105,9 +105,9 @@ namespace com.tortatra.sync.client.dao.file
 			}
 
             IsolatedStorageFile isoMyStore = IsolatedStorageFile.GetUserStoreForApplication();
-            // OpenOrCreate does not truncate, so a shorter payload than the previous one leaves
-            // the old trailing bytes in the file after the new data.
-            using (IsolatedStorageFileStream objectFile = isoMyStore.OpenFile(a_PersistentObject.getObjectId(), FileMode.OpenOrCreate))
+            // Create truncates an existing file, so none of the previous payload remains after
+            // the new data.
+            using (IsolatedStorageFileStream objectFile = isoMyStore.OpenFile(a_PersistentObject.getObjectId(), FileMode.Create))
             {
                 using (BinaryWriter writer = new BinaryWriter(objectFile))
                 {
