@@ -115,17 +115,13 @@ namespace com.tortatra.sync.client.devices
 				}
 				catch (System.UnauthorizedAccessException e)
 				{
-					if (BAppConfig.DEBUG)
-					{
-						Log.e("PHONEBACKUP_SRV", TAG + "IllegalAccessException : " + e.ToString());
-					}
+					Log.e("PHONEBACKUP_SRV", TAG + "IllegalAccessException : " + e.ToString());
+					DeviceFactory._device = null;
 				}
 				catch (System.Exception e)
 				{
-					if (BAppConfig.DEBUG)
-					{
-						Log.e("PHONEBACKUP_SRV", TAG + "InstantiationException : " + e.ToString());
-					}
+					Log.e("PHONEBACKUP_SRV", TAG + "InstantiationException : " + e.ToString());
+					DeviceFactory._device = null;
 				}
 			}
 
