@@ -740,8 +740,8 @@ namespace com.tortatra.sync.client.engine.encoder.pim
             // Search the field
             TField field = null;
             _fieldsByName.TryGetValue(a_FieldName, out field);
-            // A name that is not in the table leaves field null, so this line throws.
-            if (field.AttributesByName == null)
+            // A name that is not in the table leaves field null.
+            if ((field == null) || (field.AttributesByName == null))
             {
                 return null;
             }
@@ -802,9 +802,8 @@ namespace com.tortatra.sync.client.engine.encoder.pim
             // Search the field
             TField field = null;
             _fieldsByName.TryGetValue(a_FieldName, out field);
-            // As in getAttributesList, a name that is not in the table makes field null and this
-            // line throws.
-            if ((field.Components == null) && (!field.HasPreferred))
+            // As in getAttributesList, a name that is not in the table makes field null.
+            if ((field == null) || ((field.Components == null) && (!field.HasPreferred)))
             {
                 return null;
             }
@@ -912,7 +911,7 @@ namespace com.tortatra.sync.client.engine.encoder.pim
                 // Got the field ?
                 TField field = null;
                 _fieldsByName.TryGetValue(a_FieldName, out field);
-                if ((field != null) && (field.AttributesByName != null))
+                if (field != null)
                 {
                     // Handle all attribute names
                     for (int j = 0; j < a_AttributesNames.Length; j++)
@@ -937,7 +936,7 @@ namespace com.tortatra.sync.client.engine.encoder.pim
                             attributeToSearch = a_AttributesNames[j];
                         }
 
-                        atr = getAttributesByName(field, attributeToSearch);
+                        atr = (field.AttributesByName != null) ? getAttributesByName(field, attributeToSearch) : null;
 
                         if (atr != null)
                         {
