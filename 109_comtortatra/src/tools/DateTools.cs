@@ -232,6 +232,10 @@ namespace com.tortatra.tools
                 // 19 are kept as parsed unless a_ForceGmtTime is set.
                 if (a_ForceGmtTime || (!a_ForceLocalTime && (a_sDate.Length == 16)))
                 {
+                    if (a_sDate.EndsWith("Z"))
+                    {
+                        lDateTime = System.DateTime.SpecifyKind(lDateTime, System.DateTimeKind.Utc);
+                    }
                     lDateTime = lDateTime.ToUniversalTime();
                 }
             }
