@@ -491,17 +491,16 @@ namespace com.tortatra.utils
 
         public static string toExtendedUtc (ref DateTime a_Date)
         {
-            // ToFileTimeUtc counts from 1601, not year 1, so reinterpreting it as DateTime ticks
-            // shifts the date by that epoch difference.
-            DateTime cal = new DateTime (a_Date.ToFileTimeUtc ());
-            // In .NET format strings "SSS" is not a milliseconds specifier.
-            return cal.ToString ("yyyyMMdd'T'HHmmssSSS'Z'");
+            // The date is converted to UTC before formatting.
+            DateTime cal = a_Date.ToUniversalTime ();
+            // In .NET format strings milliseconds are "fff", not "SSS".
+            return cal.ToString ("yyyyMMdd'T'HHmmssfff'Z'");
         }
 
         public static string toString (ref DateTime a_Date)
         {
-            DateTime cal = new DateTime (a_Date.ToFileTimeUtc ());
-            return cal.ToString ("yyyy-MM-dd HH:mm:ss.SSS");
+            DateTime cal = a_Date.ToUniversalTime ();
+            return cal.ToString ("yyyy-MM-dd HH:mm:ss.fff");
         }
 
         /**
