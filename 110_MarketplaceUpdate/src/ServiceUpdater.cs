@@ -77,6 +77,11 @@ namespace MarketplaceUpdate
         /// </summary>
         private static XMLDictionary<string, List<string>> _cleanupHistory = null;
         /// <summary>
+        /// True while the service being processed continues an interrupted update, whose files may
+        /// already exist.
+        /// </summary>
+        private static bool _resumingUpdate = false;
+        /// <summary>
         /// The caller's template values for the run, read by ProcessTemplates: {KEY} becomes the value.
         /// </summary>
         private static Dictionary<string, string> _constraints = null;
@@ -235,10 +240,10 @@ namespace MarketplaceUpdate
                 DestinationName = ProcessTemplates(dstName);
                 SHA1 = sha1;
 
-                // The destination must not exist yet, so no file is overwritten. Because all
-                // actions are built before any runs, this rejects the whole service before
-                // anything changes.
-                if (ServiceUpdaterUtils.CheckIfFileExists(DestinationName))
+                // Unless an interrupted update is being continued, the destination must not exist
+                // yet, so no file is overwritten. Because all actions are built before any runs,
+                // this rejects the whole service before anything changes.
+                if (!_resumingUpdate && ServiceUpdaterUtils.CheckIfFileExists(DestinationName))
                 {
                     LogError("FileCopyAction: Destination file already exists: " + DestinationName);
                     throw new ServiceUpdaterException("Destination file already exists");
@@ -1132,10 +1137,13 @@ namespace MarketplaceUpdate
 
                 int oldVersion1 = 0, oldVersion2 = 0, oldVersion3 = 0, oldVersion4 = 0;
 
+                _resumingUpdate = false;
+
                 //Check if previous update process failed (just after updating DLL file)
                 if (IsolatedStorageSettings.ApplicationSettings.Contains(name + SETTING_PROCESSING) && IsolatedStorageSettings.ApplicationSettings.Contains(name + SETTING_OLD_VERSION))
                 {
                     LogInfo("ProcessServiceUpdates: Continuing failed service update");
+                    _resumingUpdate = true;
 
                     // A stored old version from an interrupted run replaces the registry value.
                     // The version check and the cleanup below then treat the service as still on

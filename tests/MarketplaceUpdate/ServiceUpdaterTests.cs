@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -96,6 +97,24 @@ namespace Tests.MarketplaceUpdate
             Assert.False(ServiceUpdaterUtils.CheckIfFileExists("G_" + name + "_2.0.0.0.dll"));
             Assert.False(ServiceUpdaterUtils.CheckIfRegistryKeyExists("Software\\" + name, "Mode"));
             Assert.Equal("1.0.0.0", ServiceUpdaterUtils.GetRegistryString(Plugins + "G\\" + name, "Version"));
+        }
+
+        [Fact]
+        public void ProcessServiceUpdates_ResumesAnUpdateThatStoppedAfterWritingItsPlugin()
+        {
+            // An earlier run stored its flags and wrote the plugin file, then stopped.
+            string name = Register("PLUGIN v2");
+            IsolatedStorageSettings.ApplicationSettings[name + "_SU_Processing"] = true;
+            IsolatedStorageSettings.ApplicationSettings[name + "_SU_OldVersion"] = "1.0.0.0";
+            Assert.Equal(0u, ServiceUpdaterUtils.StoreOEMFile("G_" + name + "_2.0.0.0.dll", Encoding.ASCII.GetBytes("PLUG"), 4));
+
+            Assert.True(ServiceUpdater.ProcessServiceUpdates(Manifest(name, "2.0.0.0", Sha1("PLUGIN v2"))));
+
+            byte[] stored;
+            Assert.Equal(0u, ServiceUpdaterUtils.LoadOEMFile("G_" + name + "_2.0.0.0.dll", out stored));
+            Assert.Equal("PLUGIN v2", Encoding.ASCII.GetString(stored));
+            Assert.Equal("2.0.0.0", ServiceUpdaterUtils.GetRegistryString(Plugins + "G\\" + name, "Version"));
+            Assert.False(IsolatedStorageSettings.ApplicationSettings.Contains(name + "_SU_Processing"));
         }
 
         [Fact]
