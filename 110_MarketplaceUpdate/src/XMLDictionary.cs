@@ -54,6 +54,7 @@ namespace MarketplaceUpdate
             // leaves the dictionary unchanged and avoids a failing ReadEndElement.
             if (reader.IsEmptyElement)
             {
+                reader.Read();
                 return;
             }
 
