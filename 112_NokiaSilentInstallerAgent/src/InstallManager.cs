@@ -432,6 +432,7 @@ namespace Nokia.SilentInstaller.Agent
         /// </summary>
         private void InfoInstallStatusChanged(object sender, InstallEventArgs args)
         {
+            lock (_installationQueue)
             try
             {
                 if (args == null)
