@@ -136,7 +136,7 @@ namespace SinglePhotoViewerUserControl
             // If switching, set the change to the next touch frame
             // because currently processed frame might have been
             // started when the status was different
-            if (enabled != m_interactionEnabled)
+            if (enabled != (m_interactionEnabled || m_interactionEnabledPending))
             {
                 // Enabling only sets a pending flag. Touch_FrameReported turns interaction on at
                 // the next TouchAction.Down, so a frame or gesture that is already in progress is
@@ -581,7 +581,7 @@ namespace SinglePhotoViewerUserControl
             // however it is depracated and we prefer people to use the newer
             // version which lets them set ROI, sharpness and fade time and that
             // is also the version we use ourselves here.
-            this.SetContent(path, buffer, null, new Size(0, 0), false, 5.0334228e+07f, 0, startInVerificationMode);
+            this.SetContent(path, buffer, null, new Size(0, 0), false, 0f, 50334228, startInVerificationMode);
         }
 
         /// <summary>
