@@ -52,15 +52,15 @@ namespace LorsaRex.ViewModels
             {
                 // Empty or unrecognised text reads as IPv4, and the match is case-sensitive.
                 int result = (int) PdnTypeEnumerate.IPv4;
-                if (gPdnType.Equals("IPv4"))
+                if ("IPv4".Equals(gPdnType))
                 {
                     result = (int)PdnTypeEnumerate.IPv4;
                 }
-                if (gPdnType.Equals("IPv6"))
+                if ("IPv6".Equals(gPdnType))
                 {
                     result = (int)PdnTypeEnumerate.IPv6;
                 }
-                if (gPdnType.Equals("IPv4v6"))
+                if ("IPv4v6".Equals(gPdnType))
                 {
                     result = (int)PdnTypeEnumerate.IPv4v6;
                 }
@@ -94,11 +94,11 @@ namespace LorsaRex.ViewModels
             {
                 // Unlike PdnType, this match ignores case, and anything else reads as LTE.
                 int result = (int) RatTypeEnumerate.LTE;
-                if (gRatType.ToLower().Equals("lte"))
+                if ((gRatType ?? "").ToLower().Equals("lte"))
                 {
                     result = (int)RatTypeEnumerate.LTE;
                 }
-                if (gRatType.ToLower().Equals("ehrpd"))
+                if ((gRatType ?? "").ToLower().Equals("ehrpd"))
                 {
                     result = (int)RatTypeEnumerate.eHRPD;
                 }
