@@ -75,7 +75,7 @@ namespace LorsaRex.ViewModels
         public void AddToChangePriority(string band)
         {
             string sBand = band;
-            if (!gUpdatedBands.Equals(""))
+            if (!string.IsNullOrEmpty(gUpdatedBands))
                 sBand = "\n" + sBand;
             gUpdatedBands = gUpdatedBands + sBand;
             // The display text uses newlines and the stored Value uses commas. The same band can
