@@ -165,6 +165,19 @@ namespace Tests.LorsaRex
         }
 
         [Fact]
+        public void LockCode_WhenTheDeviceCannotBeReached_TheFailureIsShown_AndASecondTryRebootsOnce()
+        {
+            Host host = Dial("3282");
+            host.Execute("tap BtnEdit");
+            Environment.SetEnvironmentVariable("PHONE_LORSAREX", deviceFile + ".absent");
+            host.Execute("text TxtBlockPwdBox 123456");
+            host.Execute("tap BtnPwdOk");
+            Assert.Contains("Connection failed", host.Execute("show"));
+            string second = host.Execute("tap BtnPwdOk");
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(second, @"\[device\] reboot"));
+        }
+
+        [Fact]
         public void RtnReset_AfterTheLockCodeAndTheWarning_AsksTheDeviceToReset()
         {
             Host host = Dial("786");

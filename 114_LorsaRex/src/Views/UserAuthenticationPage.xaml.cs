@@ -39,6 +39,7 @@ namespace LorsaRex.Views
             if (passcode != null && passcode.Length == LOCK_CODE_LENGTH)
             {
                 bool isPasscodeValid = false;
+                bool connectionFailed = false;
 
                 // With gMaxAttemptCnt 2, the third press reaches RebootDevice here unless an
                 // earlier failure already rebooted.
@@ -75,6 +76,7 @@ namespace LorsaRex.Views
                     }
                     catch (System.Exception)
                     {
+                        connectionFailed = true;
                         DisplayError("Connection failed, Retry after sometime");
                     }
 
@@ -108,7 +110,7 @@ namespace LorsaRex.Views
                             }
                         }
                     }
-                    else
+                    else if (!connectionFailed)
                     {
                         DisplayError("Incorrect Lock code entered.\nPlease try again.");
                     }
