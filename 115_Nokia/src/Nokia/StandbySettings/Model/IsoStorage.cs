@@ -270,6 +270,7 @@ namespace Nokia.StandbySettings.Model
                 {
                     bitmap.SaveJpeg(imageStream, bitmap.PixelWidth, bitmap.PixelHeight, 0, 80);
                     imageStream.Flush();
+                    imageStream.Position = 0;
                     return SaveImage(imageStream, fileName, autoSize);
                 }
             }
