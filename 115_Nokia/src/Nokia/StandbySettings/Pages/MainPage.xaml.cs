@@ -93,6 +93,8 @@ namespace Nokia.StandbySettings.Pages
                 }
             }
             
+            _initSucceeded = (null != App.standbyScreenApi);
+
             // This starts as Ok so that a thrown exception can be told apart from a returned
             // error. Both paths leave the page uninitialised.
             StandbyScreenReturnCode result = StandbyScreenReturnCode.Ok;
