@@ -30,11 +30,11 @@ namespace Tests.StandbySettings
 
         private string started;
 
-        private Host Start(string mode = "Full", string features = "")
+        private Host Start(string mode = "Full", string features = "", string nightMode = "Off", string nightFeatures = "NightModeColor,NightModeHide,")
         {
-            File.WriteAllLines(glance, new[] { "Features=Date,AppStatus,AppGraphic,LockScreenSettings,NightModeColor,NightModeHide,PanelProperties" + features,
+            File.WriteAllLines(glance, new[] { "Features=Date,AppStatus,AppGraphic,LockScreenSettings," + nightFeatures + "PanelProperties" + features,
                 "Panel=OLED", "PanelWidthMm=60", "PanelHeightMm=100", "PanelWidthPixels=720", "ServiceVersion=1.2.10491.0", "Mode=" + mode,
-                "DrawElements=107", "NightMode=Off", "NightModeStartHour=23", "NightModeStartMinute=0", "NightModeEndHour=7", "NightModeEndMinute=0",
+                "DrawElements=107", "NightMode=" + nightMode, "NightModeStartHour=23", "NightModeStartMinute=0", "NightModeEndHour=7", "NightModeEndMinute=0",
                 "AlwaysOnInCharger=0", "Apps={11111111-1111-1111-1111-111111111111}|Clock;{22222222-2222-2222-2222-222222222222}|Weather",
                 "CurrentAppGraphicProvider={11111111-1111-1111-1111-111111111111}" });
             Host host = new Host();
@@ -68,6 +68,14 @@ namespace Tests.StandbySettings
             string hide = host.Execute("select NightModeSelector.MultiValue 4");
             Assert.Contains("[glance] SwitchOffInNightMode = 1", hide);
             Assert.Contains("[glance] NightModeCustomColor = ", hide);
+        }
+
+        [Fact]
+        public void NightMode_WithoutColourSupport_AScheduledNightModeShowsAsOn()
+        {
+            Host host = Start(nightMode: "Scheduled", nightFeatures: "");
+            Assert.Contains("MultiValue (ListPicker) items=2 selected=\"Night mode\"", host.Execute("show"));
+            Assert.Contains("[glance] NightMode = Off", host.Execute("select NightModeSelector.MultiValue 0"));
         }
 
         [Fact]

@@ -839,6 +839,10 @@ namespace Nokia.StandbySettings.Pages
                     NightModeSelector.Items.Add(new MultiValueItem("SetHide", AppResources.NwwpDisplaytouchsettingsHideGlanceScreenText, (int)AppNightMode.ScheduledHide, AppResources.NLGlance30NightmodeHideFooterTXT));
                 }
             }
+            else
+            {
+                NightModeSelector.Items.Add(new MultiValueItem("SetTime", AppResources.NLGlance30NightModeTXT, (int)AppNightMode.Scheduled, AppResources.NLGlance30DimstheglanceTXT));
+            }
         }
 
         /// <summary>
