@@ -87,14 +87,20 @@ namespace StandbySettings.Pages
                     _initialized = true;
                 }
 
+                if (App.StandbyScreenApi == null)
+                {
+                    BackgroundAppProgressbar.Visibility = Visibility.Collapsed;
+                    return;
+                }
+
                 // The list is fetched on a worker thread and the UI is updated back on the
                 // dispatcher, since UI elements may only be touched from the UI thread.
                 Logging.LogInfo("MainPage.OnNavigatedTo(): starting background worker for populating app graphic provider list.");
                 var appGraphicProviderWorker = new BackgroundWorker();
                 appGraphicProviderWorker.DoWork += (sender, @param) =>
                 {
-                    // This runs even when creation above failed, in which case StandbyScreenApi is
-                    // still null here.
+                    // This runs only after creation above succeeded, so StandbyScreenApi is set
+                    // here.
                     var apps = App.StandbyScreenApi.GetAppGraphicProviderList();
                     Deployment.Current.Dispatcher.BeginInvoke(() =>
                     {
