@@ -567,7 +567,6 @@ namespace com.quavizo
                         outIntent.putExtra(RESPONSE_SOAPFAULT_FAULTSTATUS, ERROR_OTHER);
                         outIntent.putExtra(RESPONSE_SOAPFAULT_FAULTSTRING, "");
                         mCallBackAction(outIntent, ex);
-                            mCallBackAction(outIntent, null);
                     });
                 }
 
