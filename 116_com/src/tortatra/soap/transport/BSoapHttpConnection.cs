@@ -71,11 +71,10 @@ namespace com.tortatra.soap.transport {
 
             if (_request.Method.Equals("POST"))
             {
-                // UserAgent and Accept are set after BeginGetRequestStream. Whether the platform
-                // still applies them at that point isn't shown here.
-                _request.BeginGetRequestStream(new AsyncCallback(GetRequestStreamCallback), null);
+                // UserAgent and Accept are set before BeginGetRequestStream.
 				_request.UserAgent = "AAB Client";
 				_request.Accept = "*/*";
+                _request.BeginGetRequestStream(new AsyncCallback(GetRequestStreamCallback), null);
 
 			}
 
@@ -102,22 +101,29 @@ namespace com.tortatra.soap.transport {
 
 
 		private void GetRequestStreamCallback(IAsyncResult asynchronousResult) {
-			Stream postStream = _request.EndGetRequestStream(asynchronousResult);
+			Stream postStream = null;
 
-			using (StreamWriter sw = new StreamWriter(postStream))
-			{
-				sw.Write(_postData);
-			}
-
-			// Only the start of the response read is guarded here. An exception while writing the
-			// body escapes the callback.
+			// Obtaining and writing the request stream and starting the response read are
+			// guarded here.
 			try
 			{
+				postStream = _request.EndGetRequestStream(asynchronousResult);
+
+				using (StreamWriter sw = new StreamWriter(postStream))
+				{
+					sw.Write(_postData);
+				}
+
 				_request.BeginGetResponse(new AsyncCallback(ReceiveResponseCallback), null);
 			}
 			catch (WebException e)
 			{
                 Log.e(TAG + "GetRequestStreamCallback WebException " + e.Message); 
+				_onResponseGot(null, e);
+			}
+			catch (Exception e)
+			{
+				Log.e(TAG + "GetRequestStreamCallback Exception " + e.Message);
 				_onResponseGot(null, e);
 			}
 			finally
