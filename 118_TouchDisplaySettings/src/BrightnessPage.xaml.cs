@@ -33,7 +33,7 @@ namespace TouchDisplaySettings
 
         /// <summary>
         /// Static, so the timer and its enabled state are shared by every instance of this page.
-        /// Each constructed page adds its own Tick handler to it.
+        /// The page adds its Tick handler in OnNavigatedTo and removes it in OnNavigatingFrom.
         /// </summary>
         public static DispatcherTimer ForcedTimer = new DispatcherTimer();
 
@@ -111,7 +111,6 @@ namespace TouchDisplaySettings
             // One second after a slider is released, the timer stops itself. During that second,
             // unfocused refreshes and color updates are suppressed.
             ForcedTimer.Interval = TimeSpan.FromMilliseconds(1000);
-            ForcedTimer.Tick += ForcedTimer_Tick;
         }
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
@@ -141,6 +140,9 @@ namespace TouchDisplaySettings
                 InitialManualBrightnessLow = App.DisplaySettingsClient.GetFeatureValue(DisplaySettingsFeature.BrightnessManualLow);
             }
 
+            ForcedTimer.Tick -= ForcedTimer_Tick;
+            ForcedTimer.Tick += ForcedTimer_Tick;
+
             RegistryTimer.Start();
         }
 
@@ -158,6 +160,7 @@ namespace TouchDisplaySettings
             }
 
             RegistryTimer.Stop();
+            ForcedTimer.Tick -= ForcedTimer_Tick;
 
             List<string> brightnessChanges = new List<string>();
 
