@@ -34,11 +34,12 @@ namespace Valraria.Converters
 				// file system.
 				using (var store = IsolatedStorageFile.GetUserStoreForApplication())
 				{
-					// Only this store is disposed; the opened file stream is not wrapped in a
-					// using block.
-					var imageStream = store.OpenFile(image, FileMode.Open, FileAccess.Read);
-					// The file must hold JPEG data for this decoder.
-					return PictureDecoder.DecodeJpeg(imageStream);
+					// Both this store and the opened file stream are disposed by using blocks.
+					using (var imageStream = store.OpenFile(image, FileMode.Open, FileAccess.Read))
+					{
+						// The file must hold JPEG data for this decoder.
+						return PictureDecoder.DecodeJpeg(imageStream);
+					}
 				}
 			}
 			catch(Exception e)
