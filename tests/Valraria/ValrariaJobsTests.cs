@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.IsolatedStorage;
 using PhoneHost;
 using Xunit;
 using static Tests.Valraria.ValrariaApp;
@@ -32,6 +33,21 @@ namespace Tests.Valraria
             Assert.Contains("StaffPickButton (Button) content=\"Harbour at Dawn\"", hub);
             Assert.Contains("\"Mountain Films | Peaks, trails and snow\"", hub);
             Assert.Contains("\"Outdoors\"", hub);
+        }
+
+        [Fact]
+        public void Logout_LeavesNoStoredCredentials()
+        {
+            Host host = SignIn();
+            host.Execute("back");
+            host = Start();
+            host.Execute("appbar account");
+            Until(host, "If you log out pinned tiles with private content will be deleted.", "tap LogoutButton");
+            Until(host, "page: Valraria.MainPage", "answer OK");
+            host.Execute("back");
+
+            IsolatedStorageSettings stored = IsolatedStorageSettings.ApplicationSettings;
+            Assert.False(stored.Contains("token") || stored.Contains("token_secret") || stored.Contains("userId"));
         }
 
         [Fact]

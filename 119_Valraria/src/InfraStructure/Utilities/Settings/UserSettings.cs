@@ -226,10 +226,13 @@ namespace Valraria.InfraStructure.Utilities.Settings
         public void Logout()
         {
             // Fields are assigned directly because the public setters reject empty strings.
-            // Clearing them here does not touch storage until SaveSettings runs.
+            // Their stored values are removed here as well.
             this.oauthToken = string.Empty;
             this.tokenSecret = string.Empty;
             this.userId = string.Empty;
+            DataStorage.PersistentDataStorage.Remove("token");
+            DataStorage.PersistentDataStorage.Remove("token_secret");
+            DataStorage.PersistentDataStorage.Remove("userId");
             // The property setters are used for these two so that bound views receive
             // PropertyChanged.
             IsLoggedIn = false;
