@@ -503,8 +503,9 @@ namespace Valraria.InfraStructure.Utilities
                 {
                     if (strategy == NavigationStrategy.BackFromMain)
                     {
-                        // Already on the main view, so no back steps are needed.
-                        if (IsCurrentView(mainView))
+                        // Already on the main view, or there is no page to go back to, so no back
+                        // steps are needed.
+                        if (IsCurrentView(mainView) || !ApplicationFrame.CanGoBack)
                         {
                             DoChange(viewName, NavigationStrategy.ForwardNormal, parameters);
                         }
@@ -541,7 +542,7 @@ namespace Valraria.InfraStructure.Utilities
                             return;
                         }
 
-                        if (strategy == NavigationStrategy.BackIfSame)
+                        if (strategy == NavigationStrategy.BackIfSame && ApplicationFrame.CanGoBack)
                         {
                             // BackIfSame: when the target page is already showing, step back once
                             // and, after that Navigated event, open it again with the new
@@ -599,7 +600,7 @@ namespace Valraria.InfraStructure.Utilities
             // Contains rather than Equals because the current URI may carry a query string, e.g.
             // "/View/Video/VideoDetailsView.xaml?id=7" still matches videoDetailsView. The first
             // match in AllViews order wins.
-            var foundViewName = AllViews.FirstOrDefault(name => currentView.Contains(name));
+            var foundViewName = AllViews.FirstOrDefault(name => currentView != null && currentView.Contains(name));
 
             // False when no known view path is found in the current URI, so any strategy that
             // tests IsCurrentView falls through to a plain forward navigation.
