@@ -51,7 +51,7 @@ namespace Valraria
                 else if (path.StartsWith("/MyVideos", StringComparison.OrdinalIgnoreCase))
                 {
                     string user = path.Split('/').Last();
-                    return new Uri("/View/Video/MyVideosView.xaml?panItem=videos?p=MYVIDEOS&user=" + user, UriKind.Relative);
+                    return new Uri("/View/Video/MyVideosView.xaml?panItem=videos&p=MYVIDEOS&user=" + user, UriKind.Relative);
                 }
                 else if (path.Contains("IsFromMusicVideoHub"))
                 {
