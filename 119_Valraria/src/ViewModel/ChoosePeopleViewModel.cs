@@ -185,11 +185,11 @@ namespace Valraria.ViewModel
         /// </summary>
         private void ChoosePeople()
         {
-            // Throws if Contacts was never loaded or was cleared; with no contact selected the
+            // If Contacts was never loaded or was cleared, or no contact is selected, the
             // message carries an empty list.
             var args = new VideoPeopleMessage()
                 {
-                  People = this.Contacts.Where(contact => contact.Selected).Select(contact => contact.Contact.Id).ToList()
+                  People = (this.Contacts ?? new ObservableCollection<ChoosableContact>()).Where(contact => contact.Selected).Select(contact => contact.Contact.Id).ToList()
                 };
             Messenger.Default.Send(args);
             // The message is sent before navigating back so that listeners already have the ids
