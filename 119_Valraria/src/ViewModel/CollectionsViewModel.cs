@@ -426,9 +426,8 @@ namespace Valraria.ViewModel
         /// </summary>
         private void addVideoCanceled()
         {
-            // Navigates back first, then zeroes the counter, so responses still in flight drive
-            // the count negative and it cannot reach zero again; the later collection refresh and
-            // GoBack in checkError then never happen.
+            // Navigates back first, then zeroes the counter; responses still in flight then find
+            // no pending batch and are ignored by checkError.
             ViewHandler.GoBack();
             this.addItemRequestCount = 0;
             try
@@ -508,6 +507,13 @@ namespace Valraria.ViewModel
             }
             catch (Exception)
             {
+                if (info.MessageType == RequestInfo.RequestType.AddVideoToAlbum
+                    || info.MessageType == RequestInfo.RequestType.AddVideoToChannel
+                    || info.MessageType == RequestInfo.RequestType.AddVideoToGroup)
+                {
+                    this.addVideoFailed = true;
+                    this.checkError();
+                }
             }
         }
 
@@ -841,9 +847,14 @@ namespace Valraria.ViewModel
         /// </summary>
         private void checkError()
         {
-            // Each response takes one from the count. Only when it reaches exactly zero is the
+            // Each response of a pending batch takes one from the count. Only when it reaches exactly zero is the
             // batch complete: the error is shown once, the flag is reset for the next batch, every
             // list is reloaded with a forced refresh, and the page goes back.
+            if (this.addItemRequestCount <= 0)
+            {
+                return;
+            }
+
             this.addItemRequestCount--;
             if (this.addItemRequestCount == 0)
             {
