@@ -193,9 +193,10 @@ namespace Valraria.ViewModel
             if (e.TargetView == ViewHandler.Views.GroupDetailsView)
             {
                 groupId = e.GroupId;
-                // The backing field is written directly, so no change notification is raised and
-                // an empty title is still stored, unlike the GroupTitle setter.
+                // The backing field is written directly, so an empty title is still stored,
+                // unlike the GroupTitle setter; the change notification is raised here.
                 groupTitle = e.GroupTitle;
+                RaisePropertyChanged(groupTitlePropertyName);
 
                 // The old group's list is dropped before the fetch, so its videos never show under
                 // the new group.
