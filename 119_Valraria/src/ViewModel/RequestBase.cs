@@ -302,6 +302,7 @@ namespace Valraria.ViewModel
                     {
                         removeResponseFromPendingList(id);
                         HandleErrorResponse(info);
+                        OnChanged();
                         return;
                     }
                     else
