@@ -253,6 +253,10 @@ namespace Valraria.ViewModel
             catch (Exception)
             {
                 //Handle errors here, better to silently ignore them than to bother user
+                if (SyncCount == 0)
+                {
+                    IsReady = true;
+                }
             }
         }
         #endregion
