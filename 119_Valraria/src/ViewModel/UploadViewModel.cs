@@ -639,9 +639,10 @@ namespace Valraria.ViewModel
                     TransfertItem.Item.Cancel(Schedulers.Default).Subscribe();
                 }
 
-                // Clearing the item also stops state monitoring, so the UI state stays at its last
-                // value.
+                // Clearing the item also stops state monitoring, so the item is marked Stopped
+                // here.
                 TransfertItem = null;
+                State = UploadState.Stopped;
             }
 
             [SuppressMessage("velnenex.Usage", "NV0006:DisposeRxSubscriptions", Justification = "TODO")]
@@ -1120,9 +1121,9 @@ namespace Valraria.ViewModel
 
         private object cancelUpload(UploadInfo msg)
         {
-            // Only a Running item is cancelled here, even though CanCancel also allows Waiting,
-            // Paused and NotStarted.
-            if (msg != null && msg.State == UploadState.Running)
+            // Any item that CanCancel allows is cancelled here: Running, Waiting, Paused and
+            // NotStarted.
+            if (msg != null && msg.CanCancel)
             {
                 msg.Cancel();
             }
@@ -1135,6 +1136,11 @@ namespace Valraria.ViewModel
             // A retry without an allowed network does nothing, and the timer is not started.
             if (msg != null && allowUpload())
             {
+                if (msg.State == UploadState.Stopped)
+                {
+                    msg.State = UploadState.NotStarted;
+                }
+
                 CheckState(msg);
             }
 
