@@ -880,7 +880,7 @@ namespace Valraria.ViewModel
             var nfcService = this.ServiceLocator().GetInstance<INfcService>();
             // A failed publish is subscribed again up to three attempts in all. Disposing the
             // returned handle stops publishing.
-            return nfcService.PublishUri(valrariaMobileUri).Retry(3).Subscribe();
+            return nfcService.PublishUri(valrariaMobileUri).Retry(3).Subscribe(_ => { }, ex => { });
         }       
     }
 }
