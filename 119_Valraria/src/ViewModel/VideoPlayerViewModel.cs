@@ -109,9 +109,9 @@ namespace Valraria.ViewModel
                 ownVideo = e.RefreshNeeded;
                 if (UserSettings.Instance.IsLoggedIn)
                 {
-                    // Fields are set directly, so no change notification is raised for the icons.
-                    likeIconPath = likeBtnUp;
-                    laterIconPath = laterBtnUp;
+                    // Set through the properties so the icons raise change notification.
+                    LikeIconPath = likeBtnUp;
+                    LaterIconPath = laterBtnUp;
                 }
             }
         }
@@ -711,7 +711,11 @@ namespace Valraria.ViewModel
                 };
 
                 // Waits for both the thumbnail and the app icon to load before rendering the album
-                // art; a null thumbnail throws here.
+                // art; without a thumbnail no history entry is written.
+                if (thumbnail == null)
+                {
+                    return;
+                }
                 mediaHubSubscription.Disposable = mainImage.ObserveImageLoaded(new Uri(thumbnail.Content, UriKind.Absolute), BitmapCreateOptions.None)
                     .Zip(logoImage.ObserveImageLoaded(new Uri(@"/Resources/Images/ApplicationIcon.png", UriKind.Relative), BitmapCreateOptions.None))
                     .Subscribe(_ =>
