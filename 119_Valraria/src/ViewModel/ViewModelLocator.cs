@@ -149,10 +149,13 @@ namespace Valraria.ViewModel
             choosePeopleViewModel = LoadViewModel<ChoosePeopleViewModel>(logger);
             commentsViewModel = LoadViewModel<CommentsViewModel>(logger);
 
-            // Unlike the others, main is revived without a null check, so a missing stored
-            // MainViewModel throws here. SaveModel always stores main, which is why it is expected
+            // Like the others, main is revived only when it was loaded; a missing stored
+            // MainViewModel is left for CreateModels to build. SaveModel always stores main, which is why it is expected
             // to be present.
-            main.Revived();
+            if (main != null)
+            {
+                main.Revived();
+            }
             // Share and Password are loaded above but never revived here; any state they rebuild
             // in Revived is not restored.
             if (videoDetails != null)
