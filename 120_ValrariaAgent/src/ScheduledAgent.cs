@@ -23,19 +23,21 @@ namespace Valraria.Agent
     private readonly ITileService _tileService;
     private readonly ITilesRegistrationService _tiles;
     /// <summary>
-    /// Only the first instance initializes. Later instances leave _container, _tileService and
-    /// _tiles null, so calling OnInvoke on them dereferences null.
+    /// Only the first instance initializes. Later instances reuse the services it created.
     /// </summary>
     private static volatile bool _classInitialized;
+    private static Container _sharedContainer;
+    private static ITileService _sharedTileService;
+    private static ITilesRegistrationService _sharedTiles;
 
     public ScheduledAgent ()
     {
       if (!_classInitialized) {
         _classInitialized = true;
-        _container = new AgentModule().Initialize();
-        _tileService = _container.Resolve<ITileService>();
-        _tiles = _container.Resolve<ITilesRegistrationService>();
-        _tiles.RegisterTiles();
+        _sharedContainer = new AgentModule().Initialize();
+        _sharedTileService = _sharedContainer.Resolve<ITileService>();
+        _sharedTiles = _sharedContainer.Resolve<ITilesRegistrationService>();
+        _sharedTiles.RegisterTiles();
         // The handler is attached on the dispatcher thread.
         Deployment.Current.Dispatcher.BeginInvoke(() =>
                                                   Application.Current.UnhandledException +=
@@ -48,6 +50,9 @@ namespace Valraria.Agent
                                                       }
                                                     });
       }
+      _container = _sharedContainer;
+      _tileService = _sharedTileService;
+      _tiles = _sharedTiles;
     }
 
     protected override void OnInvoke (ScheduledTask task)

@@ -182,5 +182,17 @@ namespace Tests.Valraria
                 tiles = Until(host, "[tile] Update / FlipTileData");
             Assert.Contains("BackTitle=Harbour at Dawn", tiles);
         }
+
+        [Fact]
+        public void Agent_RefreshesThePinnedTileOnEachRun()
+        {
+            Host host = SignIn();
+            host.Execute("back");
+            host = new Host();
+            host.Start("Valraria.Agent");
+            host.Execute("pin /Channel/6002");
+            Until(host, "[tile] Update /Channel/6002 FlipTileData Title=Mountain Films", "agent ScheduledAgent");
+            Until(host, "[tile] Update /Channel/6002 FlipTileData Title=Mountain Films", "agent ScheduledAgent");
+        }
     }
 }
