@@ -27,7 +27,8 @@ namespace Valraria.Business.Services
                 var uriBytes = new byte[uriPartLength];
                 Array.Copy(Payload, 16 + 1, uriBytes, 0, uriPartLength);
                 var uriString = Encoding.UTF8.GetString(uriBytes, 0, uriPartLength);
-                return new Uri(uriString);
+                Uri uri;
+                return Uri.TryCreate(uriString, UriKind.Absolute, out uri) ? uri : DefaultUri;
             }
             set
             {
