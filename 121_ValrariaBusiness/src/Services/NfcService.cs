@@ -65,6 +65,11 @@ namespace Valraria.Business.Services
                     return;
                 }
 
+                if (_device == null)
+                {
+                    return;
+                }
+
                 // The stream is published and connected once, so the publisher's acknowledgement
                 // wait and the inbound URI stream share one NFC subscription.
                 var inboundRecords = _device
@@ -173,14 +178,14 @@ namespace Valraria.Business.Services
         }
 
         /// <summary>
-        /// Triggers initialisation; returns null when no proximity device is available.
+        /// Triggers initialisation; never emits when no proximity device is available.
         /// </summary>
         public IObservable<Uri> InboundUris
         {
             get
             {
                 Init();
-                return _inboundMessages;
+                return _inboundMessages ?? Observable.Never<Uri>();
             }
         }
 
