@@ -11,9 +11,9 @@ namespace Valraria.Support.Serialization
         /// <param name="container">The container.</param>
         public static void Initialize(Container container, ISerializer innerSerializer = null)
         {
-            // The factory always gets null, so the innerSerializer parameter is never passed on;
+            // The factory gets the innerSerializer parameter;
             // each resolve builds a new StaticSerializer.
-            InitSerializer(factory => container.Register<ISerializer>(c => factory(null)));
+            InitSerializer(factory => container.Register<ISerializer>(c => factory(innerSerializer)));
         }
 
         private static void InitSerializer(Action<Func<ISerializer, ISerializer>> serializerRegister)
