@@ -46,8 +46,8 @@ namespace Valraria.Tiles
                                        .SupportsWide()                                       
                                        .UsingData((IFlipDataTileBuilder<TileWrapper> db) =>
                                                   db
-                                                      .Source(() => _authenticatedService.GetChannelVideos("staffpicks", 1).Select(videos => videos.Select(e => new TileWrapper { Video = e }).FirstOrDefault()))
-                                                      .BackTitle(video => video.Video.Title)
+                                                      .Source(() => _authenticatedService.GetChannelVideos("staffpicks", 1).Select(videos => videos.Select(e => new TileWrapper { Video = e }).FirstOrDefault() ?? new TileWrapper()))
+                                                      .BackTitle(video => video.Video != null ? video.Video.Title : String.Empty)
                                                       .BackImageFromView(() => new VideoTile(), videos => (videos.Video != null) ? videos : new TileWrapper { BackgroundImage = new Uri("Resources/Tiles/336x336_Main.png", UriKind.Relative) })
                                                       .BackWideImageFromView(() => new VideoTile(), videos => (videos.Video != null) ? videos : new TileWrapper { BackgroundImage = new Uri("Resources/Tiles/691x336_Main.png", UriKind.Relative) })
                                               ))
