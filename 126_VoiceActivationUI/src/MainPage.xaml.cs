@@ -645,7 +645,7 @@ namespace VoiceActivationUI
                         default:
                             this.LaunchToggle.IsChecked = false;
                             ModelController.Instance.IsEnabled = false;
-                            PageState = MainPageState.VoiceModelNotExistedCortanaOnHeyCortanaOff;
+                            PageState = ModelController.Instance.UserModelExists(0, 0) ? MainPageState.VoiceModelExistedCortanaOnHeyCortanaOff : MainPageState.VoiceModelNotExistedCortanaOnHeyCortanaOff;
                             break;
                     }
 
