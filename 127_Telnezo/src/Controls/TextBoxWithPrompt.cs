@@ -33,9 +33,9 @@ namespace Telnezo.Controls
                         }
 
                         // Empty or whitespace text with a non-empty prompt shows the prompt
-                        // instead. A null prompt makes _textPrompt.Length throw here.
+                        // instead. A null prompt counts as empty.
                         if (valueText.Trim().Length == 0
-                            && (d as TextBoxWithPrompt)._textPrompt.Length > 0)
+                            && !string.IsNullOrEmpty((d as TextBoxWithPrompt)._textPrompt))
                         {
                             (d as TextBoxWithPrompt).IsUsingPrompt = true;
                             (d as TextBoxWithPrompt).Text = (d as TextBoxWithPrompt).TextPrompt;
@@ -107,8 +107,8 @@ namespace Telnezo.Controls
             set
             {
                 // A null value throws here. Setting a non-empty prompt switches to prompt mode
-                // even if the box already holds text; Text itself is not changed.
-                IsUsingPrompt = (value.Length > 0);
+                // only if the box is empty or already in prompt mode; Text itself is not changed.
+                IsUsingPrompt = (value.Length > 0 && (IsUsingPrompt || this.Text.Trim().Length == 0));
                 _textPrompt = value;
             }
         }
