@@ -147,6 +147,17 @@ namespace Tests.Telnezo
         }
 
         [Fact]
+        public void Contributors_CameraButton_OpensTheRecorder()
+        {
+            Host host = LogIn("anna", "anna2026");
+            new global::Telnezo.Services.Storage.TransientPhoneStateService().Save<System.Collections.Generic.IList<global::Telnezo.Api.Model.UserCard>>("contributorsKey",
+                new[] { "Ben", "Carla" }.Select(n => new global::Telnezo.Api.Model.UserCard { DisplayName = n }).ToList());
+            Until(host, "page: Telnezo.Pages.ContributorsPage", "go /Pages/ContributorsPage.xaml");
+            // The recorder opens; the host has no camera that it can set up, so it says so.
+            Until(host, "[messagebox] Recording failed. Try again.", "appbar new video");
+        }
+
+        [Fact]
         public void Upload_SendsARecordedMovieInParts_AndMakesItAMovie()
         {
             Host host = LogIn("eve", "eve2026");

@@ -52,13 +52,12 @@ namespace Telnezo.Pages
         }
 
         /// <summary>
-        /// Casts DataContext to AddFriendsPageViewModel even though this page keeps a
-        /// ContributorsPageViewModel; the cast only succeeds if the context really is an
-        /// AddFriendsPageViewModel.
+        /// Casts DataContext to the ContributorsPageViewModel this page keeps and runs
+        /// its camera command.
         /// </summary>
         private void OnCameraClick(object sender, EventArgs e)
         {
-            var viewmodel = (AddFriendsPageViewModel)this.DataContext;
+            var viewmodel = (ContributorsPageViewModel)this.DataContext;
             this.ExecuteCommand(viewmodel.CameraCommand);
         }
 

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Windows.Input;
 using Telnezo.Api.Model;
 using Telnezo.Common.Model.EventArgs;
 using Telnezo.Common.ServicesDefinition.IsolatedStorage;
+using Telnezo.Common.ServicesDefinition.Navigation;
 using Telnezo.Common.ViewModels.Base;
 
 namespace Telnezo.ViewModels
@@ -13,6 +15,17 @@ namespace Telnezo.ViewModels
         #region Private Members
 
         private ITransientStateService transientService;
+
+        private INavigationService navService;
+
+        private DelegateCommand cameraCommand;
+        public ICommand CameraCommand
+        {
+            get
+            {
+                return cameraCommand;
+            }
+        }
 
         private ObservableCollection<UserCardViewModel> contributors;
         public ObservableCollection<UserCardViewModel> Contributors
@@ -25,10 +38,17 @@ namespace Telnezo.ViewModels
         
         #endregion
 
-        public ContributorsPageViewModel(ITransientStateService transientService)
+        public ContributorsPageViewModel(ITransientStateService transientService, INavigationService navService)
         {
             contributors = new ObservableCollection<UserCardViewModel>();
             this.transientService = transientService;
+            this.navService = navService;
+            cameraCommand = new DelegateCommand(CameraCommandExecute);
+        }
+
+        private void CameraCommandExecute()
+        {
+            navService.NavigateToRecorder(false);
         }
 
         public override void OnNavigatedTo(NavigationEventArgs e, IDictionary<string, string> dictionary)
