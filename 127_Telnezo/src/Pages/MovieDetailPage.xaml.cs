@@ -40,6 +40,9 @@ namespace Telnezo.Pages
         {
             InitializeComponent();
             viewModel = DataContext as MovieDetailPageViewModel;
+            // Subscribed once for the page's own view model, so returning to the page adds no
+            // other handler and changes made while away still reach the page.
+            viewModel.PropertyChanged += OnPropertyChanged;
         }
 
         private void PanoContainer_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -52,9 +55,6 @@ namespace Telnezo.Pages
             AnalyticsEngine.Current.GetTracker(App.AppTrackingId).SendView("Movie details page");
             Messenger.Default.Register<MovieDetailVisualStates>(this, VisualStateChanged);
             Messenger.Default.Register<PrivacyLevel>(this, OnPrivacyLevelChange);
-            // Subscribed on each arrival at the page, so returning to it adds another handler to
-            // the same view model.
-            viewModel.PropertyChanged += OnPropertyChanged;
             PanoContainer.SelectionChanged += PanoContainer_SelectionChanged;
             GenerateAppBarButtons();
             UpdateAppBar();
@@ -83,7 +83,7 @@ namespace Telnezo.Pages
         {
             // The PrivacyLevel handler is unregistered here by handler, and everything is
             // unregistered again in OnNavigatedFrom. The PropertyChanged subscription made in
-            // OnNavigatedTo is not removed on leaving.
+            // the constructor is kept for the page's life.
             Messenger.Default.Unregister<MovieDetailVisualStates>(this);
             Messenger.Default.Unregister<PrivacyLevel>(this, OnPrivacyLevelChange);
             PanoContainer.SelectionChanged -= PanoContainer_SelectionChanged;
@@ -349,8 +349,9 @@ namespace Telnezo.Pages
                     privacyButton.Text = AppResources.MakePublicText;
                 }
 
-                // Subscribes every time VideoInfo changes while on the first tab, so repeated
-                // loads attach OnPrivacyClick more than once to the same item.
+                // Detaches before subscribing so repeated loads keep a single OnPrivacyClick
+                // on the item.
+                privacyButton.Click -= OnPrivacyClick;
                 privacyButton.Click += OnPrivacyClick;
 
                 // The duplicate check compares against the text just set. An item already added
