@@ -148,9 +148,9 @@ namespace Telnezo.Pages
 
         void ShowKeyboard()
         {
-            // With an initial height of 600, the viewer becomes 600 - 339 = 261 while the keyboard
-            // is up.
-            scrollViewer.Height = initScrollHeight - PortraitShift;
+            // With an initial height of 600 and no recorded offset, the viewer becomes 600 - 339 =
+            // 261 while the keyboard is up; any recorded offset is taken into account.
+            scrollViewer.Height = initScrollHeight - PortraitShift - prevOffset;
         }
         void HideKeyboard()
         {

@@ -241,9 +241,9 @@ namespace Telnezo.Pages
 
         private void ShowKeyboard()
         {
-            // Fixed shift that ignores the frame offset; UpdateTopMargin refines it when
+            // Fixed shift less the frame offset already recorded; UpdateTopMargin refines it when
             // TranslateY changes.
-            scrollViewer.Height = this.initScrollHeight - PortraitShift;
+            scrollViewer.Height = this.initScrollHeight - PortraitShift - this.prevOffset;
         }
         private void HideKeyboard()
         {
