@@ -275,7 +275,7 @@ namespace Telnezo.Services.Capture
 
                 // Disposed only after StopRecordingAsync completes, so the device is no longer
                 // writing to the stream.
-                captureStream.Dispose();
+                if (captureStream != null) { captureStream.Dispose(); captureStream = null; }
             }
 
             // The pause from StopRecordDelay runs even when no device was open.
@@ -297,9 +297,10 @@ namespace Telnezo.Services.Capture
                 videoBrush = null;
 
                 captureDevice.Dispose();
+                captureDevice = null;
 
-                // After disposal captureDevice still holds the disposed object, so later null
-                // checks treat it as present. State Error is the signal that it is unusable.
+                // After disposal captureDevice is cleared, so later null checks treat it as
+                // absent. State Error marks that no device is open.
                 State = CameraCaptureState.Error;
             }
         }
