@@ -297,8 +297,8 @@ namespace Telnezo.Services.FacebookService
         private IDictionary<string, object> ObtainParameters(string uri)
         {
             // Returns null when the URI has no '?', so that page is requested without parameters.
-            // Example: "…/me/friends?limit=25&after=X" gives limit="25" and after="X". Values keep
-            // their URL encoding.
+            // Example: "…/me/friends?limit=25&after=X" gives limit="25" and after="X". Values are
+            // URL-decoded.
             IDictionary<string, object> parameters = null;
 
             if (uri.Contains("?"))
@@ -310,7 +310,7 @@ namespace Telnezo.Services.FacebookService
                 foreach (string qParam in qParams)
                 {
                     var p = qParam.Split('=');
-                    parameters[p[0]] = p[1];
+                    parameters[p[0]] = Uri.UnescapeDataString(p[1]);
                 }
             }
 
