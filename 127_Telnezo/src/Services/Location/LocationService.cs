@@ -171,10 +171,14 @@ namespace Telnezo.Services.Location
 		}
 
 		/// <summary>
-		/// Only drops the reference; the handler stays attached to the old instance.
+		/// Detaches the handler from the current instance and drops the reference.
 		/// </summary>
 		public void StopPositionTracking()
 		{
+			if (locator != null)
+			{
+				locator.PositionChanged -= OnLocatorPositionChanged;
+			}
 			locator = null;
 		}
 
@@ -186,7 +190,7 @@ namespace Telnezo.Services.Location
 			if (LocationEnabled)
 			{
 				var findLocation = new ReverseGeocodeQuery { GeoCoordinate = currentPosition };
-				// If the result is null the task never completes; an empty result makes First
+				// A null result yields null; an empty result makes First
 				// throw and yields null.
 				findLocation.QueryCompleted += (e, a) =>
 				{
@@ -195,6 +199,10 @@ namespace Telnezo.Services.Location
 						if (a.Result != null)
 						{
 							tcsResult.SetResult(a.Result.First().Information.Address);
+						}
+						else
+						{
+							tcsResult.SetResult(null);
 						}
 					}
 					catch (Exception ex)
@@ -270,10 +278,14 @@ namespace Telnezo.Services.Location
 				{
 					try
 					{
-						// A null result leaves the returned task pending forever.
+						// A null result resolves the returned task to null.
 						if (a.Result != null)
 						{
 							tcsResult.SetResult(a.Result);
+						}
+						else
+						{
+							tcsResult.SetResult(null);
 						}
 					}
 					catch
