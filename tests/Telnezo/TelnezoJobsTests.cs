@@ -66,6 +66,20 @@ namespace Tests.Telnezo
         }
 
         [Fact]
+        public void Register_KeepsAPasswordThatHoldsAnAmpersandAndAnEqualsSign()
+        {
+            Host host = Start();
+            host.Execute("tap registerButton");
+            host.Execute("text usernameField gina");
+            host.Execute("text emailField gina@example.net");
+            host.Execute("text passwordField se&cret=1");
+            host.Execute("text repeatPasswordField se&cret=1");
+            Until(host, "page: Telnezo.Pages.TermsOfUsePage", "appbar register");
+            Assert.Contains("[messagebox] register: Welcome, gina", Until(host, "page: Telnezo.Pages.MainHubPage", "appbar accept"));
+            Assert.Contains(Server.Data["users"], u => (string)u["username"] == "gina" && (string)u["passwordHash"] == global::Telnezo.Api.MD5.GetHashString("se&cret=1"));
+        }
+
+        [Fact]
         public void MovieDetails_ShowTheMovie_TakeAComment_AndALike()
         {
             Host host = LogIn("carla", "carla2026");

@@ -328,10 +328,10 @@ namespace Telnezo.Services.Navigation
         
         public void NavigateToTermsOfUse(string username, string password, string email)
         {
-            // The credentials go into the query string unencoded, so characters such as & or =
-            // would break the parameters the next page reads.
+            // The credentials are URL-encoded in the query string, so characters such as & or =
+            // reach the next page intact.
             var uriPath = "/Pages/TermsOfUsePage.xaml?Key_RegisterUsername={0}&Key_RegisterPassword={1}&Key_RegisterEmail={2}";
-            uriPath = string.Format(uriPath, username, password, email);
+            uriPath = string.Format(uriPath, Uri.EscapeDataString(username ?? string.Empty), Uri.EscapeDataString(password ?? string.Empty), Uri.EscapeDataString(email ?? string.Empty));
 
             ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri(uriPath, UriKind.Relative));
         }
