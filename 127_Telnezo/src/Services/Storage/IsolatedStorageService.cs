@@ -137,7 +137,7 @@ namespace Telnezo.Services.Storage
 
                 // The marker is created even when both values were empty, so Facebook mode can be
                 // reported with null id and token.
-                storage.CreateFile(Path.Combine(directory, isFacebookFile));
+                storage.CreateFile(Path.Combine(directory, isFacebookFile)).Dispose();
             }
         }
 
