@@ -53,6 +53,10 @@ namespace Telnezo.Services.Twitter
                 service.ListTweetsOnUserTimeline(new ListTweetsOnUserTimelineOptions() { Count = 30 },
                     callback);
             }
+            else
+            {
+                taskCompletion.SetResult(list);
+            }
 
             return await taskCompletion.Task;
         }
