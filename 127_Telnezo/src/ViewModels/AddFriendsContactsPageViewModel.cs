@@ -239,8 +239,8 @@ namespace Telnezo.ViewModels
             IsBusy = true;
             var response = await TelnezoClientFactory.Client.FindSuggestedFriends(TelnezoClientFactory.CurrentUserCard);
 
-            // A null response is not checked here, unlike the other loaders.
-            if (response.IsSuccess)
+            // A null response is checked here, as in the other loaders.
+            if (response != null && response.IsSuccess)
             {
                 // Unlike the other two sources, suggestions are not filtered against the current
                 // user's Id.

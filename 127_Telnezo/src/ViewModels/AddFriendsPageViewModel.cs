@@ -269,10 +269,9 @@ namespace Telnezo.ViewModels
 
 
                     // Groups by the first letter of DisplayName for the jump list, e.g. "anna" and
-                    // "Alex" both fall under "A". An empty DisplayName would make Substring(0, 1)
-                    // throw.
+                    // "Alex" both fall under "A". An empty DisplayName falls under an empty key.
                     AvailableContacts = contactsWithMail.Where(c => c.EmailAddresses.Any()).OrderBy(c => c.DisplayName)
-                   .GroupBy(c => c.DisplayName.Substring(0, 1).ToUpper())
+                   .GroupBy(c => string.IsNullOrEmpty(c.DisplayName) ? string.Empty : c.DisplayName.Substring(0, 1).ToUpper())
                    .Select(c => new ContactsModel<string, Contact>(c)).ToList();
                 }
             }
@@ -403,8 +402,8 @@ namespace Telnezo.ViewModels
 
             FolloweesResponse response = await TelnezoClientFactory.Client.FindSuggestedFriends(TelnezoClientFactory.CurrentUserCard);
 
-            // The response is not null-checked here as it is in the other searches.
-            if (response.IsSuccess)
+            // The response is null-checked here as it is in the other searches.
+            if (response != null && response.IsSuccess)
             {
                 SearchContactsList = response.Followees.Select(c => new UserCardViewModel(c)).ToList();
                 // HasNext only reports whether the server returned a further page; NextCommand
