@@ -448,10 +448,16 @@ namespace Telnezo.ViewModels
                     using (System.IO.StreamReader httpwebStreamReader = new System.IO.StreamReader(myResponse.GetResponseStream()))
                     {
                         // An empty or unreadable body leaves the current AvatarImage untouched.
-                        if (httpwebStreamReader.BaseStream.CanRead && !httpwebStreamReader.EndOfStream)
+                        if (httpwebStreamReader.BaseStream.CanRead)
                         {
-                            img.SetSource(httpwebStreamReader.BaseStream);
-                            AvatarImage = img;
+                            MemoryStream imageStream = new MemoryStream();
+                            httpwebStreamReader.BaseStream.CopyTo(imageStream);
+                            if (imageStream.Length > 0)
+                            {
+                                imageStream.Position = 0;
+                                img.SetSource(imageStream);
+                                AvatarImage = img;
+                            }
                         }
                     }
                 });
@@ -740,7 +746,7 @@ namespace Telnezo.ViewModels
             Boolean profileChanged = true;
             // An empty or whitespace name is treated as unchanged, so it is never sent, and the
             // user is told why. This check therefore has a visible side effect each time it runs.
-            if (ProfileName.Equals(TelnezoClientFactory.CurrentUserCard.DisplayName))
+            if (TelnezoClientFactory.CurrentUserCard == null || String.Equals(ProfileName, TelnezoClientFactory.CurrentUserCard.DisplayName))
             {
                 profileChanged = false;
             }
