@@ -144,16 +144,24 @@ namespace Telnezo.ViewModels
         }
 
         /// <summary>
-        /// async void, so any exception from the token lookup or the app login is not seen by the
-        /// caller. The result is acted on inside the dispatcher, because navigation has to run on
-        /// the UI thread.
+        /// async void, so any exception from the token lookup or the app login is caught here and
+        /// counts as a failed login. The result is acted on inside the dispatcher, because
+        /// navigation has to run on the UI thread.
         /// </summary>
         private async void Login()
         {
-            var facebookToken = this.facebookService.AccessToken;
-            var facebookUserId = await this.facebookService.GetUserId();
-            var facebookExpiry = this.facebookService.Expires;
-            var isSuccess = await this.loginService.LoginFacebook(facebookUserId, facebookToken, facebookExpiry);
+            bool isSuccess;
+            try
+            {
+                var facebookToken = this.facebookService.AccessToken;
+                var facebookUserId = await this.facebookService.GetUserId();
+                var facebookExpiry = this.facebookService.Expires;
+                isSuccess = await this.loginService.LoginFacebook(facebookUserId, facebookToken, facebookExpiry);
+            }
+            catch (Exception)
+            {
+                isSuccess = false;
+            }
             this.dispatcherService.CallDispatcher(
                 () =>
                 {
