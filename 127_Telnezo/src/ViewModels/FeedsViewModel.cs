@@ -83,7 +83,15 @@ namespace Telnezo.ViewModels
 
             TelnezoClient client = TelnezoClientFactory.Client;
 
-            FeedsResponse feedsResponse = await client.GetFeedMovies(TelnezoClientFactory.CurrentUserCard);
+            FeedsResponse feedsResponse = null;
+            try
+            {
+                feedsResponse = await client.GetFeedMovies(TelnezoClientFactory.CurrentUserCard);
+            }
+            catch (Exception)
+            {
+                feedsResponse = null;
+            }
 
             // A fresh list is built and assigned in one step, because adding to a plain List would
             // not notify the view.
