@@ -332,7 +332,8 @@ namespace Telnezo.ViewModels
                     }catch(Exception)
                     {
                         _isQuerying = false;
-                        GetNearMovies();
+                        if (CheckConnection(showMessage: true))
+                            _uiService.ShowMessage(AppResources.ErrorMovies, String.Empty);
 
                     }
 

@@ -293,11 +293,12 @@ namespace Telnezo.ViewModels
             }
             catch (Exception)
             {
-                // On failure the client is fetched again from the factory and a fresh load
-                // restarts from the first page, not from the page that failed.
+                // On failure the client is fetched again from the factory and the error is shown;
+                // the user loads again from the first page.
                 isQuerying = false;
                 client = TelnezoClientFactory.Client;
-                GetNearMovies();
+                if (CheckConnection(showMessage: true))
+                    VMBaseLocator.Instance.Resolve<Telnezo.Common.ServicesDefinition.UIMessages.IUIMessagesService>().ShowMessage(AppResources.ErrorMovies, String.Empty);
             }
         }
 
