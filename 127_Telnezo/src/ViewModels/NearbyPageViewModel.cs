@@ -57,6 +57,7 @@ namespace Telnezo.ViewModels
                     if (dictionary.Any())
                     {
                         MapCenter = new GeoCoordinate(double.Parse(dictionary["latitude"]), double.Parse(dictionary["longitude"]));
+                        RaisePropertyChanged("MapCenter");
                         IsBusy = false;
                         GetNearMovies();
                     }
@@ -241,7 +242,7 @@ namespace Telnezo.ViewModels
                 return;
 
             // isQuerying stays true across the whole chain of pages and is cleared only when the
-            // last page has no Next link, or when the request throws.
+            // last page has no Next link, or when a request fails or throws.
             isQuerying = true;
             string serchLocation = string.Empty;
 
@@ -289,6 +290,10 @@ namespace Telnezo.ViewModels
                         isQuerying = false;
                     }
 
+                }
+                else
+                {
+                    isQuerying = false;
                 }
             }
             catch (Exception)
