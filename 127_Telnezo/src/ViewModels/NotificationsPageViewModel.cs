@@ -229,6 +229,11 @@ namespace Telnezo.ViewModels
 
             HandleResponse(response);
 
+            if (response != null && response.IsSuccess && IsEmptyNotifications && HasNextPage)
+            {
+                await ExecutePageOperation(nextOperation);
+            }
+
             IsBusy = false;
         }
 
@@ -240,6 +245,11 @@ namespace Telnezo.ViewModels
             ActivityResponse mediaInfosResponse = await client.GetActivityAsync(operation);
 
             HandleResponse(mediaInfosResponse);
+
+            if (mediaInfosResponse != null && mediaInfosResponse.IsSuccess && IsEmptyNotifications && HasNextPage)
+            {
+                await ExecutePageOperation(nextOperation);
+            }
 
             IsBusy = false;
         }
@@ -301,7 +311,8 @@ namespace Telnezo.ViewModels
                 }
 
                 // This tries to fetch the next page when everything seen so far was filtered out.
-                // The call only goes through if IsBusy is false at this point.
+                // The call only goes through if IsBusy is false at this point; the loaders, which
+                // hold IsBusy, fetch that page themselves.
                 if (IsEmptyNotifications)
                 {
                     if (HasNextPage)
