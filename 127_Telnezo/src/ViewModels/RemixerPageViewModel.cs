@@ -268,7 +268,6 @@ namespace Telnezo.ViewModels
                                 ShowMessageBox(AppResources.UnknownServerError, true);
                                 break;
                         }
-                        navService.NavigateBack();
                     }
                     IsBusy = false;
                     return;
