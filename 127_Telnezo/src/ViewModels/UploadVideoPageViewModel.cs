@@ -202,6 +202,8 @@ namespace Telnezo.ViewModels
             {
                 this.video = value;
                 this.RaisePropertyChanged(() => this.Video);
+                this.RaisePropertyChanged(() => this.Tags);
+                this.RaisePropertyChanged(() => this.Comments);
             }
         }
 
@@ -380,7 +382,8 @@ namespace Telnezo.ViewModels
             // "Rom" (3) does not. A shorter or blank term just clears the searching flag.
             if (!string.IsNullOrWhiteSpace(this.LocationSearchTerm) && this.LocationSearchTerm.Length > 3)
             {
-                // While a search is pending, further keystrokes are ignored rather than queued.
+                // While a search is pending, further keystrokes start no new search here; SearchLocation
+                // launches another one when it finishes if the term has changed meanwhile.
                 // The delayed SearchLocation reads the term current at that moment, so the last
                 // text typed during the wait is what gets searched.
                 if (!this.IsSearchingLocation)
@@ -505,10 +508,11 @@ namespace Telnezo.ViewModels
         {
             if (!string.IsNullOrWhiteSpace(this.locationSearchTerm) && this.locationSearchTerm.Length > 3)
             {
+                string searchedTerm = this.locationSearchTerm;
                 this.locationItems.Clear();
                 this.IsBusy = true;
                 this.IsSearchingLocationCompleted = false;
-                IEnumerable<MapLocation> locations = await this.locationService.GetLocationBySearchTerm(this.LocationSearchTerm);
+                IEnumerable<MapLocation> locations = await this.locationService.GetLocationBySearchTerm(searchedTerm);
                 if (locations != null && locations.Any())
                 {
                     // A successful result re-arms the single retry for the next search.
@@ -532,6 +536,10 @@ namespace Telnezo.ViewModels
                 this.IsBusy = false;
                 this.IsSearchingLocation = false;
                 this.IsSearchingLocationCompleted = true;
+                if (searchedTerm != this.locationSearchTerm)
+                {
+                    this.LaunchSearch();
+                }
             }
             else
             {
