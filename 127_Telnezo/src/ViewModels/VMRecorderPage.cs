@@ -299,10 +299,10 @@ namespace Telnezo.ViewModels
         {
             if (this.IsBusy)
             {
+                e.Cancel = true;
                 if (this.RecState != RecordState.STOPPED)
                     await this.StopRecording();
 
-                e.Cancel = true;
                 return;
             }
 
@@ -354,6 +354,7 @@ namespace Telnezo.ViewModels
         /// </summary>
         public override async void OnNavigatingFrom(NavigatingCancelEventArgs e)
         {
+            this.canGetNearbies = false;
             try
             {
 
@@ -433,6 +434,7 @@ namespace Telnezo.ViewModels
                     // The same file name is read back through LastFileName and LastCompletePath
                     // when the clip is registered and when the upload page is opened.
                     filename = this.isolateStorageWrapper.GetLastFileName();
+                    this.currentVideo = null;
 
                     await this.cameraService.StartRecording(filename);
 
@@ -455,6 +457,10 @@ namespace Telnezo.ViewModels
                 {
                     this.dispatcher.CallDispatcher(this.OnRecordingError);
                 }
+            }
+            else
+            {
+                this.RecState = RecordState.STOPPED;
             }
 
             this.CanRecord = true;
@@ -579,10 +585,11 @@ namespace Telnezo.ViewModels
         private DateTime recordDate;
 
         private bool canGetNearbies = true;
+        private int nearbiesRun;
 
         /// <summary>
-        /// Polls the nearby-users count every NEARBIESINTERVAL (3 s) until StopRecording clears
-        /// canGetNearbies. Any exception, including a failed position lookup, ends the loop
+        /// Polls the nearby-users count every NEARBIESINTERVAL (3 s) until StopRecording or leaving
+        /// the page clears canGetNearbies. Any exception, including a failed position lookup, ends the loop
         /// silently and leaves the last shown count in place.
         /// </summary>
         private async void GetNearbies()
@@ -594,6 +601,7 @@ namespace Telnezo.ViewModels
                 // The flag is reset to true on every call, so a fresh call after a stop restarts
                 // polling.
                 this.canGetNearbies = true;
+                int run = ++this.nearbiesRun;
 
                 Geoposition tmpPosition = await this.locationService.GetCurrentPosition(true, new TimeSpan(0, 5, 0), TimeSpan.FromSeconds(10));
 
@@ -641,7 +649,7 @@ namespace Telnezo.ViewModels
 
                         await Task.Delay((int)interval.TotalMilliseconds);
                     }
-                    while (this.canGetNearbies);
+                    while (this.canGetNearbies && run == this.nearbiesRun);
                 }
             }
             catch (Exception)
