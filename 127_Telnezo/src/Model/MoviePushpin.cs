@@ -13,7 +13,7 @@ namespace Telnezo.Model
         public MoviePushpin(Cut cut, INavigationService navService)
         {
             CutId = cut.Id;
-            var location = cut.Location as JToken;
+            var location = cut.Location as JObject;
             Coordinates = location != null ? new GeoCoordinate(location.Value<double>("lat"), location.Value<double>("lng")) : new GeoCoordinate();
             SelectCommand = new DelegateCommand(() => navService.NavigateToMovieDetailPage(CutId));
         }

@@ -591,23 +591,27 @@ namespace Telnezo.ViewModels
                 this.MultipleDirectorsShortText = "+0";
             }
 
-            this.UploaderName = this.cut.Director.DisplayName;            
+            this.UploaderName = this.cut.Director != null ? this.cut.Director.DisplayName : null;
             // The timestamp is shown as a relative time using the resource service's strings.
             this.VideoDate = DateTimeToRelativeTimeConverter.ConvertToRelativeTime(this.cut.Timestamp, this.resourceService);
             this.CommentCount = this.cut.CommentCount;
             this.FavoriteCount = this.cut.Rating;
             // RelatedCount holds the contributor count, not the number of related clips.
-            this.RelatedCount = this.cut.Contributors.Count;
+            this.RelatedCount = this.cut.Contributors != null ? this.cut.Contributors.Count : 0;
             
             // Update the icon based in the server response
             this.IsLikedByLoggedUser = this.cut.IsLikedByLoggedIsUser;
 
             // Location is read as a JSON object with "lat" and "lng" members. The result goes
             // straight into the field, so no Coordinates change notification is raised here.
-            double latitude = ((cut.Location as JToken)).Value<double>("lat");
-            double longitude = ((cut.Location as JToken)).Value<double>("lng");
+            JObject location = cut.Location as JObject;
+            if (location != null)
+            {
+                double latitude = location.Value<double>("lat");
+                double longitude = location.Value<double>("lng");
 
-            this.coordinates = new GeoCoordinate(latitude, longitude);
+                this.coordinates = new GeoCoordinate(latitude, longitude);
+            }
 
             this.VideoLocation = this.cut.LocationName;
         }
