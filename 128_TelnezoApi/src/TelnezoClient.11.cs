@@ -17,6 +17,8 @@ namespace Telnezo.Api
 {
     public partial class TelnezoClient
     {
+        private readonly object backgroundTransferLock = new object();
+
         public async Task<VerifyUserResponse> VerifyFacebookUser(string facebookUserId, string facebookToken, DateTime expiryDate, bool rememberPassword = true)
         {
             VerifyUserResponse response = null;
@@ -139,19 +141,22 @@ namespace Telnezo.Api
 
             if (UseBackgroundTransfer)
             {
-                TelnezoBackgroundQuery backgroundQuery = new TelnezoBackgroundQuery(operation);
-                backgroundQuery.SetPostValue(postData);
-                backgroundQuery.Completed += OnBackgroundTransferQueryCompleted;
-                backgroundQuery.Send();
+                lock (this.backgroundTransferLock)
+                {
+                    TelnezoBackgroundQuery backgroundQuery = new TelnezoBackgroundQuery(operation);
+                    backgroundQuery.SetPostValue(postData);
+                    backgroundQuery.Completed += OnBackgroundTransferQueryCompleted;
 
-                // The event is created after Send, so it sits on this.manual, and WaitOne blocks
-                // the calling thread until the background transfer completes.
-                this.manual = new ManualResetEvent(false);
-                this.manual.WaitOne();
-                // Reached only after the Completed handler supplies the stream and releases this
-                // event; the background path never sets wrapper.Query, so callers see a null
-                // query.
-                underlyingStream = this.backgroundTransferStream;
+                    // The event is created before Send, so it sits on this.manual, and WaitOne blocks
+                    // the calling thread until the background transfer completes.
+                    this.manual = new ManualResetEvent(false);
+                    backgroundQuery.Send();
+                    this.manual.WaitOne();
+                    // Reached only after the Completed handler supplies the stream and releases this
+                    // event; the background path never sets wrapper.Query, so callers see a null
+                    // query.
+                    underlyingStream = this.backgroundTransferStream;
+                }
             }
             else
             {
