@@ -17,8 +17,15 @@ namespace Telnezo.Api
     {
       // Builds a fresh Operation from the previous one's query, next start index, limit and
       // SearchAfter, so the caller's operation is not changed and can still describe the page it
-      // already holds. Any other flags set on the original are not copied here.
+      // already holds. The trending, showcase, near, contributor, by-event and kind settings are
+      // copied as well.
       var op = new Operation(operation.Query, operation.NextPageStartIndex, operation.Limit, operation.SearchAfter);
+      op.Trending = operation.Trending;
+      op.Showcase = operation.Showcase;
+      op.Near = operation.Near;
+      op.Contributor = operation.Contributor;
+      op.ByEvent = operation.ByEvent;
+      op.Kind = operation.Kind;
       return await GetMovies(op);
     }
 
@@ -33,7 +40,9 @@ namespace Telnezo.Api
     /// <param name="limit">Pagination param</param>
     public async Task<MoviesResponse> GetMovies(UserCard user, MovieKind? kind, bool? contributor, bool byEvent, int start = 0, int limit = 10)
     {
-      var query = string.Format("cut.user.pid = %22{0}%22 AND type = %22{1}%22", user.Id, kind.ToString());
+      var query = kind != null
+        ? string.Format("cut.user.pid = %22{0}%22 AND type = %22{1}%22", user.Id, kind.ToString())
+        : string.Format("cut.user.pid = %22{0}%22", user.Id);
       // The first page starts at index start and holds at most limit movies, 10 by default. Later
       // pages go through GetNextMovies.
       var operation = new Operation(new Query(query), start, limit, null);
@@ -629,6 +638,8 @@ namespace Telnezo.Api
       // Asks for nearby users. The kind is sent as the enum's name string.
       op.NearbyAction = NearbyAction.USERS;
       op.NearbyKind = kind.ToString();
+      op.UserLat = (float)latitude;
+      op.UserLng = (float)longitude;
 
       try
       {
