@@ -115,7 +115,7 @@ namespace Telnezo.Api
                     {
                         etag = apiResponse.Query.Response.Headers["etag"];
                         // no quotes
-                        etag = etag.Substring(1, etag.Length - 2);
+                        etag = etag != null ? etag.Substring(1, etag.Length - 2) : null;
                     }
                     model = new UploadPartResponse(apiResponse.Query, etag);
                 }
