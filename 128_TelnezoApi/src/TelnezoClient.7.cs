@@ -158,7 +158,7 @@ namespace Telnezo.Api
             var args = "?";
             if (!string.IsNullOrWhiteSpace(searchTerms))
             {
-                args += string.Format("terms={0}", searchTerms);
+                args += string.Format("terms={0}", Uri.EscapeDataString(searchTerms));
             }
 
             var op = GetOperation("searchMovies", null);
