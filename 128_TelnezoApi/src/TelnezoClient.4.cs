@@ -110,7 +110,7 @@ namespace Telnezo.Api
                     string etag = null;
                     // With no HTTP response (for example after cancellation or a failed send) the
                     // etag stays null, so the result carries a null etag and ConfirmUploadPart
-                    // will skip that part.
+                    // reports that part unconfirmed.
                     if (apiResponse.Query.Response != null)
                     {
                         etag = apiResponse.Query.Response.Headers["etag"];
@@ -126,17 +126,19 @@ namespace Telnezo.Api
         /// <summary>
         /// 根据指定的续传实体与ETag值，确认上传实体某个部分的数据
         /// </summary>
-        public async Task ConfirmUploadPart(UploadPart value, string etag)
+        public async Task<bool> ConfirmUploadPart(UploadPart value, string etag)
         {
             // Nothing is sent when the part is null or the etag is blank, so a part whose upload
-            // produced no etag is never confirmed.
+            // produced no etag is never confirmed. True only when the server accepts the confirmation.
             if (value != null && !string.IsNullOrWhiteSpace(etag))
             {
                 var request = new ConfirmUploadPartRequest();
                 request.Etag = etag;
                 var operation = GetOperation("confirm", value.Operations);
                 var apiResponse = await ProcessRequest<object>(operation, request, null);
+                return apiResponse.IsSuccess;
             }
+            return false;
         }
 
         /// <summary>

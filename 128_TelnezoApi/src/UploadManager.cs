@@ -127,12 +127,18 @@ namespace Telnezo.Api
 
                         if (uploadResponse.IsSuccess)
                         {
-                            uploaded = true;
-                            await client.ConfirmUploadPart(part, uploadResponse.Etag);
+                            uploaded = await client.ConfirmUploadPart(part, uploadResponse.Etag);
                             // Saved only after the part is confirmed, so a resumed upload starts
                             // at the first part that was not yet sent.
-                            item.CurrentPart = i + 1;
-                            await stateManager.UpdateItem(item);
+                            if (uploaded)
+                            {
+                                item.CurrentPart = i + 1;
+                                await stateManager.UpdateItem(item);
+                            }
+                            else
+                            {
+                                ++tries;
+                            }
                         }
                         else
                         {
@@ -154,8 +160,12 @@ namespace Telnezo.Api
             if (result)
             {
                 var response = await client.ConfirmUpload(startSource, tags, comments, privacyLevel, filterCodes);
+                result = response.IsSuccess;
                 // The stored state is dropped only once the whole upload has been confirmed.
-                await this.stateManager.DeleteItem(item);
+                if (result)
+                {
+                    await this.stateManager.DeleteItem(item);
+                }
             }
 
             return result;
