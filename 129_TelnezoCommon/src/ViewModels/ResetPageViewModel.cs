@@ -73,6 +73,8 @@ namespace Telnezo.Common.ViewModels
                     if (this.msgService.ShowMessage(this.resourcesService.GetResourceKeyContent("ResetPasswordDialogText"), this.resourcesService.GetResourceKeyContent("ResetPasswordCaption"), true))
                     {
                         this.IsBusy = true;
+                        try
+                        {
 
                         // The client must be initialized before Client is read.
                         await TelnezoClientFactory.InitializeAsync();
@@ -102,7 +104,15 @@ namespace Telnezo.Common.ViewModels
 
 
 
-                        this.IsBusy = false;
+                        }
+                        catch (Exception)
+                        {
+                            this.navService.NavigateToNoConnection();
+                        }
+                        finally
+                        {
+                            this.IsBusy = false;
+                        }
                     }
                 }
         }

@@ -113,6 +113,8 @@ namespace Telnezo.Common.ViewModels
         {
             // IsBusy is cleared after the call whether sign-in succeeded or not.
             IsBusy = true;
+            try
+            {
 
             bool successful = await loginService.Login(UserName, Password);
 
@@ -132,7 +134,15 @@ namespace Telnezo.Common.ViewModels
                 navService.RemoveBackEntry();
             }
 
-            IsBusy = false;
+            }
+            catch (Exception)
+            {
+                navService.NavigateToNoConnection();
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         //转到重置密码页面
