@@ -375,7 +375,7 @@ namespace Telnezo.Common.ViewModels.UserControlsViewModels
                         break;
 
                     case ActivityTypes.FOLLOWED:
-                        if (this.activityModel.Details.Followed != null)
+                        if (this.activityModel.Details.Followed != null && this.activityModel.Details.Followed.Follower != null)
                         {
                             this.navService.NavigateToProfileSummary(this.activityModel.Details.Followed.Follower.Id);
                         }
@@ -383,7 +383,7 @@ namespace Telnezo.Common.ViewModels.UserControlsViewModels
                         break;
 
                     case ActivityTypes.LIKEDMOVIE:
-                        if (this.activityModel.Details.LikedMovie != null)
+                        if (this.activityModel.Details.LikedMovie != null && this.activityModel.Details.LikedMovie.User != null)
                         {
                             this.navService.NavigateToProfileSummary(this.activityModel.Details.LikedMovie.User.Id);
                         }
@@ -391,7 +391,7 @@ namespace Telnezo.Common.ViewModels.UserControlsViewModels
                         break;
 
                     case ActivityTypes.MOVIE:
-                        if (this.activityModel.Details.ActivityMovie != null)
+                        if (this.activityModel.Details.ActivityMovie != null && this.activityModel.Details.ActivityMovie.User != null)
                         {
                             this.navService.NavigateToProfileSummary(this.activityModel.Details.ActivityMovie.User.Id);
                         }
@@ -399,7 +399,7 @@ namespace Telnezo.Common.ViewModels.UserControlsViewModels
                         break;
 
                     case ActivityTypes.UPLOAD:
-                        if (this.activityModel.Details.Upload != null)
+                        if (this.activityModel.Details.Upload != null && this.activityModel.Details.Upload.Uploader != null)
                         {
                             this.navService.NavigateToProfileSummary(this.activityModel.Details.Upload.Uploader.Id);
                         }
@@ -415,7 +415,7 @@ namespace Telnezo.Common.ViewModels.UserControlsViewModels
                         break;
 
                     case ActivityTypes.NEWFOLLOWER:
-                        if (this.activityModel.Details.NewFollower != null)
+                        if (this.activityModel.Details.NewFollower != null && this.activityModel.Details.NewFollower.Follower != null)
                         {
                             this.navService.NavigateToProfileSummary(this.activityModel.Details.NewFollower.Follower.Id);
                         }
