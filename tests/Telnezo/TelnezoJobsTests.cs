@@ -42,6 +42,18 @@ namespace Tests.Telnezo
         }
 
         [Fact]
+        public void Register_TakesAnAddressWithASubdomainAndALongTopLevelDomain()
+        {
+            Host host = Start();
+            host.Execute("tap registerButton");
+            host.Execute("text usernameField fred");
+            host.Execute("text emailField fred@mail.example.info");
+            host.Execute("text passwordField secret1");
+            host.Execute("text repeatPasswordField secret1");
+            Until(host, "page: Telnezo.Pages.TermsOfUsePage", "appbar register");
+        }
+
+        [Fact]
         public void LogIn_RefusesAWrongPassword_ThenShowsTheHubsFeeds()
         {
             Host host = Start();

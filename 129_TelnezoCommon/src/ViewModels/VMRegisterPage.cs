@@ -166,7 +166,7 @@ namespace Telnezo.Common.ViewModels
                 return;
             }
 
-            System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+            System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
             if (!reg.IsMatch(Email))
             {
                 msgServices.ShowMessage(resourcesService.GetResourceKeyContent("RegisterErrorEmailIncorrect"),
