@@ -79,7 +79,7 @@ namespace Cysarex.Mobile.Analytics.Events
         private const string CREATION_TIME_NAME = "_WTEVT_CT_TS";
         private const string RETRY_COUNT = "_EVT_RT_";
 
-        private Dictionary<String, String> _Data;
+        private Dictionary<String, String> _Data = new Dictionary<String, String>();
         private int _RetryCount;
         private String _ResponseCode;
 
