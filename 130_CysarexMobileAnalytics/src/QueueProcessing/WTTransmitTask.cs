@@ -67,6 +67,7 @@ namespace Cysarex.Mobile.Analytics.QueueProcessing
                     // A failure while opening or writing the request stream is kept here for the
                     // caller to throw.
                     exception = e;
+                    waitHandle.Set();
                 }
             };
 
