@@ -86,9 +86,9 @@ namespace Cysarex.Mobile.Analytics.Storage.FileSystem
                 try
                 {
                     IsolatedStorageSettings applicationSettings = IsolatedStorageSettings.ApplicationSettings;
-                    // Only updates the in-memory settings. Nothing is saved explicitly, so
-                    // persistence depends on the platform saving on its own.
+                    // Updates the in-memory settings, then saves them explicitly.
                     applicationSettings[appendedKey] = value;
+                    applicationSettings.Save();
                 }
                 catch (ThreadAbortException ex)
                 {
