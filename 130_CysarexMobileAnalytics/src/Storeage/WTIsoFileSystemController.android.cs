@@ -267,7 +267,7 @@ namespace Cysarex.Mobile.Analytics.Storeage
             {
                 foreach (string dir in GetAllDirectories(rootdir, "*", true, storeFile))
                 {
-                    foreach (string file in storeFile.GetFileNames(dir + "/" + filename))
+                    foreach (string file in storeFile.GetFileNames(currentDir + dir + "/" + filename))
                     {
                         files.Add(dir + "/" + file);
                     }
