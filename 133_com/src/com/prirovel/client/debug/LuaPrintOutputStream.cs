@@ -71,18 +71,19 @@ namespace com.prirovel.client.debug
 			int end = off + len;
 			int start = off;
 			int index;
-			// Copies the text between newlines; the newline bytes themselves are not copied into
-			// the buffer.
+			// Copies the text between newlines; each newline byte goes through WriteByte, which
+			// flushes the text before it.
 			for (; (index = indexOf(b, start, end, (byte) '\n')) != -1; start = index + 1)
 			{
 				line(b, start, index);
+				WriteByte(b[index]);
 			}
 			line(b, start, end);
 		}
 
 		public override void Flush()
 		{
-			// Until init sets both, nothing is queued and the buffer doubles instead, keeping all
+			// Until init sets both, nothing is queued and a full buffer doubles instead, keeping all
 			// text: 512, then 1024, then 2048 bytes.
 			if (vm != null && sched != null)
 			{
@@ -95,7 +96,7 @@ namespace com.prirovel.client.debug
 					buf = new byte[DEFAULT_BUFFER_SIZE];
 				}
 			}
-			else
+			else if (offset >= buf.Length)
 			{
 				byte[] grown = new byte[buf.Length * 2];
 				Array.Copy(buf, 0, grown, 0, offset);
@@ -170,7 +171,7 @@ namespace com.prirovel.client.debug
 
 		public override bool CanWrite
 		{
-			get { return false; }
+			get { return true; }
 		}
 
 		public override long Length
