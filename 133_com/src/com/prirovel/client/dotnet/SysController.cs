@@ -54,9 +54,10 @@ namespace com.prirovel.client.dotnet
             MediaImpl media = new MediaImpl();
 
 			evnt = new WinmoEvent(window, schedule);
+			paint = new PaintScreen(null);
 			schedule.atExit(paint, null, null);
 			
-			screen = new PaintScreen(null);
+			screen = paint;
 			// The screen starts at the root visual's actual size at the time this controller is
 			// built.
 			screen.setSize((int) ((FrameworkElement) Application.Current.RootVisual).ActualWidth, (int) ((FrameworkElement) Application.Current.RootVisual).ActualHeight, false);
@@ -91,7 +92,7 @@ namespace com.prirovel.client.dotnet
 				if (screenMode == SCREEN_FULLSCREEN) {
 					hidden = true;
 				}
-				SystemTray.SetIsVisible(this.window.page, hidden);
+				SystemTray.SetIsVisible(this.window.page, !hidden);
 			}
 			orientationEvent.Set();
 		}
