@@ -232,7 +232,7 @@ namespace com.prirovel.client.luaj
 
 						case 'l': {	// 12-hour : 1-12
 							int i12 = cal.GetHour (dt);
-							fixedWidthField (lbuf, i12 == 0 ? 12 : i12 % 12, 2, false);
+							fixedWidthField (lbuf, i12 % 12 == 0 ? 12 : i12 % 12, 2, false);
 							continue;
 						}
 						case 'm':	// month of year : 01-12
