@@ -268,6 +268,7 @@ namespace com.prirovel.client.luaj
                     break;
             }
 
+            if (key == null) return false;
             LFunction function;
 
             bool success = actionHandlers.TryGetValue(key, out function);
@@ -1449,8 +1450,7 @@ namespace com.prirovel.client.luaj
                                 {
                                     // Only a start-time rejection is retried, with the start moved
                                     // to 5 seconds from now. Any other InvalidOperationException
-                                    // is swallowed, and a task handle is still returned for a
-                                    // reminder that was never added.
+                                    // returns nil instead of a task handle.
                                     if (e.Message.Contains("start time"))
                                     {
                                         DateTime dateTime = DateTime.Now;
@@ -1458,6 +1458,11 @@ namespace com.prirovel.client.luaj
                                         reminder.BeginTime = newStartTime;
 
                                         ScheduledActionService.Add(reminder);
+                                    }
+                                    else
+                                    {
+                                        vm.pushnil();
+                                        return 1;
                                     }
                                 }
                                 
@@ -1671,9 +1676,9 @@ namespace com.prirovel.client.luaj
                             NetOptions options = null;
                             if (!vm.isnoneornil(4)) {
                                 // Options are read only when a timeout is given, and in that case
-                                // argument 5 must be a table.
+                                // argument 5, if present, must be a table.
                                 timeout = vm.checkint(4);
-                                if (vm.checktable(5) != null)
+                                if (!vm.isnoneornil(5))
                                     options = optNetOptions(vm, 5);
                             }
 
@@ -1687,8 +1692,8 @@ namespace com.prirovel.client.luaj
                             int port = vm.checkint(2);
                             SysClosureCallback cb = checkSysCallbackArg(vm, 3);
                             NetOptions options = null;
-                            if (!vm.isnoneornil(4) && vm.checktable(5) != null)
-                                options = optNetOptions(vm, 5);
+                            if (!vm.isnoneornil(4))
+                                options = optNetOptions(vm, 4);
 
                             return pushSocket(vm, this.sys.net.dgram(host, port, cb, options));
                         }
@@ -2535,10 +2540,9 @@ namespace com.prirovel.client.luaj
                             SysBinding.setFunction(backmetatable, mySys, "__index", 119);
                             SysBinding.setFunction(backmetatable, mySys, "__newindex", 123);
                             back.luaSetMetatable(backmetatable);
-                            // Dictionary.Add throws on a duplicate key. A second selectdata call
-                            // therefore raises an ArgumentException, which the catch below reports
-                            // as a bad argument.
-                            uiElements.Add(new KeyValuePair<string, LTable>("device_btn_back", back));
+                            // The entry is replaced on each selectdata call, so a later call
+                            // gets a fresh back button entry.
+                            uiElements["device_btn_back"] = back;
 
                             // The argument is popped before the data table is pushed, so the table
                             // is the only value left to return.
