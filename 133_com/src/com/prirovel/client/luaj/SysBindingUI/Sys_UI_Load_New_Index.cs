@@ -177,10 +177,8 @@ namespace com.prirovel.client.luaj.SysBindingUI
                         }
                         uiinfo.hashSet(new LString(listKey), template);
                         uiinfo.hashSet(new LString("Type"), "Table");
-                        // Add is called once per non-null map key with the same "<name>.template"
-                        // key, so a map with two or more keys throws a duplicate-key error, as
-                        // does assigning map again.
-                        uiElements.Add(new KeyValuePair<string, LTable>(name + ".template", map));
+                        // The map is stored under "<name>.template", replacing any earlier entry.
+                        uiElements[name + ".template"] = map;
                     }
                 }
             }
@@ -322,18 +320,16 @@ namespace com.prirovel.client.luaj.SysBindingUI
             }
             else if (action == "transition")
             {
-                // Removal uses the name but Add uses "Key" when set, so a keyed element's old
-                // transition entry isn't removed and a second assignment can throw on the
-                // duplicate key.
-                SysBinding.Transitions.Remove(name);
+                // Removal and Add both use "Key" when set, otherwise the name.
+                string nkey = (string)uiinfo.hashGet(new LString("Key"));
+                if (nkey == null)
+                {
+                    nkey = name;
+                }
+                SysBinding.Transitions.Remove(nkey);
 
                 if (!vm.isnil(3))
                 {
-                    string nkey = (string)uiinfo.hashGet(new LString("Key"));
-                    if (nkey == null)
-                    {
-                        nkey = name;
-                    }
                     string val = vm.checkstring(3);
                     vm.poplvalue();
                     SysBinding.Transitions.Add(new KeyValuePair<string, string>(nkey, val));
