@@ -62,6 +62,11 @@ namespace com.prirovel.client.luaj
             {
                 popup.Opened -= popup_Loaded;
             }
+            else
+            {
+                ((Popup)sender).Opened -= popup_Loaded;
+                return;
+            }
             popup.UpdateLayout();
 
             int width = (int)Application.Current.Host.Content.ActualWidth;
