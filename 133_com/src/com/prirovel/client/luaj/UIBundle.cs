@@ -349,7 +349,20 @@ namespace com.prirovel.client.luaj
 
             if (bundles.ContainsKey(key))
             {
+                UIBundle left = CurrentBundle;
                 CurrentBundle = bundles[key];
+                // A page left by back navigation is off the stack, so its bundle is unregistered.
+                if (back && left != null && left != CurrentBundle && left.navigate != null)
+                {
+                    List<string> stale = new List<string>();
+                    foreach (KeyValuePair<string, UIBundle> entry in bundles)
+                    {
+                        if (entry.Value == left)
+                            stale.Add(entry.Key);
+                    }
+                    foreach (string k in stale)
+                        bundles.Remove(k);
+                }
                 CurrentBundle.page = page;
                 appBar = page.ApplicationBar;
                 // Indexing and back key wiring happen once per bundle, because each page instance
