@@ -13,8 +13,8 @@ namespace com.prirovel.client.luaj
     public static class UiInvoker
     {
         /// <summary>
-        /// One shared event for all calls; overlapping callOnUiThread calls from different threads
-        /// may wake on each other's signal.
+        /// One shared event; callOnUiThread waits on its own event per call, so overlapping calls
+        /// from different threads do not wake on each other's signal.
         /// </summary>
         static AutoResetEvent complete = new AutoResetEvent(false);
 
@@ -27,6 +27,7 @@ namespace com.prirovel.client.luaj
         {
             Object result = null;
             Exception exception = null;
+            AutoResetEvent complete = new AutoResetEvent(false);
             Deployment.Current.Dispatcher.BeginInvoke(delegate()
                 {
                     try
