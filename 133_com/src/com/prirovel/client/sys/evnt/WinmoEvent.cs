@@ -149,8 +149,8 @@ namespace com.prirovel.client.sys.evnt
 		
 		public void postSDRemovedEvent( string path ) {
 			if ( handler != null ) {
-				// Removal is sent as onSDInsertedEvent with the same arguments as insertion.
-				handler.onSDInsertedEvent( path, sched.apptime() );
+				// Removal is sent as onSDRemovedEvent with the same arguments as insertion.
+				handler.onSDRemovedEvent( path, sched.apptime() );
 			}
 		}
 		
