@@ -1,4 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Device.Location;
+using System.Threading;
+using System.Windows.Threading;
+using com.prirovel.client.sys;
+using com.prirovel.client.sys.lbs;
 using org.luaj.vm;
 using Xunit;
 
@@ -86,6 +92,34 @@ namespace Tests.WinphoneCsiLib
             Assert.Equal(top, vm.gettop());
             Assert.Throws<LuaErrorException>(() => { vm.getglobal("error"); vm.pushstring("boom"); vm.call(1, 0); });
             vm.settop(top);
+        }
+
+        /// <summary>What a location task reports, in order.</summary>
+        private sealed class Reports : GpsNotification
+        {
+            public readonly List<string> Got = new List<string>();
+            public void onLocation(double lat, double lon, double accuracy, long timestamp) { lock (Got) Got.Add("location " + lat + " " + lon); }
+            public void onLocationError(int error) { lock (Got) Got.Add("error " + error); }
+            public int Count { get { lock (Got) return Got.Count; } }
+        }
+
+        [Fact]
+        public void LocationTask_WithAFix_ReportsTheCoordinates_AndFinishes()
+        {
+            GeoCoordinateWatcher.DevicePosition = new GeoCoordinate(60.5, 24.25);
+            try
+            {
+                Reports reports = new Reports();
+                BaseLocation.GpsTask task = new BaseLocation.GpsTask(reports, 0, 60000, 1);
+                for (DateTime end = DateTime.UtcNow.AddSeconds(10); reports.Count == 0 && DateTime.UtcNow < end; Thread.Sleep(10))
+                    DispatcherLoop.Current.Pump();
+                Assert.Equal(new[] { "location 60.5 24.25" }, reports.Got);
+                Assert.True(task.isFinished());
+            }
+            finally
+            {
+                GeoCoordinateWatcher.DevicePosition = null;
+            }
         }
     }
 }

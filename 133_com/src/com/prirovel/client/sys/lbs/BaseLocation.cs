@@ -8,8 +8,8 @@ namespace com.prirovel.client.sys.lbs
   public class BaseLocation : Gps {
 
     /// <summary>
-    /// Returns four equal flags: all true only while a fresh watcher reports Initializing,
-    /// otherwise all false.
+    /// Returns four equal flags: all true unless a started watcher reports location access
+    /// denied (location turned off), otherwise all false.
     /// </summary>
     public new bool[] gps()
     {
@@ -17,7 +17,10 @@ namespace com.prirovel.client.sys.lbs
       bool[] locationServicesAvailable = new bool[] { true, true, true, true };
 
       GeoCoordinateWatcher gcw = new GeoCoordinateWatcher();
-      if (gcw.Status == GeoPositionStatus.Initializing)
+      gcw.Start();
+      GeoPositionPermission gcwPermission = gcw.Permission;
+      gcw.Stop();
+      if (gcwPermission != GeoPositionPermission.Denied)
       {
         return locationServicesAvailable;
       }
@@ -143,13 +146,15 @@ namespace com.prirovel.client.sys.lbs
           started = true;
         }
 
-        if (watcher.Status == GeoPositionStatus.Disabled || watcher.Status == GeoPositionStatus.NoData)
+        if (watcher.Status == GeoPositionStatus.NoData ||
+            (watcher.Status == GeoPositionStatus.Disabled &&
+             watcher.Permission != GeoPositionPermission.Denied))
         {
           // Blocks this timer thread until a position or status change sets the event.
           locationEvent.WaitOne();
         }
 
-        if (watcher.Status == GeoPositionStatus.Ready)
+        if (watcher.Permission == GeoPositionPermission.Denied)
         {
           callback.onLocationError(1);
         }
@@ -200,8 +205,13 @@ namespace com.prirovel.client.sys.lbs
       {
         if (watcher.Status == GeoPositionStatus.Ready)
         {
+          // The fix is stored before the waiting check is released, so it reports that position.
+          positionChanged(sender, new GeoPositionChangedEventArgs<GeoCoordinate>(watcher.Position));
+        }
+        else if (watcher.Status == GeoPositionStatus.Disabled &&
+                 watcher.Permission == GeoPositionPermission.Denied)
+        {
           locationEvent.Set();
-          callback.onLocationError(1);
         }
 
         // The emulator reports Disabled, so the test position is supplied here and the waiting
@@ -219,7 +229,7 @@ namespace com.prirovel.client.sys.lbs
 
       public bool isFinished()
       {
-        return count == 0;
+        return !doForever && count == 0;
       }
     }
   }
