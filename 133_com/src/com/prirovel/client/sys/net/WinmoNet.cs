@@ -289,7 +289,7 @@ namespace com.prirovel.client.sys.net
                     // skip to handling response status error
                     HttpWebResponse resp = (HttpWebResponse)webex.Response;
                     // Send the headers for the response code
-                    PostHttpResponse(resp, sock);
+                    if (resp != null) PostHttpResponse(resp, sock);
                     // check to see if this is a proper response
                     HttpWebResponse errorResp = webex.Response as HttpWebResponse;
                     // An error status such as 404 reaches this catch with its response attached,
