@@ -87,6 +87,7 @@ namespace com.prirovel.client.sys.net
                         if (e.SocketError != System.Net.Sockets.SocketError.Success)
                         {
                             winsocket.m_callback.onError(winsocket, (int)e.SocketError, "Socked Error on Connect: " + e.ToString());
+                            break;
                         }
 
                         // The args are stored only here, so write must not be called before
