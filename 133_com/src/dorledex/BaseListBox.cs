@@ -271,9 +271,10 @@ namespace dorledex
 			int old_len = rows != null ? rows.Length : 0;
 			int new_len = row != null ? row.Length : 0;
 
-			if (del > old_len)
+			int avail = (index >= 0 && index < old_len) ? old_len - index : old_len;
+			if (del > avail)
 			{
-				del = old_len;
+				del = avail;
 			}
 
 			if (index < 0)
@@ -370,6 +371,8 @@ namespace dorledex
 	                ((ElranexTableRowImpl)rows[i]).m_index = i + 1;
 	            }
 	        }
+
+			AddEventHandlers();
 		}
 
 		private PropertyInfo getPropertyInfo(string template, string propertyname)
@@ -452,7 +455,7 @@ namespace dorledex
 			PropertyInfo prop = this.getPropertyInfo(template, name);	
 			if (prop == null)
 			{
-				prop = this.getPropertyInfo(template, attrStr);	
+				prop = type.GetProperty(name) == null ? this.getPropertyInfo(template, attrStr) : null;
 				if (prop == null)
 				{
 					prop = type.GetProperty(name);
@@ -603,6 +606,12 @@ namespace dorledex
 			return cell;
 		}
 
+		private int rowIndex(FrameworkElement fe, int index)
+		{
+			ElranexTableCellData cell = fe.DataContext as ElranexTableCellData;
+			return cell != null ? cell.index : index;
+		}
+
 		private void AddEventHandler(UIElement e, int index, bool handlerSet)
 		{
 			if (!(e is FrameworkElement))
@@ -621,13 +630,12 @@ namespace dorledex
 			{
 				Button b = (Button)e;
 				b.Click += new RoutedEventHandler((object sender, RoutedEventArgs args) => {
-					// The closure captures the row index at wiring time, so rows must still line
-					// up with cells when the event fires.
+					// The row index is read from the cell bound to the control when the event fires.
 					if (rows == null)
 					{
 						return;
 					}
-					IElranexTableRow row = rows[index];
+					IElranexTableRow row = rows[rowIndex(b, index)];
 					if (this.rowClickHandler != null)
 					{
 						String name = b.Name;
@@ -639,7 +647,7 @@ namespace dorledex
 			{
 				CheckBox c = (CheckBox)e;
 				c.Click += new RoutedEventHandler((object sender, RoutedEventArgs args) => {
-					IElranexTableRow row = rows[index];
+					IElranexTableRow row = rows[rowIndex(c, index)];
 					if (this.rowChangedHandler != null)
 					{
 						String name = c.Name;
@@ -659,7 +667,7 @@ namespace dorledex
 						return;
 					}
 
-					IElranexTableRow row = rows[index];
+					IElranexTableRow row = rows[rowIndex(t, index)];
 					if (this.rowChangedHandler != null)
 					{
 						String name = t.Name;
@@ -676,7 +684,7 @@ namespace dorledex
 			{
 				Slider s = (Slider)e;
 				s.ValueChanged += new RoutedPropertyChangedEventHandler<double>((object sender, RoutedPropertyChangedEventArgs<double> arg) => {
-					IElranexTableRow row = rows[index];
+					IElranexTableRow row = rows[rowIndex(s, index)];
 					if (this.rowChangedHandler != null)
 					{
 						String name = s.Name;
@@ -699,7 +707,7 @@ namespace dorledex
 						RadioButton rb = (RadioButton)sender;
 						if (rb.Parent is RadioButtonGroupCSI)
 						{
-							IElranexTableRow row = rows[index];
+							IElranexTableRow row = rows[rowIndex(r, index)];
 							((RadioButtonGroupCSI)rb.Parent).OnCheckedEvent(this, rb, row);
 						}
 					}
@@ -856,11 +864,15 @@ namespace dorledex
 				{
 					selectedCell = (source as Border).DataContext as ElranexTableCellData;
 				}
-				else
+				else if (source is FrameworkElement)
 				{
-					selectedCell = (ElranexTableCellData)((source as FrameworkElement).DataContext);
+					selectedCell = (source as FrameworkElement).DataContext as ElranexTableCellData;
 				}
 
+				if (selectedCell == null)
+				{
+					return;
+				}
 				int dataIndex = selectedCell.index;
 				IElranexTableRow selectedRow = rows[dataIndex];
 
@@ -894,7 +906,7 @@ namespace dorledex
 				{
 					// Returns true when the value is unchanged; a missing column also returns
 					// false.
-					if (row.valueAt(i).Equals(value))
+					if (object.Equals(row.valueAt(i), value))
 						return true;
 					row.setValueAt(i, value);
 					return false;
