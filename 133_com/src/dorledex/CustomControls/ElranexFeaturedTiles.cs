@@ -144,6 +144,7 @@ namespace dorledex.CustomControls
             this.ImageRoot.Children.Add(grid);
 
             GestureListener gestureListenerImageRoot = GestureService.GetGestureListener((DependencyObject)ImageRoot);
+            gestureListenerImageRoot.Flick -= new System.EventHandler<FlickGestureEventArgs>(gestureListenerImageRoot_Flick);
             gestureListenerImageRoot.Flick += new System.EventHandler<FlickGestureEventArgs>(gestureListenerImageRoot_Flick);
 
             #region anmoation
