@@ -47,7 +47,7 @@ namespace dorledex.CustomControls
         /// </summary>
         int i;
         /// <summary>
-        /// Running tile position across the whole Data assignment; it becomes Program.Index, which
+        /// Running row position across the whole Data assignment; it becomes Program.Index, which
         /// the tap and hold handlers use to look up rows.
         /// </summary>
         int j = 0;
@@ -133,9 +133,8 @@ namespace dorledex.CustomControls
                     foreach (IElranexTableRow row in rows)
                     {
                         // Any failure in a row, such as a malformed colour or a short row, drops
-                        // only that row. Because j is not incremented for it, later tiles still
-                        // get dense indexes, but the index no longer matches the row's position in
-                        // rows.
+                        // only that row. j is still incremented for it, so each tile's index keeps
+                        // matching the row's position in rows.
                         try
                         {
                             Program p = new Program();
@@ -253,7 +252,7 @@ namespace dorledex.CustomControls
                         }
                         catch (Exception e)
                         {
-
+                            j++;
                         }
                     }
                 }
@@ -419,8 +418,8 @@ namespace dorledex.CustomControls
 
 
         /// <summary>
-        /// Index is the tile's position in the built list. Events get it as 1-based, while rows is
-        /// indexed 0-based, which assumes no row was skipped during the build.
+        /// Index is the row's position in rows. Events get it as 1-based, while rows is
+        /// indexed 0-based.
         /// </summary>
         private void ElranexHubTile_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
