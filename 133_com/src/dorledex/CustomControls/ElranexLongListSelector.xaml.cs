@@ -53,11 +53,10 @@ namespace dorledex.CustomControls
         private void longListSelector_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
             object s = e.OriginalSource;
-            if (s.GetType() != typeof(Border))
+            if (s.GetType() != typeof(Border) && (s as FrameworkElement).DataContext != null)
             {
                 Show show;
-                // Throws a NullReferenceException if the tapped element has no DataContext; there
-                // is no guard in this handler.
+                // A tapped element with no DataContext is ignored.
                 Type t = (s as FrameworkElement).DataContext.GetType();
                 if (t.Name == "Show")
                 {
@@ -307,19 +306,19 @@ namespace dorledex.CustomControls
                         {
                             bool isSecondStringResult = false;
                             int secondValue = 0;
-                            // A title that starts with a digit goes into "#". An empty title makes
-                            // Substring throw.
-                            if (int.TryParse(show.Title.Substring(0, 1), out secondValue))
+                            // A title that starts with a digit goes into "#". An empty title also
+                            // goes into "#".
+                            if (string.IsNullOrEmpty(show.Title) || int.TryParse(show.Title.Substring(0, 1), out secondValue))
                             {
                                 groupedShows[0].Add(show);
                                 isSecondStringResult = true;
                             }
                             foreach (GroupedShows<Show> showGroup in groupedShows)
                             {
-                                // The match is case-sensitive, so a title starting with a
-                                // lowercase letter or another character matches no fixed group and
+                                // The match ignores case, so only a title starting with a
+                                // character outside the fixed groups matches none and
                                 // falls through to the insertion logic below.
-                                if (showGroup.Key == show.Title.Substring(0, 1))
+                                if (!string.IsNullOrEmpty(show.Title) && string.Equals(showGroup.Key, show.Title.Substring(0, 1), StringComparison.OrdinalIgnoreCase))
                                 {
                                     isSecondStringResult = true;
                                     GroupedShows<Show> foundGroup = showGroup;
