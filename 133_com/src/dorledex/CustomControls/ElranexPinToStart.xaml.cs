@@ -489,9 +489,10 @@ namespace dorledex.CustomControls
                 isoFilenameBackImage = first.Substring(0, offset);
                 isoFilenameBackImage += first.Substring(offset + 1, first.Length - offset - 1);
             }
-            // The handler is attached after the bitmap is created; the pin step only runs if
-            // ImageOpened fires.
+            // The handlers are attached after the bitmap is created; the pin step runs when
+            // ImageOpened or ImageFailed fires.
             backImage.ImageOpened += new EventHandler<RoutedEventArgs>(tileBackBitmap_ImageOpened);
+            backImage.ImageFailed += (s, args) => tileBackBitmap_ImageOpened(s, null);
 
         }
         WriteableBitmap tileImage;
@@ -527,20 +528,20 @@ namespace dorledex.CustomControls
                 // Without an id, the query part of the deep link is used to find an existing tile,
                 // and the link is cut back to its path. For "/P.xaml?x=1" the search text is "x=1"
                 // and the link becomes "/P.xaml". A link with no "?" makes the search text the
-                // whole link and Substring(0, -1) throws.
+                // whole link and leaves the link as it is.
                 if (_id == "")
                 {
                     int foundSearch = _deepLinkUrl.IndexOf("?");
                     searchString = _deepLinkUrl.Substring(foundSearch + 1, _deepLinkUrl.Length - foundSearch - 1);
-                    _deepLinkUrl = _deepLinkUrl.Substring(0, foundSearch);
+                    if (foundSearch >= 0)
+                        _deepLinkUrl = _deepLinkUrl.Substring(0, foundSearch);
                 }
                 else
                 {
                     searchString = _id;
                 }
-                // An existing tile is matched by substring, so an id that is contained in another
-                // tile's link can match the wrong tile.
-                ShellTile ListTile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains(searchString));
+                // An existing tile is matched by the whole Id parameter in its link.
+                ShellTile ListTile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains("&Id=" + searchString + "&Live="));
                 StandardTileData NewTileData = new StandardTileData
                 {
                     BackgroundImage = new Uri("isostore:" + isoFilenameFrontImage, UriKind.Absolute),
