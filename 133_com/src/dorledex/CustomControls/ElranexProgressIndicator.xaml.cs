@@ -36,7 +36,7 @@ namespace dorledex.CustomControls
             InitializeComponent();
 
             // The frame is only hooked when running on a device with a root visual; otherwise the
-            // indicator is never created and the Visible getter and Data setter throw on null.
+            // indicator is never created and the Visible and Data values are only stored.
             if (!DesignerProperties.IsInDesignTool && Application.Current.RootVisual != null)
             {
                 UIElement rootVisual = Application.Current.RootVisual;
@@ -63,6 +63,8 @@ namespace dorledex.CustomControls
                 progressIndicator = new ProgressIndicator();
                 progressIndicator.IsVisible = visiblePropertyInitialSet;
                 progressIndicator.IsIndeterminate = progressIndicatorIsIndeterminate;
+                progressIndicator.Text = progressIndicatorText;
+                progressIndicator.Value = progressIndicatorValue;
                 page.SetValue(SystemTray.ProgressIndicatorProperty, progressIndicator);
 
             }
@@ -70,7 +72,8 @@ namespace dorledex.CustomControls
        
         private void CustomBase_Unloaded(object sender, RoutedEventArgs e)
         {
-            progressIndicator.IsVisible = false;
+            if (progressIndicator != null)
+                progressIndicator.IsVisible = false;
         }
         
         #endregion
@@ -80,7 +83,7 @@ namespace dorledex.CustomControls
         {
             get
             {
-                return progressIndicator.IsVisible;
+                return progressIndicator != null ? progressIndicator.IsVisible : visiblePropertyInitialSet;
             }
             set
             {
@@ -188,11 +191,14 @@ namespace dorledex.CustomControls
                 }
                 // Values from the last row that set them win. Applying them shows the indicator
                 // and the tray regardless of the Visible setting.
-                progressIndicator.IsIndeterminate = progressIndicatorIsIndeterminate;
-                progressIndicator.Text = progressIndicatorText;
-                progressIndicator.Value = progressIndicatorValue;
-                progressIndicator.IsVisible = true;
-                SystemTray.IsVisible = true;
+                if (progressIndicator != null)
+                {
+                    progressIndicator.IsIndeterminate = progressIndicatorIsIndeterminate;
+                    progressIndicator.Text = progressIndicatorText;
+                    progressIndicator.Value = progressIndicatorValue;
+                    progressIndicator.IsVisible = true;
+                    SystemTray.IsVisible = true;
+                }
                     
             }
         }
