@@ -37,8 +37,8 @@ namespace dorledex.CustomControls {
             set {
                 rows = value;
 
-                // Without templates, every row starts the agent and the action value is read but
-                // never decides anything.
+                // Without templates, each row's action value decides whether the agent is started
+                // or removed.
                 if (templates == null) {
                     foreach (IElranexTableRow row in rows) {
                         // Defaults are reset per row so one row's values never carry into the
@@ -53,7 +53,11 @@ namespace dorledex.CustomControls {
                         if (row.valueAt(3) != null) { _host = row.valueAt(3).ToString(); }
                         if (row.valueAt(4) != null) { _urlForProgramGuide = row.valueAt(4).ToString(); }
 
-                        startBackgroundAgent();
+                        if (_action == "Start" || _action == "start") {
+                            startBackgroundAgent();
+                        } else {
+                            removeBackgroundAgent(_backgroundAgentName);
+                        }
                     }
                 } else {
                     // Indexing a missing key, "default" or the row's own template, throws
@@ -103,7 +107,9 @@ namespace dorledex.CustomControls {
         }
 
         private void removeBackgroundAgent(string name) {
-            ScheduledActionService.Remove(name);
+            if (ScheduledActionService.Find(name) != null) {
+                ScheduledActionService.Remove(name);
+            }
         }
 
         private string _action = "Start";
