@@ -81,10 +81,10 @@ namespace dorledex.CustomControls {
                         program.Index = ii;
                         ii++;
                         i = 0;
-                        // Unlike the positional branch, a null value in a matched column throws on
-                        // ToString or on the cast.
+                        // As in the positional branch, a null value in a matched column is skipped.
                         foreach (SysUINamedAttributeID attribute in attributes) {
-                            if (attribute.Name == "Title") {
+                            if (row.valueAt(i) == null) {
+                            } else if (attribute.Name == "Title") {
                                 program.Title = row.valueAt(i).ToString();
                             } else if (attribute.Name == "LogoImage") {
                                 program.LogoImage = row.valueAt(i).ToString();
