@@ -702,7 +702,7 @@ namespace dorledex
         public void getElementText(UIElement e, out String text)
         {
             // Defaults to "" for a null element or an unsupported type. A Button whose Content is
-            // not a string makes the cast throw before the event is set.
+            // not a string reads as "".
             text = "";
 
             if (e != null)
@@ -720,7 +720,7 @@ namespace dorledex
                 else if (e is Button)
                 {
                     Button button = (Button)e;
-                    text = (string)button.Content;
+                    text = button.Content as string ?? "";
                 }
                 else if (e is ElranexButton)
                 {
