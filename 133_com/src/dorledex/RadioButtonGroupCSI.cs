@@ -139,9 +139,12 @@ namespace dorledex
                 {
                     // Must be set before IsChecked, because checking raises Checked at once and
                     // the handlers read this flag.
-                    recentlySetSelected = true;
+                    if (mRadioButtons[value].IsChecked != true)
+                    {
+                        recentlySetSelected = true;
 
-                    mRadioButtons[value].IsChecked = true;
+                        mRadioButtons[value].IsChecked = true;
+                    }
                 }
             }
         }
@@ -283,6 +286,7 @@ namespace dorledex
             }
             else
             {
+                List<RadioButton> previous = mRadioButtons;
                 mRadioButtons = new List<RadioButton>();
 
                 
@@ -300,7 +304,7 @@ namespace dorledex
 
                         // Copied per loop pass so each lambda keeps its own 1-based index.
                         int my_index = index;
-                        rb.Checked += (obj_sender, re_e) =>
+                        if (previous == null || !previous.Contains(rb)) rb.Checked += (obj_sender, re_e) =>
                         {
                             // The flag is only read or cleared when a ClickHandler is attached.
                             if (ClickHandler != null)
