@@ -71,10 +71,10 @@ namespace winphone_csi_lib.com.prirovel.client.sys.media
         {
             if(m_MediaElement != null)
             {
-                // The new policy is applied before any older queued ones are flushed, so queued
-                // policies that set the same option override it.
-                _SetPolicy(luavals);
+                // Older queued policies are flushed before the new policy is applied, so the new
+                // policy overrides any queued ones that set the same option.
                 _Set_UnsetPolicies();
+                _SetPolicy(luavals);
             }
             else
             {
@@ -328,7 +328,8 @@ namespace winphone_csi_lib.com.prirovel.client.sys.media
                         case "Video_AllowBFrames":
                             LTable BFrames = new LTable();
                             // A non-boolean value is dropped, so no B-frame constraint is sent.
-                            LBoolean __Bframes = kvs.Value as LBoolean;
+                            LValue __BframesVal = kvs.Value is LTable ? (kvs.Value as LTable).getValu("==") : kvs.Value;
+                            LBoolean __Bframes = __BframesVal as LBoolean;
                             if (__Bframes != null)
                             {
                                 BFrames.put("==", __Bframes);
