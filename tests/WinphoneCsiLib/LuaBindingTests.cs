@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using com.prirovel.client.sys;
 using com.prirovel.client.sys.lbs;
 using org.luaj.vm;
+using winphone_csi_lib.com.prirovel.client.sys.util;
 using Xunit;
 
 namespace Tests.WinphoneCsiLib
@@ -92,6 +93,15 @@ namespace Tests.WinphoneCsiLib
             Assert.Equal(top, vm.gettop());
             Assert.Throws<LuaErrorException>(() => { vm.getglobal("error"); vm.pushstring("boom"); vm.call(1, 0); });
             vm.settop(top);
+        }
+
+        [Fact]
+        public void JsonDecode_ANullProperty_LeavesTheNextPropertyItsOwnValue()
+        {
+            LTable t = Elranex_Json.Decode("{\"title\":null,\"channel\":7,\"name\":\"news\"}");
+            Assert.True(t.getValu("title").Nil);
+            Assert.Equal(7, t.getValu("channel").toNativeInt());
+            Assert.Equal("news", t.getValu("name").toNativeString());
         }
 
         /// <summary>What a location task reports, in order.</summary>

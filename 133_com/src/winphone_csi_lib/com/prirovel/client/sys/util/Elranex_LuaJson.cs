@@ -53,7 +53,8 @@ namespace winphone_csi_lib.com.prirovel.client.sys.util
 					LValue propname = LValue.fromNativeValue (reader.Value);
 					reader.Read ();
 					LValue propvalue = readJsonLValue (reader);
-					t.put (propname, propvalue);
+					if (propvalue != null)
+						t.put (propname, propvalue);
 					break;
 				case JsonToken.StartObject:
 					reader.Read ();
@@ -100,8 +101,10 @@ namespace winphone_csi_lib.com.prirovel.client.sys.util
 				case JsonToken.StartArray:
 					reader.Read ();
 					return readJsonLTable (reader, true);
+				case JsonToken.Null:
+					return null;
 				default:
-					// Other tokens, such as JSON null, are passed over and the next value is used.
+					// Other tokens are passed over and the next value is used.
 					if (!reader.Read ()) {
 						throw new Exception ("Unhandled JSON DATA");
 					}
