@@ -9,6 +9,7 @@ using Newtonsoft.Json.Linq;
 using System.Windows.Controls.Primitives;
 using Microsoft.Phone.Controls;
 using System.Linq;
+using System.Globalization;
 
 namespace SelreNo
 {
@@ -121,8 +122,8 @@ namespace SelreNo
 									if (!bFoundValid || mLoc.bConfidenceHigh)
 									{
 										bFoundValid = true;
-										m_ptLocation	= new Point( Convert.ToDouble(mLoc.Latitude), 
-																			  Convert.ToDouble(mLoc.Longitude) );
+										m_ptLocation	= new Point( Convert.ToDouble(mLoc.Latitude, CultureInfo.InvariantCulture), 
+																			  Convert.ToDouble(mLoc.Longitude, CultureInfo.InvariantCulture) );
 										m_strAddress	= mLoc.Name;
 										m_strStreet		= mLoc.Street;
 										m_strCity			= mLoc.City;
@@ -155,6 +156,8 @@ namespace SelreNo
 				if (!bFoundValid)
 				{
 					m_bConfidenceHigh = true;
+					if (m_loc != null)
+						m_ptLocation = new Point(m_loc.Location.Latitude, m_loc.Location.Longitude);
 					m_state = LOCATION_STATE_POINT;
 					m_strAddress = "Current location...";
 				}

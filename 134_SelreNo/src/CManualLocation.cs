@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Windows;
@@ -120,7 +121,7 @@ namespace SelreNo
                             {   // we have a match
                                 var location = m_multiLocationRecords.ElementAt(0);
                                 m_bConfidenceHigh = location.bConfidenceHigh;
-                                m_ptLocation = new Point(Convert.ToDouble(location.Latitude), Convert.ToDouble(location.Longitude));
+                                m_ptLocation = new Point(Convert.ToDouble(location.Latitude, CultureInfo.InvariantCulture), Convert.ToDouble(location.Longitude, CultureInfo.InvariantCulture));
                                 m_strAddress = ConstructAddress(location);
                                 m_strStreet = location.Street;
                                 m_strCity = location.City;
@@ -153,7 +154,7 @@ namespace SelreNo
         public void setLocation(MultiLocationItem selectedLocation)
         {
             m_bConfidenceHigh = selectedLocation.bConfidenceHigh;
-            m_ptLocation = new Point(Convert.ToDouble(selectedLocation.Latitude), Convert.ToDouble(selectedLocation.Longitude));
+            m_ptLocation = new Point(Convert.ToDouble(selectedLocation.Latitude, CultureInfo.InvariantCulture), Convert.ToDouble(selectedLocation.Longitude, CultureInfo.InvariantCulture));
             m_strCity = selectedLocation.City;
             m_strState = selectedLocation.State;
             m_strZip = selectedLocation.Zip;
