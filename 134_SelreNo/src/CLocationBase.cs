@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows.Controls.Primitives;
 using System.Linq;
+using System.Globalization;
 
 namespace SelreNo
 {
@@ -189,7 +190,7 @@ namespace SelreNo
 		//-------------------------
 		protected string getPointUrl(Point pt)
 		{
-			string strUrl = m_strHost + pt.X + "," + pt.Y
+			string strUrl = m_strHost + pt.X.ToString(CultureInfo.InvariantCulture) + "," + pt.Y.ToString(CultureInfo.InvariantCulture)
 				+ "?o=xml&key="
 				+ m_strBingLocationKey;
 			return strUrl;
@@ -204,7 +205,7 @@ namespace SelreNo
 				+ "?o=xml&key="
 								+ m_strBingLocationKey
 				+ (App.m_currentLocation.isPointAvailable() ?
-				  ("&ul=" + App.m_currentLocation.m_ptLocation.X + "," + App.m_currentLocation.m_ptLocation.Y)
+				  ("&ul=" + App.m_currentLocation.m_ptLocation.X.ToString(CultureInfo.InvariantCulture) + "," + App.m_currentLocation.m_ptLocation.Y.ToString(CultureInfo.InvariantCulture))
 				 : "");
 			return strUrl;
 		}

@@ -2,6 +2,7 @@ using Microsoft.Phone.Info;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
@@ -98,7 +99,7 @@ namespace SelreNo
             string strUrl = m_strSyndicationHost + "/v2/businesses?";
             strUrl += "search_term=" + System.Uri.EscapeDataString(strTerm);
             // The point's X is sent as latitude and Y as longitude.
-            strUrl += "&lat=" + App.m_location.getPoint().X + "&lon=" + App.m_location.getPoint().Y;
+            strUrl += "&lat=" + App.m_location.getPoint().X.ToString(CultureInfo.InvariantCulture) + "&lon=" + App.m_location.getPoint().Y.ToString(CultureInfo.InvariantCulture);
             strUrl += "&format=json";
             strUrl += "&api_key=" + m_strAPIKey;
 
@@ -170,7 +171,7 @@ namespace SelreNo
             // run 0, 4, 14, 24 as pages arrive.
             strUrl += "&limit=" + (nOffset == 0 ? m_nDealsInitial : m_nDealsLimit);
             strUrl += "&offset=" + nOffset;
-            strUrl += "&lat=" + App.m_location.getPoint().X + "&lon=" + App.m_location.getPoint().Y;
+            strUrl += "&lat=" + App.m_location.getPoint().X.ToString(CultureInfo.InvariantCulture) + "&lon=" + App.m_location.getPoint().Y.ToString(CultureInfo.InvariantCulture);
             strUrl += "&prof=yp30";
             strUrl += "&format=json";
             strUrl += "&api_key=" + m_strAPIKey;
