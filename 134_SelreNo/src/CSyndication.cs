@@ -88,7 +88,13 @@ namespace SelreNo
                 {
                     string strData = e.Result.ToString();
 
-                    ParseSERPData(strData);
+                    try
+                    {
+                        ParseSERPData(strData);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             };
             wc.DownloadStringAsync(new System.Uri(strUrl));
@@ -381,9 +387,17 @@ namespace SelreNo
             {
                 sendLogs(enumLoggingType.LoggingRequest);
             }
+            else
+            {
+                m_waitHandles[0].Set();
+            }
             if (m_clickLogList != null)
             {
                 sendLogs(enumLoggingType.LoggingClick);
+            }
+            else
+            {
+                m_waitHandles[1].Set();
             }
             if (m_impressionLogList != null)
             {
@@ -392,7 +406,7 @@ namespace SelreNo
 
             // Blocks until both the request and click sends signal. Only those two queues have
             // wait handles, so impression sends are never waited for. If either queue was empty
-            // and nothing was sent, its handle is never set by this call.
+            // and nothing was sent, its handle is set directly so the wait does not block on it.
             WaitHandle.WaitAll(m_waitHandles);
         }
 
@@ -518,20 +532,31 @@ namespace SelreNo
             LoggingSendingState state = (LoggingSendingState)asynchronousResult.AsyncState;
             HttpWebRequest request = state.webRequest;
 
-            // End the operation
-            Stream postStream = request.EndGetRequestStream(asynchronousResult);
+            try
+            {
+                // End the operation
+                Stream postStream = request.EndGetRequestStream(asynchronousResult);
 
-            string strLoggingBody = state.strLoggingBody;
+                string strLoggingBody = state.strLoggingBody;
 
-            // Convert the string into a byte array.
-            byte[] strLoggingByteArray = System.Text.Encoding.UTF8.GetBytes(strLoggingBody);
+                // Convert the string into a byte array.
+                byte[] strLoggingByteArray = System.Text.Encoding.UTF8.GetBytes(strLoggingBody);
 
-            // Write to the request stream.
-            postStream.Write(strLoggingByteArray, 0, strLoggingBody.Length);
-            postStream.Close();
+                // Write to the request stream.
+                postStream.Write(strLoggingByteArray, 0, strLoggingBody.Length);
+                postStream.Close();
 
-            // Start the asynchronous operation to get the response
-            request.BeginGetResponse(new AsyncCallback(GetResponseCallback), state);
+                // Start the asynchronous operation to get the response
+                request.BeginGetResponse(new AsyncCallback(GetResponseCallback), state);
+            }
+            catch (Exception)
+            {
+                // signal that sending is finished
+                if (state.waitObject != null)
+                {
+                    state.waitObject.Set();
+                }
+            }
         }
 
         // get response from server

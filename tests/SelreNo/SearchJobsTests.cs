@@ -142,6 +142,14 @@ namespace Tests.SelreNo
         }
 
         [Fact]
+        public void Logs_SendingAllWithNothingQueuedReturns()
+        {
+            // what the app does when deactivated or closed before any log was queued
+            var syndication = new global::SelreNo.CSyndication();
+            Assert.True(System.Threading.Tasks.Task.Run(() => syndication.sendAllLogs()).Wait(TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
         public void HotDeals_PageOnAndOpenACoupon()
         {
             string deals = app.Locate("San Francisco, CA");
