@@ -136,7 +136,7 @@ namespace SelreNo
         private void SaveToFile(string fileName, T data)
         {
             // Deletes then recreates the file; a failure between the two leaves no file, and the
-            // error is swallowed.
+            // error is rethrown to the caller.
             try
             {
                 // Get IsolatedStorage
@@ -156,6 +156,7 @@ namespace SelreNo
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
