@@ -120,6 +120,7 @@ namespace SelreNo
             // Reopens whichever popup was open when the page was left, so a restored page looks as
             // the user left it.
             OpenView();
+            m_enumPopupViewState = enumViewState.defaultView;
 
             // The address is shown only once a point exists; before that the location callbacks
             // fill in the text.
