@@ -53,8 +53,8 @@ namespace SelreNo
         {
             InitializeComponent();
 
-            // Static events hold this page, and there is no unsubscribe here, so every page
-            // instance keeps receiving these events.
+            // Static events hold this page; they are removed in OnNavigatedFrom and added again
+            // when the page is shown.
             App.m_currentLocation.m_currentLocationDetected += OnCurrentLocationDetected;
             App.m_currentLocation.m_currentLocationNameFound += OnCurrentLocationNameFound;
             CManualLocation.m_manualLocationReady += OnManualLocationReady;
@@ -94,6 +94,10 @@ namespace SelreNo
             // Marker read by OnNavigatedTo; without it the page state saved above is not used.
             State["SERPPageState"] = true;
             newPageInstance = false;
+
+            App.m_currentLocation.m_currentLocationDetected -= OnCurrentLocationDetected;
+            App.m_currentLocation.m_currentLocationNameFound -= OnCurrentLocationNameFound;
+            CManualLocation.m_manualLocationReady -= OnManualLocationReady;
         }
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
@@ -130,6 +134,15 @@ namespace SelreNo
                 }
                 newPageInstance = false;
             }
+            else
+            {
+                App.m_currentLocation.m_currentLocationDetected -= OnCurrentLocationDetected;
+                App.m_currentLocation.m_currentLocationDetected += OnCurrentLocationDetected;
+                App.m_currentLocation.m_currentLocationNameFound -= OnCurrentLocationNameFound;
+                App.m_currentLocation.m_currentLocationNameFound += OnCurrentLocationNameFound;
+                CManualLocation.m_manualLocationReady -= OnManualLocationReady;
+                CManualLocation.m_manualLocationReady += OnManualLocationReady;
+            }
 
             // A category picked on the browse page overrides all restored or query-string terms,
             // and the global is cleared so it is used only once.
@@ -138,6 +151,7 @@ namespace SelreNo
                 m_strSearchTerm=m_strSearchCategory = App.m_strBrowseCategory;
                 App.m_strBrowseCategory = "";
                 m_bFromDeals = false;
+                m_enumPopupViewState = enumViewState.defaultView;
             }
 
             searchTermStatic.Text = m_strSearchTerm;
