@@ -321,6 +321,7 @@ namespace BrideZo
         public void SetupAppManagerChecker()
         {
 			BindableBase bindable = AppManager.Instance as  BindableBase;
+            bindable.PropertyChanged -= Handle_PropertyChanged_AppManager;
             bindable.PropertyChanged += Handle_PropertyChanged_AppManager;
         }
 
