@@ -88,19 +88,19 @@ namespace BrideZo {
         private void NavigateTo(string pageName, ReadingListItemViewModel issueInfo, bool showText = true, bool showToc = false, bool showPage = false) {
             StringBuilder sb = new StringBuilder("/" + pageName + ".xaml");
             sb.Append("?pubId=" + issueInfo.PublicationId);
-            sb.Append("&blurb=" + issueInfo.Blurb);
+            sb.Append("&blurb=" + HttpUtility.UrlEncode(issueInfo.Blurb));
             sb.Append("&index=" + issueInfo.Index);
             sb.Append("&issueId=" + issueInfo.IssueId);            
             if (!issueInfo.IsIssue) {
                 sb.Append("&catId=" + issueInfo.CatId);
                 sb.Append("&catName=" + issueInfo.CatName);
                 sb.Append("&excerptId=" + issueInfo.ExcerptId);
-                // Commas are stripped from the text values, while only productUrl is URL-encoded.
-                // A value holding '&' or '=' would still split the query.
-                sb.Append("&articleTitle=" + issueInfo.DisplayName.Replace(",", ""));
+                // Commas are stripped from the text values, while the blurb, title, publication name
+                // and productUrl are URL-encoded. Any other value holding '&' or '=' would still split the query.
+                sb.Append("&articleTitle=" + HttpUtility.UrlEncode(issueInfo.DisplayName.Replace(",", "")));
                 sb.Append("&productUrl=" + HttpUtility.UrlEncode(issueInfo.ProductUrl));
             }
-            sb.Append("&pubName=" + issueInfo.PublicationName.Replace(",", ""));
+            sb.Append("&pubName=" + HttpUtility.UrlEncode(issueInfo.PublicationName.Replace(",", "")));
             sb.Append("&pubDate=" + issueInfo.DisplayDate.Replace(",", ""));
             sb.Append("&coverDate=" + issueInfo.CoverDate.Replace(",", ""));
             sb.Append("&thumbnail=" + issueInfo.Thumbnail);
