@@ -95,15 +95,15 @@ namespace BrideZo {
                 sb.Append("&catId=" + issueInfo.CatId);
                 sb.Append("&catName=" + issueInfo.CatName);
                 sb.Append("&excerptId=" + issueInfo.ExcerptId);
-                // Commas are stripped from the text values, while the blurb, title, publication name
-                // and productUrl are URL-encoded. Any other value holding '&' or '=' would still split the query.
+                // Commas are stripped from the text values, while the blurb, title, publication name,
+                // date, thumbnail and productUrl are URL-encoded. Any other value holding '&' or '=' would still split the query.
                 sb.Append("&articleTitle=" + HttpUtility.UrlEncode(issueInfo.DisplayName.Replace(",", "")));
                 sb.Append("&productUrl=" + HttpUtility.UrlEncode(issueInfo.ProductUrl));
             }
             sb.Append("&pubName=" + HttpUtility.UrlEncode(issueInfo.PublicationName.Replace(",", "")));
-            sb.Append("&pubDate=" + issueInfo.DisplayDate.Replace(",", ""));
+            sb.Append("&pubDate=" + HttpUtility.UrlEncode(issueInfo.DisplayDate.Replace(",", "")));
             sb.Append("&coverDate=" + issueInfo.CoverDate.Replace(",", ""));
-            sb.Append("&thumbnail=" + issueInfo.Thumbnail);
+            sb.Append("&thumbnail=" + HttpUtility.UrlEncode(issueInfo.Thumbnail));
             //User is returning to the page they left off on the last time they read the issue. 
             sb.Append(String.Format("&pageNum={0}", issueInfo.PageNumber));
             if (showToc) {

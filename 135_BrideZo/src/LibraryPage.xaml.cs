@@ -238,7 +238,8 @@ namespace BrideZo
         protected override void OnBackKeyPress(CancelEventArgs e)
         {
             // Applies only when the page was reached through a protocol launch. The back stack is
-            // cleared and MainPage is opened, so Back does not return to the launching context.
+            // cleared and MainPage is opened in place of this page, so Back does not return to the
+            // launching context, and Back from MainPage leaves the app.
             if (NavigationService.CurrentSource.OriginalString.Contains("Protocol?encodedLaunchUri"))
             {
                 while (NavigationService.BackStack.Any())
@@ -246,9 +247,17 @@ namespace BrideZo
                     NavigationService.RemoveBackEntry();
                 }
 
+                App.RootFrame.Navigated += RemoveProtocolPageEntry;
                 NavigationService.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
+                e.Cancel = true;
             }
 
+        }
+
+        private void RemoveProtocolPageEntry(object sender, NavigationEventArgs e)
+        {
+            App.RootFrame.Navigated -= RemoveProtocolPageEntry;
+            App.RootFrame.RemoveBackEntry();
         }
 
         #region Context Menu
@@ -565,7 +574,7 @@ namespace BrideZo
 
         /// <summary>
         /// Builds the query string by plain concatenation. Commas are stripped from the name, title
-        /// and date, and other characters are passed unchanged. The reader always opens at page 1.
+        /// and date, and the name, title and thumbnail are escaped. The reader always opens at page 1.
         /// For example, pubName "Foo, Bar" becomes "Foo Bar".
         /// </summary>
         private void NavigateTo(string pageName, IssueInfo issueInfo)
@@ -573,10 +582,10 @@ namespace BrideZo
             var sb = new StringBuilder("/" + pageName + ".xaml");
             sb.Append("?pubId=" + issueInfo.PubId);
             sb.Append("&issueId=" + issueInfo.IssueId);
-            sb.Append("&pubName=" + issueInfo.PublicationDisplayName.Replace(",", ""));
-            sb.Append("&pubDate=" + issueInfo.IssueTitle.Replace(",", ""));
+            sb.Append("&pubName=" + Uri.EscapeDataString(issueInfo.PublicationDisplayName.Replace(",", "")));
+            sb.Append("&pubDate=" + Uri.EscapeDataString(issueInfo.IssueTitle.Replace(",", "")));
             sb.Append("&coverDate=" + issueInfo.IssueDate.Replace(",", ""));
-            sb.Append("&thumbnail=" + issueInfo.Thumbnail);
+            sb.Append("&thumbnail=" + Uri.EscapeDataString(issueInfo.Thumbnail));
             sb.Append("&pageNum=" + 1);
             sb.Append("&showPage=true");
 
