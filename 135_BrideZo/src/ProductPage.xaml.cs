@@ -92,6 +92,8 @@ namespace BrideZo
             // Check state of user whether last session is valid
             if (SettingManager.Instance.IsUserSignIn && DeviceNetworkInformation.IsNetworkAvailable)
             {
+                if (publication == null)
+                    return;
                 // Check if active subscription exists
                 var accessValidation = await WebServiceHelper.Instance.CheckAccess(publication.Offer.Id);
                 // A true result means the user already holds an active subscription to this offer,
@@ -146,6 +148,8 @@ namespace BrideZo
             // check state of user whether last session is valid
             if (SettingManager.Instance.IsUserSignIn && DeviceNetworkInformation.IsNetworkAvailable)
             {
+                if (publication == null)
+                    return;
                 // Check if the issue is already owned
                 var accessValidation = await WebServiceHelper.Instance.CheckAccess(publication.DetailedExcerptIssueInfo.Id);
                 // Ownership is checked against the featured issue's id, which is different from
@@ -200,7 +204,7 @@ namespace BrideZo
                 // makes that second call do nothing.
                 SingleIssuesList.SelectedItem = null;
                 StringBuilder link = new StringBuilder(@"/ProductPage.xaml?");
-                link.Append("url=" + issueInfoDetail.AtomLink.Href);
+                link.Append("url=" + HttpUtility.UrlEncode(issueInfoDetail.AtomLink.Href));
 
                 AnalyticsTrackingEvent trackingEvent = new AnalyticsTrackingEvent();
                 trackingEvent.EventName = "Product - Past Single Issue Clicked";
@@ -217,6 +221,8 @@ namespace BrideZo
 
         private void ApplicationBarShare_Click(object sender, EventArgs e)
         {
+            if (publication == null)
+                return;
             string subject = string.Format(AppResources.SHARE_SUBJECT1, publication.DisplayName);
             string message = string.Format(AppResources.SHARE_BODY3, publication.DisplayName);
             // The store page is keyed by the publication as product and the featured issue as SKU.
