@@ -134,13 +134,13 @@ namespace BrideZo
         }
 
         /// <summary>
-        /// Tells the downloader to stop and disposes it on any navigation away, so it does not keep
-        /// working once the page is gone.
+        /// Tells the downloader to stop and disposes it when the page is left by Back, so it does not
+        /// keep working once the page is gone; a page left forward keeps it for its return.
         /// </summary>
         protected override void OnNavigatingFrom(System.Windows.Navigation.NavigatingCancelEventArgs e)
         {
             base.OnNavigatingFrom(e);
-            if (downloader != null)
+            if (downloader != null && e.NavigationMode == System.Windows.Navigation.NavigationMode.Back)
             {
                 downloader.KillIt = true;
                 downloader.Dispose();
@@ -603,6 +603,8 @@ namespace BrideZo
             {
                 fp = issue.PortraitFolioPairs[0];
                 this.pageNumber = fp.LeftPage.Number;
+                this.currentPage = fp.LeftPage;
+                this.PagesPortrait.SelectedItem = fp;
                 
                 if (fp.LeftPage.PageSource == null)
                 {
@@ -758,6 +760,10 @@ namespace BrideZo
                         {
                             suppressTextView = true;
                         }
+                        else
+                        {
+                            this._article = null;
+                        }
                         Show_Page_View();
                     }
                     else
@@ -796,6 +802,10 @@ namespace BrideZo
                     if (isExcerpt)
                     {
                         suppressTextView = true;
+                    }
+                    else
+                    {
+                        this._article = null;
                     }
                     this.showingTextView = false;
                     Show_Page_View();
@@ -1093,9 +1103,8 @@ namespace BrideZo
 							var fp = PagesLandscape.SelectedItem as FolioPair;
 
 							// In landscape, text view is offered when either page of the spread
-							// has articles; a spread with no right page throws here and is caught
-							// below.
-							if ((issue.PageNumberToArticlesMapping != null && this.issue.PageNumberToArticlesMapping.ContainsKey(fp.LeftPage.Number)) || this.issue.PageNumberToArticlesMapping.ContainsKey(fp.RightPage.Number))
+							// has articles; a missing page on either side is skipped.
+							if ((fp.LeftPage != null && this.issue.PageNumberToArticlesMapping.ContainsKey(fp.LeftPage.Number)) || (fp.RightPage != null && this.issue.PageNumberToArticlesMapping.ContainsKey(fp.RightPage.Number)))
 							{
 								showButton = true;
 							}
