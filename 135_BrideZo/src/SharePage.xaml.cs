@@ -80,6 +80,13 @@ namespace BrideZo
 
         private void ShareSocial()
         {
+            if (url == null)
+            {
+                ShareStatusTask shareStatusTask = new ShareStatusTask();
+                shareStatusTask.Status = message;
+                shareStatusTask.Show();
+                return;
+            }
             ShareLinkTask shareLinkTask = new ShareLinkTask();
             shareLinkTask.Title = subject;
             // UriKind.Absolute makes the Uri constructor accept only a full address with a scheme.
