@@ -108,9 +108,9 @@ namespace BrideZo.Views.General {
 
             //navigate
             System.Text.StringBuilder sb = new System.Text.StringBuilder("/ProductPage.xaml?");
-            // Href is appended without escaping, so any query string it holds becomes part of the
+            // Href is escaped, so any query string it holds stays inside the url value of the
             // ProductPage query.
-            sb.Append("url=" + info.AtomLink.Href);
+            sb.Append("url=" + Uri.EscapeDataString(info.AtomLink.Href));
             NavigationService.Navigate(new Uri(sb.ToString(), UriKind.Relative));
         }
         #endregion eventhandlers
