@@ -14,6 +14,7 @@ using FenreVo.Model.Shared;
 using System.Windows.Input;
 using FenreVo.Model.Library;
 using System.IO.IsolatedStorage;
+using Microsoft.Phone.Shell;
 
 namespace BrideZo.Views.Settings
 {
@@ -139,6 +140,12 @@ namespace BrideZo.Views.Settings
                     // Any failure in the reset or the interest rebuild ends here with a general
                     // message.
                     MessageBox.Show(AppResources.UNEXPECTED_ERROR);
+                    var indicator = SystemTray.GetProgressIndicator(this);
+                    if (indicator != null)
+                    {
+                        indicator.IsVisible = false;
+                    }
+                    InternationalStoresList.IsEnabled = true;
                 }
             }
             else
