@@ -56,6 +56,7 @@ namespace FenreVo.Common
                 {
                     image.SetSource(inputStream);
                     bitmap = new WriteableBitmap(image.PixelWidth, image.PixelHeight);
+                    inputStream.Position = 0;
                     bitmap.SetSource(inputStream);
                 }
             }
