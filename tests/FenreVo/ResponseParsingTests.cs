@@ -42,6 +42,16 @@ namespace Tests.FenreVo
         }
 
         [Fact]
+        public void IssueData_AnOddFolioCountLeavesTheLastInnerSpreadOnePage()
+        {
+            Issue issue = new IssueDataHelper().Parse("<r><status>1</status><issueData><pubId>501</pubId><pubName>W</pubName><issueId>2001</issueId>"
+                + "<title>March</title><pages>" + string.Concat(Enumerable.Range(1, 7).Select(n => "<page number=\"" + n + "\" folio=\"" + n + "\"/>"))
+                + "</pages><folios><folio>7</folio>" + string.Concat(Enumerable.Range(1, 6).Select(n => "<folio>" + n + "</folio>")) + "</folios>"
+                + "<assetUri>http://a/</assetUri></issueData></r>", false, "dir", "2001");
+            Assert.Equal(new[] { "-1", "2-3", "4-5", "6-", "7-" }, issue.FolioPairs.Select(fp => (fp.LeftPage != null ? fp.LeftPage.Number.ToString() : "") + "-" + (fp.RightPage != null ? fp.RightPage.Number.ToString() : "")));
+        }
+
+        [Fact]
         public void Search_ReadsTheFirstListsPublicationsAndLinks()
         {
             var result = SearchDataHelper.ParseSearchContent("<s " + Atom + "><lists><publicationList total=\"1\" type=\"title\" index=\"0\">"

@@ -31,7 +31,7 @@ namespace FenreVo.Model.Library {
 		private ObservableCollection<FolioPair> _folioPairs;
 		private ObservableCollection<FolioPair> _boundFolioPairs;
 		private ObservableCollection<FolioPair> _portraitFolioPairs;
-		private Mutex mutexGetPdfPage;
+		private readonly SemaphoreSlim semaphoreGetPdfPage = new SemaphoreSlim(1, 1);
 
 		public Issue(ObservableCollection<Page> pages, ObservableCollection<FolioPair> folioPairs)
 		{
@@ -136,9 +136,10 @@ namespace FenreVo.Model.Library {
 				{
 					int leftListIndex = listIndex;
 					int rightListIndex = leftListIndex + 1;
-					// Assumes every inner spread has two folios left; an odd count in a normal
-					// issue runs past the end of Folios here.
-					_folioPairs[i] = new FolioPair { LeftFolio = Folios[leftListIndex], RightFolio = Folios[rightListIndex], LeftPage = GetPageFast(Folios[leftListIndex]), RightPage = GetPageFast(Folios[rightListIndex]), Issue = this };
+					// An odd count in a normal issue leaves the last inner spread with no right
+					// page.
+					string rightFolio = (rightListIndex < Folios.Count) ? Folios[rightListIndex] : null;
+					_folioPairs[i] = new FolioPair { LeftFolio = Folios[leftListIndex], RightFolio = rightFolio, LeftPage = GetPageFast(Folios[leftListIndex]), RightPage = rightFolio == null ? null : GetPageFast(rightFolio), Issue = this };
 					listIndex += 2;
 				}
 			}
@@ -180,26 +181,26 @@ namespace FenreVo.Model.Library {
 		
 		public async Task<PdfDocument> GetPdfPage(int pageNum)
 		{
-			// Lazy creation is not itself locked, so two first calls on different threads could
-			// each create a Mutex.
-			if (mutexGetPdfPage == null)
-			{
-				mutexGetPdfPage = new Mutex();
-			}
-
-			mutexGetPdfPage.WaitOne();
+			await semaphoreGetPdfPage.WaitAsync();
 			// The check sits inside the lock, so the release must happen on both return paths.
 			if (pageNum == Int32.MaxValue)
 			{
-				mutexGetPdfPage.ReleaseMutex();
+				semaphoreGetPdfPage.Release();
 				return null; 
 				//important: Int32.MaxValue is the "VS.GetPageNumber()" when the folio does not exist
 				//pretend that the page is blank
 			}
 			// Expects one file per page named "page" plus the page number, e.g. page12.pdf in the
 			// issue directory.
-			var pdfDocument = await PdfDocument.CreatePdfDocument(IssueDirectoryPrefix + "\\" + IssueDirectory + "\\page" + pageNum + ".pdf", PdfPassword);
-			mutexGetPdfPage.ReleaseMutex();
+			PdfDocument pdfDocument;
+			try
+			{
+				pdfDocument = await PdfDocument.CreatePdfDocument(IssueDirectoryPrefix + "\\" + IssueDirectory + "\\page" + pageNum + ".pdf", PdfPassword);
+			}
+			finally
+			{
+				semaphoreGetPdfPage.Release();
+			}
 			return pdfDocument;
 		}
 
