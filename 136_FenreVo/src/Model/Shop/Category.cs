@@ -72,8 +72,8 @@ namespace FenreVo.Model.Shop
             {
                 ObservableCollection<CategoryPublicationInfo> allPubs = new ObservableCollection<CategoryPublicationInfo>();
                 // Takes at most four items and only from the first list. A list of 2 gives 2
-                // items. An empty PublicationLists throws ArgumentOutOfRangeException.
-                for (int i = 0; i < 4 && i < PublicationLists[0].PublicationInfos.Count; i++ )
+                // items. An empty PublicationLists gives no items.
+                for (int i = 0; i < 4 && PublicationLists.Count > 0 && i < PublicationLists[0].PublicationInfos.Count; i++ )
                 {
                     allPubs.Add(PublicationLists[0].PublicationInfos[i]);
                 }
