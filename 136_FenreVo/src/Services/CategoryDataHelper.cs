@@ -55,7 +55,7 @@ namespace FenreVo.Services
                 // Fallback when neither the feed's media nor the existing category supplied a
                 // thumbnail: use the thumbnail of the first publication in the first publication
                 // list.
-                if (String.IsNullOrEmpty(category.Thumbnail) && category.PublicationLists.Count > 0)
+                if (String.IsNullOrEmpty(category.Thumbnail) && category.PublicationLists.Count > 0 && category.PublicationLists[0].PublicationInfos.Count > 0)
                 {
                     category.Thumbnail = category.PublicationLists[0].PublicationInfos[0].ThumbnailAtomLink.Href;
                 }
@@ -117,7 +117,7 @@ namespace FenreVo.Services
                         Index = int.Parse(e.Attribute("index").Value),
                         Id = e.Attribute("id").Value,
                         PublicationLists = publicationLists,
-                        Thumbnail = thumbnail == null ? (publicationLists.Count > 0 ? publicationLists[0].PublicationInfos[0].ThumbnailAtomLink.Href : null) : thumbnail,
+                        Thumbnail = thumbnail == null ? (publicationLists.Count > 0 && publicationLists[0].PublicationInfos.Count > 0 ? publicationLists[0].PublicationInfos[0].ThumbnailAtomLink.Href : null) : thumbnail,
                     });
 
  
