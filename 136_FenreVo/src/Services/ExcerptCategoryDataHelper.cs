@@ -49,7 +49,7 @@ namespace FenreVo.Services
 
             // parse new excerpt
             var newExcerptCategory = ProcessDownloadCatgory(categoryContent);
-            var newExcerpts = newExcerptCategory.Excerpts;
+            var newExcerpts = newExcerptCategory != null ? newExcerptCategory.Excerpts : null;
             if (newExcerpts == null)
             {
                 newExcerpts = new List<Excerpt>();
