@@ -44,12 +44,14 @@ namespace FenreVo.Services
                 // to that store, and FileMode.Open throws if the file is absent.
                 using (IsolatedStorageFile appStorage = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream(filePath, System.IO.FileMode.Open, appStorage);
-                    StreamReader streamReader = new StreamReader(fileStream);
-                    XElement explore = XElement.Parse(streamReader.ReadToEnd());
-                    Explore exploreContent = Parse(explore);
+                    using (IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream(filePath, System.IO.FileMode.Open, appStorage))
+                    using (StreamReader streamReader = new StreamReader(fileStream))
+                    {
+                        XElement explore = XElement.Parse(streamReader.ReadToEnd());
+                        Explore exploreContent = Parse(explore);
 
-                    return exploreContent;
+                        return exploreContent;
+                    }
                 }
             }
             catch (Exception e)
