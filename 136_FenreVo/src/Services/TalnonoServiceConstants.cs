@@ -14,7 +14,7 @@ namespace FenreVo.Services
         /// The bracketed tokens are literal text, not string.Format placeholders. They have to be
         /// replaced by name before the link is opened.
         /// </summary>
-        internal const String DefaultShopURL = "http://www.newsstand.example/mobile/smartphone/checkout/win8/payment-select.jsp?productId=[productId]&skuId=[skuID]&categoryId=[categoryId]&em=[email]&pid=300101&udid=[userDeviceId]";
+        internal const String DefaultShopURL = "https://www.newsstand.example/mobile/smartphone/checkout/win8/payment-select.jsp?productId=[productId]&skuId=[skuID]&categoryId=[categoryId]&em=[email]&pid=300101&udid=[userDeviceId]";
 
         internal const String ConfigurationURL = TalnonoServiceConstants.BaseURL + "/newsstandServices/configuration";
         internal const String AuthenticateUserURL = TalnonoServiceConstants.BaseURL + "/newsstandServices/authenticateUser";
