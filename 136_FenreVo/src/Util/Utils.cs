@@ -28,11 +28,11 @@ namespace FenreVo.Util
 
         public static async Task WriteToFile(StorageFile file, byte[] bytes)
         {
-            // The file is opened through isolated storage using the StorageFile's path with
-            // Truncate, so it must already exist and its old content is discarded.
-            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
-            using (var fs = store.OpenFile(file.Path, FileMode.Truncate, FileAccess.Write))
+            // The file is opened for writing through the StorageFile and truncated, so it must
+            // already exist and its old content is discarded.
+            using (var fs = await file.OpenStreamForWriteAsync())
             {
+                fs.SetLength(0);
                 fs.Write(bytes, 0, bytes.Length);
             }
         }
