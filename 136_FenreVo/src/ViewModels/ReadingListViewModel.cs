@@ -135,7 +135,7 @@ namespace FenreVo.ViewModels
                                     Thumbnail = excerpt.ThumbnailURL.Href,
                                     Blurb = excerpt.Lead,
                                     DisplayDate = excerpt.PublicationInfo.IssueInfo.DisplayedDate,
-                                    CoverDate = string.Format("{0}-{1}-{2}", excerpt.PublicationInfo.IssueInfo.CoverDateYear, month, excerpt.PublicationInfo.IssueInfo.CoverDateDay)
+                                    CoverDate = string.Format("{0}-{1}-{2:00}", excerpt.PublicationInfo.IssueInfo.CoverDateYear, month, excerpt.PublicationInfo.IssueInfo.CoverDateDay)
                                 }
                             );
                         }
