@@ -385,12 +385,7 @@ namespace telneLia.ViewModel
 			// Keep the browser entry as the last item when it was already shown.
 			if (launchInBrowserAdded == true)
 			{
-				MobNavDisplayMenuItem browserItem = new MobNavDisplayMenuItem();
-				browserItem.id = "launchInBrowser";
-				browserItem.value = AppResources.Launch_in_browser;
-				browserItem.href = "launchInBrowser";
-				browserItem.child = false;
-				mobileNavList.Add(browserItem);
+				mobileNavList.Add(launchBrowserItem());
 			}
 			// Only the download path passes true, because the UI list already exists by then.
 			if (shouldRebuildList==true)
@@ -399,18 +394,23 @@ namespace telneLia.ViewModel
 			}
 		}
 
+		private static MobNavDisplayMenuItem launchBrowserItem()
+		{
+			MobNavDisplayMenuItem itemToAdd = new MobNavDisplayMenuItem();
+			itemToAdd.id = "launchInBrowser";
+			itemToAdd.value = AppResources.Launch_in_browser;
+			// href holds the marker "launchInBrowser" rather than a link.
+			itemToAdd.href = "launchInBrowser";
+			itemToAdd.child = false;
+			return itemToAdd;
+		}
+
 		public void addLaunchBrowserBtn()
 		{
 			// The flag keeps the entry from being added twice.
 			if (launchInBrowserAdded==false)
 			{
-				MobNavDisplayMenuItem itemToAdd = new MobNavDisplayMenuItem();
-				itemToAdd.id = "launchInBrowser";
-				itemToAdd.value = AppResources.Launch_in_browser;
-				// href holds the marker "launchInBrowser" rather than a link.
-				itemToAdd.href = "launchInBrowser";
-				itemToAdd.child = false;
-				mobileNavList.Add(itemToAdd);
+				mobileNavList.Add(launchBrowserItem());
 				launchInBrowserAdded = true;
 				((App)Application.Current).theMainPage.rightNav.buildUIListOfLinks();
 			}

@@ -65,26 +65,14 @@ namespace com.tortatra.service.impl
         {
             get
             {
-                // The hostname lookup is only used to learn which interface would carry traffic.
-                // The calling thread blocks until the callback fires, so calling this on the
-                // thread that delivers the callback would deadlock.
-                lock (mNameResolutionLock)
-                {
-                    mNameResolutionDone = new ManualResetEvent(false);
-                    DeviceNetworkInformation.ResolveHostNameAsync(new DnsEndPoint("google.com", 0), HostNameResolutionCallback, null);
+                NetworkInterfaceInfo networkInterface = resolveNameInterface();
 
-                    // The result and the event are static and shared with Roaming and
-                    // isRoamingNetwork, so lookups are run one at a time under a shared lock.
-                    mNameResolutionDone.WaitOne();
-                    mNameResolutionDone.Reset();
+                // Resolution fails without a usable interface, which leaves NetworkInterface null.
+                // That case counts as not connected.
+                if (networkInterface == null)
+                    return false;
 
-                    // Resolution fails without a usable interface, which leaves NetworkInterface null.
-                    // That case counts as not connected.
-                    if (mNameResolutionResult.NetworkInterface == null)
-                        return false;
-
-                    return (mNameResolutionResult.NetworkInterface.InterfaceType != NetworkInterfaceType.None);
-                }
+                return (networkInterface.InterfaceType != NetworkInterfaceType.None);
             }
         }
 
@@ -92,22 +80,15 @@ namespace com.tortatra.service.impl
         {
             get
             {
-                lock (mNameResolutionLock)
+                NetworkInterfaceInfo networkInterface = resolveNameInterface();
+                if (networkInterface != null)
                 {
-                    mNameResolutionDone = new ManualResetEvent(false);
-                    DeviceNetworkInformation.ResolveHostNameAsync(new DnsEndPoint("google.com", 0), HostNameResolutionCallback, null);
-
-                    mNameResolutionDone.WaitOne();
-                    mNameResolutionDone.Reset();
-                    if (mNameResolutionResult.NetworkInterface != null)
-                    {
-                        // This is an exact equality test against Roaming, not a flag test. A value
-                        // combining Roaming with other bits gives false.
-                        if (mNameResolutionResult.NetworkInterface.Characteristics == NetworkCharacteristics.Roaming)
-                            return true;
-                    }
-                    return false;
+                    // This is an exact equality test against Roaming, not a flag test. A value
+                    // combining Roaming with other bits gives false.
+                    if (networkInterface.Characteristics == NetworkCharacteristics.Roaming)
+                        return true;
                 }
+                return false;
             }
         }
 
@@ -124,6 +105,26 @@ namespace com.tortatra.service.impl
         public override bool Started
         {
             get { return true; }
+        }
+
+        /// <summary>
+        /// The hostname lookup is only used to learn which interface would carry traffic.
+        /// The calling thread blocks until the callback fires, so calling this on the
+        /// thread that delivers the callback would deadlock.
+        /// </summary>
+        private static NetworkInterfaceInfo resolveNameInterface()
+        {
+            lock (mNameResolutionLock)
+            {
+                mNameResolutionDone = new ManualResetEvent(false);
+                DeviceNetworkInformation.ResolveHostNameAsync(new DnsEndPoint("google.com", 0), HostNameResolutionCallback, null);
+
+                // The result and the event are static and shared with Connected, Roaming and
+                // isRoamingNetwork, so lookups are run one at a time under a shared lock.
+                mNameResolutionDone.WaitOne();
+                mNameResolutionDone.Reset();
+                return mNameResolutionResult.NetworkInterface;
+            }
         }
 
         private static void HostNameResolutionCallback(NameResolutionResult result)
@@ -191,15 +192,8 @@ namespace com.tortatra.service.impl
 
         public static bool isRoamingNetwork(Context a_Context)
         {
-            lock (mNameResolutionLock)
-            {
-                mNameResolutionDone = new ManualResetEvent(false);
-                DeviceNetworkInformation.ResolveHostNameAsync(new DnsEndPoint("google.com", 0), HostNameResolutionCallback, null);
-
-                mNameResolutionDone.WaitOne();
-                mNameResolutionDone.Reset();
-                return mNameResolutionResult.NetworkInterface != null && mNameResolutionResult.NetworkInterface.Characteristics == NetworkCharacteristics.Roaming;
-            }
+            NetworkInterfaceInfo networkInterface = resolveNameInterface();
+            return networkInterface != null && networkInterface.Characteristics == NetworkCharacteristics.Roaming;
         }
 
         public static bool isNetworkConnected(Context a_Context)

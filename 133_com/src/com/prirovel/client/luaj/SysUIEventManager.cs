@@ -206,6 +206,19 @@ namespace com.prirovel.client.luaj
         // Held weakly, so an app bar item of a page that has gone does not stay referenced here.
         private static System.Runtime.CompilerServices.ConditionalWeakTable<object, EventHandler> appBarItemClickHandlers = new System.Runtime.CompilerServices.ConditionalWeakTable<object, EventHandler>();
 
+        /// <summary>Replaces the Click handler that an earlier call gave this app bar item.</summary>
+        private static void setAppBarItemClickHandler(IApplicationBarMenuItem item, EventHandler handler)
+        {
+            EventHandler oldHandler;
+            if (appBarItemClickHandlers.TryGetValue(item, out oldHandler))
+            {
+                item.Click -= oldHandler;
+                appBarItemClickHandlers.Remove(item);
+            }
+            appBarItemClickHandlers.Add(item, handler);
+            item.Click += handler;
+        }
+
         private static void appBarEventHandler(ElranexAppBar sender, int index)
         {
             //index is the 1-indexed item clicked in the appbar, starting with buttons
@@ -436,20 +449,12 @@ namespace com.prirovel.client.luaj
                     {
                         // Buttons take 1..N. With 3 buttons, menu item 0 gets global index 4.
                         int globalIndex = i + 1;
-                        EventHandler oldButtonHandler;
-                        if (appBarItemClickHandlers.TryGetValue(button, out oldButtonHandler))
-                        {
-                            button.Click -= oldButtonHandler;
-                            appBarItemClickHandlers.Remove(button);
-                        }
                         // The delegate captures globalIndex, declared inside the loop, so each
                         // button keeps its own value instead of the loop counter.
-                        EventHandler buttonHandler = delegate(object s, EventArgs re)
+                        setAppBarItemClickHandler(button, delegate(object s, EventArgs re)
                         {
                             cAppBar.ItemClick(globalIndex);
-                        };
-                        appBarItemClickHandlers.Add(button, buttonHandler);
-                        button.Click += buttonHandler;
+                        });
                     }
                 }
                 for (int i = 0; i < appBar.MenuItems.Count; i ++)
@@ -458,18 +463,10 @@ namespace com.prirovel.client.luaj
                     if (mItem != null)
                     {
                         int globalIndex = i + appBar.Buttons.Count + 1;
-                        EventHandler oldItemHandler;
-                        if (appBarItemClickHandlers.TryGetValue(mItem, out oldItemHandler))
-                        {
-                            mItem.Click -= oldItemHandler;
-                            appBarItemClickHandlers.Remove(mItem);
-                        }
-                        EventHandler itemHandler = delegate(object s, EventArgs re)
+                        setAppBarItemClickHandler(mItem, delegate(object s, EventArgs re)
                         {
                             cAppBar.ItemClick(globalIndex);
-                        };
-                        appBarItemClickHandlers.Add(mItem, itemHandler);
-                        mItem.Click += itemHandler;
+                        });
                     }
                 }
                 cAppBar.SelectionChanged -= appBarEventHandler;
