@@ -321,7 +321,7 @@ namespace Ixnotia.Locker.WP8.Common
 
     /// <summary>
     /// Returns false for an item that is not an upload, and that ends the transfer loop (the
-    /// downloads of TransferAgent.2.cs and TransferAgent.4.cs are of another version).
+    /// downloads of TransferAgent.KnownErrorsAndDownload.OtherVersion.cs and TransferAgent.ChunkedDownloadAndUpload.OtherVersion.cs are of another version).
     /// </summary>
     protected async Task<bool> TransferItem(TransferItem item)
     {
