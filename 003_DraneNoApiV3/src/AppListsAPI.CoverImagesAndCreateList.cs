@@ -242,8 +242,8 @@ namespace DraneNo.ApiV3
                     // so the caller keeps any server result that can be read.
                     try
                     {
-                        BaseResultV3 result2 = SerializationHelper.Deserialize<BaseResultV3>(result, format);
-                        throw new APIException<BaseResultV3>(result2, 0);
+                        BaseResultV3 errorResult = SerializationHelper.Deserialize<BaseResultV3>(result, format);
+                        throw new APIException<BaseResultV3>(errorResult, 0);
                     }
                     catch (APIException)
                     {
@@ -458,8 +458,8 @@ namespace DraneNo.ApiV3
                     // UnknownServerError.
                     try
                     {
-                        CreationResultV3<AppListV3> result2 = SerializationHelper.Deserialize<CreationResultV3<AppListV3>>(result, format);
-                        throw new APIException<CreationResultV3<AppListV3>>(result2, 0);
+                        CreationResultV3<AppListV3> errorResult = SerializationHelper.Deserialize<CreationResultV3<AppListV3>>(result, format);
+                        throw new APIException<CreationResultV3<AppListV3>>(errorResult, 0);
                     }
                     catch (APIException)
                     {

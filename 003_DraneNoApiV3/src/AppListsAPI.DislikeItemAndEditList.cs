@@ -109,7 +109,7 @@ namespace DraneNo.ApiV3
                 }
                 catch (WebException ex)
                 {
-                    string text2 = null;
+                    string errorBody = null;
 
                     try
                     {
@@ -129,12 +129,12 @@ namespace DraneNo.ApiV3
                                 {
                                     using (StreamReader reader = new StreamReader(resultStream, Encoding.UTF8))
                                     {
-                                        text2 = reader.ReadToEnd();
+                                        errorBody = reader.ReadToEnd();
                                     }
                                 }
                             }
 
-                            errRes = SerializationHelper.Deserialize<BaseResultV3>(text2, resultFormat);
+                            errRes = SerializationHelper.Deserialize<BaseResultV3>(errorBody, resultFormat);
 
                             // A null result means the error body could not be read as a result. A
                             // 404 becomes the server's NotFound code. Any other status becomes
@@ -148,7 +148,7 @@ namespace DraneNo.ApiV3
                                 }
                                 else
                                 {
-                                    errRes = new BaseResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = text2 };
+                                    errRes = new BaseResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = errorBody };
                                 }
                             }
                         }
@@ -166,7 +166,7 @@ namespace DraneNo.ApiV3
                     {
                         // Reading or parsing the error body failed. Whatever text was read before
                         // the failure goes into DebugInfo.
-                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = text2 }, ex.Status);
+                        throw new APIException<BaseResultV3>(new BaseResultV3 { ResultCode = EnumResultCode.Error, DebugInfo = errorBody }, ex.Status);
                     }
                 }
                 catch (Exception)
@@ -329,7 +329,7 @@ namespace DraneNo.ApiV3
                 catch (APIException) { throw; }
                 catch (WebException ex)
                 {
-                    string text2 = null;
+                    string errorBody = null;
 
                     try
                     {
@@ -346,12 +346,12 @@ namespace DraneNo.ApiV3
                                 {
                                     using (StreamReader reader = new StreamReader(resultStream, Encoding.UTF8))
                                     {
-                                        text2 = reader.ReadToEnd();
+                                        errorBody = reader.ReadToEnd();
                                     }
                                 }
                             }
 
-                            errRes = SerializationHelper.Deserialize<EntityResultV3<AppListV3>>(text2, resultFormat);
+                            errRes = SerializationHelper.Deserialize<EntityResultV3<AppListV3>>(errorBody, resultFormat);
 
                             // A body that cannot be parsed maps to NotFound on a 404, and to Error
                             // with the raw body otherwise.
@@ -364,7 +364,7 @@ namespace DraneNo.ApiV3
                                 }
                                 else
                                 {
-                                    errRes = new EntityResultV3<AppListV3> { ResultCode = EnumResultCode.Error, DebugInfo = text2 };
+                                    errRes = new EntityResultV3<AppListV3> { ResultCode = EnumResultCode.Error, DebugInfo = errorBody };
                                 }
                             }
                         }
@@ -379,7 +379,7 @@ namespace DraneNo.ApiV3
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3> { ResultCode = EnumResultCode.Error, DebugInfo = text2 }, ex.Status);
+                        throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3> { ResultCode = EnumResultCode.Error, DebugInfo = errorBody }, ex.Status);
                     }
                 }
                 catch (Exception)

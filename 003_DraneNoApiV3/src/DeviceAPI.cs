@@ -207,18 +207,18 @@ namespace DraneNo.ApiV3
 					byte[] responseBytes = null;
 					try
 					{
-						BaseResultV3 result2 = null;
+						BaseResultV3 errorResult = null;
 						if (wex.Response != null)
 						{
 							// In binary mode the error body is read as raw bytes, and the
 							// Content-Encoding header is not checked. Decompression depends only
 							// on the compressed flag passed to the deserializer.
 							responseBytes = Raldavan.Common.StreamHelper.ReadToEnd(wex.Response.GetResponseStream(), false);
-							result2 = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), dataFormat, compressed);
+							errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), dataFormat, compressed);
 						}
-						// result2 stays null when there is no response, so the exception can carry
+						// errorResult stays null when there is no response, so the exception can carry
 						// a null result.
-						throw new APIException<BaseResultV3>(result2, wex.Status);
+						throw new APIException<BaseResultV3>(errorResult, wex.Status);
 					} 
 					catch (APIException)
 					{
@@ -493,13 +493,13 @@ namespace DraneNo.ApiV3
 					byte[] responseBytes = null;
 					try
 					{
-						BaseResultV3 result2 = null;
+						BaseResultV3 errorResult = null;
 						if (wex.Response != null)
 						{
 							responseBytes = Raldavan.Common.StreamHelper.ReadToEnd(wex.Response.GetResponseStream(), false);
-							result2 = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), dataFormat, compressed);
+							errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), dataFormat, compressed);
 						}
-						throw new APIException<BaseResultV3>(result2, wex.Status);
+						throw new APIException<BaseResultV3>(errorResult, wex.Status);
 					} 
 					catch (APIException)
 					{
@@ -749,13 +749,13 @@ namespace DraneNo.ApiV3
 					byte[] responseBytes = null;
 					try
 					{
-						BaseResultV3 result2 = null;
+						BaseResultV3 errorResult = null;
 						if (wex.Response != null)
 						{
 							responseBytes = Raldavan.Common.StreamHelper.ReadToEnd(wex.Response.GetResponseStream(), false);
-							result2 = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), dataFormat, compressed);
+							errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), dataFormat, compressed);
 						}
-						throw new APIException<BaseResultV3>(result2, wex.Status);
+						throw new APIException<BaseResultV3>(errorResult, wex.Status);
 					} 
 					catch (APIException)
 					{
@@ -1001,13 +1001,13 @@ namespace DraneNo.ApiV3
 					byte[] responseBytes = null;
 					try
 					{
-						BaseResultV3 result2 = null;
+						BaseResultV3 errorResult = null;
 						if (wex.Response != null)
 						{
 							responseBytes = Raldavan.Common.StreamHelper.ReadToEnd(wex.Response.GetResponseStream(), false);
-							result2 = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), dataFormat, compressed);
+							errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), dataFormat, compressed);
 						}
-						throw new APIException<BaseResultV3>(result2, wex.Status);
+						throw new APIException<BaseResultV3>(errorResult, wex.Status);
 					} 
 					catch (APIException)
 					{

@@ -105,18 +105,18 @@ namespace DraneNo.ApiV3
                 {
                     data = await this.api.GetAsync(relpath: "Home/FeaturedWP8", query: q);
 
-                    var deserializedData1 = SerializationHelper.Deserialize<FeaturedResultV3>(data, format);
+                    var featuredResult = SerializationHelper.Deserialize<FeaturedResultV3>(data, format);
 
-                    if (deserializedData1.ResultCode != EnumResultCode.Success)
+                    if (featuredResult.ResultCode != EnumResultCode.Success)
                     {
-                        FeaturedResultV3 aux1 = SerializationHelper.Deserialize<FeaturedResultV3>(data, format);
+                        FeaturedResultV3 errorResult = SerializationHelper.Deserialize<FeaturedResultV3>(data, format);
                         // This APIException is raised inside the try, so the general catch below
                         // receives it. That catch deserializes data a second time and throws an
                         // equivalent APIException with the same status.
-                        throw new APIException<FeaturedResultV3>(aux1, WebExceptionStatus.Success);
+                        throw new APIException<FeaturedResultV3>(errorResult, WebExceptionStatus.Success);
                     }
 
-                    return deserializedData1;
+                    return featuredResult;
                 }
                 catch (WebException e)
                 {
@@ -191,8 +191,8 @@ namespace DraneNo.ApiV3
                 {
                     try
                     {
-                        FeaturedResultV3 aux1 = SerializationHelper.Deserialize<FeaturedResultV3>(data, format);
-                        throw new APIException<FeaturedResultV3>(aux1, WebExceptionStatus.Success);
+                        FeaturedResultV3 errorResult = SerializationHelper.Deserialize<FeaturedResultV3>(data, format);
+                        throw new APIException<FeaturedResultV3>(errorResult, WebExceptionStatus.Success);
                     }
                     catch (APIException)
                     {
@@ -206,15 +206,15 @@ namespace DraneNo.ApiV3
             }
             else
             {
-                byte[] array2 = null;
+                byte[] responseBytes = null;
 
                 try
                 {
                     // Get data from API
-                    array2 = await this.api.GetDataAsync("Home/FeaturedWP8", query: q);
+                    responseBytes = await this.api.GetDataAsync("Home/FeaturedWP8", query: q);
 
                     // Deserialize data
-                    var deserializedData2 = SerializationHelper.DeserializeStream<FeaturedResultV3>(new MemoryStream(array2), format, compressed);
+                    var deserializedData2 = SerializationHelper.DeserializeStream<FeaturedResultV3>(new MemoryStream(responseBytes), format, compressed);
                     return deserializedData2;
                 }
                 catch (WebException e)
@@ -245,12 +245,12 @@ namespace DraneNo.ApiV3
                 }
                 catch (Exception)
                 {
-                    // array2 is still null if GetDataAsync itself failed. Building the
+                    // responseBytes is still null if GetDataAsync itself failed. Building the
                     // MemoryStream then throws, which leads to the generic InternalError below.
                     try
                     {
-                        FeaturedResultV3 aux1 = SerializationHelper.DeserializeStream<FeaturedResultV3>(new MemoryStream(array2), format, compressed);
-                        throw new APIException<FeaturedResultV3>(aux1, WebExceptionStatus.Success);
+                        FeaturedResultV3 errorResult = SerializationHelper.DeserializeStream<FeaturedResultV3>(new MemoryStream(responseBytes), format, compressed);
+                        throw new APIException<FeaturedResultV3>(errorResult, WebExceptionStatus.Success);
                     }
                     catch (APIException)
                     {
@@ -332,17 +332,17 @@ namespace DraneNo.ApiV3
                     data = await this.api.GetAsync("Home/GetAppCategoriesWP8", query: q);
 
                     // Deserialize data
-                    var deserializedData1 = SerializationHelper.Deserialize<GetAppCategoriesResultV3>(data, format);
+                    var categoriesResult = SerializationHelper.Deserialize<GetAppCategoriesResultV3>(data, format);
 
                     // A response that parses but reports a non-success code is still turned into
                     // an exception. Callers therefore only ever receive successful results.
-                    if (deserializedData1.ResultCode != EnumResultCode.Success)
+                    if (categoriesResult.ResultCode != EnumResultCode.Success)
                     {
-                        var aux1 = SerializationHelper.Deserialize<GetAppCategoriesResultV3>(data, format);
-                        throw new APIException<GetAppCategoriesResultV3>(aux1, WebExceptionStatus.Success);
+                        var errorResult = SerializationHelper.Deserialize<GetAppCategoriesResultV3>(data, format);
+                        throw new APIException<GetAppCategoriesResultV3>(errorResult, WebExceptionStatus.Success);
                     }
 
-                    return deserializedData1;
+                    return categoriesResult;
                 }
                 catch (WebException e)
                 {
@@ -411,9 +411,9 @@ namespace DraneNo.ApiV3
                     try
                     {
                         // Deserialize into a result to check how it went
-                        var aux1 = SerializationHelper.Deserialize<GetAppCategoriesResultV3>(data, format);
+                        var errorResult = SerializationHelper.Deserialize<GetAppCategoriesResultV3>(data, format);
 
-                        throw new APIException<GetAppCategoriesResultV3>(aux1);
+                        throw new APIException<GetAppCategoriesResultV3>(errorResult);
                     }
                     catch (APIException)
                     {
@@ -427,11 +427,11 @@ namespace DraneNo.ApiV3
             }
             else
             {
-                byte[] array2 = null;
+                byte[] responseBytes = null;
                 try
                 {
-                    array2 = await this.api.GetDataAsync(relpath: "Home/GetAppCategoriesWP8", query: q);
-                    var deserializedData2 = SerializationHelper.DeserializeStream<GetAppCategoriesResultV3>(new MemoryStream(array2), format, compressed);
+                    responseBytes = await this.api.GetDataAsync(relpath: "Home/GetAppCategoriesWP8", query: q);
+                    var deserializedData2 = SerializationHelper.DeserializeStream<GetAppCategoriesResultV3>(new MemoryStream(responseBytes), format, compressed);
                     return deserializedData2;
                 }
                 catch (WebException e)
@@ -460,12 +460,12 @@ namespace DraneNo.ApiV3
                 }
                 catch (Exception)
                 {
-                    // array2 remains null when the download failed. In that case the stream
+                    // responseBytes remains null when the download failed. In that case the stream
                     // construction throws and the InternalError fallback is used.
                     try
                     {
-                        var aux1 = SerializationHelper.DeserializeStream<GetAppCategoriesResultV3>(new MemoryStream(array2), format, compressed);
-                        throw new APIException<GetAppCategoriesResultV3>(aux1);
+                        var errorResult = SerializationHelper.DeserializeStream<GetAppCategoriesResultV3>(new MemoryStream(responseBytes), format, compressed);
+                        throw new APIException<GetAppCategoriesResultV3>(errorResult);
                     }
                     catch (APIException)
                     {

@@ -105,7 +105,7 @@ namespace DraneNo.ApiV3
                 {
                     // Kept outside the inner try so the fallback error can still carry whatever
                     // body text was read before the failure.
-                    string str2 = null;
+                    string errorBody = null;
                     try
                     {
                         InitResultV3 errorResult = null;
@@ -121,19 +121,19 @@ namespace DraneNo.ApiV3
                             using (Stream responseInnerStream = (isGzip ? new GZipStream(responseStream, CompressionMode.Decompress) : responseStream))
                             using (StreamReader reader = new StreamReader(responseInnerStream, Encoding.UTF8))
                             {
-                                str2 = reader.ReadToEnd();
+                                errorBody = reader.ReadToEnd();
                             }
                             // A body that parses to null is told apart by status: 404 maps to
                             // Unknown, and any other status maps to UnknownError with the raw
                             // text kept for debugging.
-                            errorResult = SerializationHelper.Deserialize<InitResultV3>(str2, dataFormat);
+                            errorResult = SerializationHelper.Deserialize<InitResultV3>(errorBody, dataFormat);
                             if (errorResult == null)
                             {
                                 HttpWebResponse hwr = wex.Response as HttpWebResponse;
                                 if (hwr != null && hwr.StatusCode == HttpStatusCode.NotFound)
                                     errorResult = new InitResultV3 { ResultCode = EnumResultCode.NetworkError };
                                 else
-                                    errorResult = new InitResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = str2 };
+                                    errorResult = new InitResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorBody };
                             }
                         }
                         else
@@ -150,7 +150,7 @@ namespace DraneNo.ApiV3
                         throw new APIException<InitResultV3>(new InitResultV3
                         {
                             ResultCode = EnumResultCode.UnknownError,
-                            DebugInfo = str2
+                            DebugInfo = errorBody
                         }, wex.Status);
                     }
                 }
@@ -317,7 +317,7 @@ namespace DraneNo.ApiV3
                 }
                 catch (WebException wex)
                 {
-                    string str2 = null;
+                    string errorBody = null;
                     try
                     {
                         LeaderBoardResultV4 errorResult = null;
@@ -331,17 +331,17 @@ namespace DraneNo.ApiV3
                             using (Stream responseInnerStream = (isGzip ? new GZipStream(responseStream, CompressionMode.Decompress) : responseStream))
                             using (StreamReader reader = new StreamReader(responseInnerStream, Encoding.UTF8))
                             {
-                                str2 = reader.ReadToEnd();
+                                errorBody = reader.ReadToEnd();
                                 // Unlike GetInit, this parse runs inside the using block, while
                                 // the response stream is still open.
-                                errorResult = SerializationHelper.Deserialize<LeaderBoardResultV4>(str2, dataFormat);
+                                errorResult = SerializationHelper.Deserialize<LeaderBoardResultV4>(errorBody, dataFormat);
                                 if (errorResult == null)
                                 {
                                     HttpWebResponse hwr = wex.Response as HttpWebResponse;
                                     if (hwr != null && hwr.StatusCode == HttpStatusCode.NotFound)
                                         errorResult = new LeaderBoardResultV4 { ResultCode = EnumResultCode.NetworkError };
                                     else
-                                        errorResult = new LeaderBoardResultV4 { ResultCode = EnumResultCode.UnknownError, DebugInfo = str2 };
+                                        errorResult = new LeaderBoardResultV4 { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorBody };
                                 }
                             }
                         }
@@ -356,7 +356,7 @@ namespace DraneNo.ApiV3
                         throw new APIException<LeaderBoardResultV4>(new LeaderBoardResultV4
                         {
                             ResultCode = EnumResultCode.UnknownError,
-                            DebugInfo = str2
+                            DebugInfo = errorBody
                         }, wex.Status);
                     }
                 }

@@ -59,15 +59,15 @@ namespace DraneNo.ApiV3
             // Transfer mode is read from the merged parameters, not from req, so a default
             // "format" or "compressed" value applies even when req is null or leaves them unset.
             Dictionary<string, string> parameters = base.api.AppendDefaultParameters(query);
-            string str2 = null;
-            if (parameters.TryGetValue("format", out str2))
+            string parameterValue = null;
+            if (parameters.TryGetValue("format", out parameterValue))
             {
                 try
                 {
                     // Parsing ignores case, so "json" and "Binary" both match. An unrecognised
                     // value throws ArgumentException, which is swallowed, so the format stays
                     // Json.
-                    format = (DataFormat) Enum.Parse(typeof(DataFormat), str2, true);
+                    format = (DataFormat) Enum.Parse(typeof(DataFormat), parameterValue, true);
                 }
                 catch (ArgumentException)
                 {
@@ -76,7 +76,7 @@ namespace DraneNo.ApiV3
             bool parsedCompressed;
             // Only the literal strings "true" and "false" (any case) are honoured. Anything else
             // leaves compressed false.
-            if (parameters.TryGetValue("compressed", out str2) && bool.TryParse(str2, out parsedCompressed))
+            if (parameters.TryGetValue("compressed", out parameterValue) && bool.TryParse(parameterValue, out parsedCompressed))
             {
                 compressed = parsedCompressed;
             }
@@ -295,21 +295,21 @@ namespace DraneNo.ApiV3
             DataFormat format = DataFormat.Json;
             bool compressed = false;
             Dictionary<string, string> parameters = base.api.AppendDefaultParameters(query);
-            string str2 = null;
+            string parameterValue = null;
             // Same rule as in the leaderboard method: the format name is matched
             // case-insensitively, and an unknown name falls back to Json.
-            if (parameters.TryGetValue("format", out str2))
+            if (parameters.TryGetValue("format", out parameterValue))
             {
                 try
                 {
-                    format = (DataFormat) Enum.Parse(typeof(DataFormat), str2, true);
+                    format = (DataFormat) Enum.Parse(typeof(DataFormat), parameterValue, true);
                 }
                 catch (ArgumentException)
                 {
                 }
             }
             bool parsedCompressed;
-            if (parameters.TryGetValue("compressed", out str2) && bool.TryParse(str2, out parsedCompressed))
+            if (parameters.TryGetValue("compressed", out parameterValue) && bool.TryParse(parameterValue, out parsedCompressed))
             {
                 compressed = parsedCompressed;
             }

@@ -106,8 +106,8 @@ namespace DraneNo.ApiV3
 					// exception, so callers only ever receive successful results.
 					if (result.ResultCode != EnumResultCode.SUCCESS)
 					{
-						var result2 = SerializationHelper.Deserialize<MultiFeaturedMetadata>(response, fmt);
-						throw new APIException<MultiFeaturedMetadata>(result2);
+						var errorResult = SerializationHelper.Deserialize<MultiFeaturedMetadata>(response, fmt);
+						throw new APIException<MultiFeaturedMetadata>(errorResult);
 					}
 					else
 					{
@@ -381,8 +381,8 @@ namespace DraneNo.ApiV3
 					MyFeedResult result = SerializationHelper.Deserialize<MyFeedResult>(response, fmt);
 					if (result.ResultCode != EnumResultCode.SUCCESS)
 					{
-						var result2 = SerializationHelper.Deserialize<MyFeedResult>(response, fmt);
-						throw new APIException<MyFeedResult>(result2);
+						var errorResult = SerializationHelper.Deserialize<MyFeedResult>(response, fmt);
+						throw new APIException<MyFeedResult>(errorResult);
 					}
 					else
 					{

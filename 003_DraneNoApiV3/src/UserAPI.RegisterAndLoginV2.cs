@@ -126,8 +126,8 @@ namespace DraneNo.ApiV3
                     // parses json again and throws a new APIException around that result.
                     if (markerResult.ResultCode != EnumResultCode.Success)
                     {
-                        var value2 = SerializationHelper.Deserialize<RegisterResultV3>(json, format);
-                        throw new APIException<RegisterResultV3>(value2, WebExceptionStatus.Success);
+                        var failedResult = SerializationHelper.Deserialize<RegisterResultV3>(json, format);
+                        throw new APIException<RegisterResultV3>(failedResult, WebExceptionStatus.Success);
                     }
                     var result1 = markerResult;
                     return result1;
@@ -227,10 +227,10 @@ namespace DraneNo.ApiV3
                     data = result;
 
                     // As on the text path, a non-success result is thrown instead of returned.
-                    var result1 = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(data), format, compress);
-                    if (result1.ResultCode != EnumResultCode.Success)
-                        throw new APIException<RegisterResultV3>(result1, WebExceptionStatus.Success);
-                    return result1;
+                    var registerResult = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(data), format, compress);
+                    if (registerResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<RegisterResultV3>(registerResult, WebExceptionStatus.Success);
+                    return registerResult;
                 }
                 catch (WebException ex)
                 {
@@ -365,8 +365,8 @@ namespace DraneNo.ApiV3
                     // HTTP call succeeded.
                     if (markerResult.ResultCode != EnumResultCode.Success)
                     {
-                        var value2 = SerializationHelper.Deserialize<RegisterResultV3>(json, format);
-                        throw new APIException<RegisterResultV3>(value2, WebExceptionStatus.Success);
+                        var failedResult = SerializationHelper.Deserialize<RegisterResultV3>(json, format);
+                        throw new APIException<RegisterResultV3>(failedResult, WebExceptionStatus.Success);
                     }
                     var result1 = markerResult;
                     return result1;
@@ -449,10 +449,10 @@ namespace DraneNo.ApiV3
 
                     data = result;
 
-                    var result1 = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(data), format, compress);
-                    if (result1.ResultCode != EnumResultCode.Success)
-                        throw new APIException<RegisterResultV3>(result1, WebExceptionStatus.Success);
-                    return result1;
+                    var registerResult = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(data), format, compress);
+                    if (registerResult.ResultCode != EnumResultCode.Success)
+                        throw new APIException<RegisterResultV3>(registerResult, WebExceptionStatus.Success);
+                    return registerResult;
                 }
                 catch (WebException ex)
                 {

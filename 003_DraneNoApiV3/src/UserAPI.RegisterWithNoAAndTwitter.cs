@@ -124,14 +124,14 @@ namespace DraneNo.ApiV3{
                     try{
                         RegisterResultV3 registerResult = (RegisterResultV3) null;
                         if (ex.Response != null){
-                            bool result1 = false;
+                            bool isGzip = false;
                             // An error response may be gzipped even when the request did not ask
                             // for compression. So the check uses the response's own
                             // Content-Encoding header, not the compressed setting.
                             if (ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
-                                result1 = true;
+                                isGzip = true;
                             using (Stream responseStream = ex.Response.GetResponseStream())
-                            using (Stream stream = result1
+                            using (Stream stream = isGzip
                                 ? (Stream)new GZipStream(responseStream, CompressionMode.Decompress)
                                 : responseStream)
                             using (StreamReader streamReader = new StreamReader((Stream)stream, System.Text.Encoding.UTF8))
@@ -304,13 +304,13 @@ namespace DraneNo.ApiV3{
                     try{
                         RegisterResultV3 registerResult = (RegisterResultV3) null;
                         if (ex.Response != null){
-                            bool result1 = false;
+                            bool isGzip = false;
                             // Reads the header by name, which gives the same value as
                             // HttpRequestHeader.ContentEncoding in the NoA method.
                             if (ex.Response.Headers["Content-Encoding"] == "gzip")
-                                result1 = true;
+                                isGzip = true;
                             using (Stream responseStream = ex.Response.GetResponseStream())
-                            using (Stream stream = result1
+                            using (Stream stream = isGzip
                                 ? (Stream)new GZipStream(responseStream, CompressionMode.Decompress)
                                 : responseStream)
                             using (StreamReader streamReader = new StreamReader((Stream)stream, System.Text.Encoding.UTF8))

@@ -131,15 +131,15 @@ namespace DraneNo.ApiV3
                     }
                 catch (WebException ex)
                 {
-                    byte[] result2 = null;
+                    byte[] errorData = null;
                     try
                     {
                         BaseResultV3 apiResult = null;
                         if (ex.Response != null)
                         {
                             var responseData = ex.Response.GetResponseStream().ReadToEnd(false);
-                            result2 = responseData;
-                            apiResult = new MemoryStream(result2).DeserializeStream<BaseResultV3>(dataFormat, compressed);
+                            errorData = responseData;
+                            apiResult = new MemoryStream(errorData).DeserializeStream<BaseResultV3>(dataFormat, compressed);
                         }
                         // With no response body, apiResult stays null and the exception carries
                         // only the transport status.
@@ -197,32 +197,32 @@ namespace DraneNo.ApiV3
             }
             catch (WebException ex)
             {
-                string str2 = null;
+                string errorBody = null;
                 try
                 {
                     BaseResultV3 eai = null;
                     if (ex.Response != null)
                     {
-                        var flag = false;
+                        var isGzip = false;
                         // Error bodies may be gzip-encoded regardless of the request's compression
                         // setting, so the response header decides whether to decompress.
                         if (ex.Response.Headers[System.Net.HttpRequestHeader.ContentEncoding] == "gzip")
                         {
-                            flag = true;
+                            isGzip = true;
                         }
                         using (var stream = ex.Response.GetResponseStream())
                         {
-                            using (Stream stream2 = flag
+                            using (Stream stream2 = isGzip
                                 ? new GZipStream(stream, CompressionMode.Decompress)
                                 : stream)
                             {
                                 using (var reader = new StreamReader(stream2, Encoding.UTF8))
                                 {
-                                    str2 = reader.ReadToEnd();
+                                    errorBody = reader.ReadToEnd();
                                 }
                             }
                         }
-                        eai = str2.Deserialize<BaseResultV3>(dataFormat);
+                        eai = errorBody.Deserialize<BaseResultV3>(dataFormat);
                         // A body that does not deserialize to a result is mapped by HTTP status:
                         // 404 becomes NotFound, anything else ServerError with the raw body kept
                         // in DebugInfo.
@@ -235,7 +235,7 @@ namespace DraneNo.ApiV3
                             }
                             else
                             {
-                                eai = new BaseResultV3 { ResultCode = EnumResultCode.ServerError , DebugInfo = str2 };
+                                eai = new BaseResultV3 { ResultCode = EnumResultCode.ServerError , DebugInfo = errorBody };
                             }
                         }       
                     }
@@ -252,12 +252,12 @@ namespace DraneNo.ApiV3
                 }
                 catch (Exception)
                 {
-                    // str2 holds whatever body was read before the failure, or null if reading
+                    // errorBody holds whatever body was read before the failure, or null if reading
                     // never finished.
                     throw new APIException<DraneNo.WindowsPhone8.Model.Models.BaseResultV3>(new BaseResultV3
                     {
                         ResultCode = EnumResultCode.ServerError,
-                        DebugInfo = str2
+                        DebugInfo = errorBody
                     }, ex.Status);
                 }
             }
