@@ -214,8 +214,7 @@ namespace DraneNo.ApiV3
                     responseBytes = await this.api.GetDataAsync("Home/FeaturedWP8", query: q);
 
                     // Deserialize data
-                    var deserializedData2 = SerializationHelper.DeserializeStream<FeaturedResultV3>(new MemoryStream(responseBytes), format, compressed);
-                    return deserializedData2;
+                    return SerializationHelper.DeserializeStream<FeaturedResultV3>(new MemoryStream(responseBytes), format, compressed);
                 }
                 catch (WebException e)
                 {
@@ -431,8 +430,7 @@ namespace DraneNo.ApiV3
                 try
                 {
                     responseBytes = await this.api.GetDataAsync(relpath: "Home/GetAppCategoriesWP8", query: q);
-                    var deserializedData2 = SerializationHelper.DeserializeStream<GetAppCategoriesResultV3>(new MemoryStream(responseBytes), format, compressed);
-                    return deserializedData2;
+                    return SerializationHelper.DeserializeStream<GetAppCategoriesResultV3>(new MemoryStream(responseBytes), format, compressed);
                 }
                 catch (WebException e)
                 {

@@ -129,8 +129,7 @@ namespace DraneNo.ApiV3
                         var failedResult = SerializationHelper.Deserialize<RegisterResultV3>(json, format);
                         throw new APIException<RegisterResultV3>(failedResult, WebExceptionStatus.Success);
                     }
-                    var result1 = markerResult;
-                    return result1;
+                    return markerResult;
                 }
                 catch (WebException ex)
                 {
@@ -368,8 +367,7 @@ namespace DraneNo.ApiV3
                         var failedResult = SerializationHelper.Deserialize<RegisterResultV3>(json, format);
                         throw new APIException<RegisterResultV3>(failedResult, WebExceptionStatus.Success);
                     }
-                    var result1 = markerResult;
-                    return result1;
+                    return markerResult;
                 }
                 catch (WebException ex)
                 {
