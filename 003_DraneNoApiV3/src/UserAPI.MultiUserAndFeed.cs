@@ -105,7 +105,7 @@ namespace DraneNo.ApiV3
                                 isGzipStream = true;
                             }
                             using (Stream stream = err.Response.GetResponseStream())
-                            using (Stream decompressor = isGzipStream ? (Stream)new GZipStream(stream, CompressionMode.Decompress) : (Stream)stream)
+                            using (Stream decompressor = isGzipStream ? (Stream)new GZipStream(stream, CompressionMode.Decompress) : stream)
                             using (StreamReader sr = new StreamReader(decompressor, Encoding.UTF8))
                             {
                                 content = sr.ReadToEnd();

@@ -122,7 +122,7 @@ namespace DraneNo.ApiV3{
                 } catch (WebException ex) {
                     String str = null;
                     try{
-                        RegisterResultV3 registerResult = (RegisterResultV3) null;
+                        RegisterResultV3 registerResult = null;
                         if (ex.Response != null){
                             bool isGzip = false;
                             // An error response may be gzipped even when the request did not ask
@@ -134,7 +134,7 @@ namespace DraneNo.ApiV3{
                             using (Stream stream = isGzip
                                 ? (Stream)new GZipStream(responseStream, CompressionMode.Decompress)
                                 : responseStream)
-                            using (StreamReader streamReader = new StreamReader((Stream)stream, System.Text.Encoding.UTF8))
+                            using (StreamReader streamReader = new StreamReader(stream, System.Text.Encoding.UTF8))
                                 str = streamReader.ReadToEnd();
                             registerResult = str.Deserialize<RegisterResultV3>(dataFormat);
                             // A body that parses to null is split by HTTP status. A 404 means
@@ -180,7 +180,7 @@ namespace DraneNo.ApiV3{
             } catch (WebException ex){
                 byte[] buffer = null;
                 try{
-                    RegisterResultV3 registerResult = (RegisterResultV3) null;
+                    RegisterResultV3 registerResult = null;
                     if (ex.Response != null){
                         // The error body is read as raw bytes and decoded with the same format and
                         // compression as a normal reply.
@@ -302,7 +302,7 @@ namespace DraneNo.ApiV3{
                 } catch (WebException ex){
                     String str = null;
                     try{
-                        RegisterResultV3 registerResult = (RegisterResultV3) null;
+                        RegisterResultV3 registerResult = null;
                         if (ex.Response != null){
                             bool isGzip = false;
                             // Reads the header by name, which gives the same value as
@@ -313,7 +313,7 @@ namespace DraneNo.ApiV3{
                             using (Stream stream = isGzip
                                 ? (Stream)new GZipStream(responseStream, CompressionMode.Decompress)
                                 : responseStream)
-                            using (StreamReader streamReader = new StreamReader((Stream)stream, System.Text.Encoding.UTF8))
+                            using (StreamReader streamReader = new StreamReader(stream, System.Text.Encoding.UTF8))
                                 str = streamReader.ReadToEnd();
                             registerResult = str.Deserialize<RegisterResultV3>(dataFormat);
                             if (registerResult == null) {
@@ -352,7 +352,7 @@ namespace DraneNo.ApiV3{
             } catch (WebException ex){
                 byte[] buffer = null;
                 try{
-                    RegisterResultV3 registerResult = (RegisterResultV3) null;
+                    RegisterResultV3 registerResult = null;
                     if (ex.Response != null){
                         buffer = StreamHelper.ReadToEnd(ex.Response.GetResponseStream(), false);
                         registerResult = new MemoryStream(buffer).DeserializeStream<RegisterResultV3>(dataFormat,flag);
