@@ -577,15 +577,15 @@ namespace DraneNo.WindowsPhone8.Model.REST
                         }
                     case DataFormat.Binary:
                         {
-                            var obj2 = (obj ?? new T()) as IBinarySerializable;
-                            if (obj2 == null)
+                            var serializable = (obj ?? new T()) as IBinarySerializable;
+                            if (serializable == null)
                             {
                                 throw new InvalidOperationException(string.Format("{0} does not implement IBinarySerializable", typeof(T)));
                             }
 
                             using (var sr = new BinaryWriter(stream))
                             {
-                                obj2.Write(sr, schemaVersionIfBinary);
+                                serializable.Write(sr, schemaVersionIfBinary);
                             }
                             break;
                         }
