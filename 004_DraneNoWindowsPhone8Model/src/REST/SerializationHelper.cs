@@ -460,7 +460,7 @@ namespace DraneNo.WindowsPhone8.Model.REST
 
         static T BinaryDeserializeFromStream<T>(Stream stream, int schemaVersion, bool decompress = false) where T : IBinarySerializable, new()
         {
-            using (var inputStream = (decompress ? new GZipInputStream(stream) : (Stream)stream))
+            using (var inputStream = (decompress ? new GZipInputStream(stream) : stream))
             using (var reader = new BinaryReader(inputStream))
             {
                 T obj = default(T) != null ? default(T) : new T();
