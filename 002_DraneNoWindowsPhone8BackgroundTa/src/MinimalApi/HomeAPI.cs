@@ -159,8 +159,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     {
                         // Any failure while reading or parsing the error body still surfaces as
                         // UnknownError, keeping the transport status.
-                        var obj2 = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
-                        throw new APIException<FeaturedResultV4>(obj2, ex.Status);
+                        var fallbackResult = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
+                        throw new APIException<FeaturedResultV4>(fallbackResult, ex.Status);
                     }
                 }
                 catch(Exception) 
@@ -354,8 +354,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        var obj2 = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
-                        throw new APIException<FeaturedMetadata>(obj2, ex.Status);
+                        var fallbackResult = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
+                        throw new APIException<FeaturedMetadata>(fallbackResult, ex.Status);
                     }
                 }
                 catch(Exception) 
@@ -540,8 +540,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        var obj2 = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
-                        throw new APIException<FeaturedResultV3>(obj2, ex.Status);
+                        var fallbackResult = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
+                        throw new APIException<FeaturedResultV3>(fallbackResult, ex.Status);
                     }
                 }
                 catch(Exception) 
@@ -713,8 +713,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch (APIException) { throw; }
                     catch (Exception)
                     {
-                        var obj2 = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
-                        throw new APIException<MultiFeaturedMetadata>(obj2, ex.Status);
+                        var fallbackResult = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError, DebugInfo = text };
+                        throw new APIException<MultiFeaturedMetadata>(fallbackResult, ex.Status);
                     }
                 }
                 catch(Exception) 
