@@ -24,7 +24,7 @@ namespace Ixnotia.Locker.WP8.Common
         /// </summary>
         public const long IsolatedStoragePaddingRequired = 1024 * 1024 * 1; // Make sure there is at least this much free space in IsolatedStorage in order to process
 
-        public const uint KilobyteBitCount = 1024;
+        public const uint KilobyteByteCount = 1024;
 
         // Per Upload/Download limit
         public const uint MegabyteByteCount = 1024 * 1024;
