@@ -1,4 +1,4 @@
-// Moved out of TransferAgent.ErrorCodesAndCurrentItem.cs: its ResetKnownFailures, IsKnownUploadError, IsKnownDownloadError, TransferItem and DownloadItem with the download temp-file helpers.
+// TransferAgent of another version: ResetKnownFailures, IsKnownUploadError, IsKnownDownloadError, TransferItem and DownloadItem with the download temp-file helpers.
 using Ixnotia.Locker.Api;
 using Ixnotia.Locker.Api.Domain.Content.Content;
 using Ixnotia.Locker.Api.Domain.Drives.Drive;

@@ -1,4 +1,4 @@
-// Moved out of TransferAgent.cs: its Execute, ExecuteCore, EnsureCurrentItemToTransfer and GetCurrentItemAfterCameraRollInventory.
+// TransferAgent of another version: Execute, ExecuteCore, EnsureCurrentItemToTransfer and GetCurrentItemAfterCameraRollInventory.
 using System;
 using System.Collections.Generic;
 using System.IO;
