@@ -93,8 +93,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     // the catch-all below. That block parses the text again and throws a fresh
                     // APIException carrying the service's result code.
                     if(res.ResultCode != EnumResultCode.Success) {
-                        var res2 = dataFormat == DataFormat.Json ? JsonConvert.DeserializeObject<FeaturedResultV4>(mar) : SerializationHelper.Deserialize<FeaturedResultV4>(mar, dataFormat);
-                        throw new APIException<FeaturedResultV4>(res2);
+                        var errorResult = dataFormat == DataFormat.Json ? JsonConvert.DeserializeObject<FeaturedResultV4>(mar) : SerializationHelper.Deserialize<FeaturedResultV4>(mar, dataFormat);
+                        throw new APIException<FeaturedResultV4>(errorResult);
                     }
                     return res;
                 }
@@ -118,9 +118,9 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             // declares.
                             using(var stream = ex.Response.GetResponseStream()) 
                             {
-                                using(var stream2 = new StreamReader(stream, System.Text.Encoding.UTF8))
+                                using(var reader = new StreamReader(stream, System.Text.Encoding.UTF8))
                                 {
-                                    text = stream2.ReadToEnd();
+                                    text = reader.ReadToEnd();
                                 }
                             }
                             // An error body from the service is usually a serialised result with
@@ -175,8 +175,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     {
                         // If the text still cannot be parsed, the raw reply goes into DebugInfo on
                         // an ErrorResultV3, not on the endpoint's own result type.
-                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
-                        throw new APIException<ErrorResultV3>(p3);
+                        var unparsedError = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
+                        throw new APIException<ErrorResultV3>(unparsedError);
                     }
                 }
             }
@@ -195,30 +195,30 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     throw new APIException<FeaturedResultV4>(binaryResult);
                 return binaryResult;
             }
-            catch (WebException ex3) 
+            catch (WebException webException) 
             {
                 byte[] data = null;
                 try 
                 {
-                    FeaturedResultV4 res2 = null;
-                    if(ex3.Response != null) 
+                    FeaturedResultV4 errorResult = null;
+                    if(webException.Response != null) 
                     {
                         // The error body is read fully into memory before parsing so the same
                         // bytes can go into a MemoryStream.
-                        data = StreamHelper.ReadToEnd(ex3.Response.GetResponseStream(), false);
-                        res2 = SerializationHelper.DeserializeStream<FeaturedResultV4>(new MemoryStream(data), dataFormat, compressed);
+                        data = StreamHelper.ReadToEnd(webException.Response.GetResponseStream(), false);
+                        errorResult = SerializationHelper.DeserializeStream<FeaturedResultV4>(new MemoryStream(data), dataFormat, compressed);
                     }
                     // When there was no response, the exception carries a null result along with
                     // the transport status.
-                    throw new APIException<FeaturedResultV4>(res2, ex3.Status);
+                    throw new APIException<FeaturedResultV4>(errorResult, webException.Status);
                 }
                 catch(APIException) { throw; }
                 catch(Exception) 
                 {
-                    // This branch does not pass ex3.Status, so callers see only the UnknownError code
+                    // This branch does not pass webException.Status, so callers see only the UnknownError code
                     // for a body that cannot be parsed.
-                    var d = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError };
-                    throw new APIException<FeaturedResultV4>(d);
+                    var fallbackResult = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError };
+                    throw new APIException<FeaturedResultV4>(fallbackResult);
                 }
             }
             catch(Exception) 
@@ -228,14 +228,14 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                 // service result code can still be reported.
                 try 
                 {
-                    var res3 = SerializationHelper.DeserializeStream<FeaturedResultV4>(new MemoryStream(dr), dataFormat, compressed);
-                    throw new APIException<FeaturedResultV4>(res3);
+                    var errorResult = SerializationHelper.DeserializeStream<FeaturedResultV4>(new MemoryStream(dr), dataFormat, compressed);
+                    throw new APIException<FeaturedResultV4>(errorResult);
                 }
                 catch(APIException) { throw; }
                 catch(Exception)
                 {
-                    var d2 = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError };
-                    throw new APIException<FeaturedResultV4>(d2);
+                    var fallbackResult = new FeaturedResultV4 { ResultCode = EnumResultCode.UnknownError };
+                    throw new APIException<FeaturedResultV4>(fallbackResult);
                 }
             }
         }
@@ -300,8 +300,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     // A non-success code is thrown. The catch-all then reparses the text and
                     // rethrows with the service's result.
                     if(res.ResultCode != EnumResultCode.Success) {
-                        var res2 = dataFormat == DataFormat.Json ? JsonConvert.DeserializeObject<FeaturedMetadata>(mar) : SerializationHelper.Deserialize<FeaturedMetadata>(mar, dataFormat);
-                        throw new APIException<FeaturedMetadata>(res2);
+                        var errorResult = dataFormat == DataFormat.Json ? JsonConvert.DeserializeObject<FeaturedMetadata>(mar) : SerializationHelper.Deserialize<FeaturedMetadata>(mar, dataFormat);
+                        throw new APIException<FeaturedMetadata>(errorResult);
                     }
                     return res;
                 }
@@ -321,9 +321,9 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             }
                             using(var stream = ex.Response.GetResponseStream()) 
                             {
-                                using(var stream2 = new StreamReader(stream, System.Text.Encoding.UTF8))
+                                using(var reader = new StreamReader(stream, System.Text.Encoding.UTF8))
                                 {
-                                    text = stream2.ReadToEnd();
+                                    text = reader.ReadToEnd();
                                 }
                             }
                             // Error bodies are parsed with SerializationHelper even when the
@@ -368,8 +368,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch(APIException) { throw ;}
                     catch(Exception)
                     {
-                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
-                        throw new APIException<ErrorResultV3>(p3);
+                        var unparsedError = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
+                        throw new APIException<ErrorResultV3>(unparsedError);
                     }
                 }
             }
@@ -386,40 +386,40 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     throw new APIException<FeaturedMetadata>(binaryResult);
                 return binaryResult;
             }
-            catch (WebException ex3) 
+            catch (WebException webException) 
             {
                 byte[] data = null;
                 try 
                 {
-                    FeaturedMetadata res2 = null;
-                    if(ex3.Response != null) 
+                    FeaturedMetadata errorResult = null;
+                    if(webException.Response != null) 
                     {
-                        data = StreamHelper.ReadToEnd(ex3.Response.GetResponseStream(), false);
-                        res2 = SerializationHelper.DeserializeStream<FeaturedMetadata>(new MemoryStream(data), dataFormat, compressed);
+                        data = StreamHelper.ReadToEnd(webException.Response.GetResponseStream(), false);
+                        errorResult = SerializationHelper.DeserializeStream<FeaturedMetadata>(new MemoryStream(data), dataFormat, compressed);
                     }
                     // The result is null when the failure came without a response.
-                    throw new APIException<FeaturedMetadata>(res2, ex3.Status);
+                    throw new APIException<FeaturedMetadata>(errorResult, webException.Status);
                 }
                 catch(APIException) { throw; }
                 catch(Exception) 
                 {
                     // The transport status is dropped when the error body cannot be parsed.
-                    var d = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
-                    throw new APIException<FeaturedMetadata>(d);
+                    var fallbackResult = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
+                    throw new APIException<FeaturedMetadata>(fallbackResult);
                 }
             }
             catch(Exception) 
             {
                 try 
                 {
-                    var res3 = SerializationHelper.DeserializeStream<FeaturedMetadata>(new MemoryStream(dr), dataFormat, compressed);
-                    throw new APIException<FeaturedMetadata>(res3);
+                    var errorResult = SerializationHelper.DeserializeStream<FeaturedMetadata>(new MemoryStream(dr), dataFormat, compressed);
+                    throw new APIException<FeaturedMetadata>(errorResult);
                 }
                 catch(APIException) { throw; }
                 catch(Exception)
                 {
-                    var d2 = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
-                    throw new APIException<FeaturedMetadata>(d2);
+                    var fallbackResult = new FeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
+                    throw new APIException<FeaturedMetadata>(fallbackResult);
                 }
             }
         }
@@ -487,8 +487,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     // A non-success code is thrown here and rethrown by the catch-all with the
                     // reparsed result.
                     if(res.ResultCode != EnumResultCode.Success) {
-                        var res2 = dataFormat == DataFormat.Json ? JsonConvert.DeserializeObject<FeaturedResultV3>(mar) : SerializationHelper.Deserialize<FeaturedResultV3>(mar, dataFormat);
-                        throw new APIException<FeaturedResultV3>(res2);
+                        var errorResult = dataFormat == DataFormat.Json ? JsonConvert.DeserializeObject<FeaturedResultV3>(mar) : SerializationHelper.Deserialize<FeaturedResultV3>(mar, dataFormat);
+                        throw new APIException<FeaturedResultV3>(errorResult);
                     }
                     return res;
                 }
@@ -508,9 +508,9 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             }
                             using(var stream = ex.Response.GetResponseStream()) 
                             {
-                                using(var stream2 = new StreamReader(stream, System.Text.Encoding.UTF8))
+                                using(var reader = new StreamReader(stream, System.Text.Encoding.UTF8))
                                 {
-                                    text = stream2.ReadToEnd();
+                                    text = reader.ReadToEnd();
                                 }
                             }
                             // An error body that holds a serialised result keeps the service's own
@@ -554,8 +554,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch(APIException) { throw ;}
                     catch(Exception)
                     {
-                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
-                        throw new APIException<ErrorResultV3>(p3);
+                        var unparsedError = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
+                        throw new APIException<ErrorResultV3>(unparsedError);
                     }
                 }
             }
@@ -572,38 +572,38 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     throw new APIException<FeaturedResultV3>(binaryResult);
                 return binaryResult;
             }
-            catch (WebException ex3) 
+            catch (WebException webException) 
             {
                 byte[] data = null;
                 try 
                 {
-                    FeaturedResultV3 res2 = null;
-                    if(ex3.Response != null) 
+                    FeaturedResultV3 errorResult = null;
+                    if(webException.Response != null) 
                     {
-                        data = StreamHelper.ReadToEnd(ex3.Response.GetResponseStream(), false);
-                        res2 = SerializationHelper.DeserializeStream<FeaturedResultV3>(new MemoryStream(data), dataFormat, compressed);
+                        data = StreamHelper.ReadToEnd(webException.Response.GetResponseStream(), false);
+                        errorResult = SerializationHelper.DeserializeStream<FeaturedResultV3>(new MemoryStream(data), dataFormat, compressed);
                     }
-                    throw new APIException<FeaturedResultV3>(res2, ex3.Status);
+                    throw new APIException<FeaturedResultV3>(errorResult, webException.Status);
                 }
                 catch(APIException) { throw; }
                 catch(Exception) 
                 {
-                    var d = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError };
-                    throw new APIException<FeaturedResultV3>(d);
+                    var fallbackResult = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError };
+                    throw new APIException<FeaturedResultV3>(fallbackResult);
                 }
             }
             catch(Exception) 
             {
                 try 
                 {
-                    var res3 = SerializationHelper.DeserializeStream<FeaturedResultV3>(new MemoryStream(dr), dataFormat, compressed);
-                    throw new APIException<FeaturedResultV3>(res3);
+                    var errorResult = SerializationHelper.DeserializeStream<FeaturedResultV3>(new MemoryStream(dr), dataFormat, compressed);
+                    throw new APIException<FeaturedResultV3>(errorResult);
                 }
                 catch(APIException) { throw; }
                 catch(Exception)
                 {
-                    var d2 = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError };
-                    throw new APIException<FeaturedResultV3>(d2);
+                    var fallbackResult = new FeaturedResultV3 { ResultCode = EnumResultCode.UnknownError };
+                    throw new APIException<FeaturedResultV3>(fallbackResult);
                 }
             }
         }
@@ -663,8 +663,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     var res = dataFormat == DataFormat.Json ? JsonConvert.DeserializeObject<MultiFeaturedMetadata>(mar) : SerializationHelper.Deserialize<MultiFeaturedMetadata>(mar, dataFormat);
                     // A non-success reply becomes an APIException through the catch-all below.
                     if(res.ResultCode != EnumResultCode.Success) {
-                        var res2 = dataFormat == DataFormat.Json ? JsonConvert.DeserializeObject<MultiFeaturedMetadata>(mar) : SerializationHelper.Deserialize<MultiFeaturedMetadata>(mar, dataFormat);
-                        throw new APIException<MultiFeaturedMetadata>(res2);
+                        var errorResult = dataFormat == DataFormat.Json ? JsonConvert.DeserializeObject<MultiFeaturedMetadata>(mar) : SerializationHelper.Deserialize<MultiFeaturedMetadata>(mar, dataFormat);
+                        throw new APIException<MultiFeaturedMetadata>(errorResult);
                     }
                     return res;
                 }
@@ -683,9 +683,9 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                             }
                             using(var stream = ex.Response.GetResponseStream()) 
                             {
-                                using(var stream2 = new StreamReader(stream, System.Text.Encoding.UTF8))
+                                using(var reader = new StreamReader(stream, System.Text.Encoding.UTF8))
                                 {
-                                    text = stream2.ReadToEnd();
+                                    text = reader.ReadToEnd();
                                 }
                             }
                             obj = SerializationHelper.Deserialize<MultiFeaturedMetadata>(text, dataFormat);
@@ -727,8 +727,8 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     catch(APIException) { throw ;}
                     catch(Exception)
                     {
-                        var p3 = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
-                        throw new APIException<ErrorResultV3>(p3);
+                        var unparsedError = new ErrorResultV3 { ResultCode = EnumResultCode.UnknownError, DebugInfo = mar };
+                        throw new APIException<ErrorResultV3>(unparsedError);
                     }
                 }
             }
@@ -744,40 +744,40 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     throw new APIException<MultiFeaturedMetadata>(binaryResult);
                 return binaryResult;
             }
-            catch (WebException ex3) 
+            catch (WebException webException) 
             {
                 byte[] data = null;
                 try 
                 {
-                    MultiFeaturedMetadata res2 = null;
-                    if(ex3.Response != null) 
+                    MultiFeaturedMetadata errorResult = null;
+                    if(webException.Response != null) 
                     {
-                        data = StreamHelper.ReadToEnd(ex3.Response.GetResponseStream(), false);
-                        res2 = SerializationHelper.DeserializeStream<MultiFeaturedMetadata>(new MemoryStream(data), dataFormat, compressed);
+                        data = StreamHelper.ReadToEnd(webException.Response.GetResponseStream(), false);
+                        errorResult = SerializationHelper.DeserializeStream<MultiFeaturedMetadata>(new MemoryStream(data), dataFormat, compressed);
                     }
                     // The result is null when there was no response; the transport status is still
                     // attached.
-                    throw new APIException<MultiFeaturedMetadata>(res2, ex3.Status);
+                    throw new APIException<MultiFeaturedMetadata>(errorResult, webException.Status);
                 }
                 catch(APIException) { throw; }
                 catch(Exception) 
                 {
-                    var d = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
-                    throw new APIException<MultiFeaturedMetadata>(d);
+                    var fallbackResult = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
+                    throw new APIException<MultiFeaturedMetadata>(fallbackResult);
                 }
             }
             catch(Exception) 
             {
                 try 
                 {
-                    var res3 = SerializationHelper.DeserializeStream<MultiFeaturedMetadata>(new MemoryStream(dr), dataFormat, compressed);
-                    throw new APIException<MultiFeaturedMetadata>(res3);
+                    var errorResult = SerializationHelper.DeserializeStream<MultiFeaturedMetadata>(new MemoryStream(dr), dataFormat, compressed);
+                    throw new APIException<MultiFeaturedMetadata>(errorResult);
                 }
                 catch(APIException) { throw; }
                 catch(Exception)
                 {
-                    var d2 = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
-                    throw new APIException<MultiFeaturedMetadata>(d2);
+                    var fallbackResult = new MultiFeaturedMetadata { ResultCode = EnumResultCode.UnknownError };
+                    throw new APIException<MultiFeaturedMetadata>(fallbackResult);
                 }
             }
         }
