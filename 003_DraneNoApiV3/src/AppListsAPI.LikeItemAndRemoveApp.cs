@@ -228,13 +228,13 @@ namespace DraneNo.ApiV3
             {
                 #region Sending request
 
-                byte[] response2 = null;
+                byte[] responseBytes = null;
 
                 try
                 {
-                    response2 = await api.GetDataAsync("AppLists/LikeAppListItem", args);
+                    responseBytes = await api.GetDataAsync("AppLists/LikeAppListItem", args);
 
-                    var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(response2), dataFormat, compressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), dataFormat, compressed);
                     if (binaryResult.ResultCode != EnumResultCode.Success)
                         throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);
                     return binaryResult;
@@ -273,9 +273,9 @@ namespace DraneNo.ApiV3
                 {
                     try
                     {
-                        // response2 is null if GetDataAsync itself threw, so the MemoryStream
+                        // responseBytes is null if GetDataAsync itself threw, so the MemoryStream
                         // constructor throws and the UnknownError branch below is taken.
-                        var errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(response2), dataFormat, compressed);
+                        var errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), dataFormat, compressed);
                         throw new APIException<BaseResultV3>(errorResult);
                     }
                     catch (Raldavan.Common.REST.APIException)
@@ -484,15 +484,15 @@ namespace DraneNo.ApiV3
             {
                 #region Sending request
 
-                byte[] response2 = null;
+                byte[] responseBytes = null;
 
                 try
                 {
-                    response2 = await api.GetDataAsync("AppLists/RemoveApp", args);
+                    responseBytes = await api.GetDataAsync("AppLists/RemoveApp", args);
 
                     // On success the bytes are decoded directly as ActivityResultV3. A code other
                     // than Success is thrown, as on the text path.
-                    var binaryResult = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(response2), dataFormat, compressed);
+                    var binaryResult = SerializationHelper.DeserializeStream<ActivityResultV3>(new MemoryStream(responseBytes), dataFormat, compressed);
                     if (binaryResult.ResultCode != EnumResultCode.Success)
                         throw new APIException<ActivityResultV3>(binaryResult, WebExceptionStatus.Success);
                     return binaryResult;
@@ -528,9 +528,9 @@ namespace DraneNo.ApiV3
                 {
                     try
                     {
-                        // response2 is null when the download itself failed, which leads to the
+                        // responseBytes is null when the download itself failed, which leads to the
                         // UnknownError branch.
-                        var errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(response2), dataFormat, compressed);
+                        var errorResult = SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(responseBytes), dataFormat, compressed);
                         throw new APIException<BaseResultV3>(errorResult);
                     }
                     catch (Raldavan.Common.REST.APIException)

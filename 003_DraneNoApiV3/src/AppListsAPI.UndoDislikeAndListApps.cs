@@ -116,15 +116,15 @@ namespace DraneNo.ApiV3
 					}
 				}
 			}
-			string r2 = string.Empty;
+			string responseText = string.Empty;
 			try {
-				r2 = await api.GetAsync("AppLists/UndoDislikeAppListItem", q);
-				BaseResultV3 resultBase = SerializationHelper.Deserialize<BaseResultV3>(r2, dataFormat);
+				responseText = await api.GetAsync("AppLists/UndoDislikeAppListItem", q);
+				BaseResultV3 resultBase = SerializationHelper.Deserialize<BaseResultV3>(responseText, dataFormat);
 				// A reply that parses but carries a non-success code is raised as an APIException
 				// with status Success. This marks the failure as coming from the server's answer,
 				// not from the network.
 				if (resultBase.ResultCode != EnumResultCode.Success) {
-					throw new APIException<BaseResultV3>(SerializationHelper.Deserialize<BaseResultV3>(r2, dataFormat), WebExceptionStatus.Success);
+					throw new APIException<BaseResultV3>(SerializationHelper.Deserialize<BaseResultV3>(responseText, dataFormat), WebExceptionStatus.Success);
 				}
 				return resultBase;
 			} catch (WebException we) {
@@ -177,10 +177,10 @@ namespace DraneNo.ApiV3
 				}
 			} catch (Exception) {
 				// This catch also receives the APIException thrown at the non-success check.
-				// Parsing r2 again and rethrowing keeps that result. If r2 is still empty because
+				// Parsing responseText again and rethrowing keeps that result. If responseText is still empty because
 				// GetAsync failed, parsing fails and ParseError follows.
 				try {
-					BaseResultV3 resultBase = SerializationHelper.Deserialize<BaseResultV3>(r2, dataFormat);
+					BaseResultV3 resultBase = SerializationHelper.Deserialize<BaseResultV3>(responseText, dataFormat);
 					throw new APIException<BaseResultV3>(resultBase, WebExceptionStatus.Success);
 				} catch (APIException) {
 					throw;
@@ -189,7 +189,7 @@ namespace DraneNo.ApiV3
 					// caller that catches only the BaseResultV3 form will not see it.
 					throw new APIException<ErrorResultV3>(new ErrorResultV3 {
 						ResultCode = EnumResultCode.ParseError,
-						DebugInfo = r2,
+						DebugInfo = responseText,
 					}, WebExceptionStatus.Success);
 				}
 			}
@@ -294,14 +294,14 @@ namespace DraneNo.ApiV3
 					}
 				}
 			}
-			string r2 = string.Empty;
+			string responseText = string.Empty;
 			try {
-				r2 = await api.GetAsync("AppLists/ListApps", q);
-				ActivityResultV3 resultBase = SerializationHelper.Deserialize<ActivityResultV3>(r2, dataFormat);
+				responseText = await api.GetAsync("AppLists/ListApps", q);
+				ActivityResultV3 resultBase = SerializationHelper.Deserialize<ActivityResultV3>(responseText, dataFormat);
 				// A non-success code from the server is turned into an exception even though the
 				// HTTP call succeeded.
 				if (resultBase.ResultCode != EnumResultCode.Success) {
-					throw new APIException<ActivityResultV3>(SerializationHelper.Deserialize<ActivityResultV3>(r2, dataFormat), WebExceptionStatus.Success);
+					throw new APIException<ActivityResultV3>(SerializationHelper.Deserialize<ActivityResultV3>(responseText, dataFormat), WebExceptionStatus.Success);
 				}
 				return resultBase;
 			} catch (WebException we) {
@@ -351,7 +351,7 @@ namespace DraneNo.ApiV3
 				}
 			} catch (Exception) {
 				try {
-					ActivityResultV3 resultBase = SerializationHelper.Deserialize<ActivityResultV3>(r2, dataFormat);
+					ActivityResultV3 resultBase = SerializationHelper.Deserialize<ActivityResultV3>(responseText, dataFormat);
 					throw new APIException<ActivityResultV3>(resultBase, WebExceptionStatus.Success);
 				} catch (APIException) {
 					throw;
@@ -360,7 +360,7 @@ namespace DraneNo.ApiV3
 					// APIException<ErrorResultV3>, with the raw reply text in DebugInfo.
 					throw new APIException<ErrorResultV3>(new ErrorResultV3 {
 						ResultCode = EnumResultCode.ParseError,
-						DebugInfo = r2,
+						DebugInfo = responseText,
 					}, WebExceptionStatus.Success);
 				}
 			}

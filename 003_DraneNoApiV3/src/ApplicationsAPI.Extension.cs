@@ -240,21 +240,21 @@ namespace DraneNo.ApiV3
                 }
                 return binaryResult;
             }
-            catch (WebException ex2)
+            catch (WebException webException)
             {
                 try
                 {
                     EntityResultV3<ApplicationV3> dataResult = null;
-                    if (ex2.Response != null)
+                    if (webException.Response != null)
                     {
                         // The error body is read as raw bytes so it can be decoded with the same
                         // format and compression as a normal reply.
-                        rowData = StreamHelper.ReadToEnd(ex2.Response.GetResponseStream(), false);
+                        rowData = StreamHelper.ReadToEnd(webException.Response.GetResponseStream(), false);
                         dataResult = SerializationHelper.DeserializeStream<EntityResultV3<ApplicationV3>>(new global::System.IO.MemoryStream(rowData), dataFormat, compressed);
                     }
                     // dataResult stays null when there was no response. The exception then carries
                     // a null result together with the transport status.
-                    throw new APIException<EntityResultV3<ApplicationV3>>(dataResult, ex2.Status);
+                    throw new APIException<EntityResultV3<ApplicationV3>>(dataResult, webException.Status);
                 }
                 catch (APIException)
                 {
@@ -548,17 +548,17 @@ namespace DraneNo.ApiV3
                 }
                 return binaryResult;
             }
-            catch (WebException ex2)
+            catch (WebException webException)
             {
                 try
                 {
                     BaseResultV3 dataResult = null;
-                    if (ex2.Response != null)
+                    if (webException.Response != null)
                     {
-                        rowData = StreamHelper.ReadToEnd(ex2.Response.GetResponseStream(), false);
+                        rowData = StreamHelper.ReadToEnd(webException.Response.GetResponseStream(), false);
                         dataResult = SerializationHelper.DeserializeStream<BaseResultV3>(new global::System.IO.MemoryStream(rowData), dataFormat, compressed);
                     }
-                    throw new APIException<BaseResultV3>(dataResult, ex2.Status);
+                    throw new APIException<BaseResultV3>(dataResult, webException.Status);
                 }
                 catch (APIException)
                 {

@@ -128,10 +128,10 @@ namespace DraneNo.ApiV3
                             using (var stream = ex.Response.GetResponseStream())
                             { 
 
-                             using (var stream2 = gzip ? new GZipStream(stream, CompressionMode.Decompress) : stream) 
+                             using (var bodyStream = gzip ? new GZipStream(stream, CompressionMode.Decompress) : stream) 
                              { 
 
-                             using (var reader = new StreamReader(stream2, Encoding.UTF8)) 
+                             using (var reader = new StreamReader(bodyStream, Encoding.UTF8)) 
                              { 
 
                              webResponse = reader.ReadToEnd(); 
@@ -381,10 +381,10 @@ namespace DraneNo.ApiV3
                             using (var stream = ex.Response.GetResponseStream())
                             { 
 
-                             using (var stream2 = gzip ? new GZipStream(stream, CompressionMode.Decompress) : stream) 
+                             using (var bodyStream = gzip ? new GZipStream(stream, CompressionMode.Decompress) : stream) 
                              { 
 
-                             using (var reader = new StreamReader(stream2, Encoding.UTF8)) 
+                             using (var reader = new StreamReader(bodyStream, Encoding.UTF8)) 
                              { 
 
                              webResponse = reader.ReadToEnd(); 

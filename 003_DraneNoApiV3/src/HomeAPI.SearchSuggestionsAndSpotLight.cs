@@ -110,11 +110,11 @@ namespace DraneNo.ApiV3
                                 isGZip = true;
                             }
 
-                            using (var stream1 = ex.Response.GetResponseStream())
-                            using (var stream2 = isGZip
-                                                  ? new GZipStream(stream1, CompressionMode.Decompress)
-                                                  : stream1)
-                            using (var textReader = new StreamReader(stream2, System.Text.Encoding.UTF8))
+                            using (var responseStream = ex.Response.GetResponseStream())
+                            using (var bodyStream = isGZip
+                                                  ? new GZipStream(responseStream, CompressionMode.Decompress)
+                                                  : responseStream)
+                            using (var textReader = new StreamReader(bodyStream, System.Text.Encoding.UTF8))
                             {
                                 result = textReader.ReadToEnd();
                             }

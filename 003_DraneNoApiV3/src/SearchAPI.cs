@@ -134,20 +134,20 @@ namespace DraneNo.ApiV3
 						ListResultV3<AppStoreApp> result=null;
 						if (null != ex.Response)
 						{
-							bool isCompressed2 = false;
+							bool isErrorGzip = false;
 							// Error bodies can be gzip even on the text path. The Content-Encoding
 							// header of the error response decides whether to inflate, independent
 							// of isCompressed.
 							if (ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
 							{
-                                isCompressed2 = true;
+                                isErrorGzip = true;
 							}
 							// Disposing the reader closes the GZipStream, which closes the
-							// response stream. When the body is not compressed, stream2 is the
+							// response stream. When the body is not compressed, bodyStream is the
 							// same object as stream and is disposed twice.
 							using (Stream stream = ex.Response.GetResponseStream())
-							using (Stream stream2 = isCompressed2 ? new GZipStream(stream, CompressionMode.Decompress) : stream)
-							using (StreamReader sr = new StreamReader(stream2, Encoding.UTF8))
+							using (Stream bodyStream = isErrorGzip ? new GZipStream(stream, CompressionMode.Decompress) : stream)
+							using (StreamReader sr = new StreamReader(bodyStream, Encoding.UTF8))
 							{
 								content = sr.ReadToEnd();
 							}
@@ -427,16 +427,16 @@ namespace DraneNo.ApiV3
 						SearchResultV3 result=null;
 						if (null != ex.Response)
 						{
-							bool isCompressed2 = false;
+							bool isErrorGzip = false;
 							// The gzip detection here relies on the error response's own header,
 							// since the request took the uncompressed text path.
 							if (ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
 							{
-                                isCompressed2 = true;
+                                isErrorGzip = true;
 							}
 							using (Stream stream = ex.Response.GetResponseStream())
-							using (Stream stream2 = isCompressed2 ? new GZipStream(stream, CompressionMode.Decompress) : stream)
-							using (StreamReader sr = new StreamReader(stream2, Encoding.UTF8))
+							using (Stream bodyStream = isErrorGzip ? new GZipStream(stream, CompressionMode.Decompress) : stream)
+							using (StreamReader sr = new StreamReader(bodyStream, Encoding.UTF8))
 							{
 								content = sr.ReadToEnd();
 							}
@@ -706,14 +706,14 @@ namespace DraneNo.ApiV3
 						ListResultV3<UserV3> result=null;
 						if (null != ex.Response)
 						{
-							bool isCompressed2 = false;
+							bool isErrorGzip = false;
 							if (ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
 							{
-                                isCompressed2 = true;
+                                isErrorGzip = true;
 							}
 							using (Stream stream = ex.Response.GetResponseStream())
-							using (Stream stream2 = isCompressed2 ? new GZipStream(stream, CompressionMode.Decompress) : stream)
-							using (StreamReader sr = new StreamReader(stream2, Encoding.UTF8))
+							using (Stream bodyStream = isErrorGzip ? new GZipStream(stream, CompressionMode.Decompress) : stream)
+							using (StreamReader sr = new StreamReader(bodyStream, Encoding.UTF8))
 							{
 								content = sr.ReadToEnd();
 							}
@@ -969,14 +969,14 @@ namespace DraneNo.ApiV3
 						SearchResultV3 result=null;
 						if (null != ex.Response)
 						{
-							bool isCompressed2 = false;
+							bool isErrorGzip = false;
 							if (ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
 							{
-                                isCompressed2 = true;
+                                isErrorGzip = true;
 							}
 							using (Stream stream = ex.Response.GetResponseStream())
-							using (Stream stream2 = isCompressed2 ? new GZipStream(stream, CompressionMode.Decompress) : stream)
-							using (StreamReader sr = new StreamReader(stream2, Encoding.UTF8))
+							using (Stream bodyStream = isErrorGzip ? new GZipStream(stream, CompressionMode.Decompress) : stream)
+							using (StreamReader sr = new StreamReader(bodyStream, Encoding.UTF8))
 							{
 								content = sr.ReadToEnd();
 							}
@@ -1237,14 +1237,14 @@ namespace DraneNo.ApiV3
 						SearchResultV3 result=null;
 						if (null != ex.Response)
 						{
-							bool isCompressed2 = false;
+							bool isErrorGzip = false;
 							if (ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
 							{
-                                isCompressed2 = true;
+                                isErrorGzip = true;
 							}
 							using (Stream stream = ex.Response.GetResponseStream())
-							using (Stream stream2 = isCompressed2 ? new GZipStream(stream, CompressionMode.Decompress) : stream)
-							using (StreamReader sr = new StreamReader(stream2, Encoding.UTF8))
+							using (Stream bodyStream = isErrorGzip ? new GZipStream(stream, CompressionMode.Decompress) : stream)
+							using (StreamReader sr = new StreamReader(bodyStream, Encoding.UTF8))
 							{
 								content = sr.ReadToEnd();
 							}
@@ -1505,14 +1505,14 @@ namespace DraneNo.ApiV3
 						ListResultV3<UserV3> result=null;
 						if (null != ex.Response)
 						{
-							bool isCompressed2 = false;
+							bool isErrorGzip = false;
 							if (ex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip")
 							{
-                                isCompressed2 = true;
+                                isErrorGzip = true;
 							}
 							using (Stream stream = ex.Response.GetResponseStream())
-							using (Stream stream2 = isCompressed2 ? new GZipStream(stream, CompressionMode.Decompress) : stream)
-							using (StreamReader sr = new StreamReader(stream2, Encoding.UTF8))
+							using (Stream bodyStream = isErrorGzip ? new GZipStream(stream, CompressionMode.Decompress) : stream)
+							using (StreamReader sr = new StreamReader(bodyStream, Encoding.UTF8))
 							{
 								content = sr.ReadToEnd();
 							}

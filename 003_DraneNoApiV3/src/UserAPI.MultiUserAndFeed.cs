@@ -116,8 +116,8 @@ namespace DraneNo.ApiV3
                             // kept as DebugInfo.
                             if (errorObj == null)
                             {
-                                HttpWebResponse response2 = err.Response as HttpWebResponse;
-                                if (response2 != null && response2.StatusCode == HttpStatusCode.NotFound)
+                                HttpWebResponse errorResponse = err.Response as HttpWebResponse;
+                                if (errorResponse != null && errorResponse.StatusCode == HttpStatusCode.NotFound)
                                 {
                                     errorObj = new ListResultV3<UserV3>() { ResultCode = (EnumResultCode)(-1) };
                                 }

@@ -221,10 +221,10 @@ namespace DraneNo.ApiV3
                     RegisterResultV3 error = null;
                     if (wex.Response != null)
                     {
-                        var response2 = wex.Response;
+                        var errorResponse = wex.Response;
                         // The error body is parsed with the same format and compression as a
                         // normal reply, and the response header is not consulted here.
-                        binaryData = Raldavan.Common.StreamHelper.ReadToEnd(response2.GetResponseStream(), false);
+                        binaryData = Raldavan.Common.StreamHelper.ReadToEnd(errorResponse.GetResponseStream(), false);
                         error = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(binaryData), df, compressed);
                     }
                     else
@@ -458,8 +458,8 @@ namespace DraneNo.ApiV3
                     RegisterResultV3 error = null;
                     if (wex.Response != null)
                     {
-                        var response2 = wex.Response;
-                        binaryData = Raldavan.Common.StreamHelper.ReadToEnd(response2.GetResponseStream(), false);
+                        var errorResponse = wex.Response;
+                        binaryData = Raldavan.Common.StreamHelper.ReadToEnd(errorResponse.GetResponseStream(), false);
                         error = SerializationHelper.DeserializeStream<RegisterResultV3>(new MemoryStream(binaryData), df, compressed);
                     }
                     else

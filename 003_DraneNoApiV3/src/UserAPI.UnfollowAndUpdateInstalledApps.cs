@@ -212,11 +212,11 @@ namespace DraneNo.ApiV3
                         }
                         using (var stream = ex.Response.GetResponseStream())
                         {
-                            using (Stream stream2 = isGzip
+                            using (Stream bodyStream = isGzip
                                 ? new GZipStream(stream, CompressionMode.Decompress)
                                 : stream)
                             {
-                                using (var reader = new StreamReader(stream2, Encoding.UTF8))
+                                using (var reader = new StreamReader(bodyStream, Encoding.UTF8))
                                 {
                                     errorBody = reader.ReadToEnd();
                                 }
