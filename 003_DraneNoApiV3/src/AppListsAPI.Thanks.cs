@@ -265,7 +265,7 @@ namespace DraneNo.ApiV3
             }
             catch (WebException ex)
             {
-                byte[] responseBytes2 = null;
+                byte[] errorBytes = null;
                 try
                 {
                     ListResultV3<UserV3> error = null;
@@ -273,9 +273,9 @@ namespace DraneNo.ApiV3
                     {
                         // Unlike the text path, error bytes are decoded with the requested format
                         // and compressed flag, not the reply's Content-Encoding header.
-                        responseBytes2 = StreamHelper.ReadToEnd(ex.Response.GetResponseStream(), false);
+                        errorBytes = StreamHelper.ReadToEnd(ex.Response.GetResponseStream(), false);
                         error = SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(
-                            new MemoryStream(responseBytes2), format, compressed);
+                            new MemoryStream(errorBytes), format, compressed);
                     }
 
                     // When the WebException has no response, error stays null and the exception

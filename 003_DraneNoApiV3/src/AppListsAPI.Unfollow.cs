@@ -200,9 +200,9 @@ namespace DraneNo.ApiV3
                                 gzip = true;
                             }
 
-                            using (var s0 = wex.Response.GetResponseStream())
+                            using (var responseStream = wex.Response.GetResponseStream())
                             {
-                                using (var s = gzip ? new GZipStream(s0, CompressionMode.Decompress) : s0)
+                                using (var s = gzip ? new GZipStream(responseStream, CompressionMode.Decompress) : responseStream)
                                 {
                                     using (var tr = new System.IO.StreamReader(s, Encoding.UTF8))
                                     {

@@ -109,11 +109,11 @@ namespace DraneNo.ApiV3
 
 						// Copies the bytes into a fresh stream positioned at zero, since writing
 						// left recordingStream's position at its end.
-						MemoryStream recordingStream2 = new MemoryStream(recordingStream.ToArray());
-						string postResult = await this.api.PostAsync("AppLists/UploadListImage", q, null, null, headerValues, recordingStream2, notifyAfterBytes, notification, chunkTimeout);
+						MemoryStream uploadStream = new MemoryStream(recordingStream.ToArray());
+						string postResult = await this.api.PostAsync("AppLists/UploadListImage", q, null, null, headerValues, uploadStream, notifyAfterBytes, notification, chunkTimeout);
 						responseString = postResult;
 						EntityChangedResultV3<AppListV3> result = SerializationHelper.Deserialize<EntityChangedResultV3<AppListV3>>(responseString, requestFormat);
-						recordingStream2.Dispose();
+						uploadStream.Dispose();
 						if (result.ResultCode != EnumResultCode.Success)
 							throw new APIException<EntityChangedResultV3<AppListV3>>(result, WebExceptionStatus.Success);
 

@@ -209,8 +209,8 @@ namespace DraneNo.ApiV3
                 {
                     try
                     {
-                        var errorResult2 = text.Deserialize<EntityResultV3<ApplicationV3>>(dataFormat);
-                        throw new APIException<EntityResultV3<ApplicationV3>>(errorResult2);
+                        var reparsedResult = text.Deserialize<EntityResultV3<ApplicationV3>>(dataFormat);
+                        throw new APIException<EntityResultV3<ApplicationV3>>(reparsedResult);
                     }
                     catch (APIException)
                     {
@@ -274,8 +274,8 @@ namespace DraneNo.ApiV3
                 // constructor then throws ArgumentNullException, which ends in UnknownError below.
                 try
                 {
-                    var errorResult3 = SerializationHelper.DeserializeStream<EntityResultV3<ApplicationV3>>(new global::System.IO.MemoryStream(rowData), dataFormat, compressed);
-                    throw new APIException<EntityResultV3<ApplicationV3>>(errorResult3);
+                    var reparsedResult = SerializationHelper.DeserializeStream<EntityResultV3<ApplicationV3>>(new global::System.IO.MemoryStream(rowData), dataFormat, compressed);
+                    throw new APIException<EntityResultV3<ApplicationV3>>(reparsedResult);
                 }
                 catch (APIException)
                 {
@@ -518,8 +518,8 @@ namespace DraneNo.ApiV3
                 {
                     try
                     {
-                        var errorResult2 = text.Deserialize<BaseResultV3>(dataFormat);
-                        throw new APIException<BaseResultV3>(errorResult2);
+                        var reparsedResult = text.Deserialize<BaseResultV3>(dataFormat);
+                        throw new APIException<BaseResultV3>(reparsedResult);
                     }
                     catch (APIException)
                     {
@@ -578,8 +578,8 @@ namespace DraneNo.ApiV3
                 // fails, and UnknownError is thrown.
                 try
                 {
-                    var errorResult3 = SerializationHelper.DeserializeStream<BaseResultV3>(new global::System.IO.MemoryStream(rowData), dataFormat, compressed);
-                    throw new APIException<BaseResultV3>(errorResult3);
+                    var reparsedResult = SerializationHelper.DeserializeStream<BaseResultV3>(new global::System.IO.MemoryStream(rowData), dataFormat, compressed);
+                    throw new APIException<BaseResultV3>(reparsedResult);
                 }
                 catch (APIException)
                 {

@@ -141,8 +141,8 @@ namespace DraneNo.ApiV3
                             bool gzip = wex.Response.Headers[HttpRequestHeader.ContentEncoding] == "gzip";
                             
                             using (
-                                Stream s1 = wex.Response.GetResponseStream(),
-                                    stream = gzip ? new GZipStream(s1, CompressionMode.Decompress) : s1)
+                                Stream responseStream = wex.Response.GetResponseStream(),
+                                    stream = gzip ? new GZipStream(responseStream, CompressionMode.Decompress) : responseStream)
                             using (var r = new StreamReader(stream, Encoding.UTF8))
                             {
                                 errorText = r.ReadToEnd();

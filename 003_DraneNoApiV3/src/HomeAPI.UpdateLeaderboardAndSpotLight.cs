@@ -239,8 +239,8 @@ namespace DraneNo.ApiV3
 						// deserialize as a success. It tries once more to surface whatever the
 						// server returned as a typed failure. responseText is empty if the post
 						// never completed.
-						var base3 = SerializationHelper.Deserialize<SpotLightResultV3>(responseText, dataFormat);
-						throw new APIException<SpotLightResultV3>(base3, WebExceptionStatus.Success);
+						var failedResult = SerializationHelper.Deserialize<SpotLightResultV3>(responseText, dataFormat);
+						throw new APIException<SpotLightResultV3>(failedResult, WebExceptionStatus.Success);
 					}
 					catch (APIException)
 					{
@@ -271,22 +271,22 @@ namespace DraneNo.ApiV3
 				{
 					try
 					{
-						SpotLightResultV3 base1 = null;
+						SpotLightResultV3 webErrorResult = null;
 						if (e.Response != null)
 						{
 							// The error body is decoded with the same format and compression flag
 							// as a successful download.
 							bytes = e.Response.GetResponseStream().ReadToEnd(false);
-							base1 = SerializationHelper.DeserializeStream<SpotLightResultV3>(new MemoryStream(bytes), dataFormat, compress);
+							webErrorResult = SerializationHelper.DeserializeStream<SpotLightResultV3>(new MemoryStream(bytes), dataFormat, compress);
 						}
 						else
 						{
-							base1 = new SpotLightResultV3()
+							webErrorResult = new SpotLightResultV3()
 							{
 								ResultCode = EnumResultCode.NetworkError
 							};
 						}
-						throw new APIException<SpotLightResultV3>(base1, e.Status);
+						throw new APIException<SpotLightResultV3>(webErrorResult, e.Status);
 					}
 					catch (APIException)
                     {
@@ -308,8 +308,8 @@ namespace DraneNo.ApiV3
                     {
 						// This re-decodes the bytes already downloaded, so that a payload which
 						// failed to deserialize still surfaces as a typed failure.
-						var base2 = SerializationHelper.DeserializeStream<SpotLightResultV3>(new MemoryStream(bytes), dataFormat, compress);
-						throw new APIException<SpotLightResultV3>(base2, WebExceptionStatus.Success);
+						var reparsedResult = SerializationHelper.DeserializeStream<SpotLightResultV3>(new MemoryStream(bytes), dataFormat, compress);
+						throw new APIException<SpotLightResultV3>(reparsedResult, WebExceptionStatus.Success);
 					}
                     catch (APIException)
                     {

@@ -93,8 +93,8 @@ namespace DraneNo.ApiV3
                             // the response's own header decides whether to decompress.
                             if (wex.Response.Headers[System.Net.HttpRequestHeader.ContentEncoding] == "gzip")
                                 gzipCompress = true;
-                            using (System.IO.Stream s1 = wex.Response.GetResponseStream())
-                            using (System.IO.Stream s = gzipCompress ? new GZipStream(s1, CompressionMode.Decompress) : s1)
+                            using (System.IO.Stream responseStream = wex.Response.GetResponseStream())
+                            using (System.IO.Stream s = gzipCompress ? new GZipStream(responseStream, CompressionMode.Decompress) : responseStream)
                             using (System.IO.StreamReader sr = new System.IO.StreamReader(s, System.Text.Encoding.UTF8))
                                 sRes = sr.ReadToEnd();
                             r = SerializationHelper.Deserialize<ListResultV3<UserV3>>(sRes, f);

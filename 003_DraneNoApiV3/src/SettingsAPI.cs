@@ -328,10 +328,10 @@ var retVal = await api.PostAsync(@"Settings/ChangeUserSettings", param, null, nu
 			var param = new Query();
 
 			if  (req != null && req.Keys != null) {
-				for (int i0 = 0; i0 < req.Keys.Count; i0++) {
+				for (int keyIndex = 0; keyIndex < req.Keys.Count; keyIndex++) {
 					// Keys are sent as indexed names in list order, for example keys[0]=a and
 					// keys[1]=b for two keys; a null or empty list adds no keys.
-					param[string.Format("{0}[{1}]", "keys", i0)] = format(req.Keys[i0]);
+					param[string.Format("{0}[{1}]", "keys", keyIndex)] = format(req.Keys[keyIndex]);
 				}
 			}
 			// When req is null, no request fields are added, and only the defaults appended below
@@ -532,8 +532,8 @@ result = await api.GetAsync(@"Settings/Get", param);
 			// Keys are sent as keys[0], keys[1] and so on, in the same way as Get, so the URL
 			// matches what Get requests.
 			if  (req != null && req.Keys != null) {
-				for (int i0 = 0; i0 < req.Keys.Count; i0++) {
-					param[string.Format("{0}[{1}]", "keys", i0)] = format(req.Keys[i0]);
+				for (int keyIndex = 0; keyIndex < req.Keys.Count; keyIndex++) {
+					param[string.Format("{0}[{1}]", "keys", keyIndex)] = format(req.Keys[keyIndex]);
 				}
 			}
 			if  (req != null) {

@@ -150,7 +150,7 @@ namespace DraneNo.ApiV3
                                     isCompressed = true;
                                 }
 
-                                using (Stream s = e.Response.GetResponseStream()) using (Stream s2 = (isCompressed ? new GZipStream(s, CompressionMode.Decompress) : s)) using (StreamReader reader = new StreamReader(s2, Encoding.UTF8))
+                                using (Stream s = e.Response.GetResponseStream()) using (Stream bodyStream = (isCompressed ? new GZipStream(s, CompressionMode.Decompress) : s)) using (StreamReader reader = new StreamReader(bodyStream, Encoding.UTF8))
                                 {
                                     responseText = reader.ReadToEnd();
                                 }

@@ -154,8 +154,8 @@ namespace DraneNo.ApiV3
 
                             // The using blocks close the response, the gzip wrapper and the reader
                             // in reverse order, including when reading fails.
-                            using (var rs0 = ex.Response.GetResponseStream())
-                            using (var rs = isCompressed ? new GZipStream(rs0, CompressionMode.Decompress) as Stream : rs0)
+                            using (var responseStream = ex.Response.GetResponseStream())
+                            using (var rs = isCompressed ? new GZipStream(responseStream, CompressionMode.Decompress) as Stream : responseStream)
                             using (var sr = new StreamReader(rs))
                             {
                                 errorResultJson = sr.ReadToEnd();
@@ -385,8 +385,8 @@ namespace DraneNo.ApiV3
                                 isCompressed = true;
                             }
 
-                            using (var rs0 = ex.Response.GetResponseStream())
-                            using (var rs = isCompressed ? new GZipStream(rs0, CompressionMode.Decompress) as Stream : rs0)
+                            using (var responseStream = ex.Response.GetResponseStream())
+                            using (var rs = isCompressed ? new GZipStream(responseStream, CompressionMode.Decompress) as Stream : responseStream)
                             using (var sr = new StreamReader(rs))
                             {
                                 errorResultJson = sr.ReadToEnd();

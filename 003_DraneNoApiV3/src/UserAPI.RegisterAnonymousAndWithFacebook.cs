@@ -101,15 +101,15 @@ namespace DraneNo.ApiV3
                     // Only this path reads the reply as text. Binary or compressed replies go
                     // through GetDataAsync below, because text decoding would corrupt their bytes.
                     responseStr = await api.GetAsync("User/RegisterAnonymous", q, null, null);
-                    RegisterResultV3 response1 = SerializationHelper.Deserialize<RegisterResultV3>(responseStr, df);
+                    RegisterResultV3 registerResult = SerializationHelper.Deserialize<RegisterResultV3>(responseStr, df);
                     // A reply that parses but carries a result code other than OK is raised as an
                     // APIException, so callers only ever receive a successful result as a return
                     // value.
-                    if (response1.ResultCode != EnumResultCode.Success)
+                    if (registerResult.ResultCode != EnumResultCode.Success)
                     {
                         throw new APIException<RegisterResultV3>(SerializationHelper.Deserialize<RegisterResultV3>(responseStr, df), WebExceptionStatus.Success);
                     }
-                    return response1;
+                    return registerResult;
                 }
                 catch (WebException wex)
                 {
@@ -349,14 +349,14 @@ namespace DraneNo.ApiV3
                 try
                 {
                     responseStr = await api.GetAsync("User/RegisterWithFacebook", q, null, null);
-                    RegisterResultV3 response1 = SerializationHelper.Deserialize<RegisterResultV3>(responseStr, df);
+                    RegisterResultV3 registerResult = SerializationHelper.Deserialize<RegisterResultV3>(responseStr, df);
                     // A reply that parses but carries a result code other than OK is raised as an
                     // APIException, so a successful return always means OK.
-                    if (response1.ResultCode != EnumResultCode.Success)
+                    if (registerResult.ResultCode != EnumResultCode.Success)
                     {
                         throw new APIException<RegisterResultV3>(SerializationHelper.Deserialize<RegisterResultV3>(responseStr, df), WebExceptionStatus.Success);
                     }
-                    return response1;
+                    return registerResult;
                 }
                 catch (WebException wex)
                 {
