@@ -713,14 +713,14 @@ namespace DraneNo.WindowsPhone8.Model.Models
                 // read. If another thread changed it in the meantime, CompareExchange returns that
                 // newer value and the loop retries with it, so no concurrent subscription is lost.
                 PropertyChangedEventHandler eh = this.propertyChangedEventHandler;
-                PropertyChangedEventHandler eh2;
+                PropertyChangedEventHandler previous;
                 do
                 {
-                    eh2 = eh;
-                    PropertyChangedEventHandler eh3 = (PropertyChangedEventHandler)Delegate.Combine(eh2, value);
-                    eh = System.Threading.Interlocked.CompareExchange(ref this.propertyChangedEventHandler, eh3, eh2);
+                    previous = eh;
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Combine(previous, value);
+                    eh = System.Threading.Interlocked.CompareExchange(ref this.propertyChangedEventHandler, updated, previous);
                 }
-                while (eh != eh2);
+                while (eh != previous);
             }
             remove
             {
@@ -728,14 +728,14 @@ namespace DraneNo.WindowsPhone8.Model.Models
                 // that was never subscribed leaves the delegate as it was, and the loop ends after
                 // one pass.
                 PropertyChangedEventHandler eh = this.propertyChangedEventHandler;
-                PropertyChangedEventHandler eh2;
+                PropertyChangedEventHandler previous;
                 do
                 {
-                    eh2 = eh;
-                    PropertyChangedEventHandler eh3 = (PropertyChangedEventHandler)Delegate.Remove(eh2, value);
-                    eh = System.Threading.Interlocked.CompareExchange(ref this.propertyChangedEventHandler, eh3, eh2);
+                    previous = eh;
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Remove(previous, value);
+                    eh = System.Threading.Interlocked.CompareExchange(ref this.propertyChangedEventHandler, updated, previous);
                 }
-                while (eh != eh2);
+                while (eh != previous);
             }
         }
 

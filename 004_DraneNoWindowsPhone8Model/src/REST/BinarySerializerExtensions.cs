@@ -668,9 +668,9 @@ namespace DraneNo.WindowsPhone8.Model.REST
                 var list = new List<Tuple<T1, T2>>();
                 for (int i = 0; i < count; i++)
                 {
-                    var o1 = reader.ReadGeneric<T1>(schemaVersion);
-                    var o2 = reader.ReadGeneric<T2>(schemaVersion);
-                    list.Add(Tuple.Create(o1, o2));
+                    var item1 = reader.ReadGeneric<T1>(schemaVersion);
+                    var item2 = reader.ReadGeneric<T2>(schemaVersion);
+                    list.Add(Tuple.Create(item1, item2));
                 }
 
                 return list;
