@@ -48,10 +48,10 @@ namespace DraneNo.WindowsPhone8.BackgroundTask.MinimalApi
                     // The body is buffered so it can be decoded twice: once as UTF-8 to find the
                     // meta tag, then again with the declared charset.
                     var bytes = StreamHelper.ReadToEnd(stream, false);
-                    using (var stream2 = new MemoryStream(bytes))
+                    using (var bufferStream = new MemoryStream(bytes))
                     {
                         string result;
-                        using (var textReader = new StreamReader(stream2, encoding, true))
+                        using (var textReader = new StreamReader(bufferStream, encoding, true))
                         {
                             result = textReader.ReadToEnd();
                         }
