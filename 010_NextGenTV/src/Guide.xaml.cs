@@ -13,8 +13,8 @@ namespace NextGenTV
         /// The static counter gives each Guide instance its own id, used in item titles and in the
         /// navigation query.
         /// </summary>
-        static int i = 0;
-        private int id = Guide.i++;
+        static int nextId = 0;
+        private int id = Guide.nextId++;
         ProgramCollection programs;
         
         public Guide()
