@@ -297,7 +297,7 @@ namespace TALLERIA.Sources.Pages
                 ValueSize.Text = builder.ToString();
 
                 // Duration
-                long longDate = i.getLongExtra("SyncHistoryDuration", (long)0);
+                long longDate = i.getLongExtra("SyncHistoryDuration", 0);
                 i.removeExtra("SyncHistoryDuration");
                 // The duration is read as ticks and shown through the time of day only. Whole days
                 // are dropped, so 25 hours shows as 01:00:00.

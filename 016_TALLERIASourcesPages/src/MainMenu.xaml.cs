@@ -245,7 +245,7 @@ namespace TALLERIA.Sources.Pages
 
             Intent getHistoryDatesIntent = new Intent(SyncCoreServices.ACTION_GET_SYNC_HISTORY_DATES);
             // A result of 0 means success; any other value leaves the date at MinValue.
-            int res = (int)PhonebackupSyncCoreServices.getSyncHistoryDates(mClient, getHistoryDatesIntent);
+            int res = PhonebackupSyncCoreServices.getSyncHistoryDates(mClient, getHistoryDatesIntent);
 
             if (0 == res)
             {

@@ -934,7 +934,7 @@ namespace TALLERIA.Sources.Pages
             activateAutosync();
 
             //Reset cpt in case of suspend BA
-            com.tortatra.service.phonebackupClient.PhonebackupSyncCoreServices.setPreference(mClient, "cptsuspendba", Convert.ToString((int)0));
+            com.tortatra.service.phonebackupClient.PhonebackupSyncCoreServices.setPreference(mClient, "cptsuspendba", Convert.ToString(0));
 
             if (BAppConfig.DEBUG)
                 Log.d("PHONEBACKUP", TAG + "startSync");
