@@ -73,13 +73,13 @@ namespace TALLERIA.Sources.Pages
         /// </summary>
         private List<AllSyncDates> getHistoryDates()
         {
-            com.tortatra.basis.Intent b = new Intent(SyncCoreServices.ACTION_GET_SYNC_HISTORY_DATES);
+            com.tortatra.basis.Intent historyDatesIntent = new Intent(SyncCoreServices.ACTION_GET_SYNC_HISTORY_DATES);
 
-            int a = PhonebackupSyncCoreServices.getSyncHistoryDates(mClient, b);
+            int result = PhonebackupSyncCoreServices.getSyncHistoryDates(mClient, historyDatesIntent);
 
             List<AllSyncDates> HistoryDates = new List<AllSyncDates>();
 
-            if (a == 0)
+            if (result == 0)
             {
                 this.HistoryPanel.Visibility = System.Windows.Visibility.Visible;
                 this.EmptyHistoryPanel.Visibility = System.Windows.Visibility.Collapsed;
@@ -90,13 +90,13 @@ namespace TALLERIA.Sources.Pages
                 this.listBox1.Visibility = System.Windows.Visibility.Visible;
                 this.LogsButtonClear.Visibility = System.Windows.Visibility.Visible;
 
-                Dictionary<string, object> d = b.Parameters;
+                Dictionary<string, object> parameters = historyDatesIntent.Parameters;
                 AllSyncDates HDate = new AllSyncDates(-1, "", "");
 
                 // Entries are paired up in enumeration order: a "SyncHistoryId…" key and a
                 // "SyncHistoryDate…" key fill one item. The pairing relies on the service adding
                 // each id next to its date.
-                foreach (KeyValuePair<string, object> entry in d)
+                foreach (KeyValuePair<string, object> entry in parameters)
                 {
                     string paramKey = entry.Key;
                     if (paramKey.StartsWith("SyncHistoryId"))
