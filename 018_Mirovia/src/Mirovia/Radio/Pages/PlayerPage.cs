@@ -63,7 +63,7 @@ namespace Mirovia.Radio.Pages
             NavigationService.Navigate(new Uri("/BaseRadioControllers;component/Pages/MiroviaPersonalRadioPlayer.xaml?SimilarArtist=true", UriKind.Relative));
             // Tells OnNavigatedTo on return that this page was left for a search, not for a new
             // station, so the current metadata is kept.
-            State["SearchSimilar"] = (object)true;
+            State["SearchSimilar"] = true;
         }
 
         // Action to take when Similar Song Search is pressed 
@@ -71,7 +71,7 @@ namespace Mirovia.Radio.Pages
         {
             NavigationService.Navigate(new Uri("/BaseRadioControllers;component/Pages/MiroviaPersonalRadioPlayer.xaml?SimilarSong=true", UriKind.Relative));
             // Same marker as the similar-artist search; see OnNavigatedTo.
-            State["SearchSimilar"] = (object)true;
+            State["SearchSimilar"] = true;
         }
 
         /// <summary>

@@ -735,8 +735,8 @@ namespace Mirovia.Radio.Pages
                 // size the next page's header had.
                 SlideDownTitleScaleXStart.Value = (double)mMotionTitleHeaderSize / 34;
                 SlideDownTitleScaleYStart.Value = (double)mMotionTitleHeaderSize / 34;
-                SlideDownTitleCanvasLeft.To = (double)mMotionTitleListPosition.X;
-                SlideDownTitleCanvasTop.To = (double)mMotionTitleListPosition.Y;
+                SlideDownTitleCanvasLeft.To = mMotionTitleListPosition.X;
+                SlideDownTitleCanvasTop.To = mMotionTitleListPosition.Y;
                 SlideDownTitle.Begin();
             }
             else

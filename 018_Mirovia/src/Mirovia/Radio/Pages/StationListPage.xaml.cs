@@ -172,8 +172,8 @@ namespace Mirovia.Radio.Pages
                 // for a station (28) about 0.82.
                 SlideDownTitleScaleXStart.SetValue(EasingDoubleKeyFrame.ValueProperty, mMotionTitleHeaderSize / 34.0);
                 SlideDownTitleScaleYStart.SetValue(EasingDoubleKeyFrame.ValueProperty, mMotionTitleHeaderSize / 34.0);
-                SlideDownTitleCanvasLeft.SetValue(DoubleAnimation.ToProperty, (double) mMotionTitleListPosition.X);
-                SlideDownTitleCanvasTop.SetValue(DoubleAnimation.ToProperty, (double) mMotionTitleListPosition.Y);
+                SlideDownTitleCanvasLeft.SetValue(DoubleAnimation.ToProperty, mMotionTitleListPosition.X);
+                SlideDownTitleCanvasTop.SetValue(DoubleAnimation.ToProperty, mMotionTitleListPosition.Y);
                 SlideDownTitle.Begin();
             }
             else
@@ -298,8 +298,8 @@ namespace Mirovia.Radio.Pages
                 mMotionTitleListPosition.X += adjustmentX;
                 mMotionTitleListPosition.Y += adjustmentY;
 
-                SelectedStationName.SetValue(Controls.Canvas.LeftProperty, (double)mMotionTitleListPosition.X);
-                SelectedStationName.SetValue(Controls.Canvas.TopProperty, (double)mMotionTitleListPosition.Y);
+                SelectedStationName.SetValue(Controls.Canvas.LeftProperty, mMotionTitleListPosition.X);
+                SelectedStationName.SetValue(Controls.Canvas.TopProperty, mMotionTitleListPosition.Y);
                 SelectedStationName.Text = mTransitionMenuItem.title;
                 SelectedStationName.FontSize = 34;
                 // Folders grow toward the 68pt page header, stations toward a 28pt player title;
