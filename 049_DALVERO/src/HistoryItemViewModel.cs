@@ -187,8 +187,7 @@ namespace DALVERO
         /// </summary>
         public int GetHistoryCategoryIndex()
         {
-            int ret = (int)this.HistoryCategory;
-            return ret;
+            return (int)this.HistoryCategory;
         }
     }
 }
