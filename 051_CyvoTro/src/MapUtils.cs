@@ -51,13 +51,13 @@ namespace CyvoTro
         /// </summary>
         public static double GetDoubleFromLatAndLog(long value)
         {
-            return ((double)value) / ((double)1000000);
+            return ((double)value) / 1000000;
 
         }
         public static long GetLongFromDouble(double value)
         {
             // Cast truncates toward zero, so digits beyond six decimals are dropped.
-            return ((long)(value * (double)1000000));
+            return ((long)(value * 1000000));
 
         }
 
