@@ -139,7 +139,7 @@ namespace FamilyMap.UI
             b.Content = this.CreatePlaceFormat(list[i]);
             // Top margin grows with the index: i = 0 gives 14, i = 2 gives 42, spacing the choices
             // apart.
-            b.Margin = new Thickness(0.0, (double)(i * 14 + 14), 0.0, -2.0);
+            b.Margin = new Thickness(0.0, i * 14 + 14, 0.0, -2.0);
             pin = b;
             sp.Children.Add(pin);
          }
