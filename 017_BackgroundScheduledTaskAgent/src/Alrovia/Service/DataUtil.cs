@@ -275,10 +275,10 @@ namespace Alrovia.Service
         /// or non-numeric parts count as 0. So "1.2" equals "1.2.0", and "1.10" is greater than
         /// "1.9".
         /// </summary>
-        public static int CompareVersion(string str1, string str2)
+        public static int CompareVersion(string version1, string version2)
         {            
-            string leftVersion = str1;
-            string rightVersion = str2;
+            string leftVersion = version1;
+            string rightVersion = version2;
 
             // Loops until both strings are consumed, so the shorter version keeps comparing as
             // zeros.
