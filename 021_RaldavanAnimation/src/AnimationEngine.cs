@@ -442,13 +442,13 @@ namespace Raldavan.Animation
                 var animationDescriptor = multiPartAnimationContext.Animations[i];
                 var animation = animations[animationDescriptor];
 
-                var b = false;
+                var hasTarget = false;
 
                 // Timelines shared by several descriptors get their target only once, so each one
                 // is added to the list a single time.
-                b = !(Storyboard.GetTargetProperty(animation)==null);
+                hasTarget = !(Storyboard.GetTargetProperty(animation)==null);
 
-                if(!b)
+                if(!hasTarget)
                 {
                     // HoldEnd keeps the final value shown after the storyboard ends, until a stop
                     // method writes a local value and calls Stop.
