@@ -25,14 +25,14 @@ namespace Raldavan.Common.UI.Virtualization
                 columnCount = minColumn.Value;
             if (maxColumn.HasValue && columnCount > maxColumn.Value)
                 columnCount = maxColumn.Value;
-            int c = 0;
+            int itemCount = 0;
             // When limited, only as many items as fit in the clamped grid are kept. Example: 10
             // items, 3 per column, maxColumn 2 keeps 6.
             if (isLimited)
-                c = Math.Min(items.Count, itemsPerColumn * columnCount);
+                itemCount = Math.Min(items.Count, itemsPerColumn * columnCount);
             else
-                c = items.Count;
-            for (int i = 0; i < c; i++)
+                itemCount = items.Count;
+            for (int i = 0; i < itemCount; i++)
             {
                 if (items.Count < i)
                     break;
