@@ -75,20 +75,20 @@ namespace Raldavan.Common.Serialization
             for (int i = 0; i < lines.Count; i++)
             {
                 // Patch
-                string text2 = string.Empty;
+                string recordText = string.Empty;
                 // While odd number of quotes
-                bool flag = false;
+                bool evenQuotes = false;
                 // Joins physical lines until the double-quote count is even, so a quoted field
                 // holding a line break stays one record. For example, a line with one quote plus
                 // the next line with one quote make two quotes in total, and that ends the loop.
-                while (!flag)
+                while (!evenQuotes)
                 {
                     // Add line
-                    text2 += lines[i];
-                    // Refresh flag
-                    flag = ((text2.ToCharArray().Count(c => c == '"')).IsEven());
+                    recordText += lines[i];
+                    // Refresh evenQuotes
+                    evenQuotes = ((recordText.ToCharArray().Count(c => c == '"')).IsEven());
                     // If still odd
-                    if (!flag)
+                    if (!evenQuotes)
                     {
                         // Stop at the last line
                         if (i + 1 >= lines.Count)
@@ -99,12 +99,12 @@ namespace Raldavan.Common.Serialization
                         }
                         // Add next line
                         i++;
-                        text2 += Environment.NewLine;
+                        recordText += Environment.NewLine;
                     }
                 }
 
                 // Fill values
-                List<Match> matches = regex.Matches(text2).Cast<Match>().ToList();
+                List<Match> matches = regex.Matches(recordText).Cast<Match>().ToList();
                 // If match and last one matches string.Empty
                 if (matches.Count > 0 && matches.Last().Groups["text"].ToString() == string.Empty)
                 {
