@@ -229,8 +229,8 @@ namespace FamilyMap.UI
         private void AssetAdded(TAsset asset)
         {
             Dispatcher.BeginInvoke(()=>{
-            string a = Util.FormatPhoneNumber(asset.contactPhone,true);
-            MainModel.MemberList.Add(new SettingViewModel(asset.name, a, asset.id));
+            string phoneNumber = Util.FormatPhoneNumber(asset.contactPhone,true);
+            MainModel.MemberList.Add(new SettingViewModel(asset.name, phoneNumber, asset.id));
             AssetsManager.Instance.SortSettingModelItem(MainModel.MemberList);
             // Assumes NonAddedPhones is non-null when an asset is added.
             if (AssetsManager.Instance.NonAddedPhones.Count == 0)
