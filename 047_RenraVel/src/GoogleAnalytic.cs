@@ -34,10 +34,10 @@ namespace RenraVel
         {
             // A null value is reported as 0, so a missing value and an explicit zero look the same
             // in the sent event.
-            int num = value != null ? (int)value : 0;
+            int eventValue = value != null ? (int)value : 0;
             // Each call fetches the shared tracker; the fields go out as category, action (name)
             // and label (eventName).
-            EasyTracker.GetTracker().SendEvent(category, name, eventName, num);
+            EasyTracker.GetTracker().SendEvent(category, name, eventName, eventValue);
         }
         public void GATrackPageView(string pageName)
         {
