@@ -44,9 +44,7 @@ namespace LLDataManager
 
             // This is an unboxing cast, so the stored value must be a boxed int. Storing a long or
             // another type under this key would throw.
-            bool b = ((int)localSettings[StorageStringKeys.firstTime] == 1);
-
-            return b;
+            return ((int)localSettings[StorageStringKeys.firstTime] == 1);
         }
 
         /// <summary>
