@@ -79,9 +79,8 @@ namespace Logger.Log
 
         public override void WriteLog(string message)
         {
-            string str = message + "\n";
             // Prepending keeps the newest message at the start of the buffer.
-            logs.Insert(0, str);
+            logs.Insert(0, message + "\n");
             if (logs.Length > MAXLENGTH)
             {
                 logs.Remove(MAXLENGTH, logs.Length - 1 - MAXLENGTH);
