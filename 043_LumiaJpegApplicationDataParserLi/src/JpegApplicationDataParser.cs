@@ -143,7 +143,7 @@ namespace Lumia.JpegApplicationDataParserLibrary
                     segment[2] = (byte)((size >> 8) & 0xff); segment[3] = (byte)((size >> 0) & 0xff);
 
                     // Copy data after the length field
-                    Buffer.BlockCopy(data, 0, segment, 4, data.Length);
+                    Buffer.BlockCopy(data, 0, segment, JPEG_MARKER_LENGTH_INCLUDING_MARKER_SIZE, data.Length);
 
                     JpegMarkerOrSegment jpegElement = new JpegMarkerOrSegment(segment);
 
@@ -285,10 +285,10 @@ namespace Lumia.JpegApplicationDataParserLibrary
                     if (jpegElement != null && jpegElement.IsStartingWithIdentifier(applicationMarker, identifier))
                     {
                         // Strip the overheads and return the pure data
-                        data = new byte[jpegElement.Length - 4];
+                        data = new byte[jpegElement.Length - JPEG_MARKER_LENGTH_INCLUDING_MARKER_SIZE];
                         if (data != null)
                         {
-                            Buffer.BlockCopy(jpegElement.Data, jpegElement.Offset + 4, data, 0, jpegElement.Length - 4);
+                            Buffer.BlockCopy(jpegElement.Data, jpegElement.Offset + JPEG_MARKER_LENGTH_INCLUDING_MARKER_SIZE, data, 0, jpegElement.Length - JPEG_MARKER_LENGTH_INCLUDING_MARKER_SIZE);
                         }
                     }
                 }
@@ -462,7 +462,7 @@ namespace Lumia.JpegApplicationDataParserLibrary
 
             m_jpegLength = streamLength;
 
-            byte[] buffer = new byte[4];
+            byte[] buffer = new byte[JPEG_MARKER_LENGTH_INCLUDING_MARKER_SIZE];
 
             //  Temporary list of application data which
             //  is stored when only start of frame and it tag is detected.
