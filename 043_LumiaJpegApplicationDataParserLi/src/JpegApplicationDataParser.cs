@@ -455,7 +455,7 @@ namespace Lumia.JpegApplicationDataParserLibrary
         private bool DetectJpegMarkersUntilSOF(Stream stream)
         {
             bool success = false;
-            int startOfFrame = -1; // undefined
+            int startOfScan = -1; // undefined
 
             // The cast assumes the stream is shorter than 2 GB.
             int streamLength = (int)stream.Length;
@@ -519,9 +519,9 @@ namespace Lumia.JpegApplicationDataParserLibrary
                                     // with the correct size
                                     jpegList.Add(new JpegMarkerOrSegment(null, offset, markerDataSize));
 
-                                    // Despite its name, this holds the offset of the SOS marker.
-                                    startOfFrame = offset;
-                                    ByteCountExcludingDataBeforeFirstSOS = (int)(streamLength - startOfFrame);
+                                    // Holds the offset of the SOS marker.
+                                    startOfScan = offset;
+                                    ByteCountExcludingDataBeforeFirstSOS = (int)(streamLength - startOfScan);
                                     success = true;
                                     break;
                                 }
@@ -564,7 +564,7 @@ namespace Lumia.JpegApplicationDataParserLibrary
                 else
                 {
                     // Allocate memory always according to the length of the results
-                    int dataLength = startOfFrame + JPEG_MARKER_LENGTH_INCLUDING_MARKER_SIZE;
+                    int dataLength = startOfScan + JPEG_MARKER_LENGTH_INCLUDING_MARKER_SIZE;
                     this.m_data = new byte[dataLength];
 
                     // Read the jpeg app data from the file stream
