@@ -995,7 +995,7 @@ namespace Raldavan.Common.IO
 
             Task.Run(() =>
             {
-                bool success = false;
+                bool failed = false;
 
                 try
                 {
@@ -1019,12 +1019,12 @@ namespace Raldavan.Common.IO
                 }
                 catch (Exception)
                 {
-                    // The flag marks that an exception occurred, despite its name. The default is
+                    // The flag marks that an exception occurred. The default is
                     // then set outside the catch.
-                    success = true;
+                    failed = true;
                 }
 
-                if (success)
+                if (failed)
                 {
                     tcs.SetResult(default(T));
                 }
@@ -1080,7 +1080,7 @@ namespace Raldavan.Common.IO
 
             Task.Run(() =>
             {
-                bool success = false;
+                bool failed = false;
 
                 try
                 {
@@ -1103,10 +1103,10 @@ namespace Raldavan.Common.IO
                 {
                     // The flag marks a failure, such as an invalid cast before SetResult, and
                     // leads to completing with defaultValue below.
-                    success = true;
+                    failed = true;
                 }
 
-                if (success)
+                if (failed)
                 {
                     tcs.SetResult(defaultValue);
                 }
