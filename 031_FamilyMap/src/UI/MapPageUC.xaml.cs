@@ -694,7 +694,7 @@ namespace FamilyMap.UI
                         coord = new GeoCoordinate(MapUtils.GetDoubleFromLatAndLog(tLocateJobSuccess.result.longLat.latitude),
                                                                MapUtils.GetDoubleFromLatAndLog(tLocateJobSuccess.result.longLat.longitude),
                                                                0,
-                                                               (double)tLocateJobSuccess.result.accuracy.majorRadius,
+                                                               tLocateJobSuccess.result.accuracy.majorRadius,
                                                                0,
                                                                0,
                                                                0);
