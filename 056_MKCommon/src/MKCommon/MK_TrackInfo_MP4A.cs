@@ -139,25 +139,25 @@ namespace MKCommon {
         throw new System.NullReferenceException();
       }
 
-      char[] value2 = value.ToCharArray();
-      if ((value2.Length % 2) != 0) {
+      char[] chars = value.ToCharArray();
+      if ((chars.Length % 2) != 0) {
         return string.Empty;
       }
-      for (int i = 0; i < (value2.Length / 2); i += 2) {
-        int index = i;
-        int num3 = i + 1;
-        int num4 = (value2.Length - 2) - i;
-        int num5 = (value2.Length - 1) - i;
-        char ch = value2[index];
-        char ch2 = value2[num3];
-        char ch3 = value2[num4];
-        char ch4 = value2[num5];
-        value2[num4] = ch;
-        value2[num5] = ch2;
-        value2[index] = ch3;
-        value2[num3] = ch4;
+      for (int i = 0; i < (chars.Length / 2); i += 2) {
+        int frontHigh = i;
+        int frontLow = i + 1;
+        int backHigh = (chars.Length - 2) - i;
+        int backLow = (chars.Length - 1) - i;
+        char frontHighChar = chars[frontHigh];
+        char frontLowChar = chars[frontLow];
+        char backHighChar = chars[backHigh];
+        char backLowChar = chars[backLow];
+        chars[backHigh] = frontHighChar;
+        chars[backLow] = frontLowChar;
+        chars[frontHigh] = backHighChar;
+        chars[frontLow] = backLowChar;
       }
-      return new string(value2);
+      return new string(chars);
     }
   }
 }
