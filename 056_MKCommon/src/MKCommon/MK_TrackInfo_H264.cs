@@ -161,34 +161,19 @@ namespace MKCommon {
     /// Single bytes are written as-is. Only the wider fields go through FlipEndian.
     /// </summary>
     private static string ToHex(UInt32 value) {
-      string str;
-
-      str = string.Format("{0:X2}", value);
-
-      return str;
+      return string.Format("{0:X2}", value);
     }
 
     public static string ToHex4(UInt32 value) {
-      string str;
-
-      str = Format("{0:X4}", value);
-
-      return str;
+      return Format("{0:X4}", value);
     }
 
     public static string ToHex8(UInt32 value) {
-      string str;
-
-      str = Format("{0:X8}", value);
-
-      return str;
+      return Format("{0:X8}", value);
     }
 
     public static string Format(String fmt, object value) {
-      string ret;
-
-      ret = FlipEndian(string.Format(CultureInfo.InvariantCulture, fmt, value));
-      return ret;
+      return FlipEndian(string.Format(CultureInfo.InvariantCulture, fmt, value));
     }
 
     /// <summary>

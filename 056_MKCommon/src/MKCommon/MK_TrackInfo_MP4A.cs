@@ -100,34 +100,19 @@ namespace MKCommon {
     }
 
     private static string ToHex(uint value) {
-      string str;
-
-      str = string.Format("{0:X2}", value);
-
-      return str;
+      return string.Format("{0:X2}", value);
     }
 
     public static string ToHex4(uint value) {
-      string str;
-
-      str = Format("{0:X4}", value);
-
-      return str;
+      return Format("{0:X4}", value);
     }
 
     public static string ToHex8(uint value) {
-      string str;
-
-      str = Format("{0:X8}", value);
-
-      return str;
+      return Format("{0:X8}", value);
     }
 
     public static string Format(string fmt, object value) {
-      string ret;
-
-      ret = FlipEndian(string.Format(CultureInfo.InvariantCulture, fmt, value));
-      return ret;
+      return FlipEndian(string.Format(CultureInfo.InvariantCulture, fmt, value));
     }
 
     /// <summary>
