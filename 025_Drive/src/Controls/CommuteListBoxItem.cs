@@ -64,27 +64,27 @@ namespace Drive.Controls
         {
             add
             {
-                EventHandler<RoutedEventArgs> handler2;
+                EventHandler<RoutedEventArgs> original;
                 EventHandler<RoutedEventArgs> eventHandler = this.editClick;
                 do
                 {
-                    handler2 = eventHandler;
-                    EventHandler<RoutedEventArgs> handler3 = (EventHandler<RoutedEventArgs>)System.Delegate.Combine(handler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler<RoutedEventArgs>>(ref this.editClick, handler3, handler2);
+                    original = eventHandler;
+                    EventHandler<RoutedEventArgs> updated = (EventHandler<RoutedEventArgs>)System.Delegate.Combine(original, value);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler<RoutedEventArgs>>(ref this.editClick, updated, original);
                 }
-                while (eventHandler != handler2);
+                while (eventHandler != original);
             }
             remove
             {
-                EventHandler<RoutedEventArgs> handler2;
+                EventHandler<RoutedEventArgs> original;
                 EventHandler<RoutedEventArgs> eventHandler = this.editClick;
                 do
                 {
-                    handler2 = eventHandler;
-                    EventHandler<RoutedEventArgs> handler3 = (EventHandler<RoutedEventArgs>)System.Delegate.Remove(handler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler<RoutedEventArgs>>(ref this.editClick, handler3, handler2);
+                    original = eventHandler;
+                    EventHandler<RoutedEventArgs> updated = (EventHandler<RoutedEventArgs>)System.Delegate.Remove(original, value);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler<RoutedEventArgs>>(ref this.editClick, updated, original);
                 }
-                while (eventHandler != handler2);
+                while (eventHandler != original);
             }
         }
         
@@ -92,27 +92,27 @@ namespace Drive.Controls
         {
             add
             {
-                EventHandler<RoutedEventArgs> handler2;
+                EventHandler<RoutedEventArgs> original;
                 EventHandler<RoutedEventArgs> eventHandler = this.deleteClick;
                 do
                 {
-                    handler2 = eventHandler;
-                    EventHandler<RoutedEventArgs> handler3 = (EventHandler<RoutedEventArgs>)System.Delegate.Combine(handler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler<RoutedEventArgs>>(ref this.deleteClick, handler3, handler2);
+                    original = eventHandler;
+                    EventHandler<RoutedEventArgs> updated = (EventHandler<RoutedEventArgs>)System.Delegate.Combine(original, value);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler<RoutedEventArgs>>(ref this.deleteClick, updated, original);
                 }
-                while (eventHandler != handler2);
+                while (eventHandler != original);
             }
             remove
             {
-                EventHandler<RoutedEventArgs> handler2;
+                EventHandler<RoutedEventArgs> original;
                 EventHandler<RoutedEventArgs> eventHandler = this.deleteClick;
                 do
                 {
-                    handler2 = eventHandler;
-                    EventHandler<RoutedEventArgs> handler3 = (EventHandler<RoutedEventArgs>)System.Delegate.Remove(handler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler<RoutedEventArgs>>(ref this.deleteClick, handler3, handler2);
+                    original = eventHandler;
+                    EventHandler<RoutedEventArgs> updated = (EventHandler<RoutedEventArgs>)System.Delegate.Remove(original, value);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler<RoutedEventArgs>>(ref this.deleteClick, updated, original);
                 }
-                while (eventHandler != handler2);
+                while (eventHandler != original);
             }
         }
 
@@ -120,27 +120,27 @@ namespace Drive.Controls
         {
             add
             {
-                EventHandler<RoutedEventArgs> handler2;
+                EventHandler<RoutedEventArgs> original;
                 EventHandler<RoutedEventArgs> eventHandler = this.menuOpened;
                 do
                 {
-                    handler2 = eventHandler;
-                    EventHandler<RoutedEventArgs> handler3 = (EventHandler<RoutedEventArgs>)System.Delegate.Combine(handler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler<RoutedEventArgs>>(ref this.menuOpened, handler3, handler2);
+                    original = eventHandler;
+                    EventHandler<RoutedEventArgs> updated = (EventHandler<RoutedEventArgs>)System.Delegate.Combine(original, value);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler<RoutedEventArgs>>(ref this.menuOpened, updated, original);
                 }
-                while (eventHandler != handler2);
+                while (eventHandler != original);
             }
             remove
             {
-                EventHandler<RoutedEventArgs> handler2;
+                EventHandler<RoutedEventArgs> original;
                 EventHandler<RoutedEventArgs> eventHandler = this.menuOpened;
                 do
                 {
-                    handler2 = eventHandler;
-                    EventHandler<RoutedEventArgs> handler3 = (EventHandler<RoutedEventArgs>)System.Delegate.Remove(handler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler<RoutedEventArgs>>(ref this.menuOpened, handler3, handler2);
+                    original = eventHandler;
+                    EventHandler<RoutedEventArgs> updated = (EventHandler<RoutedEventArgs>)System.Delegate.Remove(original, value);
+                    eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler<RoutedEventArgs>>(ref this.menuOpened, updated, original);
                 }
-                while (eventHandler != handler2);
+                while (eventHandler != original);
             }
         }
         

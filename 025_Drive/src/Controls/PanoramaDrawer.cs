@@ -48,29 +48,29 @@ namespace Drive.Controls
         {
             add
             {
-                EventHandler handler2;
+                EventHandler original;
                 EventHandler openedHandler = this.openedHandler;
                 // Lock-free subscribe: retry until no other thread replaced the delegate between
                 // the read and the swap, so no concurrent add is lost.
                 do
                 {
-                    handler2 = openedHandler;
-                    EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
-                    openedHandler = Interlocked.CompareExchange<EventHandler>(ref this.openedHandler, handler3, handler2);
+                    original = openedHandler;
+                    EventHandler updated = (EventHandler)Delegate.Combine(original, value);
+                    openedHandler = Interlocked.CompareExchange<EventHandler>(ref this.openedHandler, updated, original);
                 }
-                while (openedHandler != handler2);
+                while (openedHandler != original);
             }
             remove
             {
-                EventHandler handler2;
+                EventHandler original;
                 EventHandler openedHandler = this.openedHandler;
                 do
                 {
-                    handler2 = openedHandler;
-                    EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
-                    openedHandler = Interlocked.CompareExchange<EventHandler>(ref this.openedHandler, handler3, handler2);
+                    original = openedHandler;
+                    EventHandler updated = (EventHandler)Delegate.Remove(original, value);
+                    openedHandler = Interlocked.CompareExchange<EventHandler>(ref this.openedHandler, updated, original);
                 }
-                while (openedHandler != handler2);
+                while (openedHandler != original);
             }
         }
         
@@ -78,27 +78,27 @@ namespace Drive.Controls
         {
             add
             {
-                EventHandler handler2;
+                EventHandler original;
                 EventHandler closedHandler = this.closedHandler;
                 do
                 {
-                    handler2 = closedHandler;
-                    EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
-                    closedHandler = Interlocked.CompareExchange<EventHandler>(ref this.closedHandler, handler3, handler2);
+                    original = closedHandler;
+                    EventHandler updated = (EventHandler)Delegate.Combine(original, value);
+                    closedHandler = Interlocked.CompareExchange<EventHandler>(ref this.closedHandler, updated, original);
                 }
-                while (closedHandler != handler2);
+                while (closedHandler != original);
             }
             remove
             {
-                EventHandler handler2;
+                EventHandler original;
                 EventHandler closedHandler = this.closedHandler;
                 do
                 {
-                    handler2 = closedHandler;
-                    EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
-                    closedHandler = Interlocked.CompareExchange<EventHandler>(ref this.closedHandler, handler3, handler2);
+                    original = closedHandler;
+                    EventHandler updated = (EventHandler)Delegate.Remove(original, value);
+                    closedHandler = Interlocked.CompareExchange<EventHandler>(ref this.closedHandler, updated, original);
                 }
-                while (closedHandler != handler2);
+                while (closedHandler != original);
             }
         }
         
