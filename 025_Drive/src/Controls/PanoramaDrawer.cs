@@ -375,10 +375,10 @@ namespace Drive.Controls
         /// </summary>
         private void OnVerticalDragCompleted(object sender, ManipulationCompletedEventArgs e)
         {
-            bool flag = e.TotalManipulation.Translation.Y == 0.0;
+            bool isZeroDistance = e.TotalManipulation.Translation.Y == 0.0;
             // A zero-distance manipulation not handled by a child counts as a tap.
-            bool flag2 = (e.Handled == false) && flag;
-            if (flag2)
+            bool isTap = (e.Handled == false) && isZeroDistance;
+            if (isTap)
             {
                 if (!this.isOpen)
                 {

@@ -17,11 +17,11 @@ namespace Drive.Utils
             // Sums straight distances between consecutive points; fewer than two points gives 0.
             var points = roadElement.Geometry;
             var count = points.Count();
-            var count1 = count - 1;
+            var segmentCount = count - 1;
 
             double result = 0;
 
-            for (int i = 0; i < count1; i++)
+            for (int i = 0; i < segmentCount; i++)
             {
                 result += points[i].DistanceTo(points[i + 1]);
             }

@@ -19,17 +19,17 @@ namespace Drive.Controls.Toolkit
         {
             // Search starts at the parent, so the element itself is never returned even if it is
             // of type T.
-            DependencyObject obj2 = VisualTreeHelper.GetParent(element);
-            while (!(obj2 is T))
+            DependencyObject parent = VisualTreeHelper.GetParent(element);
+            while (!(parent is T))
             {
-                if (obj2 == null)
+                if (parent == null)
                 {
                     break;
                 }
-                obj2 = VisualTreeHelper.GetParent(obj2);
+                parent = VisualTreeHelper.GetParent(parent);
             }
             // When no ancestor matches the loop ends on null and the cast returns null.
-            return (T)obj2;
+            return (T)parent;
         }
 
         /// <summary>
