@@ -151,49 +151,49 @@ namespace Media.Playlist
         /// </summary>
         private bool ParseMetaData(string MetaData)
         {
-            string[] strArray = MetaData.Split(new char[] { '\n' });
+            string[] lines = MetaData.Split(new char[] { '\n' });
             string[] separator = new string[] { ": " };
             int dueTime = 0;
             string length = base.length;
-            bool flag = false;
+            bool lengthChanged = false;
             // Length is cleared first, so a response without a length line drops the timer back to
             // the 10 second default.
             base.length = null;
-            foreach (string str2 in strArray)
+            foreach (string line in lines)
             {
                 // Lines whose value itself contains ": " split into more than two parts and are
                 // ignored.
-                string[] strArray3 = str2.Split(separator, StringSplitOptions.RemoveEmptyEntries);
-                if (strArray3.Length == 2)
+                string[] parts = line.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length == 2)
                 {
-                    switch (strArray3[0].Trim().ToLower())
+                    switch (parts[0].Trim().ToLower())
                     {
                         case "title":
-                            this.NextTitle = strArray3[1].Trim();
+                            this.NextTitle = parts[1].Trim();
                             continue;
 
                         case "artist":
-                            this.NextArtist = strArray3[1].Trim();
+                            this.NextArtist = parts[1].Trim();
                             continue;
 
                         case "album":
-                            this.NextAlbum = strArray3[1].Trim();
+                            this.NextAlbum = parts[1].Trim();
                             continue;
 
                         case "length":
                         {
-                            string str3 = strArray3[1].Trim();
-                            if (str3 != length)
+                            string newLength = parts[1].Trim();
+                            if (newLength != length)
                             {
-                                base.length = str3;
-                                flag = true;
+                                base.length = newLength;
+                                lengthChanged = true;
                             }
                             continue;
                         }
                         case "lga;0":
                         {
-                            string str4 = strArray3[1].Trim();
-                            this.NextAlbumArt = string.IsNullOrEmpty(str4) ? (Platform.PropertiesManager.GetProperty("DefaultAlbumArtURL") as string) : str4;
+                            string albumArt = parts[1].Trim();
+                            this.NextAlbumArt = string.IsNullOrEmpty(albumArt) ? (Platform.PropertiesManager.GetProperty("DefaultAlbumArtURL") as string) : albumArt;
                             continue;
                         }
                     }
@@ -215,7 +215,7 @@ namespace Media.Playlist
             // A length of 30 gives 30 * 1000 + 100 = 30100 ms; the extra 100 ms lets the server
             // switch tracks before the next poll.
             this.RefreshMetaDataTimer.Change((dueTime == 0) ? 0x2710 : ((dueTime * 0x3e8) + 100), -1);
-            return flag;
+            return lengthChanged;
         }
 
         private void RefreshMetaData_TimerCallback(object state)

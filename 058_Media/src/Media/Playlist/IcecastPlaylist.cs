@@ -209,11 +209,11 @@ namespace Media.Playlist
                             {
                                 continue;
                             }
-                            int num4 = list[j].IndexOf('=') + 1;
-                            if (num4 > -1)
+                            int startIndex = list[j].IndexOf('=') + 1;
+                            if (startIndex > -1)
                             {
-                                string str2 = list[j].Substring(num4);
-                                this.playOrParse(str2, false);
+                                string url = list[j].Substring(startIndex);
+                                this.playOrParse(url, false);
                             }
                             continue;
                         }
@@ -227,17 +227,17 @@ namespace Media.Playlist
                     {
                         if (list[m].Trim().StartsWith("<entry", StringComparison.OrdinalIgnoreCase) || list[m].Trim().StartsWith("<ref", StringComparison.OrdinalIgnoreCase))
                         {
-                            int num6 = list[m].IndexOf("http", StringComparison.OrdinalIgnoreCase);
-                            if (num6 == -1)
+                            int urlStart = list[m].IndexOf("http", StringComparison.OrdinalIgnoreCase);
+                            if (urlStart == -1)
                             {
-                                num6 = list[m].IndexOf("mms", StringComparison.OrdinalIgnoreCase);
+                                urlStart = list[m].IndexOf("mms", StringComparison.OrdinalIgnoreCase);
                             }
-                            if (num6 > -1)
+                            if (urlStart > -1)
                             {
-                                int num7 = list[m].IndexOf("\"", num6);
-                                if (num7 > -1)
+                                int urlEnd = list[m].IndexOf("\"", urlStart);
+                                if (urlEnd > -1)
                                 {
-                                    string url = list[m].Substring(num6, num7 - num6);
+                                    string url = list[m].Substring(urlStart, urlEnd - urlStart);
                                     this.playOrParse(url, true);
                                 }
                             }
@@ -252,8 +252,8 @@ namespace Media.Playlist
                         // skipped.
                         if ((list[k] != null) && (list[k] != "") && (list[k].Substring(0, 1) != "#"))
                         {
-                            string str3 = list[k].Trim();
-                            this.playOrParse(str3, false);
+                            string url = list[k].Trim();
+                            this.playOrParse(url, false);
                         }
                     }
                 }

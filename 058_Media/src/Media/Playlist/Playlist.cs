@@ -24,27 +24,27 @@ namespace Media.Playlist
         {
             add
             {
-                EventHandler handler2;
+                EventHandler original;
                 EventHandler playlistStateChangedHandler = this.stateChangedHandlers;
                 do
                 {
-                    handler2 = playlistStateChangedHandler;
-                    EventHandler handler3 = (EventHandler) Delegate.Combine(handler2, value);
-                    playlistStateChangedHandler = Interlocked.CompareExchange<EventHandler>(ref this.stateChangedHandlers, handler3, handler2);
+                    original = playlistStateChangedHandler;
+                    EventHandler updated = (EventHandler) Delegate.Combine(original, value);
+                    playlistStateChangedHandler = Interlocked.CompareExchange<EventHandler>(ref this.stateChangedHandlers, updated, original);
                 }
-                while (playlistStateChangedHandler != handler2);
+                while (playlistStateChangedHandler != original);
             }
             remove
             {
-                EventHandler handler2;
+                EventHandler original;
                 EventHandler playlistStateChangedHandler = this.stateChangedHandlers;
                 do
                 {
-                    handler2 = playlistStateChangedHandler;
-                    EventHandler handler3 = (EventHandler) Delegate.Remove(handler2, value);
-                    playlistStateChangedHandler = Interlocked.CompareExchange<EventHandler>(ref this.stateChangedHandlers, handler3, handler2);
+                    original = playlistStateChangedHandler;
+                    EventHandler updated = (EventHandler) Delegate.Remove(original, value);
+                    playlistStateChangedHandler = Interlocked.CompareExchange<EventHandler>(ref this.stateChangedHandlers, updated, original);
                 }
-                while (playlistStateChangedHandler != handler2);
+                while (playlistStateChangedHandler != original);
             }
         }
 
