@@ -47,27 +47,27 @@ namespace Nokia.Beamer.NextGeneration.ViewModels
             add
             {
                 ShakeTestEventHandler shakeTestEventHandler = this.m_ShakeTestEventHandler;
-                ShakeTestEventHandler shakeTestEventHandler2;
+                ShakeTestEventHandler original;
                 do
                 {
-                    shakeTestEventHandler2 = shakeTestEventHandler;
-                    ShakeTestEventHandler value2 = (ShakeTestEventHandler)Delegate.Combine(shakeTestEventHandler2, value);
-                    shakeTestEventHandler = Interlocked.CompareExchange<ShakeTestEventHandler>(ref this.m_ShakeTestEventHandler, value2, shakeTestEventHandler2);
+                    original = shakeTestEventHandler;
+                    ShakeTestEventHandler updated = (ShakeTestEventHandler)Delegate.Combine(original, value);
+                    shakeTestEventHandler = Interlocked.CompareExchange<ShakeTestEventHandler>(ref this.m_ShakeTestEventHandler, updated, original);
                 }
-                while (shakeTestEventHandler != shakeTestEventHandler2);
+                while (shakeTestEventHandler != original);
             }
             // Same retry loop as add, using Delegate.Remove.
             remove
             {
                 ShakeTestEventHandler shakeTestEventHandler = this.m_ShakeTestEventHandler;
-                ShakeTestEventHandler shakeTestEventHandler2;
+                ShakeTestEventHandler original;
                 do
                 {
-                    shakeTestEventHandler2 = shakeTestEventHandler;
-                    ShakeTestEventHandler value2 = (ShakeTestEventHandler)Delegate.Remove(shakeTestEventHandler2, value);
-                    shakeTestEventHandler = Interlocked.CompareExchange<ShakeTestEventHandler>(ref this.m_ShakeTestEventHandler, value2, shakeTestEventHandler2);
+                    original = shakeTestEventHandler;
+                    ShakeTestEventHandler updated = (ShakeTestEventHandler)Delegate.Remove(original, value);
+                    shakeTestEventHandler = Interlocked.CompareExchange<ShakeTestEventHandler>(ref this.m_ShakeTestEventHandler, updated, original);
                 }
-                while (shakeTestEventHandler != shakeTestEventHandler2);
+                while (shakeTestEventHandler != original);
             }
         }
 
