@@ -185,20 +185,20 @@ namespace lanmeVo
             var day = date.Day;
             var month = date.Month;
             var year = date.Year;
-            DateTime date1 = DateTime.UtcNow;
+            DateTime utcNow = DateTime.UtcNow;
             // The current UTC hour is used in 24-hour form, so the time sent is the real UTC time.
-            var hour = date1.Hour;
-            var minute = date1.Minute;
-            var second = date1.Second;
+            var hour = utcNow.Hour;
+            var minute = utcNow.Minute;
+            var second = utcNow.Second;
 
 
             // DateTimeKind is Unspecified, so the "Z" suffix is added as text and not derived from
             // the value.
-            DateTime d2 = new DateTime(year, month, day, hour, minute, second);
+            DateTime dateAtUtcTime = new DateTime(year, month, day, hour, minute, second);
 
             // "s" is the sortable pattern, so with the suffix the result looks like
             // "2013-05-12T03:15:00Z".
-            string s = String.Format("{0:s}Z", d2);
+            string s = String.Format("{0:s}Z", dateAtUtcTime);
 
             return s;
         }
@@ -222,11 +222,11 @@ namespace lanmeVo
             var year = date.Year;
             
 
-            DateTime d2 = new DateTime(year, month, day);
+            DateTime dateOnly = new DateTime(year, month, day);
 
             // The custom pattern is culture-independent in its digits and separators, giving e.g.
             // "2013-05-12".
-            string s = String.Format("{0:yyyy-MM-dd}", d2);
+            string s = String.Format("{0:yyyy-MM-dd}", dateOnly);
 
             return s;
         }
