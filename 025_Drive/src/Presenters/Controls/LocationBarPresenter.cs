@@ -86,27 +86,27 @@ namespace Drive.Presenters.Controls
     private void UpdateUI()
     {
       // A usable fix needs both a ready receiver and a known position.
-      bool flag = positioning.GpsReady && positioning.Position != null;
+      bool hasFix = positioning.GpsReady && positioning.Position != null;
       if (!hadGps &&
-            flag)
+            hasFix)
       {
         hadGps = true;
       }
-      UpdateText(flag);
-      LocationBarState locationBarStateGpsLost;
+      UpdateText(hasFix);
+      LocationBarState locationBarState;
       // Disabled positioning takes priority over every GPS state.
       if (!positioning.Enabled) {
-        locationBarStateGpsLost = LocationBarState.Disabled;
+        locationBarState = LocationBarState.Disabled;
       }
       else if (!hadGps)
       {
-        locationBarStateGpsLost = LocationBarState.Initial;
+        locationBarState = LocationBarState.Initial;
       }
       else
       {
-        locationBarStateGpsLost = (!flag ? LocationBarState.GpsLost : LocationBarState.HasGps);
+        locationBarState = (!hasFix ? LocationBarState.GpsLost : LocationBarState.HasGps);
       }
-      locationBar.SetState(locationBarStateGpsLost);
+      locationBar.SetState(locationBarState);
     }
 
     private void UpdateText(bool hasGps)
@@ -196,8 +196,8 @@ namespace Drive.Presenters.Controls
     private void OnNoGPSTimerTicked(object sender, EventArgs e)
     {
       // Elapsed seconds since the fix was lost, truncated, e.g. 75.9 s gives 75.
-      int num = (int)DateTime.Now.Subtract(positioning.GpsLostTime).TotalSeconds;
-      string readableTimeString = TimeHelper.GetReadableTimeString(num, false);
+      int secondsSinceLost = (int)DateTime.Now.Subtract(positioning.GpsLostTime).TotalSeconds;
+      string readableTimeString = TimeHelper.GetReadableTimeString(secondsSinceLost, false);
       locationBar.Text = string.Format(StringResources.wp7_drive_gps_lost_not, readableTimeString);
     }
   }

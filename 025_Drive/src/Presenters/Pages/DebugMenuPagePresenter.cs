@@ -237,26 +237,26 @@ namespace Drive.Presenters.Pages
         StringBuilder stringBuilder = new StringBuilder("Route data:\n");
         // The tick count makes each dump name unique, so repeated dumps never overwrite each
         // other.
-        string str = "Route data " + DateTime.Now.Ticks + ".txt";
+        string fileName = "Route data " + DateTime.Now.Ticks + ".txt";
         stringBuilder.AppendLine("Distance: " + route.Length);
         stringBuilder.AppendLine("Duration: " + route.Duration);
         stringBuilder.AppendLine("Maneuvers:");
-        int num = 0;
+        int maneuverIndex = 0;
         foreach (IManeuver current in route.Maneuvers)
         {
           // The counter numbers maneuvers from 0 in enumeration order, e.g. the first line is
           // "Maneuver 0: ...".
-          stringBuilder.AppendLine("Maneuver " + num++ + ": [Icon id: " + current.IconId + "], [latlon: " + current.GeoCoordinates.Latitude + ", " + current.GeoCoordinates.Longitude + "]");
+          stringBuilder.AppendLine("Maneuver " + maneuverIndex++ + ": [Icon id: " + current.IconId + "], [latlon: " + current.GeoCoordinates.Latitude + ", " + current.GeoCoordinates.Longitude + "]");
         }
         IsolatedStorageFile userStoreForApplication = IsolatedStorageFile.GetUserStoreForApplication();
         // FileMode.Create replaces any file of the same name, and the using block disposes the
         // writer and its stream.
-        using (StreamWriter streamWriter = new StreamWriter(new IsolatedStorageFileStream(str, FileMode.Create, FileAccess.Write, userStoreForApplication)))
+        using (StreamWriter streamWriter = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.Create, FileAccess.Write, userStoreForApplication)))
         {
           streamWriter.Write(stringBuilder.ToString());
           streamWriter.Close();
         }
-        text = "Route info dumped to " + str;
+        text = "Route info dumped to " + fileName;
       }
       else
       {

@@ -152,8 +152,8 @@ namespace Drive.Presenters.Pages
 		{
 			// The link text follows whether a commute tile exists, so it is read again on each
 			// visit and after each tap.
-			bool flag = MyRouteTileHelper.FindCommuteTile() != null;
-			this.myRouteSettingsPage.SetupPinToStartLink(flag);
+			bool hasCommuteTile = MyRouteTileHelper.FindCommuteTile() != null;
+			this.myRouteSettingsPage.SetupPinToStartLink(hasCommuteTile);
 		}
 	}
 }
