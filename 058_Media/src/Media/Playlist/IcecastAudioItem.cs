@@ -115,30 +115,30 @@ namespace Media.Playlist
             {
                 // ParseMetaData reports a length change; any field change below also raises
                 // MetaDataReadyEvent, at most once per response.
-                bool flag = this.ParseMetaData(e.Result);
+                bool changed = this.ParseMetaData(e.Result);
                 // Fields missing from this response keep the previous Next values, so they stay
                 // unchanged rather than being cleared.
                 if (this.NextTitle != this.title)
                 {
                     this.title = this.NextTitle;
-                    flag = true;
+                    changed = true;
                 }
                 if (this.NextArtist != this.artist)
                 {
                     this.artist = this.NextArtist;
-                    flag = true;
+                    changed = true;
                 }
                 if (this.NextAlbum != this.album)
                 {
                     this.album = this.NextAlbum;
-                    flag = true;
+                    changed = true;
                 }
                 if (this.NextAlbumArt != base.albumart)
                 {
                     base.albumart = this.NextAlbumArt;
-                    flag = true;
+                    changed = true;
                 }
-                if (flag && (this.MetaDataReadyEvent != null))
+                if (changed && (this.MetaDataReadyEvent != null))
                 {
                     this.MetaDataReadyEvent();
                 }
