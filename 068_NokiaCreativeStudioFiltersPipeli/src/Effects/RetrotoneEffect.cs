@@ -16,16 +16,16 @@ namespace Nokia.CreativeStudio.FiltersPipeline.Effects
 		private LookupImage m_vignette;
 		public RetrotoneEffect()
 		{
-			// Shared base curve lifting black to 45 and capping white at 236; composed with each
-			// channel curve below so one filter applies both.
-			Curve curve = new Curve(CurveInterpolation.Linear, new Point[]
+			// Shared base baseCurve lifting black to 45 and capping white at 236; composed with each
+			// channel baseCurve below so one filter applies both.
+			Curve baseCurve = new Curve(CurveInterpolation.Linear, new Point[]
 			{
 				new Point(0.0, 45.0),
 				new Point(33.0, 57.0),
 				new Point(178.0, 207.0),
 				new Point(255.0, 236.0)
 			});
-			Curve curve2 = new Curve(CurveInterpolation.Linear, new Point[]
+			Curve redCurve = new Curve(CurveInterpolation.Linear, new Point[]
 			{
 				new Point(10.0, 0.0),
 				new Point(34.0, 25.0),
@@ -33,7 +33,7 @@ namespace Nokia.CreativeStudio.FiltersPipeline.Effects
 				new Point(255.0, 246.0),
 				new Point(255.0, 255.0)
 			});
-			Curve curve3 = new Curve(CurveInterpolation.Linear, new Point[]
+			Curve greenCurve = new Curve(CurveInterpolation.Linear, new Point[]
 			{
 				new Point(0.0, 0.0),
 				new Point(37.0, 32.0),
@@ -41,7 +41,7 @@ namespace Nokia.CreativeStudio.FiltersPipeline.Effects
 				new Point(255.0, 250.0),
 				new Point(255.0, 255.0)
 			});
-			Curve curve4 = new Curve(CurveInterpolation.Linear, new Point[]
+			Curve blueCurve = new Curve(CurveInterpolation.Linear, new Point[]
 			{
 				new Point(0.0, 52.0),
 				new Point(29.0, 62.0),
@@ -51,15 +51,15 @@ namespace Nokia.CreativeStudio.FiltersPipeline.Effects
 				new Point(255.0, 239.0),
 				new Point(255.0, 255.0)
 			});
-			// Order is red, green, blue as passed to CurvesFilter; each entry is the base curve
-			// composed with that channel's curve.
-			Curve[] array = new Curve[]
+			// Order is red, green, blue as passed to CurvesFilter; each entry is the base baseCurve
+			// composed with that channel's baseCurve.
+			Curve[] channelCurves = new Curve[]
 			{
-				Curve.Compose(curve, curve2),
-				Curve.Compose(curve, curve3),
-				Curve.Compose(curve, curve4)
+				Curve.Compose(baseCurve, redCurve),
+				Curve.Compose(baseCurve, greenCurve),
+				Curve.Compose(baseCurve, blueCurve)
 			};
-			this.m_curvesFilter = new CurvesFilter(array[0], array[1], array[2]);
+			this.m_curvesFilter = new CurvesFilter(channelCurves[0], channelCurves[1], channelCurves[2]);
 			this.m_hslFilter = new HueSaturationLightnessFilter2
 			{
 				Saturation = PhotoshopAlike.CreateCurveFromHueRangeAdjustments(new PhotoshopAlike.HueRangeAdjustment[]
