@@ -14,26 +14,26 @@ namespace lanmeVo.Common_Classes
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            bool flag = false;
+            bool isVisible = false;
             // Any value that is not a bool or bool?, including null, counts as false and gives
             // Collapsed.
             if (value is bool)
             {
-                flag = (bool)value;
+                isVisible = (bool)value;
             }
             else if (value is bool?)
             {
                 bool? nullable = (bool?)value;
-                flag = nullable.GetValueOrDefault();
+                isVisible = nullable.GetValueOrDefault();
             }
             // The parameter must be a string that bool.Parse accepts. Other text throws
             // FormatException, and a non-string throws InvalidCastException.
             if ((parameter != null) && bool.Parse((string)parameter))
             {
-                flag = !flag;
+                isVisible = !isVisible;
             }
             // Example: value true with parameter "True" gives Collapsed.
-            if (flag)
+            if (isVisible)
             {
                 return Visibility.Visible;
             }
@@ -42,14 +42,14 @@ namespace lanmeVo.Common_Classes
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            bool flag = (value is Visibility) && (((Visibility)value) == Visibility.Visible);
+            bool result = (value is Visibility) && (((Visibility)value) == Visibility.Visible);
             // Unlike Convert, this uses ToString, so a non-string parameter is parsed from its
             // text.
             if ((parameter != null) && bool.Parse(parameter.ToString()))
             {
-                flag = !flag;
+                result = !result;
             }
-            return flag;
+            return result;
         }
     }
 
