@@ -47,8 +47,7 @@ namespace telneLia.Utils
                     installedAppList.Add(ia.AppName);
                 }
             }
-            string str = string.Join("_", installedAppList.ToArray());
-            return str;
+            return string.Join("_", installedAppList.ToArray());
         }
 
         /// <summary>
