@@ -140,43 +140,43 @@ namespace Mirovia.Media
 
             var newAudioData = new byte[bytesRead];
 
-            Stream str = new MemoryStream(audioData, 0, bytesRead);
+            Stream stream = new MemoryStream(audioData, 0, bytesRead);
 
             int oldDataPos = 0;
             var metaSize = 0;
             var metaData = new byte[] {};
-            while (str.Position < bytesRead)
+            while (stream.Position < bytesRead)
             {
                 if (mMetaLengthPending || mPendingMeta != null)
                 {
-                    metaData = ReadMetadataBlock(str, metaData);
+                    metaData = ReadMetadataBlock(stream, metaData);
                 }
                 else if (mLeftoverMetadata != 0)
                 {
-                    int leftoverRead = Math.Min(mLeftoverMetadata, bytesRead - (int)str.Position);
-                    str.Read(newAudioData, oldDataPos, leftoverRead);
+                    int leftoverRead = Math.Min(mLeftoverMetadata, bytesRead - (int)stream.Position);
+                    stream.Read(newAudioData, oldDataPos, leftoverRead);
                     oldDataPos += leftoverRead;
 
                     mLeftoverMetadata -= leftoverRead;
                     if (mLeftoverMetadata == 0)
                     {
-                        metaData = ReadMetadataBlock(str, metaData);
+                        metaData = ReadMetadataBlock(stream, metaData);
                     }
                 }
-                else if (str.Position + mMetaint > bytesRead)
+                else if (stream.Position + mMetaint > bytesRead)
                 {
-                    int howMuchLeft = bytesRead - (int)str.Position;
-                    str.Read(newAudioData, oldDataPos, howMuchLeft);
+                    int howMuchLeft = bytesRead - (int)stream.Position;
+                    stream.Read(newAudioData, oldDataPos, howMuchLeft);
                     oldDataPos += howMuchLeft;
 
                     mLeftoverMetadata = mMetaint - howMuchLeft;
                 }
                 else
                 {
-                    str.Read(newAudioData, oldDataPos, mMetaint);
+                    stream.Read(newAudioData, oldDataPos, mMetaint);
                     oldDataPos += mMetaint;
 
-                    metaData = ReadMetadataBlock(str, metaData);
+                    metaData = ReadMetadataBlock(stream, metaData);
                 }
             }
 
@@ -232,11 +232,11 @@ namespace Mirovia.Media
             throw new NotSupportedException();
         }
 
-        private byte[] ReadMetadataBlock(Stream str, byte[] metaData)
+        private byte[] ReadMetadataBlock(Stream stream, byte[] metaData)
         {
             if (mPendingMeta == null)
             {
-                int lengthByte = str.ReadByte();
+                int lengthByte = stream.ReadByte();
                 if (lengthByte < 0)
                 {
                     mMetaLengthPending = true;
@@ -250,7 +250,7 @@ namespace Mirovia.Media
                 mPendingMeta = new byte[lengthByte * 16];
                 mPendingMetaPos = 0;
             }
-            mPendingMetaPos += str.Read(mPendingMeta, mPendingMetaPos, mPendingMeta.Length - mPendingMetaPos);
+            mPendingMetaPos += stream.Read(mPendingMeta, mPendingMetaPos, mPendingMeta.Length - mPendingMetaPos);
             if (mPendingMetaPos < mPendingMeta.Length)
             {
                 return metaData;
