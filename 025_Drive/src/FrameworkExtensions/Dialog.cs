@@ -74,7 +74,7 @@ namespace Drive.FrameworkExtensions
             set { buttons.Orientation = value == ButtonLayout.Horizontal ? Orientation.Horizontal : Orientation.Vertical; }
         }
 
-        /// <summary>The callback runs when the closing animation ends; the stand-in has none, so at once either way.</summary>
+        /// <summary>The callback runs when the closing animation ends; this dialog has none, so at once either way.</summary>
         public bool CloseCallbackAfterAnimation { get; set; }
 
         public bool IsOpen
