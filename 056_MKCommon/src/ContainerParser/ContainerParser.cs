@@ -774,7 +774,7 @@ namespace ContainerParser
                         }
                         else
                         {
-                            sampleNumber = (uint)((Util.MK_Abs_S64(sampleTimeAfter) < Util.MK_Abs_S64(sampleTimeBefore)) ? sampleNumber + 1 : sampleNumber - 1);
+                            sampleNumber = (Util.MK_Abs_S64(sampleTimeAfter) < Util.MK_Abs_S64(sampleTimeBefore)) ? sampleNumber + 1 : sampleNumber - 1;
                             MKType.MK_ASSERT(!(0 == sampleNumber));
                         }
                         

@@ -16,12 +16,12 @@ namespace ElvaZo
         }
 
         public static uint MK_BSwap_U32(uint aVal) {
-            return (uint)((aVal >> 24) | (aVal << 24) | ((aVal >> 8) & 65280) | ((aVal & 65280) << 8));
+            return (aVal >> 24) | (aVal << 24) | ((aVal >> 8) & 65280) | ((aVal & 65280) << 8);
         }
 
         public static ulong MK_BSwap_U64(ulong aVal) {
             // Swaps each 32-bit half and exchanges the halves.
-            return (ulong)((ulong)MK_BSwap_U32((uint)aVal) << 32 | MK_BSwap_U32((uint)(aVal >> 32)));
+            return (ulong)MK_BSwap_U32((uint)aVal) << 32 | MK_BSwap_U32((uint)(aVal >> 32));
         }
     
         public static byte MK_LdB_U8 (byte[] data, uint offset) {
@@ -82,20 +82,20 @@ namespace ElvaZo
         }
 
         public static void MK_StB_U32 (byte[] aPtr, uint aIdx, uint aVal) {
-            aPtr[aIdx] = (byte)((uint)(aVal >> 24) & 255);
-            aPtr[1 + aIdx] = (byte)((uint)(aVal >> 16) & 255);
-            aPtr[2 + aIdx] = (byte)((uint)(aVal >> 8) & 255);
-            aPtr[3 + aIdx] = (byte)((uint)(aVal & 255));
+            aPtr[aIdx] = (byte)((aVal >> 24) & 255);
+            aPtr[1 + aIdx] = (byte)((aVal >> 16) & 255);
+            aPtr[2 + aIdx] = (byte)((aVal >> 8) & 255);
+            aPtr[3 + aIdx] = (byte)(aVal & 255);
         }
 
         public static void MK_StB_U64 (byte[] aPtr, uint aIdx, ulong aVal) {
-            aPtr[aIdx] = (byte)((ulong)(aVal >> 56) & 255);
-            aPtr[1 + aIdx] = (byte)((ulong)(aVal >> 48) & 255);
-            aPtr[2 + aIdx] = (byte)((ulong)(aVal >> 40) & 255);
-            aPtr[3 + aIdx] = (byte)((ulong)(aVal >> 32) & 255);
-            aPtr[4 + aIdx] = (byte)((ulong)(aVal >> 24) & 255);
-            aPtr[5 + aIdx] = (byte)((ulong)(aVal >> 16) & 255);
-            aPtr[6 + aIdx] = (byte)((ulong)(aVal >> 8) & 255);
+            aPtr[aIdx] = (byte)((aVal >> 56) & 255);
+            aPtr[1 + aIdx] = (byte)((aVal >> 48) & 255);
+            aPtr[2 + aIdx] = (byte)((aVal >> 40) & 255);
+            aPtr[3 + aIdx] = (byte)((aVal >> 32) & 255);
+            aPtr[4 + aIdx] = (byte)((aVal >> 24) & 255);
+            aPtr[5 + aIdx] = (byte)((aVal >> 16) & 255);
+            aPtr[6 + aIdx] = (byte)((aVal >> 8) & 255);
             aPtr[7 + aIdx] = (byte)(aVal & 255);
         }
 

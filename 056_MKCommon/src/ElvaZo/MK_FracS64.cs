@@ -64,7 +64,7 @@ namespace ElvaZo
             long _MK_Frac_GCDivS64_tmp, _MK_Frac_GCDivS64_sav;
             do
             {
-                _MK_Frac_GCDivS64_tmp = (long)(aVal1 % aVal2);
+                _MK_Frac_GCDivS64_tmp = aVal1 % aVal2;
                 aVal1 = aVal2;
                 _MK_Frac_GCDivS64_sav = 0;
                 aVal2 = _MK_Frac_GCDivS64_tmp;

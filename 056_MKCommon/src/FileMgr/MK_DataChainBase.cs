@@ -413,7 +413,7 @@ namespace FileMgr
 
 			// The stated length is capped to the real array length, so a bad length can never read
 			// past the data.
-			MK_U32 end = (MK_U32)aSample.MK_Sample_GetDataLen();
+			MK_U32 end = aSample.MK_Sample_GetDataLen();
 			if(null == data)
 			{
 				end = 0;
@@ -913,7 +913,7 @@ namespace FileMgr
 		 */
 		public MK_RES _MK_DataChainBase_GetTrackCnt()
 		{
-			return (MK_RES)(mTracks.Count);
+			return mTracks.Count;
 		}
 
 		/*

@@ -128,7 +128,7 @@ namespace FileMgr
 			byte[] moov_b = new byte[moovSize];
 			r = this.mFile.MK_File_Read(moov_b, moovSize);
 			this.mBase.mBuf.Reserve(r);
-			r = (int)this.mBase.mBuf.Write(moov_b, r);
+			r = this.mBase.mBuf.Write(moov_b, r);
 			
 			if (0 > r)
 			{
@@ -360,7 +360,7 @@ namespace FileMgr
 				}
 				else
 				{
-					if (MKResult.MK_FAIL((t = this.mBase.MK_DataChainBase_FileBoxCallback_Start((string)this.mFileName, (long)0))))
+					if (MKResult.MK_FAIL((t = this.mBase.MK_DataChainBase_FileBoxCallback_Start(this.mFileName, (long)0))))
 					{
 						Log.MK_LOGERR("MK_DataChainBase_FileBoxCallback_Start failed %x", t);
 						return t;
@@ -385,7 +385,7 @@ namespace FileMgr
 					
 					if (0L == this.mBase.mCurItem.MK_Item_GetDur())
 					{
-						long dur = (long)(this.mBase.mContainerParser.MK_ContainerParser_GetDuration() - this.mBase.mCurItem.MK_Item_GetStart());
+						long dur = this.mBase.mContainerParser.MK_ContainerParser_GetDuration() - this.mBase.mCurItem.MK_Item_GetStart();
 						if (dur > 0)
 						{
 							this.mBase.mCurItem.MK_Item_SetDur(dur);
@@ -538,7 +538,7 @@ namespace FileMgr
 			
 			r = this.mFile.MK_File_Read(input, READ_SIZE);
 			this.mBase.mBuf.Reserve(r);
-			r = (int)this.mBase.mBuf.Write(input, r);
+			r = this.mBase.mBuf.Write(input, r);
 			if (0 > r)
 			{
 				Log.MK_LOGERR("<DataChainFile> Failed to read data (error code = {0})", r);
@@ -680,7 +680,7 @@ namespace FileMgr
 			count = 0;
 			while (count < this.mBase._MK_DataChainBase_GetTrackCnt())
 			{
-				MK_Track t = (MK_Track)this.mBase._MK_DataChainBase_GetTrack(count);
+				MK_Track t = this.mBase._MK_DataChainBase_GetTrack(count);
 				track = t;
 				if (null != t && MKResult.MK_OK(track.MK_Track_GetPosition(ref aTime, ref aItemTime, ref url)))
 				{

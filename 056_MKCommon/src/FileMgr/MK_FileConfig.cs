@@ -30,7 +30,7 @@ namespace FileMgr
         {
             // The configured value goes through MK_Time_Scale with 1000 and 1 before the cast. The
             // uint cast drops the high bits of any result that does not fit.
-            return (uint)ElvaZo.Time.MK_Time_Scale((long)mCommon.MK_Config_GetTimeOutDataAfter(), 1000, 1, false);
+            return (uint)ElvaZo.Time.MK_Time_Scale(mCommon.MK_Config_GetTimeOutDataAfter(), 1000, 1, false);
         }
 
         public uint MK_FileConfig_GetStatInterval()
@@ -45,7 +45,7 @@ namespace FileMgr
         {
             // Scaled with the same arguments as the data timeout, so both timeouts come back in
             // the same unit.
-            return (uint)ElvaZo.Time.MK_Time_Scale((long)mNetwork.MK_Net_Config_GetTimeOutAfter(), 1000, 1, false);
+            return (uint)ElvaZo.Time.MK_Time_Scale(mNetwork.MK_Net_Config_GetTimeOutAfter(), 1000, 1, false);
         }
 
         public string MK_FileConfig_GetUserAgentStr()

@@ -1788,7 +1788,7 @@ namespace FileMgr
             {
                 MK_Track track = null;
 
-                if (null != (track = it as MK_Track))
+                if (null != (track = it))
                 {
                     track.MK_Track_Flush();
                 }
@@ -1803,7 +1803,7 @@ namespace FileMgr
             {
                 MK_Track track = null;
 
-                if (null != (track = it as MK_Track))
+                if (null != (track = it))
                 {
                     track.MK_Track_Free();
 

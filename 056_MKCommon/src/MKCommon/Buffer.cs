@@ -275,7 +275,7 @@ namespace MKCommon
                 k = (ElvaZo.Util.MK_Min_U32(aN, (BSz - WIdx)));
                 lock (this)
                 {
-                    System.Buffer.BlockCopy(aBuf, ((int)(aOffset)), Buf, ((int)(WIdx)), ((int)(k)));
+                    System.Buffer.BlockCopy(aBuf, aOffset, Buf, ((int)(WIdx)), ((int)(k)));
                     if (aN != k)
                     {
                         // The wrapped part is copied from aOffset+k in the source, keeping the
@@ -316,10 +316,10 @@ namespace MKCommon
                 k = (ElvaZo.Util.MK_Min_U32(aN, (BSz - WIdx)));
                 lock (this)
                 {
-                    System.Buffer.BlockCopy(aBuf, ((int)(0)), Buf, ((int)(WIdx)), ((int)(k)));
+                    System.Buffer.BlockCopy(aBuf, 0, Buf, ((int)(WIdx)), ((int)(k)));
                     if (aN != k)
                     {
-                        System.Buffer.BlockCopy(aBuf, ((int)(k)), Buf, ((int)(0)), ((int)(aN - k)));
+                        System.Buffer.BlockCopy(aBuf, ((int)(k)), Buf, 0, ((int)(aN - k)));
                     }
                     _MK_RBuf_WAdv(aN);
                 }

@@ -84,8 +84,8 @@ namespace MediaHeaderParser
                     return ElvaZo.MKResult.MK_E_FAIL;
                 // The SPS codes dimensions in 16x16 macroblocks less one, so a value of 79 gives
                 // (79+1)*16 = 1280 pixels; cropping is not applied here.
-                aInfo.mWidth = (uint)(sPS.pic_width_in_mbs_minus1 + 1) * 16;
-                aInfo.mHeight = (uint)(sPS.pic_height_in_map_units_minus1 + 1) * 16;
+                aInfo.mWidth = (sPS.pic_width_in_mbs_minus1 + 1) * 16;
+                aInfo.mHeight = (sPS.pic_height_in_map_units_minus1 + 1) * 16;
                 aInfo.mProfileIndication = (byte)sPS.profile_idc;
                 // Reads the byte after profile_idc directly from the buffer, so aSPS must hold at
                 // least three bytes including the NAL header.

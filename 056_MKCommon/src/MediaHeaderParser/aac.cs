@@ -168,7 +168,7 @@ namespace MediaHeaderParser
             }
 
             Bitstream.BitWriterFinalize(hw);
-            aStreamMuxConfigDataLen = (UInt32)Bitstream.BitWriterTell(hw);
+            aStreamMuxConfigDataLen = Bitstream.BitWriterTell(hw);
             aStreamMuxConfigData = new Byte[aStreamMuxConfigDataLen];
             Buffer.BlockCopy(audioStreamMuxBuffer, 0, aStreamMuxConfigData, 0, (int)aStreamMuxConfigDataLen);
             return MKResult.MK_S_OK;

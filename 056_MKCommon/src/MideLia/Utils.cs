@@ -105,7 +105,7 @@ namespace MideLia
             Int64 time;
 
             time = (aTime / aRes) << 32;
-            time += ((aTime % aRes << 32) + (UInt32)((aRnd) ? (aRes >> 1) : 0)) / aRes;
+            time += ((aTime % aRes << 32) + ((aRnd) ? (aRes >> 1) : 0)) / aRes;
             return time;
         }
 

@@ -461,7 +461,7 @@ namespace MKNet.HTTP
 				else
 				{
 					// No more content
-					BytesSent += aOBuf.WriteAll((byte)kZero);
+					BytesSent += aOBuf.WriteAll(kZero);
 					BytesSent += aOBuf.WriteAll(kDoubleEOL);
 					// Stop, don't continue
 				}
@@ -686,7 +686,7 @@ namespace MKNet.HTTP
 						if (0 == sCnt)
 							return Action.Continue;
 
-						sCnt = (int)Math.Min(sCnt, (CurrentChunkLength - CurrentChunkReceived));
+						sCnt = Math.Min(sCnt, (CurrentChunkLength - CurrentChunkReceived));
 						BytesReceived += sCnt;
 						CurrentChunkReceived += sCnt;
 						if (!_OnEntityIn(sBuf, sOff, sCnt))
