@@ -411,7 +411,7 @@ namespace Mirovia.Media {
             aacformat.FormatTag = 255;
             aacformat.Channels = (short)(frame.Channels == Channel.Mono ? 1 : 2);
             aacformat.SamplesPerSec = frame.SamplingRate;
-            aacformat.AverageBytesPerSecond = (int) frame.SamplingRate*2;
+            aacformat.AverageBytesPerSecond = frame.SamplingRate*2;
             aacformat.BitsPerSample = 16;
             aacformat.BlockAlign = (short)(aacformat.BitsPerSample * aacformat.Channels / 8);
             aacformat.Size = 2;
