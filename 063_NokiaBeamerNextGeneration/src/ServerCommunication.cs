@@ -91,7 +91,7 @@ namespace Nokia.Beamer.NextGeneration
                 // the remaining handlers are skipped and the exception propagates out of this
                 // method.
                 Delegate[] invocationList = this.BeamerServerConnected.GetInvocationList();
-                for (int i = 0; i < (int)invocationList.Length; i++)
+                for (int i = 0; i < invocationList.Length; i++)
                 {
                     EventHandler eventHandler = (EventHandler)invocationList[i];
                     eventHandler(this, e);
@@ -105,7 +105,7 @@ namespace Nokia.Beamer.NextGeneration
                 // Same per-handler forwarding as Connected, passing the connection's
                 // ErrorEventArgs through unchanged.
                 Delegate[] invocationList = this.BeamerServerConnectFailed.GetInvocationList();
-                for (int i = 0; i < (int)invocationList.Length; i++)
+                for (int i = 0; i < invocationList.Length; i++)
                 {
                     ErrorEventHandler errorEventHandler = (ErrorEventHandler)invocationList[i];
                     errorEventHandler(this, e);

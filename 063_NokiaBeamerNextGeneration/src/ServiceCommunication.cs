@@ -70,7 +70,7 @@ namespace Nokia.Beamer.NextGeneration
                 this.CheckDisposedStatus();
                 try
                 {
-                    return (BeamerServiceMode)this.m_RTWrapper.GetMode();
+                    return this.m_RTWrapper.GetMode();
                 }
                 catch (AccessViolationException ex)
                 {
