@@ -14,10 +14,9 @@ namespace MKCommon {
       MKType.MK_ASSERT(MK_MediaInfo.MK_MediaType.kMediaType_Sub == mType && 
         MK_MediaInfo.MK_MediaFormat.kMediaFormat_Tx3g == mFormat);
 
-      _MK_TrackInfo_Sub this2 = this;
-      aLanguage[0] = this2.mLanguage[0];
-      aLanguage[1] = this2.mLanguage[1];
-      aLanguage[2] = this2.mLanguage[2];
+      aLanguage[0] = mLanguage[0];
+      aLanguage[1] = mLanguage[1];
+      aLanguage[2] = mLanguage[2];
     }
   }
 }
