@@ -76,34 +76,34 @@ namespace Drive.Utils
             //NMEA sentence: $GPGLL,5300.97916,N,00259.98174,W,125926,A,,*42
             //GLL is very similar to $GPRMC but without any date or speed information.
 
-            StringBuilder string1 = new StringBuilder();
-            string1.Append("$GPGLL,");
-            string1.Append(strlat);
-            string1.Append(strlon);
-            string1.Append(time);
-            string1.Append(",A,,*");
-            string1.Append(GetChecksum(string1.ToString()));
+            StringBuilder gllSentence = new StringBuilder();
+            gllSentence.Append("$GPGLL,");
+            gllSentence.Append(strlat);
+            gllSentence.Append(strlon);
+            gllSentence.Append(time);
+            gllSentence.Append(",A,,*");
+            gllSentence.Append(GetChecksum(gllSentence.ToString()));
 
             //NMEA sentence: $GPGGA,125926.752,5300.97916,N,00259.98174,W,0,00,1.0,0.0,M,0.0,M,,,*4f
-            var strace = new StringBuilder();
-            strace.Append("$GPGGA,");
-            strace.Append(time);
-            strace.Append(",");
-            strace.Append(strlat);
-            strace.Append(strlon);
-            strace.Append("49,08,1.0,0.0,M,0.0,M,,*");
-            strace.Append(GetChecksum(strace.ToString()));
+            var ggaSentence = new StringBuilder();
+            ggaSentence.Append("$GPGGA,");
+            ggaSentence.Append(time);
+            ggaSentence.Append(",");
+            ggaSentence.Append(strlat);
+            ggaSentence.Append(strlon);
+            ggaSentence.Append("49,08,1.0,0.0,M,0.0,M,,*");
+            ggaSentence.Append(GetChecksum(ggaSentence.ToString()));
 
             //NMEA sentence: $GPGSA,A,3,25,20,23,24,16,13,11,1,4,,,,1.763,0.931,1.497*33
-            string string2 = "$GPGSA,A,3,25,20,23,24,16,13,11,1,4,,,,1.763,0.931,1.497*33";
+            string gsaSentence = "$GPGSA,A,3,25,20,23,24,16,13,11,1,4,,,,1.763,0.931,1.497*33";
 
             //NMEA sentence: $GPRMC,125927,A,5300.97916,N,00259.98174,W,000.0,360.0,120598,,,A*51
-            StringBuilder string3 = new StringBuilder();
-            string3.Append("$GPRMC,");
-            string3.Append(time);
-            string3.Append(",A,");
-            string3.Append(strlat);
-            string3.Append(strlon);
+            StringBuilder rmcSentence = new StringBuilder();
+            rmcSentence.Append("$GPRMC,");
+            rmcSentence.Append(time);
+            rmcSentence.Append(",A,");
+            rmcSentence.Append(strlat);
+            rmcSentence.Append(strlon);
 
             var speed = location.Speed;
             if (Double.IsNaN(speed))
@@ -112,9 +112,9 @@ namespace Drive.Utils
             }
 
             // Speed in m/s divided by 0.514444 gives knots: 10 m/s is 019.4.
-            string3.Append((speed / 0.514444).ToString("000.0", CultureInfo.InvariantCulture));
+            rmcSentence.Append((speed / 0.514444).ToString("000.0", CultureInfo.InvariantCulture));
 
-            string3.Append(",");
+            rmcSentence.Append(",");
 
             var course = location.Course;
             if (Double.IsNaN(course))
@@ -122,13 +122,13 @@ namespace Drive.Utils
                 course = 0.0;
             }
 
-            string3.Append((course).ToString("000.0", CultureInfo.InvariantCulture));
-            string3.Append(",");
-            string3.Append(DateTime.UtcNow.ToString("ddMMyy"));
-            string3.Append(",0.0,E,*");
-            string3.Append(GetChecksum(string3.ToString()));
+            rmcSentence.Append((course).ToString("000.0", CultureInfo.InvariantCulture));
+            rmcSentence.Append(",");
+            rmcSentence.Append(DateTime.UtcNow.ToString("ddMMyy"));
+            rmcSentence.Append(",0.0,E,*");
+            rmcSentence.Append(GetChecksum(rmcSentence.ToString()));
 
-            return string1 + Environment.NewLine + strace + Environment.NewLine + string2 + Environment.NewLine + string3;
+            return gllSentence + Environment.NewLine + ggaSentence + Environment.NewLine + gsaSentence + Environment.NewLine + rmcSentence;
         }
 
         /// <summary>
