@@ -82,7 +82,7 @@ namespace Drive.Controls
             double size = AppResources.Get<double>("UI_Halo_Size");
             // Rounded to whole pixels after screen scaling, for example 100 at factor 1.5 gives
             // 150, so MaxSize is 150 and maxRadius is 75.
-            size = (double)Math.Round(size * ScreenResolutionHelper.ScaleFactor);
+            size = Math.Round(size * ScreenResolutionHelper.ScaleFactor);
 
             mapIconSize = new Size(size, size);
 

@@ -44,7 +44,7 @@ namespace Drive.Utils
         {
             // Degrees become NMEA ddmm.mmm: 60.5 gives 60*100 + 0.5*60 = 6030.000.
             var lat = Math.Floor(Math.Abs(location.Latitude));
-            var latfinal = (double)((lat * 100) + (Math.Abs(location.Latitude) - lat) * 60.0);
+            var latfinal = (lat * 100) + (Math.Abs(location.Latitude) - lat) * 60.0;
             string strlat = latfinal.ToString("0000.000", CultureInfo.InvariantCulture);
 
             // Exactly 0 is written as S (or W below); only positive values get N or E.
@@ -58,7 +58,7 @@ namespace Drive.Utils
             }
 
             var lon = Math.Floor(Math.Abs(location.Longitude));
-            var lonfinal = (double)((lon * 100) + (Math.Abs(location.Longitude) - lon) * 60.0);
+            var lonfinal = (lon * 100) + (Math.Abs(location.Longitude) - lon) * 60.0;
             string strlon = lonfinal.ToString("00000.000", CultureInfo.InvariantCulture);
 
             if (location.Longitude > 0)
