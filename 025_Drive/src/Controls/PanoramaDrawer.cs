@@ -109,9 +109,7 @@ namespace Drive.Controls
         public PanoramaDrawer()
         {
             this.InitializeComponent();
-            // Same value as DEFAULT_VISIBLE_ITEM_HEIGHT. The two must agree or ClosedHeight
-            // changes meaning.
-            this.visibleItemHeight = 156.0;
+            this.visibleItemHeight = DEFAULT_VISIBLE_ITEM_HEIGHT;
             // Resize recomputes the resting offset without animating, so the closed drawer stays
             // pinned to the bottom.
             base.SizeChanged += delegate(object s, SizeChangedEventArgs e)
@@ -126,7 +124,7 @@ namespace Drive.Controls
             this.ItemsContainer.ManipulationCompleted += new EventHandler<ManipulationCompletedEventArgs>(this.OnVerticalDragCompleted);
             // A transparent default header keeps a 132-unit grab area. Null brush would not be
             // hit-testable, so drags would not register.
-            this.Header = new Border { Height = 132.0, Background = new SolidColorBrush { Color = Color.FromArgb(0, 0, 0, 0) } };
+            this.Header = new Border { Height = DEFAULT_HEADER_HEIGHT, Background = new SolidColorBrush { Color = Color.FromArgb(0, 0, 0, 0) } };
         }
         
         /// <summary>
@@ -389,11 +387,11 @@ namespace Drive.Controls
                     this.Close();
                 }
             }
-            else if (e.FinalVelocities.LinearVelocity.Y > 1000.0)
+            else if (e.FinalVelocities.LinearVelocity.Y > FLICK_MIN_SPEED)
             {
                 this.Close();
             }
-            else if (-e.FinalVelocities.LinearVelocity.Y > 1000.0)
+            else if (-e.FinalVelocities.LinearVelocity.Y > FLICK_MIN_SPEED)
             {
                 this.Open();
             }

@@ -30,7 +30,7 @@ namespace Drive.Services {
             UsingDaylight = HasDaylight();
 
             if (reevaluationTimer == null) {
-                this.reevaluationTimer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(5) };
+                this.reevaluationTimer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(REEVALUATION_INTERVAL_MINUTES) };
             }
 
             // The handler is added on every call, so starting twice without stopping makes it run
