@@ -24,34 +24,34 @@ namespace ElvaZo
         public int MK_CStr_ToBoolOp (string aStr) {
             // Unknown or empty text gives -1, which is MK_kBoolOpInvalid. Return values match the
             // MK_kBoolOp constants.
-            int _MK_CStrToBoolOp_rv = -1;
+            int _MK_CStrToBoolOp_rv = MK_kBoolOpInvalid;
             MKType.MK_ASSERT (null != aStr);
 
             if (aStr.Length == 0) {
             }
             else if (aStr == "<") {
-                _MK_CStrToBoolOp_rv = 0;
+                _MK_CStrToBoolOp_rv = MK_kBoolOpLess;
             }
             else if (aStr == "<=") {
-                _MK_CStrToBoolOp_rv = 1;
+                _MK_CStrToBoolOp_rv = MK_kBoolOpLessEq;
             }
             else if (aStr == ">") {
-                _MK_CStrToBoolOp_rv = 2;
+                _MK_CStrToBoolOp_rv = MK_kBoolOpGreater;
             }
             else if (aStr == ">=") {
-                _MK_CStrToBoolOp_rv = 3;
+                _MK_CStrToBoolOp_rv = MK_kBoolOpGreaterEq;
             }
             else if (aStr == "==") {
-                _MK_CStrToBoolOp_rv = 4;
+                _MK_CStrToBoolOp_rv = MK_kBoolOpEq;
             }
             else if (aStr == "!=") {
-                _MK_CStrToBoolOp_rv = 5;
+                _MK_CStrToBoolOp_rv = MK_kBoolOpNotEq;
             }
             else if (aStr == "[]") {
-                _MK_CStrToBoolOp_rv = 6;
+                _MK_CStrToBoolOp_rv = MK_kBoolOpIn;
             }
             else if ((aStr == "![]") || (aStr == "][")) {
-                _MK_CStrToBoolOp_rv = 7;
+                _MK_CStrToBoolOp_rv = MK_kBoolOpNotIn;
             }
 
             return _MK_CStrToBoolOp_rv;
@@ -63,14 +63,14 @@ namespace ElvaZo
          */
         public static string MK_BoolOp_ToCStr (int aOp) {
             switch (aOp) {
-            case 0  : return "<";
-            case 1  : return "<=";
-            case 2  : return ">";
-            case 3  : return ">=";
-            case 4  : return "==";
-            case 5  : return "!=";
-            case 6  : return "[]";
-            case 7  : return "![]";
+            case MK_kBoolOpLess: return "<";
+            case MK_kBoolOpLessEq: return "<=";
+            case MK_kBoolOpGreater: return ">";
+            case MK_kBoolOpGreaterEq: return ">=";
+            case MK_kBoolOpEq: return "==";
+            case MK_kBoolOpNotEq: return "!=";
+            case MK_kBoolOpIn: return "[]";
+            case MK_kBoolOpNotIn: return "![]";
             default : return "";
             }
         }
@@ -82,14 +82,14 @@ namespace ElvaZo
          */
         public MK_BoolOp_SFunc MK_BoolOp_ToSFunc (int aOp) {
             switch (aOp) {
-            case 0  : return new MK_BoolOp_SFunc(MK_BoolOp_SLess);
-            case 1  : return new MK_BoolOp_SFunc(MK_BoolOp_SLessEq);
-            case 2  : return new MK_BoolOp_SFunc(MK_BoolOp_SGreater);
-            case 3  : return new MK_BoolOp_SFunc(MK_BoolOp_SGreaterEq);
-            case 4  : return new MK_BoolOp_SFunc(MK_BoolOp_SEq);
-            case 5  : return new MK_BoolOp_SFunc(MK_BoolOp_SNotEq);
-            case 6  : return new MK_BoolOp_SFunc(MK_BoolOp_SIn);
-            case 7  : return new MK_BoolOp_SFunc(MK_BoolOp_SNotIn);
+            case MK_kBoolOpLess: return new MK_BoolOp_SFunc(MK_BoolOp_SLess);
+            case MK_kBoolOpLessEq: return new MK_BoolOp_SFunc(MK_BoolOp_SLessEq);
+            case MK_kBoolOpGreater: return new MK_BoolOp_SFunc(MK_BoolOp_SGreater);
+            case MK_kBoolOpGreaterEq: return new MK_BoolOp_SFunc(MK_BoolOp_SGreaterEq);
+            case MK_kBoolOpEq: return new MK_BoolOp_SFunc(MK_BoolOp_SEq);
+            case MK_kBoolOpNotEq: return new MK_BoolOp_SFunc(MK_BoolOp_SNotEq);
+            case MK_kBoolOpIn: return new MK_BoolOp_SFunc(MK_BoolOp_SIn);
+            case MK_kBoolOpNotIn: return new MK_BoolOp_SFunc(MK_BoolOp_SNotIn);
             default : return null;
             }
         }
@@ -101,14 +101,14 @@ namespace ElvaZo
          */
         public MK_BoolOp_IFunc MK_BoolOp_ToIFunc (int aOp) {
             switch (aOp) {
-            case 0  : return new MK_BoolOp_IFunc(MK_BoolOp_ILess);
-            case 1  : return new MK_BoolOp_IFunc(MK_BoolOp_ILessEq);
-            case 2  : return new MK_BoolOp_IFunc(MK_BoolOp_IGreater);
-            case 3  : return new MK_BoolOp_IFunc(MK_BoolOp_IGreaterEq);
-            case 4  : return new MK_BoolOp_IFunc(MK_BoolOp_IEq);
-            case 5  : return new MK_BoolOp_IFunc(MK_BoolOp_INotEq);
-            case 6  : return new MK_BoolOp_IFunc(MK_BoolOp_IIn);
-            case 7  : return new MK_BoolOp_IFunc(MK_BoolOp_INotIn);
+            case MK_kBoolOpLess: return new MK_BoolOp_IFunc(MK_BoolOp_ILess);
+            case MK_kBoolOpLessEq: return new MK_BoolOp_IFunc(MK_BoolOp_ILessEq);
+            case MK_kBoolOpGreater: return new MK_BoolOp_IFunc(MK_BoolOp_IGreater);
+            case MK_kBoolOpGreaterEq: return new MK_BoolOp_IFunc(MK_BoolOp_IGreaterEq);
+            case MK_kBoolOpEq: return new MK_BoolOp_IFunc(MK_BoolOp_IEq);
+            case MK_kBoolOpNotEq: return new MK_BoolOp_IFunc(MK_BoolOp_INotEq);
+            case MK_kBoolOpIn: return new MK_BoolOp_IFunc(MK_BoolOp_IIn);
+            case MK_kBoolOpNotIn: return new MK_BoolOp_IFunc(MK_BoolOp_INotIn);
             default : return null;
             }
         }

@@ -431,7 +431,7 @@ namespace FileMgr
 			uint mfraSize = 0;
 			
 			filesize = this.mFile.MK_File_Size();
-			offset = filesize - 16;
+			offset = filesize - READ_SIZE_MFRO;
 		
 			_res = this.mFile.MK_File_Seek(offset, System.IO.SeekOrigin.Begin);
 			if (_res < 0)

@@ -195,11 +195,11 @@ namespace MKNet
 			{
 				// The code is OR'd without masking, so any bits it carries above the low 12 end up
 				// in the result as well.
-				return( 0x02000000 | aCode );
+				return( MK_S_HTTP | aCode );
 			}
 			// Because of the OR, a negative aCode sets many high bits and can overwrite the
 			// category part of the result.
-			return unchecked( (int)0x81F00000 ) | aCode;
+			return MK_E_HTTP | aCode;
 		}
 
 		/// <summary>

@@ -294,8 +294,8 @@ namespace MediaHeaderParser
         {
               int retValue = 0;
 	          sps.profile_idc= (uint)VLC.u_v(8, "SPS: profile_idc", s);
-	            if (sps.profile_idc != 66 && sps.profile_idc != 77 && sps.profile_idc != 88 && sps.profile_idc != 100 &&
-                    sps.profile_idc != 110 && sps.profile_idc != 122 && sps.profile_idc != 144)
+	            if (sps.profile_idc != 66 && sps.profile_idc != 77 && sps.profile_idc != 88 && sps.profile_idc != FREXT_HP &&
+                    sps.profile_idc != FREXT_Hi10P && sps.profile_idc != FREXT_Hi422 && sps.profile_idc != FREXT_Hi444)
 	            {
 		            return retValue;
 	            }
