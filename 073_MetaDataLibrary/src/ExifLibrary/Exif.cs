@@ -228,7 +228,7 @@ namespace ExifLibrary
 
                     if (field.IsIFD())
                     {
-                        WriteLong(offsetTags + IFD_VALUEOFFSET_OFFSET, offsetEncodedSubIFDs - (uint)TIFF_OFFSET);
+                        WriteLong(offsetTags + IFD_VALUEOFFSET_OFFSET, offsetEncodedSubIFDs - TIFF_OFFSET);
                         offsetEncodedSubIFDs += EncodeIFD(offsetEncodedSubIFDs, field.ChildFields, true);
                     }
                     else
@@ -236,7 +236,7 @@ namespace ExifLibrary
                         uint dataLength = (uint)(field.Count * ExifTypeInfo[field.Type].Size);
                         if (dataLength > TAG_MAX_INTERNAL_DATA_LENGTH)
                         {
-                            WriteLong(offsetTags + IFD_VALUEOFFSET_OFFSET, offsetEncodedSubIFDs - (uint)TIFF_OFFSET);
+                            WriteLong(offsetTags + IFD_VALUEOFFSET_OFFSET, offsetEncodedSubIFDs - TIFF_OFFSET);
                             WriteBytes(offsetEncodedSubIFDs, field.ValueData);
                             offsetEncodedSubIFDs += dataLength;
 
@@ -251,7 +251,7 @@ namespace ExifLibrary
                     offsetTags += IFD_FIELD_SIZE; //0x0c        
                 }
 
-                WriteLong(offsetTags, nextIFDIsZero ? 0 : offsetEncodedSubIFDs - (uint)TIFF_OFFSET);
+                WriteLong(offsetTags, nextIFDIsZero ? 0 : offsetEncodedSubIFDs - TIFF_OFFSET);
 
                 return offsetEncodedSubIFDs - startOffset;
             }
@@ -438,7 +438,7 @@ namespace ExifLibrary
 
             public override string ToString()
             {
-                string result = "[ " + ExifTagDictionary.GetName(mTag) + ", " + ExifTypeInfo[mType].Name + ", " + ((UInt32)mCount).ToString() + ", ";
+                string result = "[ " + ExifTagDictionary.GetName(mTag) + ", " + ExifTypeInfo[mType].Name + ", " + mCount.ToString() + ", ";
 
                 if (IsIFD())
                 {
@@ -453,7 +453,7 @@ namespace ExifLibrary
                     if (mValueData != null)
                         result += "{" + mValueData.Count() + "} ]\n";
                     else
-                        result += ((UInt32)mValueOffset).ToString() + " ]\n";
+                        result += mValueOffset.ToString() + " ]\n";
 
                 return result;
             }
@@ -975,8 +975,8 @@ namespace ExifLibrary
             mExifData.SetTagValue(ifdExif.ChildFields, 0xA000, a1, ExifType.Undefined);
 
             mExifData.SetTagValue(ifdExif.ChildFields, 0xA001, (UInt16)1, ExifType.Short);
-            mExifData.SetTagValue(ifdExif.ChildFields, 0xA002, (UInt16)width, ExifType.Short);
-            mExifData.SetTagValue(ifdExif.ChildFields, 0xA003, (UInt16)height, ExifType.Short);
+            mExifData.SetTagValue(ifdExif.ChildFields, 0xA002, width, ExifType.Short);
+            mExifData.SetTagValue(ifdExif.ChildFields, 0xA003, height, ExifType.Short);
 
             mExifData.IFD = new List<List<IfdField>>();
             mExifData.IFD.Add(new List<IfdField>());

@@ -266,7 +266,7 @@ namespace MetaDataLibrary
                     mDataArray = new byte[byteLength];
 
                     // A single Read call is relied on to fill the whole array.
-                    imageStream.Read( mDataArray, 0, (int)byteLength );
+                    imageStream.Read( mDataArray, 0, byteLength );
                     mJpegMarkerSet = new JpegMarkerSet( mDataArray );
                     // If exif is there and if it was already loaded allready -> update/overwrite Exif header with this image's width and height 
                     // set image orientation to 1
