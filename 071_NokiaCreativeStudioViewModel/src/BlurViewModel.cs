@@ -382,7 +382,7 @@ namespace Nokia.CreativeStudio.ViewModel
             BlurSelectionCommand = new DelegateCommand(OnBlurSelectionCommand);
             // Border thickness of the on-screen area; the default tilt band uses it to push its
             // side borders off screen.
-            LineThickness = (int)2;
+            LineThickness = 2;
         }
 
         /// <summary>
