@@ -132,20 +132,20 @@ namespace Nokia.SpamFilter.Agent
                 _callOrigin = annotation.CreateInstance("Nokia.SpamFilter.CallOrigin.CallOrigin");
 
                 //Call annotation
-                System.Reflection.EventInfo e1 = _callOrigin.GetType().GetEvent("RequestCallAnnotation");
+                System.Reflection.EventInfo annotationEvent = _callOrigin.GetType().GetEvent("RequestCallAnnotation");
 
                 // The handler is bound by its method name, so renaming OnCallOriginRequested or
                 // OnCallIdentifierRequested breaks this only at runtime. IsChinaVariant must be
                 // set before Initialize, because it is read only here.
                 string handlerName = IsChinaVariant ? "OnCallOriginRequested" : "OnCallIdentifierRequested";
-                Delegate h1 = Delegate.CreateDelegate(e1.EventHandlerType, this, handlerName);
-                e1.AddEventHandler(_callOrigin, h1);
+                Delegate annotationHandler = Delegate.CreateDelegate(annotationEvent.EventHandlerType, this, handlerName);
+                annotationEvent.AddEventHandler(_callOrigin, annotationHandler);
 
-                System.Reflection.EventInfo e2 = _callOrigin.GetType().GetEvent("LogInfoHandler");
+                System.Reflection.EventInfo logEvent = _callOrigin.GetType().GetEvent("LogInfoHandler");
                 // This binds the private single-argument WriteLogQuickInfo by name. Its signature
                 // must match the LogInfoHandler event type.
-                Delegate h2 = Delegate.CreateDelegate(e2.EventHandlerType, this, "WriteLogQuickInfo");
-                e2.AddEventHandler(_callOrigin, h2);
+                Delegate logHandler = Delegate.CreateDelegate(logEvent.EventHandlerType, this, "WriteLogQuickInfo");
+                logEvent.AddEventHandler(_callOrigin, logHandler);
 
                 MethodInfo method = _callOrigin.GetType().GetMethod("Start");
                 method.Invoke(_callOrigin, null);
@@ -257,10 +257,10 @@ namespace Nokia.SpamFilter.Agent
             {
                 try
                 {
-                    Type t1 = _callLookup.GetType();
+                    Type lookupType = _callLookup.GetType();
                     // This is called by reflection with two arguments, the number and null, so the
                     // target method must take exactly two parameters.
-                    object identifier = t1.InvokeMember("GetAnnotationForPhoneNumber",
+                    object identifier = lookupType.InvokeMember("GetAnnotationForPhoneNumber",
                         BindingFlags.InvokeMethod |
                         BindingFlags.Public | BindingFlags.Instance,
                         null, _callLookup, new object[] { phoneNumber, null });
