@@ -89,7 +89,7 @@ namespace Nokia.Metadata.Jpeg
                     break;
                 }
                 markerList.Add(marker);
-                if (marker.Identifier == 0xD9)
+                if (marker.Identifier == EOI)
                 {
                     break;
                 }
@@ -105,7 +105,7 @@ namespace Nokia.Metadata.Jpeg
             imageStream.Seek(0, SeekOrigin.Begin);
             imageStream.Read(data, 0, data.Length);
 
-            if (data[0] == 0xFF && data[1] == 0xD8)
+            if (data[0] == 0xFF && data[1] == SOI)
             {
                 return true;
             }
