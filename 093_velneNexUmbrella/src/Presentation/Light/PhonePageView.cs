@@ -112,7 +112,7 @@ namespace velneNex.Umbrella.Presentation.Light
                     // the observable is monitoring load events on the pivot to only complete when this specific item has been loaded.
                     // usual throttle function doesn't work as it would swallow value if the next source value comes to close from the old one.
 
-                    var pivot = (Pivot)((PivotItem)element as PivotItem).Parent;
+                    var pivot = (Pivot)((PivotItem)element).Parent;
 
                     // Combines the pivot's LoadingPivotItem names with the element's own Loaded,
                     // mapped to the selected item name. The throttle keeps only the last name in
