@@ -447,35 +447,35 @@ namespace RcseHub
         public void UpdateTile(int count)
         {
             RcseDebugger.Log();
-            int num = Math.Min(99, count);
+            int tileCount = Math.Min(99, count);
             if (rcseEngine != null)
             {
-                rcseEngine.UpdateTile(num);
+                rcseEngine.UpdateTile(tileCount);
             }
         }
 
         public void UpdateTile(int count, string remoteName, string message, bool isGroupChat)
         {
             RcseDebugger.Log();
-            int num = Math.Min(99, count);
+            int tileCount = Math.Min(99, count);
             if (rcseEngine != null)
             {
-                rcseEngine.UpdateTile(num, remoteName, message, isGroupChat);                
+                rcseEngine.UpdateTile(tileCount, remoteName, message, isGroupChat);                
             }
         }
 
         public void UpdateSubTile(string remoteNumber, string remoteName, string message, bool isGroupChat = false)
         {
-            int num = NumberOfUnreadMessages(true, remoteNumber);
-            if (num == -1)
+            int tileCount = NumberOfUnreadMessages(true, remoteNumber);
+            if (tileCount == -1)
             {
                 return;
             }
 
-            num = Math.Min(99, num);
+            tileCount = Math.Min(99, tileCount);
             if (rcseEngine != null)
             {
-                rcseEngine.UpdateSubTile(remoteNumber, remoteName, message, num, isGroupChat);
+                rcseEngine.UpdateSubTile(remoteNumber, remoteName, message, tileCount, isGroupChat);
             }
         }
 
