@@ -376,12 +376,12 @@ namespace ScheduledTaskAgentPriroVel
                     stream = httpResponse.GetResponseStream();
 
                     StreamReader reader = new StreamReader(stream);
-                    string test = reader.ReadToEnd();
+                    string json = reader.ReadToEnd();
 
 
                     
 
-                    List<ProgramGuide> aProgramGuide = JsonConvert.DeserializeObject<List<ProgramGuide>>(test);
+                    List<ProgramGuide> aProgramGuide = JsonConvert.DeserializeObject<List<ProgramGuide>>(json);
 
 
 
@@ -528,9 +528,9 @@ namespace ScheduledTaskAgentPriroVel
                     stream = httpResponse.GetResponseStream();
 
                     StreamReader reader = new StreamReader(stream);
-                    string test = reader.ReadToEnd();
+                    string json = reader.ReadToEnd();
 
-                    List<LiveChannel> allLiveChannels = JsonConvert.DeserializeObject<List<LiveChannel>>(test);
+                    List<LiveChannel> allLiveChannels = JsonConvert.DeserializeObject<List<LiveChannel>>(json);
 
 
                     List<LiveChannel> lstLiveChannelsWithPrograms = new List<LiveChannel>();
@@ -698,12 +698,12 @@ namespace ScheduledTaskAgentPriroVel
                     stream = httpResponse.GetResponseStream();
 
                     StreamReader reader = new StreamReader(stream);
-                    string test = reader.ReadToEnd();
+                    string json = reader.ReadToEnd();
 
 
 
 
-                    List<ProgramGuide> aProgramGuide = JsonConvert.DeserializeObject<List<ProgramGuide>>(test);
+                    List<ProgramGuide> aProgramGuide = JsonConvert.DeserializeObject<List<ProgramGuide>>(json);
 
 
 
