@@ -620,12 +620,12 @@ namespace ScheduledTaskAgentPriroVel
                 httpRequest2.Method = "Get";
 
 
-                RequestState2 requestState2 = new RequestState2();
-                requestState2.httpRequest = httpRequest2;
-                requestState2.shellTile = shellTile;
-                requestState2.liveChannel = selectedChannel;
+                LiveChannelRequestState liveChannelRequestState = new LiveChannelRequestState();
+                liveChannelRequestState.httpRequest = httpRequest2;
+                liveChannelRequestState.shellTile = shellTile;
+                liveChannelRequestState.liveChannel = selectedChannel;
                 _httpOutstandingCount++;
-                httpRequest2.BeginGetResponse(LiveChannelProgramResponseReceived, requestState2);
+                httpRequest2.BeginGetResponse(LiveChannelProgramResponseReceived, liveChannelRequestState);
 
 
             }
@@ -666,7 +666,7 @@ namespace ScheduledTaskAgentPriroVel
             ShellTile shellTile = null;
             LiveChannel selectedChannel = null;
 
-            RequestState2 rs = null;
+            LiveChannelRequestState rs = null;
             HttpWebRequest httpRequest = null;
             HttpWebResponse httpResponse = null;
             Stream stream = null;
@@ -676,7 +676,7 @@ namespace ScheduledTaskAgentPriroVel
             try
             {
 
-                rs = (RequestState2)asyncResult.AsyncState;
+                rs = (LiveChannelRequestState)asyncResult.AsyncState;
                 shellTile = rs.shellTile;
                 selectedChannel = rs.liveChannel;
 
@@ -1190,7 +1190,7 @@ namespace ScheduledTaskAgentPriroVel
         /// This works like RequestState, but also carries the channel chosen for the main tile so
         /// its name can be drawn.
         /// </summary>
-        public class RequestState2
+        public class LiveChannelRequestState
         {
             // This class stores the State of the request.
             public HttpWebRequest httpRequest;
@@ -1198,7 +1198,7 @@ namespace ScheduledTaskAgentPriroVel
             public ShellTile shellTile;
             public LiveChannel liveChannel;
 
-            public RequestState2()
+            public LiveChannelRequestState()
             {
                 httpRequest = null;
                 responseStream = null;
