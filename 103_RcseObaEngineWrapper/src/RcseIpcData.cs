@@ -483,8 +483,8 @@ namespace RcseObaEngineWrapper
            // long leaves 305, and the first 300 are kept. A null list or a null item throws here.
            // ToList makes a new list, so later changes to the caller's list do not show up in this
            // one.
-           var nonNullList=genericListInput.Where(n => n.Length <= KRcseListItemMaxLen).Take(KRcseListMaxCount);
-           genericList=nonNullList.ToList<string>();
+           var keptItems=genericListInput.Where(n => n.Length <= KRcseListItemMaxLen).Take(KRcseListMaxCount);
+           genericList=keptItems.ToList<string>();
         }
         public List<string> GenericList()            { return genericList; }
 
