@@ -1361,7 +1361,7 @@ namespace EvvoLor {
 						}
 						else
 						{
-							MelsanorSynchronizeResponse<T> pushResponse = new MelsanorSynchronizeResponse<T>((MelsanorResponse) localChangesResponse);                            
+							MelsanorSynchronizeResponse<T> pushResponse = new MelsanorSynchronizeResponse<T>(localChangesResponse);                            
 							DispatchResponse(pushResponse, (Action<MelsanorSynchronizeResponse<T>>) callback, string.Format("Failed to synchronize local {0}", typeof(T).Name));
 						}
 					});
@@ -1423,7 +1423,7 @@ namespace EvvoLor {
 				MelsanorSynchronizeResponse<T> response = null;
 				if (retrieveResponse.Status != MelsanorResponseStatus.Completed) {
 					// A failed fetch ends the sync here, so the semaphore must be released.
-					response = new MelsanorSynchronizeResponse<T>((MelsanorResponse)retrieveResponse);
+					response = new MelsanorSynchronizeResponse<T>(retrieveResponse);
 					syncSemaphore.Release();
 					DispatchResponse(response, callback, string.Format("Failed to synchronize {0}: {1}, ", typeof(T).Name, response.HttpStatusDescription));
 					return;
@@ -1434,7 +1434,7 @@ namespace EvvoLor {
 				// Cache is empty, so register server response objects into cache
 				if (cacheIsEmpty)
 				{
-					response = new MelsanorSynchronizeResponse<T>((MelsanorResponse)retrieveResponse);
+					response = new MelsanorSynchronizeResponse<T>(retrieveResponse);
 					// On a first sync nothing needs comparing, so every server object is inserted
 					// in one batch.
 					cache.Register(melsanorReqHandle, retrieveResponse.Data, registerResponse =>
@@ -1470,7 +1470,7 @@ namespace EvvoLor {
 							syncSemaphore.Release();
 							DispatchResponse(response, callback);
 					} else {
-						MelsanorSynchronizeResponse<T> pushResponse = new MelsanorSynchronizeResponse<T>((MelsanorResponse)localChangesResponse);
+						MelsanorSynchronizeResponse<T> pushResponse = new MelsanorSynchronizeResponse<T>(localChangesResponse);
 						syncSemaphore.Release();
 						DispatchResponse(pushResponse, callback, string.Format("Failed to synchronize local {0}", typeof(T).Name));
 					}
@@ -1509,7 +1509,7 @@ namespace EvvoLor {
 		private MelsanorSynchronizeResponse<T> ProcessSynchronizeList<T>(MelsanorRequestHandle melsanorReqHandle, MelsanorListResponse<T> retrieveResponse) where T : MelsanorObject, new() {
 			List<T> newObjects = new List<T>();
 			List<T> updatedObjects = new List<T>();
-			var response = new MelsanorSynchronizeResponse<T>((MelsanorResponse)retrieveResponse);
+			var response = new MelsanorSynchronizeResponse<T>(retrieveResponse);
 			foreach (T remoteObject in retrieveResponse.Data) {
 				// The lists are examined right after this loop, so this relies on the cache
 				// calling back before RetrieveById returns. Locally modified objects are left
@@ -1535,7 +1535,7 @@ namespace EvvoLor {
 						if(prevRegistered != null && !prevRegistered.locallyModified) {
 							SyncLocalObjectFromRemoteObject(prevRegistered, remoteObject);
 							cache.Update(melsanorReqHandle, prevRegistered);
-							response.Updated.Add((T) prevRegistered);
+							response.Updated.Add(prevRegistered);
 						}
 					} else {
 						// Compare response object to p_cache (without list update)

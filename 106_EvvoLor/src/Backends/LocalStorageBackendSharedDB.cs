@@ -82,9 +82,9 @@ namespace EvvoLor.Backends
 
             // Registers the business object under its client id so later lookups can return the
             // same instance while it is still alive.
-            this.businessObjectCache.Add(dataObj.clientId, (MelsanorObject)(object)businessObject);
+            this.businessObjectCache.Add(dataObj.clientId, businessObject);
 
-            return (IMelsanorDataObject)dataObj;
+            return dataObj;
         }
 
         #endregion Conversion shims
