@@ -87,7 +87,7 @@ namespace velneNex.Umbrella.Services.BackgroundTransfer
             _wrappers.FindOrCreate(w => (result = w.Target as BackgroundTransferStatsWrapper) != null
                                         && result.DispatcherScheduler == scheduler,
                                    () => new WeakReference(result = new BackgroundTransferStatsWrapper(this, scheduler)));
-            return (IBackgroundTransferStats)result;
+            return result;
         }
 
         public void Dispose()

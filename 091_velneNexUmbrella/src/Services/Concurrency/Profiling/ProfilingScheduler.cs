@@ -148,7 +148,7 @@ namespace velneNex.Umbrella.Services.Concurrency.Profiling
 
 		public override string ToString()
 		{
-			return ((INamedScheduler)this).GetFullName();
+			return this.GetFullName();
 		}
 		#endregion
 	}
