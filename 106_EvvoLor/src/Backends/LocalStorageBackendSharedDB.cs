@@ -329,7 +329,7 @@ namespace EvvoLor.Backends
                     else if ((filter & FilterOptions.ExcludeCreatorId) != FilterOptions.None)
                         selector = MelsanorQuerySelector.DefaultExcludingDeletedAndExcludingCreatorId;
 
-                    sdoList = new List<SQLiteDataObject>((IEnumerable<SQLiteDataObject>)this.sqlComp.RetrieveAll(selector, typeName, LocalStorageBackend.UserId));
+                    sdoList = new List<SQLiteDataObject>(this.sqlComp.RetrieveAll(selector, typeName, LocalStorageBackend.UserId));
                 }
                 catch (Exception)
                 {
@@ -404,7 +404,7 @@ namespace EvvoLor.Backends
             {
                 try
                 {
-                    sdoList = new List<SQLiteDataObject>((IEnumerable<SQLiteDataObject>)this.sqlComp.RetrieveLocallyModified(typeName, LocalStorageBackend.UserId));
+                    sdoList = new List<SQLiteDataObject>(this.sqlComp.RetrieveLocallyModified(typeName, LocalStorageBackend.UserId));
                 }
                 catch (Exception)
                 {
@@ -452,7 +452,7 @@ namespace EvvoLor.Backends
                 try
                 {
                     // Collection members are not filtered by user, unlike the other retrievals.
-                    sdoList = new List<SQLiteDataObject>((IEnumerable<SQLiteDataObject>)this.sqlComp.RetrieveCollectionMembers(formatId, typeName));
+                    sdoList = new List<SQLiteDataObject>(this.sqlComp.RetrieveCollectionMembers(formatId, typeName));
                 }
                 catch (Exception)
                 {
@@ -481,7 +481,7 @@ namespace EvvoLor.Backends
             {
                 try
                 {
-                    sdoList = new List<SQLiteDataObject>((IEnumerable<SQLiteDataObject>)this.sqlComp.RetrieveLocalWithCollectionChanges(typeName));
+                    sdoList = new List<SQLiteDataObject>(this.sqlComp.RetrieveLocalWithCollectionChanges(typeName));
                 }
                 catch (Exception)
                 {
