@@ -1,6 +1,6 @@
 namespace Telnezo.Api
 {
-    /// <summary>The base class that TelnezoClient.6.cs names for the client; the client's members are its own.</summary>
+    /// <summary>The base class that TelnezoClient.MoviesAndFeeds.cs names for the client; the client's members are its own.</summary>
     public abstract class AbstractClient
     {
     }

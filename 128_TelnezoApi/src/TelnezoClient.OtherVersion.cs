@@ -18,8 +18,8 @@ using Microsoft.Phone.Shell;
 namespace Telnezo.Api
 {
     // TelnezoClient members of another version of the client, over UrlApiRequest, JsonApiRequest,
-    // BlobApiRequest, Authenticator and ApiOperations, which the repository does not hold; moved out of
-    // TelnezoClient.cs, left out of the build. The built client does this work in TelnezoClient.3-11.cs.
+    // BlobApiRequest, Authenticator and ApiOperations, which the repository does not hold; left out of the
+    // build. The built client does this work in the other TelnezoClient.*.cs pieces.
     /// <summary>
     /// An async client for the Telnezo API.
     /// </summary>

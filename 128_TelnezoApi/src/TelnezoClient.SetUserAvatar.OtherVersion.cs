@@ -1,4 +1,4 @@
-// Moved out of TelnezoClient.4.cs, left out of the build: SetUserAvatar over ProcessAvatarUpload, which the repository does not hold; TelnezoClient.66.cs's SetUserAvatarAsync is built.
+// Left out of the build: SetUserAvatar over ProcessAvatarUpload, which the repository does not hold; TelnezoClient.AvatarPasswordAndComments.cs's SetUserAvatarAsync is built.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,4 +1,4 @@
-// Moved out of TelnezoClient.3.cs, left out of the build: members of another version (ObjectFactory.GetObject, MoviesRequest, MovieCollection, TelnezoException, the older request forms) that TelnezoClient.11.cs and TelnezoClient.4.cs hold in the built form.
+// Left out of the build: members of another version (ObjectFactory.GetObject, MoviesRequest, MovieCollection, TelnezoException, the older request forms) that TelnezoClient.Requests.cs and TelnezoClient.ProfileAndUpload.cs hold in the built form.
 using System;
 using System.Collections.Generic;
 using System.IO;

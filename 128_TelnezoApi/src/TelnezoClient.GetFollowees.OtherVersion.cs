@@ -1,4 +1,4 @@
-// Moved out of TelnezoClient.6.cs, left out of the build: GetFollowees(Operation) of another version (ApiResponseWrapper.Operation and a FolloweesResponse constructor that do not exist); TelnezoClient.7.cs's is built.
+// Left out of the build: GetFollowees(Operation) of another version (ApiResponseWrapper.Operation and a FolloweesResponse constructor that do not exist); TelnezoClient.FollowAndSearch.cs's is built.
 using System;
 using System.Collections.Generic;
 using System.Text;

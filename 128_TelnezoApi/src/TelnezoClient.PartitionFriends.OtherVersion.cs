@@ -1,4 +1,4 @@
-// Moved out of TelnezoClient.66.cs, left out of the build: PartitionFriendsAsync of another version (its reply's form and a response constructor that PartitionFriendsResponse lacks); TelnezoClient.5.cs's PartitionFriends is built.
+// Left out of the build: PartitionFriendsAsync of another version (its reply's form and a response constructor that PartitionFriendsResponse lacks); TelnezoClient.FriendsAndComments.cs's PartitionFriends is built.
 #region
 
 using System;
