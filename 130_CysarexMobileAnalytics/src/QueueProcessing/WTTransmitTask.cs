@@ -31,7 +31,7 @@ namespace Cysarex.Mobile.Analytics.QueueProcessing
             System.IO.Stream postStream = null;
             IAsyncResult asyncResult = null;
 
-            AsyncCallback streamCallback = (AsyncCallback)delegate(IAsyncResult ar) {
+            AsyncCallback streamCallback = delegate(IAsyncResult ar) {
                 try {
                     postStream = request.EndGetRequestStream(ar);
                     byte[] dataBytes = System.Text.Encoding.UTF8.GetBytes(data);
@@ -41,7 +41,7 @@ namespace Cysarex.Mobile.Analytics.QueueProcessing
                     postStream.Write(dataBytes, 0, data.Length);
                     postStream.Close();
 
-                    AsyncCallback responseCallback = (AsyncCallback)delegate(IAsyncResult ar2) {
+                    AsyncCallback responseCallback = delegate(IAsyncResult ar2) {
                         try {
                             response = ((HttpWebResponse)(request.EndGetResponse(ar2)));
                         }

@@ -115,7 +115,7 @@ namespace Cysarex.Mobile.Analytics.Storage.Serialization
                     theDataBlob.Add(key, value);
                 }
 
-                ObjOutput.SetObjectData(theDataBlob as Dictionary<string, string>);
+                ObjOutput.SetObjectData(theDataBlob);
             }
             return ObjOutput;
         }
