@@ -1037,7 +1037,7 @@ namespace com.prirovel.client.luaj
                             LTable table = vm.checktable(2);
 
                             object[] headersObj = table.toNativeArray();
-                            String body = (String)vm.checkstring(3);
+                            String body = vm.checkstring(3);
 
                             page.OnResponse(headersObj, body);
 
@@ -1055,7 +1055,7 @@ namespace com.prirovel.client.luaj
 
                             LValue plp = vm.topointer(2);
 
-                            if ((object)plp is LTable) {
+                            if (plp is LTable) {
                                 TordaBexType me = TordaBexType.getTordaBex();
                                 PlaylistItem[] pl = parsePlaylist((LTable)plp);
                                 if (pl != null) {
@@ -1085,7 +1085,7 @@ namespace com.prirovel.client.luaj
                             String err = "unable to parse playlist";
 
                             LValue plp = vm.topointer(2);
-                            if ((object)plp is LTable) {
+                            if (plp is LTable) {
                                 TordaBexType me = TordaBexType.getTordaBex();
                                 PlaylistItem[] pl = parsePlaylist((LTable)plp);
                                 if (pl != null) {
@@ -1238,7 +1238,7 @@ namespace com.prirovel.client.luaj
                             UICallDelegate ib = (Object[] param0) =>
                             {
                                 LValue time = vm.topointer(2);
-                                if ((object)time is LInteger) {
+                                if (time is LInteger) {
                                     this.sys.media.getPlaybackImpl().MediaTime = time.toNativeInt();
                                 }
                                 return null;
@@ -1266,7 +1266,7 @@ namespace com.prirovel.client.luaj
                             UICallDelegate vb = (Object[] param0) =>
                             {
                                 LValue volume = vm.topointer(2);
-                                if ((object)volume is LInteger) {
+                                if (volume is LInteger) {
                                     this.sys.media.getPlaybackImpl().Volume = volume.toNativeInt();
                                 }
                                 return null;
@@ -1296,14 +1296,14 @@ namespace com.prirovel.client.luaj
                                 this.sys.evnt.setHandler(null);
                             }
                             else {
-                                LFunction f = (LFunction)vm.checkfunction(1);
+                                LFunction f = vm.checkfunction(1);
                                 this.sys.evnt.setHandler(new SysClosureCallback(vm, f, this.sys.schedule));
                             }
                             return 0;
                         }
                     case 4:
                         { // post(evt)
-                            LTable e = (LTable)vm.checktable(1);
+                            LTable e = vm.checktable(1);
                             if (!e.getValu(SysConstants.CODE).Integer) {
                                 vm.argerror(1, "event must have an integer \"code\" field");
                             }
@@ -2004,10 +2004,10 @@ namespace com.prirovel.client.luaj
                             // starts a standard CRC-32. Passing a previous result continues a
                             // running CRC over more data.
                             uint initial_crc = (uint)vm.optlong (2, 0);
-                            uint crc = this.sys.util.crc32 (initial_crc ^ (uint)CRC32_INIT, str.m_bytes, str.m_offset, str.m_length);
+                            uint crc = this.sys.util.crc32 (initial_crc ^ CRC32_INIT, str.m_bytes, str.m_offset, str.m_length);
                             // The result is masked to 32 bits and pushed as a number, so Lua
                             // always sees a value from 0 to 4294967295, never a negative int.
-                            vm.pushnumber ((long) (crc & 0x00000000FFFFFFFFL));
+                            vm.pushnumber (crc & 0x00000000FFFFFFFFL);
                             return 1;
                         }                        
                     case 65:

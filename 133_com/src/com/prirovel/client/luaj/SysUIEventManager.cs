@@ -222,7 +222,7 @@ namespace com.prirovel.client.luaj
         private static void appBarEventHandler(ElranexAppBar sender, int index)
         {
             //index is the 1-indexed item clicked in the appbar, starting with buttons
-            queueElementEventClosureCallback(sender as ElranexAppBar, SysUIAttribute.onclick, new LValue[] { LInteger.valueOf(index) });
+            queueElementEventClosureCallback(sender, SysUIAttribute.onclick, new LValue[] { LInteger.valueOf(index) });
         }
 
         public static void backKeyPressEventHandler(object sender, System.ComponentModel.CancelEventArgs e)
@@ -246,7 +246,7 @@ namespace com.prirovel.client.luaj
 
         public static void positionUpdate(RangeBase r)
         {
-            queueElementEventClosureCallback(r as RangeBase, SysUIAttribute.onchange,
+            queueElementEventClosureCallback(r, SysUIAttribute.onchange,
                         new LValue[] { LInteger.valueOf((int)r.Value), LInteger.valueOf((int)r.Minimum), LInteger.valueOf((int)r.Maximum)});
         }
 
@@ -282,7 +282,7 @@ namespace com.prirovel.client.luaj
                     // Rounds half up for positive values, e.g. 7.5 becomes 8 and 7.4 becomes 7;
                     // the min and max values are truncated instead.
                     int newVal = (int)(r.Value + 0.5);
-                    SysUIEventManager.queueElementEventClosureCallback(r as RangeBase, SysUIAttribute.onchange,
+                    SysUIEventManager.queueElementEventClosureCallback(r, SysUIAttribute.onchange,
                                 new LValue[] { LInteger.valueOf(newVal), LInteger.valueOf((int)r.Minimum), LInteger.valueOf((int)r.Maximum) });
                 }
             }

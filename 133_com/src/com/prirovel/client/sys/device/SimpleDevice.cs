@@ -415,7 +415,7 @@ namespace com.prirovel.client.sys.device
 		{
 			long totalAvailable = 0;
 			totalAvailable = DeviceStatus.DeviceTotalMemory;
-			return (long)(totalAvailable/1024);
+			return totalAvailable/1024;
 		}
 
 		public long getAvailMemory()
@@ -425,7 +425,7 @@ namespace com.prirovel.client.sys.device
 			totalUsed = DeviceStatus.ApplicationCurrentMemoryUsage;
 		    // Total device memory minus this app's own usage, both in KB; memory used by other
 		    // apps is not subtracted.
-		    return totalAvailable - (long) (totalUsed/1024);
+		    return totalAvailable - totalUsed/1024;
 		}
 		
 		/**

@@ -42,7 +42,7 @@ namespace com.prirovel.client.sys.media
             LTable Table = new LTable();
             Table.put("Name", new LString(Name));
             Table.put("Url", new LString(Url));
-            Table.put("Number", LInteger.valueOf((int)Number));
+            Table.put("Number", LInteger.valueOf(Number));
 
             LTable Buf = new LTable();
             Table.put("Buf", Buf);

@@ -95,7 +95,7 @@ namespace com.prirovel.client.sys.net
             bool post = String.Compare(method, "POST") == 0 && body != null;
             try
             {
-                request = (HttpWebRequest)WebRequest.CreateHttp(url);
+                request = WebRequest.CreateHttp(url);
                 // iface 1 asks for a non-cellular network and 2 for cellular. An iface of -1 or a
                 // given APN is reported through onError, but the request is still built and sent.
                 if (options != null)
@@ -109,7 +109,7 @@ namespace com.prirovel.client.sys.net
                     {
                         request.SetNetworkRequirement(Microsoft.Phone.Net.NetworkInformation.NetworkSelectionCharacteristics.Cellular);
                     }
-                    else if (options.iface == (int)-1)
+                    else if (options.iface == -1)
                     {
                         sock.notifications.onError(sock, -1, "INVALID NETINTERFACE");
                     }
@@ -268,7 +268,7 @@ namespace com.prirovel.client.sys.net
             {
                 try
                 {
-                    HttpWebRequest myHttpWebRequest = (HttpWebRequest)sock.HttpRequest;
+                    HttpWebRequest myHttpWebRequest = sock.HttpRequest;
                     // Without a response there is nothing to end, so the failure is reported and
                     // no read is started.
                     if (!myHttpWebRequest.HaveResponse)

@@ -51,7 +51,7 @@ namespace com.prirovel.client.sys.net
                 {
                     m_Socket.SetNetworkRequirement(Microsoft.Phone.Net.NetworkInformation.NetworkSelectionCharacteristics.Cellular);
                 }
-                else if (options.iface == (int)-1)
+                else if (options.iface == -1)
                 {
                     m_callback.onError(this, -1, "INVALID NETINTERFACE");
                 }
