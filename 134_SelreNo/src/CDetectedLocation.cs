@@ -70,7 +70,7 @@ namespace SelreNo
 		{
 			// Skips the lookup once an address is set; reset() must be called first to force a new
 			// one.
-			if ((m_state & LOCATION_STATE_ADDRESS) != (int)0)
+			if ((m_state & LOCATION_STATE_ADDRESS) != 0)
 				return; // if we already have this address, just ignore this call
 			ConvertToName( new Point(m_loc.Location.Latitude, m_loc.Location.Longitude));
 		}

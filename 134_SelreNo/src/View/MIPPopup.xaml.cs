@@ -127,7 +127,7 @@ namespace SelreNo.View
             {
                 // Every completed navigation is pushed, including those started by GoBack. That is
                 // why GoBack pops two entries.
-                PushToUriStack(((object)e.Uri).ToString());
+                PushToUriStack(e.Uri.ToString());
             }
         }
 
