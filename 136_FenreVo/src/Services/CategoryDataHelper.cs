@@ -44,7 +44,7 @@ namespace FenreVo.Services
                     DisplayName = xmlTree.Element("displayName").Value,
                     Type = xmlTree.Attribute("type").Value.Equals("parent") ? CategoryType.Parent : CategoryType.Sub,
                     AtomLink = existingCategory != null && existingCategory.AtomLink != null ?existingCategory.AtomLink: GenericDataHelper.ParseAtomLink(xmlTree),
-                    Thumbnail =  xmlTree.Element("media") !=null? GenericDataHelper.ParseAtomLink(xmlTree.Element("media")).Href : (existingCategory != null && existingCategory.Thumbnail != null ? (String)existingCategory.Thumbnail : null),
+                    Thumbnail =  xmlTree.Element("media") !=null? GenericDataHelper.ParseAtomLink(xmlTree.Element("media")).Href : (existingCategory != null && existingCategory.Thumbnail != null ? existingCategory.Thumbnail : null),
                     HeaderImage = xmlTree.Element("media") != null && xmlTree.Element("media").Element("header") != null? GenericDataHelper.ParseAtomLink(xmlTree.Element("media").Element("header")).Href:null,
                     PublicationLists = GetPublicationLists(xmlTree),
 
@@ -108,7 +108,7 @@ namespace FenreVo.Services
                     let displayName = e.Element("displayName").Value
                     let atomLink = GenericDataHelper.ParseAtomLink(e)
                     let publicationLists = GetPublicationLists(e)
-                    let thumbnail = e.Element("media") != null ? (String)GenericDataHelper.ParseAtomLink(e.Element("media")).Href : null
+                    let thumbnail = e.Element("media") != null ? GenericDataHelper.ParseAtomLink(e.Element("media")).Href : null
                     select new Category
                     {
                         DisplayName = displayName,
