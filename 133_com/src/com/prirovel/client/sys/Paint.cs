@@ -6,7 +6,7 @@ namespace com.prirovel.client.sys
     public interface Paint
     {
         void decode(byte[] bytes, int offset, int length, int w, int h, DecodeCb callback);
-        ImageOp image(byte[] p, int p_2, int p_3, int x, int y);
+        ImageOp image(byte[] bytes, int offset, int length, int x, int y);
         SysFont font(string name, int color, int size, int style);
         /// <summary>
         /// vars and vals line up by position.

@@ -75,10 +75,10 @@ namespace com.prirovel.client.sys
             callback.onDecode(img, img.w, img.h);
         }
 
-        public ImageOp image(byte[] p, int p_2, int p_3, int x, int y)
+        public ImageOp image(byte[] bytes, int offset, int length, int x, int y)
         {
             BitmapImage bitmap = new BitmapImage();
-            bitmap.SetSource(new MemoryStream(p, p_2, p_3));
+            bitmap.SetSource(new MemoryStream(bytes, offset, length));
             return new ImageOp(bitmap, x, y);
         }
 
