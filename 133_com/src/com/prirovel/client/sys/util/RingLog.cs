@@ -4,7 +4,7 @@ namespace com.prirovel.client.sys.util
 {
 	public class RingLog : Log
 	{
-		private string[] slog = new string[32];
+		private string[] slog = new string[MESSAGE_LIMIT];
 		private const int MESSAGE_LIMIT = 32;
 
 		private int next;
