@@ -235,7 +235,7 @@ namespace Telnezo.Api
             return response;
         }
 
-        public async Task<ActivityResponse> GetAktivityAsync(UserCard userCard)
+        public async Task<ActivityResponse> GetUserActivityAsync(UserCard userCard)
         {
             // This differs from GetActivityAsync only by using the card's "activity" operation
             // instead of "followeeActivity".

@@ -223,7 +223,7 @@ namespace Telnezo.ViewModels
                     response = await client.GetActivityAsync(TelnezoClientFactory.CurrentUserCard);
                     break;
                 case ActivitiesSearchCriteria.Self:
-                    response = await client.GetAktivityAsync(TelnezoClientFactory.CurrentUserCard);
+                    response = await client.GetUserActivityAsync(TelnezoClientFactory.CurrentUserCard);
                     break;
             }
 
