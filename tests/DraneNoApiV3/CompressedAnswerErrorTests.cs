@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests.DraneNoApiV3
 {
-    public class UserHomeApiMendTests
+    public class CompressedAnswerErrorTests
     {
         // The answers come gzipped, so every call takes the byte path.
         private static DraneNoAPIV3 Compressed(string url)
