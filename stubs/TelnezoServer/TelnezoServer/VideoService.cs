@@ -773,7 +773,7 @@ namespace TelnezoServer
             var upload = source["upload"] as JObject;
             if (upload == null || upload["parts"].Any(p => p.Type == JTokenType.Null)) return Error(409, "the upload is not complete");
             var file = new MemoryStream();
-            for (int n = 1; n <= upload["parts"].Count(); n++) file.Write(files["uploads/" + upload["id"] + "/" + n], 0, (int)files["uploads/" + upload["id"] + "/" + n].Length);
+            for (int n = 1; n <= upload["parts"].Count(); n++) file.Write(files["uploads/" + upload["id"] + "/" + n], 0, files["uploads/" + upload["id"] + "/" + n].Length);
             var cut = new JObject
             {
                 ["id"] = NewId("c"), ["owner"] = user["id"], ["kind"] = "AUTO", ["privacy"] = (int?)request?["privacy"] ?? 100,
