@@ -257,7 +257,7 @@ namespace com.tortatra.service
                 _parametersList = new Dictionary<String, Dictionary<String, Dictionary<String, String>>>();
             }
 
-            public virtual String get_Renamed(String a_ParamName)
+            public virtual String getString(String a_ParamName)
             {
                 // Assumes _parameters returns null for a missing key, which a non-generic
                 // IDictionary view of Dictionary does.
@@ -301,7 +301,7 @@ namespace com.tortatra.service
             /// </summary>
             public virtual int getInt(String a_ParamName, int defaultValue)
             {
-                String val = get_Renamed(a_ParamName);
+                String val = getString(a_ParamName);
                 try
                 {
                     if (val != null)
@@ -324,7 +324,7 @@ namespace com.tortatra.service
             /// </summary>
             public virtual Int64 getLong(String a_ParamName, Int64 defaultValue)
             {
-                String val = get_Renamed(a_ParamName);
+                String val = getString(a_ParamName);
                 try
                 {
                     return Int64.Parse(val);
@@ -343,7 +343,7 @@ namespace com.tortatra.service
             /// </summary>
             public virtual bool getBoolean(String a_ParamName, bool defaultValue)
             {
-                String val = get_Renamed(a_ParamName);
+                String val = getString(a_ParamName);
                 if (val == null)
                 {
                     return defaultValue;

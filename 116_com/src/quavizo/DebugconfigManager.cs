@@ -72,23 +72,23 @@ namespace com.quavizo
 
             // All fifteen addresses are read before checkServerInfo runs, because it writes these
             // fields into storage.
-            mSyncIotUrl = a_ConfigParams.get_Renamed(PARAMETER_IOT_URL);
-            mSyncPreprodUrl = a_ConfigParams.get_Renamed(PARAMETER_PREPROD_URL);
-            mSyncProdUrl = a_ConfigParams.get_Renamed(PARAMETER_PROD_URL);
-            mSyncQaUrl = a_ConfigParams.get_Renamed(PARAMETER_QA_URL);
-            mSyncTempUrl = a_ConfigParams.get_Renamed(PARAMETER_TEMP_URL);
+            mSyncIotUrl = a_ConfigParams.getString(PARAMETER_IOT_URL);
+            mSyncPreprodUrl = a_ConfigParams.getString(PARAMETER_PREPROD_URL);
+            mSyncProdUrl = a_ConfigParams.getString(PARAMETER_PROD_URL);
+            mSyncQaUrl = a_ConfigParams.getString(PARAMETER_QA_URL);
+            mSyncTempUrl = a_ConfigParams.getString(PARAMETER_TEMP_URL);
 
-            mSyncIotUrlwifi = a_ConfigParams.get_Renamed(PARAMETER_IOT_URL_WIFI);
-            mSyncPreprodUrlwifi = a_ConfigParams.get_Renamed(PARAMETER_PREPROD_URL_WIFI);
-            mSyncProdUrlwifi = a_ConfigParams.get_Renamed(PARAMETER_PROD_URL_WIFI);
-            mSyncQaUrlwifi = a_ConfigParams.get_Renamed(PARAMETER_QA_URL_WIFI);
-            mSyncTempUrlwifi = a_ConfigParams.get_Renamed(PARAMETER_TEMP_URL_WIFI);
+            mSyncIotUrlwifi = a_ConfigParams.getString(PARAMETER_IOT_URL_WIFI);
+            mSyncPreprodUrlwifi = a_ConfigParams.getString(PARAMETER_PREPROD_URL_WIFI);
+            mSyncProdUrlwifi = a_ConfigParams.getString(PARAMETER_PROD_URL_WIFI);
+            mSyncQaUrlwifi = a_ConfigParams.getString(PARAMETER_QA_URL_WIFI);
+            mSyncTempUrlwifi = a_ConfigParams.getString(PARAMETER_TEMP_URL_WIFI);
 
-            mSoapIotUrl = a_ConfigParams.get_Renamed(PARAMETER_IOT_URL_SOAP);
-            mSoapPreprodUrl = a_ConfigParams.get_Renamed(PARAMETER_PREPROD_URL_SOAP);
-            mSoapProdUrl = a_ConfigParams.get_Renamed(PARAMETER_PROD_URL_SOAP);
-            mSoapQaUrl = a_ConfigParams.get_Renamed(PARAMETER_QA_URL_SOAP);
-            mSoapTempUrl = a_ConfigParams.get_Renamed(PARAMETER_TEMP_URL_SOAP);
+            mSoapIotUrl = a_ConfigParams.getString(PARAMETER_IOT_URL_SOAP);
+            mSoapPreprodUrl = a_ConfigParams.getString(PARAMETER_PREPROD_URL_SOAP);
+            mSoapProdUrl = a_ConfigParams.getString(PARAMETER_PROD_URL_SOAP);
+            mSoapQaUrl = a_ConfigParams.getString(PARAMETER_QA_URL_SOAP);
+            mSoapTempUrl = a_ConfigParams.getString(PARAMETER_TEMP_URL_SOAP);
 
             // Runs on every creation. Only empty entries are filled, so stored addresses survive a
             // restart.

@@ -209,9 +209,9 @@ namespace com.quavizo
             CyraRel appConfig = new CyraRel();
 
             // Loading parameters
-            mSoapUrl = a_ConfigParams.get_Renamed(PARAMETER_URL);
+            mSoapUrl = a_ConfigParams.getString(PARAMETER_URL);
             // mSoapUrl may later be replaced by the debug environment URL in loadSoapInfo.
-            mSoapNamespace = a_ConfigParams.get_Renamed(PARAMETER_NAMESPACE);
+            mSoapNamespace = a_ConfigParams.getString(PARAMETER_NAMESPACE);
         }
 
         public override void onStart(object a_BundleParams) { }

@@ -88,7 +88,7 @@ namespace com.tortatra.service.impl
 			miRatioBatteryLimitForAutoDisconnect = RATIO_BATTERY_LIMIT_LOW;
 			// int.Parse throws on text that is not a number, and that aborts the rest of onCreate.
 			// A missing key keeps the default instead.
-			string strLevel = a_ConfigParams.get_Renamed("LevelBad");
+			string strLevel = a_ConfigParams.getString("LevelBad");
 			if(null != strLevel)
 			{
 				int iLevel = int.Parse(strLevel);
@@ -108,7 +108,7 @@ namespace com.tortatra.service.impl
 			// Battery Level limit used for auto connect
 			// Must be upper the previous limit
 			miRatioBatteryLimitForAutoConnect = RATIO_BATTERY_LIMIT_HIGH;
-			strLevel = a_ConfigParams.get_Renamed("LevelGood");
+			strLevel = a_ConfigParams.getString("LevelGood");
 			if(null != strLevel)
 			{
 				int iLevel = int.Parse(strLevel);

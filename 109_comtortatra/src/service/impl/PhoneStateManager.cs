@@ -218,7 +218,7 @@ namespace com.tortatra.service.impl
 
             if (a_ConfigParams != null)
             {
-                String saveNewSimNumber = a_ConfigParams.get_Renamed("SaveNewSimNumberOnSwap");
+                String saveNewSimNumber = a_ConfigParams.getString("SaveNewSimNumberOnSwap");
                 if (saveNewSimNumber == null)
                 {
                     mSaveNewSimNumberOnSwap = false;
