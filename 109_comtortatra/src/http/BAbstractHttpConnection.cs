@@ -442,17 +442,17 @@ namespace com.tortatra.http
         /// readResponse compares the result with its input to decide whether a declared
         /// Content-Length still applies.
         /// </summary>
-        public virtual System.IO.Stream uncompressResponseIfNeeded(System.IO.Stream is_Renamed,
+        public virtual System.IO.Stream uncompressResponseIfNeeded(System.IO.Stream a_Stream,
                                                                     string a_encoding)
         {
 
-            if (is_Renamed == null)
+            if (a_Stream == null)
             {
                 if (BAppConfig.DEBUG)
                 {
                     BSyncDBLogger.debug("uncompressResponse: no input stream.");
                 }
-                return is_Renamed;
+                return a_Stream;
             }
 
 
@@ -464,10 +464,10 @@ namespace com.tortatra.http
                                             ((a_encoding == null) ? "empty" : a_encoding));
                 }
 
-                return (is_Renamed);
+                return (a_Stream);
             }
 
-            return (is_Renamed);
+            return (a_Stream);
 
         }
 

@@ -428,7 +428,7 @@ namespace com.tortatra.service
         internal System.String paramName;
         internal System.String name;
         internal IDictionary values;
-        internal System.String value_Renamed;
+        internal System.String attributeValue;
 
         public abstract void loadAndParse(Object a_Ressources);
 
@@ -488,26 +488,26 @@ namespace com.tortatra.service
                     _currentServiceComponent._alias = (String)a_Attributes["alias"];
                 if (a_Attributes.Contains("enable"))
                 {
-                    value_Renamed = (String)a_Attributes["enable"];
-                    if (value_Renamed != null && "false".ToUpper().Equals(value_Renamed.ToUpper()))
+                    attributeValue = (String)a_Attributes["enable"];
+                    if (attributeValue != null && "false".ToUpper().Equals(attributeValue.ToUpper()))
                         _currentServiceComponent._enable = false;
                     else
                         _currentServiceComponent._enable = true;
                 }
                 if (a_Attributes.Contains("auto-start"))
                 {
-                    value_Renamed = (String)a_Attributes["auto-start"];
-                    if (value_Renamed != null && "false".ToUpper().Equals(value_Renamed.ToUpper()))
+                    attributeValue = (String)a_Attributes["auto-start"];
+                    if (attributeValue != null && "false".ToUpper().Equals(attributeValue.ToUpper()))
                         _currentServiceComponent._autoStart = false;
                     else
                         _currentServiceComponent._autoStart = true;
                 }
                 if (a_Attributes.Contains("database-provider"))
                 {
-                    value_Renamed = (String)a_Attributes["database-provider"];
+                    attributeValue = (String)a_Attributes["database-provider"];
                     // Only "true" in any case makes a service a database provider; any other value
                     // clears the flag.
-                    if (value_Renamed != null && "true".ToUpper().Equals(value_Renamed.ToUpper()))
+                    if (attributeValue != null && "true".ToUpper().Equals(attributeValue.ToUpper()))
                         _currentServiceComponent._database = true;
                     else
                         _currentServiceComponent._database = false;

@@ -116,11 +116,11 @@ namespace com.tortatra.service
         /// <summary>
         /// Build a Parameter instances which is a simple value.
         /// </summary>
-        /// <param name="value_Renamed"> String representation of the parameter. 
+        /// <param name="value"> String representation of the parameter. 
         /// </param>
-        public ParameterValue(string value_Renamed)
+        public ParameterValue(string value)
         {
-            this.value_Renamed = value_Renamed;
+            this.value = value;
         }
 
         /// <summary> Not implemented. </summary>
@@ -133,7 +133,7 @@ namespace com.tortatra.service
         {
             // An empty value returns itself for any key, and a set value returns a new empty
             // value, so chained getP calls never return null.
-            if (value_Renamed == null)
+            if (value == null)
             {
                 return this;
             }
@@ -146,7 +146,7 @@ namespace com.tortatra.service
         /// <returns> String representation of the parameter.</returns>
         public override string ToString()
         {
-            return value_Renamed;
+            return value;
         }
 
         /// <summary>
@@ -157,9 +157,9 @@ namespace com.tortatra.service
         /// <returns> The String value of the parameter.</returns>
         public virtual string getString(string defaultValue)
         {
-            if (value_Renamed != null)
+            if (value != null)
             {
-                return value_Renamed;
+                return value;
             }
             return defaultValue;
         }
@@ -170,18 +170,18 @@ namespace com.tortatra.service
         /// <returns>The <code>int</code> value of the parameter.</returns>
         public virtual int getInt(int defaultValue)
         {
-            int value_Renamed = defaultValue;
+            int result = defaultValue;
             try
             {
                 // Int32.Parse throws on null or on non-numeric text; both are logged and the
                 // default is kept, e.g. "12a" with default 5 gives 5.
-                value_Renamed = System.Int32.Parse(this.value_Renamed);
+                result = System.Int32.Parse(this.value);
             }
             catch (System.Exception e)
             {
                 Log.e(Log.PHONEBACKUP_SRV, TAG, e);
             }
-            return value_Renamed;
+            return result;
         }
 
         /// <summary>Get the boolean value of the parameter (with default value).</summary>
@@ -190,24 +190,24 @@ namespace com.tortatra.service
         /// <returns>The <code>boolean</code> value of the parameter</returns>
         public virtual bool getBoolean(bool defaultValue)
         {
-            bool value_Renamed = defaultValue;
+            bool result = defaultValue;
             // Null is checked first so a missing value returns the default without logging an
             // error.
-            if (this.value_Renamed != null)
+            if (this.value != null)
             {
                 try
                 {
-                    value_Renamed = PlatformLib.Boolean.parseBoolean(this.value_Renamed);
+                    result = PlatformLib.Boolean.parseBoolean(this.value);
                 }
                 catch (System.Exception e)
                 {
                     Log.e(Log.PHONEBACKUP_SRV, TAG, e);
                 }
             }
-            return value_Renamed;
+            return result;
         }
         /// <summary> String representation of the parameter.</summary>
-        private string value_Renamed = null;
+        private string value = null;
         private const string TAG = "ParameterValue";
     }
 }

@@ -55,9 +55,9 @@ namespace com.tortatra.service
 			return param;
 		}
 
-		public static com.tortatra.service.IParameter getValueParameter(string value_Renamed)
+		public static com.tortatra.service.IParameter getValueParameter(string value)
 		{
-			return new com.tortatra.service.ParameterValue(value_Renamed);
+			return new com.tortatra.service.ParameterValue(value);
 		}
 	}
 }

@@ -228,13 +228,13 @@ namespace com.tortatra.utils
             }
         }
         //-------------------
-        public static void trace(String string_Renamed)
+        public static void trace(String a_Text)
         {
             if (mSyncDBLogger != null)
             {
                 if (mSyncDBLogger.TraceMode)
                 {
-                    mSyncDBLogger.logD("SYNC - " + string_Renamed);
+                    mSyncDBLogger.logD("SYNC - " + a_Text);
                 }
             }
         }

@@ -323,11 +323,11 @@ namespace com.tortatra.service.devices
                                         }
                                         else if (String.Compare(reader.Name, "embedded") == 0)
                                         {
-                                            String value_Renamed = reader.Value;
+                                            String value = reader.Value;
                                             // An embedded attribute reads true unless it is
                                             // "false" in any case; a missing attribute leaves it
                                             // false.
-                                            if (value_Renamed != null && "false".ToUpper().Equals(value_Renamed.ToUpper()))
+                                            if (value != null && "false".ToUpper().Equals(value.ToUpper()))
                                                 _currentDevice.Embedded = false;
                                             else
                                                 _currentDevice.Embedded = true;

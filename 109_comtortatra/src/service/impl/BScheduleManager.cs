@@ -456,7 +456,7 @@ namespace com.tortatra.service.impl
 				 }
 			 }
 
-			 public ScheduleShareObject(BScheduleManager enclosingInstance, string name, object object_Renamed) : base(name, object_Renamed)
+			 public ScheduleShareObject(BScheduleManager enclosingInstance, string name, object a_Object) : base(name, a_Object)
 			 {
 				 this.enclosingInstance = enclosingInstance;
 			 }

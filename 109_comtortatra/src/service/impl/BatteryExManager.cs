@@ -298,7 +298,7 @@ namespace com.tortatra.service.impl
 				}
 			}
 
-			public BatteryExShareObject(BatteryExManager enclosingInstance, string name, object object_Renamed) : base(name, object_Renamed)
+			public BatteryExShareObject(BatteryExManager enclosingInstance, string name, object a_Object) : base(name, a_Object)
 			{
 				this.enclosingInstance = enclosingInstance;
 			}

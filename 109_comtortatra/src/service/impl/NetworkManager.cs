@@ -276,7 +276,7 @@ namespace com.tortatra.service.impl
 		 */
 		private class NetworkShareObject : ShareObject, INetworkEventRegister
 		{
-			public NetworkShareObject(NetworkManager enclosingInstance, String name, Object object_Renamed) : base(name, object_Renamed)
+			public NetworkShareObject(NetworkManager enclosingInstance, String name, Object a_Object) : base(name, a_Object)
 			{
 				InitBlock(enclosingInstance);
 			}

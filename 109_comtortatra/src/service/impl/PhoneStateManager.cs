@@ -762,8 +762,8 @@ namespace com.tortatra.service.impl
                 }
             }
 
-            public PhoneStateShareObject(PhoneStateManager enclosingInstance, string name, object object_Renamed)
-                : base(name, object_Renamed)
+            public PhoneStateShareObject(PhoneStateManager enclosingInstance, string name, object a_Object)
+                : base(name, a_Object)
             {
                 InitBlock(enclosingInstance);
             }

@@ -52,8 +52,8 @@ namespace com.tortatra.service.impl
         /// </summary>
         public class PreferenceShareObject : ShareObject
         {
-            public PreferenceShareObject(PreferenceManager enclosingInstance, string name, object object_Renamed)
-                : base(name, object_Renamed)
+            public PreferenceShareObject(PreferenceManager enclosingInstance, string name, object a_Object)
+                : base(name, a_Object)
             {
                 InitBlock(enclosingInstance);
             }
@@ -172,12 +172,12 @@ namespace com.tortatra.service.impl
                 }
                 string f_EditorName = a_Intent.getStringExtra("PreferenceName");
 
-                object value_Renamed = a_Intent.getExtra("PreferenceValue", null);
+                object value = a_Intent.getExtra("PreferenceValue", null);
                 // A missing name or a null value leaves the settings untouched, so an intent
                 // cannot store null or remove a key.
-                if (f_EditorName != null && value_Renamed != null)
+                if (f_EditorName != null && value != null)
                 {
-                    setObject(mContext, IPreferenceManager.PREFS_NAME, f_EditorName, value_Renamed);
+                    setObject(mContext, IPreferenceManager.PREFS_NAME, f_EditorName, value);
                 }
 
             }
@@ -218,9 +218,9 @@ namespace com.tortatra.service.impl
         /// <summary>
         /// Javadoc for method :  onStart 
         /// </summary>
-        /// <param name="params_Renamed">
+        /// <param name="a_Params">
         /// </param>
-        public override void onStart(object params_Renamed)
+        public override void onStart(object a_Params)
         {
             //nothing 
         }
@@ -277,70 +277,70 @@ namespace com.tortatra.service.impl
         /// <returns> value preference value </returns>
         public static object getObject(Context a_Context, string a_PrefsName, string a_Key, object a_DefaultValue)
         {
-            object value_Renamed = null;
+            object value = null;
             lock (settings)
             {
                 // If the key holds a value of a different type, TryGetValue is expected to fail
                 // and the default is returned instead of a cast exception.
-                if (!settings.TryGetValue(a_Key, out value_Renamed))
+                if (!settings.TryGetValue(a_Key, out value))
                 {
-                    value_Renamed = a_DefaultValue;
+                    value = a_DefaultValue;
                 }
             }
-            return value_Renamed;
+            return value;
         }
 		
         public static bool getBoolean(Context a_Context, string a_PrefsName, string a_Key, bool a_DefaultValue)
         {
-            bool value_Renamed = false;
+            bool value = false;
             lock (settings)
             {
-                if (!settings.TryGetValue(a_Key, out value_Renamed))
+                if (!settings.TryGetValue(a_Key, out value))
                 {
-                    value_Renamed = a_DefaultValue;
+                    value = a_DefaultValue;
                 }
             }
-            return value_Renamed;
+            return value;
         }
 
         public static int getInt(Context a_Context, string a_PrefsName, string a_Key, int a_DefaultValue)
         {
-            int value_Renamed = 0;
+            int value = 0;
             lock (settings)
             {
-                if (!settings.TryGetValue(a_Key, out value_Renamed))
+                if (!settings.TryGetValue(a_Key, out value))
                 {
-                    value_Renamed = a_DefaultValue;
+                    value = a_DefaultValue;
                 }
             }
 
-            return value_Renamed;
+            return value;
         }
 
         public static long getLong(Context a_Context, string a_PrefsName, string a_Key, long a_DefaultValue)
         {
-            long value_Renamed = 0;
+            long value = 0;
             lock (settings)
             {
-                if (!settings.TryGetValue(a_Key, out value_Renamed))
+                if (!settings.TryGetValue(a_Key, out value))
                 {
-                    value_Renamed = a_DefaultValue;
+                    value = a_DefaultValue;
                 }
             }
-            return value_Renamed;
+            return value;
         }
 
         public static string getString(Context a_Context, string a_PrefsName, string a_Key, string a_DefaultValue)
         {
-            string value_Renamed = null;
+            string value = null;
             lock (settings)
             {
-                if (!settings.TryGetValue(a_Key, out value_Renamed))
+                if (!settings.TryGetValue(a_Key, out value))
                 {
-                    value_Renamed = a_DefaultValue;
+                    value = a_DefaultValue;
                 }
             }
-            return value_Renamed;
+            return value;
         }
 
         /// <summary>

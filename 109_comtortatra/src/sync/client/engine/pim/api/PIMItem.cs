@@ -47,12 +47,12 @@ namespace com.tortatra.sync.client.engine.pim.api
         /// For each value type, add appends a value to the field, and get, set and remove take a
         /// zero based index below countValues for that field.
         /// </summary>
-        void addBinary(Int32 field, Int32 attributes, byte[] value_Renamed, Int32 offset, Int32 length);
-        void addBoolean(Int32 field, Int32 attributes, Boolean value_Renamed);
-        void addDate(Int32 field, Int32 attributes, long value_Renamed);
-        void addInt(Int32 field, Int32 attributes, Int32 value_Renamed);
-        void addString(Int32 field, Int32 attributes, String value_Renamed);
-        void addStringArray(Int32 field, Int32 attributes, String[] value_Renamed);
+        void addBinary(Int32 field, Int32 attributes, byte[] value, Int32 offset, Int32 length);
+        void addBoolean(Int32 field, Int32 attributes, Boolean value);
+        void addDate(Int32 field, Int32 attributes, long value);
+        void addInt(Int32 field, Int32 attributes, Int32 value);
+        void addString(Int32 field, Int32 attributes, String value);
+        void addStringArray(Int32 field, Int32 attributes, String[] value);
 
         /// <summary>
         /// The list gives the category limit in maxCategories.
@@ -75,12 +75,12 @@ namespace com.tortatra.sync.client.engine.pim.api
         Int32 maxCategories();
         void removeFromCategory(String category);
         void removeValue(Int32 field, Int32 index);
-        void setBinary(Int32 field, Int32 index, Int32 attributes, byte[] value_Renamed, Int32 offset, Int32 length);
-        void setBoolean(Int32 field, Int32 index, Int32 attributes, Boolean value_Renamed);
-        void setDate(Int32 field, Int32 index, Int32 attributes, Int64 value_Renamed);
-        void setInt(Int32 field, Int32 index, Int32 attributes, Int32 value_Renamed);
-        void setString(Int32 field, Int32 index, Int32 attributes, String value_Renamed);
-        void setStringArray(Int32 field, Int32 index, Int32 attributes, String[] value_Renamed);
+        void setBinary(Int32 field, Int32 index, Int32 attributes, byte[] value, Int32 offset, Int32 length);
+        void setBoolean(Int32 field, Int32 index, Int32 attributes, Boolean value);
+        void setDate(Int32 field, Int32 index, Int32 attributes, Int64 value);
+        void setInt(Int32 field, Int32 index, Int32 attributes, Int32 value);
+        void setString(Int32 field, Int32 index, Int32 attributes, String value);
+        void setStringArray(Int32 field, Int32 index, Int32 attributes, String[] value);
     }
 
     /// <summary>
