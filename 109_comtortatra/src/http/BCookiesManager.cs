@@ -117,7 +117,7 @@ namespace com.tortatra.http
                     {
                         Log.d("PHONEBACKUP_SRV", TAG + "setCookies(); add " + pair.Key);
                     }
-                    httpWebRequest.CookieContainer.Add(httpWebRequest.RequestUri, (Cookie)pair.Value);
+                    httpWebRequest.CookieContainer.Add(httpWebRequest.RequestUri, pair.Value);
 
                 }
             }

@@ -178,7 +178,7 @@ namespace com.tortatra.http
 
                 _RequestState.requestData = a_Data;
 
-                _HttpWebRequest = (HttpWebRequest)WebRequest.CreateHttp(a_Url);
+                _HttpWebRequest = WebRequest.CreateHttp(a_Url);
 
                 switch (_httpParams.getTransportMode())
                 {

@@ -856,7 +856,7 @@ namespace com.tortatra.utils
                 // 8 bytes following fixed length ==> no difference
                 if (i == 4)
                     x = y;
-                lHash = (int)(lHash * 21) + ((ushort)x);
+                lHash = lHash * 21 + ((ushort)x);
                 x = (int)((uint)x >> 8);
             }
             return lHash;

@@ -252,7 +252,7 @@ namespace com.tortatra.service.impl
             filter.AddAction(SyncCoreServices.ACTION_SAVE_SIM_NUMBER);
 
             // mRegistered records the registration so that close() unregisters only once.
-            mContext.registerIntentReceiver((IIntentReceiver)this, filter);
+            mContext.registerIntentReceiver(this, filter);
             mRegistered = true;
 
             // The indexer throws if "NetworkShareObject" is missing from the shared objects, so
@@ -260,7 +260,7 @@ namespace com.tortatra.service.impl
             mNetworkEventRegister = (INetworkEventRegister)a_ShareObjects["NetworkShareObject"];
             if (mNetworkEventRegister != null)
             {
-                mNetworkEventRegister.registerNetworkEvent((NetworkEventListener)this);
+                mNetworkEventRegister.registerNetworkEvent(this);
             }
 
             // The previous number must be loaded before the IMSI events that onStart enables start
@@ -291,7 +291,7 @@ namespace com.tortatra.service.impl
 
             if (mNetworkEventRegister != null)
             {
-                mNetworkEventRegister.unregisterNetworkEvent((NetworkEventListener)this);
+                mNetworkEventRegister.unregisterNetworkEvent(this);
             }
 
             if (mRegistered)
@@ -311,7 +311,7 @@ namespace com.tortatra.service.impl
 
         public void onReceiveIntent(Intent a_Intent)
         {
-            Intent intent = (Intent)a_Intent;
+            Intent intent = a_Intent;
             if ((intent.getAction().Equals(SyncCoreServices.ACTION_GET_SIM_MCC)))
             {
                 if (BAppConfig.DEBUG)
@@ -490,7 +490,7 @@ namespace com.tortatra.service.impl
 
         protected String getPreviousSimNumber()
         {
-            String simNumber = (String)SyncEngineWrapper.SyncLauncher.GetPreference(SyncEngineWrapper.PreferenceManagerKeys.PhoneNumber, "");
+            String simNumber = SyncEngineWrapper.SyncLauncher.GetPreference(SyncEngineWrapper.PreferenceManagerKeys.PhoneNumber, "");
             // When the sync engine preference is empty, the value is read from the service
             // preferences and written back to the sync engine store. If that value is empty too,
             // saveSimNumber skips the write.
