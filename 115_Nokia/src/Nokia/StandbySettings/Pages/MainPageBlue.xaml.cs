@@ -863,7 +863,7 @@ namespace Nokia.StandbySettings.Pages
                 // three bits are set and saved.
                 if ((_standbyScreenSettings.DrawElements & mask) != mask)
                 {
-                    _standbyScreenSettings.DrawElements |= (int)mask;
+                    _standbyScreenSettings.DrawElements |= mask;
                     LumiaStandbyScreen.StandbyScreenReturnCode rc = App.StandbyScreenApi.SetStandbyScreenSettings(_standbyScreenSettings);
                     if (rc != LumiaStandbyScreen.StandbyScreenReturnCode.Okay)
                     {
