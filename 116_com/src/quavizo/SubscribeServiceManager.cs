@@ -318,10 +318,10 @@ namespace com.quavizo
             intentFilter.AddAction(ACTION_GET_TERMS_AND_CONDITIONS);
 
             // register service as intent receiver and responder
-            mContext.registerIntentReceiver((IIntentReceiver)this, intentFilter);
-            mContext.registerIntentResponder((IIntentResponder)this, RESPONSE_GET_TERMS_AND_CONDITIONS);
-            mContext.registerIntentResponder((IIntentResponder)this, RESPONSE_INITIATE_SUBSCRIBER);
-            mContext.registerIntentResponder((IIntentResponder)this, RESPONSE_IS_VALID_SUBSCRIBER);
+            mContext.registerIntentReceiver(this, intentFilter);
+            mContext.registerIntentResponder(this, RESPONSE_GET_TERMS_AND_CONDITIONS);
+            mContext.registerIntentResponder(this, RESPONSE_INITIATE_SUBSCRIBER);
+            mContext.registerIntentResponder(this, RESPONSE_IS_VALID_SUBSCRIBER);
 
             mRegistered = true;
         }
@@ -333,10 +333,10 @@ namespace com.quavizo
         {
             if (mRegistered)
             {
-                mContext.unregisterIntentReceiver((IIntentReceiver)this);
-                mContext.unregisterIntentReceiver((IIntentReceiver)this, ACTION_GET_TERMS_AND_CONDITIONS);
-                mContext.unregisterIntentReceiver((IIntentReceiver)this, ACTION_INITIATE_SUBSCRIBER);
-                mContext.unregisterIntentReceiver((IIntentReceiver)this, ACTION_IS_VALID_SUBSCRIBER);
+                mContext.unregisterIntentReceiver(this);
+                mContext.unregisterIntentReceiver(this, ACTION_GET_TERMS_AND_CONDITIONS);
+                mContext.unregisterIntentReceiver(this, ACTION_INITIATE_SUBSCRIBER);
+                mContext.unregisterIntentReceiver(this, ACTION_IS_VALID_SUBSCRIBER);
             }
         }
 
