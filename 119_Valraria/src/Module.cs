@@ -57,7 +57,7 @@ namespace Valraria
 			ServiceLocator.SetLocatorProvider(() => _container);
 			// The container is registered as its own IServiceLocator so services can take the
 			// locator as a dependency.
-			_container.Register<IServiceLocator>((IServiceLocator) _container);
+			_container.Register<IServiceLocator>(_container);
 
 			// Order matters: loggers use _schedulerProvider from RegisterSchedulers, showError
 			// needs _log from RegisterLoggers, and InitializeServices reads

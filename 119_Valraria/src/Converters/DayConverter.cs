@@ -27,7 +27,7 @@ namespace Valraria.Converters
 					// Above 90 days, months are counted as 30-day blocks with the remainder
 					// dropped, for example 95 days gives 3 and 120 days gives 4.
 					if (daysAsInt > 90)
-						retVal = ((int)(daysAsInt / 30)) + " " + AppResources.MONTHS_AGO_STRING;
+						retVal = (daysAsInt / 30) + " " + AppResources.MONTHS_AGO_STRING;
 					else
 						retVal = days + " " + AppResources.DAYS_AGO_STRING;
 				}

@@ -15,7 +15,7 @@ namespace Valraria.View.Main.Controls
         /// </summary>
         public static readonly DependencyProperty ParentDataContextProperty =
             DependencyProperty.RegisterAttached("ParentDataContext", typeof(object), typeof(MyFeedDataTemplateSelector), new PropertyMetadata(null, OnParentDataContextChanged));
-        public static object GetParentDataContext(DependencyObject d) { return (object)d.GetValue(ParentDataContextProperty); }
+        public static object GetParentDataContext(DependencyObject d) { return d.GetValue(ParentDataContextProperty); }
         public static void SetParentDataContext(DependencyObject d, object value) { d.SetValue(ParentDataContextProperty, value); }
         /// <summary>
         /// Change callback is empty; the value is read only during selection.
