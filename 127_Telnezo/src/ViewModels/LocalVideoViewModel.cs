@@ -740,7 +740,7 @@ namespace Telnezo.ViewModels
                 }
                 else
                 {
-                    return (float)((float)bytesUploaded / (float)totalBytes);
+                    return (float)bytesUploaded / (float)totalBytes;
                 }
             }
         }

@@ -109,7 +109,7 @@ namespace Telnezo.ViewModels
                 ObservableCollection<VideoFilterViewModel> filters = new ObservableCollection<VideoFilterViewModel>();
                 foreach (VideoFilter f in filtersResult.VideoFilters)
                 {
-                    ((Collection<VideoFilterViewModel>) filters).Add(new VideoFilterViewModel(f));
+                    filters.Add(new VideoFilterViewModel(f));
                 }
                 this.VideoFilters = filters;
             }
@@ -347,7 +347,7 @@ namespace Telnezo.ViewModels
                             string st = t.Trim();
                             if (!string.IsNullOrWhiteSpace(st))
                             {
-                                ((Collection<string>) this.video.Tags).Add(st);
+                                this.video.Tags.Add(st);
                             }
                         }
                     }
@@ -522,7 +522,7 @@ namespace Telnezo.ViewModels
                     IEnumerable<LocationItem> locationItems = locations.Select(l => new LocationItem { Coordinate = l.GeoCoordinate, Line1 = l.Information.Address.City, Line2 = l.Information.Address.Country });
                     foreach (LocationItem li in locationItems)
                     {
-                        ((Collection<LocationItem>) this.LocationItems).Add(li);
+                        this.LocationItems.Add(li);
                     }
                 }
                 else if(this._isFirstTry)

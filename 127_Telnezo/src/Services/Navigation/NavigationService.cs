@@ -67,7 +67,7 @@ namespace Telnezo.Services.Navigation
 
         public bool CanGoBack
         {
-            get { return ((PhoneApplicationFrame)App.RootFrame).CanGoBack; }
+            get { return App.RootFrame.CanGoBack; }
         }
 
         public void NavigateToLogin(bool fromViewfinder = false)
@@ -80,7 +80,7 @@ namespace Telnezo.Services.Navigation
                 uriPath = "/Pages/LoginPage.xaml?fromViewfinder=1";
             }
 
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri(uriPath, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri(uriPath, UriKind.Relative));
         }
 
         public void NavigateToRegister(bool fromViewfinder = false)
@@ -92,7 +92,7 @@ namespace Telnezo.Services.Navigation
                 uriPath = "/Pages/RegisterPage.xaml?fromViewfinder=1"; 
             }
 
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri(uriPath, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri(uriPath, UriKind.Relative));
             // The event is sent right after Navigate is called, so it records the request to open
             // the page, not a finished load.
             this.mixService.SendEvent("Opened Register Page", null);
@@ -100,13 +100,13 @@ namespace Telnezo.Services.Navigation
 
         public void NavigateToVideos()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/UploadsPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/UploadsPage.xaml", UriKind.Relative));
         }
 
 
         public void NavigateToSettings()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/SettingsPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/SettingsPage.xaml", UriKind.Relative));
 
             // MIXPANEL
 
@@ -122,7 +122,7 @@ namespace Telnezo.Services.Navigation
 
         public void NavigateToAbout()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/AboutPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/AboutPage.xaml", UriKind.Relative));
         }
 
         public void NavigateToRecorder(bool fromViewfinder = false)
@@ -134,7 +134,7 @@ namespace Telnezo.Services.Navigation
                 uriPath = "/Pages/RecordVideoPage.xaml?fromViewfinder=1";
             }
 
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri(uriPath, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri(uriPath, UriKind.Relative));
 
             // MIXPANEL
 
@@ -150,7 +150,7 @@ namespace Telnezo.Services.Navigation
                 uriPath = "/Pages/InitPage.xaml?fromViewfinder=1"; 
             }
 
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri(uriPath, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri(uriPath, UriKind.Relative));
         }
 
         public void NavigateToVideoPlayer(VideoModel videoModel, bool fromLocal = true)
@@ -158,29 +158,29 @@ namespace Telnezo.Services.Navigation
             // The model is too rich for a query string, so it goes into transient state under a
             // key shared with the player page. A later call overwrites the stored value.
             this.transientStateService.Save<VideoModel>(AppResources.VideoPlayerTransientVideoPathKey, videoModel);
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/VideoPlayerPage.xaml?" + AppResources.FromLocalKey + "=" + fromLocal, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/VideoPlayerPage.xaml?" + AppResources.FromLocalKey + "=" + fromLocal, UriKind.Relative));
         }
 
         public void NavigateToUploadVideoDetailPage(VideoModel videoModel)
         {
             this.transientStateService.Save<VideoModel>(AppResources.VideoPlayerTransientVideoPathKey, videoModel);
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/UploadMovieDetailPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/UploadMovieDetailPage.xaml", UriKind.Relative));
         }
 
         public void NavigateToUploadVideoStep1Page(VideoModel videoModel)
         {
             this.transientStateService.Save<VideoModel>(AppResources.VideoPlayerTransientVideoPathKey, videoModel);
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/UploadMovieStep1Page.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/UploadMovieStep1Page.xaml", UriKind.Relative));
         }
 
         public void NavigateToUploadVideoStep2Page()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/UploadMovieStep2Page.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/UploadMovieStep2Page.xaml", UriKind.Relative));
         }
 
         public void NavigateToNoConnection()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/NoConnectionPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/NoConnectionPage.xaml", UriKind.Relative));
         }
 
         public void NavigateToFacebookLogin(bool fromViewfinder = false)
@@ -192,7 +192,7 @@ namespace Telnezo.Services.Navigation
                 uriPath = "/Pages/FacebookLogin.xaml?fromViewfinder=1"; 
             }
 
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri(uriPath, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri(uriPath, UriKind.Relative));
 
             // MIXPANEL
 
@@ -205,7 +205,7 @@ namespace Telnezo.Services.Navigation
         /// </summary>
         public void NavigateToMainHubPage()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/MainHubPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/MainHubPage.xaml", UriKind.Relative));
 
             // MIXPANEL
 
@@ -223,7 +223,7 @@ namespace Telnezo.Services.Navigation
                 url = string.Format("{0}&userId={1}", url, userId);
             }
 
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri(url, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri(url, UriKind.Relative));
         }
 
         /// <summary>
@@ -276,7 +276,7 @@ namespace Telnezo.Services.Navigation
             }
 
             if (navigateMovieDetail)
-                ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/MovieDetailPage.xaml?" + AppResources.MovieIDKey + "=" + movieId, UriKind.Relative));
+                App.RootFrame.Navigate(new Uri("/Pages/MovieDetailPage.xaml?" + AppResources.MovieIDKey + "=" + movieId, UriKind.Relative));
 
             // removeOne takes priority. When both flags are set, only one entry is removed.
             if(removeOne)
@@ -311,7 +311,7 @@ namespace Telnezo.Services.Navigation
 
         public void NavigateBack()
         {
-            ((PhoneApplicationFrame)App.RootFrame).GoBack();
+            App.RootFrame.GoBack();
         }
 
         public void RemoveBackEntry()
@@ -323,7 +323,7 @@ namespace Telnezo.Services.Navigation
 
         public void NavigateToResetPassword()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/ResetPasswordPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/ResetPasswordPage.xaml", UriKind.Relative));
         }
         
         public void NavigateToTermsOfUse(string username, string password, string email)
@@ -333,7 +333,7 @@ namespace Telnezo.Services.Navigation
             var uriPath = "/Pages/TermsOfUsePage.xaml?Key_RegisterUsername={0}&Key_RegisterPassword={1}&Key_RegisterEmail={2}";
             uriPath = string.Format(uriPath, Uri.EscapeDataString(username ?? string.Empty), Uri.EscapeDataString(password ?? string.Empty), Uri.EscapeDataString(email ?? string.Empty));
 
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri(uriPath, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri(uriPath, UriKind.Relative));
         }
 
         public void NavigateToNearby()
@@ -366,7 +366,7 @@ namespace Telnezo.Services.Navigation
 
 
             if (navigateMovieDetail)
-                ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/NearbyPage.xaml", UriKind.Relative));
+                App.RootFrame.Navigate(new Uri("/Pages/NearbyPage.xaml", UriKind.Relative));
 
             if (removeBack)
                 RemoveBackEntry();
@@ -407,7 +407,7 @@ namespace Telnezo.Services.Navigation
                 string uriPath = string.Format("/Pages/NearbyPage.xaml?latitude={0}&longitude={1}",
                     latitude, longitude);
 
-                ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri(uriPath, UriKind.Relative));
+                App.RootFrame.Navigate(new Uri(uriPath, UriKind.Relative));
             }
 
             if (removeBack)
@@ -416,7 +416,7 @@ namespace Telnezo.Services.Navigation
 
         public void NavigateToActivity()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/NotificationsPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/NotificationsPage.xaml", UriKind.Relative));
         }
 
         public void NavigateToProfileSummary(string profileId)
@@ -464,7 +464,7 @@ namespace Telnezo.Services.Navigation
 
             if (navigateMovieDetail)
             {
-                ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/ProfileSummaryPage.xaml?" + AppResources.ProfileIdKey + "=" + profileId, UriKind.Relative));
+                App.RootFrame.Navigate(new Uri("/Pages/ProfileSummaryPage.xaml?" + AppResources.ProfileIdKey + "=" + profileId, UriKind.Relative));
 
                 // MIXPANEL
 
@@ -488,12 +488,12 @@ namespace Telnezo.Services.Navigation
 
         public void NavigateToMovieDetailAddComment(string movieID)
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/MovieDetailAddCommentPage.xaml?" + AppResources.MovieIDKey + "=" + movieID, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/MovieDetailAddCommentPage.xaml?" + AppResources.MovieIDKey + "=" + movieID, UriKind.Relative));
         }
         
         public void NavigateToRemixPage(string movieID)
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/RemixerPage.xaml?" + AppResources.MovieIDKey + "=" + movieID, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/RemixerPage.xaml?" + AppResources.MovieIDKey + "=" + movieID, UriKind.Relative));
 
             // MIXPANEL
 
@@ -509,7 +509,7 @@ namespace Telnezo.Services.Navigation
 
         public void NavigateToAddFriendsPage()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/AddFriendsOptionsPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/AddFriendsOptionsPage.xaml", UriKind.Relative));
 
             // MIXPANEL
 
@@ -530,43 +530,43 @@ namespace Telnezo.Services.Navigation
 
         public void NavigateToContributors()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/ContributorsPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/ContributorsPage.xaml", UriKind.Relative));
         }
 
         public void NavigateToSearch()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/SearchPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/SearchPage.xaml", UriKind.Relative));
         }
 
         public void NavigateToCreateOptions()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/CreateOptionPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/CreateOptionPage.xaml", UriKind.Relative));
         }
 
         public void NavigateToCameraRoll()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/CameraRollSelection.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/CameraRollSelection.xaml", UriKind.Relative));
         }
 
         public void NavigateToAddFriendsContactsPage(int addFriendOption)
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/AddFriendsContactsPage.xaml?" + AppResources.AddFriendOptionKey + "=" + addFriendOption, UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/AddFriendsContactsPage.xaml?" + AppResources.AddFriendOptionKey + "=" + addFriendOption, UriKind.Relative));
         }
 
         public void NavigateToAddFriendsInvitePage()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/AddFriendsInvitePage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/AddFriendsInvitePage.xaml", UriKind.Relative));
         }
 
         public void NavigateToTwitter()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/TwitterPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/TwitterPage.xaml", UriKind.Relative));
 
         }
 
         public void NavigateToTips()
         {
-            ((PhoneApplicationFrame)App.RootFrame).Navigate(new Uri("/Pages/TipsPage.xaml", UriKind.Relative));
+            App.RootFrame.Navigate(new Uri("/Pages/TipsPage.xaml", UriKind.Relative));
         }
 
         #endregion

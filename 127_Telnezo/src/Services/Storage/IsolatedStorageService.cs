@@ -411,7 +411,7 @@ namespace Telnezo.Services.Storage
                 // The key is not present here, so this Remove has no effect on the store and
                 // nothing is saved.
                 settings.Remove(key);
-                return (T)default(T);
+                return default(T);
             }
             return (T)value;
         }
