@@ -85,8 +85,8 @@ namespace com.tortatra.http
             _errorContent = new StringBuilder().ToString();
         }
 
-        public BHttpException(int a_ErrorType, string arg0) :
-            base(arg0)
+        public BHttpException(int a_ErrorType, string a_Message) :
+            base(a_Message)
         {
             _exceptionType = a_ErrorType;
             // -1 marks that no HTTP status code was received.
@@ -94,15 +94,15 @@ namespace com.tortatra.http
             _errorContent = new StringBuilder().ToString();
         }
 
-        public BHttpException(int a_ErrorType, int a_StatusCode, string arg0) :
-            base(arg0)
+        public BHttpException(int a_ErrorType, int a_StatusCode, string a_Message) :
+            base(a_Message)
         {
             _exceptionType = a_ErrorType;
             _nStatusCode = a_StatusCode;
             _errorContent = new StringBuilder().ToString();
         }
-        public BHttpException(int a_ErrorType, int a_StatusCode, string arg0, string a_error_content) :
-            base(arg0)
+        public BHttpException(int a_ErrorType, int a_StatusCode, string a_Message, string a_error_content) :
+            base(a_Message)
         {
             _exceptionType = a_ErrorType;
             _nStatusCode = a_StatusCode;

@@ -16,8 +16,8 @@ namespace com.tortatra.http
         /**
          * Construct a HttpRedirectException
          * @param aErrorType the error type
-         * @param arg0 the error message
+         * @param a_Message the error message
          */
-        public HttpRedirectException(int a_ErrorType, String arg0) : base(a_ErrorType, arg0) { }
+        public HttpRedirectException(int a_ErrorType, String a_Message) : base(a_ErrorType, a_Message) { }
     }
 }

@@ -71,7 +71,7 @@ namespace com.tortatra.service
             onCreate(a_ServiceManager, confParam, a_ShareObjects);
         }
 
-        public abstract void onUpgrade(int param1, int param2);
+        public abstract void onUpgrade(int a_OldVersion, int a_NewVersion);
 
         public virtual void onStart(object a_BundleParams)
         {

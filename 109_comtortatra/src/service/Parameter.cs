@@ -42,15 +42,15 @@ namespace com.tortatra.service
 
         public virtual IParameter getP(string key)
         {
-            string key2 = key.ToLower();
+            string lowerKey = key.ToLower();
             IParameter param;
-            parameters.TryGetValue(key2, out param);
+            parameters.TryGetValue(lowerKey, out param);
             // An unknown key is answered with an empty value and that value is stored, so later
             // calls return the same object and it appears in ChildNames and ToString.
             if (param == null)
             {
                 param = TServiceParametersTool.getValueParameter(null);
-                parameters[key2] = param;
+                parameters[lowerKey] = param;
             }
             return param;
         }
