@@ -86,7 +86,7 @@ namespace SinglePhotoViewerUserControl
             }
         }
 
-        private void InternalViewSystem_BadBackBuffer(object __param0)
+        private void InternalViewSystem_BadBackBuffer(object sender)
         {
         }
 
@@ -986,7 +986,7 @@ namespace SinglePhotoViewerUserControl
         /// short-circuits before Equals is called on it, so the first change is always raised.
         /// After that, only changes that differ from the last reported value are raised.
         /// </summary>
-        private void ViewSystem_ROIChanged(object __param0, RegionOfInterestPRT roiPRT)
+        private void ViewSystem_ROIChanged(object sender, RegionOfInterestPRT roiPRT)
         {
             RegionOfInterest roi = GetRegionOfInterest();
             RegionOfInterest outRoi = ROIPRTtoROI(roiPRT);
