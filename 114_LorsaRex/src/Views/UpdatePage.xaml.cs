@@ -22,9 +22,9 @@ namespace LorsaRex.Views
 			LaunchUpdate();
             if (NavigationService.CanGoBack)
             {
-                string string1 = NavigationService.BackStack.Last().Source.OriginalString;
-                string string2 = "/Launcher;component/MainPage.xaml";
-                if (string1 != null && string1.Contains(string2))
+                string previousPageUri = NavigationService.BackStack.Last().Source.OriginalString;
+                string launcherMainPageUri = "/Launcher;component/MainPage.xaml";
+                if (previousPageUri != null && previousPageUri.Contains(launcherMainPageUri))
                 {
                     NavigationService.RemoveBackEntry();
                 }

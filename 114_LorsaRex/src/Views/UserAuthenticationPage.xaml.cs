@@ -167,9 +167,9 @@ namespace LorsaRex.Views
             // Drops the launcher's main page from the back stack so Back does not return to it.
             if (NavigationService.CanGoBack)
             {
-                string string1 = NavigationService.BackStack.Last().Source.OriginalString;
-                string string2 = "/Launcher;component/MainPage.xaml";
-                if (string1 != null && string1.Contains(string2))
+                string previousPageUri = NavigationService.BackStack.Last().Source.OriginalString;
+                string launcherMainPageUri = "/Launcher;component/MainPage.xaml";
+                if (previousPageUri != null && previousPageUri.Contains(launcherMainPageUri))
                 {
                     NavigationService.RemoveBackEntry();
                 }
