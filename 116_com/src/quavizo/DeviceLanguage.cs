@@ -20,7 +20,7 @@ namespace com.quavizo
 		public static void CurrentPhoneLanguage()
 		{
 			// Uses CurrentCulture, the regional format, not the UI language.
-			string temp = CultureInfo.CurrentCulture.Name;
+			string regionCultureName = CultureInfo.CurrentCulture.Name;
 			string language = CultureInfo.CurrentUICulture.EnglishName;
 			DisplayLanguage = language;
 			DisplayLanguage = DisplayLanguage.ToLower();
@@ -30,11 +30,11 @@ namespace com.quavizo
 
 			// Falls back to English for every culture except the two checked below.
 			CurrcultureName = PhoneLanguage.EN;
-			temp = temp.ToLower();
+			regionCultureName = regionCultureName.ToLower();
 
 			// Only Spain and Mexico count as Spanish. Any other Spanish region, or plain "es",
 			// stays English.
-			if (temp.StartsWith("es-es") || temp.StartsWith("es-mx"))
+			if (regionCultureName.StartsWith("es-es") || regionCultureName.StartsWith("es-mx"))
 			{
 				CurrcultureName = PhoneLanguage.SP;
 			}
