@@ -110,8 +110,7 @@ namespace Valraria.ViewModel
                     {
                         if (this.myAlbums != null)
                         {
-                            var tmp = this.myAlbums;
-                            tmp.Clear();
+                            this.myAlbums.Clear();
                         }
 
                         this.myAlbums = value;
@@ -139,8 +138,7 @@ namespace Valraria.ViewModel
                     {
                         if (this.myGroups != null)
                         {
-                            var tmp = this.myGroups;
-                            tmp.Clear();
+                            this.myGroups.Clear();
                         }
 
                         this.myGroups = value;
@@ -168,8 +166,7 @@ namespace Valraria.ViewModel
                     {
                         if (this.myChannels != null)
                         {
-                            var tmp = this.myChannels;
-                            tmp.Clear();
+                            this.myChannels.Clear();
                         }
 
                         this.myChannels = value;
