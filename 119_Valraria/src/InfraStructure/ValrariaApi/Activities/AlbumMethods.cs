@@ -61,7 +61,7 @@ namespace Valraria.InfraStructure.ValrariaApi.Activities
         /// Page and page size are written with the invariant culture, so the digits never depend on
         /// the phone's locale. For example, page 2 with 30 per page sends "2" and "30".
         /// </summary>
-        public static string GetWatchLaterVideos(bool full = false, int pageNumber = 1, int perPage = 30)
+        public static string GetWatchLaterVideos(bool full = false, int pageNumber = 1, int perPage = videosInPage)
         {
             var paramVariables = new Dictionary<string, string>()
                                      {
@@ -99,7 +99,7 @@ namespace Valraria.InfraStructure.ValrariaApi.Activities
         /// <summary>
         /// sort is optional. Null or empty leaves the sort key out of the request entirely.
         /// </summary>
-        public static string GetAll(out bool fail, string userId, string sort = null, int page = 1, int perPage = 30)
+        public static string GetAll(out bool fail, string userId, string sort = null, int page = 1, int perPage = albumsPerPage)
         {
             if (string.IsNullOrEmpty(userId))
             {
@@ -124,7 +124,7 @@ namespace Valraria.InfraStructure.ValrariaApi.Activities
             return BuildRequestUrl.GetRequestUrl(paramVariables, OAuthMessageType.Other, "GET");
         }
 
-        public static string GetVideos(out bool fail, string albumId, bool full = false, int page = 1, int perPage = 30)
+        public static string GetVideos(out bool fail, string albumId, bool full = false, int page = 1, int perPage = videosPerPage)
         {
             if (string.IsNullOrEmpty(albumId))
             {

@@ -13,7 +13,7 @@ namespace Valraria.InfraStructure.ValrariaApi.Activities
         #region Create Request Url Methods
 
         private const string getAll = "valraria.groups.getAll";
-        public static string GetAllGroupsUrl(int page = 1, int groupsPerPage = 10, string sort = null, string userId = null)
+        public static string GetAllGroupsUrl(int page = 1, int groupsPerPage = groupsInPerPage, string sort = null, string userId = null)
         {
 
             Dictionary<string, string> parameterDictionary = new Dictionary<string, string>();
