@@ -1193,8 +1193,8 @@ namespace MarketplaceUpdate
                 // another part count throws here for every service, even one with no BSP limits.
                 ParseVersion(DeviceStatus.DeviceFirmwareVersion, out BspVer1, out BspVer2, out BspVer3, out BspVer4);
 
-                int OSVer1 = Environment.OSVersion.Version.Major;
-                int OSVer2 = Environment.OSVersion.Version.Minor;
+                int osMajorVersion = Environment.OSVersion.Version.Major;
+                int osMinorVersion = Environment.OSVersion.Version.Minor;
 
                 if (!string.IsNullOrWhiteSpace(device))
                 {
@@ -1320,9 +1320,9 @@ namespace MarketplaceUpdate
                         int requestedMajorVersion = Int32.Parse(tmp[0]);
                         int requestedMinorVersion = Int32.Parse(tmp[1]);
 
-                        if (OSVer1 < requestedMajorVersion || (OSVer1 == requestedMajorVersion && OSVer2 < requestedMinorVersion))
+                        if (osMajorVersion < requestedMajorVersion || (osMajorVersion == requestedMajorVersion && osMinorVersion < requestedMinorVersion))
                         {
-                            LogInfo("ProcessServiceUpdates: Min OS doesn't match. Minimum = " + requestedMajorVersion + "." + requestedMinorVersion + ", current = " + OSVer1 + "." + OSVer2);
+                            LogInfo("ProcessServiceUpdates: Min OS doesn't match. Minimum = " + requestedMajorVersion + "." + requestedMinorVersion + ", current = " + osMajorVersion + "." + osMinorVersion);
                             continue;
                         }
                     }
@@ -1343,9 +1343,9 @@ namespace MarketplaceUpdate
                         int requestedMajorVersion = Int32.Parse(tmp[0]);
                         int requestedMinorVersion = Int32.Parse(tmp[1]);
 
-                        if (OSVer1 > requestedMajorVersion || (OSVer1 == requestedMajorVersion && OSVer2 > requestedMinorVersion))
+                        if (osMajorVersion > requestedMajorVersion || (osMajorVersion == requestedMajorVersion && osMinorVersion > requestedMinorVersion))
                         {
-                            LogInfo("ProcessServiceUpdates: Max OS doesn't match. Maximum = " + requestedMajorVersion + "." + requestedMinorVersion + ", current = " + OSVer1 + "." + OSVer2);
+                            LogInfo("ProcessServiceUpdates: Max OS doesn't match. Maximum = " + requestedMajorVersion + "." + requestedMinorVersion + ", current = " + osMajorVersion + "." + osMinorVersion);
                             continue;
                         }
                     }
