@@ -354,7 +354,7 @@ namespace TouchDisplaySettings
             double autoSlider = AutomaticSlider.SliderValue;
             
             int OSManualSettingLevelValue = App.DisplaySettingsClient.GetFeatureValue(DisplaySettingsFeature.SetBrightnessManualLevel);
-            int OSAutomaticModeValueValue = App.DisplaySettingsClient.GetFeatureValue(DisplaySettingsFeature.BrightnessProfileMode);
+            int OSAutomaticModeValue = App.DisplaySettingsClient.GetFeatureValue(DisplaySettingsFeature.BrightnessProfileMode);
             bool ForcedTimerEnabledValue = ForcedTimer.IsEnabled;
 
             // A refresh runs only when a slider, the OS mode, the selected manual level or the
@@ -365,7 +365,7 @@ namespace TouchDisplaySettings
                                             (ManualMediumSliderPreviousValue != null && ManualMediumSliderPreviousValue == mediumSlider) &&
                                             (ManualLowSliderPreviousValue != null && ManualLowSliderPreviousValue == lowSlider) &&
                                             (AutomaticSliderPreviousValue != null && AutomaticSliderPreviousValue == autoSlider) &&
-                                            (OSAutomaticModePreviousValue != null && OSAutomaticModePreviousValue == OSAutomaticModeValueValue) &&
+                                            (OSAutomaticModePreviousValue != null && OSAutomaticModePreviousValue == OSAutomaticModeValue) &&
                                             (OSManualSettingLevelPreviousValue != null && OSManualSettingLevelPreviousValue == OSManualSettingLevelValue) &&
                                             (ForcedTimerEnabledPreviousValue != null && ForcedTimerEnabledPreviousValue == ForcedTimerEnabledValue)))
             {
@@ -376,7 +376,7 @@ namespace TouchDisplaySettings
                 ManualMediumSliderPreviousValue = mediumSlider;
                 ManualLowSliderPreviousValue = lowSlider;
                 AutomaticSliderPreviousValue = autoSlider;
-                OSAutomaticModePreviousValue = OSAutomaticModeValueValue;
+                OSAutomaticModePreviousValue = OSAutomaticModeValue;
                 OSManualSettingLevelPreviousValue = OSManualSettingLevelValue;
                 ForcedTimerEnabledPreviousValue = ForcedTimerEnabledValue;
 
