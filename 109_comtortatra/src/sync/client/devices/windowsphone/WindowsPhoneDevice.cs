@@ -756,8 +756,7 @@ namespace com.tortatra.sync.client.devices.windowsphone
 
 		public virtual string filterContactNote(string a_note)
 		{
-			string result = a_note;
-			return result;
+			return a_note;
 		}
 
 		public virtual bool reverseFormattedName()
