@@ -19,25 +19,22 @@ namespace Valraria.Agent
   public class ScheduledAgent : ScheduledTaskAgent
   {
     private readonly CompositeDisposable _subscriptions = new CompositeDisposable();
-    private readonly Container _container;
-    private readonly ITileService _tileService;
-    private readonly ITilesRegistrationService _tiles;
+    private static Container _container;
+    private static ITileService _tileService;
+    private static ITilesRegistrationService _tiles;
     /// <summary>
     /// Only the first instance initializes. Later instances reuse the services it created.
     /// </summary>
     private static volatile bool _classInitialized;
-    private static Container _sharedContainer;
-    private static ITileService _sharedTileService;
-    private static ITilesRegistrationService _sharedTiles;
 
     public ScheduledAgent ()
     {
       if (!_classInitialized) {
         _classInitialized = true;
-        _sharedContainer = new AgentModule().Initialize();
-        _sharedTileService = _sharedContainer.Resolve<ITileService>();
-        _sharedTiles = _sharedContainer.Resolve<ITilesRegistrationService>();
-        _sharedTiles.RegisterTiles();
+        _container = new AgentModule().Initialize();
+        _tileService = _container.Resolve<ITileService>();
+        _tiles = _container.Resolve<ITilesRegistrationService>();
+        _tiles.RegisterTiles();
         // The handler is attached on the dispatcher thread.
         Deployment.Current.Dispatcher.BeginInvoke(() =>
                                                   Application.Current.UnhandledException +=
@@ -50,9 +47,6 @@ namespace Valraria.Agent
                                                       }
                                                     });
       }
-      _container = _sharedContainer;
-      _tileService = _sharedTileService;
-      _tiles = _sharedTiles;
     }
 
     protected override void OnInvoke (ScheduledTask task)

@@ -55,9 +55,7 @@ namespace SelreNo
 
             // Static events hold this page; they are removed in OnNavigatedFrom and added again
             // when the page is shown.
-            App.m_currentLocation.m_currentLocationDetected += OnCurrentLocationDetected;
-            App.m_currentLocation.m_currentLocationNameFound += OnCurrentLocationNameFound;
-            CManualLocation.m_manualLocationReady += OnManualLocationReady;
+            addLocationHandlers();
             lastOrientation = Orientation;
 
             locationPopup.setParentPage(this);
@@ -95,6 +93,18 @@ namespace SelreNo
             State["SERPPageState"] = true;
             newPageInstance = false;
 
+            removeLocationHandlers();
+        }
+
+        private void addLocationHandlers()
+        {
+            App.m_currentLocation.m_currentLocationDetected += OnCurrentLocationDetected;
+            App.m_currentLocation.m_currentLocationNameFound += OnCurrentLocationNameFound;
+            CManualLocation.m_manualLocationReady += OnManualLocationReady;
+        }
+
+        private void removeLocationHandlers()
+        {
             App.m_currentLocation.m_currentLocationDetected -= OnCurrentLocationDetected;
             App.m_currentLocation.m_currentLocationNameFound -= OnCurrentLocationNameFound;
             CManualLocation.m_manualLocationReady -= OnManualLocationReady;
@@ -136,12 +146,8 @@ namespace SelreNo
             }
             else
             {
-                App.m_currentLocation.m_currentLocationDetected -= OnCurrentLocationDetected;
-                App.m_currentLocation.m_currentLocationDetected += OnCurrentLocationDetected;
-                App.m_currentLocation.m_currentLocationNameFound -= OnCurrentLocationNameFound;
-                App.m_currentLocation.m_currentLocationNameFound += OnCurrentLocationNameFound;
-                CManualLocation.m_manualLocationReady -= OnManualLocationReady;
-                CManualLocation.m_manualLocationReady += OnManualLocationReady;
+                removeLocationHandlers();
+                addLocationHandlers();
             }
 
             // A category picked on the browse page overrides all restored or query-string terms,

@@ -455,10 +455,12 @@ namespace dorledex
 			PropertyInfo prop = this.getPropertyInfo(template, name);	
 			if (prop == null)
 			{
-				prop = type.GetProperty(name) == null ? this.getPropertyInfo(template, attrStr) : null;
+				// A property of the name itself goes before a hit cached under the attribute name.
+				PropertyInfo namedProp = type.GetProperty(name);
+				prop = namedProp == null ? this.getPropertyInfo(template, attrStr) : null;
 				if (prop == null)
 				{
-					prop = type.GetProperty(name);
+					prop = namedProp;
 					if (prop != null)
 					{
 						this.setPropertyInfo(template, name, prop);
