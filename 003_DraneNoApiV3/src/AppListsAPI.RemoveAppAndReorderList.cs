@@ -100,12 +100,9 @@ namespace DraneNo.ApiV3
             // other combination goes through the byte-array path in the else branch.
             if (dataFormat != DraneNo.WindowsPhone8.Model.REST.DataFormat.Binary && !usecompression)
             {
-                // This await sits outside the try below, so a WebException from the request itself
-                // reaches the caller unwrapped. The catch blocks here see only failures raised
-                // while parsing the reply.
-                returnString = await api.GetAsync("AppLists/RemoveApp", query);
                 try
                 {
+                    returnString = await api.GetAsync("AppLists/RemoveApp", query);
                     DraneNo.WindowsPhone8.Model.Models.ActivityResultV3 returnVal = SerializationHelper.Deserialize<DraneNo.WindowsPhone8.Model.Models.ActivityResultV3>(returnString, dataFormat);
                     // A reply that deserializes but reports a failure code is turned into an
                     // exception, so a caller never receives a non-success result as a return
@@ -343,9 +340,10 @@ namespace DraneNo.ApiV3
             {
                 // The full URL is built from serverUrl here, whereas RemoveApp passes a relative
                 // path to GetAsync. The upload helpers take the complete address.
-                string returnString = await api.UploadFileAsync(serverUrl + "AppLists/ReorderList", query, notifyAfterBytes, notification, chunkTimeout, responseHeaders);
+                string returnString = string.Empty;
                 try
                 {
+                    returnString = await api.UploadFileAsync(serverUrl + "AppLists/ReorderList", query, notifyAfterBytes, notification, chunkTimeout, responseHeaders);
                     DraneNo.WindowsPhone8.Model.Models.EntityResultV3<DraneNo.WindowsPhone8.Model.Models.AppListV3> returnVal = SerializationHelper.Deserialize<DraneNo.WindowsPhone8.Model.Models.EntityResultV3<DraneNo.WindowsPhone8.Model.Models.AppListV3>>(returnString, dataFormat);
                     // A non-success code is thrown as an APIException inside this try. The general
                     // catch below rewraps it as an ErrorResultV3 ParseError with the reply text.
