@@ -345,8 +345,8 @@ namespace DraneNo.ApiV3
                 {
                     returnString = await api.UploadFileAsync(serverUrl + "AppLists/ReorderList", query, notifyAfterBytes, notification, chunkTimeout, responseHeaders);
                     DraneNo.WindowsPhone8.Model.Models.EntityResultV3<DraneNo.WindowsPhone8.Model.Models.AppListV3> returnVal = SerializationHelper.Deserialize<DraneNo.WindowsPhone8.Model.Models.EntityResultV3<DraneNo.WindowsPhone8.Model.Models.AppListV3>>(returnString, dataFormat);
-                    // A non-success code is thrown as an APIException inside this try. The general
-                    // catch below rewraps it as an ErrorResultV3 ParseError with the reply text.
+                    // A non-success code is thrown as an APIException inside this try and passed on
+                    // to the caller as it is.
                     if (returnVal.ResultCode != DraneNo.WindowsPhone8.Model.Models.EnumResultCode.Success)
                     {
                         DraneNo.WindowsPhone8.Model.Models.EntityResultV3<DraneNo.WindowsPhone8.Model.Models.AppListV3> parsedObj = SerializationHelper.Deserialize<DraneNo.WindowsPhone8.Model.Models.EntityResultV3<DraneNo.WindowsPhone8.Model.Models.AppListV3>>(returnString, dataFormat);
@@ -356,6 +356,10 @@ namespace DraneNo.ApiV3
                     {
                         return returnVal;
                     }
+                }
+                catch (Raldavan.Common.REST.APIException)
+                {
+                    throw;
                 }
                 catch (WebException webEx)
                 {
@@ -411,9 +415,8 @@ namespace DraneNo.ApiV3
                 }
                 catch (Exception elx)
                 {
-                    // Here any non-web failure, including a null returnString result or a thrown
-                    // non-success result, becomes an ErrorResultV3 ParseError whose DebugInfo
-                    // holds the raw reply.
+                    // Here any other non-web failure, including a null returnString result,
+                    // becomes an ErrorResultV3 ParseError whose DebugInfo holds the raw reply.
                     throw new Raldavan.Common.REST.APIException<DraneNo.WindowsPhone8.Model.Models.ErrorResultV3>(new DraneNo.WindowsPhone8.Model.Models.ErrorResultV3 { ResultCode = DraneNo.WindowsPhone8.Model.Models.EnumResultCode.ParseError, DebugInfo = returnString }, WebExceptionStatus.Success);
                 }
             }
