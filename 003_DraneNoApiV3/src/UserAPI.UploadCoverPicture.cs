@@ -92,15 +92,15 @@ namespace DraneNo.ApiV3
             var headers = new Dictionary<string, string> ();
 
             headers.Add ("Content-Type", DataFormatHelper.ConvertToContentType(format));
-            // The encoding header is "gzip" when compressed, "binary" for XML, and "UTF-8"
+            // The encoding header is "gzip" when compressed, "binary" for Binary, and "UTF-8"
             // otherwise. Only the last case reaches the upload path below.
-            headers.Add("Content-Encoding", compressed ? "gzip" : format == DataFormat.Xml ? "binary" : "UTF-8");
+            headers.Add("Content-Encoding", compressed ? "gzip" : format == DataFormat.Binary ? "binary" : "UTF-8");
 
             #endregion
 
             byte[] data = null;
 
-            if (format != DataFormat.Xml && !compressed)
+            if (format != DataFormat.Binary && !compressed)
             {
                 string result = String.Empty;
                 try
@@ -215,7 +215,7 @@ namespace DraneNo.ApiV3
             {
                 try
                 {
-                    // XML and compressed responses are handled as raw bytes, and DeserializeStream
+                    // Binary and compressed responses are handled as raw bytes, and DeserializeStream
                     // applies decompression when compressed is set.
                     data = await api.GetDataAsync("User/UploadCoverPicture", query);
                     var deserialized = SerializationHelper.DeserializeStream<EntityChangedResultV3<UserV3>> (new MemoryStream(data), format, compressed);
