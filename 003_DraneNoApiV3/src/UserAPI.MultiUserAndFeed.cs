@@ -74,10 +74,10 @@ namespace DraneNo.ApiV3
             // through the byte path below.
             if (format != DataFormat.Protocol && compressed == false)
             {
-                text = await api.GetAsync(Routes.MultiUser, query);
                 ListResultV3<UserV3> r = null;
                 try
                 {
+                    text = await api.GetAsync(Routes.MultiUser, query);
                     r = SerializationHelper.Deserialize<ListResultV3<UserV3>>(text, format);
                     // A reply that parses but reports a non-success code becomes an exception with
                     // status 0. The general handler below catches it, parses the same text again
@@ -181,9 +181,9 @@ namespace DraneNo.ApiV3
                 byte[] bytes = null;
                 // Raw bytes are fetched so the serializer can handle binary and gzip content
                 // itself.
-                bytes = await api.GetDataAsync(Routes.MultiUser, query);
                 try
                 {
+                    bytes = await api.GetDataAsync(Routes.MultiUser, query);
                     // The compressed flag tells the deserializer to decompress before parsing.
                     var r = SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new MemoryStream(bytes), format, compressed);
                     return r;
@@ -306,10 +306,10 @@ namespace DraneNo.ApiV3
             // Only uncompressed non-Protocol replies are handled as text.
             if ((format != DataFormat.Protocol) && !compressed)
             {
-                text = await this.api.GetAsync("User/Feed", query);
                 MyFeedResult result = null;
                 try
                 {
+                    text = await this.api.GetAsync("User/Feed", query);
                     result = SerializationHelper.Deserialize<MyFeedResult>(text, format);
                     // A non-success code is raised with status 0. The general handler below
                     // re-parses the text and throws an equivalent exception.
@@ -415,9 +415,9 @@ namespace DraneNo.ApiV3
                 return result;
             }
             byte[] bytes = null;
-            bytes = await this.api.GetDataAsync("User/Feed", query);
             try
             {
+                bytes = await this.api.GetDataAsync("User/Feed", query);
                 // The byte path serves Protocol or compressed replies. Decompression happens
                 // inside the deserializer.
                 return SerializationHelper.DeserializeStream<MyFeedResult>(new MemoryStream(bytes), format, compressed);
