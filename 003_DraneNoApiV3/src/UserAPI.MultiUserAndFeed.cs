@@ -186,6 +186,11 @@ namespace DraneNo.ApiV3
                     bytes = await api.GetDataAsync(Routes.MultiUser, query);
                     // The compressed flag tells the deserializer to decompress before parsing.
                     var r = SerializationHelper.DeserializeStream<ListResultV3<UserV3>>(new MemoryStream(bytes), format, compressed);
+                    // As on the text path, a non-success code is thrown, not returned.
+                    if (r.ResultCode != EnumResultCode.Success)
+                    {
+                        throw new APIException<ListResultV3<UserV3>>(r, 0);
+                    }
                     return r;
                 }
                 catch (WebException err)
@@ -420,7 +425,13 @@ namespace DraneNo.ApiV3
                 bytes = await this.api.GetDataAsync("User/Feed", query);
                 // The byte path serves Protocol or compressed replies. Decompression happens
                 // inside the deserializer.
-                return SerializationHelper.DeserializeStream<MyFeedResult>(new MemoryStream(bytes), format, compressed);
+                MyFeedResult binaryResult = SerializationHelper.DeserializeStream<MyFeedResult>(new MemoryStream(bytes), format, compressed);
+                // As on the text path, a non-success code is thrown, not returned.
+                if (binaryResult.ResultCode != EnumResultCode.Success)
+                {
+                    throw new APIException<MyFeedResult>(binaryResult, 0);
+                }
+                return binaryResult;
             }
             catch (WebException exception)
             {
