@@ -69,5 +69,18 @@ namespace Tests.DraneNoWindowsPhone8Model
             Assert.Equal(EnumResultCode.UnknownError, metadata.ResultCode);
             Assert.Equal("e1", metadata.EntityId);
         }
+
+        [Fact]
+        public void AResult_ComesBackFromItsBinaryForm_WithItsResultCodeAndFields()
+        {
+            var signup = new SignupResultV3 { ResultCode = EnumResultCode.EmailAlreadyRegistered, Version = 3, FeaturedApp = new ApplicationV3 { Title = "Maps" } };
+
+            var read = DraneNo.WindowsPhone8.Model.REST.SerializationHelper.BinaryDeserializeWithAutoVersion<SignupResultV3>(DraneNo.WindowsPhone8.Model.REST.SerializationHelper.BinarySerialize(signup, BaseResultV3.CurrentSchemaVersion));
+
+            Assert.Equal(EnumResultCode.EmailAlreadyRegistered, read.ResultCode);
+            Assert.Equal(3, read.Version);
+            Assert.Equal("Maps", read.FeaturedApp.Title);
+        }
+
     }
 }

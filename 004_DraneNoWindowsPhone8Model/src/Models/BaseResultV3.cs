@@ -78,11 +78,15 @@ namespace DraneNo.WindowsPhone8.Model.Models
         #endregion
 
         /// <summary>
-        /// Writes only the schema version; derived types append their own fields after it.
+        /// Writes the schema version and, from schema 1 on, the result code; derived types append
+        /// their own fields after them.
         /// </summary>
         public virtual void Write(BinaryWriter writer, int schemaVersion)
         {
             writer.Write(schemaVersion);
+
+            if (schemaVersion >= 1)
+                writer.WriteEnum(this.ResultCode);
         }
 
         /// <summary>
