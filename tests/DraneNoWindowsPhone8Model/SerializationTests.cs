@@ -82,5 +82,15 @@ namespace Tests.DraneNoWindowsPhone8Model
             Assert.Equal("Maps", read.FeaturedApp.Title);
         }
 
+        [Fact]
+        public void AJsonTypeName_IsTakenForModelsOnly()
+        {
+            var json = "{\"Groups\":[{\"UserModerationNotificationItem\":{\"Moderations\":[{\"Item\":{\"$type\":\"{0}\",\"Username\":\"ann\"}}]}}]}";
+
+            var model = json.Replace("{0}", typeof(UserV3).AssemblyQualifiedName).Deserialize<NotificationsResult>(DataFormat.Json);
+
+            Assert.Equal("ann", ((UserV3)model.Groups[0].UserModerationNotificationItem.Moderations[0].Item).Username);
+            Assert.Throws<Newtonsoft.Json.JsonSerializationException>(() => json.Replace("{0}", typeof(System.Text.StringBuilder).AssemblyQualifiedName).Deserialize<NotificationsResult>(DataFormat.Json));
+        }
     }
 }

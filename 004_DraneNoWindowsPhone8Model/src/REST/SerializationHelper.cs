@@ -17,6 +17,7 @@ using System.Data.Linq;
 using Newtonsoft.Json;
 using Raldavan.Common;
 using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Serialization;
 using Formatting = Newtonsoft.Json.Formatting;
 
 namespace DraneNo.WindowsPhone8.Model.REST
@@ -184,6 +185,30 @@ namespace DraneNo.WindowsPhone8.Model.REST
             }
         }
 
+        private static readonly ModelSerializationBinder modelBinder = new ModelSerializationBinder();
+
+        /// <summary>
+        /// Resolves the type names that JSON carries to the model types of this assembly (and generic
+        /// model types of them) only; any other name is refused.
+        /// </summary>
+        private class ModelSerializationBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (!isModelType(type))
+                {
+                    throw new JsonSerializationException(string.Format("Type {0} is not a model type.", type));
+                }
+                return type;
+            }
+
+            private static bool isModelType(Type type)
+            {
+                return type.Assembly == typeof(SerializationHelper).Assembly && type.GetGenericArguments().All(isModelType);
+            }
+        }
+
         private static JsonSerializerSettings createJsonSerializerSettings()
         {
             var settings = new JsonSerializerSettings()
@@ -193,6 +218,7 @@ namespace DraneNo.WindowsPhone8.Model.REST
                 MissingMemberHandling = MissingMemberHandling.Ignore,
                 NullValueHandling = NullValueHandling.Ignore,
                 TypeNameHandling = TypeNameHandling.Auto,
+                SerializationBinder = modelBinder,
             };
 
             if (EnableHumanReadableJsonDateTimes)
@@ -292,6 +318,7 @@ namespace DraneNo.WindowsPhone8.Model.REST
             }
             s.TypeNameAssemblyFormat = settings.TypeNameAssemblyFormat;
             s.TypeNameHandling = settings.TypeNameHandling;
+            s.SerializationBinder = settings.SerializationBinder;
 
             s.Converters.Add(new StringEnumConverter());
         }
