@@ -453,7 +453,13 @@ namespace Ixnotia.Locker.WP8.Common
 			}
 			    
             Log(String.Format("DownloadItem Downloaded DownloadItem: {0} Transferred {1} Total {2}", item.GetName(), item.Transferred, item.Total));
-            item.Transferred = downloadItemSize;                
+            TransferQueue.Using(this.AcquisitionTimeoutMilliseconds, context =>
+            {
+                var attachedDownloadItem = item.GetAttached(context) as DownloadItem;
+                attachedDownloadItem.Transferred = downloadItemSize;
+                context.SubmitChanges();
+                attachedDownloadItem.CloneTo(item);
+            }, String.Format("{0}TransferAgent.DownloadItem.Downloaded", this.AgentType));
 			return true;
 		}
 

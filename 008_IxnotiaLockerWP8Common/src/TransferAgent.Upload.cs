@@ -38,7 +38,7 @@ namespace Ixnotia.Locker.WP8.Common
             if (file == null)
             {
                 var timeout = AcquisitionTimeoutMilliseconds;
-                if (onAcquisitionTimeout == null) onAcquisitionTimeout = (context) => { item.Error = TransferAgentErrorStates.FileNotFound.ToString(); };
+                if (onAcquisitionTimeout == null) onAcquisitionTimeout = (context) => { item.Error = TransferAgentErrorStates.FileNotFound.ToString(); Persist(item, context); };
                 TransfersDataContext.Using(timeout, onAcquisitionTimeout, String.Format("{0}TransferAgent.UploadItem-FileNotFound", AgentType));
 
                 this.Log(String.Format("UploadItem: FileNotFound {0}", item.GetName()));

@@ -121,6 +121,27 @@ namespace Tests.IxnotiaLockerWP8UploadAgent
         }
 
         [Fact]
+        public async Task Agent_AQueuedPhotoThatIsGone_IsMarkedNotFound_AndTheRunEnds()
+        {
+            using (var server = new LockerService(Locker.Data("agent4")))
+            {
+                await SignIn(server, "agent4");
+                var gone = Path.Combine(CameraRoll, "WP_20240101_005.jpg");
+                TransfersDataContext.Using(2000, context =>
+                {
+                    TransferAgent.AddUploadItem(context, new UploadItem { Path = gone, Total = 3, DateCreated = DateTimeOffset.Now }, Guid.NewGuid(), null);
+                    context.SubmitChanges();
+                });
+
+                var log = RunAgent();
+
+                Assert.Contains("ExecuteCore - DONE", log);
+                Assert.Single(Regex.Matches(log, "UploadItem: FileNotFound WP_20240101_005.jpg"));
+                TransfersDataContext.Using(2000, context => Assert.Equal("FileNotFound", context.UploadItems.Single().Error));
+            }
+        }
+
+        [Fact]
         public async Task Agent_PastTheQuota_ParksTheUpload()
         {
             using (var server = new LockerService(Locker.Data("agent3", quota: 100)))
