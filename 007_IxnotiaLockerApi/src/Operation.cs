@@ -88,8 +88,9 @@ namespace Ixnotia.Locker.Api
             return null;
         }
 
-        protected virtual void PostProcessResponseSuccess()
+        protected virtual Task PostProcessResponseSuccess()
         {
+            return Task.FromResult(0);
         }
 
         public virtual Uri GetRequestUri()
@@ -144,7 +145,7 @@ namespace Ixnotia.Locker.Api
                     if (type != ItemType.None && types.HasFlag(type))
                         await CacheManager.ClearList(Session.StorageProviders, type);
                 }
-                PostProcessResponseSuccess();
+                await PostProcessResponseSuccess();
             }
             else if (Succeeded == null && Error == null)
             {

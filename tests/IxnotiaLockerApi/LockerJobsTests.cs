@@ -107,6 +107,25 @@ namespace Tests.IxnotiaLockerApi
         }
 
         [Fact]
+        public async Task Download_WithAWriterThatCompletesLater_IsWrittenWhenExecuteReturns()
+        {
+            using (var server = new LockerService(Locker.Data()))
+            {
+                await Locker.SignIn(server);
+                var file = (await Locker.Done(new GetFolderContents { FolderId = 1 })).Result.Files.Single();
+                var back = new MemoryStream();
+                ChunkWriter write = async (b, start, length) => { await Task.Delay(100); back.Write(b, 0, (int)length); };
+
+                await Locker.Done(new SimpleDownload(file.Id, file.Url, write));
+                Assert.Equal("Hello", System.Text.Encoding.ASCII.GetString(back.ToArray()));
+
+                var chunked = new ChunkedDownload(file.Id, file.Url, write, (ulong)file.ContentSize, 0, 3);
+                await chunked.Execute(CancellationToken.None, (ChunkedDownload.ProgressDelegate)null);
+                Assert.Equal(3UL, chunked.CompletedBytes);
+            }
+        }
+
+        [Fact]
         public async Task Upload_AFileNamedWithAHash_KeepsItsWholeName()
         {
             using (var server = new LockerService(Locker.Data()))

@@ -60,7 +60,7 @@ namespace Ixnotia.Locker.Api.Data
             return new Uri(DownloadUrl, UriKind.Absolute);
         }
 
-        protected override async void PostProcessResponseSuccess()
+        protected override async Task PostProcessResponseSuccess()
         {
             await ReadData();
         }

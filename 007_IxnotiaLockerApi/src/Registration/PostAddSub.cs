@@ -1,5 +1,6 @@
 using Ixnotia.Locker.InvalidatableItems;
 using System.IO;
+using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Ixnotia.Locker.Interfaces;
 using Ixnotia.Locker.Models.Registration;
@@ -41,9 +42,10 @@ namespace Ixnotia.Locker.Api.Registration
         /// Success forces the default session to re-authenticate, because the account's
         /// entitlements have changed.
         /// </summary>
-        protected override void PostProcessResponseSuccess()
+        protected override Task PostProcessResponseSuccess()
         {
             Operation.DefaultSession.MustReAuthenticate = true;
+            return Task.FromResult(0);
         }
 
         protected override ItemType GetOnSuccessInvalidatableLibraryItemTypes()
