@@ -71,9 +71,9 @@ namespace MelreVel
                 // read-only access.
                 IAsyncOperation<ContactStore> contactStoreAsyncOp = ContactStore.CreateOrOpenAsync(ContactStoreSystemAccessMode.ReadWrite, ContactStoreApplicationAccessMode.ReadOnly);
                 contactStoreAsyncOp.Completed += new AsyncOperationCompletedHandler<ContactStore>(OpenStoreCallback);
-                contactStoreAsyncOp.GetResults();
                 // There is no timeout here, so if Completed never fires this call never returns.
                 createStoreDone.WaitOne();
+                contactStoreAsyncOp.GetResults();
                 createStoreDone.Reset();
             }
             catch (InvalidOperationException e)
