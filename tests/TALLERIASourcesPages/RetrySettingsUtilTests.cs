@@ -1,5 +1,6 @@
 using System;
 using System.IO.IsolatedStorage;
+using System.Linq;
 using com.quavizo.MelvoBex;
 using com.quavizo.MelvoBex.model;
 using com.quavizo.MelvoBex.ViewModel;
@@ -53,6 +54,23 @@ namespace Tests.TALLERIASourcesPages
             Assert.Equal(-1, RetrySettingsManager.getCurrentCheck());
             Assert.Equal(0, RetrySettingsManager.getRetryTime1());
             Assert.False(new RetrySchedule().isRetryTimeReached());
+        }
+
+        [Fact]
+        public void NewSharedDataRows_GetTheirGeneratedKeys_SoFurtherPimsAreStoredToo()
+        {
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+                foreach (string file in new[] { "IXNOTIASharedData.sdf", "IxtaDorSharedData.sdf" })
+                    if (store.FileExists(file)) store.DeleteFile(file);
+            new SharedDataViewModel("Data Source=isostore:/IXNOTIASharedData.sdf").SDContext.CreateDatabase();
+            new SharedDataViewModelIxtaDor("Data Source=isostore:/IxtaDorSharedData.sdf").SDContext.CreateDatabase();
+
+            AdditionalPimsManager.add(new AdditionalPims { ID = "a" });
+            AdditionalPimsManager.add(new AdditionalPims { ID = "b" });
+            Assert.Equal(new[] { "1a", "2b" }, AdditionalPimsManager.loadAll().Select(p => p.ColumnId + p.ID).OrderBy(k => k));
+
+            IxtaDorerancesManager.add(new IxtaDorerances { ApplicationLastLaunchDate = DateTime.Now, LastSyncDate = DateTime.Now });
+            Assert.Equal("1", Convert.ToString(IxtaDorerancesManager.load().ColumnId));
         }
     }
 }

@@ -660,7 +660,7 @@ namespace com.quavizo.MelvoBex.model
     public class AdditionalPims : INotifyPropertyChanged, INotifyPropertyChanging
     {
         [Column(IsDbGenerated = true, IsPrimaryKey = true, DbType = "INT NOT NULL IDENTITY")]
-        public string ColumnId
+        public int ColumnId
         {
             get
             {
@@ -763,7 +763,7 @@ namespace com.quavizo.MelvoBex.model
         /// </summary>
         [Column(IsVersion = true)]
         private Binary _version;
-        private string _columnId;
+        private int _columnId;
         private string _id;
         private string _uid;
         private string _contactType;

@@ -32,7 +32,7 @@ namespace com.quavizo.MelvoBex.model
     public class IxtaDorerances : INotifyPropertyChanged, INotifyPropertyChanging
     {
         [Column(IsDbGenerated = true, IsPrimaryKey = true, DbType = "INT NOT NULL IDENTITY")]
-        public string ColumnId
+        public int ColumnId
         {
             get
             {
@@ -173,7 +173,7 @@ namespace com.quavizo.MelvoBex.model
         /// </summary>
         [Column(IsVersion = true)]
         private Binary _version;
-        private string _columnId;
+        private int _columnId;
         private bool _isApplicationLaunched;
         private DateTime _applicationLastLaunchDate;
         private DateTime _lastSyncDate;
