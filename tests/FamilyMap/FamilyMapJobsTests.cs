@@ -200,5 +200,14 @@ namespace Tests.FamilyMap
             string page = host.Execute("tap cancel_account") + host.Execute("show");
             Assert.Contains("page=\"<html><body><p>To cancel your FamilyMap account, call Customer Support at 1-800-555-0100.</p></body></html>\"", page);
         }
+
+        [Fact]
+        public void AppBarButtons_OnTheMenuPageOfAnAccountWithNoMembers_DoNothing()
+        {
+            Host host = SignIn("4255550300", "secret1");
+            string output = host.Execute("appbar message") + host.Execute("appbar call") + host.Execute("appbar refresh") + host.Execute("show");
+            Assert.DoesNotContain("[exception]", output);
+            Assert.Contains("page: FamilyMap.UI.MainPage", output);
+        }
     }
 }

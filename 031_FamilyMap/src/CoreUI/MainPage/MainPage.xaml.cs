@@ -514,6 +514,10 @@ namespace FamilyMap.UI
             long id = (long)mainPageItem.Tag;
 
             TAsset asset = AssetsManager.Instance.GetAssetById(id);
+            if (asset == null)
+            {
+                return;
+            }
             string phone = asset.contactPhone;
             string assetName = "";
             if (asset.name != null && asset.name.Length > 0)
@@ -532,10 +536,10 @@ namespace FamilyMap.UI
             long id = (long)mainPageItem.Tag;
 
             TAsset asset = AssetsManager.Instance.GetAssetById(id);
-            string phone = asset.contactPhone;
 
             if (asset != null)
             {
+                string phone = asset.contactPhone;
                 String contactNumber = Util.FormatPhoneNumber(phone, true);
                 IXNOTIAUtils.LaunchSMSComposer(contactNumber, "");
             }
@@ -557,7 +561,10 @@ namespace FamilyMap.UI
                     AssetsLocatingManager.Instance.GetLocatingJobStatus(id) != TLocatedStatus.PENDING)
             {
                 MainPageUC mainPageControl = mainPageItem.Content as MainPageUC;
-                mainPageControl.LocateAsset();
+                if (mainPageControl != null)
+                {
+                    mainPageControl.LocateAsset();
+                }
             }
         }
 
