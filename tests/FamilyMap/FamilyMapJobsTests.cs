@@ -1,7 +1,10 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Windows;
 using System.Windows.Threading;
+using FamilyMap.UI;
+using Microsoft.Phone.Maps.Controls;
 using Newtonsoft.Json.Linq;
 using PhoneHost;
 using Xunit;
@@ -199,6 +202,18 @@ namespace Tests.FamilyMap
             host.Execute("tap settings");
             string page = host.Execute("tap cancel_account") + host.Execute("show");
             Assert.Contains("page=\"<html><body><p>To cancel your FamilyMap account, call Customer Support at 1-800-555-0100.</p></body></html>\"", page);
+        }
+
+        [Fact]
+        public void LargeMap_AddsAPlaceWhereTheMapIsHeld_WithItsAddress()
+        {
+            Host host = SignIn("4255550100", "anna123");
+            host.Execute("go /CoreUI/MainLargeMapPage/MainLargeMapPage.xaml?assetId=11");
+            host.Execute("hold mapPageControl");
+            Map map = (Map)((FrameworkElement)((FrameworkElement)host.Page).FindName("mapPageControl")).FindName("map");
+            ((PlaceIconViewUC)map.Layers.Last()[0].Content).addPlaceCallDelegate();
+            string page = Until(host, "page: FamilyMap.UI.AddPlacePage");
+            Assert.Matches("txt_street \\(WatermarkTextBox\\) text=\"[^\"]+\"", page);
         }
 
         [Fact]

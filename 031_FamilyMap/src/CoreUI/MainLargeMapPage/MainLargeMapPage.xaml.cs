@@ -88,12 +88,17 @@ namespace FamilyMap.UI
         }
 
         /// <summary>
-        /// Nothing passes createPlacePositionCoordinates to the next page here, so AddPlacePage
-        /// gets no position from this call.
+        /// Looks up the address of createPlacePositionCoordinates; AddressRequestSuccess then opens
+        /// AddPlacePage with it.
         /// </summary>
         private void AddPlaceOnHoldPosition()
         {
-            NavigationService.Navigate(new Uri("/CoreUI/Places/AddPlacePage.xaml", UriKind.Relative));
+            TLongLat longLat = new TLongLat();
+            longLat.latitude = MapUtils.GetLongFromDouble(createPlacePositionCoordinates.Latitude);
+            longLat.longitude = MapUtils.GetLongFromDouble(createPlacePositionCoordinates.Longitude);
+            GeocodeManager.Instance.successCallback += AddressRequestSuccess;
+            GeocodeManager.Instance.failedCallback += AddressRequestFailed;
+            GeocodeManager.Instance.ReverseGeocode(longLat);
         }
 
         #endregion // Constructor, Intialise, Init Circle
