@@ -141,6 +141,26 @@ namespace Tests.MKCommon
         }
 
         [Fact]
+        public void HttpChain_KeepsToVariantsWithTheCurrentParametricStereo_WhenAudioMayNotSwitch()
+        {
+            MK_FileConfig config = new MK_FileConfig();
+            DRM.MK_ElranexDrmOptions drm = new DRM.MK_ElranexDrmOptions();
+            MK_DataChainHTTP chain = new MK_DataChainHTTP(ref config, ref drm, new MK_Env());
+            foreach (string ps in new[] { "True", "False" })
+            {
+                MK_Variant v = new MK_Variant(1000, "ps" + ps, true);
+                v.mEncodingFlags = (byte)(ps == "True" ? 0x04 : 0x00); // PS without SBR
+                v.mParams[0] = new MK_VariantParam { mKey = "Audio/SBR", mVal = "False" };
+                v.mParams[1] = new MK_VariantParam { mKey = "Audio/PS", mVal = ps };
+                v.mParamCnt = 2;
+                chain.mBA.mVar.MK_Variants_Add(v);
+            }
+            Assert.Equal(ElvaZo.MKResult.MK_S_OK, chain.MK_DataChainHTTP_ApplyContraints());
+            Assert.True(chain.mBA.mVar.MK_Variants_GetVar(0).MK_Variant_IsEnabled());
+            Assert.False(chain.mBA.mVar.MK_Variants_GetVar(1).MK_Variant_IsEnabled());
+        }
+
+        [Fact]
         public void EvtCtrl_RunsTheCallThatARunningCallPushes()
         {
             ElvaZo.MK_EvtCtrl ctrl = new ElvaZo.MK_EvtCtrl();

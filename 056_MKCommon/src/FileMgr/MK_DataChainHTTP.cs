@@ -990,7 +990,7 @@ namespace FileMgr
 
         mConfig.mNetwork.mSwitchConstraints.mKeys[mConfig.mNetwork.mSwitchConstraints.mCnt] = "Audio/PS";
         mConfig.mNetwork.mSwitchConstraints.mOps[mConfig.mNetwork.mSwitchConstraints.mCnt] = 4;
-        mConfig.mNetwork.mSwitchConstraints.mVals[mConfig.mNetwork.mSwitchConstraints.mCnt++] = Var.MK_Variant_GetAudioSBR().ToString();
+        mConfig.mNetwork.mSwitchConstraints.mVals[mConfig.mNetwork.mSwitchConstraints.mCnt++] = Var.MK_Variant_GetAudioPS().ToString();
         return MKResult.MK_S_OK;
       }
       return MKResult.MK_E_FAIL;
