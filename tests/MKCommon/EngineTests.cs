@@ -161,6 +161,22 @@ namespace Tests.MKCommon
         }
 
         [Fact]
+        public void Buffer_KeepsEveryByte_OfAppendsFromSeveralThreads()
+        {
+            global::MKCommon.Buffer buf = new global::MKCommon.Buffer();
+            Thread[] threads = new Thread[4];
+            for (int t = 0; t < threads.Length; t++)
+            {
+                byte[] one = { (byte)(t + 1) };
+                threads[t] = new Thread(() => { for (int i = 0; i < 3000; i++) buf.MK_Buffer_Append(one, 0, 1); });
+            }
+            foreach (Thread t in threads) t.Start();
+            foreach (Thread t in threads) t.Join();
+            Assert.Equal(12000u, buf.mLen);
+            for (int t = 1; t <= threads.Length; t++) Assert.Equal(3000, Array.FindAll(buf.Buf, b => b == t).Length);
+        }
+
+        [Fact]
         public void EvtCtrl_RunsTheCallThatARunningCallPushes()
         {
             ElvaZo.MK_EvtCtrl ctrl = new ElvaZo.MK_EvtCtrl();

@@ -40,20 +40,18 @@ namespace MKCommon
 
             if ((null != aData))
             {
-                expectedLen = mLen + aDataLen;
-                // The grow step runs outside the lock, so Buf may be replaced while another thread
-                // holds it.
-                if (expectedLen > mCapacity)
-                {
-                    this.Buf = ElvaZo.Memory.MK_Mem_Realloc(
-                        (Buf),
-                        (mLen),
-                        (expectedLen)
-                    );
-                    mCapacity = expectedLen;
-                }
                 lock (this)
                 {
+                    expectedLen = mLen + aDataLen;
+                    if (expectedLen > mCapacity)
+                    {
+                        this.Buf = ElvaZo.Memory.MK_Mem_Realloc(
+                            (Buf),
+                            (mLen),
+                            (expectedLen)
+                        );
+                        mCapacity = expectedLen;
+                    }
                     System.Buffer.BlockCopy(aData, (int)offset, Buf, ((int)(mLen)), ((int)(aDataLen)));
                     mLen += aDataLen;
                 }
