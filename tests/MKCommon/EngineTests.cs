@@ -177,6 +177,22 @@ namespace Tests.MKCommon
         }
 
         [Fact]
+        public void Sink_ReportsBufferLow_OnlyOnceLessThanHalfTheThresholdIsBuffered()
+        {
+            // A one second minimum and a four second threshold, in milliseconds.
+            MK_Sink sink = new MK_Sink(ElvaZo.Time.MK_Time_Init(1, 1, false), ElvaZo.Time.MK_Time_Init(4, 1, false), 1000);
+            int lows = 0;
+            sink.MK_Sink_SetEvtFunc((o, evt, data) => { if (MK_TrackEvt.kTrackEvt_BufferLow == evt) lows++; }, null);
+            for (long ms = 0; ms <= 3000; ms += 1000)
+                sink.MK_Sink_AddSample(new MK_Sample(null, 0, ms, 0, true, 1000, 0));
+            Assert.Equal(MK_TrackState.kTrackState_Playing, sink.MK_Sink_GetState());
+            sink.MK_Sink_GetSample();
+            Assert.Equal(0, lows);
+            sink.MK_Sink_GetSample();
+            Assert.Equal(1, lows);
+        }
+
+        [Fact]
         public void EvtCtrl_RunsTheCallThatARunningCallPushes()
         {
             ElvaZo.MK_EvtCtrl ctrl = new ElvaZo.MK_EvtCtrl();

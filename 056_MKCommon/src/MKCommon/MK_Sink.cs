@@ -185,7 +185,7 @@ namespace MKCommon {
     public void MK_Sink_SetBufferLimits(long aMin, long aThs) {
       mBufferMin = aMin;
       mBufferThs = aThs;
-      mBufferLow = mBufferThs / 1;
+      mBufferLow = mBufferThs / 2;
     }
 
     /// <summary>
