@@ -193,6 +193,15 @@ namespace Tests.MKCommon
         }
 
         [Fact]
+        public void Utils_ReadsABigEndianU16_AgainAndAgain_AndLeavesTheBufferAsItWas()
+        {
+            byte[] data = { 0x12, 0x34 };
+            Assert.Equal(0x1234, global::MideLia.Utils.MK_LdB_U16(data, 0));
+            Assert.Equal(0x1234, global::MideLia.Utils.MK_LdB_U16(data, 0));
+            Assert.Equal(new byte[] { 0x12, 0x34 }, data);
+        }
+
+        [Fact]
         public void EvtCtrl_RunsTheCallThatARunningCallPushes()
         {
             ElvaZo.MK_EvtCtrl ctrl = new ElvaZo.MK_EvtCtrl();

@@ -37,21 +37,15 @@ namespace MideLia
             return a;
         }
 
-        /// <summary>
-        /// When flipping, the two bytes are swapped inside the caller's array, so the buffer is
-        /// changed and a second read at the same offset returns the opposite order.
-        /// </summary>
         public static UInt16 MK_LdB_U16(byte[] data, uint offset)
         {
+            UInt16 b = System.BitConverter.ToUInt16(data, (int)offset);
+
             if (FlipEndian)
             {
-                byte a;
-                a = data[offset];
-                data[offset] = data[offset + 1];
-                data[offset + 1] = a;
+                b = SwapUInt16(b);
             }
 
-            UInt16 b = System.BitConverter.ToUInt16(data, (int)offset);
             return b;
         }
 
