@@ -373,6 +373,36 @@ namespace Tests.ZensaVex
         }
 
         [Fact]
+        public void IcecastItem_KeepsTheLength_ThatTheNextMetadataResponseRepeats()
+        {
+            int polls = 0;
+            using (LocalServer server = new LocalServer(ctx =>
+            {
+                byte[] body = System.Text.Encoding.UTF8.GetBytes("title: Song " + System.Threading.Interlocked.Increment(ref polls) + "\nlength: 30\n");
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            }))
+            {
+                IcecastAudioItem item = new IcecastAudioItem(server.Url + "stream", "station", server.Url + "meta?id=1", "audio/mpeg");
+                int ready = 0;
+                item.MetaDataReadyEvent = () => ready++;
+                try
+                {
+                    item.BeginMetaDataFetch();
+                    app.Until(() => ready == 1);
+                    item.BeginMetaDataFetch();
+                    app.Until(() => ready == 2);
+                    Assert.Equal("Song 2", item.title);
+                    Assert.Equal("30", item.length);
+                }
+                finally
+                {
+                    item.StopMediaDataFetch();
+                }
+            }
+        }
+
+        [Fact]
         public void TrialTimer_WhenTheTrialRunsOut_PlayingStopsAndTheSubscriptionIsOffered()
         {
             IXNOTIARadioLaunchDataController launch = (IXNOTIARadioLaunchDataController)app.Launch;

@@ -185,9 +185,9 @@ namespace Media.Playlist
                             string newLength = parts[1].Trim();
                             if (newLength != length)
                             {
-                                base.length = newLength;
                                 lengthChanged = true;
                             }
+                            base.length = newLength;
                             continue;
                         }
                         case "lga;0":
