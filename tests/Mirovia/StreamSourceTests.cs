@@ -35,6 +35,17 @@ namespace Tests.Mirovia
         }
 
         [Fact]
+        public void FMTunerSeekWithNoStationInReachStopsAtTheBandsEdgeAndFails()
+        {
+            FMTunerMediaHandler tuner = new FMTunerMediaHandler();
+            tuner.Frequency = 100;
+            System.Threading.Tasks.Task<IMediaHandler.ErrorStates> seek = System.Threading.Tasks.Task.Run(() => tuner.Seek(DIAL.FORWARD));
+            Assert.True(seek.Wait(5000));
+            Assert.Equal(IMediaHandler.ErrorStates.GENERAL, seek.Result);
+            Assert.Equal(108, tuner.Frequency);
+        }
+
+        [Fact]
         public void Mp3IcecastStreamOpensAndPlaysItsFramesToTheEnd()
         {
             Mp3IceCastStreamSource source = new Mp3IceCastStreamSource(new MemoryStream(Mp3Frames(3, 3)), 0);

@@ -16,6 +16,9 @@ namespace Mirovia.Media
 
         //Private Constants
         private const double SIGNALTHRESHHOLD = 0.25;
+        // The FM broadcast band in MHz, over every region the radio tunes.
+        private const double BANDLOW = 76.0;
+        private const double BANDHIGH = 108.0;
 
         ~FMTunerMediaHandler()
         {
@@ -86,10 +89,13 @@ namespace Mirovia.Media
 
         public ErrorStates Seek(DIAL Direction)
         {
-            // Steps one unit at a time until the signal reaches SIGNALTHRESHHOLD, and always
-            // returns SUCCESS however many steps it takes.
+            // Steps one unit at a time until the signal reaches SIGNALTHRESHHOLD. With no station
+            // before the band's edge it stops on the last frequency in the band and returns GENERAL.
             do
             {
+                double next = Frequency + (Direction == DIAL.FORWARD ? 1 : -1);
+                if (next < BANDLOW || next > BANDHIGH)
+                    return ErrorStates.GENERAL;
                 Scan(Direction);
             } while (SignalStrength < SIGNALTHRESHHOLD);
 
