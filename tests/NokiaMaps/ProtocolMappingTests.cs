@@ -34,6 +34,15 @@ namespace Tests.NokiaMaps
         }
 
         [Fact]
+        public void PlacesDetailsLinkOfVersion22_OpensThePlace()
+        {
+            SettingsService.Current.ApplicationSettings.FTUAccepted = true;
+            SettingsService.Current.ApplicationSettings.LastFTUVersion = FirstTimeUsagePage.Version;
+            Uri page = new NokiaUriMapper().MapUri(new Uri("/Protocol?encodedLaunchUri=places%3A%2F%2Fv2.2%2Fshow%2Fdetails%2F%3FbuildingId%3Db1%26spaceId%3Ds1", UriKind.Relative));
+            Assert.Equal("/PlaceDetails?placeBid=b1&placeSid=s1", page.OriginalString);
+        }
+
+        [Fact]
         public void TermsOfAnOlderVersion_AreShownAgain_BeforeThePage()
         {
             NavigationMessage.Current = null;

@@ -18,6 +18,7 @@ namespace Nokia.Maps.Navigation.Mapper.Protocol
         {
             this.actionHandlers = new List<IActionNounUriHandler>()
             {
+                new V21PlacesDetailsProtocolHandler(),
                 new V22ExplorePlacesProtocolHandler()
             };
         }
