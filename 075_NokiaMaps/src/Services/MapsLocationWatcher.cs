@@ -244,9 +244,6 @@ namespace Nokia.Maps.Services
                 return;
             }
 
-            // Writes the field directly rather than the property, because the DataSource setter
-            // calls Start and would recurse.
-            dataSource = LocationDataSource.None;
             // Unsubscribing before subscribing keeps exactly one subscription however often Start
             // runs. The same applies to the Closing handler below.
             LocationSource.LocationChanged -= OnPeriodicLocationChanged;
