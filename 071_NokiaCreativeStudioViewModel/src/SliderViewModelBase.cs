@@ -238,10 +238,8 @@ namespace Nokia.CreativeStudio.ViewModel
                     SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.BlurCircularTool]).SliderValue;
                     break;
 
-                // This case reads its default from the CropAngle configuration entry and not from
-                // its own.
                 case ToolId.BlurTiltTool:
-                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.BlurCircularTool]).SliderValue;
+                    SliderValue = ((SliderItemConfiguration)ItemsConfiguration.ToolItemStore[ToolId.BlurTiltTool]).SliderValue;
                     break;
 
                 // Any tool id not listed above throws, so a new slider tool needs its own case
