@@ -72,5 +72,20 @@ namespace Tests.UmbrellaClient
             Assert.Equal("no", failure.Message);
             Assert.True(failing.CanExecute(null));
         }
+
+        [Fact]
+        public void AsyncCommand_WithADependencyTakingItsResult_CanRun_AndHandsTheResultToIt()
+        {
+            var schedulers = UmbrellaApp.Start().Resolve<ISchedulers>();
+            var provider = new CommandProvider2(schedulers);
+            var shown = 0;
+            var show = provider.Get<int>("ShowCount", b => b.Execute(count => shown = count).Error(e => { }));
+            var count = provider.GetAsync<string, int>("Count", b => b.Execute(text => AsyncValue.Return(text.Length)).Callback(show).Error(e => { }));
+
+            Assert.True(count.CanExecute("four"));
+            count.Execute("four");
+            SpinWait.SpinUntil(() => shown == 4, 5000);
+            Assert.Equal(4, shown);
+        }
     }
 }

@@ -149,7 +149,7 @@ namespace velneNex.Umbrella.Client.Commands
 			{
 				if (parameter == null || parameter is TParam)
 				{
-					return _canExecute((TParam)parameter) && !IsExecuting && _dependencies.All(command => command.CanExecute(parameter));
+					return _canExecute((TParam)parameter) && !IsExecuting && _dependencies.All(command => command.CanExecute(default(TResult)));
 				}
 				else
 				{
