@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -11,6 +12,7 @@ using Microsoft.Phone.Controls;
 using velneNex.Umbrella.Client.Commands;
 using velneNex.Umbrella.Concurrency;
 using velneNex.Umbrella.Presentation.Light;
+using velneNex.Umbrella.Presentation.Light.Extensions.LoadingOrchestration;
 using velneNex.Umbrella.Presentation.Messaging;
 using velneNex.Umbrella.Presentation.Messaging.Prompt;
 using velneNex.Umbrella.Presentation.Messaging.Show;
@@ -131,6 +133,35 @@ namespace Tests.UmbrellaViews
 
             PumpUntil(() => done);
             Assert.DoesNotContain(Popup.OpenPopups, p => p.Child is Panel && ((Panel)p.Child).Children.OfType<ShowControl>().Any());
+        }
+
+        private class Orchestrator : ILoadingOrchestrator, ILoadingOrchestratorFactory
+        {
+            public readonly Subject<bool> CanLoad = new Subject<bool>();
+            public IObservable<bool> ObserveCanLoad(string viewName) { return viewName == "Details" ? CanLoad : Observable.Never<bool>(); }
+            public ILoadingOrchestrator GetLoadingOrchestrator(IView view) { return this; }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void AChildViewModelAddedWithAViewName_IsBuiltOnlyOnceItsViewMayLoad()
+        {
+            var container = UmbrellaApp.Start();
+            var orchestrator = new Orchestrator();
+            var created = 0;
+            var page = new ViewModelBase();
+            page.View = new GenericView(new Grid(), container.Resolve<ISchedulers>().Dispatcher);
+            page.Build(b => b
+                .LoadingOrchestration(o => o.EnableViewModelCreationOrchestration(true).OrchestratorFactory(orchestrator))
+                .Children(c => c.Add(new ViewModelBase { ServiceLocator = container }, vm => created++, "Details")));
+            page.ServiceLocator = container;
+
+            Thread.Sleep(100);
+            DispatcherLoop.Current.Pump();
+            Assert.Equal(0, created);
+
+            orchestrator.CanLoad.OnNext(true);
+            PumpUntil(() => created == 1);
         }
     }
 }

@@ -183,6 +183,7 @@ namespace velneNex.Umbrella.Presentation.Light
 					// If a view name is provided, a load dependency is registered for it on the loading orchestration
 					var loadDepedency = new ReplaySubject<Unit>(1, Schedulers.Default).DisposeWith(this._parentBuilder.Owner.Subscriptions);
 					this._parentBuilder.LoadingOrchestration(o => o.Internal().AddBuildViewModelObserver(viewName, loadDepedency));
+					loaded = loadDepedency.AsAsyncValue();
 				}
 
 				return Add(instance, loaded, onCreated);
