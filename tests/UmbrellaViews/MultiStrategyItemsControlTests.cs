@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -37,6 +38,35 @@ namespace Tests.UmbrellaViews
             PumpUntil(() => cells.Count == 3);
 
             Assert.Equal(videos, cells.Cast<FrameworkElement>().Select(c => (string)c.DataContext));
+        }
+
+        [Fact]
+        public void ObservableBinding_WithoutResubscribeOnLoad_DoesNotRunAFinishedSourceAgainWhenTheElementReloads()
+        {
+            UmbrellaApp.Start();
+            var runs = 0;
+            var title = new TextBlock();
+            title.RaiseLoaded();
+            ObservableBinding.SetOptions(title, ObservableBindingOptions.None);
+            ObservableBinding.SetName(title, "Text");
+            ObservableBinding.SetValue(title, Observable.Defer(() => Observable.Return("Lake " + ++runs)));
+            PumpUntil(() => title.Text != null);
+            PumpFor(TimeSpan.FromMilliseconds(200));
+            var runsBefore = runs;
+
+            title.RaiseUnloaded();
+            title.RaiseLoaded();
+            PumpFor(TimeSpan.FromMilliseconds(200));
+
+            Assert.Equal(runsBefore, runs);
+        }
+
+        private static void PumpFor(TimeSpan time)
+        {
+            for (var end = DateTime.UtcNow + time; DateTime.UtcNow < end; Thread.Sleep(10))
+            {
+                DispatcherLoop.Current.Pump();
+            }
         }
     }
 }

@@ -329,7 +329,7 @@ namespace velneNex.Umbrella.Views.Controls
 
             if ((options & ObservableBindingOptions.ResubscribeOnLoadEvenIfCompleted) != ObservableBindingOptions.ResubscribeOnLoadEvenIfCompleted)
             {
-                return InnerSubscribe(observable, target, property, useError, SubscribeToElementOptions.Default);
+                return InnerSubscribe(observable, target, property, useError, SubscribeToElementOptions.StartLoaded);
             }
             else
             {
