@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Device.Location;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Threading;
+using com.prirovel.client.luaj;
 using com.prirovel.client.sys;
 using com.prirovel.client.sys.lbs;
 using org.luaj.vm;
@@ -102,6 +107,23 @@ namespace Tests.WinphoneCsiLib
             Assert.True(t.getValu("title").Nil);
             Assert.Equal(7, t.getValu("channel").toNativeInt());
             Assert.Equal("news", t.getValu("name").toNativeString());
+        }
+
+        [Fact]
+        public void ElementIndex_GivenABundle_StillReadsElementsAfterwards()
+        {
+            LuaState vm = org.luaj.vm.Platform.defaultLuaState();
+            // The ui table over the runtime's own Sys, so an app already running in this process keeps it.
+            vm._G.put("installui", new SysUi((Sys)typeof(SysUi).GetField("sys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)));
+            Run(vm, "installui()");
+            UIBundle bundle = (UIBundle)RuntimeHelpers.GetUninitializedObject(typeof(UIBundle));
+            typeof(UIBundle).GetField("uielements", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(bundle, new Dictionary<string, UIElement> { { "news_list", new ListBox() } });
+            vm._G.put("bundle", new LUserData(bundle, SysUi.uibundle_metatable));
+            LUserData list = (LUserData)Run(vm, "list = bundle.news_list return list");
+            // The same bundle, carrying the elements' metatable.
+            vm._G.put("held", new LUserData(bundle, list.luaGetMetatable()));
+            Assert.Equal("userdata function", Run(vm, "return type(held.news_list) .. ' ' .. type(list.setdata)").toNativeString());
         }
 
         /// <summary>What a location task reports, in order.</summary>

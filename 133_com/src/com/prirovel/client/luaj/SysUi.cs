@@ -304,11 +304,9 @@ public partial class SysUi: LFunction {
 			UIElement e = vm.optUIElement (1);
 			if (e == null) {
 				vm.checkuibundle (1);
-				// When the userdata is a bundle rather than an element, this instance's opcode is
-				// switched to UIBUNDLE_INDEX and the call is replayed. The switch is permanent:
-				// every later call through this metatable entry is handled as a bundle index.
-				opcode = SysUiOp.UIBUNDLE_INDEX;
-				return invoke (vm);
+				// When the userdata is a bundle rather than an element, the call is handed to a
+				// bundle index; this metatable entry stays an element index.
+				return new SysUi (SysUiOp.UIBUNDLE_INDEX).invoke (vm);
 			}
 		
 			SysUIAttribute attr = vm.optuiattribute (2);
