@@ -126,6 +126,23 @@ namespace Tests.WinphoneCsiLib
             Assert.Equal("userdata function", Run(vm, "return type(held.news_list) .. ' ' .. type(list.setdata)").toNativeString());
         }
 
+        [Fact]
+        public void ReplacingARunningCurve_StartsTheNewOneAtTheOldOnesSpeed()
+        {
+            SysSpline line = new SysSpline(1);
+            line.addSegment(1000, 1000);    // 0 to 1000 in a second: 1000 a second
+            VarOp var = new VarOp(0);
+            var.setValueAtTime(0, line);
+            var.onscreenTime = 1000;
+            SysSpline next = new SysSpline(1);
+            next.setConstantVelocity(true);
+            next.addSegment(1000, 0, 2000, 2000);
+            var.setValueAtTime(1500, next);  // halfway along the line
+            int speed;
+            Assert.Equal(500, next.eval(0, out speed));
+            Assert.InRange(speed, 990, 1010);
+        }
+
         /// <summary>What a location task reports, in order.</summary>
         private sealed class Reports : GpsNotification
         {

@@ -124,7 +124,7 @@ namespace com.prirovel.client.sys
 			}
 			// Each segment starts where the previous one ended; the first starts at x0.
 			int x1a = i != 0 ? segment[i - 1].x3 : x0;
-			return segment[i].eval(x1a, t, velocityOut);
+			return segment[i].eval(x1a, t, out velocityOut);
 		}
 
 		static private void addDiscreteKeyFrame(DoubleAnimationUsingKeyFrames anmt, int t, int x)

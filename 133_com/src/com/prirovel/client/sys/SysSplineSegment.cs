@@ -48,8 +48,22 @@ namespace com.prirovel.client.sys
             return (int)System.Math.Round(x);
         }
 
-        public int eval(int x0, int t, int velocityOut)
+        /// <summary>The value t milliseconds into the segment, and its slope per second there
+        /// (0 outside the segment), the unit SysSpline.blendInitialValue reads.</summary>
+        public int eval(int x0, int t, out int velocityOut)
         {
+            velocityOut = 0;
+            if (dt > 0 && t >= 0 && t < dt)
+            {
+                double u = (double)t / dt, v = 1 - u, d;
+                switch (order)
+                {
+                    case 3: d = 2 * (v * (x1 - x0) + u * (x3 - x1)); break;
+                    case 4: d = 3 * (v * v * (x1 - x0) + 2 * u * v * (x2 - x1) + u * u * (x3 - x2)); break;
+                    default: d = x3 - x0; break;
+                }
+                velocityOut = (int)System.Math.Round(d * 1000 / dt);
+            }
             return position(x0, t);
         }
     }
