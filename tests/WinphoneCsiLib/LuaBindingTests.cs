@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Device.Location;
+using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -10,6 +12,7 @@ using System.Windows.Threading;
 using com.prirovel.client.luaj;
 using com.prirovel.client.sys;
 using com.prirovel.client.sys.lbs;
+using com.prirovel.client.sys.net;
 using org.luaj.vm;
 using winphone_csi_lib.com.prirovel.client.sys.util;
 using Xunit;
@@ -141,6 +144,46 @@ namespace Tests.WinphoneCsiLib
             int speed;
             Assert.Equal(500, next.eval(0, out speed));
             Assert.InRange(speed, 990, 1010);
+        }
+
+        /// <summary>What a file operation reports.</summary>
+        private sealed class FileReports : NetNotification
+        {
+            public readonly ManualResetEvent Written = new ManualResetEvent(false);
+            public void onCreated(CSISocket s) { }
+            public void onOpened(CSISocket s) { }
+            public void onHeaders(CSISocket s, int httpStatusCode, string[][] headers) { }
+            public void onPacket(CSISocket s, byte[] data, int offset, int length) { }
+            public void onEndOfData(CSISocket s) { }
+            public void onFile(CSISocket s, string filename) { }
+            public void onDirectory(CSISocket s, string subdir) { }
+            public void onWritten(CSISocket s) { Written.Set(); }
+            public void onSmsSent(CSISocket s) { }
+            public void onError(CSISocket s, int code, string description) { }
+            public void onClosed(CSISocket s) { }
+            public void onRemoved(CSISocket s) { }
+            public void onSize(CSISocket s, long length) { }
+            public void onSeeked(CSISocket s, long position) { }
+        }
+
+        [Fact]
+        public void FileWrite_OverALongerFile_LeavesOnlyTheNewContent()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(path, "channels: news, sports, kids");
+                FileReports reports = new FileReports();
+                WinmoFileOp op = new WinmoFileOp(2, path, CSI.WRITE, reports);   // a file operation
+                op.write(new ByteSegment(Encoding.UTF8.GetBytes("channels: news")), 0);
+                Assert.True(reports.Written.WaitOne(10000));
+                op.close();
+                Assert.Equal("channels: news", File.ReadAllText(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
 
         /// <summary>What a location task reports, in order.</summary>

@@ -39,7 +39,7 @@ namespace com.prirovel.client.sys.net
         }
 
         private int opType;
-        private int mode;
+        protected int mode;
         private string filename;
         private NetNotification callback;
         private Thread worker;

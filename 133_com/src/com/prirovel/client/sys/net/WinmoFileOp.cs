@@ -34,9 +34,9 @@ namespace com.prirovel.client.sys.net
         }
         sealed protected override Object openFileRWConnection(string filename)
         {
-            // Used for WRITE, RW and APPEND alike; OpenOrCreate does not truncate, so a shorter
-            // WRITE leaves the old tail in place.
-            return new FileStream(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            // Used for WRITE, RW and APPEND alike; WRITE starts the file afresh, while RW and
+            // APPEND keep its bytes.
+            return new FileStream(filename, mode == CSI.WRITE ? FileMode.Create : FileMode.OpenOrCreate, FileAccess.ReadWrite);
         }
         protected Stream openStreamingInputStream(Object cxn)
         {
