@@ -191,9 +191,9 @@ namespace dorledex.CustomControls
                         {
                             _deepLinkParms = r.valueAt(13).ToString();
                         }
-                        // Each row builds and pins its own tile, so a table of several rows pins
-                        // several tiles in turn.
-                        createSecondarytile();
+                        // Each row builds and pins its own tile from its own copy of the row's
+                        // values, so a table of several rows pins several tiles in turn.
+                        rowTile().createSecondarytile();
 
                     }
                     return;
@@ -286,12 +286,23 @@ namespace dorledex.CustomControls
                         i++;
                     }
                     
-                    createSecondarytile();
+                    rowTile().createSecondarytile();
                 }
                     
                
             }
 
+        }
+
+        /// <summary>
+        /// A copy holding the row just read: its tile is built and pinned from the image callbacks,
+        /// which run after the later rows have been read into this control.
+        /// </summary>
+        private ElranexPinToStart rowTile()
+        {
+            return new ElranexPinToStart { Title = _title, BackgroundImage = _backgroundImage, Count = _count, BackBackgroundImage = _backBackgroundImage,
+                DeepLinkUrl = _deepLinkUrl, BackgroundColor = _backgroundColor, TitleBackgroundColor = _titleBackgroundColor, DefaultImage = _defaultImage,
+                DefaultBackImage = _defaultBackImage, Live = _live, Id = _id, DeepLinkParms = _deepLinkParms };
         }
 
         /// <summary>
