@@ -112,12 +112,10 @@ namespace dorledex.CustomControls {
         private void ElranexStaticTile_Tap(object sender, System.Windows.Input.GestureEventArgs e) {
             ElranexStaticTile stile = sender as ElranexStaticTile;
             int index = 0;
-            // The tile is matched by its displayed values, not by identity. If several programs
-            // match, the last one wins. If none match, index stays 0 and the first row is
-            // reported.
+            // The tile is matched to the program it shows (its DataContext), so rows with the same
+            // values still report their own index.
             foreach (Program program in programs) {
-                if( stile.Title == program.Title && stile.ImageLogo == program.LogoImage && 
-                    stile.IsPlayable == program.IsPlayable && stile.IsFavorite == program.IsFavorite) {
+                if (stile.DataContext == program) {
                     index = program.Index;
                 }
             }
@@ -130,11 +128,9 @@ namespace dorledex.CustomControls {
         private void ElranexStaticTile_Hold(object sender, System.Windows.Input.GestureEventArgs e) {
             ElranexStaticTile stile = sender as ElranexStaticTile;
             int index = 0;
-            // Uses the same value match as Tap, with the same last-match and fallback-to-0
-            // behaviour.
+            // Uses the same match as Tap.
             foreach (Program program in programs) {
-                if (stile.Title == program.Title && stile.ImageLogo == program.LogoImage &&
-                    stile.IsPlayable == program.IsPlayable && stile.IsFavorite == program.IsFavorite) {
+                if (stile.DataContext == program) {
                     index = program.Index;
                 }
             }
