@@ -59,5 +59,18 @@ namespace Tests.WinphoneCsiLib
             Assert.Equal(new object[] { 0, 1 }, clicked.ToArray());
         }
 
+        [Fact]
+        public void RadioButtonGroup_SelectedIndexReadAndSetBack_KeepsTheSameButton()
+        {
+            if (Application.Current == null) new Application();
+            RadioButtonGroupCSI group = new RadioButtonGroupCSI { Name = "quality" };
+            RadioButton[] buttons = { new RadioButton(), new RadioButton(), new RadioButton() };
+            foreach (RadioButton b in buttons) group.Children.Add(b);
+            group.RaiseLoaded();
+
+            group.SelectedIndex = 1;
+            group.SelectedIndex = group.SelectedIndex;
+            Assert.Equal(new bool?[] { false, true, false }, Array.ConvertAll(buttons, b => b.IsChecked));
+        }
     }
 }

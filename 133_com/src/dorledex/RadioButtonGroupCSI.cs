@@ -111,9 +111,9 @@ namespace dorledex
         {
             get
             {
-                // Counts from 1, so the first checked button reports 1. Returns -1 when none is
-                // checked.
-                int index = 1;
+                // Counts from 0, as the setter does, so the first checked button reports 0.
+                // Returns -1 when none is checked.
+                int index = 0;
                 foreach (RadioButton rb in mRadioButtons)
                 {
                     if (rb.IsChecked.Value)
