@@ -236,5 +236,14 @@ namespace Tests.BrideZo
                 sm.SaveBookmarks();
             }
         }
+
+        [Fact]
+        public void ArticleText_TextOutsideTheBlocksIsShownAsPlainText()
+        {
+            var blocks = new global::BrideZo.Common.HtmlToText().ConvertHtmlToStringCollection("<body>By the sea<h1>Harbours</h1><p>Ten of them.</p></body>");
+            Assert.Equal(new[] { "By the sea|", "Harbours|h1", "Ten of them.|p" }, System.Linq.Enumerable.Select(blocks, b => b.text + "|" + b.tag));
+            var plain = new global::BrideZo.Common.HtmlToText().ConvertHtmlToStringCollection("<body>Just <b>words</b></body>");
+            Assert.Equal(new[] { "Just words|" }, System.Linq.Enumerable.Select(plain, b => b.text + "|" + b.tag));
+        }
     }
 }

@@ -54,11 +54,12 @@ namespace BrideZo.Common
             strings.Add(outText.ToString());
 
             blocks = new List<ConvertedTextBlock>();
-            // Reads tags[i] and classes[i] for every string, so both need at least as many entries
-            // as strings. Text before the first block element adds an extra string.
+            // Text before the first block element (or in a document without one) is the one string
+            // more than tags: it comes first and has no tag or class.
+            int untagged = Math.Max(0, strings.Count - tags.Count);
             for (int i = 0; i < strings.Count; i++)
             {
-                blocks.Add(new ConvertedTextBlock { text = strings[i], tag = tags[i], classname = classes[i] });
+                blocks.Add(new ConvertedTextBlock { text = strings[i], tag = i < untagged ? "" : tags[i - untagged], classname = i < untagged ? "" : classes[i - untagged] });
             }
             return blocks;
         }
@@ -76,10 +77,11 @@ namespace BrideZo.Common
             strings.Add(outText.ToString());
 
             // blocksCollection is a field, so repeat calls append to the same collection they
-            // returned before.
+            // returned before. Untagged text before the first block comes first, as above.
+            int untagged = Math.Max(0, strings.Count - tags.Count);
             for (int i = 0; i < strings.Count; i++)
             {
-                blocksCollection.Add(new ConvertedTextBlock { text = strings[i], tag = tags[i], classname = classes[i] });
+                blocksCollection.Add(new ConvertedTextBlock { text = strings[i], tag = i < untagged ? "" : tags[i - untagged], classname = i < untagged ? "" : classes[i - untagged] });
             }
             return blocksCollection;
         }
