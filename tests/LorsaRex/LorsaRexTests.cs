@@ -122,9 +122,28 @@ namespace Tests.LorsaRex
         [Fact]
         public void Edit_LeavesNoItemOpenThatTheDeviceKeepsOrThatIsNotApplicable()
         {
-            EditGroup(0);
+            Host host = EditGroup(0);
             Assert.Equal(new[] { "NAI", "Mobile IP", "Roaming" },
-                Models.ItemModel.DetailItems.Where(i => i.AllowEdit).Select(i => i.Name).ToArray());
+                ((Models.ItemModel)((Pages.DetailsPage)host.Page).DataContext).DetailItems.Where(i => i.AllowEdit).Select(i => i.Name).ToArray());
+        }
+
+        [Fact]
+        public void DualSim_ALinkedToggleSwitchesTheModeOn_AfterAnotherGroupsPageWasShown()
+        {
+            File.AppendAllLines(deviceFile, new[]
+            {
+                "group|26|Dual SIM", "item|115|Active dual SIM|3|1|Disable|Enable;Disable",
+                "item|116|Dual standby|3|1|Disable|Enable;Disable", "item|114|Dual SIM mode|3|1|Disable|Enable;Disable",
+            });
+            Host host = EditGroup(3);
+            // The MEID page (the launcher's *#6343) over the group's page, then back to it.
+            host.Execute("go /CyreLia;component/Views/DetailsPage.xaml?id=30&editable=false");
+            Assert.Contains("\"MEID | A0000012345678\"", host.Execute("show"));
+            host.Execute("back");
+            host.Execute("tap ItemToggle");
+            host.Execute("tap BtnSave");
+            Assert.Contains("item|115|Active dual SIM|3|1|Enable|", Device());
+            Assert.Contains("item|114|Dual SIM mode|3|1|Enable|", Device());
         }
 
         [Fact]

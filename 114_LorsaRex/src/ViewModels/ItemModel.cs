@@ -12,11 +12,7 @@ namespace LorsaRex.ViewModels
             DetailItems = new ObservableCollection<ItemViewItem>();
         }
 
-        /// <summary>
-        /// This is static, so each new ItemModel replaces the shared list that ToggleEnable indexes
-        /// by position.
-        /// </summary>
-        public static ObservableCollection<ItemViewItem> DetailItems { get; private set; }
+        public ObservableCollection<ItemViewItem> DetailItems { get; private set; }
 
         public String GroupName { get; set; }
 

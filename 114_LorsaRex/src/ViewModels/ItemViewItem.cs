@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using LorsaRex.Runtime;
 using System.Linq;
+using System.Collections.ObjectModel;
 
 namespace LorsaRex.ViewModels
 {
@@ -33,6 +34,7 @@ namespace LorsaRex.ViewModels
         private Visibility gVisibleTSwitch = Visibility.Collapsed;
         private Visibility gVisibleListBx = Visibility.Collapsed;
         private LorsaRexItem ftdItem;
+        private ObservableCollection<ItemViewItem> gDetailItems;
         private Int32 gSelectedIndexList;
         private bool gEnableToggleBtn = false;
         private bool isEnabled = false;
@@ -179,13 +181,13 @@ namespace LorsaRex.ViewModels
             set 
             { 
                 gEnableToggleBtn = value;
-                // Linked toggles are found only by position, so DetailItems needs at least two
+                // Linked toggles are found only by position, so gDetailItems needs at least two
                 // rows here and three for ids 115 and 116, or ElementAt throws. Setting
                 // ToggleEnable on those rows runs this setter again for their own ids.
                 if (ftdItem.Id == 114)
                 {
-                    ItemViewItem activeSetDualSimItem = ItemModel.DetailItems.ElementAt(0);
-                    ItemViewItem operatModeItem = ItemModel.DetailItems.ElementAt(1);
+                    ItemViewItem activeSetDualSimItem = gDetailItems.ElementAt(0);
+                    ItemViewItem operatModeItem = gDetailItems.ElementAt(1);
 
                     // Only switching 114 off cascades. Switching it on leaves the linked rows
                     // unchanged.
@@ -201,7 +203,7 @@ namespace LorsaRex.ViewModels
                 }
                 if (ftdItem.Id == 115 || ftdItem.Id == 116)
                 {
-                    ItemViewItem operatModeItem = ItemModel.DetailItems.ElementAt(2);
+                    ItemViewItem operatModeItem = gDetailItems.ElementAt(2);
 
                     // Only switching 115 or 116 on cascades. Switching either off leaves row 2 as
                     // it is.
@@ -231,7 +233,7 @@ namespace LorsaRex.ViewModels
             }
         }
 
-        public ItemViewItem(LorsaRexItem ftdItem, bool allowEdit)
+        public ItemViewItem(LorsaRexItem ftdItem, bool allowEdit, ObservableCollection<ItemViewItem> detailItems)
         {
             if (ftdItem == null)
             {
@@ -239,6 +241,7 @@ namespace LorsaRex.ViewModels
             }
             i++;
             this.ftdItem = ftdItem;
+            gDetailItems = detailItems;
             // Editing needs both the caller's permission and the item's IsEditable. A value of
             // "N/A" locks the row even when the item is editable.
             if (allowEdit == true)

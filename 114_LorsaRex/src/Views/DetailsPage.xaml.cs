@@ -190,7 +190,7 @@ namespace LorsaRex.Views
 
             if (group != null && group.Items != null)
             {
-                foreach (ItemViewItem item in ItemModel.DetailItems)
+                foreach (ItemViewItem item in model.DetailItems)
                 {
                     item.NotifyValueChanged();
                 }
@@ -216,13 +216,11 @@ namespace LorsaRex.Views
                         if(!bandFound && I.Id == 125)
                         {
                             bandFound = true;
-                            // Items go into the static ItemModel.DetailItems, not into the new
-                            // data object, so they persist across page instances.
-                            ItemModel.DetailItems.Add(new ItemViewItem(I, gWriteable));
+                            data.DetailItems.Add(new ItemViewItem(I, gWriteable, data.DetailItems));
                         }
                         else if((I.Id != 126) && (I.Id != 125))
                         {
-                            ItemModel.DetailItems.Add(new ItemViewItem(I, gWriteable));
+                            data.DetailItems.Add(new ItemViewItem(I, gWriteable, data.DetailItems));
                         }
                     }
                 }
@@ -482,7 +480,7 @@ namespace LorsaRex.Views
 
             if (gGroup != null && gGroup.Items != null)
             {
-                foreach (ItemViewItem item in ItemModel.DetailItems)
+                foreach (ItemViewItem item in ((ItemModel)DataContext).DetailItems)
                 {
                     if (item.Id == 118)
                     {
@@ -501,7 +499,7 @@ namespace LorsaRex.Views
         {
             if (gGroup != null && gGroup.Items != null)
             {
-                foreach (ItemViewItem item in ItemModel.DetailItems)
+                foreach (ItemViewItem item in ((ItemModel)DataContext).DetailItems)
                 {
                     if (item.Id == 118)
                     {
