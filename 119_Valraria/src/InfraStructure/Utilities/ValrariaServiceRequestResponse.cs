@@ -42,8 +42,12 @@ namespace Valraria.InfraStructure.Utilities
             {
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 // Registered before the request starts so the callback always finds its id; adding
-                // the same request twice throws.
-                requestList.Add(httpWebRequest, requestId);
+                // the same request twice throws. Callbacks of earlier requests change the list on
+                // other threads, so it is only touched under its lock.
+                lock (requestList)
+                {
+                    requestList.Add(httpWebRequest, requestId);
+                }
                 httpWebRequest.BeginGetResponse(jsonGetRequestStreamCallback, httpWebRequest);
 
             }
@@ -61,7 +65,10 @@ namespace Valraria.InfraStructure.Utilities
             {
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(httpUrl);
                 httpWebRequest.Method = methodType;
-                requestList.Add(httpWebRequest, requestId);
+                lock (requestList)
+                {
+                    requestList.Add(httpWebRequest, requestId);
+                }
                 httpWebRequest.BeginGetResponse(jsonGetRequestStreamCallback, httpWebRequest);
             }
             catch (Exception)
@@ -80,10 +87,13 @@ namespace Valraria.InfraStructure.Utilities
             try
             {
                 var request = (HttpWebRequest)asynchronousResult.AsyncState;
-                if (requestList.ContainsKey(request))
+                lock (requestList)
                 {
-                    requestList.TryGetValue(request, out id);
-                    removeRequestFromList(request);
+                    if (requestList.ContainsKey(request))
+                    {
+                        requestList.TryGetValue(request, out id);
+                        removeRequestFromList(request);
+                    }
                 }
                 WebResponse webResponse;
                 try
