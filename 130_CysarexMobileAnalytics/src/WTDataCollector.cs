@@ -1162,23 +1162,32 @@ namespace Cysarex.Mobile.Analytics
         #region SDK Properties
         private void updateXML(String paramName, String paramValue)
         {
-            var matches = from element in configDoc.Root.Elements()
-                          where element.HasAttributes && !String.IsNullOrEmpty(element.Attribute("name").Value)
-                          select element;
-            bool found = false;
-            foreach (var attribute in matches)
+            //An earlier setter's save thread may be writing configDoc out
+            xmlSaveMutex.WaitOne();
+            try
             {
-                if (attribute.Attribute("name").Value.Equals(paramName))
+                var matches = from element in configDoc.Root.Elements()
+                              where element.HasAttributes && !String.IsNullOrEmpty(element.Attribute("name").Value)
+                              select element;
+                bool found = false;
+                foreach (var attribute in matches)
                 {
-                    attribute.Value = paramValue;
-                    found = true;
+                    if (attribute.Attribute("name").Value.Equals(paramName))
+                    {
+                        attribute.Value = paramValue;
+                        found = true;
+                    }
+                }
+                if (!found)
+                {
+                    XElement addedElement = new XElement("string", new XAttribute("name", paramName));
+                    addedElement.SetValue(paramValue);
+                    configDoc.Root.Add(addedElement);
                 }
             }
-            if (!found)
+            finally
             {
-                XElement addedElement = new XElement("string", new XAttribute("name", paramName));
-                addedElement.SetValue(paramValue);
-                configDoc.Root.Add(addedElement);
+                xmlSaveMutex.ReleaseMutex();
             }
         }
         private void saveXML()
