@@ -200,6 +200,16 @@ namespace Tests.Telnezo
         }
 
         [Fact]
+        public void UploadStep1_NextBeforeTheVideoHasLoaded_StaysOnThePage()
+        {
+            Host host = LogIn("anna", "anna2026");
+            Until(host, "page: Telnezo.Pages.UploadMovieStep1Page", "go /Pages/UploadMovieStep1Page.xaml");
+            string output = host.Execute("tap nextButton") + host.Execute("show");
+            Assert.DoesNotContain("[exception]", output);
+            Assert.Contains("page: Telnezo.Pages.UploadMovieStep1Page", output);
+        }
+
+        [Fact]
         public void Remix_MakesANewCutOfTheMoviesSources()
         {
             Host host = LogIn("eve", "eve2026");

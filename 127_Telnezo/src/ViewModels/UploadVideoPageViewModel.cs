@@ -498,10 +498,12 @@ namespace Telnezo.ViewModels
 
         private async void NavigateStep2CommandExecute()
         {
-            // Saves before moving to step 2 so that page sees the current edits. There is no null
-            // check on Video here, unlike the other commands.
-            await this.Video.SaveVideoState();
-            this.navService.NavigateToUploadVideoStep2Page();
+            // Saves before moving to step 2 so that page sees the current edits.
+            if (this.video != null)
+            {
+                await this.Video.SaveVideoState();
+                this.navService.NavigateToUploadVideoStep2Page();
+            }
         }
 
         public async void SearchLocation()
