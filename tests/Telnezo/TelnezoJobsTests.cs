@@ -200,6 +200,27 @@ namespace Tests.Telnezo
         }
 
         [Fact]
+        public void UploadStep1_DeletesACameraRollVideo_AndForgetsIt()
+        {
+            Host host = LogIn("anna", "anna2026");
+            string folder = global::Windows.Storage.KnownFolders.CameraRoll.Path;
+            System.IO.Directory.CreateDirectory(folder);
+            string path = System.IO.Path.Combine(folder, "WP_20240501.mp4");
+            System.IO.File.WriteAllBytes(path, System.Text.Encoding.ASCII.GetBytes("a short movie"));
+            // The video as the camera roll selection hands it to the first upload step.
+            new global::Telnezo.Services.Storage.TransientPhoneStateService().Save(global::Telnezo.Resources.AppResources.VideoPlayerTransientVideoPathKey,
+                new global::Telnezo.Common.Model.VideoModel { Name = "WP_20240501.mp4", Path = path });
+            Until(host, "page: Telnezo.Pages.UploadMovieStep1Page", "go /Pages/UploadMovieStep1Page.xaml");
+            var step = (global::Telnezo.ViewModels.UploadVideoPageViewModel)((System.Windows.FrameworkElement)host.Page).DataContext;
+            for (DateTime end = DateTime.UtcNow.AddSeconds(20); !step.VideoLoaded && DateTime.UtcNow < end; System.Threading.Thread.Sleep(50)) host.Execute("show");
+            Until(host, "page: Telnezo.Pages.MainHubPage", "appbar delete");
+            var videos = global::Telnezo.ViewModels.Base.VMLocator.Instance.Resolve<global::Telnezo.Services.Videos.IVideosService>().Videos;
+            for (DateTime end = DateTime.UtcNow.AddSeconds(20); videos.Any(v => v.Model.Path == path) && DateTime.UtcNow < end; System.Threading.Thread.Sleep(50)) host.Execute("show");
+            Assert.False(System.IO.File.Exists(path));
+            Assert.DoesNotContain(videos, v => v.Model.Path == path);
+        }
+
+        [Fact]
         public void UploadStep1_NextBeforeTheVideoHasLoaded_StaysOnThePage()
         {
             Host host = LogIn("anna", "anna2026");

@@ -771,7 +771,8 @@ namespace Telnezo.ViewModels
                 {
                     await file.DeleteAsync();
                 }
-                if (this.thumbnailFile != null)
+                // A camera roll video's thumbnail file is the video itself, deleted just above.
+                if (this.thumbnailFile != null && this.thumbnailFile.Path != this.Model.Path)
                 {
                     await this.thumbnailFile.DeleteAsync();
                 }
