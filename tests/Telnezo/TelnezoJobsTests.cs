@@ -231,6 +231,31 @@ namespace Tests.Telnezo
         }
 
         [Fact]
+        public void Uploads_PrivacyCommand_SwitchesThePrivacy_AndUploadsNothing()
+        {
+            Host host = LogIn("anna", "anna2026");
+            string folder = System.IO.Path.Combine(global::Windows.Storage.ApplicationData.Current.LocalFolder.Path, "u1");
+            System.IO.Directory.CreateDirectory(folder);
+            string path = System.IO.Path.Combine(folder, "private.mp4");
+            System.IO.File.WriteAllBytes(path, System.Text.Encoding.ASCII.GetBytes("a short movie"));
+            try
+            {
+                Until(host, "private.mp4 | Waiting to upload", "tap uploadsButton");
+                var uploads = (global::Telnezo.ViewModels.UploadsPageViewModel)((System.Windows.FrameworkElement)host.Page).DataContext;
+                var video = uploads.Videos.OfType<global::Telnezo.ViewModels.LocalVideoViewModel>().Single(v => v.Name == "private.mp4");
+                Assert.Equal(global::Telnezo.Api.PrivacyLevel.Public, video.PrivacyLevel);
+                uploads.PrivacyCommand.Execute(new System.Collections.Generic.List<object> { video });
+                string shown = host.Execute("show");
+                Assert.Equal(global::Telnezo.Api.PrivacyLevel.Private, video.PrivacyLevel);
+                Assert.Contains("private.mp4 | Waiting to upload", shown);
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void Remix_MakesANewCutOfTheMoviesSources()
         {
             Host host = LogIn("eve", "eve2026");

@@ -227,9 +227,12 @@ namespace Telnezo.ViewModels
                 collection.Add(video);
             }
 
+            // Each video switches to the opposite privacy, as the upload details page's button
+            // does: Public becomes Private and any other level Public.
             foreach (var localVideoViewModel in collection)
             {
-                await localVideoViewModel.UploadAsync();
+                localVideoViewModel.PrivacyLevel = localVideoViewModel.PrivacyLevel == PrivacyLevel.Public
+                    ? PrivacyLevel.Private : PrivacyLevel.Public;
             }
 
             collection.Clear();
