@@ -34,7 +34,7 @@ namespace Telnezo.Api {
             // limit comes last so the string ends without a trailing ampersand.
             paramStr.AppendFormat("limit={0}", limit);
             
-            var operation = GetOperation("movies", user.Operations);
+            var operation = new Operation(GetOperation("movies", user.Operations));
             // The query begins with "?", so the operation's URL must not already carry a query
             // string.
             operation.Url = operation.Url + paramStr.ToString();

@@ -61,6 +61,18 @@ namespace Tests.Telnezo
         }
 
         [Fact]
+        public void AUsersMovies_AskedForTwice_ComeAsTheSecondCallAsks()
+        {
+            TelnezoClient client = Client();
+            global::Telnezo.Api.Model.UserCard carla = Run(() => client.VerifyUser("carla", "carla2026")).Value;
+            var first = Run(() => client.GetMovies(carla, start: 0, limit: 1));
+            var second = Run(() => client.GetMovies(carla, start: 1, limit: 1));
+            Assert.Single(first.Cuts);
+            Assert.Single(second.Cuts);
+            Assert.NotEqual(first.Cuts[0].Id, second.Cuts[0].Id);
+        }
+
+        [Fact]
         public void ARequestRefusedForSignIn_SignsInAgainWithTheCachedCredentials_AndIsSentOnce()
         {
             TelnezoClient client = Client();
