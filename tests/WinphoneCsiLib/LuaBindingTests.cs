@@ -20,6 +20,7 @@ using Xunit;
 namespace Tests.WinphoneCsiLib
 {
     /// <summary>The VM's stack API as the runtime's bindings call it, with the script on the other side.</summary>
+    [Collection("PhoneHost")]
     public class LuaBindingTests
     {
         /// <summary>A binding: adds its two number arguments and also returns the count of arguments.</summary>
@@ -203,6 +204,9 @@ namespace Tests.WinphoneCsiLib
             {
                 Reports reports = new Reports();
                 BaseLocation.GpsTask task = new BaseLocation.GpsTask(reports, 0, 60000, 1);
+                // The phone raises the fix while the task's timer thread waits for it, as this loop does once the watcher's start is queued.
+                for (DateTime start = DateTime.UtcNow.AddSeconds(10); DispatcherLoop.Current.PendingCount == 0 && DateTime.UtcNow < start; ) Thread.Sleep(10);
+                Thread.Sleep(200);
                 for (DateTime end = DateTime.UtcNow.AddSeconds(10); reports.Count == 0 && DateTime.UtcNow < end; Thread.Sleep(10))
                     DispatcherLoop.Current.Pump();
                 Assert.Equal(new[] { "location 60.5 24.25" }, reports.Got);
