@@ -18,8 +18,8 @@ namespace DraneNo.ApiV3
     /// <summary>
     /// Client for the AppLists endpoints. Both methods share one flow: build the query from the
     /// request, work out the data format and compression from the query after default parameters
-    /// are added, then take either a GET path (binary XML or compressed) or a POST path (everything
-    /// else), turning every failure into an APIException that carries a result object.
+    /// are added, then post the request and read the answer either as bytes (binary XML or compressed)
+    /// or as text (everything else), turning every failure into an APIException that carries a result object.
     /// </summary>
     public partial class AppListsAPI : DraneNoAPIV3Base
     {
@@ -92,7 +92,7 @@ namespace DraneNo.ApiV3
             {
                 isCompressed = b;
             }
-            // These headers are used only on the POST path; the GET call below does not take them.
+            // These headers are sent on both paths.
             // Content-Encoding is "gzip" when compressed, otherwise "binary" for binary XML,
             // otherwise "UTF-8".
             var requestHeaders = new Dictionary<string, string>()
@@ -101,13 +101,17 @@ namespace DraneNo.ApiV3
                 { "Content-Encoding", isCompressed ? "gzip" : dataFormat == DataFormat.Binary ? "binary" : "UTF-8"},
             };
             // Binary XML and compressed responses arrive as raw bytes and have to be deserialized
-            // from a stream, so they use GetDataAsync instead of the text-returning PostAsync.
+            // from a stream, so they use PostDataAsync instead of the text-returning PostAsync.
             if (dataFormat == DataFormat.Binary || isCompressed)
             {
                 byte[] rawResult = null;
                 try
                 {
-                    rawResult = await api.GetDataAsync("AppLists/ReorderItems", query).ConfigureAwait(false);
+                    using (var stream = new MemoryStream())
+                    {
+                        SerializationHelper.SerializeToStream(stream, req, dataFormat, isCompressed);
+                        rawResult = await api.PostDataAsync("AppLists/ReorderItems", null, requestHeaders, new MemoryStream(stream.ToArray()), notifyAfterBytes, notification, chunkTimeout).ConfigureAwait(false);
+                    }
                     // Deserialization runs inside the try, so a malformed body lands in the
                     // general catch below and is never returned half-read.
                     var binaryResult = SerializationHelper.DeserializeStream<EntityResultV3<AppListV3>>(new MemoryStream(rawResult), dataFormat, isCompressed);
@@ -236,7 +240,7 @@ namespace DraneNo.ApiV3
                     }
                     catch (Exception)
                     {
-                        // Unlike the GET path, this fallback keeps e.Status and whatever error
+                        // Unlike the bytes path, this fallback keeps e.Status and whatever error
                         // text was read before parsing failed.
                         throw new APIException<EntityResultV3<AppListV3>>(new EntityResultV3<AppListV3>() { ResultCode = EnumResultCode.UnknownError, DebugInfo = errorText }, e.Status);
                     }
@@ -332,14 +336,17 @@ namespace DraneNo.ApiV3
                 { "Content-Type", DataFormatHelper.ConvertToContentType(dataFormat) },
                 { "Content-Encoding", isCompressed ? "gzip" : dataFormat == DataFormat.Binary ? "binary" : "UTF-8"},
             };
-            // GET for binary XML or compressed replies; the request body and the headers above are
-            // not used on this path.
+            // Bytes for binary XML or compressed replies; the request is posted as on the text path.
             if (dataFormat == DataFormat.Binary || isCompressed)
             {
                 byte[] rawResult = null;
                 try
                 {
-                    rawResult = await api.GetDataAsync("AppLists/DeleteItems", query).ConfigureAwait(false);
+                    using (var stream = new MemoryStream())
+                    {
+                        SerializationHelper.SerializeToStream(stream, req, dataFormat, isCompressed);
+                        rawResult = await api.PostDataAsync("AppLists/DeleteItems", null, requestHeaders, new MemoryStream(stream.ToArray()), notifyAfterBytes, notification, chunkTimeout).ConfigureAwait(false);
+                    }
                     var binaryResult = SerializationHelper.DeserializeStream<EntityResultV3<BaseResultV3>>(new MemoryStream(rawResult), dataFormat, isCompressed);
                     if (binaryResult.ResultCode != EnumResultCode.Success)
                         throw new APIException<EntityResultV3<BaseResultV3>>(binaryResult, WebExceptionStatus.Success);

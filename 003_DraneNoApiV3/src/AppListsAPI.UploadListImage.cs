@@ -204,9 +204,13 @@ namespace DraneNo.ApiV3
 
 				try
 				{
-					// This branch fetches via GetDataAsync with the query only; no image stream or
-					// headers are sent.
-					recordingBufferCompressed = await this.api.GetDataAsync("AppLists/UploadListImage", q);
+					// The image is posted as on the text path; only the answer is read as bytes.
+					using (MemoryStream imageStream = new MemoryStream())
+					{
+						req.Image.WriteToStream(imageStream);
+						headerValues["Content-Type"] = req.Image.ContentType;
+						recordingBufferCompressed = await this.api.PostDataAsync("AppLists/UploadListImage", q, headerValues, new MemoryStream(imageStream.ToArray()), notifyAfterBytes, notification, chunkTimeout);
+					}
 					using (MemoryStream recordingStream = new MemoryStream(recordingBufferCompressed))
 					{
 						var binaryResult = SerializationHelper.DeserializeStream<EntityChangedResultV3<AppListV3>>(recordingStream, requestFormat, compressed);

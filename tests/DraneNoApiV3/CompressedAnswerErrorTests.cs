@@ -32,6 +32,41 @@ namespace Tests.DraneNoApiV3
             });
         }
 
+        private static LocalServer Receiving(List<string> methods, List<byte[]> bodies)
+        {
+            return new LocalServer(c =>
+            {
+                methods.Add(c.Request.HttpMethod);
+                using (var body = new System.IO.MemoryStream())
+                {
+                    c.Request.InputStream.CopyTo(body);
+                    bodies.Add(body.ToArray());
+                }
+                byte[] answer = Encoding.UTF8.GetBytes("{\"ResultCode\":\"Success\"}");
+                using (var gzip = new GZipStream(c.Response.OutputStream, CompressionLevel.Fastest, true))
+                    gzip.Write(answer, 0, answer.Length);
+                c.Response.Close();
+            });
+        }
+
+        [Fact]
+        public async Task ACompressedListImageUpload_PostsTheImage()
+        {
+            var methods = new List<string>();
+            var bodies = new List<byte[]>();
+            using (var server = Receiving(methods, bodies))
+            {
+                byte[] picture = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 0xFF, 0xD9 };
+                var request = new UploadListImageRequest { Token = "anna", AppListId = "7", Image = new DraneNo.WindowsPhone8.Model.REST.ImageContent { StreamAndNotImage = new System.IO.MemoryStream(picture) } };
+
+                var changed = await Compressed(server.Url).AppLists.UploadListImage(request);
+
+                Assert.Equal(EnumResultCode.Success, changed.ResultCode);
+                Assert.Equal(new[] { "POST" }, methods);
+                Assert.Equal(picture, bodies[0]);
+            }
+        }
+
         [Fact]
         public async Task ACompressedLogin_WithAWrongPassword_Throws()
         {

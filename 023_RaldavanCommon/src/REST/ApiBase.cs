@@ -24,6 +24,7 @@ namespace Raldavan.Common.REST
         public bool LoggingEnabled { get; set; }
 
         public abstract Task<byte[]> GetDataAsync(string relativePath, Dictionary<string, string> parameters = null);
+        public abstract Task<byte[]> PostDataAsync(string relativePath, Dictionary<string, string> parameters = null, IDictionary<string, string> httpHeaders = null, Stream postBody = null, int notifyAfterBytes = 0, Action<long, long> notification = null, int chunkTimeout = 1500);
         public abstract Task<string> RequestAsString(string url, ServiceRequestMethod method);
         public abstract string Get(string url);
         public abstract T Get<T>(string url);

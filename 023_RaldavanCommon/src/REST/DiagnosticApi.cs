@@ -13,7 +13,7 @@ using System.Diagnostics;
 namespace Raldavan.Common.REST
 {
     /// <summary>
-    /// Decorator over another IApi that times GetAsync, GetDataAsync and PostAsync per relative
+    /// Decorator over another IApi that times GetAsync, GetDataAsync, PostAsync and PostDataAsync per relative
     /// path, while every other member passes straight through.
     /// </summary>
     public class DiagnosticApi : IApi
@@ -50,6 +50,11 @@ namespace Raldavan.Common.REST
         public async Task<string> PostAsync(string relativePath, Dictionary<string, string> parameters = null, Encoding encoding = null, IEnumerable<Drawing.FileParameter> files = null, IDictionary<string, string> httpHeaders = null, Stream postBody = null, int notifyAfterBytes = 0, Action<long, long> notification = null, int chunkTimeout = 1500)
         {
             return await MeasureAsync(() => api.PostAsync(relativePath, parameters, encoding, files, httpHeaders, postBody, notifyAfterBytes, notification, chunkTimeout), relativePath);
+        }
+
+        public async Task<byte[]> PostDataAsync(string relativePath, Dictionary<string, string> parameters = null, IDictionary<string, string> httpHeaders = null, Stream postBody = null, int notifyAfterBytes = 0, Action<long, long> notification = null, int chunkTimeout = 1500)
+        {
+            return await MeasureAsync(() => api.PostDataAsync(relativePath, parameters, httpHeaders, postBody, notifyAfterBytes, notification, chunkTimeout), relativePath);
         }
 
         /// <summary>

@@ -27,6 +27,12 @@ namespace Raldavan.Common.REST
         /// </summary>
         Task<string> PostAsync(string relativePath, Dictionary<string, string> parameters = null, Encoding encoding = null,
             IEnumerable<FileParameter> files = null, IDictionary<string, string> httpHeaders = null, Stream postBody = null, int notifyAfterBytes = 0, Action<long, long> notification = null, int chunkTimeout = 1500);
+        /// <summary>
+        /// Posts the body as PostAsync does and returns the answer's bytes as they came, as
+        /// GetDataAsync does.
+        /// </summary>
+        Task<byte[]> PostDataAsync(string relativePath, Dictionary<string, string> parameters = null,
+            IDictionary<string, string> httpHeaders = null, Stream postBody = null, int notifyAfterBytes = 0, Action<long, long> notification = null, int chunkTimeout = 1500);
 
         TextWriter Logger { get; set; }
         bool LoggingEnabled { get; set; }

@@ -263,6 +263,86 @@ namespace Raldavan.Common.REST
                 return result;
             }
 
+        /// <summary>
+        /// Posts the body as PostAsync does and returns the answer's bytes as they came, as
+        /// GetDataAsync does; a gzip answer is left for the caller to unpack.
+        /// </summary>
+        public override async Task<byte[]> PostDataAsync(string relativePath, Dictionary<string, string> parameters = null, IDictionary<string, string> httpHeaders = null, Stream postBody = null, int notifyAfterBytes = 0, Action<long, long> notification = null, int chunkTimeout = 1500)
+        {
+            parameters = AppendDefaultParameters(parameters);
+            string url = APIHelper.CombineUrl(baseUri, relativePath + APIHelper.CreateQueryString(parameters, false));
+            LogCommand(url);
+            HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(url);
+            SetHeaders(req);
+            req.AllowWriteStreamBuffering = false;
+            req.ContentLength = postBody != null ? postBody.Length : 0;
+            req.Method = "POST";
+            if (httpHeaders != null)
+                httpHeaders.ForEach(h =>
+                    {
+                        if (h.Key == "Content-Type")
+                            req.ContentType = h.Value;
+                        else
+                            req.Headers[h.Key] = h.Value;
+                    });
+
+            using (Stream s = await req.GetRequestStreamAsync())
+            {
+                if (postBody != null)
+                {
+                    if (notification != null && notifyAfterBytes > 0)
+                    {
+                        bool canceled = false;
+                        long sofar = 0;
+                        byte[] buffer = new byte[notifyAfterBytes];
+                        int red;
+                        while (!canceled)
+                        {
+                            red = postBody.Read(buffer, 0, buffer.Length);
+                            if (red <= 0) break;
+                            var internalTimedOut = new System.Threading.CancellationTokenSource();
+                            // The same watchdog per chunk as in PostAsync.
+                            var task = System.Threading.Tasks.Task.Run(async () =>
+                            {
+                                await Task.Delay(chunkTimeout);
+                                if (!internalTimedOut.IsCancellationRequested)
+                                {
+                                    canceled = true;
+                                    req.Abort();
+                                    internalTimedOut.Cancel();
+                                }
+                            }, internalTimedOut.Token);
+                            sofar += red;
+                            await s.WriteAsync(buffer, 0, red);
+                            notification.Invoke(sofar, postBody.Length);
+                            internalTimedOut.Cancel();
+                        }
+                    }
+                    else
+                        await postBody.CopyToAsync(s);
+                }
+            }
+            var responsects = new System.Threading.CancellationTokenSource();
+            var responseTimedOut = System.Threading.Tasks.Task.Run(async () =>
+            {
+                await Task.Delay(timoutInMilliseconds);
+                if (!responsects.IsCancellationRequested)
+                {
+                    req.Abort();
+                }
+            }, responsects.Token);
+            byte[] result = null;
+            using (WebResponse resp = await req.GetResponseAsync())
+            {
+                responsects.Cancel();
+                using (Stream rs = resp.GetResponseStream())
+                {
+                    result = rs.ReadToEnd(false);
+                }
+            }
+            return result;
+        }
+
            
         public override async Task<string> RequestAsString(string url, ServiceRequestMethod method)
         {
