@@ -371,7 +371,7 @@ namespace DraneNo.ApiV3
 					compressed = tempBool;
 			}
 			// Content-Encoding is "gzip" when compressed, "binary" for Binary, and "UTF-8"
-			// otherwise. On the string path Content-Type is replaced below by the body's own type.
+			// otherwise. On both paths Content-Type is replaced below by the body's own type.
 			Dictionary<string, string> headers = new Dictionary<string, string>() 
 			{
 				{ "Content-Type", DataFormatHelper.ConvertToContentType(dataFormat) }, 
@@ -480,9 +480,13 @@ namespace DraneNo.ApiV3
 				byte[] bytes = null;
 				try 
 				{
-					// The binary branch fetches with GetDataAsync and sends neither the headers
-					// nor the body built above.
-					bytes = await api.GetDataAsync("Device/SetNotificationSettings", q);
+					// The body is posted as on the string path; only the answer is read as bytes.
+					using (MemoryStream stream = new MemoryStream())
+					{
+						req.Body.WriteToStream(stream);
+						headers["Content-Type"] = req.Body.ContentType;
+						bytes = await api.PostDataAsync("Device/SetNotificationSettings", q, headers, new MemoryStream(stream.ToArray()), notifyAfterBytes, notification, chunkTimeout);
+					}
 					var binaryResult = SerializationHelper.DeserializeStream<BaseResultV3>( new MemoryStream(bytes), dataFormat, compressed);
 					if (binaryResult.ResultCode != EnumResultCode.Success)
 						throw new APIException<BaseResultV3>(binaryResult, WebExceptionStatus.Success);

@@ -68,6 +68,24 @@ namespace Tests.DraneNoApiV3
         }
 
         [Fact]
+        public async Task CompressedNotificationSettings_ArePosted()
+        {
+            var methods = new List<string>();
+            var bodies = new List<byte[]>();
+            using (var server = Receiving(methods, bodies))
+            {
+                var settings = new NotificationSettingsRequestBody { NotificationSettings = new List<NotificationSettingsItem> { new NotificationSettingsItem() } };
+                var request = new NotificationSettingsRequest { Token = "anna", Body = new DraneNo.WindowsPhone8.Model.REST.JsonContent<NotificationSettingsRequestBody>(settings) };
+
+                var result = await Compressed(server.Url).Device.SetNotificationSettings(request);
+
+                Assert.Equal(EnumResultCode.Success, result.ResultCode);
+                Assert.Equal(new[] { "POST" }, methods);
+                Assert.Contains("NotificationSettings", Encoding.UTF8.GetString(bodies[0]));
+            }
+        }
+
+        [Fact]
         public async Task ACompressedLogin_WithAWrongPassword_Throws()
         {
             using (var server = Answering(200, "{\"ResultCode\":\"InvalidCredentials\"}"))
