@@ -94,14 +94,18 @@ namespace DraneNo.ApiV3
                 { "Content-Encoding", responseCompressed ? "gzip" : (responseFormat == DataFormat.Binary ? "binary" : "UTF-8") }
             };
 
-            // This path issues a GET to "User/Image" and never uploads the image body or reports
-            // progress.
+            // This path posts the image as the text path does and reads the answer as bytes.
             if (responseFormat == DataFormat.Binary || responseCompressed)
             {
                 byte[] resultBytes = null;
                 try
                 {
-                    resultBytes = await this.api.GetDataAsync("User/Image", query);
+                    using (var reqStream = new MemoryStream())
+                    {
+                        req.Image.WriteToStream(reqStream);
+                        headers["Content-Type"] = req.Image.ContentType;
+                        resultBytes = await this.api.PostDataAsync("User/Image", query, headers, new MemoryStream(reqStream.ToArray()), notifyAfterBytes, notification, chunkTimeout);
+                    }
                     return SerializationHelper.DeserializeStream<EntityChangedResultV3<UserV3>>(new MemoryStream(resultBytes), responseFormat, responseCompressed);
                 }
                 catch (WebException ex)

@@ -93,7 +93,7 @@ namespace DraneNo.ApiV3
 
             headers.Add ("Content-Type", DataFormatHelper.ConvertToContentType(format));
             // The encoding header is "gzip" when compressed, "binary" for Binary, and "UTF-8"
-            // otherwise. Only the last case reaches the upload path below.
+            // otherwise.
             headers.Add("Content-Encoding", compressed ? "gzip" : format == DataFormat.Binary ? "binary" : "UTF-8");
 
             #endregion
@@ -217,7 +217,12 @@ namespace DraneNo.ApiV3
                 {
                     // Binary and compressed responses are handled as raw bytes, and DeserializeStream
                     // applies decompression when compressed is set.
-                    data = await api.GetDataAsync("User/UploadCoverPicture", query);
+                    using (var tempStream = new MemoryStream ())
+                    {
+                        req.Image.WriteToStream(tempStream);
+                        headers ["Content-Type"] = req.Image.ContentType;
+                        data = await api.PostDataAsync("User/UploadCoverPicture", query, headers, new MemoryStream(tempStream.ToArray()), notifyAfterBytes, notification, chunkTimeout);
+                    }
                     var deserialized = SerializationHelper.DeserializeStream<EntityChangedResultV3<UserV3>> (new MemoryStream(data), format, compressed);
                     
                     return deserialized;
@@ -251,7 +256,7 @@ namespace DraneNo.ApiV3
                 {
                     try
                     {
-                        // If GetDataAsync threw, data is still null. Constructing the MemoryStream
+                        // If PostDataAsync threw, data is still null. Constructing the MemoryStream
                         // then throws, so the handler below reports UnknownError.
                         var deserialized = SerializationHelper.DeserializeStream<EntityChangedResultV3<UserV3>> (new MemoryStream(data), format, compressed);
                         throw new APIException<EntityChangedResultV3<UserV3>> (deserialized, WebExceptionStatus.Success);

@@ -206,7 +206,13 @@ namespace DraneNo.ApiV3
 
             try
             {
-                responseBytesNoCompression = await api.GetDataAsync("User/UploadAvatar", q);
+                // The image is posted as on the text path; only the answer is read as bytes.
+                using (var stream = new MemoryStream())
+                {
+                    req.Image.WriteToStream(stream);
+                    headers["Content-Type"] = req.Image.ContentType;
+                    responseBytesNoCompression = await api.PostDataAsync("User/UploadAvatar", q, headers, new MemoryStream(stream.ToArray()), notifyAfterBytes, notification, chunkTimeout);
+                }
                 EntityChangedResultV3<UserV3> raw = SerializationHelper.DeserializeStream<EntityChangedResultV3<UserV3>>(new MemoryStream(responseBytesNoCompression), dataFormat, compressed);
                 return raw;
             }
@@ -241,7 +247,7 @@ namespace DraneNo.ApiV3
                 // Serialization should never fail, but try anyway.
                 try
                 {
-                    // If GetDataAsync threw before returning, responseBytesNoCompression is null
+                    // If PostDataAsync threw before returning, responseBytesNoCompression is null
                     // and new MemoryStream(null) throws, which lands in the PARSE_ERROR branch
                     // below.
                     EntityChangedResultV3<UserV3> responseObject = SerializationHelper.DeserializeStream<EntityChangedResultV3<UserV3>>(new MemoryStream(responseBytesNoCompression), dataFormat, compressed);
