@@ -93,14 +93,19 @@ namespace DraneNo.ApiV3
 			headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
 
 			// Binary or compressed answers cannot be handled as a string, so this path reads raw
-			// bytes and decodes them with the same format and compression flags; the headers built
-			// above are not sent on this path.
+			// bytes and decodes them with the same format and compression flags; the settings are
+			// posted as on the text path.
 			if (dataFormat == DataFormat.Binary || compressed)
 			{
 				byte[] data = null;
 				try
 				{
-					data = await api.GetDataAsync(@"Settings/ChangeUserSettings", param);
+					using (var stream = new MemoryStream())
+					{
+						req.Settings.WriteToStream(stream);
+						headers["Content-Type"] = req.Settings.ContentType;
+						data = await api.PostDataAsync(@"Settings/ChangeUserSettings", param, headers, new MemoryStream(stream.ToArray()), notifyAfterBytes, notification, chunkTimeout);
+					}
 					return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(data), dataFormat, compressed);
 				}
 				catch (WebException ex)
@@ -882,8 +887,7 @@ result = await api.GetAsync(@"Settings/GetUserSettings", param);
 				}
 			}
 
-			// The headers describe the serialized body on the text path; the bytes path below does
-			// not send them.
+			// The headers describe the serialized body on both paths.
 			var headers = new Dictionary<string, string>();
 			headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
 			headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
@@ -894,7 +898,11 @@ result = await api.GetAsync(@"Settings/GetUserSettings", param);
 				byte[] data = null;
 				try
 				{
-					data = await api.GetDataAsync(@"Settings/SavePerformanceLog", param);
+					using (var stream = new MemoryStream())
+					{
+						SerializationHelper.SerializeToStream(stream, req, dataFormat, compressed, 8);
+						data = await api.PostDataAsync(@"Settings/SavePerformanceLog", null, headers, new MemoryStream(stream.ToArray()), notifyAfterBytes, notification, chunkTimeout);
+					}
 					return SerializationHelper.DeserializeStream<BaseResultV3>(new MemoryStream(data), dataFormat, compressed);
 				}
 				catch (WebException ex)
@@ -1140,8 +1148,7 @@ var retVal = await api.PostAsync(@"Settings/SavePerformanceLog", null, null, nul
 				}
 			}
 
-			// The headers describe the serialized body on the text path; the bytes path below does
-			// not send them.
+			// The headers describe the serialized body on both paths.
 			var headers = new Dictionary<string, string>();
 			headers.Add("Content-Type", DataFormatHelper.ConvertToContentType(dataFormat));
 			headers.Add("Content-Encoding", compressed ? "gzip" : (dataFormat == DataFormat.Binary ? "binary" : "UTF-8"));
@@ -1152,7 +1159,11 @@ var retVal = await api.PostAsync(@"Settings/SavePerformanceLog", null, null, nul
 				byte[] data = null;
 				try
 				{
-					data = await api.GetDataAsync(@"Settings/Set", param);
+					using (var stream = new MemoryStream())
+					{
+						SerializationHelper.SerializeToStream(stream, req, dataFormat, compressed, 8);
+						data = await api.PostDataAsync(@"Settings/Set", null, headers, new MemoryStream(stream.ToArray()), notifyAfterBytes, notification, chunkTimeout);
+					}
 					return SerializationHelper.DeserializeStream<SettingsResultV3>(new MemoryStream(data), dataFormat, compressed);
 				}
 				catch (WebException ex)
