@@ -1,9 +1,12 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using global::FenreVo.Model.Library;
 using global::FenreVo.Model.Reader;
 using global::FenreVo.Model.Shared;
 using global::FenreVo.Services;
+using global::FenreVo.Util;
 using Xunit;
 
 namespace Tests.FenreVo
@@ -59,6 +62,26 @@ namespace Tests.FenreVo
                 + "<media><thumbnail><atom:link rel=\"t\" type=\"x\" href=\"http://i/501\"/></thumbnail></media></publication></publicationList></lists></s>");
             var found = result.PublicationLists[0].PublicationInfos.Single();
             Assert.Equal(new[] { "501", "Wander", "http://p/501", "http://i/501" }, new[] { found.PublicationId, found.DisplayName, found.AtomLink.Href, found.ThumbnailAtomLink.Href });
+        }
+
+        [Fact]
+        public void MergeLibrary_WithNoSavedFile_SavesTheDownloadedLibrary()
+        {
+            MethodInfo parse = typeof(LibraryDataHelper).GetMethod("ParseLibraryContent", BindingFlags.NonPublic | BindingFlags.Static);
+            Library downloaded = (Library)parse.Invoke(null, new object[] { "<library><libraryPublication><publication><pubId>501</pubId>"
+                + "<displayName>Wander</displayName><rating>4</rating><thumbnailUrl>http://i/501</thumbnailUrl></publication><libraryIssue><issue>"
+                + "<issueId>2001</issueId><title>March</title><issueDate>2014-03-01</issueDate><coverDate><year>2014</year><month>3</month></coverDate>"
+                + "<thumbnailUrl>http://i/2001</thumbnailUrl></issue></libraryIssue></libraryPublication></library>" });
+            string file = Path.Combine(SettingManager.Instance.CurrentUserDirectory.Path, "library.xml");
+            File.Delete(file);
+
+            Task<Library> merged = (Task<Library>)typeof(LibraryDataHelper).GetMethod("MergeLibrary", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { downloaded, null });
+
+            Assert.Same(downloaded, merged.Result);
+            Assert.True(File.Exists(file));
+            Library saved = (Library)parse.Invoke(null, new object[] { File.ReadAllText(file) });
+            Assert.Equal("2001", saved.IssueInfos.Single().IssueId);
         }
     }
 }

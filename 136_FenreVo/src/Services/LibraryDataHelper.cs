@@ -281,7 +281,8 @@ namespace FenreVo.Services
                 //If we cannot find a valid library fFile, just save this downloaded one and return it as union
                 if (null == libraryFile)
                 {
-                    //first write it to file
+                    //first write it to file, created in the user's folder
+                    libraryFile = await SettingManager.Instance.CurrentUserDirectory.CreateFileAsync(AppManager.LibraryFileName, CreationCollisionOption.OpenIfExists);
                     XElement library = LibraryDataHelper.ToXml(downloadedLibrary);
                     byte[] bytes = System.Text.Encoding.UTF8.GetBytes(library.ToString().ToCharArray());
                     await Utils.WriteToFile(libraryFile, bytes);

@@ -16,7 +16,7 @@ namespace FenreVo.Util
     /// </summary>
     public class AppManager : BindableBase
     {
-        private const string LibraryFileName = "library.xml";
+        internal const string LibraryFileName = "library.xml";
 
         private static AppManager _instance;
         private Explore _explore;
