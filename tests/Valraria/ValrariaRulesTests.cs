@@ -2,10 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Phone.Shell;
 using PhoneHost;
 using Valraria.Client.Helpers;
+using Valraria.InfraStructure.Utilities;
+using Valraria.ViewModel;
 using Xunit;
 using static Tests.Valraria.ValrariaApp;
 using ViewModelLocator = global::Valraria.ViewModel.ViewModelLocator;
@@ -61,6 +64,25 @@ namespace Tests.Valraria
             PhoneApplicationService.Current.Activate(false);
 
             Assert.Equal("mountain", ViewModelLocator.SearchStatic.SearchText);
+        }
+
+        [Fact]
+        public void CategoryReply_ThatCannotBeRead_IsReportedAsAFailedRequest()
+        {
+            Host host = Start();
+            Until(host, "StaffPickButton (Button) content=\"Harbour at Dawn\"");
+            typeof(RequestBase).GetField("_nextNetworkWarning", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTimeOffset.MinValue);
+            var category = new CategoryDetailsViewModel { SyncCount = 1 };
+
+            // The reply broken off in the middle of its list.
+            typeof(CategoryDetailsViewModel).GetMethod("HandleResponse", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(category, new object[]
+            {
+                "{\"stat\":\"ok\",\"videos\":{\"total\":\"1\",\"video\":[{\"id\":\"2001\",\"title\":\"Harb",
+                new RequestInfo(RequestInfo.RequestType.CategoriesRelatedVideos, Server.Address + "rest/v2"),
+            });
+
+            Assert.Contains("[messagebox] No data connection: Check your data connection and try again.", host.Execute("show"));
+            Assert.Equal(0, category.SyncCount);
         }
     }
 }

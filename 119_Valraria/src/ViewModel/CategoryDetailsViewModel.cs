@@ -300,8 +300,8 @@ namespace Valraria.ViewModel
                     case RequestInfo.RequestType.CategoriesRelatedVideos:
                         var videos = ValrariaJsonConverter.Deserialize<CategoryVideos>(strResponse);
 
-                        // A null VideoItems inside an "ok" reply throws and is swallowed by the
-                        // catch, leaving the video list null.
+                        // A null VideoItems inside an "ok" reply throws and is reported by the
+                        // catch as a failed request.
                         if (videos.Status == "ok" && videos.CategoryVideo != null)
                         {
                             foreach (var item in videos.CategoryVideo.VideoItems)
@@ -324,8 +324,8 @@ namespace Valraria.ViewModel
                     case RequestInfo.RequestType.CategoriesRelatedChannels:
                         var channels = ValrariaJsonConverter.Deserialize<CategoryChannels>(strResponse);
 
-                        // A missing Channels object also throws here and is swallowed, so the
-                        // channel list is left unchanged.
+                        // A missing Channels object also throws here and is reported as a failed
+                        // request.
                         if (channels.Status == "ok" && channels.Channels.AllCategoryChannels != null)
                         {
                             this.CategoryChannelItems = new ObservableCollection<ChannelItem>(channels.Channels.AllCategoryChannels);
@@ -336,6 +336,8 @@ namespace Valraria.ViewModel
             }
             catch (Exception)
             {
+                // A reply that can't be read is shown as a failed request.
+                base.HandleErrorResponse(info);
             }
         }
 
