@@ -218,11 +218,12 @@ namespace LLDataManager
         /// <summary>
         /// Groups locates into one HistoryViewModel per day, assuming the input is already ordered
         /// by day. Locates without coordinates are skipped. The day lists are reused and cleared
-        /// between groups, so setItems must take what it needs before they are cleared.
+        /// between groups, so setItems must take what it needs before they are cleared. Each call
+        /// starts a new listHVM, so the list handed to the callback keeps its asset's days.
         /// </summary>
         private void SortHistoryData(List<TLocationEventSuccess> success, long assetId)
         {
-            this.listHVM.Clear();
+            this.listHVM = new List<HistoryViewModel>();
             if (success != null && success.Count > 0)
             {
                 DateTime pivot = DateTime.MinValue;
@@ -345,7 +346,7 @@ namespace LLDataManager
                
             }
 
-            // Calls with assetId 0 (the all-assets path) never reach the with-ID callback.
+            // Each asset's days reach the with-ID callback under its id.
             if (this.successCallbackWithID != null && assetId != 0)
             {
                 this.successCallbackWithID(this.listHVM, assetId);
@@ -383,25 +384,25 @@ namespace LLDataManager
 
         private void GetAllHistoryResult(NetworkRequest request, Object convertedObject)
         {
-            // One list per known asset, each filtered from the combined response. Assets with no
-            // locates still give an empty list, which SortHistoryData turns into seven empty day
-            // slots.
-            HashSet<List<TLocationEventSuccess>> eachAssetHistory = new HashSet<List<TLocationEventSuccess>>();
+            // One list per known asset, keyed by its id, each filtered from the combined response.
+            // Assets with no locates still give an empty list, which SortHistoryData turns into
+            // seven empty day slots.
+            Dictionary<long, List<TLocationEventSuccess>> eachAssetHistory = new Dictionary<long, List<TLocationEventSuccess>>();
             List<TLocationEventSuccess> success = (List<TLocationEventSuccess>)convertedObject;
             List<TLocationEventSuccess> historyOfOneAsset = null;
             foreach (var asset in AssetsManager.Instance.AssetList)
             {
                 historyOfOneAsset = success.FindAll(eventSuccess => eventSuccess.assetId == asset.id); 
-                eachAssetHistory.Add(historyOfOneAsset);
+                eachAssetHistory[asset.id] = historyOfOneAsset;
             }
 
             if (eachAssetHistory.Count > 0)
             {
                 foreach (var history in eachAssetHistory)
                 {
-                    // Every call clears listHVM first, so after the loop listHVM holds only the
-                    // last asset's days.
-                    SortHistoryData(history, 0);
+                    // Each call hands its asset's days to the callback; after the loop listHVM
+                    // holds the last asset's days.
+                    SortHistoryData(history.Value, history.Key);
                 }
             }
         }

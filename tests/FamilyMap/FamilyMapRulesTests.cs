@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Threading;
 using DALVERO;
@@ -116,6 +119,29 @@ namespace Tests.FamilyMap
             TLocateData home = at("5959 Shellmound St", "Emeryville");
             home.longLat = new TLongLat { latitude = 37834700, longitude = -122291900 };
             Assert.Equal("Home", history.GetLocateDescription(home));
+        }
+
+        [Fact]
+        public void EveryMembersHistory_ReachesTheCallback_EachWithItsOwnDays()
+        {
+            SignIn("4255550100", "anna123");
+            Assert.True(Wait(() => AssetsManager.Instance.GetItemViewModelByID(11) != null && AssetsManager.Instance.GetItemViewModelByID(12) != null));
+            HistoryManager history = HistoryManager.Instance;
+            var days = new Dictionary<long, List<HistoryViewModel>>();
+            history.successCallbackWithID = (result, id) => days[id] = (List<HistoryViewModel>)result;
+            var located = new TLocationEventSuccess
+            {
+                assetId = 11, assetName = "Ben", DateRecorded = DateTime.Now.AddMinutes(-1),
+                result = new TLocateData { longLat = new TLongLat { latitude = 37834700, longitude = -122291900 }, accuracy = new TAccuracy { majorRadius = 30 } },
+            };
+
+            typeof(HistoryManager).GetMethod("GetAllHistoryResult", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(history, new object[] { null, new List<TLocationEventSuccess> { located } });
+
+            Assert.Equal(new long[] { 11, 12 }, days.Keys.Where(id => id == 11 || id == 12).OrderBy(id => id));
+            Assert.Equal(1, days[11][0].Items.Count);
+            Assert.Equal(7, days[12].Count);
+            Assert.All(days[12], day => Assert.Empty(day.Items));
         }
     }
 }
