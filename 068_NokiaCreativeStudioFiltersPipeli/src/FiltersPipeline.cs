@@ -423,7 +423,17 @@ namespace Nokia.CreativeStudio.FiltersPipeline
             var cancellationToken = _cancellationSource.Token;
             try
             {
-                DoPipelineProcessing(cancellationToken);
+                while (!cancellationToken.IsCancellationRequested)
+                {
+                    try
+                    {
+                        DoPipelineProcessing(cancellationToken);
+                    }
+                    catch (Exception) when (!cancellationToken.IsCancellationRequested)
+                    {
+                        // Only the pass that failed is lost; the thread waits for the next request.
+                    }
+                }
             }
             catch (Exception)
             {

@@ -203,6 +203,36 @@ namespace Tests.NokiaCreativeStudio
         }
 
         [Fact]
+        public void APassThatFailsOnABrokenPicture_LeavesThePipelineShowingTheNextEdits()
+        {
+            var pipeline = FiltersPipelineFactory.Current;
+            // The photo with 12-bit samples in its frame header: its size reads, its pixels do not decode.
+            byte[] broken = File.ReadAllBytes(Path.Combine(library, "photo.jpg"));
+            broken[Enumerable.Range(0, broken.Length - 1).First(i => broken[i] == 0xFF && broken[i + 1] == 0xC0) + 4] = 12;
+            pipeline.LoadAsync(broken).Wait();
+
+            var failing = new System.Threading.ManualResetEventSlim();
+            var shown = new System.Threading.ManualResetEventSlim();
+            pipeline.ProcessingIsReady += (s, e) =>
+            {
+                if (failing.IsSet)
+                {
+                    shown.Set();
+                    return;
+                }
+                // Asked while a frame is shown, both come in the next pass, whose blur renders the broken picture.
+                pipeline.SetBlurEffect(new Nokia.CreativeStudio.FiltersPipeline.BlurEffectInfo());
+                pipeline.SetAutoEnhance(false, 0, 0, 0, 0, 0);
+                failing.Set();
+            };
+            pipeline.Adjust(0, 0, 0, 0, 0);
+            Assert.True(failing.Wait(5000));
+            for (DateTime end = DateTime.UtcNow.AddSeconds(5); !shown.IsSet && DateTime.UtcNow < end; System.Threading.Thread.Sleep(100))
+                pipeline.Adjust(0.2, 0, 0, 0, 0);
+            Assert.True(shown.IsSet);
+        }
+
+        [Fact]
         public void Tombstone_AndResume_KeepTheEditsAndTheHistory()
         {
             host.Execute("appbar filters");
