@@ -111,6 +111,33 @@ namespace Tests.NokiaBeamerComponents
         }
 
         [Fact]
+        public void SettingsMadeBeforeTheCameraOpens_AreAppliedWhenItOpens()
+        {
+            string picture = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "beamer-camera-" + Guid.NewGuid().ToString("N") + ".png");
+            using (var file = System.IO.File.Create(picture))
+                new StbImageWriteSharp.ImageWriter().WritePng(new byte[16], 4, 4, StbImageWriteSharp.ColorComponents.Grey, file);
+            Environment.SetEnvironmentVariable("PHONE_CAMERA", picture);
+            try
+            {
+                var device = new NokiaCaptureDevice();
+                device.AutoFocus = true;
+                device.Zoom = 2000f;
+                device.InitializeAsync(CancellationToken.None).Wait();
+
+                Assert.Equal(NokiaCaptureDeviceState.Initialized, device.CaptureDeviceState);
+                var camera = (ICameraCaptureDevice)device.GetVideoBrushSource();
+                Assert.Equal(true, camera.GetProperty(NokiaCaptureProperties.EnableAutoFocusGUID));
+                Assert.Equal(2000f, camera.GetProperty(NokiaCaptureProperties.DigitalZoomGUID));
+                device.Dispose();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_CAMERA", null);
+                System.IO.File.Delete(picture);
+            }
+        }
+
+        [Fact]
         public void Writes_AreSkippedForEqualValues_AndSwitchingSensorsClosesTheCamera()
         {
             var camera = new OpenCamera();

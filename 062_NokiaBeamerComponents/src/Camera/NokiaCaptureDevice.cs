@@ -14,7 +14,7 @@ namespace Nokia.Beamer.Components.Camera
 {
     /// <summary>
     /// Wraps one camera device. Settings made while the device is closed are cached, and they are
-    /// applied to the device only when ReadyForCapture is true.
+    /// applied to the device when InitializeAsync opens it.
     /// </summary>
     public class NokiaCaptureDevice : INotifyPropertyChanged
     {
@@ -272,7 +272,8 @@ namespace Nokia.Beamer.Components.Camera
                 {
                     if (ReadyForCapture())
                     {
-                        // When not ready, the value is only kept in the field.
+                        // When not ready, the value is kept in the field until InitializeAsync
+                        // opens the device.
                         SetProperty(KnownCameraGeneralProperties.AutoFocusRange, value);
                     }
                     m_autoFocusRange = value;
@@ -390,6 +391,10 @@ namespace Nokia.Beamer.Components.Camera
                     // The values the device actually chose replace the requested ones.
                     CaptureResolution = this.m_cameraCaptureDevice.CaptureResolution;
                     PreviewResolution = this.m_cameraCaptureDevice.PreviewResolution;
+                    // The settings cached while the device was closed are applied to it now.
+                    if (AutoFocusRange != null) SetProperty(KnownCameraGeneralProperties.AutoFocusRange, AutoFocusRange);
+                    if (AutoFocus != null) SetProperty(NokiaCaptureProperties.EnableAutoFocusGUID, AutoFocus);
+                    if (Zoom != null) SetProperty(NokiaCaptureProperties.DigitalZoomGUID, Zoom);
                     // Initialized is set last, so ReadyForCapture turns true only after the cached
                     // resolutions match the device.
                     CaptureDeviceState = NokiaCaptureDeviceState.Initialized;
