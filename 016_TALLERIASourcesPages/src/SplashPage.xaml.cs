@@ -102,7 +102,7 @@ namespace TALLERIA.Sources.Pages
             }
 
             // Starts engine initialisation off the UI thread. The page then waits for the engine
-            // retained or released broadcasts registered in the constructor.
+            // retained or released broadcasts registered in the constructor and in OnNavigatedTo.
             Task.Factory.StartNew(()=> _myApp.InitializeEngineWrapper());
 
             if (BAppConfig.DEBUG)
@@ -122,6 +122,12 @@ namespace TALLERIA.Sources.Pages
             _myApp = (App)App.Current;
             _context = _myApp.context;
             _client = _myApp.Client;
+
+            // OnNavigatingFrom unregisters the receivers, so they are registered again on each
+            // arrival: a return to this page waits for the engine's broadcasts as the first visit does.
+            _context.registerIntentReceiver(this, PhonebackupSyncCoreServices.ACTION_SIM_READY_RESULT);
+            _context.registerIntentReceiver(this, PhonebackupSyncCoreServices.ACTION_ENGINE_YET_RETAINED);
+            _context.registerIntentReceiver(this, PhonebackupSyncCoreServices.ACTION_ENGINE_RELEASED);
 
             // Applies only to debug builds with the settings menu enabled. It points the sync
             // account at the server the user chose in debug settings.
