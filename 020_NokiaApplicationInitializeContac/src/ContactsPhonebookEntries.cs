@@ -417,8 +417,8 @@ namespace Nokia.Application.InitializeContacts
                     string full = e.vcard;
 
                     // Only the first {id} placeholder is resolved. For example, "PHOTO:{img1}"
-                    // with theImages["img1"] = "ABC" gives "PHOTO:ABC". With no braces, or an id
-                    // missing from theImages, the result stays "".
+                    // with theImages["img1"] = "ABC" gives "PHOTO:ABC". With no braces the vCard is
+                    // returned as configured; with an id missing from theImages the result stays "".
                     int X = full.IndexOf("{");
                     int Y = full.IndexOf("}");
                     if (X != -1 && Y != -1)
@@ -431,6 +431,10 @@ namespace Nokia.Application.InitializeContacts
 
                             rv = full.Replace(toreplace, fullimage);
                         }
+                    }
+                    else
+                    {
+                        rv = full;
                     }
                 }
                 else

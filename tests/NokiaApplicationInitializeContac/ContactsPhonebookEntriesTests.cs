@@ -61,5 +61,15 @@ namespace Tests.NokiaApplicationInitializeContac
             Assert.False(entries.GetEntry(1).Exists);
             Assert.Equal("", entries.getVcardTitle(5));
         }
+
+        [Fact]
+        public void AVcardWithoutAnImageIsGivenAsConfigured()
+        {
+            ContactsPhonebookEntries entries = Read(
+                "<contacts><vcard label='Helpdesk'>BEGIN:VCARD\nN:Helpdesk\nTEL:+15550177\nEND:VCARD</vcard></contacts>",
+                "");
+
+            Assert.Equal("BEGIN:VCARD\nN:Helpdesk\nTEL:+15550177\nEND:VCARD", entries.getVcard(0));
+        }
     }
 }
