@@ -526,5 +526,25 @@ namespace Tests.DriveApp
                 GeoCoordinateWatcher.DevicePosition = null;
             }
         }
+
+        [Fact]
+        public void DaylightInfo_RecalculatesWithTextThatIsNotANumber()
+        {
+            GeoCoordinateWatcher.DevicePosition = new GeoCoordinate(60.17, 24.94);
+            var host = Start();
+            try
+            {
+                host.Execute("go /Pages/Debug/DaylightInfoPage.xaml");
+                host.Execute("text Latitude north");
+                var page = (System.Windows.FrameworkElement)host.Page;
+                var button = ((System.Windows.Controls.Panel)page.FindName("ContentPanel")).Children.OfType<System.Windows.Controls.Button>().Single();
+                button.RaiseTap();
+                Assert.Equal("north", ((System.Windows.Controls.TextBox)page.FindName("Latitude")).Text);
+            }
+            finally
+            {
+                GeoCoordinateWatcher.DevicePosition = null;
+            }
+        }
     }
 }

@@ -44,10 +44,11 @@ namespace Drive.Pages.Debug
 
     private void UpdateDaylightInfo()
     {
-      // Text that is not a number makes double.Parse throw; parsing follows the current culture's
-      // decimal separator.
-      var latitude = double.Parse(Latitude.Text);
-      var longitude = double.Parse(Longitude.Text);
+      // Text that is not a number reads as zero; parsing follows the current culture's decimal
+      // separator.
+      double latitude, longitude;
+      double.TryParse(Latitude.Text, out latitude);
+      double.TryParse(Longitude.Text, out longitude);
     }
   }
 }
