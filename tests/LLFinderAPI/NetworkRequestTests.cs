@@ -154,5 +154,17 @@ namespace Tests.LLFinderAPI
             Assert.Equal(stopped, ticks);
             Assert.False(timer.IsEnabled);
         }
+
+        [Fact]
+        public void BackgroundTimerStopsFromItsOwnTick()
+        {
+            BackgroundTimer timer = new BackgroundTimer { Interval = TimeSpan.FromMilliseconds(5) };
+            ManualResetEventSlim handled = new ManualResetEventSlim();
+            // As the request's time-out handler does: the tick turns the timer off.
+            timer.Tick += (s, e) => { timer.IsEnabled = false; handled.Set(); };
+            timer.Start();
+            Assert.True(handled.Wait(5000));
+            Assert.False(timer.IsEnabled);
+        }
     }
 }
