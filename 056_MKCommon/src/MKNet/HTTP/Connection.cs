@@ -428,8 +428,9 @@ public class Connection {
 	/*** SVR INTERNAL HELPERS - RECEIVE ********************************************/
 	
 	private void _InitiateReceive() {
-		// A receive that completes at once may end the connection (Socket is then null).
-		while (Socket != null && _Receive()) _CompleteReceive(Socket, IArgs);
+		// A receive that completes at once is completed here; that completion starts the next
+		// receive itself, so this does not loop and post a second receive on IArgs.
+		if (Socket != null && _Receive()) _CompleteReceive(Socket, IArgs);
 	}
 	
 	private bool _Receive() {
@@ -491,10 +492,11 @@ public class Connection {
 	/*** SVR INTERNAL HELPERS - SEND ***********************************************/
 	
 	private void _InitiateSend() {
-		// The socket is captured before the loop so that a handler which replaces Socket ends the
-		// loop through _OnOutput.
+		// The socket is captured first so that a handler which replaces Socket stops the send
+		// through _OnOutput. A send that completes at once is completed here; that completion
+		// starts the next send itself, so this does not loop and post a second send on OArgs.
 		var vSock = Socket;
-		while(_OnOutput(vSock) && _Send()) _CompleteSend(vSock, OArgs);
+		if(_OnOutput(vSock) && _Send()) _CompleteSend(vSock, OArgs);
 	}
 	
 	private bool _OnOutput(Socket aSock) {
