@@ -89,7 +89,9 @@
           try
           {
             // Disc is set before Cut, because the lyrics controller starts only when Cut changes
-            // and reads Disc at that point.
+            // and reads Disc at that point. Cut is cleared first, so that a match with the same
+            // cut number as the last one (another disc, or the same song again) still changes it.
+            Cut = null;
             Disc = personalradio.ServerResults.Element("table").Element("item").Element("disc").Value;
             Cut = personalradio.ServerResults.Element("table").Element("item").Element("cut").Value;
           }

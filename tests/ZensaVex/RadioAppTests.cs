@@ -205,6 +205,18 @@ namespace Tests.ZensaVex
         }
 
         [Fact]
+        public void Lyrics_OfASecondSongWithTheSameCutNumber_AreFetched()
+        {
+            PersonalRadio.LyricsControllerEx lyrics = new PersonalRadio.LyricsControllerEx("lyrics-test");
+            lyrics.GetLyrics("The Testers", "Mornings", "First Light");
+            app.Until(() => lyrics.Lyrics.StartsWith("Wake up"));
+            // Disc 1002, cut 1: the same cut number as disc 1001's First Light.
+            lyrics.GetLyrics("Null Set", "Empty Rooms", "Nothing Here");
+            app.Until(() => lyrics.Lyrics != "" && !lyrics.Lyrics.StartsWith("Wake up"), 5);
+            Assert.Equal("There is nothing here but the sound of the room", lyrics.Lyrics);
+        }
+
+        [Fact]
         public void Registration_AWrongPinIsAskedAgain_AnUnpaidNumberIsNotRegistered()
         {
             app.Launch.SetSubscription(SUBSCRIPTION_STATE.DENIED);
