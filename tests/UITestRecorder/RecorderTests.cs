@@ -80,6 +80,19 @@ namespace Tests.UITestRecorder
         }
 
         [Fact]
+        public void APageResponsesApplicationBarMode_IsReadBackAsWritten()
+        {
+            var page = new ResponseFromPhoneApplicationPageGeneral { Command = "page", ApplicationBarMode = "Minimized" };
+            var sb = new StringBuilder();
+            page.WriteAsText(sb);
+
+            var read = (ResponseFromPhoneApplicationPageGeneral)BaseItem.GetBaseItemsFromString(sb.ToString()).Single();
+
+            Assert.Equal("Minimized", read.ApplicationBarMode);
+            Assert.True(page.Equals(read));
+        }
+
+        [Fact]
         public void ClearingNotFinishedTestCases_KeepsTheClosedOnesAndTheirSeparation()
         {
             RecordersCommon.DeleteFilesRelatedToRecording();

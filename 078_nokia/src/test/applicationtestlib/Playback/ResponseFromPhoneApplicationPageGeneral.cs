@@ -198,6 +198,7 @@ namespace nokia.test.applicationtestlib.Playback
             retVal.Add("PageOrientation");
             retVal.Add("JPEGScreenshotPath");
             retVal.Add("JPEGScreenshotData");
+            retVal.Add("ApplicationBarMode");
             return retVal;
         }
 
