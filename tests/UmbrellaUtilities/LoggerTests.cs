@@ -53,6 +53,28 @@ namespace Tests.UmbrellaUtilities
         }
 
         [Fact]
+        public void UdpLogger_KeepsTheLevelChosenWhileEnabled_AndStartsWithItAgain()
+        {
+            IIsolatedStorageService store = new IsolatedStorageService();
+            var udp = new UdpLogger(Scheduler.Immediate, Scheduler.Immediate, store);
+            udp.RemoteHost = "127.0.0.1";
+            udp.IsEnabled = true;
+            try
+            {
+                udp.LogLevel = LogLevel.Info;
+
+                Assert.True(udp.IsEnabled);
+                Assert.Equal(LogLevel.Info, udp.LogLevel);
+                Assert.Equal(LogLevel.Info, new UdpLogger(Scheduler.Immediate, Scheduler.Immediate, store).LogLevel);
+            }
+            finally
+            {
+                udp.IsEnabled = false;
+                udp.LogLevel = LogLevel.Warn;
+            }
+        }
+
+        [Fact]
         public void AnEntryIsWrittenWhenItReachesTheMostVerboseLoggersLevel_AndEveryLoggerGetsIt()
         {
             var loggers = new DefaultLoggerRepository();

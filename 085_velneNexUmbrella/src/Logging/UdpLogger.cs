@@ -77,14 +77,9 @@ namespace velneNex.Umbrella.Logging
 		{
 			get
 			{
-				// Reading this property refreshes the cached flag that WriteToSocket checks, and
-				// forces LogLevel to Critical whenever enabled.
+				// Reading this property refreshes the cached flag that WriteToSocket checks; the
+				// chosen LogLevel is left as it is.
 				this._isEnabled = this._configuration.IsEnabled;
-
-				if (this._isEnabled == true)
-				{
-					this.LogLevel = LogLevel.Critical;
-				}
 
 				return this._isEnabled;
 			}
