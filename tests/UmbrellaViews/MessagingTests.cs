@@ -12,6 +12,7 @@ using Microsoft.Phone.Controls;
 using velneNex.Umbrella.Client.Commands;
 using velneNex.Umbrella.Concurrency;
 using velneNex.Umbrella.Presentation.Light;
+using velneNex.Umbrella.Presentation.Light.Extensions;
 using velneNex.Umbrella.Presentation.Light.Extensions.LoadingOrchestration;
 using velneNex.Umbrella.Presentation.Messaging;
 using velneNex.Umbrella.Presentation.Messaging.Prompt;
@@ -133,6 +134,33 @@ namespace Tests.UmbrellaViews
 
             PumpUntil(() => done);
             Assert.DoesNotContain(Popup.OpenPopups, p => p.Child is Panel && ((Panel)p.Child).Children.OfType<ShowControl>().Any());
+        }
+
+        private class PresentHolder : IAsyncValueViewModel<string>
+        {
+            public IObservable<AsyncValueDataState> State { get { return Observable.Return(AsyncValueDataState.ValuePresent); } }
+            public System.Windows.Input.ICommand Fetch { get { return null; } }
+            public IObservable<ValueContext> Value { get { return Observable.Never<ValueContext>(); } }
+            public IObservable<Exception> Error { get { return Observable.Never<Exception>(); } }
+            public void ViewInitialized() { }
+            public string Name { get { return "Videos"; } }
+            public bool IsDisposed { get { return false; } }
+            public void Clear() { }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void ASourceDecoratorWithAnEmptyCheck_PassesOnAValuePresentThatComesBeforeItsFirstValue()
+        {
+            var decorator = new AsyncValueViewModelSourceDecorator<string, string, string>("Titles", new PresentHolder(),
+                () => velneNex.Umbrella.AsyncValue.Return("Lake", Scheduler.Immediate), (videos, title) => title + videos, string.IsNullOrEmpty);
+            var states = new System.Collections.Generic.List<AsyncValueDataState>();
+            Exception error = null;
+
+            decorator.State.Subscribe(states.Add, e => error = e);
+
+            Assert.Null(error);
+            Assert.Equal(new[] { AsyncValueDataState.ValuePresent }, states);
         }
 
         private class Orchestrator : ILoadingOrchestrator, ILoadingOrchestratorFactory

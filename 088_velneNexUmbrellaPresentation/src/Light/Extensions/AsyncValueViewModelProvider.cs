@@ -370,8 +370,8 @@ namespace velneNex.Umbrella.Presentation.Light.Extensions
 		private AsyncValueDataState TranslateState(AsyncValueDataState state)
 		{
 			// With an empty predicate, a ValuePresent state is judged against the last combined
-			// value, so Value must have produced one before ValuePresent arrives.
-			if (_emptyPredicate != null && state == AsyncValueDataState.ValuePresent)
+			// value; until Value has produced one, the inner state passes through.
+			if (_emptyPredicate != null && state == AsyncValueDataState.ValuePresent && _lastValue != null)
 			{
 				return _emptyPredicate((TResult)_lastValue.Value) ? AsyncValueDataState.Empty : AsyncValueDataState.ValuePresent;
 			}
