@@ -166,6 +166,20 @@ namespace Tests.telneLia
         }
 
         [Fact]
+        public void Login_AnsweredWithNeitherShape_EndsWithAMessage()
+        {
+            var host = Start();
+            using (var server = new LocalServer(ctx => { using (var w = new StreamWriter(ctx.Response.OutputStream)) w.Write("<html>Service unavailable</html>"); }))
+            {
+                webServiceURL.WEB_SERVICE_URL = server.Url.TrimEnd('/');
+                host.Execute("text userIDTxtBx 4255550100");
+                host.Execute("text passwordPassBx secret1");
+                Run(host, "[messagebox]", "tap loginBtn");
+            }
+            Assert.Contains("loginPrgssDialog (StackPanel) collapsed", host.Execute("show"));
+        }
+
+        [Fact]
         public void HardUpgradeBlock_KeepsTheUserOut()
         {
             var host = Start();

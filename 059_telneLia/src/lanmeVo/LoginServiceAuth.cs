@@ -172,7 +172,7 @@ namespace lanmeVo
         /// <summary>
         /// Tries the success shape first. If it fails to deserialize, tries the error shape and
         /// copies it into a SimplifiedLoginWSResponse, so later code sees one type. If both fail,
-        /// it returns without calling the delegate.
+        /// the delegate is told through NetworkErrorCall.
         /// </summary>
         protected override void ValidateResponse(string responseString)
         {
@@ -240,6 +240,7 @@ namespace lanmeVo
                 catch (Exception e)
                 {
                     lanmeVoDebug.WriteLine("LoginServiceAuth -> GetResponseCallback : JSON parser error : {0}", e.ToString());
+                    NetworkErrorCall();
                     return;
                 }
             }
