@@ -131,6 +131,33 @@ namespace Tests.WinphoneCsiLib
         }
 
         [Fact]
+        public void Load_OfThePageLoadshowMarked_ReusesItsBundle_Once()
+        {
+            LuaState vm = org.luaj.vm.Platform.defaultLuaState();
+            vm._G.put("installui", new SysUi((Sys)typeof(SysUi).GetField("sys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)));
+            Run(vm, "installui()");
+            // An earlier load of the page is registered; loadshow has since shown it again, marked.
+            UIBundle earlier = (UIBundle)RuntimeHelpers.GetUninitializedObject(typeof(UIBundle));
+            UIBundle shown = (UIBundle)RuntimeHelpers.GetUninitializedObject(typeof(UIBundle));
+            shown.filename = "HomePage";
+            shown.CurrentBundleLoadShowed = true;
+            Dictionary<string, UIBundle> bundles = (Dictionary<string, UIBundle>)typeof(UIBundle).GetField("bundles", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            UIBundle current = UIBundle.CurrentBundle;
+            bundles["HomePage"] = earlier;
+            UIBundle.CurrentBundle = shown;
+            try
+            {
+                Assert.Same(shown, ((LUserData)Run(vm, "return ui.load('HomePage')")).toNativeInstance());
+                Assert.False(shown.CurrentBundleLoadShowed);
+            }
+            finally
+            {
+                bundles.Remove("HomePage");
+                UIBundle.CurrentBundle = current;
+            }
+        }
+
+        [Fact]
         public void ReplacingARunningCurve_StartsTheNewOneAtTheOldOnesSpeed()
         {
             SysSpline line = new SysSpline(1);

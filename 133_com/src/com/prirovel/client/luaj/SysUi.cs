@@ -243,9 +243,9 @@ public partial class SysUi: LFunction {
 		case SysUiOp.LOAD: {
 			string filename = vm.optstring (1, "MainPage");
 			UIBundle bundle = null;
-			// A page reload only reuses the current bundle when loadshow has not marked it. Both
-			// branches leave CurrentBundleLoadShowed false.
-			if (UIBundle.isCurrent (filename) && !UIBundle.CurrentBundle.CurrentBundleLoadShowed) {
+			// A page reload reuses the current bundle once after loadshow has marked it, and
+			// clears the mark; otherwise the file is loaded.
+			if (UIBundle.isCurrent (filename) && UIBundle.CurrentBundle.CurrentBundleLoadShowed) {
 				bundle = UIBundle.CurrentBundle;
 				// now that we've detected the page reload we can reset $page.onload
 				bundle.CurrentBundleLoadShowed = false;
