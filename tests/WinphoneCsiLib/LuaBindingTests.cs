@@ -157,6 +157,34 @@ namespace Tests.WinphoneCsiLib
             }
         }
 
+        /// <summary>Runs what is posted to it at once, on the poster's thread.</summary>
+        private sealed class AtOnce : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { d(state); }
+        }
+
+        [Fact]
+        public void AddressBook_Cancelled_CallsNothingBack()
+        {
+            FieldInfo sys = typeof(SysUi).GetField("sys", BindingFlags.NonPublic | BindingFlags.Static);
+            object before = sys.GetValue(null);
+            SynchronizationContext context = SynchronizationContext.Current;
+            try
+            {
+                LuaState vm = org.luaj.vm.Platform.defaultLuaState();
+                // No schedule: a callback queued for the script would throw.
+                vm._G.put("installui", new SysUi(new Sys(null, null, null, null, null, null, null, null, null, null, null)));
+                Run(vm, "installui()");
+                SynchronizationContext.SetSynchronizationContext(new AtOnce());
+                Run(vm, "ui.addrbook(function(name, email, phone) end)");   // the chooser answers Cancel
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+                sys.SetValue(null, before);
+            }
+        }
+
         [Fact]
         public void ReplacingARunningCurve_StartsTheNewOneAtTheOldOnesSpeed()
         {

@@ -382,6 +382,8 @@ public partial class SysUi: LFunction {
 	Contacts contacts;
 	void emailAddressChooserTask_Completed(object sender, EmailResult e)
 	{
+		// A cancelled chooser names no contact, so nothing is searched or called back.
+		if (e.TaskResult != TaskResult.OK) return;
 		displayName = e.DisplayName;
 	
 		// Search for the contact
@@ -389,8 +391,9 @@ public partial class SysUi: LFunction {
 	}
 	void contacts_SearchCompleted(object sender, ContactsSearchEventArgs e)
 	{
-		// Get the first contact
-		Contact contact = e.Results.First();
+		// Get the first contact; when the search finds none, nothing is called back
+		Contact contact = e.Results.FirstOrDefault();
+		if (contact == null) return;
 
 		object[] args = new object[3];
 		args[0] = LString.valueOf (contact.DisplayName);
