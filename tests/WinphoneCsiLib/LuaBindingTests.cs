@@ -9,10 +9,13 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using com.prirovel.client.dotnet;
 using com.prirovel.client.luaj;
 using com.prirovel.client.sys;
+using com.prirovel.client.sys.evnt;
 using com.prirovel.client.sys.lbs;
 using com.prirovel.client.sys.net;
+using Microsoft.Phone.Controls;
 using org.luaj.vm;
 using winphone_csi_lib.com.prirovel.client.sys.util;
 using Xunit;
@@ -200,6 +203,18 @@ namespace Tests.WinphoneCsiLib
             int speed;
             Assert.Equal(500, next.eval(0, out speed));
             Assert.InRange(speed, 990, 1010);
+        }
+
+        [Fact]
+        public void TurningFromOneLandscapeSideToTheOther_KeepsTheLandscapeSize()
+        {
+            WinmoLuaJControl window = (WinmoLuaJControl)RuntimeHelpers.GetUninitializedObject(typeof(WinmoLuaJControl));
+            window.sys = new Sys(null, null, new PaintScreen(null), null, null, null, null, null, null, null, null);
+            window.sys.screen.setSize(800, 480, false);
+            WinmoEvent evnt = (WinmoEvent)RuntimeHelpers.GetUninitializedObject(typeof(WinmoEvent));
+            typeof(WinmoEvent).GetField("window", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(evnt, window);
+            evnt.orientationChanged(null, new OrientationChangedEventArgs(PageOrientation.LandscapeRight));
+            Assert.Equal("800x480", window.sys.screen.getWidth() + "x" + window.sys.screen.getHeight());
         }
 
         /// <summary>What a file operation reports.</summary>

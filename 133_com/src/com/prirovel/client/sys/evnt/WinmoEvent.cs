@@ -208,9 +208,11 @@ namespace com.prirovel.client.sys.evnt
 			Screen screen = window.sys.screen;
 			int width = screen.getWidth();
 			int height = screen.getHeight();
-			// Swaps width and height on each orientation change, so the stored size alternates
-			// with every event.
-			screen.setSize( height, width, true );
+			// Swaps width and height only when the stored size is not yet of the new orientation's
+			// shape: wider than high in landscape, higher than wide in portrait.
+			if ( ((e.Orientation & Microsoft.Phone.Controls.PageOrientation.Landscape) != 0) == (width < height) ) {
+				screen.setSize( height, width, true );
+			}
 		}
 		
 		/// <summary>
