@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Device.Location;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -255,6 +258,47 @@ namespace Tests.WinphoneCsiLib
             {
                 File.Delete(path);
             }
+        }
+
+        /// <summary>What a socket reports: that it opened, then each packet's text.</summary>
+        private sealed class SocketReports : NetNotification
+        {
+            public readonly ManualResetEvent Opened = new ManualResetEvent(false);
+            public readonly BlockingCollection<string> Packets = new BlockingCollection<string>();
+            public void onCreated(CSISocket s) { }
+            public void onOpened(CSISocket s) { Opened.Set(); }
+            public void onHeaders(CSISocket s, int httpStatusCode, string[][] headers) { }
+            public void onPacket(CSISocket s, byte[] data, int offset, int length) { Packets.Add(Encoding.UTF8.GetString(data, offset, length)); }
+            public void onEndOfData(CSISocket s) { }
+            public void onFile(CSISocket s, string filename) { }
+            public void onDirectory(CSISocket s, string subdir) { }
+            public void onWritten(CSISocket s) { }
+            public void onSmsSent(CSISocket s) { }
+            public void onError(CSISocket s, int code, string description) { }
+            public void onClosed(CSISocket s) { }
+            public void onRemoved(CSISocket s) { }
+            public void onSize(CSISocket s, long length) { }
+            public void onSeeked(CSISocket s, long position) { }
+        }
+
+        [Fact]
+        public void TcpSocket_AWrite_GetsTheReply()
+        {
+            TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            SocketReports reports = new SocketReports();
+            WinmoNetSocket socket = new WinmoNetSocket("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port, reports, 0, null, WinmoSocketType.TCP);
+            using (TcpClient peer = server.AcceptTcpClient())
+            {
+                Assert.True(reports.Opened.WaitOne(10000));
+                socket.write(new ByteSegment(Encoding.UTF8.GetBytes("list")), 0);
+                peer.GetStream().Write(Encoding.UTF8.GetBytes("ok"), 0, 2);
+                string packet;
+                Assert.True(reports.Packets.TryTake(out packet, 10000));
+                Assert.Equal("ok", packet);
+            }
+            socket.close();
+            server.Stop();
         }
 
         /// <summary>What a location task reports, in order.</summary>

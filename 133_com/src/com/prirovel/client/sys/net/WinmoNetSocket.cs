@@ -172,7 +172,9 @@ namespace com.prirovel.client.sys.net
                 bool willRaiseEvent = m_Socket.SendAsync(m_SocketAsyncEventArgs);
                 if (!willRaiseEvent)
                 {
-                    read(0);
+                    // A send that completes at once raises no Completed event, so it is handled
+                    // here as that event would be: its receive is posted.
+                    SocketEventArg_Completed(m_Socket, m_SocketAsyncEventArgs);
                 }
                 // This fires once the send has started, not when it finishes; send errors arrive
                 // later through onError.
