@@ -301,6 +301,31 @@ namespace Tests.WinphoneCsiLib
             server.Stop();
         }
 
+        [Fact]
+        public void TcpSocket_WritingAgainBeforeTheReply_SendsBoth_AndGetsTheReply()
+        {
+            TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            SocketReports reports = new SocketReports();
+            WinmoNetSocket socket = new WinmoNetSocket("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port, reports, 0, null, WinmoSocketType.TCP);
+            using (TcpClient peer = server.AcceptTcpClient())
+            {
+                peer.Client.ReceiveTimeout = 10000;
+                Assert.True(reports.Opened.WaitOne(10000));
+                socket.write(new ByteSegment(Encoding.UTF8.GetBytes("list")), 0);
+                socket.write(new ByteSegment(Encoding.UTF8.GetBytes("news")), 0);   // the reply to the first is still awaited
+                byte[] got = new byte[8];
+                for (int n = 0, r = 1; n < 8 && r > 0; n += r) r = peer.GetStream().Read(got, n, 8 - n);
+                Assert.Equal("listnews", Encoding.UTF8.GetString(got));
+                peer.GetStream().Write(Encoding.UTF8.GetBytes("ok"), 0, 2);
+                string packet;
+                Assert.True(reports.Packets.TryTake(out packet, 10000));
+                Assert.Equal("ok", packet);
+            }
+            socket.close();
+            server.Stop();
+        }
+
         /// <summary>What a location task reports, in order.</summary>
         private sealed class Reports : GpsNotification
         {

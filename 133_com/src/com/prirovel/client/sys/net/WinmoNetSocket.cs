@@ -9,8 +9,8 @@ using Microsoft.Phone.Net.NetworkInformation;
 namespace com.prirovel.client.sys.net
 {
     /// <summary>
-    /// TCP or UDP socket driven by one SocketAsyncEventArgs: it connects first, then each write
-    /// sends and posts exactly one receive on the same args.
+    /// TCP or UDP socket driven by SocketAsyncEventArgs: it connects first, then each write
+    /// sends and posts exactly one receive on an args of its own.
     /// </summary>
     public class WinmoNetSocket : CSISocket
     {
@@ -62,9 +62,7 @@ namespace com.prirovel.client.sys.net
             }
             
 
-            // One buffer serves both send and receive. write copies outgoing bytes into it, and
-            // the receive posted after the send reuses it with that write's length, so a single
-            // receive takes at most as many bytes as the last write sent.
+            // Not read: each write sends and receives on a buffer of its own (see write).
             m_ReceiveData = new byte[4096];
             //Assign callback
             socketEventArg.Completed += new EventHandler<SocketAsyncEventArgs>(SocketEventArg_Completed);
@@ -90,8 +88,8 @@ namespace com.prirovel.client.sys.net
                             break;
                         }
 
-                        // The args are stored only here, so write must not be called before
-                        // onOpened.
+                        // The connect's args are kept here; write needs the connection, so it
+                        // must not be called before onOpened.
                         winsocket.m_SocketAsyncEventArgs = e;
                         winsocket.SendConnected();
 
@@ -140,7 +138,7 @@ namespace com.prirovel.client.sys.net
         private void SendOnData(SocketAsyncEventArgs e)
         {
             // TCP callers get onEndOfData after every receive, so one write pairs with one reply.
-            m_callback.onPacket(this, m_ReceiveData, e.Offset, e.BytesTransferred);
+            m_callback.onPacket(this, e.Buffer, e.Offset, e.BytesTransferred);
             if (m_socketType == WinmoSocketType.TCP)
             {
                 m_callback.onEndOfData(this);
@@ -158,23 +156,19 @@ namespace com.prirovel.client.sys.net
             try
             {
                 byte[] buffer = bytes.asByteArray();
-                // A write longer than the buffer makes the array from asByteArray the shared
-                // buffer from then on.
-                if (m_ReceiveData.Length < buffer.Length)
-                {
-                    m_ReceiveData = buffer;
-                }
-                else
-                {
-                    buffer.CopyTo(m_ReceiveData, 0);
-                }
-                m_SocketAsyncEventArgs.SetBuffer(m_ReceiveData, 0, buffer.Length);
-                bool willRaiseEvent = m_Socket.SendAsync(m_SocketAsyncEventArgs);
+                // Each write sends, then receives its reply, on args and a buffer of its own, so a
+                // receive still pending from an earlier write keeps both. The receive takes at
+                // most as many bytes as this write sent.
+                SocketAsyncEventArgs args = new SocketAsyncEventArgs();
+                args.Completed += new EventHandler<SocketAsyncEventArgs>(SocketEventArg_Completed);
+                args.UserToken = this;
+                args.SetBuffer(buffer, 0, buffer.Length);
+                bool willRaiseEvent = m_Socket.SendAsync(args);
                 if (!willRaiseEvent)
                 {
                     // A send that completes at once raises no Completed event, so it is handled
                     // here as that event would be: its receive is posted.
-                    SocketEventArg_Completed(m_Socket, m_SocketAsyncEventArgs);
+                    SocketEventArg_Completed(m_Socket, args);
                 }
                 // This fires once the send has started, not when it finishes; send errors arrive
                 // later through onError.
