@@ -245,5 +245,12 @@ namespace Tests.BrideZo
             var plain = new global::BrideZo.Common.HtmlToText().ConvertHtmlToStringCollection("<body>Just <b>words</b></body>");
             Assert.Equal(new[] { "Just words|" }, System.Linq.Enumerable.Select(plain, b => b.text + "|" + b.tag));
         }
+
+        [Fact]
+        public void ArticleText_ABlankParagraphLeavesTheNextBlocksTagAndClass()
+        {
+            var blocks = new global::BrideZo.Common.HtmlToText().ConvertHtmlToStringCollection("<body><h1>Harbours</h1><p class=\"byline\"> </p><p>Ten of them.</p></body>");
+            Assert.Equal(new[] { "Harbours|h1|", "|p|byline", "Ten of them.|p|" }, System.Linq.Enumerable.Select(blocks, b => b.text + "|" + b.tag + "|" + b.classname));
+        }
     }
 }

@@ -26,9 +26,9 @@ namespace BrideZo.Common
         private bool skippingDeck = false;
         /// <summary>
         /// strings, tags and classes are parallel lists joined by index. A block's tag and class
-        /// are added when it opens, but its text only when the next block opens, so the pairing
-        /// holds only while every block carries non-blank text. The lists are never cleared, so a
-        /// second call on this instance repeats earlier entries.
+        /// are added when it opens, but its text only when the next block opens, blank text too,
+        /// so each block keeps its own tag. The lists are never cleared, so a second call on this
+        /// instance repeats earlier entries.
         /// </summary>
         private List<string> strings = new List<string>();
         private List<string> tags = new List<string>();
@@ -149,9 +149,9 @@ namespace BrideZo.Common
                             }
                             classes.Add(gclass);
                             // The text so far belongs to the previous block, so it is moved out
-                            // before this element's children write. Blank text stays in the writer
-                            // and carries into this block.
-                            if (!String.IsNullOrWhiteSpace(outText.ToString()))
+                            // before this element's children write, even when blank. Blank text
+                            // before the first block stays in the writer and carries into it.
+                            if (tags.Count > 1 || !String.IsNullOrWhiteSpace(outText.ToString()))
                             {
                                 strings.Add(outText.ToString());
                                 outText.Close();
@@ -175,7 +175,7 @@ namespace BrideZo.Common
                                     gclass = node.Attributes["class"].Value;
                                 }
                                 classes.Add(gclass);
-                                if (!String.IsNullOrWhiteSpace(outText.ToString()))
+                                if (tags.Count > 1 || !String.IsNullOrWhiteSpace(outText.ToString()))
                                 {
                                     strings.Add(outText.ToString());
                                     outText.Close();
@@ -196,7 +196,7 @@ namespace BrideZo.Common
                                 gclass = node.Attributes["class"].Value;
                             }
                             classes.Add(gclass);
-                            if (!String.IsNullOrWhiteSpace(outText.ToString()))
+                            if (tags.Count > 1 || !String.IsNullOrWhiteSpace(outText.ToString()))
                             {
                                 strings.Add(outText.ToString());
                                 outText.Close();
@@ -211,7 +211,7 @@ namespace BrideZo.Common
                                 gclass = node.Attributes["class"].Value;
                             }
                             classes.Add(gclass);
-                            if (!String.IsNullOrWhiteSpace(outText.ToString()))
+                            if (tags.Count > 1 || !String.IsNullOrWhiteSpace(outText.ToString()))
                             {
                                 strings.Add(outText.ToString());
                                 outText.Close();
@@ -226,7 +226,7 @@ namespace BrideZo.Common
                                 gclass = node.Attributes["class"].Value;
                             }
                             classes.Add(gclass);
-                            if (!String.IsNullOrWhiteSpace(outText.ToString()))
+                            if (tags.Count > 1 || !String.IsNullOrWhiteSpace(outText.ToString()))
                             {
                                 strings.Add(outText.ToString());
                                 outText.Close();
@@ -241,7 +241,7 @@ namespace BrideZo.Common
                                 gclass = node.Attributes["class"].Value;
                             }
                             classes.Add(gclass);
-                            if (!String.IsNullOrWhiteSpace(outText.ToString()))
+                            if (tags.Count > 1 || !String.IsNullOrWhiteSpace(outText.ToString()))
                             {
                                 strings.Add(outText.ToString());
                                 outText.Close();
