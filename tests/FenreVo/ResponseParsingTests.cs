@@ -65,6 +65,18 @@ namespace Tests.FenreVo
         }
 
         [Fact]
+        public async Task ExcerptCategory_AnExcerptWithoutAPublicationIsKept()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<excerptCategory id=\"11\" " + Atom + "><displayName>Travel</displayName><excerpts><excerpt id=\"e1\"><displayName>Salt</displayName><lead>Roads</lead>"
+                + "<media><categoryThumbnail><atom:link href=\"http://i/1\"/></categoryThumbnail><spreadPageImage><atom:link href=\"http://i/2\"/></spreadPageImage></media></excerpt></excerpts></excerptCategory>");
+            var category = await ExcerptCategoryDataHelper.GetExcerptCategory(file);
+            File.Delete(file);
+            Assert.Equal("e1", category.Excerpts.Single().Id);
+            Assert.Null(category.Excerpts.Single().PublicationInfo);
+        }
+
+        [Fact]
         public void MergeLibrary_WithNoSavedFile_SavesTheDownloadedLibrary()
         {
             MethodInfo parse = typeof(LibraryDataHelper).GetMethod("ParseLibraryContent", BindingFlags.NonPublic | BindingFlags.Static);

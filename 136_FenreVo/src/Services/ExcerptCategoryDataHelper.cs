@@ -214,7 +214,7 @@ namespace FenreVo.Services
 
         private static ExcerptPublicationInfo ParsePublicationInfo(XElement xml, string categoryId, string excerptId)
         {
-            if (xml.Name.LocalName.Equals("publication"))
+            if (xml != null && xml.Name.LocalName.Equals("publication"))
             {
                 var info = new ExcerptPublicationInfo
                 {
