@@ -77,6 +77,15 @@ namespace Tests.FenreVo
         }
 
         [Fact]
+        public void PinUri_AnArticleTitleOrBlurbWithAnAmpersandReachesTheReaderWhole()
+        {
+            var item = new global::FenreVo.ViewModels.ReadingListItemViewModel(0, "501", "2002", "11", "TRAVEL", "e2002", false, false, "http://p/501", "Wander",
+                "Sand & salt", "APRIL 2014", "2014-04-01", "Salt & sea", "http://i/2002", System.DateTime.Now);
+            var query = System.Web.HttpUtility.ParseQueryString(new System.Uri("http://phone" + Utils.GetPinUri(item)).Query);
+            Assert.Equal(new[] { "Salt & sea", "Sand & salt", "e2002" }, new[] { query["articleTitle"], query["blurb"], query["excerptId"] });
+        }
+
+        [Fact]
         public void MergeLibrary_WithNoSavedFile_SavesTheDownloadedLibrary()
         {
             MethodInfo parse = typeof(LibraryDataHelper).GetMethod("ParseLibraryContent", BindingFlags.NonPublic | BindingFlags.Static);

@@ -52,7 +52,7 @@ namespace FenreVo.Util
 
             sb.Append("/Reader.xaml");
             sb.Append("?pubId=" + issueInfo.PublicationId);
-            sb.Append("&blurb=" + issueInfo.Blurb);
+            sb.Append("&blurb=" + System.Net.HttpUtility.UrlEncode(issueInfo.Blurb));
             // The index is always 0 and pageNum is always 1, so every pin opens the reader at the
             // start.
             sb.Append("&index=" + 0);
@@ -64,10 +64,10 @@ namespace FenreVo.Util
                 sb.Append("&catId=" + issueInfo.CatId);
                 sb.Append("&catName=" + issueInfo.CatName);
                 sb.Append("&excerptId=" + issueInfo.ExcerptId);
-                // Commas are stripped from the free-text fields going into the tile URI. Other
-                // reserved characters such as '&' or '=' pass through unchanged, unlike
-                // productUrl, which is URL-encoded.
-                sb.Append("&articleTitle=" + issueInfo.DisplayName.Replace(",", ""));
+                // Commas are stripped from the free-text fields going into the tile URI. The blurb,
+                // title and productUrl are URL-encoded; in the other fields reserved characters
+                // such as '&' or '=' pass through unchanged.
+                sb.Append("&articleTitle=" + System.Net.HttpUtility.UrlEncode(issueInfo.DisplayName.Replace(",", "")));
                 sb.Append("&productUrl=" + System.Net.HttpUtility.UrlEncode(issueInfo.ProductUrl));
             }
             else
