@@ -62,10 +62,10 @@ namespace FenreVo.Util
             if (!issueInfo.IsIssue)
             {
                 sb.Append("&catId=" + issueInfo.CatId);
-                sb.Append("&catName=" + issueInfo.CatName);
+                sb.Append("&catName=" + System.Net.HttpUtility.UrlEncode(issueInfo.CatName));
                 sb.Append("&excerptId=" + issueInfo.ExcerptId);
                 // Commas are stripped from the free-text fields going into the tile URI. The blurb,
-                // title and productUrl are URL-encoded; in the other fields reserved characters
+                // names, title and productUrl are URL-encoded; in the dates reserved characters
                 // such as '&' or '=' pass through unchanged.
                 sb.Append("&articleTitle=" + System.Net.HttpUtility.UrlEncode(issueInfo.DisplayName.Replace(",", "")));
                 sb.Append("&productUrl=" + System.Net.HttpUtility.UrlEncode(issueInfo.ProductUrl));
@@ -75,7 +75,7 @@ namespace FenreVo.Util
                 sb.Append("&showPage=true");
             }
 
-            sb.Append("&pubName=" + issueInfo.PublicationName.Replace(",", ""));
+            sb.Append("&pubName=" + System.Net.HttpUtility.UrlEncode(issueInfo.PublicationName.Replace(",", "")));
             sb.Append("&pubDate=" + issueInfo.DisplayDate.Replace(",", ""));
             sb.Append("&coverDate=" + issueInfo.CoverDate.Replace(",", ""));
             sb.Append("&thumbnail=" + issueInfo.Thumbnail);
