@@ -140,6 +140,26 @@ namespace Tests.LLFinderAPI
         }
 
         [Fact]
+        public void AnEmptyAnswerToAnAddressRequestWithAType_IsReportedAsAFailure()
+        {
+            using (Service service = new Service())
+            {
+                service.Answers.Enqueue(Tuple.Create(200, ""));
+                NetworkRequest request = new NetworkRequest("family", "getMember", null, typeof(Member));
+                object answer = "none";
+                ManualResetEventSlim done = new ManualResetEventSlim();
+                request.networkReqSuccessWithObjectCallback = (r, o) => answer = o;
+                request.networkReqFailedCallback = (r, e) => answer = e;
+                request.networkReqCompleteCallback = r => done.Set();
+                request.MakeWebRequestWithURL();
+
+                Assert.True(done.Wait(10000));
+                Assert.Single(service.Requests);
+                Assert.IsAssignableFrom<Exception>(answer);
+            }
+        }
+
+        [Fact]
         public void BackgroundTimerTicksUntilStopped()
         {
             BackgroundTimer timer = new BackgroundTimer { Interval = TimeSpan.FromMilliseconds(5) };
