@@ -232,8 +232,10 @@ public class Connection {
 	public bool InitiateSend() {
 		lock (Lock) {
 			switch (State) {
+				// A send still in flight (its segment kept in UserToken) takes up the new output
+				// when it completes, since _CompleteSend starts the next send.
 				case ConnectionState.Established:
-					_InitiateSend();
+					if (OArgs.UserToken == null) _InitiateSend();
 					return true;
 				
 				// Output buffered while connecting is sent once the connect completes, because
