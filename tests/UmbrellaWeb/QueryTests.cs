@@ -9,6 +9,7 @@ using Umbrella.Web.Serialization.Json;
 using velneNex.Umbrella.Patterns.Serialization;
 using velneNex.Umbrella.Web.Cache;
 using velneNex.Umbrella.Web.Query;
+using velneNex.Umbrella.Web.Query.Cache;
 using Xunit;
 
 namespace Tests.UmbrellaWeb
@@ -99,6 +100,39 @@ namespace Tests.UmbrellaWeb
             var query = container.Resolve<IQueryBuilderFactory>().Get(new Uri("http://127.0.0.1/search?q=rock%26roll&hd&token=t-1")).ToQuery()
                 .Cache(TimeSpan.FromMinutes(5)).CacheIgnoreParameter("token");
             Assert.Equal("http://127.0.0.1/search?q=rock%26roll&hd", query.Uri.ToString());
+        }
+
+        // The entity cache asks for the cache service named "MemoryCache".
+        private sealed class NamedCache : velneNex.Umbrella.Patterns.IoC.IResolver
+        {
+            public object TryResolve(Type type, string name, velneNex.Umbrella.Patterns.IoC.Container context)
+            {
+                return name == "MemoryCache" ? new WeakReferenceMemoryCache(Scheduler.Immediate, Scheduler.Immediate, Scheduler.Immediate, TimeSpan.FromMinutes(1)) : null;
+            }
+        }
+
+        [Fact]
+        public void ACachedEntity_UnderTheDiscardPolicy_IsFetchedFromTheService()
+        {
+            var container = UmbrellaApp.Start();
+            container.Register<ISerializer>(new Serializer());
+            container.Register<IQueryCoordinator>(new PassThroughQueryCoordinator());
+            container.AddResolver(new NamedCache());
+            using (var server = new LocalServer(context =>
+            {
+                var body = Encoding.UTF8.GetBytes("{\"id\": 7, \"name\": \"Fresh\"}");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }))
+            {
+                var entity = container.Resolve<IQueryBuilderFactory>().Get(new Uri(server.Url + "videos/7")).ToQuery().ToEntity<Video>().Cache();
+                Video video;
+                using (new QueryCacheTransaction(CachePolicy.Discard))
+                {
+                    video = entity.Wait();
+                }
+                Assert.Equal("Fresh", video.Name);
+            }
         }
 
         [Fact]

@@ -78,10 +78,12 @@ namespace velneNex.Umbrella.Web.Query.Cache
                 op = op.Do(_ => _log.DebugFormat("ENTITY_CACHE_DISCARD: " + Query.Uri)).AsAsyncValue();
             }
 
-            // After removal the observer only gets completion, never a value.
+            // After removal the value is fetched from the source; the fetch is built now, while
+            // the transaction is current.
+            var fetch = FetchOriginalEntity(false);
             return op
                 .SelectValue(
-                    _ => AsyncValue.Empty<T>(Schedulers.ThreadPool))
+                    _ => fetch)
                 .Subscribe(observer);
         }
 
