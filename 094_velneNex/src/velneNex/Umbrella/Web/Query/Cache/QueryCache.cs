@@ -133,8 +133,7 @@ namespace velneNex.Umbrella.Web.Query.Cache
 
         private IDisposable DiscardPolicy(IObserver<QueryResponse> observer)
         {
-            // The entry is removed first; the observer then gets an empty sequence and no network
-            // request is made.
+            // The entry is removed first; the response is then fetched from the source query.
             IAsyncValue<Unit> removeItem = CacheService.RemoveItemAsync(Uri.ToString());
 
             if (_log.IsDebugEnabled)
@@ -142,7 +141,7 @@ namespace velneNex.Umbrella.Web.Query.Cache
                 removeItem = removeItem.Do(_ => _log.DebugFormat("CACHE_DISCARD: " + Uri)).AsAsyncValue();
             }
 
-            return removeItem.SelectValue(_ => AsyncValue.Empty<QueryResponse>(Schedulers.ThreadPool)).Subscribe(observer);
+            return removeItem.SelectValue(_ => FetchOriginalResponse(false)).Subscribe(observer);
         }
 
         private IDisposable NoCachePolicy(IObserver<QueryResponse> observer)
