@@ -436,6 +436,9 @@ namespace Telnezo.ViewModels
                 {
                     if (this.uploadState.VideoUploadState == VideoUploadState.Uploaded)
                     {
+                        // The source started by the upload is kept in the saved state, so a later
+                        // session polls it too.
+                        this.source = this.uploadState.Source;
                         var sourceTask = await TelnezoClient.Instance.GetSourceLinkAsync(this.source);
                         var source = sourceTask;
 
@@ -915,6 +918,7 @@ namespace Telnezo.ViewModels
                                 this.PrivacyLevel, videoTags.AsEnumerable(), cancelSource))
                             {
                                 this.uploadState.VideoId = response.Value.Id;
+                                this.uploadState.Source = response.Value;
                                 this.uploadState.VideoUploadState = VideoUploadState.Uploaded;
                                 this.State = Telnezo.Resources.AppResources.VideoStatePublished;
                                 await this.mixService.SendEvent("Uploaded Source");

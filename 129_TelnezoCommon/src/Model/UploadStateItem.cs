@@ -9,6 +9,7 @@ namespace Telnezo.Common.Model
     public class UploadStateItem
     {
         public string VideoId { get; set; }
+        public Telnezo.Api.Model.StartSource Source { get; set; }
         public string FileName { get; set; }
         public float Duration { get; set; }
         public List<string> Tags { get; set; }
