@@ -80,6 +80,7 @@ namespace Telnezo.ViewModels
 
         private Cut uploadedCut;
         private System.Threading.CancellationTokenSource cancelSource;
+        private bool isPolling;
 
         #endregion fields
 
@@ -445,6 +446,7 @@ namespace Telnezo.ViewModels
                         // Polls once a minute (60000 ms) until the service reports an "autocut"
                         // operation, with no limit on attempts. A failing request refreshes the
                         // display from the saved state and the loop goes on.
+                        this.isPolling = true;
                         while (!source.Operations.Keys.Contains("autocut"))
                         {
                             try
@@ -473,6 +475,7 @@ namespace Telnezo.ViewModels
                                 this.UploadVideoUploadState(this.uploadState);
                             }
                         }
+                        this.isPolling = false;
                     }
                 }
             }
@@ -671,7 +674,9 @@ namespace Telnezo.ViewModels
                     break;
                 case VideoUploadState.Uploaded:
                     this.State = Telnezo.Resources.AppResources.VideoStatePublished;
-                    if (!string.IsNullOrEmpty(this.uploadState.VideoId))
+                    // While a loop already polls, as when its failed request refreshes the display
+                    // here, only the display is refreshed, so one loop polls at a time.
+                    if (!string.IsNullOrEmpty(this.uploadState.VideoId) && !this.isPolling)
                     {
                         var sourceTask = await TelnezoClient.Instance.GetSourceLinkAsync(this.source);
                         var source = sourceTask;
@@ -679,6 +684,7 @@ namespace Telnezo.ViewModels
                         // Same once-a-minute polling as in InitializeAsync, entered only when a
                         // VideoId was saved; the result is saved and no UploadCompletedMessage is
                         // sent.
+                        this.isPolling = true;
                         while (!source.Operations.Keys.Contains("autocut"))
                         {
                             try
@@ -702,6 +708,7 @@ namespace Telnezo.ViewModels
                                 this.UploadVideoUploadState(this.uploadState);
                             }
                         }
+                        this.isPolling = false;
                     }
                     break;
                 default:
