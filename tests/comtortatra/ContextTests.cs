@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Net;
 using com.tortatra.basis;
 using com.tortatra.http;
+using com.tortatra.service;
 using Xunit;
 
 namespace Tests.comtortatra
@@ -102,6 +103,15 @@ namespace Tests.comtortatra
             Assert.Equal(7, context.SendAndReceiveBroadcast(new Intent("get"), answer));
             Assert.Equal(7, answer.getIntExtra("by", 0));
             Assert.Equal(-1, context.SendAndReceiveBroadcast(new Intent("other"), new Intent("other")));
+        }
+
+        [Fact]
+        public void ServiceParameter_MissingFromTheConfiguration_GivesTheCallersDefault()
+        {
+            ServiceParserConfig.TServiceParameters parameters = new ServiceParserConfig.TServiceParameters();
+
+            Assert.Equal(5, parameters.getInt("absent", 5));
+            Assert.Equal(5L, parameters.getLong("absent", 5L));
         }
     }
 }

@@ -296,8 +296,8 @@ namespace com.tortatra.service
             }
 
             /// <summary>
-            /// A missing parameter returns -1, not defaultValue. defaultValue is used only when the
-            /// text is not an integer, such as "12a".
+            /// A missing parameter, or text that is not an integer such as "12a", returns
+            /// defaultValue.
             /// </summary>
             public virtual int getInt(String a_ParamName, int defaultValue)
             {
@@ -308,7 +308,7 @@ namespace com.tortatra.service
                     {
                         return Int32.Parse(val);
                     }
-                    return -1;
+                    return defaultValue;
                 }
                 catch (System.FormatException e)
                 {
@@ -319,15 +319,14 @@ namespace com.tortatra.service
             }
 
             /// <summary>
-            /// A missing parameter passes null to Int64.Parse, which throws ArgumentNullException;
-            /// only FormatException falls back to defaultValue.
+            /// A missing parameter, or text that is not an integer, returns defaultValue.
             /// </summary>
             public virtual Int64 getLong(String a_ParamName, Int64 defaultValue)
             {
                 String val = getString(a_ParamName);
                 try
                 {
-                    return Int64.Parse(val);
+                    return val != null ? Int64.Parse(val) : defaultValue;
                 }
                 catch (System.FormatException e)
                 {
