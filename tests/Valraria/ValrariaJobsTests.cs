@@ -1,9 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Reflection;
 using PhoneHost;
+using Valraria.Business.Contracts;
+using Valraria.ViewModel;
+using velneNex.Umbrella;
+using velneNex.Umbrella.Services.Contract.BackgroundTransfer;
 using Xunit;
 using static Tests.Valraria.ValrariaApp;
+using ViewModelLocator = global::Valraria.ViewModel.ViewModelLocator;
 
 namespace Tests.Valraria
 {
@@ -135,6 +145,52 @@ namespace Tests.Valraria
                 string queue = Until(host, "\"Harbour walk | Upload complete", "tap SendButton");
                 Assert.Contains("[transfer] Add POST " + Server.Address + "upload", queue);
                 Assert.Contains("valraria.videos.upload.complete", Server.Requests);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_CAMERA_VIDEO", null);
+                File.Delete(clip);
+            }
+        }
+
+        /// <summary>The upload service of an app closed once its upload is queued: the transfer goes on, the app never hears of it.</summary>
+        private sealed class ClosedAppUploads : IUploadService
+        {
+            private readonly IUploadService service;
+            public ClosedAppUploads(IUploadService service) { this.service = service; }
+            public void Start() { service.Start(); }
+            public ISubject<BackgroundTransferState> States { get { return service.States; } }
+            public IAsyncValue<IBackgroundTransferItemStatusObservable[]> GetQueue() { return service.GetQueue(); }
+
+            public IAsyncValue<IBackgroundTransferItemStatusObservable> Upload(string ticketId, string uploadEndpointUri, string isolatedStorageFilePath,
+                string mimetype, TransferPreference preferences, Action<IDictionary<string, string>> extraDataSetter = null)
+            {
+                service.Upload(ticketId, uploadEndpointUri, isolatedStorageFilePath, mimetype, preferences, extraDataSetter).Subscribe(_ => { });
+                return Observable.Never<IBackgroundTransferItemStatusObservable>().AsAsyncValue();
+            }
+        }
+
+        [Fact]
+        public void Upload_QueuedWhenTheAppClosed_IsCompletedAtTheNextStart()
+        {
+            string clip = Path.GetTempFileName();
+            File.WriteAllText(clip, "a recorded clip");
+            Environment.SetEnvironmentVariable("PHONE_CAMERA_VIDEO", clip);
+            try
+            {
+                Host host = SignIn();
+                FieldInfo uploads = typeof(UploadViewModel).GetField("_uploadService", BindingFlags.NonPublic | BindingFlags.Instance);
+                uploads.SetValue(ViewModelLocator.UploadStatic, new ClosedAppUploads((IUploadService)uploads.GetValue(ViewModelLocator.UploadStatic)));
+                host.Execute("appbar record");
+                Until(host, "Status (TextBlock) text=\"recording video_", "tap RecordButton");
+                Until(host, "SendButton (Button)", "tap StopButton");
+                host.Execute("text TitleTextBox Quay walk");
+                Until(host, "[transfer] Remove " + Server.Address + "upload", "tap SendButton");
+                int completes = Server.Requests.Count(r => r == "valraria.videos.upload.complete");
+
+                host = Start();
+                Until(host, "\"Quay walk | Upload complete", "go /View/Upload/UploadPage.xaml");
+                Assert.Equal(completes + 1, Server.Requests.Count(r => r == "valraria.videos.upload.complete"));
             }
             finally
             {

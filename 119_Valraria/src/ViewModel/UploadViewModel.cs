@@ -62,8 +62,8 @@ namespace Valraria.ViewModel
             _uploadService.Start();
 
             // Rebuilds the list from the background transfer queue after a restart. The keys must
-            // match those written in doUpload. Ticket is not stored there, so restored items have
-            // a null Ticket until a new one is fetched.
+            // match those written in doUpload. As there, a restored item sends the complete request
+            // once its transfer has completed.
             _uploadService
                 .GetQueue()
                 .Subscribe(
@@ -77,8 +77,9 @@ namespace Valraria.ViewModel
                         VideoPath = item.Item.ExtraData.FindOrDefault("VideoPath"),
                         Users = (item.Item.ExtraData.FindOrDefault("Users") ?? string.Empty).Split('\n').ToList(),
                         FileSize = long.Parse(item.Item.ExtraData.FindOrDefault("FileSize") ?? "0", CultureInfo.InvariantCulture),
+                        Ticket = new Ticket { TicketDetails = new TicketDetails { TicketId = item.Item.ExtraData.FindOrDefault("TicketId") } },
                         TransfertItem = item
-                    })),
+                    }).Do(upload => upload.Completed.Subscribe(_ => { }, ex => { }, () => uploadCompleted(upload)))),
                     ex => this.Log().Error(ex));
 
             this.ObserveProperty("VideoUploads")
@@ -724,6 +725,7 @@ namespace Valraria.ViewModel
                         extraData.Add("VideoPath", fileInfo.VideoPath);
                         extraData.Add("Users", fileInfo.Users != null ? string.Join("\n", fileInfo.Users) : string.Empty);
                         extraData.Add("FileSize", fileInfo.FileSize.ToString(CultureInfo.InvariantCulture));
+                        extraData.Add("TicketId", fileInfo.Ticket.TicketDetails.TicketId);
                     })
                 .Subscribe(
                     item => {
