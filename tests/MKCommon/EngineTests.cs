@@ -214,49 +214,7 @@ namespace Tests.MKCommon
         }
 
         [Fact]
-        public void HttpConnection_SendsEveryByteOnce_WhenASendAfterOneThatCompletedAtOnceHasToWait()
-        {
-            System.Net.Sockets.TcpListener server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            server.Start();
-            const int total = 32 << 20;
-            int produced = 0;
-            bool send = false;
-            MKNet.HTTP.Connection conn = new MKNet.HTTP.Connection(null, (c, obuf) =>
-            {
-                // A small piece a call, so that the first sends complete at once.
-                if (send && produced < total)
-                {
-                    int off, cnt;
-                    byte[] seg = obuf.NextWritableSegment(out off, out cnt);
-                    cnt = Math.Min(Math.Min(cnt, 4096), total - produced);
-                    for (int i = 0; i < cnt; i++) seg[off + i] = (byte)((produced + i) % 251);
-                    obuf.Advance(cnt);
-                    produced += cnt;
-                }
-            }, null);
-            conn.InitiateConnect("127.0.0.1", ((System.Net.IPEndPoint)server.LocalEndpoint).Port);
-            using (System.Net.Sockets.Socket peer = server.AcceptSocket())
-            {
-                for (int i = 0; i < 500 && conn.State != MKNet.HTTP.ConnectionState.Established; i++) Thread.Sleep(10);
-                send = true;
-                // The first sends complete at once; once the peer's window is full a send has to wait.
-                Assert.True(conn.InitiateSend());
-                byte[] got = new byte[64 << 10];
-                int received = 0, n;
-                peer.ReceiveTimeout = 10000;
-                while (received < total && (n = peer.Receive(got)) > 0)
-                {
-                    for (int i = 0; i < n; i++) Assert.Equal((byte)((received + i) % 251), got[i]);
-                    received += n;
-                }
-                Assert.Equal(total, received);
-            }
-            conn.Terminate(ElvaZo.MKResult.MK_E_CNCL);
-            server.Stop();
-        }
-
-        [Fact]
-        public void HttpConnection_SendsEveryByteOnce_WhenMoreOutputIsAddedWhileASendIsPending()
+        public void HttpConnection_SendsEveryByteOnce_WhenASendAfterOnesThatCompletedAtOnceHasToWait_AndMoreOutputIsAddedMeanwhile()
         {
             System.Net.Sockets.TcpListener server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             server.Start();
@@ -264,6 +222,7 @@ namespace Tests.MKCommon
             int produced = 0, target = 0;
             MKNet.HTTP.Connection conn = new MKNet.HTTP.Connection(null, (c, obuf) =>
             {
+                // A small piece a call, so that the first sends complete at once.
                 if (produced < target)
                 {
                     int off, cnt;
@@ -278,7 +237,7 @@ namespace Tests.MKCommon
             using (System.Net.Sockets.Socket peer = server.AcceptSocket())
             {
                 for (int i = 0; i < 500 && conn.State != MKNet.HTTP.ConnectionState.Established; i++) Thread.Sleep(10);
-                // The peer reads nothing yet, so the first half ends in a send that has to wait.
+                // The peer reads nothing yet: the first sends complete at once, then one has to wait.
                 target = total / 2;
                 Assert.True(conn.InitiateSend());
                 // As a client queueing its next request does: more output, while that send is pending.

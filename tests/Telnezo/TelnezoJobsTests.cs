@@ -197,29 +197,8 @@ namespace Tests.Telnezo
             Assert.Equal("AUTO", (string)cut["kind"]);
             using (var http = new System.Net.Http.HttpClient())
                 Assert.Equal(movie, http.GetByteArrayAsync(Server.Address + "media/" + cut["id"] + ".mp4").Result);
-        }
-
-        [Fact]
-        public void Uploads_AfterARestart_StillListAnUploadedMovie()
-        {
-            Host host = LogIn("eve", "eve2026");
-            string folder = System.IO.Path.Combine(global::Windows.Storage.ApplicationData.Current.LocalFolder.Path, "u4");
-            System.IO.Directory.CreateDirectory(folder);
-            string path = System.IO.Path.Combine(folder, "again.mp4");
-            System.IO.File.WriteAllBytes(path, System.Text.Encoding.ASCII.GetBytes("a short movie"));
-            try
-            {
-                Until(host, "again.mp4 | Waiting to upload", "tap uploadsButton");
-                var uploads = (global::Telnezo.ViewModels.UploadsPageViewModel)((System.Windows.FrameworkElement)host.Page).DataContext;
-                uploads.Videos.OfType<global::Telnezo.ViewModels.LocalVideoViewModel>().Single(v => v.Name == "again.mp4").UploadCommand.Execute(null);
-                Until(host, "again.mp4 | Published");
-                // The app started again finds the upload's saved state and lists the movie.
-                Until(LogIn("eve", "eve2026"), "again.mp4 | Published", "tap uploadsButton");
-            }
-            finally
-            {
-                System.IO.File.Delete(path);
-            }
+            // The app started again finds the upload's saved state and lists the movie.
+            Until(LogIn("eve", "eve2026"), "clip.mp4 | Published", "tap uploadsButton");
         }
 
         [Fact]

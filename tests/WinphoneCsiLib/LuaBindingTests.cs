@@ -220,14 +220,16 @@ namespace Tests.WinphoneCsiLib
             Assert.Equal("800x480", window.sys.screen.getWidth() + "x" + window.sys.screen.getHeight());
         }
 
-        /// <summary>What a file operation reports.</summary>
-        private sealed class FileReports : NetNotification
+        /// <summary>What a file operation or socket reports: that it opened or was written, and each packet's text.</summary>
+        private sealed class NetReports : NetNotification
         {
             public readonly ManualResetEvent Written = new ManualResetEvent(false);
+            public readonly ManualResetEvent Opened = new ManualResetEvent(false);
+            public readonly BlockingCollection<string> Packets = new BlockingCollection<string>();
             public void onCreated(CSISocket s) { }
-            public void onOpened(CSISocket s) { }
+            public void onOpened(CSISocket s) { Opened.Set(); }
             public void onHeaders(CSISocket s, int httpStatusCode, string[][] headers) { }
-            public void onPacket(CSISocket s, byte[] data, int offset, int length) { }
+            public void onPacket(CSISocket s, byte[] data, int offset, int length) { Packets.Add(Encoding.UTF8.GetString(data, offset, length)); }
             public void onEndOfData(CSISocket s) { }
             public void onFile(CSISocket s, string filename) { }
             public void onDirectory(CSISocket s, string subdir) { }
@@ -247,7 +249,7 @@ namespace Tests.WinphoneCsiLib
             try
             {
                 File.WriteAllText(path, "channels: news, sports, kids");
-                FileReports reports = new FileReports();
+                NetReports reports = new NetReports();
                 WinmoFileOp op = new WinmoFileOp(2, path, CSI.WRITE, reports);   // a file operation
                 op.write(new ByteSegment(Encoding.UTF8.GetBytes("channels: news")), 0);
                 Assert.True(reports.Written.WaitOne(10000));
@@ -260,53 +262,12 @@ namespace Tests.WinphoneCsiLib
             }
         }
 
-        /// <summary>What a socket reports: that it opened, then each packet's text.</summary>
-        private sealed class SocketReports : NetNotification
-        {
-            public readonly ManualResetEvent Opened = new ManualResetEvent(false);
-            public readonly BlockingCollection<string> Packets = new BlockingCollection<string>();
-            public void onCreated(CSISocket s) { }
-            public void onOpened(CSISocket s) { Opened.Set(); }
-            public void onHeaders(CSISocket s, int httpStatusCode, string[][] headers) { }
-            public void onPacket(CSISocket s, byte[] data, int offset, int length) { Packets.Add(Encoding.UTF8.GetString(data, offset, length)); }
-            public void onEndOfData(CSISocket s) { }
-            public void onFile(CSISocket s, string filename) { }
-            public void onDirectory(CSISocket s, string subdir) { }
-            public void onWritten(CSISocket s) { }
-            public void onSmsSent(CSISocket s) { }
-            public void onError(CSISocket s, int code, string description) { }
-            public void onClosed(CSISocket s) { }
-            public void onRemoved(CSISocket s) { }
-            public void onSize(CSISocket s, long length) { }
-            public void onSeeked(CSISocket s, long position) { }
-        }
-
-        [Fact]
-        public void TcpSocket_AWrite_GetsTheReply()
-        {
-            TcpListener server = new TcpListener(IPAddress.Loopback, 0);
-            server.Start();
-            SocketReports reports = new SocketReports();
-            WinmoNetSocket socket = new WinmoNetSocket("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port, reports, 0, null, WinmoSocketType.TCP);
-            using (TcpClient peer = server.AcceptTcpClient())
-            {
-                Assert.True(reports.Opened.WaitOne(10000));
-                socket.write(new ByteSegment(Encoding.UTF8.GetBytes("list")), 0);
-                peer.GetStream().Write(Encoding.UTF8.GetBytes("ok"), 0, 2);
-                string packet;
-                Assert.True(reports.Packets.TryTake(out packet, 10000));
-                Assert.Equal("ok", packet);
-            }
-            socket.close();
-            server.Stop();
-        }
-
         [Fact]
         public void TcpSocket_WritingAgainBeforeTheReply_SendsBoth_AndGetsTheReply()
         {
             TcpListener server = new TcpListener(IPAddress.Loopback, 0);
             server.Start();
-            SocketReports reports = new SocketReports();
+            NetReports reports = new NetReports();
             WinmoNetSocket socket = new WinmoNetSocket("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port, reports, 0, null, WinmoSocketType.TCP);
             using (TcpClient peer = server.AcceptTcpClient())
             {
