@@ -17,7 +17,6 @@ namespace com.prirovel.client.sys.net
         public Socket m_Socket;
         public SocketAsyncEventArgs m_SocketAsyncEventArgs;
         private NetNotification m_callback;
-        private byte[] m_ReceiveData;
         private WinmoSocketType m_socketType;
 
         public WinmoNetSocket(String host, int port, NetNotification callback, int timeout, NetOptions options, WinmoSocketType sock_type)
@@ -62,8 +61,6 @@ namespace com.prirovel.client.sys.net
             }
             
 
-            // Not read: each write sends and receives on a buffer of its own (see write).
-            m_ReceiveData = new byte[4096];
             //Assign callback
             socketEventArg.Completed += new EventHandler<SocketAsyncEventArgs>(SocketEventArg_Completed);
             //TCP is connection oriented, so need to connect first.
